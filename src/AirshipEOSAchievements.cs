@@ -1,0 +1,15 @@
+using Epic.OnlineServices;
+using Epic.OnlineServices.UserInfo;
+using PlayEveryWare.EpicOnlineServices;
+using UnityEngine;
+
+/// <summary>
+/// Initialize has no work to do for this platform.
+/// </summary>
+public class AirshipEOSAchievements : MonoBehaviour
+{
+    public void Initialize()
+    {
+        // Currently no initialization or setup required
+    }
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.U2D;
+
+public class DebugCanvas : MonoBehaviour
+{
+    public static DebugCanvas inst;
+
+    [SerializeField]
+    GameObject dpsGrp;
+    [HideInInspector]
+    public bool isShowingDps = false;
+
+    private void Awake()
+    {
+        // Only the first instance becomes inst; later copies leave the static as it is.
+        if (inst != null) return;
+        inst = this;
+    }
+
+    private void Start()
+    {
+        Destroy(this.gameObject);
+
+        ShowDps(false);
+    }
+
+    public void ShowDps(bool toShow) 
+    { 
+        dpsGrp.SetActive(toShow);
+        isShowingDps = toShow;
+    }
+}

@@ -1,0 +1,13 @@
+using Epic.OnlineServices;
+using Epic.OnlineServices.Achievements;
+using Epic.OnlineServices.PlayerDataStorage;
+using PlayEveryWare.EpicOnlineServices;
+using UnityEngine;
+using TMPro;
+
+/// <summary>
+/// This type declares no members of its own.
+/// </summary>
+public class EOSAchievementManager : IEOSSubManager, IEOSOnConnectLogin
+{
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// Officer roles, with NPC last.
+/// </summary>
+public enum OfficerTypes
+{
+    VIP,
+    Captain,
+    Gunner,
+    Navigator,
+    Engineer,
+    Quartermaster,
+    NPC
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// PvP match modes.
+/// </summary>
+public enum PVP_GAME_MODE
+{
+
+	DeathMatch,
+	Classic,
+	FlagBattle
+}

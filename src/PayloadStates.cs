@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether the payload is enough.
+/// </summary>
+public enum PayloadStates
+{
+    Sufficient,
+    Insufficient
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace PluggableAI
+{
+    [CreateAssetMenu(menuName = "PluggableAI/Talents/Navigator/KeepWatchAction")]
+    public class KeepWatchAction : BaseTalentAction
+    {
+    }
+}

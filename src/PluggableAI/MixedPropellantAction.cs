@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace PluggableAI
+{
+    [CreateAssetMenu(menuName = "PluggableAI/Talents/Logistic/MixedPropellantAction")]
+    public class MixedPropellantAction : BaseTalentAction
+    {
+    }
+}

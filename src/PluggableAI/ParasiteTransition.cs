@@ -1,0 +1,16 @@
+using System;
+using UnityEngine.Events;
+
+namespace PluggableAI
+{
+    /// <summary>
+    /// Pairs a decision with the state to enter on true or on false.
+    /// </summary>
+    [Serializable]
+    public class ParasiteTransition
+    {
+        public ParasiteDecision decision;
+        public ParasiteState trueState;
+        public ParasiteState falseState;
+    }
+}

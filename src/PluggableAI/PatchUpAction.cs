@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace PluggableAI
+{
+    [CreateAssetMenu(menuName = "PluggableAI/Talents/Logistic/PatchUpAction")]
+    public class PatchUpAction : BaseTalentAction
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace PluggableAI
+{
+    /// <summary>
+    /// Asset hook only; it adds no behaviour of its own.
+    /// </summary>
+    [CreateAssetMenu(menuName = "PluggableAI/Talents/Engineer/ShieldTuningAction")]
+    public class ShieldTuningAction : BaseTalentAction
+    {
+    }
+}

@@ -1,0 +1,93 @@
+using UnityEngine;
+
+public class PowerPlantPart : BaseExplosionPart
+{
+    // Power Plant stats 
+    int basePowerStorage;
+    int finalPowerStorage;
+
+    // Repair stats
+    int repairTeam;
+    int bonusRepairPerSec;
+    // This can be affected by skill
+    protected int integrityRegeneration;
+
+    public int FinalPowerStorage { get => finalPowerStorage; set => finalPowerStorage = value; }
+    public int BasePowerStorage { get => basePowerStorage; set => basePowerStorage = value; }
+    public int RepairTeam { get => repairTeam; set => repairTeam = value; }
+    public int BonusRepairPerSec { get => bonusRepairPerSec; set => bonusRepairPerSec = value; }
+    public int IntegrityRegeneration { get => integrityRegeneration; set => integrityRegeneration = value; }
+    /// <summary>
+    /// Always reports powered; the setter stores the value but the getter ignores it.
+    /// </summary>
+    public override bool IsPowered { get => true; set => isPowered = value; }
+
+    /// <summary>
+    /// Runs after the generic pass, so these flat and percent bonuses stack on the shared integrity
+    /// bonuses.
+    /// </summary>
+    public override void CalculateSkillModification()
+    {
+        base.CalculateSkillModification();
+        // Auxillary modification here
+        finalPowerConsumption += (int)skillSystem.PartPowerPlantEnergyConsumptionAmount;
+        finalPowerConsumption += (int)(finalPowerConsumption * skillSystem.PartPowerPlantEnergyConsumptionPercent / 100);
+
+        finalIntegrity += (int)skillSystem.PartPowerPlantIntegrityAmount;
+        finalIntegrity += (int)(finalIntegrity * skillSystem.PartPowerPlantIntegrityPercent / 100);
+
+        // If part has exploadable, the bonus should only apply on PP
+        finalPowerStorage = basePowerStorage + (int)skillSystem.PartPowerPlantCapacityAmount;
+        finalPowerStorage += (int)(finalPowerStorage * skillSystem.PartPowerPlantCapacityPercent / 100);
+
+        finalPowerGeneration += (int)skillSystem.PartPowerPlantEnergyGenerationAmount;
+        finalPowerGeneration += (int)(finalPowerGeneration * skillSystem.PartPowerPlantEnergyGenerationPercent / 100);
+
+        // Exploadable part for PP, never a bad thing
+        if (explosionDamage > 0)
+        {
+            finalPowerGeneration += (int)((skillSystem.PartExplodablePowerPlantEnergyGenPercent / 100) * finalPowerGeneration);
+            explosionDamage += (int)((skillSystem.PartExplodablePowerPlantExplosiveDamagePercent / 100) * explosionDamage);
+        }
+
+        // Integrity Regeneration
+        bonusRepairPerSec += (int)skillSystem.PartPowerPlantRepairPerSecAmount;
+        bonusRepairPerSec += (int)((skillSystem.PartPowerPlantRepairPerSecPercent / 100) * bonusRepairPerSec);
+
+        // Damage resist and negation
+        baseDamageNegation += (int)skillSystem.PartPowerPlantResistantAmount;
+        baseDamageNegation += (int)((skillSystem.PartPowerPlantResistantPercent / 100) * baseDamageNegation);
+    }
+
+    // Override condition for PP
+    public override void CalculateConditionModification()
+    {
+        base.CalculateConditionModification();
+        ItemCondition condition = ItemWorldManager.Inst.GetItemCondition(UUID);
+        switch (condition)
+        {
+            case ItemCondition.Pristine:
+                finalPowerStorage += (int)(finalPowerStorage * 0.1f);
+                break;
+            case ItemCondition.Worn:
+                finalPowerStorage -= (int)(finalPowerStorage * 0.1f);
+                break;
+            case ItemCondition.Broken:
+                finalPowerStorage -= (int)(finalPowerStorage * 0.2f);
+                break;
+        }
+    }
+
+    /// <summary>
+    /// Scales by Time.deltaTime, so call it once per frame. The heal is truncated each call: 30 per
+    /// second at 60 fps is 0.5 and repairs nothing.
+    /// </summary>
+    public void RegenerateIntegrity()
+    {
+        if (integrityRegeneration > 0)
+        {
+            float heal = integrityRegeneration * Time.deltaTime;
+            RepairPart((int)heal);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ProceduralGeneration {
+  /// <summary>
+  /// Selects which generated map is produced, height or moisture.
+  /// </summary>
+  public enum MapType {
+    HeightMap,
+    MoistureMap
+  }
+}

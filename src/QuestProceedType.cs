@@ -1,0 +1,9 @@
+/// <summary>
+/// Stages a quest can move through.
+/// </summary>
+public enum QuestProceedType
+{
+    Transit,
+    Accept,
+    Complete
+}

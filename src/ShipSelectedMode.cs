@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public enum ShipSelectedMode
+{
+    Flagship,
+    FirstEscort,
+    SecondEscort,
+    None
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Panel switch between the location and the ship.
+/// </summary>
+public enum WarehouseLocationPanelTab 
+{
+    Location, Ship
+}
