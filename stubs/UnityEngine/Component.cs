@@ -1,0 +1,70 @@
+// Stand-in for UnityEngine.Component and Behaviour: access to the owning GameObject, its Transform and its components; enabled state.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+    public class Component : Object
+    {
+        internal GameObject go;
+        internal bool awoken;
+
+        public GameObject gameObject => go;
+        public Transform transform => go?.transform;
+        public override string name { get => go?.name ?? base.name; set { if (go != null) go.name = value; else base.name = value; } }
+        public string tag { get => go.tag; set => go.tag = value; }
+        public bool CompareTag(string t) => go.CompareTag(t);
+
+        public T GetComponent<T>() => go.GetComponent<T>();
+        public Component GetComponent(Type type) => go.GetComponent(type);
+        public Component GetComponent(string type) => go.GetComponent(type);
+        public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
+        public bool TryGetComponent(Type type, out Component component) => go.TryGetComponent(type, out component);
+        public T[] GetComponents<T>() => go.GetComponents<T>();
+        public Component[] GetComponents(Type type) => go.GetComponents(type);
+        public void GetComponents<T>(List<T> results) => go.GetComponents(results);
+        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
+        public Component GetComponentInChildren(Type type) => go.GetComponentInChildren(type);
+        public Component GetComponentInChildren(Type type, bool includeInactive) => go.GetComponentInChildren(type, includeInactive);
+        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
+        public void GetComponentsInChildren<T>(List<T> results) => go.GetComponentsInChildren(results);
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => go.GetComponentsInChildren(includeInactive, results);
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => go.GetComponentsInChildren(type, includeInactive);
+        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
+        public T GetComponentInParent<T>(bool includeInactive) => go.GetComponentInParent<T>(includeInactive);
+        public Component GetComponentInParent(Type type) => go.GetComponentInParent(type);
+        public T[] GetComponentsInParent<T>() => go.GetComponentsInParent<T>();
+        public T[] GetComponentsInParent<T>(bool includeInactive) => go.GetComponentsInParent<T>(includeInactive);
+        public void GetComponentsInParent<T>(bool includeInactive, List<T> results) => go.GetComponentsInParent(includeInactive, results);
+
+        internal override void DestroyNow()
+        {
+            if (destroyed || this is Transform) return;
+            if (this is Behaviour b && b.enabled && go.activeInHierarchy) { Engine.Send(this, "OnDisable"); (this as MonoBehaviour)?.StopAllCoroutines(); }
+            if (awoken) Engine.Send(this, "OnDestroy");
+            go.components.Remove(this);
+            MarkDestroyed();
+            Engine.Removed(this);
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        bool isEnabled = true;
+        public bool enabled
+        {
+            get => isEnabled;
+            set
+            {
+                if (isEnabled == value) return;
+                isEnabled = value;
+                if (go != null && go.activeInHierarchy && awoken) Engine.Send(this, value ? "OnEnable" : "OnDisable");
+            }
+        }
+        public bool isActiveAndEnabled => isEnabled && go != null && go.activeInHierarchy && !destroyed;
+    }
+}

@@ -1,0 +1,198 @@
+// Stand-in for Unity's player loop. The host calls Engine.RunFrame()/RunFrames(n): each frame advances Time, finishes
+// pending scene loads, calls Start, FixedUpdate steps, Update, Invoke timers, coroutines, LateUpdate, end-of-frame
+// coroutines, then destroys what was destroyed. Engine.LiveObjects lists the live objects; Engine.QuitRequested is set by Application.Quit.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Engine
+    {
+        internal enum Phase { Update, Fixed, EndOfFrame }
+        internal class Invocation { public MonoBehaviour owner; public string method; public float at, repeat; }
+
+        internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal static readonly List<Invocation> invokes = new List<Invocation>();
+        internal static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
+        static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        static MonoBehaviour[] sorted;
+        static readonly List<Object> destroyQueue = new List<Object>();
+        static readonly List<(Object obj, float at)> delayed = new List<(Object, float)>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+        internal static int suspended;
+        static bool quitSent;
+
+        public static bool QuitRequested { get; internal set; }
+        public static IEnumerable<Object> LiveObjects => Object.live.Values.Where(o => !o.destroyed).ToArray();
+
+        public static void RunFrames(int n) { for (int i = 0; i < n; i++) RunFrame(); }
+
+        public static void RunFrame()
+        {
+            Time.Advance();
+            foreach (var op in pendingOps.Distinct().ToArray())
+            {
+                pendingOps.Remove(op);
+                if (op.allowSceneActivation) op.Finish(); else op.progress = 0.9f;
+            }
+            FlushStarts();
+            while (Time.fixedDeltaTime > 0f && Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
+            {
+                Time.inFixed = true;
+                Time.fixedTime += Time.fixedDeltaTime;
+                FlushStarts();
+                Call("FixedUpdate");
+                StepCoroutines(Phase.Fixed);
+                Time.inFixed = false;
+            }
+            FlushStarts();
+            Call("Update");
+            foreach (var inv in invokes.ToArray())
+            {
+                if (inv.at > Time.time || !invokes.Contains(inv)) continue;
+                if (Object.IsNull(inv.owner)) { invokes.Remove(inv); continue; }
+                if (inv.repeat > 0f) inv.at += inv.repeat; else invokes.Remove(inv);
+                Send(inv.owner, inv.method);
+            }
+            StepCoroutines(Phase.Update);
+            Call("LateUpdate");
+            StepCoroutines(Phase.EndOfFrame);
+            foreach (var d in delayed.ToArray())
+                if (d.at <= Time.time) { delayed.Remove(d); QueueDestroy(d.obj); }
+            FlushDestroys();
+            if (QuitRequested && !quitSent)
+            {
+                quitSent = true;
+                foreach (var mb in Sorted()) if (!mb.destroyed) Send(mb, "OnApplicationQuit");
+                Application.isPlaying = false;
+            }
+        }
+
+        static MonoBehaviour[] Sorted()
+        {
+            if (sorted == null)
+                sorted = behaviours.OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0).ToArray();
+            return sorted;
+        }
+
+        static void FlushStarts()
+        {
+            foreach (var mb in Sorted())
+                if (!mb.started && mb.awoken && mb.isActiveAndEnabled) { mb.started = true; Send(mb, "Start"); }
+        }
+
+        static void Call(string msg)
+        {
+            foreach (var mb in Sorted())
+                if (mb.started && mb.isActiveAndEnabled && FindMethod(mb.GetType(), msg, 0) != null) Send(mb, msg);
+        }
+
+        static void StepCoroutines(Phase phase)
+        {
+            foreach (var co in coroutines.ToArray())
+                if (!co.done && co.Ready(phase)) co.Step();
+        }
+
+        internal static MethodInfo FindMethod(Type type, string name, int argc)
+        {
+            if (methods.TryGetValue((type, name, argc), out var m)) return m;
+            for (var t = type; m == null && t != null && t != typeof(MonoBehaviour) && t != typeof(Object); t = t.BaseType)
+                m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == argc && !x.IsGenericMethodDefinition);
+            return methods[(type, name, argc)] = m;
+        }
+
+        internal static void Send(Object target, string msg, params object[] args)
+        {
+            if (Object.IsNull(target)) return;
+            var m = FindMethod(target.GetType(), msg, args.Length);
+            if (m == null) return;
+            try
+            {
+                var r = m.Invoke(target, args.Length == 0 ? null : args);
+                if (r is IEnumerator e && target is MonoBehaviour mb) mb.StartCoroutine(e);
+            }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, target); }
+            catch (Exception e) { Debug.LogException(e, target); }
+        }
+
+        public static void SendToAll(string msg, params object[] args)
+        {
+            foreach (var mb in Sorted()) if (mb.isActiveAndEnabled) Send(mb, msg, args);
+        }
+
+        internal static void Added(Component c, bool wake = true)
+        {
+            if (c is MonoBehaviour mb) { behaviours.Add(mb); sorted = null; }
+            if (wake && suspended == 0 && c.go.activeInHierarchy) Wake(c);
+        }
+
+        internal static void Removed(Component c)
+        {
+            if (c is MonoBehaviour mb)
+            {
+                behaviours.Remove(mb);
+                sorted = null;
+                mb.StopAllCoroutines();
+                invokes.RemoveAll(i => i.owner == mb);
+            }
+        }
+
+        static void Wake(Component c)
+        {
+            if (!c.awoken) { c.awoken = true; Send(c, "Awake"); }
+            if (c is Behaviour b && b.enabled && c.go.activeInHierarchy && !c.destroyed) Send(c, "OnEnable");
+        }
+
+        internal static void ActivationChanged(GameObject g, bool on)
+        {
+            if (on && suspended > 0) return;
+            Walk(g, g, on);
+        }
+
+        static void Walk(GameObject root, GameObject g, bool on)
+        {
+            if (g != root && !g.activeSelf) return;
+            foreach (var c in g.components.ToArray())
+            {
+                if (c.destroyed) continue;
+                if (on) { if (g.activeInHierarchy) Wake(c); }
+                else if (c.awoken && c is Behaviour b && b.enabled)
+                {
+                    Send(c, "OnDisable");
+                    (c as MonoBehaviour)?.StopAllCoroutines();
+                }
+            }
+            foreach (var child in g.transform.children.ToArray()) Walk(root, child.gameObject, on);
+        }
+
+        internal static void WakeTree(GameObject g)
+        {
+            if (!g.activeInHierarchy) return;
+            foreach (var c in g.components.ToArray()) if (!c.awoken && !c.destroyed && g.activeInHierarchy) Wake(c);
+            foreach (var child in g.transform.children.ToArray()) if (child.gameObject.activeSelf) WakeTree(child.gameObject);
+        }
+
+        internal static void QueueDestroy(Object o)
+        {
+            if (o.destroyQueued) return;
+            o.destroyQueued = true;
+            destroyQueue.Add(o);
+        }
+
+        internal static void DestroyLater(Object o, float t) => delayed.Add((o, Time.time + t));
+
+        static void FlushDestroys()
+        {
+            while (destroyQueue.Count > 0)
+            {
+                var batch = destroyQueue.ToArray();
+                destroyQueue.Clear();
+                foreach (var o in batch) o.DestroyNow();
+            }
+        }
+    }
+}
