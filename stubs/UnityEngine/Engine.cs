@@ -67,6 +67,7 @@ namespace UnityEngine
             {
                 quitSent = true;
                 foreach (var mb in Sorted()) if (!mb.destroyed) Send(mb, "OnApplicationQuit");
+                PlayerPrefs.Save();
                 Application.isPlaying = false;
             }
         }

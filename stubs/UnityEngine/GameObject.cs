@@ -11,6 +11,7 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal Scene ownScene;
         bool active = true;
+        internal bool asset;
         Transform tr;
 
         public GameObject() : this("New Game Object") { }
@@ -33,7 +34,7 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool isStatic { get; set; }
         public bool activeSelf => active;
-        public bool activeInHierarchy => active && !destroyed && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => active && !asset && !destroyed && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
         public Scene scene => tr.root.gameObject.ownScene;
         public bool CompareTag(string t) => tag == t;
 

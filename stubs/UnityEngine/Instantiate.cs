@@ -114,7 +114,7 @@ namespace UnityEngine
             }
         }
 
-        static bool Serialized(Type t)
+        internal static bool Serialized(Type t)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsArray) return t.GetArrayRank() == 1 && Serialized(t.GetElementType());

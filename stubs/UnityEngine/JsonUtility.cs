@@ -1,0 +1,60 @@
+// Stand-in for UnityEngine.JsonUtility, handed on to Newtonsoft.Json with Unity's rules: public and [SerializeField] fields, no properties.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+
+namespace UnityEngine
+{
+    public static class JsonUtility
+    {
+        class FieldResolver : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type type)
+            {
+                var list = new List<MemberInfo>();
+                for (var t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType) || !Cloner.Serialized(f.FieldType) || HoldsObjects(f.FieldType)) continue;
+                        if (t.Assembly == typeof(Object).Assembly || f.IsPublic || f.IsDefined(typeof(SerializeField))) list.Add(f);
+                    }
+                return list;
+            }
+            static bool HoldsObjects(Type t) => typeof(Object).IsAssignableFrom(t) || t.IsArray && HoldsObjects(t.GetElementType()) || t.IsGenericType && t.GetGenericArguments().Any(HoldsObjects);
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var p = base.CreateProperty(member, memberSerialization);
+                p.Readable = p.Writable = true;
+                return p;
+            }
+            protected override JsonContract CreateContract(Type objectType)
+            {
+                var c = base.CreateContract(objectType);
+                if (c is JsonObjectContract o && !objectType.IsValueType && objectType.GetConstructor(Type.EmptyTypes) == null)
+                    o.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+                return c;
+            }
+        }
+
+        static JsonSerializerSettings Settings(bool pretty) => new JsonSerializerSettings
+        {
+            ContractResolver = resolver,
+            ObjectCreationHandling = ObjectCreationHandling.Replace,
+            ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+            Formatting = pretty ? Formatting.Indented : Formatting.None,
+        };
+        static readonly FieldResolver resolver = new FieldResolver();
+
+        public static string ToJson(object obj) => ToJson(obj, false);
+        public static string ToJson(object obj, bool prettyPrint) => obj == null ? "" : JsonConvert.SerializeObject(obj, Settings(prettyPrint));
+        public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
+        public static object FromJson(string json, Type type) => string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, Settings(false));
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        {
+            if (!string.IsNullOrEmpty(json)) JsonConvert.PopulateObject(json, objectToOverwrite, Settings(false));
+        }
+    }
+}

@@ -1,0 +1,139 @@
+// Stand-in for UnityEngine.Resources and TextAsset: reads assets/Resources. Text files give TextAssets, JSON files
+// ScriptableObjects of the asked type; any other file that exists gives a blank placeholder of the asked type
+// (Resources.CreatePlaceholder, also usable by the host); nothing is returned where no file exists.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
+        internal TextAsset(byte[] bytes) { data = bytes; }
+        public string text => Encoding.UTF8.GetString(data);
+        public byte[] bytes => data;
+        public long dataSize => data.Length;
+        public override string ToString() => text;
+    }
+
+    public class ResourceRequest : AsyncOperation
+    {
+        internal Object loaded;
+        public Object asset => loaded;
+    }
+
+    public static class Resources
+    {
+        static readonly string[] textExt = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".md" };
+        static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
+        static string Root => Path.Combine(Application.dataPath, "Resources");
+
+        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            var dir = Path.GetDirectoryName(Path.Combine(Root, path.Replace('\\', '/')));
+            var stem = Path.GetFileName(path);
+            if (!Directory.Exists(dir)) return null;
+            foreach (var file in Directory.GetFiles(dir).Where(f => Path.GetFileNameWithoutExtension(f) == stem).OrderBy(f => f, StringComparer.Ordinal))
+            {
+                var o = FromFile(file, systemTypeInstance);
+                if (o != null) return o;
+            }
+            return null;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
+        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            var dir = Path.Combine(Root, path.Replace('\\', '/'));
+            var found = Directory.Exists(dir)
+                ? Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal).Select(f => FromFile(f, systemTypeInstance)).Where(o => o != null).ToArray()
+                : new Object[0];
+            var arr = (Object[])Array.CreateInstance(systemTypeInstance, found.Length);
+            Array.Copy(found, arr, found.Length);
+            return arr;
+        }
+
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
+        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            var r = new ResourceRequest();
+            r.onActivate = () => r.loaded = Load(path, type);
+            Engine.pendingOps.Add(r);
+            return r;
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var op = new AsyncOperation();
+            Engine.pendingOps.Add(op);
+            return op;
+        }
+        public static void UnloadAsset(Object assetToUnload) { }
+
+        static Object FromFile(string file, Type type)
+        {
+            var ext = Path.GetExtension(file).ToLowerInvariant();
+            if (ext == ".meta") return null;
+            bool text = textExt.Contains(ext);
+            if (type == typeof(Object)) type = text ? typeof(TextAsset) : ext == ".prefab" ? typeof(GameObject) : ext == ".json" || ext == ".asset" ? typeof(ScriptableObject) : typeof(Object);
+            if (cache.TryGetValue((file, type), out var hit) && hit) return hit;
+            Object o;
+            if (typeof(TextAsset).IsAssignableFrom(type)) o = text ? new TextAsset(File.ReadAllBytes(file)) : null;
+            else if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                if (ext != ".json" && ext != ".asset" || type.IsAbstract) return null;
+                var so = (ScriptableObject)Activator.CreateInstance(type, true);
+                if (ext == ".json")
+                    try { JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so); }
+                    catch (Exception e) { Debug.LogError($"Resources: {file}: {e.Message}"); }
+                so.name = Path.GetFileNameWithoutExtension(file);
+                so.Wake();
+                o = so;
+            }
+            else if (text || ext == ".asset") return null;
+            else o = CreatePlaceholder(type, Path.GetFileNameWithoutExtension(file));
+            if (o == null) return null;
+            o.name = Path.GetFileNameWithoutExtension(file);
+            cache[(file, type)] = o;
+            return o;
+        }
+
+        public static Object CreatePlaceholder(Type type, string name)
+        {
+            Object o;
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                var go = new GameObject(name);
+                go.asset = true;
+                go.MoveToScene(default);
+                o = type == typeof(GameObject) ? go : typeof(Transform).IsAssignableFrom(type) ? go.AddComponent(type) : type.IsAbstract ? null : go.AddComponent(type);
+            }
+            else if (typeof(ScriptableObject).IsAssignableFrom(type)) o = type.IsAbstract ? null : ScriptableObject.CreateInstance(type);
+            else o = type.IsAbstract ? null : (Object)Blank(type);
+            if (o != null) o.name = name;
+            return o;
+        }
+
+        static object Blank(Type t)
+        {
+            if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) return Activator.CreateInstance(t, true);
+            var ctor = t.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).OrderBy(c => c.GetParameters().Length).FirstOrDefault();
+            if (ctor != null)
+                try { return ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType.IsValueType ? (p.ParameterType == typeof(int) ? 1 : Activator.CreateInstance(p.ParameterType)) : null).ToArray()); }
+                catch (TargetInvocationException) { }
+            var o = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            ((Object)o).Register();
+            return o;
+        }
+    }
+}
