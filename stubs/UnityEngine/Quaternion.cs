@@ -63,7 +63,7 @@ namespace UnityEngine
             }
             set { this = Euler(value); }
         }
-        static float Wrap360(float a) { a %= 360f; if (a < 0) a += 360f; return a; }
+        static float Wrap360(float a) { a = a % 360f + 0f; if (a < 0) a += 360f; return a; }
 
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
         public static Quaternion LookRotation(Vector3 forward, Vector3 up)

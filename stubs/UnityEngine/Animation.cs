@@ -1,0 +1,156 @@
+// Stand-in for UnityEngine's animation types (Animator, Animation, controllers, clips, state info): they keep parameters and the state asked for; nothing is animated.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+    public class AnimationClip : Object
+    {
+        public float length, frameRate = 60f;
+        public WrapMode wrapMode;
+        public bool legacy;
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips = new AnimationClip[0];
+    }
+
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        readonly Dictionary<AnimationClip, AnimationClip> overrides = new Dictionary<AnimationClip, AnimationClip>();
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public AnimatorOverrideController() { }
+        public AnimatorOverrideController(RuntimeAnimatorController controller)
+        {
+            runtimeAnimatorController = controller;
+            if (controller != null) animationClips = (AnimationClip[])controller.animationClips.Clone();
+        }
+        public AnimationClip this[string name]
+        {
+            get { foreach (var c in animationClips) if (c != null && c.name == name) return overrides.TryGetValue(c, out var o) && o != null ? o : c; return null; }
+            set { foreach (var c in animationClips) if (c != null && c.name == name) overrides[c] = value; }
+        }
+        public AnimationClip this[AnimationClip clip]
+        {
+            get => clip != null && overrides.TryGetValue(clip, out var o) ? o : clip;
+            set { if (clip != null) overrides[clip] = value; }
+        }
+        public int overridesCount => animationClips.Length;
+        public void ApplyOverrides(IList<KeyValuePair<AnimationClip, AnimationClip>> list)
+        {
+            foreach (var kv in list) if (kv.Key != null) overrides[kv.Key] = kv.Value;
+        }
+        public void GetOverrides(List<KeyValuePair<AnimationClip, AnimationClip>> list)
+        {
+            list.Clear();
+            foreach (var c in animationClips) list.Add(new KeyValuePair<AnimationClip, AnimationClip>(c, overrides.TryGetValue(c, out var o) ? o : null));
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal int m_Hash;
+        public float normalizedTime, length, speed;
+        public bool loop;
+        public int shortNameHash => m_Hash;
+        public int fullPathHash => m_Hash;
+        public bool IsName(string name) => Animator.StringToHash(name) == m_Hash || Animator.StringToHash("Base Layer." + name) == m_Hash;
+        public bool IsTag(string tag) => false;
+    }
+
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+        readonly Dictionary<int, int> ints = new Dictionary<int, int>();
+        readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
+        readonly HashSet<int> triggers = new HashSet<int>();
+        readonly Dictionary<int, int> states = new Dictionary<int, int>();
+        public float speed = 1f;
+        public bool keepAnimatorControllerStateOnDisable, applyRootMotion, fireEvents = true;
+        public AnimatorUpdateMode updateMode;
+        public AnimatorCullingMode cullingMode;
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public Avatar avatar;
+        public int layerCount => 1;
+        public bool isInitialized => runtimeAnimatorController != null;
+
+        // FNV-1a of the UTF-16 code units: a fixed name-to-id map.
+        public static int StringToHash(string name)
+        {
+            uint h = 2166136261u;
+            foreach (char c in name ?? "") { h ^= c; h *= 16777619u; }
+            return (int)h;
+        }
+        public void SetFloat(string name, float v) => floats[StringToHash(name)] = v;
+        public void SetFloat(int id, float v) => floats[id] = v;
+        public void SetFloat(string name, float v, float dampTime, float deltaTime) => SetFloat(name, v);
+        public float GetFloat(string name) => GetFloat(StringToHash(name));
+        public float GetFloat(int id) => floats.TryGetValue(id, out var v) ? v : 0f;
+        public void SetInteger(string name, int v) => ints[StringToHash(name)] = v;
+        public void SetInteger(int id, int v) => ints[id] = v;
+        public int GetInteger(string name) => GetInteger(StringToHash(name));
+        public int GetInteger(int id) => ints.TryGetValue(id, out var v) ? v : 0;
+        public void SetBool(string name, bool v) => bools[StringToHash(name)] = v;
+        public void SetBool(int id, bool v) => bools[id] = v;
+        public bool GetBool(string name) => GetBool(StringToHash(name));
+        public bool GetBool(int id) => bools.TryGetValue(id, out var v) && v;
+        public void SetTrigger(string name) => triggers.Add(StringToHash(name));
+        public void SetTrigger(int id) => triggers.Add(id);
+        public void ResetTrigger(string name) => triggers.Remove(StringToHash(name));
+        public void ResetTrigger(int id) => triggers.Remove(id);
+        public bool IsTriggerSet(int id) => triggers.Contains(id);
+
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => states[Math.Max(0, layer)] = stateNameHash;
+        public void CrossFade(string stateName, float duration, int layer = -1) => Play(stateName, layer);
+        public void CrossFadeInFixedTime(string stateName, float duration, int layer = -1) => Play(stateName, layer);
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { m_Hash = states.TryGetValue(layer, out var h) ? h : 0, speed = speed, length = 0f, normalizedTime = 0f };
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) => default;
+        public bool IsInTransition(int layer) => false;
+        public bool HasState(int layer, int stateId) => false;
+        public void SetLayerWeight(int layer, float w) { }
+        public float GetLayerWeight(int layer) => layer == 0 ? 1f : 0f;
+        public void Rebind() { floats.Clear(); ints.Clear(); bools.Clear(); triggers.Clear(); states.Clear(); }
+        public void Update(float deltaTime) { }
+    }
+
+    public class Avatar : Object { }
+
+    public class AnimationState
+    {
+        public AnimationClip clip;
+        public string name;
+        public float speed = 1f, normalizedTime, time, weight;
+        public bool enabled;
+        public WrapMode wrapMode;
+        public float length => clip != null ? clip.length : 0f;
+    }
+
+    public class Animation : Behaviour, IEnumerable
+    {
+        readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+        AnimationClip m_Clip;
+        public bool playAutomatically = true;
+        public WrapMode wrapMode;
+        public AnimationClip clip { get => m_Clip; set { m_Clip = value; if (value != null) AddClip(value, value.name); } }
+        public bool isPlaying => false;
+        public AnimationState this[string name] => states.TryGetValue(name ?? "", out var s) ? s : null;
+        public void AddClip(AnimationClip c, string name) { if (!states.ContainsKey(name)) states[name] = new AnimationState { clip = c, name = name }; }
+        public bool Play() => m_Clip != null;
+        public bool Play(string name) => states.ContainsKey(name);
+        public bool Play(PlayMode mode) => Play();
+        public bool Play(string name, PlayMode mode) => Play(name);
+        public void Stop() { }
+        public void Stop(string name) { }
+        public bool IsPlaying(string name) => false;
+        public void CrossFade(string name, float fadeLength = 0.3f) { }
+        public void Rewind() { foreach (var s in states.Values) s.time = 0f; }
+        public IEnumerator GetEnumerator() => states.Values.GetEnumerator();
+    }
+}

@@ -1,0 +1,58 @@
+// Stand-in for UnityEngine's ComputeShader and ComputeBuffer: buffers keep the data set on them; kernels do not run (there is no GPU).
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace UnityEngine
+{
+    public enum ComputeBufferType { Default = 0, Raw = 1, Append = 2, Counter = 4, Constant = 8, Structured = 16 }
+
+    public sealed class ComputeBuffer : IDisposable
+    {
+        byte[] data;
+        public int count { get; }
+        public int stride { get; }
+        public ComputeBuffer(int count, int stride) : this(count, stride, ComputeBufferType.Default) { }
+        public ComputeBuffer(int count, int stride, ComputeBufferType type) { this.count = count; this.stride = stride; data = new byte[(long)count * stride]; }
+        public bool IsValid() => data != null;
+        public void SetData(Array source)
+        {
+            int n = Math.Min(data.Length, Buffer.ByteLength(source));
+            Buffer.BlockCopy(source, 0, data, 0, n);
+        }
+        public void SetData<T>(List<T> source) where T : struct
+        {
+            byte[] bytes = MemoryMarshal.AsBytes(CollectionsMarshal.AsSpan(source)).ToArray();
+            Array.Copy(bytes, data, Math.Min(bytes.Length, data.Length));
+        }
+        public void GetData(Array dest)
+        {
+            int n = Math.Min(data.Length, Buffer.ByteLength(dest));
+            Buffer.BlockCopy(data, 0, dest, 0, n);
+        }
+        public void Release() { }
+        public void Dispose() { }
+    }
+
+    public sealed class ComputeShader : Object
+    {
+        readonly List<string> kernels = new List<string>();
+        public int FindKernel(string name) { int i = kernels.IndexOf(name); if (i < 0) { kernels.Add(name); i = kernels.Count - 1; } return i; }
+        public bool HasKernel(string name) => kernels.Contains(name);
+        public void SetFloat(string name, float v) { }
+        public void SetFloat(int id, float v) { }
+        public void SetInt(string name, int v) { }
+        public void SetInt(int id, int v) { }
+        public void SetBool(string name, bool v) { }
+        public void SetVector(string name, Vector4 v) { }
+        public void SetVector(int id, Vector4 v) { }
+        public void SetFloats(string name, params float[] v) { }
+        public void SetInts(string name, params int[] v) { }
+        public void SetBuffer(int kernel, string name, ComputeBuffer buffer) { }
+        public void SetBuffer(int kernel, int id, ComputeBuffer buffer) { }
+        public void SetTexture(int kernel, string name, Texture texture) { }
+        public void SetTexture(int kernel, int id, Texture texture) { }
+        public void Dispatch(int kernel, int x, int y, int z) { }
+        public void GetKernelThreadGroupSizes(int kernel, out uint x, out uint y, out uint z) { x = 8; y = 8; z = 1; }
+    }
+}

@@ -1,0 +1,96 @@
+// Stand-in for UnityEngine's terrain types (Terrain, TerrainData, TerrainCollider, trees): a kept heightmap and tree list; nothing is drawn.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public struct TreeInstance
+    {
+        public Vector3 position;
+        public float widthScale, heightScale, rotation;
+        public Color32 color, lightmapColor;
+        public int prototypeIndex;
+    }
+
+    public sealed class TreePrototype
+    {
+        public GameObject prefab;
+        public float bendFactor;
+    }
+
+    public sealed class TerrainData : Object
+    {
+        int m_Resolution = 33;
+        float[,] m_Heights = new float[33, 33];
+        public Vector3 size = new Vector3(1000f, 600f, 1000f);
+        public TreeInstance[] treeInstances = new TreeInstance[0];
+        public TreePrototype[] treePrototypes = new TreePrototype[0];
+        public int treeInstanceCount => treeInstances.Length;
+        public int heightmapResolution
+        {
+            get => m_Resolution;
+            set { m_Resolution = Math.Max(1, value); m_Heights = new float[m_Resolution, m_Resolution]; }
+        }
+        // Heights are 0..1, indexed [y, x]; GetHeight answers in world units.
+        public void SetHeights(int xBase, int yBase, float[,] heights)
+        {
+            for (int y = 0; y < heights.GetLength(0); y++)
+                for (int x = 0; x < heights.GetLength(1); x++)
+                    if (yBase + y < m_Resolution && xBase + x < m_Resolution) m_Heights[yBase + y, xBase + x] = Mathf.Clamp01(heights[y, x]);
+        }
+        public float[,] GetHeights(int xBase, int yBase, int width, int height)
+        {
+            var r = new float[height, width];
+            for (int y = 0; y < height; y++) for (int x = 0; x < width; x++) r[y, x] = m_Heights[yBase + y, xBase + x];
+            return r;
+        }
+        public float GetHeight(int x, int y) => m_Heights[Math.Clamp(y, 0, m_Resolution - 1), Math.Clamp(x, 0, m_Resolution - 1)] * size.y;
+        public float GetInterpolatedHeight(float x, float y)
+        {
+            float fx = Mathf.Clamp01(x) * (m_Resolution - 1), fy = Mathf.Clamp01(y) * (m_Resolution - 1);
+            int x0 = (int)fx, y0 = (int)fy;
+            float a = Mathf.LerpUnclamped(GetHeight(x0, y0), GetHeight(x0 + 1, y0), fx - x0);
+            float b = Mathf.LerpUnclamped(GetHeight(x0, y0 + 1), GetHeight(x0 + 1, y0 + 1), fx - x0);
+            return Mathf.LerpUnclamped(a, b, fy - y0);
+        }
+    }
+
+    public sealed class Terrain : Behaviour
+    {
+        public TerrainData terrainData;
+        public Material materialTemplate;
+        public bool drawHeightmap = true, drawTreesAndFoliage = true;
+        public float treeDistance = 5000f, heightmapPixelError = 5f;
+        public void Flush() { }
+        public void AddTreeInstance(TreeInstance instance)
+        {
+            if (terrainData == null) return;
+            var list = new List<TreeInstance>(terrainData.treeInstances) { instance };
+            terrainData.treeInstances = list.ToArray();
+        }
+        public float SampleHeight(Vector3 worldPosition)
+        {
+            if (terrainData == null) return 0f;
+            Vector3 l = worldPosition - transform.position;
+            return terrainData.GetInterpolatedHeight(l.x / terrainData.size.x, l.z / terrainData.size.z);
+        }
+    }
+
+    public sealed class TerrainCollider : Collider
+    {
+        public TerrainData terrainData;
+    }
+
+    public sealed class WindZone : Component
+    {
+        public float windMain = 1f, windTurbulence = 1f, windPulseMagnitude = 0.5f, windPulseFrequency = 0.01f, radius = 20f;
+    }
+
+    public class LODGroup : Component
+    {
+        public bool enabled = true;
+        public int lodCount => 0;
+        public void ForceLOD(int index) { }
+        public void RecalculateBounds() { }
+    }
+}

@@ -1,0 +1,70 @@
+// Stand-in for UnityEngine.Video: a VideoPlayer with no decoder; a video plays for its clip's length (zero when unknown) and raises its events.
+using UnityEngine;
+
+namespace UnityEngine.Video
+{
+    public enum VideoSource { VideoClip = 0, Url = 1 }
+    public enum VideoRenderMode { CameraFarPlane = 0, CameraNearPlane = 1, RenderTexture = 2, MaterialOverride = 3, APIOnly = 4 }
+    public enum VideoAudioOutputMode { None = 0, AudioSource = 1, Direct = 2, APIOnly = 3 }
+
+    public sealed class VideoClip : Object
+    {
+        public double length, frameRate = 30;
+        public ulong frameCount;
+        public string originalPath = "";
+        public uint width, height;
+    }
+
+    public sealed class VideoPlayer : Behaviour
+    {
+        public delegate void EventHandler(VideoPlayer source);
+        public delegate void ErrorEventHandler(VideoPlayer source, string message);
+        public event EventHandler prepareCompleted, started, loopPointReached;
+        public event ErrorEventHandler errorReceived;
+
+        bool playing, paused;
+        float startTime, elapsedAtPause;
+        int startFrame;
+        public VideoClip clip;
+        public string url = "";
+        public VideoSource source;
+        public VideoRenderMode renderMode = VideoRenderMode.RenderTexture;
+        public VideoAudioOutputMode audioOutputMode = VideoAudioOutputMode.Direct;
+        public RenderTexture targetTexture;
+        public Camera targetCamera;
+        public bool playOnAwake = true, isLooping, waitForFirstFrame = true, skipOnDrop = true;
+        public float playbackSpeed = 1f;
+        public bool isPrepared { get; private set; }
+        public double length => clip != null ? clip.length : 0;
+        public double time { get => !playing ? 0 : paused ? elapsedAtPause : Time.unscaledTime - startTime; set { } }
+        public bool isPaused => playing && paused;
+        public bool isPlaying
+        {
+            get
+            {
+                if (!playing || paused) return false;
+                if (Time.frameCount == startFrame || Time.unscaledTime - startTime < length) return true;
+                if (isLooping) { startTime = Time.unscaledTime; loopPointReached?.Invoke(this); return true; }
+                playing = false;
+                loopPointReached?.Invoke(this);
+                return false;
+            }
+        }
+        public void Prepare()
+        {
+            if (isPrepared) return;
+            isPrepared = true;
+            prepareCompleted?.Invoke(this);
+        }
+        public void Play()
+        {
+            if (playing && paused) { paused = false; startTime = Time.unscaledTime - elapsedAtPause; return; }
+            if (playing) return;
+            Prepare();
+            playing = true; paused = false; startTime = Time.unscaledTime; startFrame = Time.frameCount;
+            started?.Invoke(this);
+        }
+        public void Pause() { if (playing && !paused) { elapsedAtPause = Time.unscaledTime - startTime; paused = true; } }
+        public void Stop() { playing = false; paused = false; isPrepared = false; }
+    }
+}
