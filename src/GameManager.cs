@@ -6,14 +6,6 @@ using Narrative;
 using UnityEngine;
 using UnityEngine.Events;
 
-public enum GAME_STATE {
-  Initialize,
-  Conversation,
-  GamePlay,
-  GameResult,
-  TryLoadOut
-}
-
 public class GameManager : MonoBehaviour {
   // Serialized fields
   [HeaderAttribute("GUI")]

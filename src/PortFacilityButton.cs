@@ -6,8 +6,6 @@ using GameAnalyticsSDK;
 using Facilities;
 using Facilities.Upgradable;
 
-public delegate void OnCloseFacilityPopup();
-
 public class PortFacilityButton : MonoBehaviour
 {
     [SerializeField]

@@ -1,15 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public enum GuideMapIconType
-{
-    AQ = 0,
-    MSQ = 1,
-    SavedPort = 2,
-    Port = 3,
-    None = 4
-}
-
 /// <summary>
 /// Quest guide marker whose radius image is counter-scaled so its size on screen stays fixed as the
 /// marker's scale changes.
