@@ -29,6 +29,12 @@ namespace ProceduralGeneration
         private int arrayLength;
         private int meshSimplificationIncrement;
         private Color32[] vertColors;
+        private Vector3?[] vertices;
+        private Vector3[] normals;
+        private Vector3?[] borderVertices;
+        public Vector3?[,] verticesBorderData;
+        private List<NeabyCheckData> cacheCheckNeaby;
+        private VerticesBorderData neabyVertices;
 
         private string terrainName;
         /// <summary>
