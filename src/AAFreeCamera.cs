@@ -37,6 +37,8 @@ public class AAFreeCamera : AbstractCamera
     static float freeCamHoldDurationTimeout;
     static bool isMiddleMouseDown = false;
     static Vector2 cacheMousePos;
+    static Vector2 mousePosDiff;
+    protected Vector3 camOffset;
     static Quaternion basePivotRotation = Quaternion.identity;
 
     static float freeCamDollySensitivity = 50f;

@@ -46,6 +46,19 @@ public abstract partial class AbstractCamera : MonoBehaviour
     public bool disableDolly;
 
     protected Camera mainCamera;
+    [SerializeField]
+    protected Vector3 DefaultAngle;
+    protected Vector3 currentAngle;
+    protected Vector3 targetAngle;
+    protected Vector3 offsetPosition;
+    protected Vector3 desiredPosition;
+    /// <summary>
+    /// Shared by every camera, like the FOV velocity: the focus point for the depth of field and
+    /// the damping velocities of the follow and dolly moves.
+    /// </summary>
+    public static Vector3 blurFocusPos;
+    public static Vector3 moveVelocity;
+    public static Vector3 dollyVelocity;
 
     /// <summary>
     /// Static, so every camera shares one FOV damping velocity.

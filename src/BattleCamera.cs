@@ -14,6 +14,7 @@ public class BattleCamera : AAFreeCamera
 
     private Bounds battleBound;
     private float requireDistance;
+    private Vector3 heatRigPosition;
     
     private void OnDrawGizmos()
     {

@@ -18,6 +18,9 @@ public class PortCamera : AAFreeCamera
     public bool manualControl = false;
 
     private float fixedSize;
+    private Vector3 shipPosition;
+    private Vector3 cameraOriginalPosition;
+    private Vector3 targetPosition;
 
     protected override void Update()
     {

@@ -23,6 +23,11 @@ public class TestBedCamera : AbstractCamera
     private PlayerShipMovementController shipController;
     private ShipTurn turn;
     private float fixedSize;
+    private Vector3[] lookAheadVertices;
+    private Vector3 targetLookAhead;
+    private Vector3 currentLookAhead;
+    private Vector3 previousShipVelocity;
+    private Vector3 smoothAheadVelocity;
 
     public TestBedCamera()
     {
