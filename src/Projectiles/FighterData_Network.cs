@@ -1,5 +1,6 @@
 using Fusion;
 using System.Runtime.InteropServices;
+using UnityEngine;
 
 namespace Projectiles
 {
@@ -11,6 +12,16 @@ namespace Projectiles
     {
         [FieldOffset(0)]
         private int _state; //32 Flags
+        [FieldOffset(4)]
+        public int FireTick;
+        [FieldOffset(8)]
+        public byte FighterDataIndex;
+        [FieldOffset(12)]
+        public Vector3 Position;
+        [FieldOffset(24)]
+        public Vector3 Direction;
+        [FieldOffset(36)]
+        public Vector3 Velocity;
 
         /// <summary>
         /// Bits 0 and 1 of _state, matching the projectile flag layout.

@@ -1,5 +1,6 @@
 using Fusion;
 using System.Runtime.InteropServices;
+using UnityEngine;
 
 namespace Projectiles
 {
@@ -11,6 +12,24 @@ namespace Projectiles
     {
         [FieldOffset(0)]
         private int _state; //32 Flags
+        [FieldOffset(4)]
+        public int FireTick;
+        [FieldOffset(8)]
+        public byte ProjectileType;
+        [FieldOffset(9)]
+        public byte ProjectileDataIndex;
+        [FieldOffset(12)]
+        public Vector3 FirePosition;
+        [FieldOffset(24)]
+        public Vector3 FireDirection;
+        [FieldOffset(36)]
+        public int FireRange;
+        [FieldOffset(40)]
+        public Vector3 TargetPosition;
+        [FieldOffset(52)]
+        public HomingData Homing;
+        [FieldOffset(60)]
+        public BeamData Beam;
 
         /// <summary>
         /// Bit 0 and bit 1 of _state; remaining bits are free for more flags.
@@ -30,6 +49,19 @@ namespace Projectiles
             private int _isHit; //32 Flags
 
             public bool IsHit { get => _isHit.IsBitSet(0); set => _isHit.SetBit(0, value); }
+        }
+
+        /// <summary>
+        /// The homing target: a ship, and either one of its projectiles or (TargetProjectile -1) a
+        /// part at TargetPosition.
+        /// </summary>
+        [StructLayout(LayoutKind.Explicit, Size = 8)]
+        public struct HomingData : INetworkStruct
+        {
+            [FieldOffset(0)]
+            public NetworkId TargetShip;
+            [FieldOffset(4)]
+            public int TargetProjectile;
         }
 
     }
