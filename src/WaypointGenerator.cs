@@ -4,6 +4,9 @@ using System.Collections.Generic;
 
 public partial class RoutePoint
 {
+    public Vector3 position;
+    public Vector3 direction;
+
     /// <summary>
     /// Both position and direction default to zero vectors.
     /// </summary>
