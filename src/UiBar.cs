@@ -37,6 +37,9 @@ public partial class UiBar : MonoBehaviour
     private Color negativeRefillColor = new(1f, 0.05f, 0.05f);
 
     private Material mat;
+    private Vector3 barValue;
+    private Vector3 cacheBarValue;
+    private Vector3 cacheLastTextValue;
     private float maxBarTargetValue;
     private float maxBarCurrentValue;
     private float primaryBarTargetValue;
