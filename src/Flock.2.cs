@@ -1,4 +1,5 @@
 using Unity.Burst;
+using Unity.Collections;
 using UnityEngine;
 using UnityEngine.Jobs;
 
@@ -7,6 +8,18 @@ public partial class Flock : MonoBehaviour
 	[BurstCompile]
 	private partial struct VelocityCalculationJob : IJobParallelForTransform
 	{
+		public NativeArray<Vector3> objectVelocities;
+		public NativeArray<Vector3> objectPositions;
+		public float alignmentRadius;
+		public float separationRadius;
+		public float cohesionRadius;
+		public float boundRadius;
+		public float alignmentWeight;
+		public float separationWeight;
+		public float cohesionWeight;
+		public float attractionWeight;
+		public Vector3 center;
+
 		public void Execute(int i, TransformAccess transform)
 		{
 			Vector3 averageVelocity = Vector3.zero;
@@ -96,6 +109,11 @@ public partial class Flock : MonoBehaviour
 	[BurstCompile]
 	private partial struct PositionUpdateJob : IJobParallelForTransform
 	{
+		public NativeArray<Vector3> objectVelocities;
+		public NativeArray<Vector3> objectPositions;
+		public float jobDeltaTime;
+		public float maxSpeed;
+
 		public void Execute(int i, TransformAccess transform)
 		{
 			Vector3 velocity = objectVelocities[i];

@@ -29,6 +29,11 @@ public partial class Flock : MonoBehaviour
 
     TransformAccessArray transformAccessArray;
     JobHandle jobHandle;
+    NativeArray<Vector3> velocities;
+    NativeArray<Vector3> positions;
+    Vector3 cacheForward;
+    VelocityCalculationJob velocityCalculationJob;
+    PositionUpdateJob positionUpdateJob;
 
     private void Awake()
     {
