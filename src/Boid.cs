@@ -18,6 +18,10 @@ public partial class Boid : MonoBehaviour
     private Transform cacheTransfrom;
     public Transform CacheTransfrom { get => cacheTransfrom; set => cacheTransfrom = value; }
 
+    [HideInInspector] public Vector3 velocity;
+    private Vector3 cachePosition;
+    private Vector3 cacheEulerAngles;
+
     private void Awake()
     {
         cacheTransfrom = transform;
