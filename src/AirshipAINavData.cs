@@ -96,15 +96,38 @@ public partial class AirshipAINavData : MonoBehaviour
 
     public bool DebugCheckInContactAndRotating;
     Dictionary<GameObject, FoundObstacle> DetectedObjectDict = new Dictionary<GameObject, FoundObstacle>();
+    public Vector3 previousBlockedPos;
+
+    /// <summary>
+    /// A free direction found by the sensors: its angle from straight ahead, where it points and
+    /// on which side.
+    /// </summary>
+    [System.Serializable]
+    public struct FreeDirPair
+    {
+        public int Degree;
+        public Vector3 Direction;
+        public bool IsRight;
+    }
+    [SerializeField] FreeDirPair[] FreeDirPairs = new FreeDirPair[6];
+
+    [Header("Debug Offsets")]
+    [SerializeField] Vector3 debugNormalRoutineOffset;
+    [SerializeField] Vector3 debugReadyToCruiseOffset;
+    [SerializeField] Vector3 debugLeftBehindOffset;
+    [SerializeField] Vector3 debugWaitingForEscortsOffset;
+    [SerializeField] Vector3 debugInterruptedOffset;
 
     [Header("Front Info")]
     [SerializeField] float ForwardSpeed;
     [SerializeField] float ForwardSpeedFactor;
     [SerializeField] float ForwardMaxDis;
+    [SerializeField] Vector3 ForwardBoxSize;
     [Header("Port Info")]
     [SerializeField] float sideSpeed;
     [SerializeField] float sideSpeedFactor;
     [SerializeField] float sideMaxDis;
+    [SerializeField] Vector3 sideBoxSize;
     [Header("FrontPort Info")]
     [SerializeField] float diagonalSpeed;
     [SerializeField] float diagonalSpeedFactor;
