@@ -31,6 +31,7 @@ public partial class ShipControllerCanvas : MonoBehaviour
 	[Header("Settings")]
 	[SerializeField] private int maxRange = 100;
 	[SerializeField] private int minRange = 30;
+	[SerializeField] private Vector3 canvasOffset;
 	[Header("Base colors")]
 	[SerializeField] private Color autoBaseColor = new Color(0.5f, 0f, 0f, 0.5f);
 	[SerializeField] private Color manualBaseColor = new Color(0f, 0.5f, 0f, 0.5f);
@@ -59,6 +60,10 @@ public partial class ShipControllerCanvas : MonoBehaviour
 
 	private bool isRightMousePressed = false;
 	private Vector2 cacheMousePos;
+	private Vector3 currentMousePosition;
+	private Vector3 targetDirection;
+	private Vector3 velocityMarkerRotation;
+	private Vector3 velocityPlaneRotation;
 	private float mouseTraverseAccumDist;
 	private bool isTravelClickNavigate;
 	private static bool isBattleClickNavigate;
