@@ -38,6 +38,9 @@ namespace PluggableAI
         float Length = 0;
         float i;
         int p1n, p2n;
+        Vector3 p1, p2, delta;
+        Vector3 prevDestination;
+        Vector3 progressDelta;
         public override void ActFixedUpdate(Airship airship)
         {
             FollowWaypoints(airship);
