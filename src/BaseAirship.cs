@@ -4,6 +4,8 @@ using Random = UnityEngine.Random;
 
 public abstract partial class BaseAirship : MonoBehaviour
 {
+    private Vector3 cacheInertiaTensor;
+    private Vector3 defaultCenterOfMass;
     [Header("Setup")]
     [SerializeField] private string prefabId;
     [SerializeField] private Transform shipModel;

@@ -3,6 +3,8 @@ using UnityEngine;
 
 public partial class PlayerShipMovementController : MonoBehaviour
 {
+    private Vector3 targetPos;
+    private Vector3 mousePos;
     [HideInInspector]
     public Rigidbody rb;
 

@@ -6,6 +6,8 @@ using UnityEngine.EventSystems;
 
 public partial class ShipRendererSprite : MonoBehaviour,IBeginDragHandler,IDragHandler,IScrollHandler
 {
+    private Vector3 targetRotate;
+    private Vector3 targetZoom;
     public Transform shipSpawnerPoint;
     public Transform shipCamPivot;
     public Camera shipRenderingCam;

@@ -5,6 +5,8 @@ namespace PluggableAI
     [CreateAssetMenu(menuName = "PluggableAI/Other/Actions/DirectMovementAction")]
     public partial class DirectMovementAction : BaseTalentAction
     {
+        private Vector3 targetPos;
+        private Vector3 relativePos;
         public override void Act(Airship airship)
         {
             base.Act(airship);
