@@ -6,6 +6,7 @@ using UnityEngine.SceneManagement;
 [RequireComponent(typeof(Collider))]
 public abstract partial class AbstractLocationPoint : MonoBehaviour
 {
+    protected Vector3 originScenePos;
     
     /// <summary>
     /// Type values are spaced 100000 apart so a LocationId can carry its type; BaseId is the id

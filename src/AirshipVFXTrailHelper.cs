@@ -7,6 +7,9 @@ public partial class AirshipVFXTrailHelper : MonoBehaviour
     [SerializeField] private float wakeAngle;
     [Range(0.5f, 1.5f)]
     [SerializeField] private float particleScale = 1;
+    [SerializeField] private Vector3 shipFrontPos;
+    [SerializeField] private Vector3 shipMidPos;
+    [SerializeField] private Vector3 shipBackPos;
     [Header("Setup")]
     [SerializeField] private Transform[] frontRipples;
     [SerializeField] private Transform[] frontSplashes;

@@ -8,6 +8,8 @@ using GameAnalyticsSDK;
 /// </summary>
 public class BeamProjectile : GenericProjectile
 {
+    private Vector3 hitPoint;
+    private Vector3 currentColliderHitPoint;
     public LineRenderer beamLineRenderer;
     public GameObject beamObject;
     public GameObject HitEffect;

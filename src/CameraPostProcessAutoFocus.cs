@@ -8,6 +8,7 @@ using UnityEngine.SceneManagement;
 
 public partial class CameraPostProcessAutoFocus : MonoBehaviour
 {
+    private Vector3 focusPos;
     /// <summary>
     /// Static so EnableDof and SetGamma can run without an instance. They are null until some
     /// instance's Awake has run, and calling either before that throws.

@@ -3,6 +3,7 @@ using UnityEngine;
 
 public partial class DestinationPicker : MonoBehaviour
 {
+    private Vector3 mousePos;
     /// <summary>
     /// Found once in Start; if no PlayerAirship exists, Update never configures a ship.
     /// </summary>

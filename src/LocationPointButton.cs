@@ -7,6 +7,8 @@ using UnityEngine.UI;
 [RequireComponent(typeof(Button))]
 public partial class LocationPointButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 {
+    private Vector3 refPos;
+    private Vector3 currentCenter;
     /// <summary>
     /// Image that shows the marker's location or quest sprite; the root Button's own image is what
     /// gets dimmed.

@@ -2,6 +2,7 @@ using UnityEngine;
 
 public partial class ShipMovement : MonoBehaviour
 {
+    private Vector3 tVec;
     [HideInInspector]
     public Rigidbody rb;
     float heading;

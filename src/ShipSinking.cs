@@ -4,6 +4,7 @@ using UnityEngine;
 [RequireComponent(typeof(Rigidbody))]
 public partial class ShipSinking : MonoBehaviour
 {
+    private Vector3[] voxelCenters;
     [SerializeField] public float density = 1.1f;
 
     [Range(0f, 1f)]

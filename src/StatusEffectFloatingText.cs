@@ -10,6 +10,7 @@ using UnityEngine.UI;
 /// </summary>
 public class StatusEffectFloatingText : BaseFloatingText
 {
+    public Vector3 scrollDirection;
     public enum TextType
     {
         ScrollUp, ScrollDown, ScrollRandomWithDamp, NoScroll

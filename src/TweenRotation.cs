@@ -3,6 +3,8 @@ using UnityEngine;
 
 public partial class TweenRotation : MonoBehaviour
 {
+    Vector3 from;
+    Vector3 to;
     public float time;
     public AnimationCurve curve;
 

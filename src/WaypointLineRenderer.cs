@@ -2,6 +2,7 @@ using UnityEngine;
 
 public partial class WaypointLineRenderer : MonoBehaviour
 {
+    private Vector3[] positions;
     LineRenderer[] lineRenderers;
     CircleWaypoints waypointContainer;
     AnimationCurve curve;

@@ -8,6 +8,7 @@ using UnityEngine;
 /// </summary>
 public class WeaponPart : BaseResourcePart
 {
+    private Vector3 halfExtents;
     //Weapons Stat
     protected OrientationTypes currentOrientation;
 

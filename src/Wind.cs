@@ -4,6 +4,9 @@ using UnityEngine;
 
 public partial class Wind : MonoBehaviour
 {
+    public Vector3 direction;
+    Vector3 windForce;
+    Vector3 targetWindForce;
     public string[] cloudPoolNames;
     [MinMax(0.0f, 500.0f)]
     public Vector2 minMaxMagnitude;

@@ -14,6 +14,8 @@ namespace PluggableAI
     [System.Serializable]
     public partial class StateController
     {
+        private Vector3 manualDirection;
+        private Vector3 directionFromTarget;
         #region Class Fields
         // Private Fields
         private readonly Airship currentAirship;
