@@ -1,0 +1,248 @@
+// Stand-in for Unity's EventSystems (uGUI): the current EventSystem with its selection, the event data, the handler interfaces and ExecuteEvents, through which the host sends clicks and pointer events to components.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+        public virtual bool IsActive() => isActiveAndEnabled;
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        static readonly List<EventSystem> systems = new List<EventSystem>();
+        public static EventSystem current
+        {
+            get => systems.Count > 0 ? systems[0] : null;
+            set { systems.Remove(value); if (value != null) systems.Insert(0, value); }
+        }
+
+        GameObject selected;
+        bool selecting;
+        public bool sendNavigationEvents = true;
+        public GameObject firstSelectedGameObject;
+        public GameObject currentSelectedGameObject => selected;
+        public bool alreadySelecting => selecting;
+        public BaseInputModule currentInputModule => GetComponent<BaseInputModule>();
+
+        protected override void OnEnable() { if (!systems.Contains(this)) systems.Add(this); }
+        protected override void OnDisable() { systems.Remove(this); }
+
+        public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
+
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
+            if (selecting || selected == this.selected) return;
+            selecting = true;
+            ExecuteEvents.Execute(this.selected, pointer, ExecuteEvents.deselectHandler);
+            this.selected = selected;
+            ExecuteEvents.Execute(selected, pointer, ExecuteEvents.selectHandler);
+            selecting = false;
+        }
+
+        public bool IsPointerOverGameObject() => false;
+        public bool IsPointerOverGameObject(int pointerId) => false;
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
+    }
+
+    public abstract class AbstractEventData
+    {
+        protected bool m_Used;
+        public virtual bool used => m_Used;
+        public virtual void Use() => m_Used = true;
+        public virtual void Reset() => m_Used = false;
+    }
+
+    public class BaseEventData : AbstractEventData
+    {
+        readonly EventSystem eventSystem;
+        public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
+        public BaseInputModule currentInputModule => eventSystem != null ? eventSystem.currentInputModule : null;
+        public GameObject selectedObject
+        {
+            get => eventSystem != null ? eventSystem.currentSelectedGameObject : null;
+            set => eventSystem?.SetSelectedGameObject(value, this);
+        }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+        public GameObject pointerEnter;
+        public GameObject lastPress;
+        public GameObject rawPointerPress;
+        public GameObject pointerDrag;
+        public GameObject pointerClick;
+        public RaycastResult pointerCurrentRaycast;
+        public RaycastResult pointerPressRaycast;
+        public List<GameObject> hovered = new List<GameObject>();
+        public bool eligibleForClick;
+        public int pointerId;
+        public Vector2 position;
+        public Vector2 delta;
+        public Vector2 pressPosition;
+        public float clickTime;
+        public int clickCount;
+        public Vector2 scrollDelta;
+        public bool useDragThreshold = true;
+        public bool dragging;
+        public InputButton button;
+        GameObject press;
+        public GameObject pointerPress { get => press; set { if (press != value) { lastPress = press; press = value; } } }
+        public GameObject enterEventCamera => null;
+        public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
+        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
+    }
+
+    public enum MoveDirection { Left, Up, Right, Down, None }
+
+    public class AxisEventData : BaseEventData
+    {
+        public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public Vector2 moveVector;
+        public MoveDirection moveDir;
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+        public BaseRaycaster module;
+        public float distance;
+        public float index;
+        public int depth;
+        public int sortingLayer;
+        public int sortingOrder;
+        public Vector3 worldPosition;
+        public Vector3 worldNormal;
+        public Vector2 screenPosition;
+        public bool isValid => module != null && gameObject != null;
+        public void Clear() => this = default;
+    }
+
+    public abstract class BaseRaycaster : UIBehaviour
+    {
+        public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
+        public virtual Camera eventCamera => null;
+    }
+
+    public abstract class BaseInputModule : UIBehaviour
+    {
+        protected EventSystem eventSystem => GetComponent<EventSystem>();
+        public virtual void Process() { }
+        public virtual bool IsPointerOverGameObject(int pointerId) => false;
+    }
+
+    public abstract class PointerInputModule : BaseInputModule
+    {
+        public const int kMouseLeftId = -1;
+        public const int kMouseRightId = -2;
+        public const int kMouseMiddleId = -3;
+        protected Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
+        protected PointerEventData GetLastPointerEventData(int id) => m_PointerData.TryGetValue(id, out var data) ? data : null;
+    }
+
+    public class StandaloneInputModule : PointerInputModule
+    {
+        public string horizontalAxis = "Horizontal";
+        public string verticalAxis = "Vertical";
+        public string submitButton = "Submit";
+        public string cancelButton = "Cancel";
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerMoveHandler : IEventSystemHandler { void OnPointerMove(PointerEventData eventData); }
+    public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
+    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
+    public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
+    public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+    public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
+    public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
+    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
+    public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        public static T ValidateEventData<T>(BaseEventData data) where T : class
+        {
+            if (data is T t) return t;
+            throw new ArgumentException("Invalid type: " + data.GetType() + " passed to event expecting " + typeof(T));
+        }
+
+        public static readonly EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
+        public static readonly EventFunction<IPointerExitHandler> pointerExitHandler = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
+        public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
+        public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
+        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
+        public static readonly EventFunction<IPointerMoveHandler> pointerMoveHandler = (h, d) => h.OnPointerMove(ValidateEventData<PointerEventData>(d));
+        public static readonly EventFunction<IInitializePotentialDragHandler> initializePotentialDrag = (h, d) => h.OnInitializePotentialDrag(ValidateEventData<PointerEventData>(d));
+        public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
+        public static readonly EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
+        public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
+        public static readonly EventFunction<IDropHandler> dropHandler = (h, d) => h.OnDrop(ValidateEventData<PointerEventData>(d));
+        public static readonly EventFunction<IScrollHandler> scrollHandler = (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
+        public static readonly EventFunction<IUpdateSelectedHandler> updateSelectedHandler = (h, d) => h.OnUpdateSelected(d);
+        public static readonly EventFunction<ISelectHandler> selectHandler = (h, d) => h.OnSelect(d);
+        public static readonly EventFunction<IDeselectHandler> deselectHandler = (h, d) => h.OnDeselect(d);
+        public static readonly EventFunction<IMoveHandler> moveHandler = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
+        public static readonly EventFunction<ISubmitHandler> submitHandler = (h, d) => h.OnSubmit(d);
+        public static readonly EventFunction<ICancelHandler> cancelHandler = (h, d) => h.OnCancel(d);
+
+        static List<T> Handlers<T>(GameObject go) where T : IEventSystemHandler
+        {
+            var list = new List<T>();
+            if (go == null || !go.activeInHierarchy) return list;
+            foreach (var c in go.GetComponents<Component>())
+                if (c is T t && (!(c is Behaviour b) || b.isActiveAndEnabled)) list.Add(t);
+            return list;
+        }
+
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            var handlers = Handlers<T>(target);
+            foreach (var h in handlers)
+            {
+                try { functor(h, eventData); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+            return handlers.Count > 0;
+        }
+
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (var t = root != null ? root.transform : null; t != null; t = t.parent)
+                if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
+            return null;
+        }
+
+        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler => Handlers<T>(go).Count > 0;
+
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            var handler = GetEventHandler<T>(root);
+            if (handler != null) Execute(handler, eventData, callbackFunction);
+            return handler;
+        }
+    }
+}

@@ -1,0 +1,89 @@
+// Stand-in for the UI module's engine types (Canvas, CanvasGroup, CanvasRenderer, RectTransformUtility): they hold their settings; the rect maths is real.
+using UnityEngine;
+
+namespace UnityEngine
+{
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode;
+        public Camera worldCamera;
+        public float planeDistance = 100f;
+        public int sortingOrder;
+        public int sortingLayerID;
+        public string sortingLayerName = "Default";
+        public bool overrideSorting;
+        public bool pixelPerfect;
+        public float scaleFactor = 1f;
+        public float referencePixelsPerUnit = 100f;
+        public int targetDisplay;
+        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas root = this;
+                for (var t = transform.parent; t != null; t = t.parent)
+                {
+                    var c = t.GetComponent<Canvas>();
+                    if (c != null) root = c;
+                }
+                return root;
+            }
+        }
+        public static void ForceUpdateCanvases() { }
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        [SerializeField] float m_Alpha = 1f;
+        public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
+        public bool interactable = true;
+        public bool blocksRaycasts = true;
+        public bool ignoreParentGroups;
+    }
+
+    public class CanvasRenderer : Component
+    {
+        Color color = Color.white;
+        public bool cull;
+        public bool cullTransparentMesh;
+        public void SetColor(Color color) => this.color = color;
+        public Color GetColor() => color;
+        public void SetAlpha(float alpha) => color.a = alpha;
+        public float GetAlpha() => color.a;
+        public void Clear() { }
+    }
+
+    public static class RectTransformUtility
+    {
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = Vector2.zero;
+            if (cam == null) { worldPoint = screenPoint; return true; }
+            Ray ray = cam.ScreenPointToRay(screenPoint);
+            var plane = new Plane(rect.rotation * Vector3.back, rect.position);
+            if (!plane.Raycast(ray, out float dist)) return false;
+            worldPoint = ray.GetPoint(dist);
+            return true;
+        }
+
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = Vector2.zero;
+            if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out Vector3 world)) return false;
+            localPoint = rect.InverseTransformPoint(world);
+            return true;
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 local) && rect.rect.Contains(local);
+        }
+
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam == null ? (Vector2)worldPoint : (Vector2)cam.WorldToScreenPoint(worldPoint);
+    }
+}

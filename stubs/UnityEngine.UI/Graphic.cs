@@ -1,0 +1,101 @@
+// Stand-in for uGUI's graphics (Graphic, MaskableGraphic, Image, RawImage, Text): they hold what is set on them; nothing is drawn.
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] protected Color m_Color = Color.white;
+        [SerializeField] protected Material m_Material;
+        [SerializeField] bool m_RaycastTarget = true;
+        public static Material defaultGraphicMaterial => null;
+        public virtual Color color { get => m_Color; set => m_Color = value; }
+        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
+        public Vector4 raycastPadding;
+        public virtual Material defaultMaterial => defaultGraphicMaterial;
+        public virtual Material material { get => m_Material != null ? m_Material : defaultMaterial; set => m_Material = value; }
+        public virtual Material materialForRendering => material;
+        public virtual Texture mainTexture => null;
+        public RectTransform rectTransform => transform as RectTransform;
+        public Canvas canvas => GetComponentInParent<Canvas>();
+        public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>();
+        public int depth => -1;
+        public virtual void SetAllDirty() { SetLayoutDirty(); SetVerticesDirty(); SetMaterialDirty(); }
+        public virtual void SetLayoutDirty() { }
+        public virtual void SetVerticesDirty() { }
+        public virtual void SetMaterialDirty() { }
+        public virtual void SetNativeSize() { }
+        public virtual void Rebuild(CanvasUpdate update) { }
+        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) { }
+        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
+    }
+
+    public enum CanvasUpdate { Prelayout, Layout, PostLayout, PreRender, LatePreRender, MaxUpdateValue }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+        public bool maskable = true;
+        public bool isMaskingGraphic;
+        public virtual Material GetModifiedMaterial(Material baseMaterial) => baseMaterial;
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+        public enum OriginHorizontal { Left, Right }
+        public enum OriginVertical { Bottom, Top }
+        public enum Origin90 { BottomLeft, TopLeft, TopRight, BottomRight }
+        public enum Origin180 { Bottom, Left, Top, Right }
+        public enum Origin360 { Bottom, Right, Top, Left }
+
+        [SerializeField] Sprite m_Sprite;
+        [SerializeField] float m_FillAmount = 1f;
+        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+        public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; set => m_OverrideSprite = value; }
+        Sprite m_OverrideSprite;
+        public Type type = Type.Simple;
+        public FillMethod fillMethod = FillMethod.Radial360;
+        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
+        public bool fillClockwise = true;
+        public int fillOrigin;
+        public bool fillCenter = true;
+        public bool preserveAspect;
+        public bool useSpriteMesh;
+        public float pixelsPerUnitMultiplier = 1f;
+        public float alphaHitTestMinimumThreshold;
+        public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
+
+        public override void SetNativeSize()
+        {
+            var s = overrideSprite;
+            if (s == null || rectTransform == null) return;
+            rectTransform.sizeDelta = s.textureRect.size;
+        }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] Texture m_Texture;
+        public Texture texture { get => m_Texture; set => m_Texture = value; }
+        public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
+        public override Texture mainTexture => m_Texture;
+
+        public override void SetNativeSize()
+        {
+            if (m_Texture == null || rectTransform == null) return;
+            rectTransform.sizeDelta = new Vector2(m_Texture.width * uvRect.width, m_Texture.height * uvRect.height);
+        }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] protected string m_Text = string.Empty;
+        public virtual string text { get => m_Text; set => m_Text = value ?? string.Empty; }
+        public bool supportRichText = true;
+        public int fontSize = 14;
+    }
+}
