@@ -1,0 +1,57 @@
+// Stand-in for Clipper 6 (ClipperLib): the polygon clipping calls handed on to Clipper2's Clipper64.
+using System.Collections.Generic;
+using Clipper2Lib;
+
+namespace ClipperLib
+{
+    public struct IntPoint
+    {
+        public long X;
+        public long Y;
+
+        public IntPoint(long x, long y)
+        {
+            X = x;
+            Y = y;
+        }
+    }
+
+    public enum PolyType { ptSubject, ptClip }
+
+    public enum ClipType { ctIntersection }
+
+    public enum PolyFillType { pftEvenOdd }
+
+    public class Clipper
+    {
+        readonly Clipper64 _clipper = new Clipper64();
+
+        public bool AddPaths(List<List<IntPoint>> paths, PolyType polyType, bool closed)
+        {
+            var converted = new Paths64(paths.Count);
+            foreach (var path in paths)
+            {
+                var p = new Path64(path.Count);
+                foreach (var pt in path) p.Add(new Point64(pt.X, pt.Y));
+                converted.Add(p);
+            }
+            _clipper.AddPaths(converted, polyType == PolyType.ptSubject ? PathType.Subject : PathType.Clip, !closed);
+            return converted.Count > 0;
+        }
+
+        // Only intersection with even-odd fill is called; Clipper2 takes one fill rule for both sides.
+        public bool Execute(ClipType clipType, List<List<IntPoint>> solution, PolyFillType subjFillType, PolyFillType clipFillType)
+        {
+            var result = new Paths64();
+            var ok = _clipper.Execute(Clipper2Lib.ClipType.Intersection, FillRule.EvenOdd, result);
+            solution.Clear();
+            foreach (var path in result)
+            {
+                var p = new List<IntPoint>(path.Count);
+                foreach (var pt in path) p.Add(new IntPoint(pt.X, pt.Y));
+                solution.Add(p);
+            }
+            return ok;
+        }
+    }
+}

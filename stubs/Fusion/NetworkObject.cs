@@ -1,0 +1,25 @@
+// Stand-in for Photon Fusion's NetworkObject: the identity and authorities of a spawned network object.
+using UnityEngine;
+
+namespace Fusion
+{
+    public class NetworkObject : MonoBehaviour
+    {
+        internal NetworkRunner Runner;
+        internal PlayerRef StateAuthority;
+        internal NetworkBehaviour[] Behaviours = new NetworkBehaviour[0];
+
+        public NetworkId Id { get; internal set; }
+        public PlayerRef InputAuthority { get; internal set; }
+        public string Name => name;
+        public bool HasInputAuthority => Runner != null && InputAuthority.IsValid && InputAuthority == Runner.LocalPlayer;
+        public bool HasStateAuthority => Runner != null && StateAuthority.IsValid && StateAuthority == Runner.LocalPlayer;
+
+        // In a shared session the request is granted to the asking player.
+        public void RequestStateAuthority()
+        {
+            if (Runner != null)
+                StateAuthority = Runner.LocalPlayer;
+        }
+    }
+}
