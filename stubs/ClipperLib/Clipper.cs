@@ -35,7 +35,12 @@ namespace ClipperLib
                 foreach (var pt in path) p.Add(new Point64(pt.X, pt.Y));
                 converted.Add(p);
             }
-            _clipper.AddPaths(converted, polyType == PolyType.ptSubject ? PathType.Subject : PathType.Clip, !closed);
+            if (polyType == PolyType.ptClip)
+                _clipper.AddClip(converted);
+            else if (closed)
+                _clipper.AddSubject(converted);
+            else
+                _clipper.AddOpenSubject(converted);
             return converted.Count > 0;
         }
 
