@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using Databox;
-using Databox.Dictionaries;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -1,5 +1,3 @@
-using Epic.OnlineServices;
-using Epic.OnlineServices.UserInfo;
 using PlayEveryWare.EpicOnlineServices;
 using UnityEngine;
 

@@ -1,6 +1,3 @@
-using Epic.OnlineServices;
-using Epic.OnlineServices.Achievements;
-using Epic.OnlineServices.PlayerDataStorage;
 using PlayEveryWare.EpicOnlineServices;
 using UnityEngine;
 using TMPro;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using PlayEveryWare.EpicOnlineServices;
-using PlayEveryWare.EpicOnlineServices.Samples;
 using Galaxy.Api;
 
 [DisallowMultipleComponent]

@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using ProceduralGeneration;
 using ProceduralGeneration.ShapeFilters;
 using ProceduralGeneration.Noises;
-using Tayx.Graphy.Utils;
 using Unity.Mathematics;
 using UnityEngine;
 using Vector2 = UnityEngine.Vector2;

@@ -1,7 +1,6 @@
 #nullable enable
 using System.Collections;
 using System.Collections.Generic;
-using Databox.Dictionary;
 using UnityEngine;
 
 /// <summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using QuestSystem;
 using Shapes;
-using Tayx.Graphy.Utils;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Pool;
