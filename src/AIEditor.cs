@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using PluggableAI;
-using SVS;
 
 public class AIEditor : MonoBehaviour
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CalleRen;
-using CalleRen.QualitySettings;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Serialization;

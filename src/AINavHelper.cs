@@ -1,5 +1,3 @@
-using Assets.Scripts.Optimization;
-using DG.Tweening;
 using System;
 using System.Collections.Generic;
 using Unity.Mathematics;

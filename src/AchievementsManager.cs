@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Steamworks;
 using Databox;
-using FpsSystem.DataUpload;
 
 /// <summary>
 /// Inst points at whichever instance ran Awake last.

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using UnityEngine;
-using BehaviorDesigner.Runtime.Tasks;
 
 /// <summary>
 /// Implicit values run from 0 for Gunboat to 12 for Battlecruiser; adding one mid-list renumbers

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GameData.Callbacks;
 
 /// <summary>
 /// Showing a little indicator to warn some restricted soft lock case

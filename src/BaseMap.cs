@@ -1,4 +1,3 @@
-using Constant;
 using Databox;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,5 +1,3 @@
-using Bosses;
-using KWS;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using GameData.Callbacks;
 
 public class CarrerProgressTemplate : MonoBehaviour
 {

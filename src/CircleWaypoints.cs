@@ -1,4 +1,3 @@
-using PathCreation;
 using UnityEngine;
 
 public class CircleWaypoints : MonoBehaviour

@@ -1,5 +1,3 @@
-using DevionGames.InventorySystem;
-using DevionGames.Randomization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

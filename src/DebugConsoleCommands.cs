@@ -8,7 +8,6 @@ using Narrative;
 using GameData;
 using GameData.Item;
 using GameData.Officers;
-using GameData.Store;
 using Fusion;
 using Fusion.Sockets;
 using PlayerData;

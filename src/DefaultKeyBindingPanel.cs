@@ -1,9 +1,7 @@
-using TeamUtility.IO;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
-using static AbstractCharacterScreen;
 
 /// <summary>
 /// Panel for editing default key bindings, one UI page per tab; the rebind buttons under it read

@@ -1,4 +1,3 @@
-using TeamUtility.IO;
 using TMPro;
 using UnityEngine;
 

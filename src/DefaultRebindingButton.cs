@@ -5,7 +5,6 @@ using UnityEngine.Events;
 using System.Collections.Generic;
 using TMPro;
 using System;
-using TeamUtility.IO;
 using UnityEngine.InputSystem.Utilities;
 using static PlayerData.Inventory;
 using System.Linq;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using GameManagement;
-using UI;
 using Unity.Mathematics;
 
 public static class ErrorCheckHelper

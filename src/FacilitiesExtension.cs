@@ -1,10 +1,5 @@
 using Facilities;
 using System.Collections.Generic;
-using UI;
-using UI.Versus;
-using UI.Moon.Search;
-using Data;
-using Data.Servers;
 using UnityEngine;
 
 public static class FacilitiesExtension

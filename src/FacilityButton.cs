@@ -1,4 +1,3 @@
-using MapGen;
 using System;
 using System.Collections.Generic;
 using TMPro;

@@ -1,4 +1,3 @@
-using MapGen;
 using QuestSystem;
 using System.Collections.Generic;
 using System.Text;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using HoudiniEngineUnity;
 using PluggableAI;
 using TMPro;
 using UnityEngine;

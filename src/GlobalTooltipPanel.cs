@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using TMPro;
-using BELNENO.Animation;
 
 /// <summary>
 /// Single shared tooltip: the last instance to run Awake becomes inst, which the trigger areas use.

@@ -1,5 +1,4 @@
 using System;
-using GameUI;
 using UnityEngine;
 
 public class GlobalUiVisibilityManager : MonoBehaviour

@@ -1,6 +1,4 @@
-using Audio;
 using Databox;
-using Settings;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,4 +1,3 @@
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 using static BaseMap;

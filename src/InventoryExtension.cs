@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Databox;
 using GameData.Item;
-using UI;
 using UnityEngine;
 
 public static class InventoryExtension

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GameData.Ship;
 using UnityEngine;
 
 public class ItemBubble : SpeechBubbleComponent

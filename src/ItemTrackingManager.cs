@@ -1,9 +1,7 @@
 using PlayerData;
 using Facilities;
-using GameData.Travel;
 using System.Collections.Generic;
 using UnityEngine;
-using FacilityState;
 
 /// <summary>
 /// Keeps the visited ports for the tracking popup and routes track and untrack calls to every

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using FacilityState;
 using GameData.Item;
-using Facilities.Upgradable;
 using TMPro;
 
 public class ItemTrackingPanel : BaseFullScreenPopup

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GameData.Item;
-using GameEvent;
 using UnityEngine;
 
 /// <summary>

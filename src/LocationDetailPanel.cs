@@ -1,5 +1,3 @@
-using Constant;
-using JalreRo;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
-using FacilityState;
 using Facilities;
 using GameData;
 using PlayerData;

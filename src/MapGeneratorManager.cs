@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using CielaSpike;
-using HoudiniEngineUnity;
 using Newtonsoft.Json;
 using ProceduralGeneration;
 using ProceduralGeneration.ShapeFilters;

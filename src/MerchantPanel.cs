@@ -7,10 +7,8 @@ using Narrative;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.SceneManagement;
-using GameData.Item.Handlers;
 using Object = UnityEngine.Object;
 using UnityEngine.UI;
-using static LevelManager;
 
 public class MerchantPanel : BaseFullScreenPopup
 {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using DG.Tweening;
 using GameData.Officers;
-using Supercyan.AnimalPeopleSample;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;

@@ -1,4 +1,3 @@
-using DatabaseControl;
 using GameData.Officers;
 using UnityEngine;
 using UnityEngine.Events;

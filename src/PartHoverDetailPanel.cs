@@ -1,6 +1,5 @@
 using GameData;
 using GameData.Item;
-using RealTimeStrategy;
 using ShipEditor;
 using System;
 using System.Globalization;

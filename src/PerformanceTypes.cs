@@ -1,4 +1,3 @@
-using Airships;
 using UnityEngine;
 
 /// <summary>

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using Lattice;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.Localization;
-using static StarSystemDataContainer;
 
 /// <summary>
 /// Default new-player setup saved as one JSON file: input rebinds, name and money, and gameplay

@@ -1,4 +1,3 @@
-using GameDataBase;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

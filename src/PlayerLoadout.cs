@@ -1,4 +1,3 @@
-using GameDataBase;
 using System.Collections.Generic;
 using UnityEngine;
 using static GameData.ShipParts;

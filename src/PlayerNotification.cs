@@ -1,9 +1,7 @@
 using System;
 using Databox;
-using TooltipSystem;
 using System.Collections.Generic;
 using System.Linq;
-using PlayerData.Battle;
 
 /// <summary>
 /// Stores notifications as tables named by NotifyType, entries named by NotifySubType, and values

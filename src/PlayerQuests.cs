@@ -1,13 +1,10 @@
 using Databox;
 using QuestSystem;
-using PlayerData.DailyMission;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
 using UnityEngine.Localization.Settings;
 using PlayerData.Inventory;
-using PlayerData.Battle;
-using PlayerData.Adventure;
 
 /// <summary>
 /// QuestLineID names the entry in both tables: the quest save sits in PlayerQuests and the demands

@@ -1,4 +1,3 @@
-using DevelopmentToolset;
 using PlayerData.Inventory;
 using System;
 using System.Collections.Generic;

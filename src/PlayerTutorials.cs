@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Tutorial;
 
 /// <summary>
 /// Completion flags live in this dictionary while the game runs and are written to the database

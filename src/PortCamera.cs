@@ -1,7 +1,4 @@
 using UnityEngine;
-using DevionGames.UIWidgets;
-using DevionGames.InventorySystem;
-using DevionGames;
 
 /// <summary>
 /// Port camera with three exclusive modes checked in order: panning to the ship, manual scroll,

@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using AK.Wwise;
-using Data.Setting;
 using GameData.ShipParts;
-using GKitchen;
 using Narrative;
 using PlayerData;
 using Projectiles;

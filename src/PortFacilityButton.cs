@@ -1,10 +1,8 @@
-using FacilityState;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using GameAnalyticsSDK;
 using Facilities;
-using Facilities.Upgradable;
 
 public delegate void OnCloseFacilityPopup();
 

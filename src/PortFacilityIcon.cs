@@ -1,4 +1,4 @@
-using FacilityState;
+using Facilities;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using TMPro;
-using WebSocketSharp;
 
 public class SearchInput : MonoBehaviour
 {

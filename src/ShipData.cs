@@ -1,4 +1,3 @@
-using DevelopmentToolset;
 using Databox;
 using Databox.Fields;
 using JsonFx.Json;

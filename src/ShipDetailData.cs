@@ -2,7 +2,6 @@ using Databox;
 using Databox.Fields;
 using JsonFx.Json;
 using PlayerData.Inventory;
-using PlayerData.Inventory.Items;
 using System;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DG.Tweening;
 using Fusion;
 using GameData.ShipParts;
 using TMPro;

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Localization.Settings;
 using UnityEngine.UI;
-using static PlayerData.Airship;
 
 public class ShipTransferPanel : BaseFullScreenPopup
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Facilities;
 using TMPro;
-using UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

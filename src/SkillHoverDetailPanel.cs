@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using GameData.Officers;
-using GameData.OfficerSkills;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

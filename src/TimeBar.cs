@@ -1,4 +1,3 @@
-using PixelCrushers;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,8 +1,5 @@
 using UnityEngine;
-using AISystem;
-using AISystem.SensorSystem;
 using UnityEngine.UIElements;
-using Unity.VisualScripting;
 using System;
 
 public class TravelAiNavigator : BaseAiNavigator

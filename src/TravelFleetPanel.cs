@@ -1,7 +1,5 @@
 using GameData;
-using GameData.EventLog;
 using TMPro;
-using UiMovementComponent;
 using UnityEngine;
 using UnityEngine.UI;
 

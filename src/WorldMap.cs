@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using QuestSystem;
-using Shapes;
 using Tayx.Graphy.Utils;
 using UnityEngine;
 using UnityEngine.Localization;
@@ -12,7 +11,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
-using XNode;
 
 public class WorldMap : BaseMap, IPointerClickHandler
 {

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using WorkspaceDataModel;
 
 public class WorldMapModule : MonoBehaviour
 {

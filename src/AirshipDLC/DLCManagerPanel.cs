@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Unity.Burst.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
-using static AirshipAchieveDataList;
 using Debug = UnityEngine.Debug;
 using TMPro;
 using UnityEngine.Events;

@@ -1,7 +1,5 @@
-using Avatar;
 using System.Collections.Generic;
 using UnityEngine;
-using static CreatePartPanel;
 
 namespace PluggableAI
 { 

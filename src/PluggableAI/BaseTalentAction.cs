@@ -1,6 +1,4 @@
-using Avatar;
 using UnityEngine;
-using static CreatePartPanel;
 
 namespace PluggableAI
 { 

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using BattleCreatures;
-using JetBrains.Annotations;
 using Unity.Mathematics;
 using Random = UnityEngine.Random;
 

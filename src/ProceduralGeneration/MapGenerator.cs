@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using MapUtil;
-using ProceduralGeneration.ErosionSimulation;
 using ProceduralGeneration.ShapeFilters;
 using UnityEngine;
 using UnityEngine.Events;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GameData.Officers;
 using GameData.ShipParts;
-using Libs.ColorPicker;
 using PlayerData.Inventory;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using Player.Input;
 using UnityEngine;
 using UnityEngine.InputSystem;
 

@@ -1,5 +1,3 @@
-using GameData.ItemEffects;
-using GameData.Quest;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

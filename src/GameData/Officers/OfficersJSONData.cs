@@ -1,7 +1,6 @@
 using GameData.Officers;
 using System.Collections.Generic;
 using UnityEngine;
-using static LevelPartDatabaseController;
 
 namespace GameData.Officers
 {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Facilities;
 using PlayerData.Inventory;
-using Server;
-using Ship;
 
 namespace PlayerData.PortFacilities
 {
