@@ -11,7 +11,6 @@ using GameData.Item;
 using GameData.Officers;
 using GameData.ShipParts;
 using Tutorials;
-using SerializableDictionary;
 
 /// <summary>
 /// Shared access point for account databases; each Awake overwrites Inst, so the last instance to

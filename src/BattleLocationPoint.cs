@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using GameData;
+using Officers = GameData.Officers;
+using ShipParts = GameData.ShipParts;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

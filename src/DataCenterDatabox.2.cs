@@ -1,5 +1,6 @@
 using Databox;
 using GameData;
+using Item = GameData.Item;
 using GameData.Officers;
 using GameData.ShipParts;
 using Narrative;

@@ -15,7 +15,6 @@ using GameData.Officers;
 using GameData.ShipParts;
 using Tutorials;
 using static UnityEngine.Networking.UnityWebRequest;
-using SerializableDictionary;
 using static Databox.DataboxObjectManager;
 using static Databox.DataboxObject;
 

@@ -11,6 +11,7 @@ using GameData.Officers;
 using Fusion;
 using Fusion.Sockets;
 using PlayerData;
+using Inventory = PlayerData.Inventory;
 using QuestSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using TMPro;
 using System;
 using UnityEngine.InputSystem.Utilities;
-using static PlayerData.Inventory;
+using PlayerData.Inventory;
 using System.Linq;
 
 /// <summary>

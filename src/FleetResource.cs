@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using PlayerData;
+using Inventory = PlayerData.Inventory;
 using UnityEngine;
 using UnityEngine.Events;
 

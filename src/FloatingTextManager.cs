@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using ResourceSystem;
+using static ResourceSystem;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,5 @@
 using GameData;
+using Item = GameData.Item;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Localization.Settings;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using static AbstractLocationPoint;
-using static GameData.Item;
+using GameData.Item;
 using static IconSpriteManager;
 
 public class IconSpriteManager : MonoBehaviour

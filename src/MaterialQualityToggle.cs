@@ -3,6 +3,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using GameData;
+using Item = GameData.Item;
 using UnityEngine.EventSystems;
 
 /// <summary>

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using GameData;
+using Item = GameData.Item;
 
 /// <summary>
 /// Material icon with an amount and quality label that shows the recipe hover panel while the

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using GameData;
+using Item = GameData.Item;
 
 /// <summary>
 /// Selectable material slot that compares stock at a location against what one unit and the whole

@@ -1,5 +1,5 @@
 using Narrative;
-using Narrative.Dialogues;
+using static Narrative.Dialogues;
 using System;
 using System.Collections;
 using System.Collections.Generic;

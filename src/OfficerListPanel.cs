@@ -1,6 +1,7 @@
 using Facilities;
 using GameData.Officers;
 using PlayerData;
+using Inventory = PlayerData.Inventory;
 using System.Collections.Generic;
 using System.Text;
 using TMPro;

@@ -2,7 +2,7 @@ using Fusion;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using static GameData.ShipParts;
+using GameData.ShipParts;
 using Officers = GameData.Officers;
 
 //---------------------

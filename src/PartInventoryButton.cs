@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GameData.Item;
 using PlayerData;
+using Inventory = PlayerData.Inventory;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

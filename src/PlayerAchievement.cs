@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using static PlayerData;
+using PlayerData;
+using Inventory = PlayerData.Inventory;
 
 /// <summary>
 /// Tracks achievement progress per API key in the "Achievements" table and mirrors it in

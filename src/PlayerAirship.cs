@@ -259,7 +259,7 @@ public class PlayerAirship : MonoBehaviour
 
         airship.SetGodMode(DebugConsoleManager.Inst.IsPlayerGodMode);
         airship.SetColliderLayer(LayerMask.NameToLayer("WhiteAirShip"));
-        airship.NavData.SetShipFaction(GameData.Faction.WhiteFaction);
+        airship.NavData.SetShipFaction(Faction.WhiteFaction);
         airship.NavData.SetIsPlayer(true);
 
         var shipDetail = playerShipDetail.GetShipDetail(currentActiveShipID);
@@ -315,7 +315,7 @@ public class PlayerAirship : MonoBehaviour
         airship.Init(playerShips.GetShip(currentEscortShipID).FrameId, playerShipPart.GetPartSaveDataList(currentEscortShipID), officers);
         airship.SetGodMode(DebugConsoleManager.Inst.IsPlayerGodMode);
         airship.SetColliderLayer(LayerMask.NameToLayer("WhiteAirShip"));
-        airship.NavData.SetShipFaction(GameData.Faction.WhiteFaction);
+        airship.NavData.SetShipFaction(Faction.WhiteFaction);
         airship.NavData.SetIsPlayer(false);
         airship.NavData.SetIsFlagShip(false);
 

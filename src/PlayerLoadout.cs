@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using static GameData.ShipParts;
+using GameData.ShipParts;
 
 /// <summary>
 /// Account data for ship loadouts. Index i in loadoutShips, in loadoutShipDetails and in the part

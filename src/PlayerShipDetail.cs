@@ -2,7 +2,7 @@ using PlayerData.Inventory;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using static PluggableAI;
+using PluggableAI;
 
 /// <summary>
 /// Keeps one ShipDetailData per ship in the "ShipDetails" table, keyed by the ship index as a

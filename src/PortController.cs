@@ -4,6 +4,7 @@ using AK.Wwise;
 using GameData.ShipParts;
 using Narrative;
 using PlayerData;
+using Inventory = PlayerData.Inventory;
 using Projectiles;
 using QuestSystem;
 using TMPro;

@@ -1,4 +1,4 @@
-using ResourceSystem;
+using static ResourceSystem;
 using UnityEngine;
 
 /// <summary>

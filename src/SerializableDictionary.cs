@@ -63,6 +63,12 @@ public abstract class SerializableDictionaryBase<TKey, TValue, TValueStorage> : 
     }
 }
 
+public class SerializableDictionary<TKey, TValue> : SerializableDictionaryBase<TKey, TValue, TValue>
+{
+    protected override void SetValue(TValue[] storage, int i, TValue value) { storage[i] = value; }
+    protected override TValue GetValue(TValue[] storage, int i) { return storage[i]; }
+}
+
 public static class SerializableDictionary
 {
     public class Storage<T>

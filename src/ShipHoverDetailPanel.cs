@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using GameData.Item;
 using PlayerData;
+using Inventory = PlayerData.Inventory;
 using TMPro;
 using UnityEngine;
 

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;   
 using PlayerData;
+using Inventory = PlayerData.Inventory;
 using Fusion;
 
 

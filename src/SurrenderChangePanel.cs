@@ -80,7 +80,7 @@ public class SurrenderChangePanel : MonoBehaviour
 
         float percntOffset = 0;
 
-        List<float> percentBonusList = PlayerManager.Inst.Officers.GetGlobalTraitBonusList(GameData.PerformanceTypes.SurrenderPenalty, GameData.ModTypes.Percent);
+        List<float> percentBonusList = PlayerManager.Inst.Officers.GetGlobalTraitBonusList(PerformanceTypes.SurrenderPenalty, ModTypes.Percent);
         for (int i = 0; i < percentBonusList.Count; ++i)
         {
             percntOffset += percentBonusList[i];
@@ -92,7 +92,7 @@ public class SurrenderChangePanel : MonoBehaviour
 
         float amountOffset = 0;
 
-        List<float> amountBonusList = PlayerManager.Inst.Officers.GetGlobalTraitBonusList(GameData.PerformanceTypes.SurrenderPenalty, GameData.ModTypes.Amount);
+        List<float> amountBonusList = PlayerManager.Inst.Officers.GetGlobalTraitBonusList(PerformanceTypes.SurrenderPenalty, ModTypes.Amount);
         for (int i = 0;i < amountBonusList.Count;++i)
         {
             amountOffset += amountBonusList[i];
@@ -175,11 +175,11 @@ public class SurrenderChangePanel : MonoBehaviour
             foreach (PartSaveData partSaveData in firstEscortPart)
             {
                 BasePartData baseData = PartManager.Inst.GetPartData(partSaveData.Type, partSaveData.PartID);
-                if (partSaveData.Type == GameData.PartTypes.Storage)
+                if (partSaveData.Type == PartTypes.Storage)
                 {
                     firstShipCargo += (baseData as StoragePartData).CargoSpace;
                 }
-                else if (partSaveData.Type == GameData.PartTypes.Protection)
+                else if (partSaveData.Type == PartTypes.Protection)
                 {
                     firstShipCargo += (baseData as ProtectionPartData).CargoSpace;
                 }
@@ -198,11 +198,11 @@ public class SurrenderChangePanel : MonoBehaviour
             foreach (PartSaveData partSaveData in firstEscortPart)
             {
                 BasePartData baseData = PartManager.Inst.GetPartData(partSaveData.Type, partSaveData.PartID);
-                if (partSaveData.Type == GameData.PartTypes.Storage)
+                if (partSaveData.Type == PartTypes.Storage)
                 {
                     secondShipCargo += (baseData as StoragePartData).CargoSpace;
                 }
-                else if (partSaveData.Type == GameData.PartTypes.Protection)
+                else if (partSaveData.Type == PartTypes.Protection)
                 {
                     secondShipCargo += (baseData as ProtectionPartData).CargoSpace;
                 }
@@ -293,11 +293,11 @@ public class SurrenderChangePanel : MonoBehaviour
                 foreach (PartSaveData partSaveData in firstEscortPart)
                 {
                     BasePartData baseData = PartManager.Inst.GetPartData(partSaveData.Type, partSaveData.PartID);
-                    if (partSaveData.Type == GameData.PartTypes.Storage)
+                    if (partSaveData.Type == PartTypes.Storage)
                     {
                         firstShipCargo += (baseData as StoragePartData).CargoSpace;
                     }
-                    else if(partSaveData.Type == GameData.PartTypes.Protection)
+                    else if(partSaveData.Type == PartTypes.Protection)
                     {
                         firstShipCargo += (baseData as ProtectionPartData).CargoSpace;
                     }
@@ -313,11 +313,11 @@ public class SurrenderChangePanel : MonoBehaviour
                 foreach (PartSaveData partSaveData in firstEscortPart)
                 {
                     BasePartData baseData = PartManager.Inst.GetPartData(partSaveData.Type, partSaveData.PartID);
-                    if (partSaveData.Type == GameData.PartTypes.Storage)
+                    if (partSaveData.Type == PartTypes.Storage)
                     {
                         secondShipCargo += (baseData as StoragePartData).CargoSpace;
                     }
-                    else if (partSaveData.Type == GameData.PartTypes.Protection)
+                    else if (partSaveData.Type == PartTypes.Protection)
                     {
                         secondShipCargo += (baseData as ProtectionPartData).CargoSpace;
                     }

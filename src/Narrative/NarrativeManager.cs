@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Databox;
 using GameData;
+using Item = GameData.Item;
 using PlayerData;
 using QuestSystem;
 using Debug = UnityEngine.Debug;

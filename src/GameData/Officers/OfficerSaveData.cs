@@ -1,7 +1,7 @@
 using Databox;
 using System.Collections.Generic;
 using UnityEngine;
-using static PlayerData.Inventory;
+using PlayerData.Inventory;
 
 namespace GameData.Officers
 {
