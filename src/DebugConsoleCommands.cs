@@ -822,7 +822,7 @@ public class DebugConsoleCommands
         OfficerSaveData officerSaveData;
         // Player-type officers are placed on the active ship and assigned to its skill system at
         // once. The officer tab and the narrative setup are rebuilt from the updated officer list.
-        if (officerData.OFFICERTYPES == OfficersData.OfficerTypes.Player)
+        if (officerData.OFFICERTYPES == OfficerTypes.VIP)
         {
             officerSaveData = PlayerManager.Inst.Officers.Add(officerData, Inventory.LOCATION_TYPES.Ship, PlayerManager.Inst.Profile.ActiveShip, false);
             Airship playerAirship = PlayerManager.Inst.Airship.GetPlayerShip();

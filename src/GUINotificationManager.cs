@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QuestSystem;
-using Reference.Scripts.UtilityScripts;
 using UnityEngine;
 
 /// <summary>
@@ -232,7 +231,7 @@ public class GUINotificationManager
             {
                 // Demands and item rewards are skipped unless their item is visible; airship and
                 // officer rewards are always added.
-                if (GameItemManager.Inst.GetVisibilityByID(demand.Key) == GameItemRel.Visibility.Display)
+                if (GameItemManager.Inst.GetVisibilityByID(demand.Key) == GameData.Item.ItemVisibility.Show)
                 {
                     AddDataAndTriggerNotify(NotifyType.Officer, NotifySubType.Quest | NotifySubType.Item, new List<string>() { officerUUID, demand.Key });
                 }
@@ -240,7 +239,7 @@ public class GUINotificationManager
 
             foreach (var itemRew in quest.ItemRewards)
             {
-                if (GameItemManager.Inst.GetVisibilityByID(itemRew.Key) == GameItemRel.Visibility.Display)
+                if (GameItemManager.Inst.GetVisibilityByID(itemRew.Key) == GameData.Item.ItemVisibility.Show)
                 {
                     AddDataAndTriggerNotify(NotifyType.Officer, NotifySubType.Quest | NotifySubType.Item, new List<string>() { officerUUID, itemRew.Key });
                 }
@@ -274,7 +273,7 @@ public class GUINotificationManager
 
             foreach (var demand in quest.Demands)
             {
-                if (GameItemManager.Inst.GetVisibilityByID(demand.Key) == GameItemRel.Visibility.Display)
+                if (GameItemManager.Inst.GetVisibilityByID(demand.Key) == GameData.Item.ItemVisibility.Show)
                 {
                     // Four keys: location, facility type name, facility ID, item ID.
                     AddDataAndTriggerNotify(NotifyType.Location, NotifySubType.Quest | NotifySubType.Item | NotifySubType.Facility, new List<string>() { locationID, facilityType.ToString(), facilityID, demand.Key });
@@ -283,7 +282,7 @@ public class GUINotificationManager
 
             foreach (var itemRew in quest.ItemRewards)
             {
-                if (GameItemManager.Inst.GetVisibilityByID(itemRew.Key) == GameItemRel.Visibility.Display)
+                if (GameItemManager.Inst.GetVisibilityByID(itemRew.Key) == GameData.Item.ItemVisibility.Show)
                 {
                     AddDataAndTriggerNotify(NotifyType.Location, NotifySubType.Quest | NotifySubType.Item | NotifySubType.Facility, new List<string>() { locationID, facilityType.ToString(), facilityID, itemRew.Key });
                 }

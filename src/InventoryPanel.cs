@@ -253,7 +253,7 @@ public class InventoryPanel : MonoBehaviour
 
 			var data = currentOfficerData[uuidList[index]];
 
-            if (data.OFFICERTYPES == OfficerTypes.Player)
+            if (data.OFFICERTYPES == OfficerTypes.VIP)
             {
                 hideCount++;
                 continue;//don't display player officerType

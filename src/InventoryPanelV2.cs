@@ -412,7 +412,7 @@ public class InventoryPanelV2 : MonoBehaviour
 
             // Officers of type None are left out of inventoryButtonList, so SetPanelType does not
             // restyle them.
-            if (item.OFFICERTYPES == OFFICER_TYPES.None)
+            if (item.OFFICERTYPES == OfficerTypes.VIP)
             {
                 continue;
             }

@@ -335,7 +335,7 @@ public class LocationInformation : MonoBehaviour
                 }
                 else
                 {
-                    DisPlayAbleItem[] displayableItemDict = PlayerManager.Inst.Inventory.GetItemInLocationAsDict(new ItemLocation(LOCATION_TYPES.Warehouse, refLocationPoint.BaseId));
+                    Dictionary<int, string> displayableItemDict = PlayerManager.Inst.Inventory.GetItemInLocationAsDict(new ItemLocation(LOCATION_TYPES.Warehouse, refLocationPoint.BaseId));
                     int currentWarehouseSPace = displayableItemDict.GetSortedItemsDataDictSize();
                     warehouseText.text = currentWarehouseSPace + " / " + maxWarehouseStorage;
                     warehouseText.color = Color.white;
@@ -628,7 +628,7 @@ public class LocationInformation : MonoBehaviour
                 }
                 else
                 {
-                    DisPlayAbleItem[] displayableItemDict = PlayerManager.Inst.Inventory.GetItemInLocationAsDict(new ItemLocation(LOCATION_TYPES.Warehouse, refLocationPoint.BaseId));
+                    Dictionary<int, string> displayableItemDict = PlayerManager.Inst.Inventory.GetItemInLocationAsDict(new ItemLocation(LOCATION_TYPES.Warehouse, refLocationPoint.BaseId));
                     int currentWarehouseSPace = displayableItemDict.GetSortedItemsDataDictSize();
                     warehouseText.text = currentWarehouseSPace + " / " + maxWarehouseStorage;
                     warehouseText.color = Color.white;

@@ -1728,7 +1728,7 @@ public class MerchantPanel : BaseFullScreenPopup
                     int itemShipPartTypeRanking = -1;
                     if (itemData.Type == ItemTypes.ShipPart)
                     {
-                        ItemDataPart itemDataPart = PartManager.Inst.GetPartData(itemID);
+                        BasePartData itemDataPart = PartManager.Inst.GetPartData(itemID);
                         switch (itemDataPart.PartType)
                         {
                             case PartTypes.Command: itemShipPartTypeRanking = 1; break;

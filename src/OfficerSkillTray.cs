@@ -137,7 +137,7 @@ public class OfficerSkillTray : BaseStackAbleUI, IPointerEnterHandler, IPointerE
 
         foreach (var skill in skillButtons)
         {
-            if (currentOfficer.OfficerType == OfficerTypes.Boss)
+            if (currentOfficer.OfficerType == OfficerTypes.VIP)
             {
                 if (!skill.ActiveSkill.PerformanceTypeList.Contains(PerformanceTypes.IntimidateChance))
                     continue;

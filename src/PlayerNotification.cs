@@ -43,7 +43,7 @@ public class PlayerNotification : BasePlayerSaveObject
                         foreach (string itemId in keyList)
                         {
                             var itemData = GameItemManager.Inst.GetItemData(itemId);
-                            if (itemData != null && itemData.Type != ItemType.RARE_CARD && (PlayerManager.Inst.Inventory.GetFleetCargoAndWarehouseItems()).ContainsValue(itemId) == false)
+                            if (itemData != null && itemData.Type != GameData.Item.ItemTypes.RARE_CARD && (PlayerManager.Inst.Inventory.GetFleetCargoAndWarehouseItems()).ContainsValue(itemId) == false)
                             {
                                 // The same id can be collected more than once when it appears
                                 // under several entries, so RemoveItemNotify may run repeatedly

@@ -735,7 +735,7 @@ public class QuestPanel : MonoBehaviour
             GameData.Officers.OfficerSaveData officerSaveData;
             // Sailors join the active ship and its officer list is pushed to the narrative system.
             // Other officer types go to the warehouse of the saved port.
-            if (recruitOfficerData.OFFICERTYPES == GameData.Officers.OFFICERTYPES.SAILOR)
+            if (recruitOfficerData.OFFICERTYPES == OfficerTypes.VIP)
             {
                 officerSaveData = PlayerManager.Inst.Officers.Add(recruitOfficerData, PlayerData.Inventory.LOCATION_TYPES.Ship, PlayerManager.Inst.Profile.ActiveShip, false);
                 Airship airShip = PlayerManager.Inst.Airship.GetPlayerShip();

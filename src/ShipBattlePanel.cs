@@ -382,7 +382,7 @@ public class ShipBattlePanel : MonoBehaviour
         {
             // While the shield is offline, the bar is zeroed and the tooltip reads the no-shield
             // text instead of numbers.
-            if (bindedAirship.ResourceSystem.GetShieldState() != ShieldStates.OFFLINE)
+            if (bindedAirship.ResourceSystem.GetShieldState() != ResourceSystem.ShieldStates.Off)
             {
                 int currentShield = bindedAirship.PerformanceSystem.CurrentShieldCapacity;
                 int currentIntegrity = bindedAirship.ResourceSystem.CurrentShieldIntegrity;

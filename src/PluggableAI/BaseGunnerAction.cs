@@ -44,7 +44,7 @@ namespace PluggableAI
             // Stop fire when no enemy aviable
             foreach (WeaponPart weapon in weapons)
             {
-                if (weapon.FiringState != FiringStates.None)
+                if (weapon.FiringState != FiringStates.Idle)
                 {
                     weapon.StopTriggerFiring();
                 }
@@ -72,7 +72,7 @@ namespace PluggableAI
 
             // Beam weapons can be in a firing state and still pass, so a beam that is already
             // firing is not excluded here.
-            if (!(weapon is BeamWeaponPart) && weapon.FiringState != FiringStates.None && weapon.FiringState != FiringStates.Reloading)
+            if (!(weapon is BeamWeaponPart) && weapon.FiringState != FiringStates.Idle && weapon.FiringState != FiringStates.Reloading)
             {
                 return false;
             }

@@ -22,7 +22,7 @@ namespace PluggableAI
             foreach (WeaponPart turret in airship.PartSystem.GetWeaponParts())
             {
                 // Only turrets that are currently firing are told to stop.
-                if (turret.FiringState != FiringState.None)
+                if (turret.FiringState != FiringStates.Idle)
                 {
                     turret.StopTriggerFiring();
                 }

@@ -406,7 +406,7 @@ namespace ShipEditor
                     for (int y = grids.GetLowerBound(1); y <= maxY; y++)
                     {
                         var grid = grids[x, y];
-                        if (grid == null || grid.GridType == ShipGridTypes.None)
+                        if (grid == null || grid.GridType == GridTypes.None)
                         {
                             continue;
                         }

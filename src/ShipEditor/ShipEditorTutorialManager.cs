@@ -377,28 +377,28 @@ namespace ShipEditor
 						switch (type)
 						{
 							case PartTypes.Weapon:
-								isAdd |= partType == PartSubtype.Weapon.ToString();
+								isAdd |= partType == PartTypes.Weapon.ToString();
 								break;
 							case PartTypes.PowerPlant:
-								isAdd |= partType == PartSubtype.PowerPlant.ToString();
+								isAdd |= partType == PartTypes.PowerPlant.ToString();
 								break;
 							case PartTypes.Command:
-								isAdd |= partType == PartSubtype.Command.ToString();
+								isAdd |= partType == PartTypes.Command.ToString();
 								break;
 							case PartTypes.Engine:
-								isAdd |= partType == PartSubtype.Engine.ToString();
+								isAdd |= partType == PartTypes.Engine.ToString();
 								break;
 							case PartTypes.Protection:
-								isAdd |= partType == PartSubtype.Protection.ToString();
+								isAdd |= partType == PartTypes.Protection.ToString();
 								break;
 							case PartTypes.Storage:
-								isAdd |= partType == PartSubtype.Storage.ToString();
+								isAdd |= partType == PartTypes.Storage.ToString();
 								break;
 							case PartTypes.Utility:
-								isAdd |= partType == PartSubtype.Utility.ToString();
+								isAdd |= partType == PartTypes.Utility.ToString();
 								break;
 							case PartTypes.RiderBay:
-								isAdd |= partType == PartSubtype.RiderBay.ToString();
+								isAdd |= partType == PartTypes.RiderBay.ToString();
 								break;
 						}
 					}
@@ -436,28 +436,28 @@ namespace ShipEditor
 						switch (type)
 						{
 							case PartTypes.Weapon:
-								isAdd |= partType == PartSubtype.Weapon.ToString();
+								isAdd |= partType == PartTypes.Weapon.ToString();
 								break;
 							case PartTypes.PowerPlant:
-								isAdd |= partType == PartSubtype.PowerPlant.ToString();
+								isAdd |= partType == PartTypes.PowerPlant.ToString();
 								break;
 							case PartTypes.Command:
-								isAdd |= partType == PartSubtype.Command.ToString();
+								isAdd |= partType == PartTypes.Command.ToString();
 								break;
 							case PartTypes.Engine:
-								isAdd |= partType == PartSubtype.Engine.ToString();
+								isAdd |= partType == PartTypes.Engine.ToString();
 								break;
 							case PartTypes.Protection:
-								isAdd |= partType == PartSubtype.Protection.ToString();
+								isAdd |= partType == PartTypes.Protection.ToString();
 								break;
 							case PartTypes.Storage:
-								isAdd |= partType == PartSubtype.Storage.ToString();
+								isAdd |= partType == PartTypes.Storage.ToString();
 								break;
 							case PartTypes.Utility:
-								isAdd |= partType == PartSubtype.Utility.ToString();
+								isAdd |= partType == PartTypes.Utility.ToString();
 								break;
 							case PartTypes.RiderBay:
-								isAdd |= partType == PartSubtype.RiderBay.ToString();
+								isAdd |= partType == PartTypes.RiderBay.ToString();
 								break;
 						}
 					}

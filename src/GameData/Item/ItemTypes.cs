@@ -12,6 +12,6 @@ namespace GameData.Item
         /// <summary>
         /// Unknown sits at 99, well clear of the other values.
         /// </summary>
-        Unknown=99
+        Unknown=99, RARE_CARD
     }
 }

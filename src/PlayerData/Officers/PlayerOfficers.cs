@@ -72,7 +72,7 @@ namespace PlayerData.Officers
             // type stays where it was added.
             foreach (BaseOfficer shipOfficer in playerShip.OfficerSkillSystem.Officers)
             {
-                if (shipOfficer.OfficerType != OFFICERTYPES.None && shipOfficer.OfficerType == officer.OFFICERTYPES)
+                if (shipOfficer.OfficerType != OfficerTypes.VIP && shipOfficer.OfficerType == officer.OFFICERTYPES)
                 {
                     canInsertSkill = false;
                     break;
@@ -266,7 +266,7 @@ namespace PlayerData.Officers
             {
                 var officerData = OfficersManager.Inst.GetOfficerData(officerSaveData.BaseID);
 
-                if (officerData.OFFICERTYPES == OFFICERTYPES.None)
+                if (officerData.OFFICERTYPES == OfficerTypes.VIP)
                 {
                     MoveLocation(officerSaveData.UUID, new ItemLocation
                     {
@@ -288,7 +288,7 @@ namespace PlayerData.Officers
             {
                 var officerData = OfficersManager.Inst.GetOfficerData(officerSaveData.BaseID);
 
-                if (officerData.OFFICERTYPES == OFFICERTYPES.None)
+                if (officerData.OFFICERTYPES == OfficerTypes.VIP)
                 {
                     MoveLocation(officerSaveData.UUID, new ItemLocation
                     {
