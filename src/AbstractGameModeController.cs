@@ -21,7 +21,8 @@ public abstract class AbstractGameModeController : MonoBehaviour
         PVPMenu,
         TRAVELEDITOR,
         TUTORIAL_COMBAT,
-        TUTORIAL_SHIPYARD
+        TUTORIAL_SHIPYARD,
+        ShipEditor
     };
 
     public abstract string ControllerName { get; }

@@ -51,7 +51,7 @@ public class IconStatusPanel : MonoBehaviour {
         playerShip.ShipEventSystem.onSupplyCrateAmountUpdated += UpdatePlayerSupplyCrateAmountText;
 
         // Without a scene controller the mode falls back to Tutorial.
-        currentGameMode = SceneController.Inst ? SceneController.Inst.GetCurrentGameMode() : AbstractGameModeController.GameMode.Tutorial;
+        currentGameMode = SceneController.Inst ? SceneController.Inst.GetCurrentGameMode() : AbstractGameModeController.GameMode.TUTORIAL_COMBAT;
 
         // The supply bar is scaled to the ship's total fuel storage and starts full. Each frame it
         // is then set from the fleet fuel total.

@@ -188,7 +188,7 @@ public class PlayerGameSession : BasePlayerSaveObject
     {
         // Falls back to Travel mode when no GameMode entry exists yet, so a session that has never
         // been saved starts out traveling.
-        currentGameMode = GetInt(GAMESESSION_DB_TABLE_NAME, GAME_STATE_DB_ENTRY_NAME, "GameMode", (int)AbstractGameModeController.GameMode.Travel);
+        currentGameMode = GetInt(GAMESESSION_DB_TABLE_NAME, GAME_STATE_DB_ENTRY_NAME, "GameMode", (int)AbstractGameModeController.GameMode.TRAVEL);
 
         // 100000 is only the fallback for a missing entry; a saved value of -1 from CreateDefault
         // or OnBeforeSave is loaded as it stands.
@@ -305,7 +305,7 @@ public class PlayerGameSession : BasePlayerSaveObject
 
     public override void CreateDefault()
     {
-        currentGameMode = (int)AbstractGameModeController.GameMode.None;
+        currentGameMode = (int)AbstractGameModeController.GameMode.NONE;
         lastLocationId = -1;
 
         // A new session gets every ship slot at 200000000 for each stat, and the fleet resources

@@ -625,7 +625,7 @@ public class SaveLoadPanel : BaseFullScreenPopup {
                     currentLoc = LocalizationManager.Inst.GetLocalizedValue("saveload_traversinginthesky");
                 }
             }
-            else if (playerSessionDatabox.CurrentGameMode == (int)AbstractGameModeController.GameMode.RANDOM_ENCOUNTER)
+            else if (playerSessionDatabox.CurrentGameMode == (int)AbstractGameModeController.GameMode.BATTLE)
             {
                 currentLoc = LocalizationManager.Inst.GetLocalizedValue("saveload_approachingenemy");
             }

@@ -73,7 +73,7 @@ public class ShipStatusGrp : MonoBehaviour
         Airship ship = this.currentPointer.GetShip();
         // Falls back to GameMode.Misc when no SceneController exists. UpdateCurrentPerformanceGUI
         // has no such fallback and needs SceneController.Inst.
-        AbstractGameModeController.GameMode gameMode = SceneController.Inst != null ? SceneController.Inst.GetCurrentGameMode() : AbstractGameModeController.GameMode.Misc;
+        AbstractGameModeController.GameMode gameMode = SceneController.Inst != null ? SceneController.Inst.GetCurrentGameMode() : AbstractGameModeController.GameMode.NONE;
 
         if (ship.PerformanceSystem.GetTotalShieldCapacity() != 0)
         {
