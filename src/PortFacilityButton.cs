@@ -4,8 +4,6 @@ using TMPro;
 using GameAnalyticsSDK;
 using Facilities;
 
-public delegate void OnCloseFacilityPopup();
-
 public class PortFacilityButton : MonoBehaviour
 {
     [SerializeField]
