@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using GameData.Callbacks;
 
 /// <summary>
 /// for notify display that has unprocessed callbacks
