@@ -8,10 +8,10 @@ using Narrative;
 using GameData;
 using GameData.Item;
 using GameData.Officers;
-using GameData.Store;
 using Fusion;
 using Fusion.Sockets;
 using PlayerData;
+using Inventory = PlayerData.Inventory;
 using QuestSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
@@ -822,7 +822,7 @@ public class DebugConsoleCommands
         OfficerSaveData officerSaveData;
         // Player-type officers are placed on the active ship and assigned to its skill system at
         // once. The officer tab and the narrative setup are rebuilt from the updated officer list.
-        if (officerData.OFFICERTYPES == OfficersData.OfficerTypes.Player)
+        if (officerData.OFFICERTYPES == OfficerTypes.VIP)
         {
             officerSaveData = PlayerManager.Inst.Officers.Add(officerData, Inventory.LOCATION_TYPES.Ship, PlayerManager.Inst.Profile.ActiveShip, false);
             Airship playerAirship = PlayerManager.Inst.Airship.GetPlayerShip();

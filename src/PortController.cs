@@ -1,11 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using AK.Wwise;
-using Data.Setting;
 using GameData.ShipParts;
-using GKitchen;
 using Narrative;
 using PlayerData;
+using Inventory = PlayerData.Inventory;
 using Projectiles;
 using QuestSystem;
 using TMPro;
