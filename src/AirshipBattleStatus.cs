@@ -83,7 +83,7 @@ public class AirshipBattleStatus : MonoBehaviour
 
     public void SetupTotalPerformanceGUI()
     {
-        GameModeTypes currentGameMode = SceneController.Inst.GetCurrentGameMode();
+        AbstractGameModeController.GameMode currentGameMode = SceneController.Inst.GetCurrentGameMode();
 
         //Load Sprite
 
