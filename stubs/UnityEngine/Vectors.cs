@@ -125,9 +125,10 @@ namespace UnityEngine
             if (axis.sqrMagnitude < 1e-12f) return Lerp(a, b, t);
             return Quaternion.AngleAxis(ang * t, axis) * na * (ma + (mb - ma) * t);
         }
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed = Mathf.Infinity)
+            => SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
         {
-            float vx = currentVelocity.x, vy = currentVelocity.y, vz = currentVelocity.z;
             smoothTime = MathF.Max(0.0001f, smoothTime);
             float omega = 2f / smoothTime, k = omega * deltaTime;
             float e = 1f / (1f + k + 0.48f * k * k + 0.235f * k * k * k);
