@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using DG.Tweening;
 using GameData.Officers;
-using Supercyan.AnimalPeopleSample;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -139,7 +137,7 @@ public class OfficerSkillTray : BaseStackAbleUI, IPointerEnterHandler, IPointerE
 
         foreach (var skill in skillButtons)
         {
-            if (currentOfficer.OfficerType == OfficerTypes.Boss)
+            if (currentOfficer.OfficerType == OfficerTypes.VIP)
             {
                 if (!skill.ActiveSkill.PerformanceTypeList.Contains(PerformanceTypes.IntimidateChance))
                     continue;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using QuestSystem;
-using Shapes;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.Pool;
@@ -11,7 +10,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
-using XNode;
 
 public class WorldMap : BaseMap, IPointerClickHandler
 {
