@@ -11,7 +11,7 @@ namespace UnityEngine
 
         internal static void Write(LogType type, string msg, string stack = "")
         {
-            var line = type == LogType.Log ? msg : $"{type}: {msg}";
+            var line = type == LogType.Log || type == LogType.Exception ? msg : $"{type}: {msg}";
             if (type == LogType.Log || type == LogType.Warning) Console.Out.WriteLine(line); else Console.Error.WriteLine(line);
             Application.Raise(msg, stack, type);
         }

@@ -107,7 +107,7 @@ namespace UnityEngine
                 bool all = t.Assembly == engine;
                 foreach (var f in t.GetFields(Fields))
                 {
-                    if (f.IsInitOnly || f.IsLiteral || f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute)) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     if (!all && !((f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))) && Serialized(f.FieldType))) continue;
                     f.SetValue(dst, Copy(f.GetValue(src), map, depth + 1));
                 }
@@ -120,7 +120,7 @@ namespace UnityEngine
             if (t.IsArray) return t.GetArrayRank() == 1 && Serialized(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(t.GetGenericArguments()[0]);
             if (t.IsInterface || t.IsAbstract || t.IsGenericType && t.Assembly != engine) return false;
-            return t.Assembly == engine || t.IsSerializable && t.Assembly != typeof(object).Assembly;
+            return t.Assembly == engine || t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly;
         }
 
         static object Copy(object v, Dictionary<object, object> map, int depth)
@@ -152,7 +152,7 @@ namespace UnityEngine
                 foreach (DictionaryEntry e in dict) nd[Copy(e.Key, map, depth + 1)] = Copy(e.Value, map, depth + 1);
                 return nd;
             }
-            if (t.Assembly == typeof(object).Assembly || !(t.Assembly == engine || t.IsSerializable)) return v;
+            if (t.Assembly == typeof(object).Assembly || !(t.Assembly == engine || t.IsDefined(typeof(SerializableAttribute), false))) return v;
             var n = Make(t);
             map[v] = n;
             CopyFields(v, n, map, depth);

@@ -18,7 +18,7 @@ namespace UnityEngine
                 for (var t = type; t != null && t != typeof(object) && t != typeof(Object) && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType) || !Cloner.Serialized(f.FieldType) || HoldsObjects(f.FieldType)) continue;
+                        if (f.IsDefined(typeof(NonSerializedAttribute)) || typeof(Delegate).IsAssignableFrom(f.FieldType) || !Cloner.Serialized(f.FieldType) || HoldsObjects(f.FieldType)) continue;
                         if (t.Assembly == typeof(Object).Assembly || f.IsPublic || f.IsDefined(typeof(SerializeField))) list.Add(f);
                     }
                 return list;
