@@ -42,6 +42,11 @@ public class SceneController : MonoBehaviour
     /// </summary>
     private Dictionary<string, bool> pendingScenes = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
     private HashSet<string> overlayScenes = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+    /// <summary>
+    /// Every scene loaded through here: the game scenes, as against the persistence scene and the
+    /// language selection.
+    /// </summary>
+    private HashSet<string> gameScenes = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
     void Awake()
     {
@@ -120,6 +125,7 @@ public class SceneController : MonoBehaviour
     /// </summary>
     public void LoadStreamingScene(string sceneName)
     {
+        gameScenes.Add(sceneName);
         RequestScene(sceneName, true);
     }
 
@@ -128,12 +134,19 @@ public class SceneController : MonoBehaviour
     /// </summary>
     public void LoadSceneOverlay(string sceneName)
     {
+        gameScenes.Add(sceneName);
+        if (IsSceneLoaded(sceneName) && !pendingScenes.ContainsKey(sceneName))
+        {
+            SetSceneActive(sceneName);
+            return;
+        }
         overlayScenes.Add(sceneName);
         RequestScene(sceneName, true);
     }
 
     public void UnLoadStreamingScene(string sceneName)
     {
+        overlayScenes.Remove(sceneName);
         RequestScene(sceneName, false);
     }
 
@@ -146,26 +159,18 @@ public class SceneController : MonoBehaviour
     }
 
     /// <summary>
-    /// Unloads every scene but the persistence scene. The active scene stays unless
-    /// includeActiveScene is set, so a controller that calls this keeps running and unloads its own
-    /// scene later.
+    /// Unloads every scene loaded through here. The active scene stays unless includeActiveScene is
+    /// set, so a controller that calls this keeps running and unloads its own scene later.
     /// </summary>
     public void UnloadAllGameScene(bool includeActiveScene = false)
     {
-        Scene activeScene = SceneManager.GetActiveScene();
-        List<string> sceneNames = new List<string>(pendingScenes.Keys);
-        for (int i = 0; i < SceneManager.sceneCount; ++i)
+        string activeSceneName = SceneManager.GetActiveScene().name;
+        foreach (string sceneName in new List<string>(gameScenes))
         {
-            Scene scene = SceneManager.GetSceneAt(i);
-            if (scene == gameObject.scene || (!includeActiveScene && scene == activeScene))
+            if (includeActiveScene || !string.Equals(sceneName, activeSceneName, StringComparison.OrdinalIgnoreCase))
             {
-                continue;
+                UnLoadStreamingScene(sceneName);
             }
-            sceneNames.Add(scene.name);
-        }
-        foreach (string sceneName in sceneNames)
-        {
-            UnLoadStreamingScene(sceneName);
         }
     }
 
