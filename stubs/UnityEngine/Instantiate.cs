@@ -102,6 +102,7 @@ namespace UnityEngine
 
         static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
         {
+            (src as ISerializationCallbackReceiver)?.OnBeforeSerialize();
             for (var t = src.GetType(); !Stop(t); t = t.BaseType)
             {
                 bool all = t.Assembly == engine;
@@ -112,6 +113,7 @@ namespace UnityEngine
                     f.SetValue(dst, Copy(f.GetValue(src), map, depth + 1));
                 }
             }
+            (dst as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
 
         internal static bool Serialized(Type t)

@@ -35,6 +35,11 @@ namespace UnityEngine
                 var c = base.CreateContract(objectType);
                 if (c is JsonObjectContract o && !objectType.IsValueType && objectType.GetConstructor(Type.EmptyTypes) == null)
                     o.DefaultCreator = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
+                if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
+                {
+                    c.OnSerializingCallbacks.Add((obj, ctx) => ((ISerializationCallbackReceiver)obj).OnBeforeSerialize());
+                    c.OnDeserializedCallbacks.Add((obj, ctx) => ((ISerializationCallbackReceiver)obj).OnAfterDeserialize());
+                }
                 return c;
             }
         }
