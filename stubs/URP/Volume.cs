@@ -71,13 +71,6 @@ namespace UnityEngine.Rendering
             component = null;
             return false;
         }
-
-        public T Add<T>(bool overrides = false) where T : VolumeComponent
-        {
-            var c = CreateInstance<T>();
-            components.Add(c);
-            return c;
-        }
     }
 
     public class Volume : MonoBehaviour
