@@ -230,7 +230,7 @@ public class AirshipBattleStatus : MonoBehaviour
             switch (part.OrientationType)
             {
                 case OrientationTypes.Bow:
-                    if (part.State == PartConditions.DESTROYED)
+                    if (part.State == PartStates.Destroyed)
                         bowBroken = bowBroken + (int)part.GetPotency();
 
                     // Firing always wins over Reloading whatever the part order: Reloading is only
@@ -244,7 +244,7 @@ public class AirshipBattleStatus : MonoBehaviour
 
                     break;
                 case OrientationTypes.Port:
-                    if (part.State == PartConditions.DESTROYED)
+                    if (part.State == PartStates.Destroyed)
                         portBroken = portBroken + (int)part.GetPotency();
 
                     if (part.FiringState == FiringStates.Firing)
@@ -254,7 +254,7 @@ public class AirshipBattleStatus : MonoBehaviour
                         portState = FiringStates.Reloading;
                     break;
                 case OrientationTypes.Starboard:
-                    if (part.State == PartConditions.DESTROYED)
+                    if (part.State == PartStates.Destroyed)
                         starboardBroken = starboardBroken + (int)part.GetPotency();
 
                     if (part.FiringState == FiringStates.Firing)
@@ -264,7 +264,7 @@ public class AirshipBattleStatus : MonoBehaviour
                         starboardState = FiringStates.Reloading;
                     break;
                 case OrientationTypes.Stern:
-                    if (part.State == PartConditions.DESTROYED)
+                    if (part.State == PartStates.Destroyed)
                         sternBroken = sternBroken + (int)part.GetPotency();
 
                     if (part.FiringState == FiringStates.Firing)

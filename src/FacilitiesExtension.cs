@@ -36,7 +36,7 @@ public static class FacilitiesExtension
                 var viewDetailData = PlayerManager.Inst.Airship.AllShipDetailData()[i];
                 // The active ship, both escort ships and any ship not in Normal status never count
                 // as parked here.
-                if(viewDetailData.Status != ShipStatus.Normal ||
+                if(viewDetailData.Status != ShipDetailData.ShipStatus.Availiable ||
                    PlayerManager.Inst.Profile.ActiveShip == i ||
                    PlayerManager.Inst.Profile.FirstEscortShipIndex == i ||
                    PlayerManager.Inst.Profile.SecondEscortShipIndex == i)

@@ -403,7 +403,7 @@ public class MerchantPlayerOfferSection : MonoBehaviour
 						tmpRawPlayerOffer.Add(index, offerData);
 					}
 					else if ((shipDetail.TimeTransferred <= 0 && shipDetail.Location.LocationId == portID || shipDetail.TimeTransferred > 0 && shipDetail.ToLocation.LocationId == portID)	// in current location OR Transfer to current location
-						&& shipDetail.Status == ShipStatus.Idle																												// ship must be in Idle mode
+						&& shipDetail.Status == ShipDetailData.ShipStatus.Availiable																												// ship must be in Idle mode
 						&& PlayerManager.Inst.Profile.ActiveShip != index && PlayerManager.Inst.Profile.FirstEscortShipIndex != index && PlayerManager.Inst.Profile.SecondEscortShipIndex != index //Not equal to player active
 						&& (ship.OriginId.StartsWith("Tship_") || ship.OriginId.StartsWith("Captured_") || ship.OriginId.StartsWith("Quest_") || ship.OriginId.StartsWith("default")))	//can only selling trading ship, captured enemy and quest ship only		
 					{
@@ -1121,7 +1121,7 @@ public class MerchantPlayerOfferSection : MonoBehaviour
 
 			if (isTransactionSelected ||
 				shipDetail.Location.LocationId != portFacilityIndex ||
-				!(shipDetail.Status == ShipStatus.Idle) ||
+				!(shipDetail.Status == ShipDetailData.ShipStatus.Availiable) ||
 				(PlayerManager.Inst.Profile.ActiveShip == index || PlayerManager.Inst.Profile.FirstEscortShipIndex == index || PlayerManager.Inst.Profile.SecondEscortShipIndex == index))
 			{
 				sortAllAvailableShip.RemoveAt(j);
