@@ -1,5 +1,3 @@
-using Bosses;
-using KWS;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -8,6 +6,7 @@ using UnityEngine.SceneManagement;
 
 public partial class CameraPostProcessAutoFocus : MonoBehaviour
 {
+    private Vector3 focusPos;
     /// <summary>
     /// Static so EnableDof and SetGamma can run without an instance. They are null until some
     /// instance's Awake has run, and calling either before that throws.

@@ -7,10 +7,8 @@ using Narrative;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.SceneManagement;
-using GameData.Item.Handlers;
 using Object = UnityEngine.Object;
 using UnityEngine.UI;
-using static LevelManager;
 
 public class MerchantPanel : BaseFullScreenPopup
 {
@@ -1730,7 +1728,7 @@ public class MerchantPanel : BaseFullScreenPopup
                     int itemShipPartTypeRanking = -1;
                     if (itemData.Type == ItemTypes.ShipPart)
                     {
-                        ItemDataPart itemDataPart = PartManager.Inst.GetPartData(itemID);
+                        BasePartData itemDataPart = PartManager.Inst.GetPartData(itemID);
                         switch (itemDataPart.PartType)
                         {
                             case PartTypes.Command: itemShipPartTypeRanking = 1; break;

@@ -1,7 +1,4 @@
 using UnityEngine;
-using DevionGames.UIWidgets;
-using DevionGames.InventorySystem;
-using DevionGames;
 
 /// <summary>
 /// Port camera with three exclusive modes checked in order: panning to the ship, manual scroll,
@@ -18,6 +15,9 @@ public class PortCamera : AAFreeCamera
     public bool manualControl = false;
 
     private float fixedSize;
+    private Vector3 shipPosition;
+    private Vector3 cameraOriginalPosition;
+    private Vector3 targetPosition;
 
     protected override void Update()
     {

@@ -1,12 +1,8 @@
-using FacilityState;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using GameAnalyticsSDK;
 using Facilities;
-using Facilities.Upgradable;
-
-public delegate void OnCloseFacilityPopup();
 
 public class PortFacilityButton : MonoBehaviour
 {

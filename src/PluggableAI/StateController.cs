@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using BattleCreatures;
-using JetBrains.Annotations;
 using Unity.Mathematics;
 using Random = UnityEngine.Random;
 
@@ -14,6 +12,8 @@ namespace PluggableAI
     [System.Serializable]
     public partial class StateController
     {
+        private Vector3 manualDirection;
+        private Vector3 directionFromTarget;
         #region Class Fields
         // Private Fields
         private readonly Airship currentAirship;
