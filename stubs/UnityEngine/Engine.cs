@@ -75,9 +75,12 @@ namespace UnityEngine
         static MonoBehaviour[] Sorted()
         {
             if (sorted == null)
-                sorted = behaviours.OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0).ToArray();
+                sorted = behaviours.OrderBy(b => Order(b.GetType())).ToArray();
             return sorted;
         }
+
+        static readonly Dictionary<Type, int> orders = new Dictionary<Type, int>();
+        static int Order(Type t) => orders.TryGetValue(t, out var o) ? o : orders[t] = t.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
 
         static void FlushStarts()
         {

@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.Resources and TextAsset: reads assets/Resources. Text files give TextAssets, JSON files
-// ScriptableObjects of the asked type; any other file that exists gives a blank placeholder of the asked type
-// (Resources.CreatePlaceholder, also usable by the host); nothing is returned where no file exists.
+// Stand-in for UnityEngine.Resources and TextAsset: reads assets/Resources. Text files give TextAssets, JSON (or .asset)
+// files ScriptableObjects of the asked type; art files give a blank placeholder of the asked type if their kind fits
+// (images: Texture/Sprite, .wav/.ogg/.mp3: AudioClip, .prefab: GameObject, .mat: Material; other extensions: any type).
+// Resources.CreatePlaceholder is also for the host. Nothing is returned where no file exists.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,6 +32,13 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly string[] textExt = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".md" };
+        static readonly Dictionary<string, Type[]> kinds = new Dictionary<string, Type[]>
+        {
+            [".png"] = new[] { typeof(Texture), typeof(Sprite) }, [".jpg"] = new[] { typeof(Texture), typeof(Sprite) }, [".tga"] = new[] { typeof(Texture), typeof(Sprite) }, [".psd"] = new[] { typeof(Texture), typeof(Sprite) },
+            [".wav"] = new[] { typeof(AudioClip) }, [".ogg"] = new[] { typeof(AudioClip) }, [".mp3"] = new[] { typeof(AudioClip) },
+            [".prefab"] = new[] { typeof(GameObject), typeof(Component) }, [".fbx"] = new[] { typeof(GameObject), typeof(Component), typeof(Mesh) },
+            [".mat"] = new[] { typeof(Material) }, [".shader"] = new[] { typeof(Shader) }, [".mp4"] = new[] { typeof(Video.VideoClip) },
+        };
         static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
         static string Root => Path.Combine(Application.dataPath, "Resources");
 
@@ -85,7 +93,7 @@ namespace UnityEngine
             var ext = Path.GetExtension(file).ToLowerInvariant();
             if (ext == ".meta") return null;
             bool text = textExt.Contains(ext);
-            if (type == typeof(Object)) type = text ? typeof(TextAsset) : ext == ".prefab" ? typeof(GameObject) : ext == ".json" || ext == ".asset" ? typeof(ScriptableObject) : typeof(Object);
+            if (type == typeof(Object)) type = text ? typeof(TextAsset) : kinds.TryGetValue(ext, out var k0) ? (k0[0] == typeof(Texture) ? typeof(Texture2D) : k0[0]) : typeof(ScriptableObject);
             if (cache.TryGetValue((file, type), out var hit) && hit) return hit;
             Object o;
             if (typeof(TextAsset).IsAssignableFrom(type)) o = text ? new TextAsset(File.ReadAllBytes(file)) : null;
@@ -100,7 +108,7 @@ namespace UnityEngine
                 so.Wake();
                 o = so;
             }
-            else if (text || ext == ".asset") return null;
+            else if (text || ext == ".asset" || kinds.TryGetValue(ext, out var ks) && !ks.Any(k => k.IsAssignableFrom(type))) return null;
             else o = CreatePlaceholder(type, Path.GetFileNameWithoutExtension(file));
             if (o == null) return null;
             o.name = Path.GetFileNameWithoutExtension(file);
@@ -127,8 +135,7 @@ namespace UnityEngine
         static object Blank(Type t)
         {
             if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) return Activator.CreateInstance(t, true);
-            var ctor = t.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).OrderBy(c => c.GetParameters().Length).FirstOrDefault();
-            if (ctor != null)
+            foreach (var ctor in t.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).OrderBy(c => c.GetParameters().Length))
                 try { return ctor.Invoke(ctor.GetParameters().Select(p => p.ParameterType.IsValueType ? (p.ParameterType == typeof(int) ? 1 : Activator.CreateInstance(p.ParameterType)) : null).ToArray()); }
                 catch (TargetInvocationException) { }
             var o = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);

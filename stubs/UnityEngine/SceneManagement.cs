@@ -47,6 +47,8 @@ namespace UnityEngine.SceneManagement
             builders[name] = builder;
         }
 
+        public static void RegisterScene(string name, Action builder) => RegisterScene(name, s => builder());
+
         static Scene NewScene(string name, int buildIndex)
         {
             var s = new Scene { handle = nextHandle++ };
