@@ -17,6 +17,7 @@ namespace UnityEngine
     public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
     public enum SpriteMeshType { FullRect = 0, Tight = 1 }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public class Camera : Behaviour
     {
@@ -447,6 +448,9 @@ namespace UnityEngine
         public void MarkDynamic() { }
         public void UploadMeshData(bool markNoLongerReadable) { }
         public void SetVertices(List<Vector3> v) => m_Vertices = v.ToArray();
+        public void GetVertices(List<Vector3> v) { v.Clear(); v.AddRange(m_Vertices); }
+        public void GetNormals(List<Vector3> v) { v.Clear(); v.AddRange(m_Normals); }
+        public void GetColors(List<Color> v) { v.Clear(); v.AddRange(m_Colors); }
         public void SetNormals(List<Vector3> v) => m_Normals = v.ToArray();
         public void SetColors(List<Color> v) => m_Colors = v.ToArray();
         public void SetUVs(int channel, List<Vector2> v) { if (channel == 0) m_Uv = v.ToArray(); else m_Uv2 = v.ToArray(); }
