@@ -17,7 +17,6 @@ namespace UnityEngine
     public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
     public enum SpriteMeshType { FullRect = 0, Tight = 1 }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public class Camera : Behaviour
     {
