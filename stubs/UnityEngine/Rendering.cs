@@ -447,6 +447,9 @@ namespace UnityEngine
         public void MarkDynamic() { }
         public void UploadMeshData(bool markNoLongerReadable) { }
         public void SetVertices(List<Vector3> v) => m_Vertices = v.ToArray();
+        public void GetVertices(List<Vector3> v) { v.Clear(); v.AddRange(m_Vertices); }
+        public void GetNormals(List<Vector3> v) { v.Clear(); v.AddRange(m_Normals); }
+        public void GetColors(List<Color> v) { v.Clear(); v.AddRange(m_Colors); }
         public void SetNormals(List<Vector3> v) => m_Normals = v.ToArray();
         public void SetColors(List<Color> v) => m_Colors = v.ToArray();
         public void SetUVs(int channel, List<Vector2> v) { if (channel == 0) m_Uv = v.ToArray(); else m_Uv2 = v.ToArray(); }
