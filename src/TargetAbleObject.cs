@@ -23,4 +23,5 @@ public abstract class TargetAbleObject : MonoBehaviour
         isTargetAble = targetAble;
     }
     public abstract bool IsTargetAvailable();
+    public abstract Vector3 GetVelocity();
 }
