@@ -14,7 +14,6 @@ using GameData.Item;
 using GameData.Officers;
 using GameData.ShipParts;
 using Tutorials;
-using static UnityEngine.Networking.UnityWebRequest;
 using static Databox.DataboxObjectManager;
 using static Databox.DataboxObject;
 

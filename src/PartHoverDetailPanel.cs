@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Text;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Events;
 using UnityEngine.UI;
 

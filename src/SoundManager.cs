@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UIElements;
 
 /// <summary>
 /// Keeps Wwise volume settings in sync with saved preferences and posts interface sounds; one

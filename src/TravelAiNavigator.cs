@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UIElements;
 using System;
 
 public class TravelAiNavigator : BaseAiNavigator

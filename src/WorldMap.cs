@@ -5,7 +5,6 @@ using System.Linq;
 using QuestSystem;
 using UnityEngine;
 using UnityEngine.Localization;
-using UnityEngine.Pool;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

@@ -5,7 +5,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using GameData.ShipParts;
 using GameData.Officers;
-using GameData.Chip;
 using GameData.Item;
 using PluggableAI;
 using TMPro;
