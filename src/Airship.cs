@@ -4,7 +4,6 @@ using GameData.Officers;
 using GameData.ShipParts;
 using PluggableAI;
 using UnityEngine;
-using UnityEngine.Assertions.Must;
 using UnityEngine.SceneManagement;
 
 /// <summary>
