@@ -123,11 +123,6 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogException(e, target); }
         }
 
-        public static void SendToAll(string msg, params object[] args)
-        {
-            foreach (var mb in Sorted()) if (mb.isActiveAndEnabled) Send(mb, msg, args);
-        }
-
         internal static void Added(Component c, bool wake = true)
         {
             if (c is MonoBehaviour mb) { behaviours.Add(mb); sorted = null; }
