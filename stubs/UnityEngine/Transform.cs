@@ -102,10 +102,11 @@ namespace UnityEngine
         {
             if (p == parentTr) return;
             bool was = go != null && go.activeInHierarchy;
-            Vector3 wp = position, ws = lossyScale;
+            Vector3 wp = position, ws = lossyScale, lpos = LocalPos;
             Quaternion wr = rotation;
             SetParentRaw(p);
-            if (worldPositionStays)
+            if (!worldPositionStays) LocalPos = lpos;
+            else
             {
                 position = wp;
                 rotation = wr;
