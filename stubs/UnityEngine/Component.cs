@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
-        public Component GetComponent(string type) => go.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public bool TryGetComponent(Type type, out Component component) => go.TryGetComponent(type, out component);
         public T[] GetComponents<T>() => go.GetComponents<T>();

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator root;
-        internal string methodName;
         internal bool done;
         internal int lastFrame = -1;
         internal float resumeAt;

@@ -14,10 +14,8 @@ namespace UnityEngine.SceneManagement
         internal int handle;
         SceneManager.Data D => SceneManager.data.TryGetValue(handle, out var d) ? d : null;
         public string name => D?.name;
-        public string path => D == null ? "" : "Assets/Scenes/" + D.name + ".unity";
         public int buildIndex => D?.buildIndex ?? -1;
         public bool isLoaded => D?.loaded ?? false;
-        public int rootCount => GetRootGameObjects().Length;
         public bool IsValid() => D != null;
         public GameObject[] GetRootGameObjects() { var h = handle; return GameObject.Roots().Where(g => g.ownScene.handle == h).ToArray(); }
         public bool Equals(Scene other) => handle == other.handle;
@@ -71,7 +69,7 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { if (!active.IsValid()) _ = creationScene; return active; }
         public static Scene GetSceneAt(int index) => loaded[index];
         public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
-        public static Scene GetSceneByBuildIndex(int buildIndex) => loaded.FirstOrDefault(s => s.buildIndex == buildIndex);
+        static Scene GetSceneByBuildIndex(int buildIndex) => loaded.FirstOrDefault(s => s.buildIndex == buildIndex);
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.isLoaded || !loaded.Contains(scene)) return false;
