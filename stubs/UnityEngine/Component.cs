@@ -41,7 +41,7 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (destroyed || this is Transform) return;
-            if (this is Behaviour b && b.enabled && go.activeInHierarchy) { Engine.Send(this, "OnDisable"); (this as MonoBehaviour)?.StopAllCoroutines(); }
+            if (awoken && this is Behaviour b && b.enabled && go.activeInHierarchy) Engine.Send(this, "OnDisable");
             if (awoken) Engine.Send(this, "OnDestroy");
             go.components.Remove(this);
             MarkDestroyed();

@@ -36,7 +36,8 @@ namespace UnityEngine
             foreach (var op in pendingOps.Distinct().ToArray())
             {
                 pendingOps.Remove(op);
-                if (op.allowSceneActivation) op.Finish(); else op.progress = 0.9f;
+                if (!op.allowSceneActivation) op.progress = 0.9f;
+                else try { op.Finish(); } catch (Exception e) { Debug.LogException(e); }
             }
             FlushStarts();
             while (Time.fixedDeltaTime > 0f && Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
@@ -159,9 +160,9 @@ namespace UnityEngine
             {
                 if (c.destroyed) continue;
                 if (on) { if (g.activeInHierarchy) Wake(c); }
-                else if (c.awoken && c is Behaviour b && b.enabled)
+                else
                 {
-                    Send(c, "OnDisable");
+                    if (c.awoken && c is Behaviour b && b.enabled) Send(c, "OnDisable");
                     (c as MonoBehaviour)?.StopAllCoroutines();
                 }
             }
