@@ -450,6 +450,8 @@ namespace UnityEngine
         public void GetVertices(List<Vector3> v) { v.Clear(); v.AddRange(m_Vertices); }
         public void GetNormals(List<Vector3> v) { v.Clear(); v.AddRange(m_Normals); }
         public void GetColors(List<Color> v) { v.Clear(); v.AddRange(m_Colors); }
+        public void GetColors(List<Color32> v) { v.Clear(); foreach (var c in m_Colors) v.Add(c); }
+        public void SetColors(List<Color32> v) { m_Colors = new Color[v.Count]; for (int i = 0; i < v.Count; i++) m_Colors[i] = v[i]; }
         public void SetNormals(List<Vector3> v) => m_Normals = v.ToArray();
         public void SetColors(List<Color> v) => m_Colors = v.ToArray();
         public void SetUVs(int channel, List<Vector2> v) { if (channel == 0) m_Uv = v.ToArray(); else m_Uv2 = v.ToArray(); }
