@@ -27,15 +27,15 @@ public class PVPAirship : NetworkBehaviour
     [SerializeField][Networked] private NetworkObject NetworkAirship { get; set; }
     [SerializeField][Networked] private NetworkBool IsInitialized { get; set; }
     [SerializeField][Networked] private NetworkBool IsSpawned { get; set; }
-    [SerializeField][Networked] private PVPAirshipInitStates pvpInitState { get; set; }
-    [SerializeField][Networked] private PVPShipData playerShipData { get; set; }
+    [SerializeField][Networked] public PVPAirshipInitStates pvpInitState { get; set; }
+    [SerializeField][Networked] public PVPShipData playerShipData { get; set; }
     [SerializeField][Networked] private PVPShipDetailData playerShipDetailData { get; set; }
     [SerializeField][Networked][Capacity(15)] private NetworkLinkedList<PVPOfficerSaveData> officersSave { get; }
     [SerializeField][Networked][Capacity(30)] private string PlayerName { get; set; }
-    [SerializeField][Networked] private sbyte TeamIndex { get; set; }
+    [SerializeField][Networked] public sbyte TeamIndex { get; set; }
     [SerializeField][Networked] private sbyte SlotIndex { get; set; }
     [Networked(OnChanged = nameof(OnSelectPlayAgain))] public NetworkBool IsPlayagain { get; set; } = false;
-    [SerializeField][Networked] private NetworkBool IsLoaded { get; set; }
+    [SerializeField][Networked] public NetworkBool IsLoaded { get; set; }
     [SerializeField][Networked] private NetworkBool IsShipDown { get; set; }
     [SerializeField][Networked] private NetworkBool IsShieldOn { get; set; }
     [SerializeField][Networked] private NetworkBool IsFighterOn { get; set; }

@@ -5,8 +5,8 @@ public class PVPFighters : NetworkBehaviour
 {
     public int PlayerID { get; private set; }
     public const int PVP_FIGHTER_CAPACITY_PER_POOL = 200;
-    [Networked, Capacity(1)] private int FighterCount { get; set; }
-    [Networked, Capacity(PVP_FIGHTER_CAPACITY_PER_POOL)] public NetworkArray<FighterData_Network> Fighters => default;
+    [Networked, Capacity(1)] public int FighterCount { get; set; }
+    [Networked, Capacity(PVP_FIGHTER_CAPACITY_PER_POOL)] public NetworkArray<FighterData_Network> Fighters { get; }
 
     public override void Spawned()
     {

@@ -17,50 +17,50 @@ public struct PVPShipData : INetworkStruct
     [Networked, Capacity(16)]
     public unsafe string OriginId
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe short FrameId
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked, Capacity(16)]
     public unsafe string ShipName
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe Color ShipColor1
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe Color ShipColor2
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe int ShipCost
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe NetworkBool IsObsolete
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     /// <summary>
@@ -111,43 +111,43 @@ public struct PVPShipDetailData : INetworkStruct
     [Networked]
     public unsafe byte Battle
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe byte Win
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe byte Retreat
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe byte Kill
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe byte Capsize
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe byte Status
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     /// <summary>
@@ -212,43 +212,43 @@ public struct PVPPartSaveData : INetworkStruct
     [Networked]
     public unsafe int UUID
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe int PosX
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe int PosY
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe int Type
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked, Capacity(16)]
     public unsafe string PartID
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe int Orientation
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     /// <summary>
@@ -439,6 +439,7 @@ public struct PVPPartSaveData : INetworkStruct
 public struct PVPOfficerSaveData : INetworkStruct
 {
 
+    // UUID has no storage: a string field would make the struct managed, and PVPOfficerSaveDataReaderWriter reads it by pointer.
     [Networked, Capacity(16)]
     public unsafe string UUID
     {
@@ -449,42 +450,42 @@ public struct PVPOfficerSaveData : INetworkStruct
     [Networked]
     public unsafe int BaseID
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe int CurrentLevel
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe int CurrentEXP
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
         
     [Networked]
     public unsafe int VictoryPoint
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     [Networked]
     public unsafe int CurrentRelationship
     {
-        readonly get => default;
-        set { }
+        get;
+        set;
     }
 
     /// <summary>
     /// Constructor
     /// </summary>
-    public PVPOfficerSaveData(Officers.OfficerSaveData officerSaveData)
+    public PVPOfficerSaveData(Officers.OfficerSaveData officerSaveData) : this()
     {
         UUID = officerSaveData.UUID;
         BaseID = officerSaveData.BaseID;

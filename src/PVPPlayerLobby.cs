@@ -12,15 +12,15 @@ public class PVPPlayerLobby : NetworkBehaviour
 
     [Networked(OnChanged = nameof(OnStateChanged))] public NetworkBool IsReady { get; private set; }
     [Networked] public NetworkBool IsLoaded { get; set; }
-    [Networked(OnChanged = nameof(OnShipChanged))] public PVPShipData PlayerShipData { get; private set; }
+    [Networked(OnChanged = nameof(OnShipChanged))] public PVPShipData PlayerShipData { get; set; }
     [Networked(OnChanged = nameof(OnShipChanged))] public PVPShipDetailData PlayerShipDetailData { get; private set; }
     [Networked, Capacity(6)] public NetworkLinkedList<PVPOfficerSaveData> officersSave { get; }
     [Networked]public string PlayerName { get; private set; }
-    [Networked(OnChanged = nameof(GameSettingsChanged))] public PVPGameSettings Settings { get; private set; } = PVPGameSettings.Default;
+    [Networked(OnChanged = nameof(GameSettingsChanged))] public PVPGameSettings Settings { get; set; } = PVPGameSettings.Default;
     /// <summary>
     /// A team and slot of -1 mean no slot; RPC_MoveToObserver writes the same pair.
     /// </summary>
-    [Networked(OnChanged = nameof(OnPositionChanged))] public PVPPosition Position {get; private set;} = PVPPosition.Default;
+    [Networked(OnChanged = nameof(OnPositionChanged))] public PVPPosition Position {get; set;} = PVPPosition.Default;
     public int PlayerID {get; private set;}
     [Networked] public short Ping {get;private set;}
     
