@@ -1,5 +1,4 @@
 using Databox;
-using Databox.Fields;
 using JsonFx.Json;
 using System;
 using UnityEngine;
