@@ -61,7 +61,7 @@ public static class InventoryExtension
         }
     }
 
-    public static Dictionary<int, OfficersData> GetSortedOfficersDataDict(Dictionary<int, OfficersData> officerDataDict)
+    public static Dictionary<int, OfficersData> GetSortedOfficersDataDict(this Dictionary<int, OfficersData> officerDataDict)
     {
         var sortedOfficerData = new List<SortedOfficerData>();
         var keys = officerDataDict.Keys.ToList();
@@ -85,7 +85,7 @@ public static class InventoryExtension
         return outDict;
     }
 
-    public static Dictionary<int, string> GetItemsDataDictFromFilter(Dictionary<int, string> itemDataDict,
+    public static Dictionary<int, string> GetItemsDataDictFromFilter(this Dictionary<int, string> itemDataDict,
         MerchantPlayerOfferSubFilter filter)
     {
         var outDict = new Dictionary<int, string>();
@@ -208,7 +208,7 @@ public static class InventoryExtension
     }
 
     // Get the sorted output dict. Need to assign the stack list dict as output as well
-    public static Dictionary<int, string> GetSortedItemsDataDict(Dictionary<int, string> itemDataDict,
+    public static Dictionary<int, string> GetSortedItemsDataDict(this Dictionary<int, string> itemDataDict,
         out Dictionary<int, List<int>> itemStackList, bool isDebug = false)
     {
         //sorter
@@ -398,7 +398,7 @@ public static class InventoryExtension
         return outDict;
     }
 
-    public static int GetSortedItemsDataDictSize(Dictionary<int, string> itemDataDict, bool isDebug = false)
+    public static int GetSortedItemsDataDictSize(this Dictionary<int, string> itemDataDict, bool isDebug = false)
     {
         GetSortedItemsDataDict(itemDataDict, out var outStackListDict, isDebug);
         // The count is display stacks, not individual items. For example, 7 copies with StackSize
@@ -538,7 +538,7 @@ public static class InventoryExtension
         return itemDataDict;
     }
 
-    public static int GetCargoItemsCount(int shipIndex, out int totalCargoSize)
+    public static int GetCargoItemsCount(this int shipIndex, out int totalCargoSize)
     {
         // Any fleet member reports the combined fleet capacity and the combined stack count, so
         // the active ship and both escorts all return the same numbers.
@@ -627,7 +627,7 @@ public static class InventoryExtension
         return GetSortedItemsDataDictSize(PlayerManager.Inst.Inventory.GetShipCargoItems(shipIndex));
     }
 
-    public static bool IsShipInFleet(int shipIndex)
+    public static bool IsShipInFleet(this int shipIndex)
     {
         // If an escort slot is empty, shipIndex -1 matches it and is treated as in the fleet.
         return shipIndex == PlayerManager.Inst.Profile.ActiveShip ||

@@ -17,7 +17,7 @@ public class ShipGridData
     /// </summary>
     public CollisionGridTypes GetCollisionGrid(int x, int y)
     {
-        if (GetPartGrid(x, y) == GridTypes.Null)
+        if (GetPartGrid(x, y) == GridTypes.None)
         {
             return CollisionGridTypes.NoneCollidable;
         }

@@ -6,7 +6,8 @@ namespace ProceduralGeneration {
   public enum TerrainPart {
     TopTerrain,
     BottomTerrain,
-    LODTerrain
+    LODTerrain,
+    Submap
   }
 
   /// <summary>

@@ -32,7 +32,7 @@ namespace Tutorials
 
         private void OnPressTimeButton(LocalTimeManager.TIME_MODE mode)
         {
-            if(mode == LocalTimeManager.TIME_MODE.STOPPED)
+            if(mode == LocalTimeManager.TIME_MODE.X0)
             {
                 isPassed = true;
             }
