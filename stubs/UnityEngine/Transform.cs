@@ -90,22 +90,16 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRotation = lr * q;
             else rotation = q * rotation;
         }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == parentTr) return;
             bool was = go != null && go.activeInHierarchy;
-            Vector3 wp = position, ws = lossyScale;
+            Vector3 wp = position, ws = lossyScale, lpos = LocalPos;
             Quaternion wr = rotation;
             SetParentRaw(p);
-            if (worldPositionStays)
+            if (!worldPositionStays) LocalPos = lpos;
+            else
             {
                 position = wp;
                 rotation = wr;
