@@ -176,6 +176,23 @@ namespace UnityEngine
             foreach (var child in g.transform.children.ToArray()) if (child.gameObject.activeSelf) WakeTree(child.gameObject);
         }
 
+        internal static void RunInitializers(bool afterSceneLoad)
+        {
+            var stubs = typeof(Object).Assembly;
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().Where(a => a == stubs || a.GetReferencedAssemblies().Any(r => r.Name == stubs.GetName().Name)))
+            {
+                Type[] types;
+                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                foreach (var m in types.SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)))
+                {
+                    var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+                    if (a == null || (a.loadType == RuntimeInitializeLoadType.AfterSceneLoad) != afterSceneLoad || m.GetParameters().Length != 0) continue;
+                    try { m.Invoke(null, null); }
+                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+                }
+            }
+        }
+
         internal static void QueueDestroy(Object o)
         {
             if (o.destroyQueued) return;

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement. Scenes are not files: the host registers each scene with
 // SceneManager.RegisterScene(name, builder); loading runs the builder, and the objects created meanwhile belong to that scene.
+// The first load also runs the [RuntimeInitializeOnLoadMethod] methods (BeforeSceneLoad kinds before it, AfterSceneLoad after).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,8 +103,13 @@ namespace UnityEngine.SceneManagement
             return null;
         }
 
+        static bool initialized;
+
         static void Load(string name, LoadSceneMode mode)
         {
+            bool first = !initialized;
+            initialized = true;
+            if (first) Engine.RunInitializers(false);
             if (mode == LoadSceneMode.Single)
                 foreach (var s in loaded.ToArray()) Unload(s, false);
             var scene = NewScene(name, buildOrder.IndexOf(name));
@@ -118,6 +124,7 @@ namespace UnityEngine.SceneManagement
                 foreach (var g in GameObject.Roots().ToArray()) Engine.WakeTree(g);
             if (mode == LoadSceneMode.Single || !active.IsValid() || !active.isLoaded) SetActiveScene(scene);
             sceneLoaded?.Invoke(scene, mode);
+            if (first) Engine.RunInitializers(true);
         }
 
         static void Unload(Scene s, bool pickActive)
