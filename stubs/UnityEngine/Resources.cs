@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.Resources and TextAsset: reads assets/Resources. Text files give TextAssets, JSON (or .asset)
 // files ScriptableObjects of the asked type; art files give a blank placeholder of the asked type if their kind fits
 // (images: Texture/Sprite, .wav/.ogg/.mp3: AudioClip, .prefab: GameObject, .mat: Material; other extensions: any type).
-// Resources.CreatePlaceholder is also for the host. Nothing is returned where no file exists.
+// Nothing is returned where no file exists. Resources.CreatePlaceholder(type, name) (also for the host) makes such a blank;
+// a GameObject or component placeholder is an asset like a prefab: in no scene, never awake, Instantiate gives live copies.
 using System;
 using System.Collections.Generic;
 using System.IO;
