@@ -31,7 +31,7 @@ namespace UnityEngine.SceneManagement
         internal class Data { public string name; public int buildIndex; public bool loaded; }
         internal static readonly Dictionary<int, Data> data = new Dictionary<int, Data>();
         static readonly List<string> buildOrder = new List<string>();
-        static readonly Dictionary<string, Action<Scene>> builders = new Dictionary<string, Action<Scene>>();
+        static readonly Dictionary<string, Action<Scene>> builders = new Dictionary<string, Action<Scene>>(StringComparer.OrdinalIgnoreCase);
         static readonly List<Scene> loaded = new List<Scene>();
         static int nextHandle = 1;
         static Scene active, loading, ddol;
@@ -69,7 +69,7 @@ namespace UnityEngine.SceneManagement
         public static int sceneCount => loaded.Count;
         public static Scene GetActiveScene() { if (!active.IsValid()) _ = creationScene; return active; }
         public static Scene GetSceneAt(int index) => loaded[index];
-        public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
+        public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
         static Scene GetSceneByBuildIndex(int buildIndex) => loaded.FirstOrDefault(s => s.buildIndex == buildIndex);
         public static bool SetActiveScene(Scene scene)
         {
@@ -107,6 +107,7 @@ namespace UnityEngine.SceneManagement
 
         static void Load(string name, LoadSceneMode mode)
         {
+            name = buildOrder.First(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
             bool first = !initialized;
             initialized = true;
             if (first) Engine.RunInitializers(false);
