@@ -18,7 +18,7 @@ namespace UnityEngine
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        static MonoBehaviour[] sorted;
+        static MonoBehaviour[] snapshot;
         static readonly List<Object> destroyQueue = new List<Object>();
         static readonly List<(Object obj, float at)> delayed = new List<(Object, float)>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
@@ -67,31 +67,28 @@ namespace UnityEngine
             if (QuitRequested && !quitSent)
             {
                 quitSent = true;
-                foreach (var mb in Sorted()) if (!mb.destroyed) Send(mb, "OnApplicationQuit");
+                foreach (var mb in Snapshot()) if (!mb.destroyed) Send(mb, "OnApplicationQuit");
                 PlayerPrefs.Save();
                 Application.isPlaying = false;
             }
         }
 
-        static MonoBehaviour[] Sorted()
+        static MonoBehaviour[] Snapshot()
         {
-            if (sorted == null)
-                sorted = behaviours.OrderBy(b => Order(b.GetType())).ToArray();
-            return sorted;
+            if (snapshot == null)
+                snapshot = behaviours.ToArray();
+            return snapshot;
         }
-
-        static readonly Dictionary<Type, int> orders = new Dictionary<Type, int>();
-        static int Order(Type t) => orders.TryGetValue(t, out var o) ? o : orders[t] = t.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
 
         static void FlushStarts()
         {
-            foreach (var mb in Sorted())
+            foreach (var mb in Snapshot())
                 if (!mb.started && mb.awoken && mb.isActiveAndEnabled) { mb.started = true; Send(mb, "Start"); }
         }
 
         static void Call(string msg)
         {
-            foreach (var mb in Sorted())
+            foreach (var mb in Snapshot())
                 if (mb.started && mb.isActiveAndEnabled && FindMethod(mb.GetType(), msg, 0) != null) Send(mb, msg);
         }
 
@@ -126,7 +123,7 @@ namespace UnityEngine
 
         internal static void Added(Component c, bool wake = true)
         {
-            if (c is MonoBehaviour mb) { behaviours.Add(mb); sorted = null; }
+            if (c is MonoBehaviour mb) { behaviours.Add(mb); snapshot = null; }
             if (wake && suspended == 0 && c.go.activeInHierarchy) Wake(c);
         }
 
@@ -135,7 +132,7 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 behaviours.Remove(mb);
-                sorted = null;
+                snapshot = null;
                 mb.StopAllCoroutines();
                 invokes.RemoveAll(i => i.owner == mb);
             }

@@ -109,7 +109,7 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(Fields))
                 {
                     if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute)) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    if (!all && !((f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))) && Serialized(f.FieldType))) continue;
+                    if (!all && !((f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serialized(f.FieldType))) continue;
                     f.SetValue(dst, Copy(f.GetValue(src), map, depth + 1));
                 }
             }
