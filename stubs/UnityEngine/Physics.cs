@@ -213,6 +213,12 @@ namespace UnityEngine
         public override Bounds bounds => sharedMesh != null ? WorldBoxOf(sharedMesh.bounds.center, sharedMesh.bounds.size) : base.bounds;
     }
 
+    public class Cloth : Component
+    {
+        public bool enabled = true;
+        public void ClearTransformMotion() { }
+    }
+
     public struct ContactPoint
     {
         public Vector3 point, normal;
