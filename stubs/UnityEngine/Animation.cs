@@ -23,7 +23,7 @@ namespace UnityEngine
 
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
-        readonly Dictionary<AnimationClip, AnimationClip> overrides = new Dictionary<AnimationClip, AnimationClip>();
+        Dictionary<AnimationClip, AnimationClip> overrides = new Dictionary<AnimationClip, AnimationClip>();
         public RuntimeAnimatorController runtimeAnimatorController;
         public AnimatorOverrideController() { }
         public AnimatorOverrideController(RuntimeAnimatorController controller)
@@ -66,11 +66,11 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<int, float> floats = new Dictionary<int, float>();
-        readonly Dictionary<int, int> ints = new Dictionary<int, int>();
-        readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
-        readonly HashSet<int> triggers = new HashSet<int>();
-        readonly Dictionary<int, int> states = new Dictionary<int, int>();
+        Dictionary<int, float> floats = new Dictionary<int, float>();
+        Dictionary<int, int> ints = new Dictionary<int, int>();
+        Dictionary<int, bool> bools = new Dictionary<int, bool>();
+        List<int> triggers = new List<int>();
+        Dictionary<int, int> states = new Dictionary<int, int>();
         public float speed = 1f;
         public bool keepAnimatorControllerStateOnDisable, applyRootMotion, fireEvents = true;
         public AnimatorUpdateMode updateMode;
@@ -100,8 +100,8 @@ namespace UnityEngine
         public void SetBool(int id, bool v) => bools[id] = v;
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => bools.TryGetValue(id, out var v) && v;
-        public void SetTrigger(string name) => triggers.Add(StringToHash(name));
-        public void SetTrigger(int id) => triggers.Add(id);
+        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+        public void SetTrigger(int id) { if (!triggers.Contains(id)) triggers.Add(id); }
         public void ResetTrigger(string name) => triggers.Remove(StringToHash(name));
         public void ResetTrigger(int id) => triggers.Remove(id);
         public bool IsTriggerSet(int id) => triggers.Contains(id);
@@ -134,7 +134,7 @@ namespace UnityEngine
 
     public class Animation : Behaviour, IEnumerable
     {
-        readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+        Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
         AnimationClip m_Clip;
         public bool playAutomatically = true;
         public WrapMode wrapMode;

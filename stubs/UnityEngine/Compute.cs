@@ -36,7 +36,7 @@ namespace UnityEngine
 
     public sealed class ComputeShader : Object
     {
-        readonly List<string> kernels = new List<string>();
+        List<string> kernels = new List<string>();
         public int FindKernel(string name) { int i = kernels.IndexOf(name); if (i < 0) { kernels.Add(name); i = kernels.Count - 1; } return i; }
         public bool HasKernel(string name) => kernels.Contains(name);
         public void SetFloat(string name, float v) { }

@@ -87,7 +87,7 @@ namespace UnityEngine
             public MinMaxGradient startColor = Color.white;
             public bool emissionEnabled = true;
             public MinMaxCurve rateOverTime = 10f, rateOverDistance = 0f;
-            public readonly List<Burst> bursts = new List<Burst>();
+            public List<Burst> bursts = new List<Burst>();
             public bool shapeEnabled = true;
             public ParticleSystemShapeType shapeType = ParticleSystemShapeType.Cone;
             public Vector3 shapePosition, shapeRotation, shapeScale = Vector3.one;
@@ -98,10 +98,10 @@ namespace UnityEngine
             public bool noiseEnabled;
             public MinMaxCurve noiseStrength = 1f;
             public float noiseFrequency = 0.5f;
-            public readonly List<ParticleSystem> subSystems = new List<ParticleSystem>();
-            public readonly List<float> subProbabilities = new List<float>();
+            public List<ParticleSystem> subSystems = new List<ParticleSystem>();
+            public List<float> subProbabilities = new List<float>();
         }
-        internal readonly Settings s = new Settings();
+        internal Settings s = new Settings();
 
         public struct MainModule
         {

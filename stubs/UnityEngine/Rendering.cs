@@ -76,7 +76,8 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        bool m_Enabled = true, m_Instanced;
+        bool m_Enabled = true;
+        [NonSerialized] bool m_Instanced;
         Material[] m_Materials = new Material[0];
         MaterialPropertyBlock m_Block;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
@@ -115,7 +116,7 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        readonly Dictionary<int, float> weights = new Dictionary<int, float>();
+        Dictionary<int, float> weights = new Dictionary<int, float>();
         public Mesh sharedMesh;
         public Transform rootBone;
         public Transform[] bones = new Transform[0];
@@ -147,7 +148,7 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer
     {
-        readonly List<Vector3> m_Positions = new List<Vector3>();
+        List<Vector3> m_Positions = new List<Vector3>();
         public float time = 5f, startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
         public Color startColor = Color.white, endColor = Color.white;
         public bool emitting = true;
@@ -161,7 +162,7 @@ namespace UnityEngine
     // Values kept by name id, shared by Material, MaterialPropertyBlock and Shader globals.
     internal sealed class PropertySheet
     {
-        public readonly Dictionary<int, object> values = new Dictionary<int, object>();
+        public Dictionary<int, object> values = new Dictionary<int, object>();
         public T Get<T>(int id, T fallback) => values.TryGetValue(id, out var v) && v is T t ? t : fallback;
     }
 
@@ -202,7 +203,7 @@ namespace UnityEngine
     public class Material : Object
     {
         PropertySheet sheet = new PropertySheet();
-        readonly HashSet<string> keywords = new HashSet<string>();
+        List<string> keywords = new List<string>();
         public Shader shader;
         public int renderQueue = 2000;
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
@@ -210,14 +211,14 @@ namespace UnityEngine
         {
             shader = source.shader; name = source.name; renderQueue = source.renderQueue;
             foreach (var kv in source.sheet.values) sheet.values[kv.Key] = kv.Value;
-            keywords.UnionWith(source.keywords);
+            keywords.AddRange(source.keywords);
         }
         static readonly int s_Color = Shader.PropertyToID("_Color"), s_MainTex = Shader.PropertyToID("_MainTex");
         public Color color { get => GetColor(s_Color); set => SetColor(s_Color, value); }
         public Texture mainTexture { get => GetTexture(s_MainTex); set => SetTexture(s_MainTex, value); }
         public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
         public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-        public string[] shaderKeywords { get => new List<string>(keywords).ToArray(); set { keywords.Clear(); keywords.UnionWith(value); } }
+        public string[] shaderKeywords { get => keywords.ToArray(); set { keywords.Clear(); keywords.AddRange(value); } }
 
         public bool HasProperty(string name) => sheet.values.ContainsKey(Shader.PropertyToID(name));
         public bool HasProperty(int id) => sheet.values.ContainsKey(id);
@@ -248,7 +249,7 @@ namespace UnityEngine
         public Vector2 GetTextureOffset(string name) => sheet.Get(Shader.PropertyToID(name + "_ST_Offset"), Vector2.zero);
         public void SetTextureScale(string name, Vector2 v) => sheet.values[Shader.PropertyToID(name + "_ST_Scale")] = v;
         public Vector2 GetTextureScale(string name) => sheet.Get(Shader.PropertyToID(name + "_ST_Scale"), Vector2.one);
-        public void EnableKeyword(string k) => keywords.Add(k);
+        public void EnableKeyword(string k) { if (!keywords.Contains(k)) keywords.Add(k); }
         public void DisableKeyword(string k) => keywords.Remove(k);
         public bool IsKeywordEnabled(string k) => keywords.Contains(k);
         public void CopyPropertiesFromMaterial(Material m) { foreach (var kv in m.sheet.values) sheet.values[kv.Key] = kv.Value; }
@@ -256,7 +257,7 @@ namespace UnityEngine
 
     public sealed class MaterialPropertyBlock
     {
-        readonly PropertySheet sheet = new PropertySheet();
+        PropertySheet sheet = new PropertySheet();
         public bool isEmpty => sheet.values.Count == 0;
         public void Clear() => sheet.values.Clear();
         internal void CopyFrom(MaterialPropertyBlock o) { foreach (var kv in o.sheet.values) sheet.values[kv.Key] = kv.Value; }
