@@ -36,7 +36,8 @@ namespace UnityEngine
             foreach (var op in pendingOps.Distinct().ToArray())
             {
                 pendingOps.Remove(op);
-                if (op.allowSceneActivation) op.Finish(); else op.progress = 0.9f;
+                if (!op.allowSceneActivation) op.progress = 0.9f;
+                else try { op.Finish(); } catch (Exception e) { Debug.LogException(e); }
             }
             FlushStarts();
             while (Time.fixedDeltaTime > 0f && Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
@@ -75,9 +76,12 @@ namespace UnityEngine
         static MonoBehaviour[] Sorted()
         {
             if (sorted == null)
-                sorted = behaviours.OrderBy(b => b.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0).ToArray();
+                sorted = behaviours.OrderBy(b => Order(b.GetType())).ToArray();
             return sorted;
         }
+
+        static readonly Dictionary<Type, int> orders = new Dictionary<Type, int>();
+        static int Order(Type t) => orders.TryGetValue(t, out var o) ? o : orders[t] = t.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
 
         static void FlushStarts()
         {
@@ -120,11 +124,6 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogException(e, target); }
         }
 
-        public static void SendToAll(string msg, params object[] args)
-        {
-            foreach (var mb in Sorted()) if (mb.isActiveAndEnabled) Send(mb, msg, args);
-        }
-
         internal static void Added(Component c, bool wake = true)
         {
             if (c is MonoBehaviour mb) { behaviours.Add(mb); sorted = null; }
@@ -161,9 +160,9 @@ namespace UnityEngine
             {
                 if (c.destroyed) continue;
                 if (on) { if (g.activeInHierarchy) Wake(c); }
-                else if (c.awoken && c is Behaviour b && b.enabled)
+                else
                 {
-                    Send(c, "OnDisable");
+                    if (c.awoken && c is Behaviour b && b.enabled) Send(c, "OnDisable");
                     (c as MonoBehaviour)?.StopAllCoroutines();
                 }
             }
