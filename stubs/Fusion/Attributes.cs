@@ -10,7 +10,7 @@ namespace Fusion
         public string OnChanged { get; set; }
     }
 
-    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    [AttributeUsage(AttributeTargets.Property)]
     public class CapacityAttribute : Attribute
     {
         public int Length { get; }

@@ -49,7 +49,7 @@ namespace Fusion
     {
         readonly int _value;
 
-        public NetworkBool(bool value) { _value = value ? 1 : 0; }
+        internal NetworkBool(bool value) { _value = value ? 1 : 0; }
 
         public static implicit operator bool(NetworkBool value) => value._value != 0;
         public static implicit operator NetworkBool(bool value) => new NetworkBool(value);
