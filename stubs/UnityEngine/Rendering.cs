@@ -28,11 +28,14 @@ namespace UnityEngine
         public RenderTexture targetTexture;
         public Rect rect = new Rect(0, 0, 1, 1);
 
+        static readonly List<Camera> s_All = new List<Camera>();
+        public Camera() { s_All.Add(this); }
         public static Camera main
         {
             get
             {
-                foreach (var c in FindObjectsOfType<Camera>())
+                s_All.RemoveAll(c => c == null);
+                foreach (var c in s_All)
                     if (c.isActiveAndEnabled && c.gameObject.CompareTag("MainCamera")) return c;
                 return null;
             }
