@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's animation types (Animator, Animation, controllers, clips, state info): they keep parameters and the state asked for; nothing is animated.
+// Stand-in for UnityEngine's animation types (Animator, Animation, controllers, clips, state info): parameters are kept and layer 0 follows the controller's state graph, given as plain data; nothing is animated.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,9 +16,20 @@ namespace UnityEngine
         public bool legacy;
     }
 
+    // The graph the engine reads from a .controller asset, kept as plain data (layer 0): states, and transitions with their conditions.
     public class RuntimeAnimatorController : Object
     {
+        public enum ConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
+        [Serializable] public class State { public string name = ""; public float length = 1f, speed = 1f; public bool loop; }
+        [Serializable] public class Condition { public string parameter = ""; public ConditionMode mode = ConditionMode.If; public float threshold; }
+        [Serializable] public class Transition { public string from = "", to = ""; public bool hasExitTime; public float exitTime = 1f; public List<Condition> conditions = new List<Condition>(); }
+
         public AnimationClip[] animationClips = new AnimationClip[0];
+        public string defaultState = "";
+        public List<State> states = new List<State>();
+        public List<Transition> transitions = new List<Transition>();
+        internal virtual RuntimeAnimatorController graph => this;
+        internal State Find(string name) => graph.states.Find(x => x.name == name);
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
@@ -26,6 +37,7 @@ namespace UnityEngine
         Dictionary<AnimationClip, AnimationClip> overrides = new Dictionary<AnimationClip, AnimationClip>();
         public RuntimeAnimatorController runtimeAnimatorController;
         public AnimatorOverrideController() { }
+        internal override RuntimeAnimatorController graph => runtimeAnimatorController != null ? runtimeAnimatorController.graph : this;
         public AnimatorOverrideController(RuntimeAnimatorController controller)
         {
             runtimeAnimatorController = controller;
@@ -106,17 +118,87 @@ namespace UnityEngine
         public void ResetTrigger(int id) => triggers.Remove(id);
         public bool IsTriggerSet(int id) => triggers.Contains(id);
 
+        // Layer 0 follows the controller's graph, stepped when it is asked about: a transition is taken once its
+        // conditions hold (triggers are used up) and, with an exit time, once the state has played that far.
+        RuntimeAnimatorController.State current;
+        RuntimeAnimatorController m_Graph;
+        float enteredAt;
+        float Now => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
+        void Enter(RuntimeAnimatorController.State st, float normalizedTime = 0f)
+        {
+            current = st;
+            states[0] = StringToHash(st.name);
+            enteredAt = Now - Mathf.Max(0f, normalizedTime) * st.length / Mathf.Max(1e-4f, Mathf.Abs(speed * st.speed));
+        }
+        float NormalizedTime() => current == null || current.length <= 0f ? 1f : (Now - enteredAt) * speed * current.speed / current.length;
+        bool Holds(RuntimeAnimatorController.Condition c)
+        {
+            int id = StringToHash(c.parameter);
+            float v = floats.TryGetValue(id, out var f) ? f : ints.TryGetValue(id, out var i) ? i : 0f;
+            bool b = bools.TryGetValue(id, out var bv) ? bv : triggers.Contains(id);
+            return c.mode switch
+            {
+                RuntimeAnimatorController.ConditionMode.If => b,
+                RuntimeAnimatorController.ConditionMode.IfNot => !b,
+                RuntimeAnimatorController.ConditionMode.Greater => v > c.threshold,
+                RuntimeAnimatorController.ConditionMode.Less => v < c.threshold,
+                RuntimeAnimatorController.ConditionMode.Equals => v == c.threshold,
+                _ => v != c.threshold,
+            };
+        }
+        void Step()
+        {
+            var ctrl = runtimeAnimatorController;
+            if (ctrl == null || !isActiveAndEnabled) return;
+            var g = ctrl.graph;
+            if (m_Graph != g || current == null)
+            {
+                m_Graph = g;
+                var first = ctrl.Find(g.defaultState) ?? (g.states.Count > 0 ? g.states[0] : null);
+                if (first == null) return;
+                Enter(first);
+            }
+            for (int guard = 0; guard < 8; guard++)
+            {
+                RuntimeAnimatorController.Transition taken = null;
+                foreach (var t in g.transitions)
+                {
+                    if (t.from != "" && t.from != current.name) continue;
+                    if (t.from == "" && t.to == current.name) continue;
+                    if (t.hasExitTime && NormalizedTime() < t.exitTime) continue;
+                    if (!t.hasExitTime && t.conditions.Count == 0) continue;
+                    if (t.conditions.TrueForAll(Holds)) { taken = t; break; }
+                }
+                var next = taken == null ? null : ctrl.Find(taken.to);
+                if (next == null) return;
+                foreach (var c in taken.conditions) triggers.Remove(StringToHash(c.parameter));
+                Enter(next);
+            }
+        }
+
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => states[Math.Max(0, layer)] = stateNameHash;
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            Step();
+            var st = runtimeAnimatorController?.graph.states.Find(x => StringToHash(x.name) == stateNameHash);
+            if (st != null && layer <= 0) Enter(st, float.IsInfinity(normalizedTime) ? 0f : normalizedTime);
+            else states[Math.Max(0, layer)] = stateNameHash;
+        }
         public void CrossFade(string stateName, float duration, int layer = -1) => Play(stateName, layer);
         public void CrossFadeInFixedTime(string stateName, float duration, int layer = -1) => Play(stateName, layer);
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { m_Hash = states.TryGetValue(layer, out var h) ? h : 0, speed = speed, length = 0f, normalizedTime = 0f };
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
+        {
+            Step();
+            var info = new AnimatorStateInfo { m_Hash = states.TryGetValue(layer, out var h) ? h : 0, speed = speed };
+            if (layer == 0 && current != null) { info.length = current.length; info.loop = current.loop; info.speed = speed * current.speed; info.normalizedTime = NormalizedTime(); }
+            return info;
+        }
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) => default;
         public bool IsInTransition(int layer) => false;
         public bool HasState(int layer, int stateId) => false;
         public void SetLayerWeight(int layer, float w) { }
         public float GetLayerWeight(int layer) => layer == 0 ? 1f : 0f;
-        public void Rebind() { floats.Clear(); ints.Clear(); bools.Clear(); triggers.Clear(); states.Clear(); }
+        public void Rebind() { floats.Clear(); ints.Clear(); bools.Clear(); triggers.Clear(); states.Clear(); current = null; }
         public void Update(float deltaTime) { }
     }
 
