@@ -35,7 +35,8 @@ public abstract partial class AbstractLocationPoint : MonoBehaviour
         OUT_RANGE,      // airship is outer location point.
         UNLOADED,       // location point got event that airship is near location pont.
         LOADED,         // location point already instantiated but airship too far to interact.
-        INTERACT        // location point prefab is instantiate, and airship is in range to interact this object.
+        INTERACT,       // location point prefab is instantiate, and airship is in range to interact this object.
+        HIDDEN
     }
     protected LocationStates currentState;
 

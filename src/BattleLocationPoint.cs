@@ -363,7 +363,7 @@ public class BattleLocationPoint : EncounterLocationPoint
 
     protected override void PositionUpdate(float distance)
     {
-        if (currentState == AbstractLocationPoint.LocationState.Deactivated) return;
+        if (currentState == AbstractLocationPoint.LocationStates.HIDDEN) return;
 
         if (distance > INTERACT_OUTER_RANGE)
         {

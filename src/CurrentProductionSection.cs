@@ -111,7 +111,7 @@ public class CurrentProductionSection : MonoBehaviour
         int process = 0;
         for (int i = 0; i < tmpOrderList.Count; i++)
         {
-            if ((tmpOrderList[i].status == ProduceProcessStatus.Process) || (tmpOrderList[i].status == ProduceProcessStatus.Finished))
+            if ((tmpOrderList[i].status == ProduceProcessStatus.InProgress) || (tmpOrderList[i].status == ProduceProcessStatus.Finished))
             {
                 process++;
             }

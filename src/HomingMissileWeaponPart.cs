@@ -15,8 +15,8 @@ public class HomingMissileWeaponPart : WeaponPart
 		{
 			// The chain type is worked out once, on the first read while it is still Any, and
 			// cached after that; a later change of projectile ID does not update it.
-			if (firingChainType == PluggableAI.FiringChainTypes.Any) {
-				firingChainType = ProjectilesDataManager.Inst.IsMissileATorpedo(projectileID) ? PluggableAI.FiringChainTypes.TorpedoHomingWeapon : PluggableAI.FiringChainTypes.MissileWeapon;
+			if (firingChainType == PluggableAI.FiringChainTypes.None) {
+				firingChainType = ProjectilesDataManager.Inst.IsMissileATorpedo(projectileID) ? PluggableAI.FiringChainTypes.Torpedo : PluggableAI.FiringChainTypes.Missile;
 			}
 			return firingChainType;
 		}

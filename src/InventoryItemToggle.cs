@@ -460,7 +460,7 @@ public class InventoryItemToggle : MonoBehaviour, IPointerEnterHandler, IEventSy
 	{
 		// Airship slots keep their own magnifier handler from SetSprite, so they are left
 		// untouched here, as are slots with no item data.
-		if (mode != ButtonMode.Airship && itemData != null && itemData.Type != ItemTypes.UNDEFINED)
+		if (mode != ButtonMode.Airship && itemData != null && itemData.Type != ItemTypes.Unknown)
 		{
 			isAllowItemTrackerLink = allow;
 			if (magnifyButton != null)

@@ -12,5 +12,6 @@ public enum ItemCondition
     Regula,
     Used,
     Worn,
-    Broken
+    Broken,
+    Initial
 }

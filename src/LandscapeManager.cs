@@ -59,7 +59,7 @@ public class LandscapeManager : MonoBehaviour
         {
             StreamingIslandLocationPoint islandLocationPoint = pair.Value;
             // have both → has nearest boundary
-            if (islandLocationPoint.BoundaryState == StreamingIslandLocationPoint.PlayerBoundaryStates.AffectDistAndRenderDist) 
+            if (islandLocationPoint.BoundaryState == StreamingIslandLocationPoint.PlayerBoundaryStates.InArea) 
             {
                 return islandLocationPoint.BoundaryState;
             }

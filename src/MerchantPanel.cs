@@ -2060,7 +2060,7 @@ public class MerchantPanel : BaseFullScreenPopup
 
                     // Bought goods go where the player's filter pointed when the trade was staged:
                     // a ship, this port's warehouse, or the treasury.
-                    if (playerTransactionList[i].location == MerchantPlayerOfferFilter.Ship)
+                    if (playerTransactionList[i].location == MerchantPlayerOfferFilter.Cargo)
                     {
                         PlayerManager.Inst.Inventory.Add(
                             playerTransactionList[i].RefID,

@@ -218,7 +218,7 @@ public partial class OfficerTabsPanel : MonoBehaviour
         officerTrayTemplate.gameObject.SetActive(false);
         // Left side lists officers in order and starts trays disabled when their command part is
         // destroyed, rebooting or unpowered; right side lists them in reverse.
-        if (speakerSide == MessageSystem.EMessageSpeakerSide.Left)
+        if (speakerSide == MessageSystem.EMessageSpeakerSide.Player)
         {
             for (int i = 0; i < playerShip.OfficerSkillSystem.Officers.Count; i++)
             {

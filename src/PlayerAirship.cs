@@ -709,7 +709,7 @@ public class PlayerAirship : MonoBehaviour
 
         playerShipDetail.SetStatus(shipIndex, status);
 
-        if (status != ShipDetailData.ShipStatus.Available)
+        if (status != ShipDetailData.ShipStatus.Availiable)
         {
             playerAvailableShips.Remove(playerShips.GetShip(shipIndex));
         }
@@ -800,7 +800,7 @@ public class PlayerAirship : MonoBehaviour
         var details = playerShipDetail.GetAllShipDetails();
         for (int i = 0; i < details.Count; i++)
         {
-            if (details[i].Status == ShipDetailData.ShipStatus.Available)
+            if (details[i].Status == ShipDetailData.ShipStatus.Availiable)
             {
                 playerAvailableShips.Add(playerShips.GetShip(i));
             }

@@ -72,14 +72,16 @@ public class ResourceSystem
     {
         Depleted,
         Low,
-        High
+        High,
+        Sufficient
     }
 
     public enum MaterialStates
     {
         Depleted,
         Low,
-        High
+        High,
+        Sufficient
     }
 
 
@@ -89,7 +91,8 @@ public class ResourceSystem
         Low,
         Quarter,
         Half,
-        High
+        High,
+        Sufficient
     }
 
 
@@ -1653,13 +1656,13 @@ public class ResourceSystem
                 // A part coming back from Rebooting has its performance added again if powered,
                 // because SetPowerPartList skipped it while it was down.
                 if (lastState == PartStates.Rebooting &&
-                    (part.State is PartStates.Damaged or PartStates.Operative))
+                    (part.State is PartStates.Damaged or PartStates.Perfect))
                 {
                     currentAirship.ShipEventSystem.onPartRepaired?.Invoke(part);
                     if (part.IsPowered)
                         currentAirship.PerformanceSystem.UpdateShipPerformanceActivePart(part);
                 }
-                else if (lastState == PartStates.Damaged && part.State == PartStates.Operative)
+                else if (lastState == PartStates.Damaged && part.State == PartStates.Perfect)
                 {
                     currentAirship.ShipEventSystem.onPartRepaired?.Invoke(part);
                 }

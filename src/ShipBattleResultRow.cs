@@ -31,7 +31,7 @@ public class ShipBattleResultRow : MonoBehaviour
     {
         tmpAirship = airship;
         // Setup Ship Slot
-        if (battleRecordData.shipState == BattleResultShipState.Alive)
+        if (battleRecordData.shipState == BattleResultShipState.Normal)
         {
             currentShip.SetupForBattleResult(airship, ShipSlotToggleState.ViewOnly);
         }

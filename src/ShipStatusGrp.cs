@@ -248,7 +248,7 @@ public class ShipStatusGrp : MonoBehaviour
         float currentEnginePropulsion = 0;
         foreach (EnginePart enginePart in ship.PartSystem.GetEngineParts())
         {
-            if (enginePart.State == GenericPart.States.Running)
+            if (enginePart.State == PartStates.Perfect)
             {
                 currentEnginePropulsion += enginePart.FinalPropulsion;
             }
@@ -283,7 +283,7 @@ public class ShipStatusGrp : MonoBehaviour
             if (!weaponPart.IsDestroyedOrReboot())
             {
                 maxPotency += weaponPart.GetPotency();
-                if (weaponPart.State == GenericPart.States.Running)
+                if (weaponPart.State == PartStates.Perfect)
                 {
                     currentPotency += weaponPart.GetPotency();
                 }
@@ -422,7 +422,7 @@ public class ShipStatusGrp : MonoBehaviour
         integrityBar.PreviewValue(ship.ResourceSystem.MaxPartIntegrity + previewPart.FinalIntegrity);
         switch (selectingPart.PartType)
         {
-            case PartTypes.Instrument:
+            case PartTypes.RiderBay:
                 break;
             case PartTypes.Weapon:
                 var weaponPart = (WeaponPart)previewPart;

@@ -283,7 +283,7 @@ public class ShipStatusPanel : MonoBehaviour
         {
             // Only engines in Normal state add to the propulsion cap, while the count treats
             // anything not destroyed or rebooting as working, so the two can differ.
-            if(part.State == GenericPart.EPartState.Normal)
+            if(part.State == PartStates.Perfect)
             {
                 maxPropulsion += part.FinalPropulsion;
             }
@@ -332,7 +332,7 @@ public class ShipStatusPanel : MonoBehaviour
             {
                 currentPotecy += part.GetPotency();
 
-                if(part.State == GenericPart.EPartState.Normal)
+                if(part.State == PartStates.Perfect)
                 {
                     maxPotency += part.GetPotency();
                 }

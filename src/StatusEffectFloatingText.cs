@@ -13,7 +13,7 @@ public class StatusEffectFloatingText : BaseFloatingText
     public Vector3 scrollDirection;
     public enum TextType
     {
-        ScrollUp, ScrollDown, ScrollRandomWithDamp, NoScroll
+        ScrollUp, ScrollDown, ScrollRandomWithDamp, NoScroll, Attack
     };
 
     [SerializeField][Header("Setup")]

@@ -39,7 +39,7 @@ public class TravelRangeIndicator : MonoBehaviour
         {
             HarvestableLocationPoint locationPoint = this.locationPoint as HarvestableLocationPoint;
 
-            if (locationPoint != null && locationPoint.HarvestState != HarvestableLocationPoint.EHarvestState.BeforeHarvest)
+            if (locationPoint != null && locationPoint.HarvestState != HarvestableLocationPoint.HarvestStates.Available)
             {
                 gameObject.SetActive(false);
                 return;

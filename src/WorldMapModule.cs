@@ -508,7 +508,7 @@ public class WorldMapModule : MonoBehaviour
                 if (data.button.gameObject.activeInHierarchy) // from on to off
                 {
                     if (data.button.ReferenceLocationPoint.CurrentState ==
-                        AbstractLocationPoint.EncounterState.INACTIVE)
+                        AbstractLocationPoint.LocationStates.HIDDEN)
                     {
                         data.button.gameObject.SetActive(false);
                         return;

@@ -265,7 +265,7 @@ namespace Narrative {
 			bool removeCompleted = false;
 			// Check complete bubble
 			for (int i = 0; i < busySpeechBubble.Count; ++i) {
-				if (busySpeechBubble[i].GetState () == SpeechBubbleComponent.State.Off) {
+				if (busySpeechBubble[i].GetState () == SpeechBubbleComponent.ESpeechBubbleState.None) {
 					busySpeechBubble.RemoveAt (i);
 					removeCompleted = true;
 					break;
@@ -337,7 +337,7 @@ namespace Narrative {
 			string cond = string.Empty;
 			switch (toState) {
 				case ResourceSystem.ShipDamageStates.Light:
-					if (fromState == ResourceSystem.ShipDamageStates.Full) {
+					if (fromState == ResourceSystem.ShipDamageStates.None) {
 						cond = SELF_TAKINGDAMAGE_LIGHT_SPEAK_ID;
 					}
 					break;
@@ -489,7 +489,7 @@ namespace Narrative {
 			string cond = string.Empty;
 			// Leaving Off or Initial into Depleted is not announced, so a shield that starts empty
 			// stays silent.
-			if (fromState != ResourceSystem.ShieldStates.Off && fromState != ResourceSystem.ShieldStates.Initial && toState == ResourceSystem.ShieldStates.Depleted) {
+			if (fromState != ResourceSystem.ShieldStates.Off && fromState != ResourceSystem.ShieldStates.None && toState == ResourceSystem.ShieldStates.Depleted) {
 				cond = SELF_SHIELDBROKEN_SPEAK_ID;
 			}
 			// Restored is announced only when leaving Depleted upward. It cannot clash with the
@@ -621,7 +621,7 @@ namespace Narrative {
 			string cond = string.Empty;
 			switch (toState) {
 				case ResourceSystem.ShipDamageStates.Light:
-					if (fromState == ResourceSystem.ShipDamageStates.Full) {
+					if (fromState == ResourceSystem.ShipDamageStates.None) {
 						cond = HOSTILE_TAKINGDAMAGE_LIGHT_SPEAK_ID;
 					}
 					break;
@@ -853,7 +853,7 @@ namespace Narrative {
 			if (officer != null) {
 				// check speech type
 				SpeechBubbleComponent comp = MessageSystem.GetInstance ().GetSpeechBubbleMessage (MessageSystem.EMessageSpeakerSide.Player, officer.Name + officer.Surname);
-				if (comp.GetState () == SpeechBubbleComponent.State.Off) {
+				if (comp.GetState () == SpeechBubbleComponent.ESpeechBubbleState.None) {
 					// Display Speech
 					DisplayBattleImmersiveDialogue (officer, speechId);
 

@@ -4,6 +4,7 @@ namespace ProceduralGeneration {
   /// </summary>
   public enum MapType {
     HeightMap,
-    MoistureMap
+    MoistureMap,
+    Color
   }
 }
