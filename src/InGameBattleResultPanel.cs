@@ -84,7 +84,7 @@ public class InGameBattleResultPanel : MonoBehaviour
         // shows the enemy as the winner.
         switch (battleResultState)
         {
-            case BattleResultState.AllyWin:
+            case BattleResultState.Victory:
             case BattleResultState.EnemyEscape:
                 playerStateText.text = "<style=\"palegold2\">" + LocalizationManager.Inst.GetLocalizedValue("battle_summary_winner") + "</style>";
                 enemyStateText.text = "<style=\"tomato\">" + LocalizationManager.Inst.GetLocalizedValue("battle_summary_defeat") + "</style>";

@@ -296,7 +296,7 @@ public class LoadoutManagement : BaseFullScreenPopup
 			// Outside flagship mode, slot 0 of every page is taken by the undo entry, so each such
 			// page lists at most 15 ships. The ship index still adds i, so the ship at position
 			// page*16 is skipped on every page.
-			if (currentSelectedShip != ShipSelectedMode.FirstFlagClass && i == 0)
+			if (currentSelectedShip != ShipSelectedMode.Flagship && i == 0)
 			{
 				// Generate undo button
 				GenerateUndo();
@@ -436,7 +436,7 @@ public class LoadoutManagement : BaseFullScreenPopup
 		// for the slot being edited is selected.
 		if (PlayerManager.Inst.Loadout.CurrentSelectedIndex == index)
 		{
-			if (currentSelectedShip == ShipSelectedMode.FirstFlagClass)
+			if (currentSelectedShip == ShipSelectedMode.Flagship)
 			{
 				title.Select();
 			}

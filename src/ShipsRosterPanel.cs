@@ -93,7 +93,7 @@ public class ShipsRosterPanel : BaseFullScreenPopup
     [SerializeField] private TextMeshProUGUI enrouteLocationText;
     [SerializeField] private TextMeshProUGUI countdownTimeText;
     
-    private ShipSelectedMode currentSelectedShip = ShipSelectedMode.FlagShip;
+    private ShipSelectedMode currentSelectedShip = ShipSelectedMode.Flagship;
     private bool isInPort = false;
     private List<OfficerSlotButton> officerSlotButtons;
     private List<ShipSlotToggle> shipSlotToggles;
@@ -199,7 +199,7 @@ public class ShipsRosterPanel : BaseFullScreenPopup
         
         // In an escort mode the first slot of every page is an undo entry that clears the chosen
         // escort, so paging and lookups below shift by one.
-        bool undo = currentSelectedShip != ShipSelectedMode.FlagShip;
+        bool undo = currentSelectedShip != ShipSelectedMode.Flagship;
         List<ShipData> AllAirship = new (PlayerManager.Inst.Airship.AllAvailableShips());
         List<ShipData> sortedShipData = new();
         
@@ -337,7 +337,7 @@ public class ShipsRosterPanel : BaseFullScreenPopup
         
         // Only the ship that fills the slot being edited is preselected, so in escort mode the
         // flagship row is not chosen by default.
-        if (PlayerManager.Inst.Profile.ActiveShip == index && currentSelectedShip == ShipSelectedMode.FlagShip)
+        if (PlayerManager.Inst.Profile.ActiveShip == index && currentSelectedShip == ShipSelectedMode.Flagship)
         {
             title.Select();
         }
@@ -508,7 +508,7 @@ public class ShipsRosterPanel : BaseFullScreenPopup
             // Fleet ships cannot be sent to another port while they are in the fleet.
             sendAirshipButton.interactable = false;
 
-            changeAirshipButton.interactable = isInPort && ((currentSelectedShip == ShipSelectedMode.FlagShip && PlayerManager.Inst.Profile.ActiveShip != index) ||
+            changeAirshipButton.interactable = isInPort && ((currentSelectedShip == ShipSelectedMode.Flagship && PlayerManager.Inst.Profile.ActiveShip != index) ||
                 (currentSelectedShip == ShipSelectedMode.FirstEscort && PlayerManager.Inst.Profile.FirstEscortShipIndex != index ||
                  (currentSelectedShip == ShipSelectedMode.SecondEscort && PlayerManager.Inst.Profile.SecondEscortShipIndex != index)));
 
@@ -534,7 +534,7 @@ public class ShipsRosterPanel : BaseFullScreenPopup
             changeAirshipButton.onClick.AddListener(() =>
             {
                 AkSoundEngine.PostEvent("Play_GUI_Ring_Ship_Bell", CameraManager.Inst.MainCamera.gameObject);
-                if (currentSelectedShip == ShipSelectedMode.FlagShip)
+                if (currentSelectedShip == ShipSelectedMode.Flagship)
                 {
                     PlayerManager.Inst.Airship.SwitchAirship(index);
                 }

@@ -256,7 +256,7 @@ namespace ShipEditor
                             var data = userGrids[i, j];
                             if (data != null)
                             {
-                                if (data.GridType == GridTypes.NONE)
+                                if (data.GridType == GridTypes.None)
                                     continue;
 
                                 // If the grid slot doesnt have part it means the checklist is not complete

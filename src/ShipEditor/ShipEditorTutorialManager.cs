@@ -230,7 +230,7 @@ namespace ShipEditor
 													for (int y = gridPanels.GetLowerBound(1); y <= maxIndexY; y++)
 													{
 														var grid = gridPanels[x, y];
-														if (grid != null && grid.GridType != GridTypes.DisableGridType && grid.Part == null)
+														if (grid != null && grid.GridType != GridTypes.None && grid.Part == null)
 														{
 															// Found empty grid on shipyard
 															return false;
