@@ -136,15 +136,15 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] m_Positions = new Vector3[0];
+        Vector3[] m_Positions = { Vector3.zero, Vector3.forward };
         public Color startColor = Color.white, endColor = Color.white;
         public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
         public AnimationCurve widthCurve = new AnimationCurve(new Keyframe(0f, 1f));
         public Gradient colorGradient = new Gradient();
         public bool useWorldSpace = true, loop;
         public int positionCount { get => m_Positions.Length; set => Array.Resize(ref m_Positions, Math.Max(0, value)); }
-        public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-        public Vector3 GetPosition(int index) => m_Positions[index];
+        public void SetPosition(int index, Vector3 position) { if (index >= 0 && index < m_Positions.Length) m_Positions[index] = position; else Debug.LogError("LineRenderer.SetPosition index out of bounds!"); }
+        public Vector3 GetPosition(int index) => index >= 0 && index < m_Positions.Length ? m_Positions[index] : Vector3.zero;
         public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < m_Positions.Length; i++) m_Positions[i] = positions[i]; }
         public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, m_Positions.Length); Array.Copy(m_Positions, positions, n); return n; }
     }
@@ -157,8 +157,8 @@ namespace UnityEngine
         public bool emitting = true;
         public int positionCount => m_Positions.Count;
         public void Clear() => m_Positions.Clear();
-        public Vector3 GetPosition(int index) => m_Positions[index];
-        public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
+        public Vector3 GetPosition(int index) => index >= 0 && index < m_Positions.Count ? m_Positions[index] : Vector3.zero;
+        public void SetPosition(int index, Vector3 position) { if (index >= 0 && index < m_Positions.Count) m_Positions[index] = position; else Debug.LogError("TrailRenderer.SetPosition index out of bounds!"); }
         public void AddPosition(Vector3 position) => m_Positions.Add(position);
     }
 
@@ -414,15 +414,19 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
+        Texture2D m_Texture;
+        Rect m_Rect;
+        // A sprite made without Sprite.Create (a placeholder for missing art) shows a small blank texture.
+        void Blank() { if (m_Texture == null) { m_Texture = new Texture2D(4, 4); m_Rect = new Rect(0, 0, 4, 4); pivot = new Vector2(2, 2); } }
+        public Texture2D texture { get { Blank(); return m_Texture; } }
+        public Rect rect { get { Blank(); return m_Rect; } }
         public Rect textureRect => rect;
         public Vector2 textureRectOffset => Vector2.zero;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Bounds bounds => new Bounds(new Vector3((rect.width / 2f - pivot.x) / pixelsPerUnit, (rect.height / 2f - pivot.y) / pixelsPerUnit, 0f), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight)
-            => new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+            => new Sprite { m_Texture = texture, m_Rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
     }
 
     public class Mesh : Object
