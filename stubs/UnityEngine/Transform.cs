@@ -95,11 +95,10 @@ namespace UnityEngine
         {
             if (p == parentTr) return;
             bool was = go != null && go.activeInHierarchy;
-            Vector3 wp = position, ws = lossyScale, lpos = LocalPos;
+            Vector3 wp = position, ws = lossyScale;
             Quaternion wr = rotation;
             SetParentRaw(p);
-            if (!worldPositionStays) LocalPos = lpos;
-            else
+            if (worldPositionStays)
             {
                 position = wp;
                 rotation = wr;
