@@ -79,11 +79,12 @@ namespace UnityEngine
 
         static void CopyPlacement(Transform s, Transform d)
         {
+            d.localPosition = s.localPosition;
             if (s is RectTransform sr && d is RectTransform dr)
             {
                 dr.anchorMin = sr.anchorMin; dr.anchorMax = sr.anchorMax; dr.pivot = sr.pivot; dr.sizeDelta = sr.sizeDelta;
+                dr.anchoredPosition = sr.anchoredPosition;
             }
-            d.localPosition = s.localPosition;
             d.localRotation = s.localRotation;
             d.localScale = s.localScale;
         }
