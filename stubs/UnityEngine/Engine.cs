@@ -18,7 +18,7 @@ namespace UnityEngine
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        static MonoBehaviour[] sorted;
+        static MonoBehaviour[] snapshot;
         static readonly List<Object> destroyQueue = new List<Object>();
         static readonly List<(Object obj, float at)> delayed = new List<(Object, float)>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
@@ -36,7 +36,8 @@ namespace UnityEngine
             foreach (var op in pendingOps.Distinct().ToArray())
             {
                 pendingOps.Remove(op);
-                if (op.allowSceneActivation) op.Finish(); else op.progress = 0.9f;
+                if (!op.allowSceneActivation) op.progress = 0.9f;
+                else try { op.Finish(); } catch (Exception e) { Debug.LogException(e); }
             }
             FlushStarts();
             while (Time.fixedDeltaTime > 0f && Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
@@ -66,31 +67,28 @@ namespace UnityEngine
             if (QuitRequested && !quitSent)
             {
                 quitSent = true;
-                foreach (var mb in Sorted()) if (!mb.destroyed) Send(mb, "OnApplicationQuit");
+                foreach (var mb in Snapshot()) if (!mb.destroyed) Send(mb, "OnApplicationQuit");
                 PlayerPrefs.Save();
                 Application.isPlaying = false;
             }
         }
 
-        static MonoBehaviour[] Sorted()
+        static MonoBehaviour[] Snapshot()
         {
-            if (sorted == null)
-                sorted = behaviours.OrderBy(b => Order(b.GetType())).ToArray();
-            return sorted;
+            if (snapshot == null)
+                snapshot = behaviours.ToArray();
+            return snapshot;
         }
-
-        static readonly Dictionary<Type, int> orders = new Dictionary<Type, int>();
-        static int Order(Type t) => orders.TryGetValue(t, out var o) ? o : orders[t] = t.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
 
         static void FlushStarts()
         {
-            foreach (var mb in Sorted())
+            foreach (var mb in Snapshot())
                 if (!mb.started && mb.awoken && mb.isActiveAndEnabled) { mb.started = true; Send(mb, "Start"); }
         }
 
         static void Call(string msg)
         {
-            foreach (var mb in Sorted())
+            foreach (var mb in Snapshot())
                 if (mb.started && mb.isActiveAndEnabled && FindMethod(mb.GetType(), msg, 0) != null) Send(mb, msg);
         }
 
@@ -123,14 +121,9 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogException(e, target); }
         }
 
-        public static void SendToAll(string msg, params object[] args)
-        {
-            foreach (var mb in Sorted()) if (mb.isActiveAndEnabled) Send(mb, msg, args);
-        }
-
         internal static void Added(Component c, bool wake = true)
         {
-            if (c is MonoBehaviour mb) { behaviours.Add(mb); sorted = null; }
+            if (c is MonoBehaviour mb) { behaviours.Add(mb); snapshot = null; }
             if (wake && suspended == 0 && c.go.activeInHierarchy) Wake(c);
         }
 
@@ -139,7 +132,7 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 behaviours.Remove(mb);
-                sorted = null;
+                snapshot = null;
                 mb.StopAllCoroutines();
                 invokes.RemoveAll(i => i.owner == mb);
             }
@@ -164,9 +157,9 @@ namespace UnityEngine
             {
                 if (c.destroyed) continue;
                 if (on) { if (g.activeInHierarchy) Wake(c); }
-                else if (c.awoken && c is Behaviour b && b.enabled)
+                else
                 {
-                    Send(c, "OnDisable");
+                    if (c.awoken && c is Behaviour b && b.enabled) Send(c, "OnDisable");
                     (c as MonoBehaviour)?.StopAllCoroutines();
                 }
             }
@@ -178,6 +171,23 @@ namespace UnityEngine
             if (!g.activeInHierarchy) return;
             foreach (var c in g.components.ToArray()) if (!c.awoken && !c.destroyed && g.activeInHierarchy) Wake(c);
             foreach (var child in g.transform.children.ToArray()) if (child.gameObject.activeSelf) WakeTree(child.gameObject);
+        }
+
+        internal static void RunInitializers(bool afterSceneLoad)
+        {
+            var stubs = typeof(Object).Assembly;
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().Where(a => a == stubs || a.GetReferencedAssemblies().Any(r => r.Name == stubs.GetName().Name)))
+            {
+                Type[] types;
+                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                foreach (var m in types.SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)))
+                {
+                    var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+                    if (a == null || (a.loadType == RuntimeInitializeLoadType.AfterSceneLoad) != afterSceneLoad || m.GetParameters().Length != 0) continue;
+                    try { m.Invoke(null, null); }
+                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+                }
+            }
         }
 
         internal static void QueueDestroy(Object o)

@@ -28,11 +28,14 @@ namespace UnityEngine
         public RenderTexture targetTexture;
         public Rect rect = new Rect(0, 0, 1, 1);
 
+        static readonly List<Camera> s_All = new List<Camera>();
+        public Camera() { s_All.Add(this); }
         public static Camera main
         {
             get
             {
-                foreach (var c in FindObjectsOfType<Camera>())
+                s_All.RemoveAll(c => c == null);
+                foreach (var c in s_All)
                     if (c.isActiveAndEnabled && c.gameObject.CompareTag("MainCamera")) return c;
                 return null;
             }
@@ -76,7 +79,8 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        bool m_Enabled = true, m_Instanced;
+        bool m_Enabled = true;
+        [NonSerialized] bool m_Instanced;
         Material[] m_Materials = new Material[0];
         MaterialPropertyBlock m_Block;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
@@ -115,7 +119,7 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        readonly Dictionary<int, float> weights = new Dictionary<int, float>();
+        Dictionary<int, float> weights = new Dictionary<int, float>();
         public Mesh sharedMesh;
         public Transform rootBone;
         public Transform[] bones = new Transform[0];
@@ -132,36 +136,36 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] m_Positions = new Vector3[0];
+        Vector3[] m_Positions = { Vector3.zero, Vector3.forward };
         public Color startColor = Color.white, endColor = Color.white;
         public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
         public AnimationCurve widthCurve = new AnimationCurve(new Keyframe(0f, 1f));
         public Gradient colorGradient = new Gradient();
         public bool useWorldSpace = true, loop;
         public int positionCount { get => m_Positions.Length; set => Array.Resize(ref m_Positions, Math.Max(0, value)); }
-        public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-        public Vector3 GetPosition(int index) => m_Positions[index];
+        public void SetPosition(int index, Vector3 position) { if (index >= 0 && index < m_Positions.Length) m_Positions[index] = position; else Debug.LogError("LineRenderer.SetPosition index out of bounds!"); }
+        public Vector3 GetPosition(int index) => index >= 0 && index < m_Positions.Length ? m_Positions[index] : Vector3.zero;
         public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < m_Positions.Length; i++) m_Positions[i] = positions[i]; }
         public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, m_Positions.Length); Array.Copy(m_Positions, positions, n); return n; }
     }
 
     public class TrailRenderer : Renderer
     {
-        readonly List<Vector3> m_Positions = new List<Vector3>();
+        List<Vector3> m_Positions = new List<Vector3>();
         public float time = 5f, startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
         public Color startColor = Color.white, endColor = Color.white;
         public bool emitting = true;
         public int positionCount => m_Positions.Count;
         public void Clear() => m_Positions.Clear();
-        public Vector3 GetPosition(int index) => m_Positions[index];
-        public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
+        public Vector3 GetPosition(int index) => index >= 0 && index < m_Positions.Count ? m_Positions[index] : Vector3.zero;
+        public void SetPosition(int index, Vector3 position) { if (index >= 0 && index < m_Positions.Count) m_Positions[index] = position; else Debug.LogError("TrailRenderer.SetPosition index out of bounds!"); }
         public void AddPosition(Vector3 position) => m_Positions.Add(position);
     }
 
     // Values kept by name id, shared by Material, MaterialPropertyBlock and Shader globals.
     internal sealed class PropertySheet
     {
-        public readonly Dictionary<int, object> values = new Dictionary<int, object>();
+        public Dictionary<int, object> values = new Dictionary<int, object>();
         public T Get<T>(int id, T fallback) => values.TryGetValue(id, out var v) && v is T t ? t : fallback;
     }
 
@@ -202,7 +206,7 @@ namespace UnityEngine
     public class Material : Object
     {
         PropertySheet sheet = new PropertySheet();
-        readonly HashSet<string> keywords = new HashSet<string>();
+        List<string> keywords = new List<string>();
         public Shader shader;
         public int renderQueue = 2000;
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
@@ -210,14 +214,14 @@ namespace UnityEngine
         {
             shader = source.shader; name = source.name; renderQueue = source.renderQueue;
             foreach (var kv in source.sheet.values) sheet.values[kv.Key] = kv.Value;
-            keywords.UnionWith(source.keywords);
+            keywords.AddRange(source.keywords);
         }
         static readonly int s_Color = Shader.PropertyToID("_Color"), s_MainTex = Shader.PropertyToID("_MainTex");
         public Color color { get => GetColor(s_Color); set => SetColor(s_Color, value); }
         public Texture mainTexture { get => GetTexture(s_MainTex); set => SetTexture(s_MainTex, value); }
         public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
         public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-        public string[] shaderKeywords { get => new List<string>(keywords).ToArray(); set { keywords.Clear(); keywords.UnionWith(value); } }
+        public string[] shaderKeywords { get => keywords.ToArray(); set { keywords.Clear(); keywords.AddRange(value); } }
 
         public bool HasProperty(string name) => sheet.values.ContainsKey(Shader.PropertyToID(name));
         public bool HasProperty(int id) => sheet.values.ContainsKey(id);
@@ -248,7 +252,7 @@ namespace UnityEngine
         public Vector2 GetTextureOffset(string name) => sheet.Get(Shader.PropertyToID(name + "_ST_Offset"), Vector2.zero);
         public void SetTextureScale(string name, Vector2 v) => sheet.values[Shader.PropertyToID(name + "_ST_Scale")] = v;
         public Vector2 GetTextureScale(string name) => sheet.Get(Shader.PropertyToID(name + "_ST_Scale"), Vector2.one);
-        public void EnableKeyword(string k) => keywords.Add(k);
+        public void EnableKeyword(string k) { if (!keywords.Contains(k)) keywords.Add(k); }
         public void DisableKeyword(string k) => keywords.Remove(k);
         public bool IsKeywordEnabled(string k) => keywords.Contains(k);
         public void CopyPropertiesFromMaterial(Material m) { foreach (var kv in m.sheet.values) sheet.values[kv.Key] = kv.Value; }
@@ -256,7 +260,7 @@ namespace UnityEngine
 
     public sealed class MaterialPropertyBlock
     {
-        readonly PropertySheet sheet = new PropertySheet();
+        PropertySheet sheet = new PropertySheet();
         public bool isEmpty => sheet.values.Count == 0;
         public void Clear() => sheet.values.Clear();
         internal void CopyFrom(MaterialPropertyBlock o) { foreach (var kv in o.sheet.values) sheet.values[kv.Key] = kv.Value; }
@@ -410,15 +414,19 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
+        Texture2D m_Texture;
+        Rect m_Rect;
+        // A sprite made without Sprite.Create (a placeholder for missing art) shows a small blank texture.
+        void Blank() { if (m_Texture == null) { m_Texture = new Texture2D(4, 4); m_Rect = new Rect(0, 0, 4, 4); pivot = new Vector2(2, 2); } }
+        public Texture2D texture { get { Blank(); return m_Texture; } }
+        public Rect rect { get { Blank(); return m_Rect; } }
         public Rect textureRect => rect;
         public Vector2 textureRectOffset => Vector2.zero;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Bounds bounds => new Bounds(new Vector3((rect.width / 2f - pivot.x) / pixelsPerUnit, (rect.height / 2f - pivot.y) / pixelsPerUnit, 0f), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight)
-            => new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+            => new Sprite { m_Texture = texture, m_Rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
     }
 
     public class Mesh : Object
@@ -450,6 +458,8 @@ namespace UnityEngine
         public void GetVertices(List<Vector3> v) { v.Clear(); v.AddRange(m_Vertices); }
         public void GetNormals(List<Vector3> v) { v.Clear(); v.AddRange(m_Normals); }
         public void GetColors(List<Color> v) { v.Clear(); v.AddRange(m_Colors); }
+        public void GetColors(List<Color32> v) { v.Clear(); foreach (var c in m_Colors) v.Add(c); }
+        public void SetColors(List<Color32> v) { m_Colors = new Color[v.Count]; for (int i = 0; i < v.Count; i++) m_Colors[i] = v[i]; }
         public void SetNormals(List<Vector3> v) => m_Normals = v.ToArray();
         public void SetColors(List<Color> v) => m_Colors = v.ToArray();
         public void SetUVs(int channel, List<Vector2> v) { if (channel == 0) m_Uv = v.ToArray(); else m_Uv2 = v.ToArray(); }
