@@ -144,14 +144,7 @@ namespace UnityEngine
         public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
 
-        protected Bounds WorldBoxOf(Vector3 center, Vector3 size)
-        {
-            Vector3 e = size * 0.5f;
-            var b = new Bounds(transform.TransformPoint(center), Vector3.zero);
-            for (int i = 0; i < 8; i++)
-                b.Encapsulate(transform.TransformPoint(center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
-            return b;
-        }
+        protected Bounds WorldBoxOf(Vector3 center, Vector3 size) => Bounds.World(transform, center, size);
         protected float MaxScale() { Vector3 s = transform.lossyScale; return MathF.Max(MathF.Abs(s.x), MathF.Max(MathF.Abs(s.y), MathF.Abs(s.z))); }
     }
 

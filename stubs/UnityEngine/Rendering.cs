@@ -115,7 +115,17 @@ namespace UnityEngine
         public void SetPropertyBlock(MaterialPropertyBlock block) { if (block == null) m_Block = null; else { m_Block = new MaterialPropertyBlock(); m_Block.CopyFrom(block); } }
     }
 
-    public class MeshRenderer : Renderer { }
+    public class MeshRenderer : Renderer
+    {
+        public override Bounds bounds
+        {
+            get
+            {
+                var mesh = GetComponent<MeshFilter>()?.sharedMesh;
+                return mesh != null ? Bounds.World(transform, mesh.bounds.center, mesh.bounds.size) : base.bounds;
+            }
+        }
+    }
 
     public class SkinnedMeshRenderer : Renderer
     {
@@ -123,6 +133,7 @@ namespace UnityEngine
         public Mesh sharedMesh;
         public Transform rootBone;
         public Transform[] bones = new Transform[0];
+        public override Bounds bounds => sharedMesh != null ? Bounds.World(transform, sharedMesh.bounds.center, sharedMesh.bounds.size) : base.bounds;
         public void SetBlendShapeWeight(int index, float value) => weights[index] = value;
         public float GetBlendShapeWeight(int index) => weights.TryGetValue(index, out var v) ? v : 0f;
     }
