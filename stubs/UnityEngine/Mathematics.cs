@@ -1,5 +1,6 @@
 // Stand-in for Unity.Mathematics' math class: the scalar helpers src calls (remap, clamp, round).
 using System;
+#pragma warning disable CS8981
 
 namespace Unity.Mathematics
 {
