@@ -15,21 +15,14 @@ namespace UnityEngine
         public ComputeBuffer(int count, int stride) : this(count, stride, ComputeBufferType.Default) { }
         public ComputeBuffer(int count, int stride, ComputeBufferType type) { this.count = count; this.stride = stride; data = new byte[(long)count * stride]; }
         public bool IsValid() => data != null;
-        public void SetData(Array source)
+        public void SetData<T>(T[] source) where T : struct => Put(MemoryMarshal.AsBytes(source.AsSpan()));
+        public void SetData<T>(List<T> source) where T : struct => Put(MemoryMarshal.AsBytes(CollectionsMarshal.AsSpan(source)));
+        public void GetData<T>(T[] dest) where T : struct
         {
-            int n = Math.Min(data.Length, Buffer.ByteLength(source));
-            Buffer.BlockCopy(source, 0, data, 0, n);
+            Span<byte> d = MemoryMarshal.AsBytes(dest.AsSpan());
+            data.AsSpan(0, Math.Min(data.Length, d.Length)).CopyTo(d);
         }
-        public void SetData<T>(List<T> source) where T : struct
-        {
-            byte[] bytes = MemoryMarshal.AsBytes(CollectionsMarshal.AsSpan(source)).ToArray();
-            Array.Copy(bytes, data, Math.Min(bytes.Length, data.Length));
-        }
-        public void GetData(Array dest)
-        {
-            int n = Math.Min(data.Length, Buffer.ByteLength(dest));
-            Buffer.BlockCopy(data, 0, dest, 0, n);
-        }
+        void Put(ReadOnlySpan<byte> bytes) => bytes.Slice(0, Math.Min(bytes.Length, data.Length)).CopyTo(data);
         public void Release() { }
         public void Dispose() { }
     }
