@@ -1,7 +1,6 @@
 using Databox;
 using UnityEngine;
 using UnityEngine.Localization;
-using UnityEngine.Localization.SmartFormat.PersistentVariables;
 using UnityEngine.Localization.Tables;
 using UnityEngine.SceneManagement;
 
