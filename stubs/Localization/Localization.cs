@@ -1,6 +1,6 @@
 // Stand-in for Unity Localization (locales, the selected locale kept in PlayerPrefs "selected-locale", string tables) and the Addressables operation handle it returns.
 // Locales are read from <dataPath>/Localization/Locales.txt (one code per line, in the order of the locale list; "en" when absent);
-// a string table from <dataPath>/Localization/<table>_<code>.json, a JSON object of key -> text.
+// a string table from <dataPath>/Localization/<table>_<code>.json (<code>.json for the default table), a JSON object of key -> text.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -215,7 +215,7 @@ namespace UnityEngine.Localization.Settings
             locale ??= LocalizationSettings.SelectedLocale;
             string table = string.IsNullOrEmpty(tableReference) ? DefaultTable : tableReference;
             string code = locale != null ? locale.Identifier.Code : "";
-            string cacheKey = table + "_" + code;
+            string cacheKey = string.IsNullOrEmpty(table) ? code : table + "_" + code;
             if (m_Tables.TryGetValue(cacheKey, out var cached)) return cached;
             var st = ScriptableObject.CreateInstance<StringTable>();
             st.name = cacheKey;
