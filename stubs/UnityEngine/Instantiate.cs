@@ -102,16 +102,18 @@ namespace UnityEngine
 
         static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
         {
+            (src as ISerializationCallbackReceiver)?.OnBeforeSerialize();
             for (var t = src.GetType(); !Stop(t); t = t.BaseType)
             {
                 bool all = t.Assembly == engine;
                 foreach (var f in t.GetFields(Fields))
                 {
                     if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute)) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    if (!all && !((f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))) && Serialized(f.FieldType))) continue;
+                    if (!all && !((f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serialized(f.FieldType))) continue;
                     f.SetValue(dst, Copy(f.GetValue(src), map, depth + 1));
                 }
             }
+            (dst as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
 
         internal static bool Serialized(Type t)
