@@ -222,7 +222,7 @@ public class AINavManager : MonoBehaviour
 
     public void ClearPlayerFleetFloatingText()
     {
-        Airship[] playerFleet = PlayerManager.Inst.Airship.GetPlayerShip().StateController.GetAllyShips();
+        var playerFleet = PlayerManager.Inst.Airship.GetPlayerShip().StateController.GetAllyShips();
 
         foreach (Airship ship in playerFleet)
         {

@@ -43,7 +43,7 @@ public class StoryLineManager : MonoBehaviour
         currentAct = null;
         GameDataCenter.Inst.Load(dataCenterRefName);
 
-        List<string> dataEntries = GameDataCenter.Inst.GetEntryList(dataCenterRefName, TableName);
+        ICollection<string> dataEntries = GameDataCenter.Inst.GetEntryList(dataCenterRefName, TableName);
         foreach (var entry in dataEntries)
         {
 
@@ -70,7 +70,7 @@ public class StoryLineManager : MonoBehaviour
         // earlier.
         GameDataCenter.Inst.Load(dataCenterRefName);
         runTimeStorylineDataList.Clear();
-        List<string> dataEntries = GameDataCenter.Inst.GetEntryList(dataCenterRefName, TableName);
+        ICollection<string> dataEntries = GameDataCenter.Inst.GetEntryList(dataCenterRefName, TableName);
         //For every data entry listed as default
         foreach (var entry in dataEntries)
         {
