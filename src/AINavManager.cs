@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -222,7 +223,7 @@ public class AINavManager : MonoBehaviour
 
     public void ClearPlayerFleetFloatingText()
     {
-        Airship[] playerFleet = PlayerManager.Inst.Airship.GetPlayerShip().StateController.GetAllyShips();
+        List<Airship> playerFleet = PlayerManager.Inst.Airship.GetPlayerShip().StateController.GetAllyShips();
 
         foreach (Airship ship in playerFleet)
         {

@@ -179,7 +179,7 @@ public class AirshipBattleStatus : MonoBehaviour
         turnText.text = TimeConvert.GetStringWithGroupComma((int)(turnNumber * 100)) + "°";
 
         // m/s is converted with the mph factor, e.g. 10 m/s → 22.37 → 22.
-        int DipslayedVelocity = ConvertMPStoMilePerHour(currentAirship.MovementSystem.CurrentLinearVelocity);
+        int DipslayedVelocity = ConvertMPStoMilePerHour(currentAirship.MovementSystem.GetMagnitude());
         velocityText.text = TimeConvert.GetStringWithGroupComma(DipslayedVelocity)
             + " " + LocalizationManager.Inst.GetLocalizedValue("metric_kilometerhaul");
         #endregion

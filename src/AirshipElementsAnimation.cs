@@ -27,6 +27,7 @@ public partial class AirshipElementsAnimation : MonoBehaviour
     {
         public string name;
         public Transform propeller;
+        public Vector3 axis = Vector3.forward;
         public ECurveBlendingType curveBlendingType;
         public bool treatAsFullForwardWhenDescendingAscending;
 
@@ -66,6 +67,10 @@ public partial class AirshipElementsAnimation : MonoBehaviour
     {
         public string name;
         public Transform rudder;
+        public Vector3 axis = Vector3.up;
+
+        [HideInInspector]
+        public Vector3 startRotationEuler;
         public ECurveBlendingType curveBlendingType;
         public bool treatAsFullForwardWhenDescendingAscending;
 
@@ -158,6 +163,14 @@ public partial class AirshipElementsAnimation : MonoBehaviour
                 propeller.blurPropeller = propeller.propeller
                     .GetChild(0)
                     .GetComponent<Renderer>();
+            }
+        }
+
+        foreach (var rudder in rudderObjs)
+        {
+            if (rudder.rudder != null)
+            {
+                rudder.startRotationEuler = rudder.rudder.localEulerAngles;
             }
         }
 

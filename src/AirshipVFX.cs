@@ -48,6 +48,7 @@ public partial class AirshipVFX : MonoBehaviour
     private List<Vector2Int> removeList = new List<Vector2Int>();
     private GameObject particleDamageContainer;
     private ContactPoint rammingcontact;
+    private Vector3 rammingRotation;
     private ParticleSystem contacthit;
 
     #region Trail Script
@@ -834,6 +835,7 @@ public partial class AirshipVFX : MonoBehaviour
         protected ParticleSystem currentParticle;
         protected int hashParticle;
         protected Dictionary<Vector2Int, GenericPart> parts;
+        protected Vector3 centerPos;
 
         public List<Vector2Int> EdgeTiles
         {

@@ -174,7 +174,7 @@ public class BarElement : MonoBehaviour
         }
     }
 
-    public void SetLv2Value(int value, bool dontDoBarFollowing = false)
+    public void SetLv2Value(int value, bool isSetFinalValue = false)
     {
         if (style == EBarElementStyle.Regular || style == EBarElementStyle.Curve || style == EBarElementStyle.Simplified)
         {
@@ -204,7 +204,7 @@ public class BarElement : MonoBehaviour
 
                 // A rise, or an explicit request, stops any follow and snaps the red bar to the
                 // value.
-                if (slideController.value < currentLV2Value || dontDoBarFollowing)
+                if (slideController.value < currentLV2Value || isSetFinalValue)
                 {
                     if (barFollowRoutine != null)
                     {
@@ -223,7 +223,7 @@ public class BarElement : MonoBehaviour
         }
     }
 
-    public void SetMainValue(int value, bool dontDoBarFollowing = false)
+    public void SetMainValue(int value, bool isSetFinalValue = false)
     {
         if (style == EBarElementStyle.Regular || style == EBarElementStyle.Curve || style == EBarElementStyle.Simplified)
         {
@@ -251,7 +251,7 @@ public class BarElement : MonoBehaviour
                     barFollowRoutine = StartCoroutine(BarFollowCoroutine());
                 }
 
-                if (slideController.value < currentMainValue || dontDoBarFollowing)
+                if (slideController.value < currentMainValue || isSetFinalValue)
                 {
                     if (barFollowRoutine != null)
                     {

@@ -13,6 +13,7 @@ public partial class BaseFloatingText : MonoBehaviour
     [SerializeField] protected RectTransform screenSpaceRt;
     [SerializeField] protected FloatingTextManager parentUi;
     [SerializeField] protected Transform ownerTransform;
+    [SerializeField] protected Vector3 offset;
     [SerializeField] protected float life;
     [SerializeField] protected bool isLifeExpired;
 

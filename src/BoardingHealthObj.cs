@@ -19,6 +19,7 @@ public partial class BoardingHealthObj : MonoBehaviour
     private BoardingActionUI parentUi;
 
     private Airship airship;
+    private Vector3 offset;
 
     public void Init(RectTransform inParentCanvasRt, BoardingActionUI inParentUi, Airship inAirship, Vector3 inOffset, bool isPlayerShip)
     {

@@ -60,7 +60,7 @@ public class CircularBarElement : MonoBehaviour
         lv2FillBar.fillAmount = maxFilled;
     }
 
-    public void SetupIntegrityValue(int max,int repair)
+    public void SetupIntegrityValue(int max,int repair = 0)
     {
         maxValue = max;
         repairValue = repair;

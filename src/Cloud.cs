@@ -5,6 +5,9 @@ public partial class Cloud : MonoBehaviour
     [Min(0.0001f)]
     public float mass;
 
+    [HideInInspector]
+    public Vector3 force;
+
     private void FixedUpdate()
     {
         // Acceleration is force over mass. The Min attribute keeps the Inspector from setting mass

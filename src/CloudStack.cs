@@ -44,6 +44,7 @@ public partial class CloudStack : MonoBehaviour
     public MeshRenderer transitionCloudRenderer;
     public Transform transitionCloudTransform;
     Matrix4x4 matrix;
+    Vector3 startPosition;
 
     public AnimationCurve DarknessCurve;
     public AnimationCurve BrightnessCurve;

@@ -24,6 +24,7 @@ public partial class ForestGenerator : MonoBehaviour
     [MinMax(0f, 2f)]
     public Vector2 minMaxAdditionalColorMuultiplier;
 
+    private Vector3 vertex;
     private Color32 vertexColor;
     private int clusterTreeNumber;
     private float distanceFromVertexX;

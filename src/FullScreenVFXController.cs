@@ -140,7 +140,7 @@ public class FullScreenVFXController : MonoBehaviour
         blackScreenMatInst.SetFloat(name, integrityPercent);
     }
 
-    public void GameOverFade(bool isFadeIn)
+    public void GameOverFade(bool isFadeIn = true)
     {
         // not use
     }

@@ -25,6 +25,8 @@ public class HarvestableLocationPoint : EncounterLocationPoint
 
 	private TravelRangeIndicator cacheRangeIndicator;
 
+	private Vector3 moveDirection;
+
 	public HarvestStates HarvestState
 	{
 		get

@@ -9,6 +9,7 @@ using static IconSpriteManager;
 public class IconSpriteManager : MonoBehaviour
 {
 
+    public const string PREFIX = "T_IconSprite";
     private const string ACTION_PREFIX_NAME = "ActionIcon_";
     private const string BATTLE_PREFIX_NAME = "Battle_";
     private const string HARVEST_PREFIX_NAME = "EncounterIcon_";

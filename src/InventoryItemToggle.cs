@@ -349,11 +349,11 @@ public class InventoryItemToggle : MonoBehaviour, IPointerEnterHandler, IEventSy
 		case ButtonMode.Item:
 			if (itemData != null)
 			{
-				PersistencePanel.Inst.PartHoverDetailPanel.SetRenderPanel(setState: false, isShow: false, null);
+				PersistencePanel.Inst.PartHoverDetailPanel.SetRenderPanel(false, false, null);
 			}
 			break;
 		case ButtonMode.Officer:
-			PersistencePanel.Inst.OfficerHoverDetailPanel.SetRenderPanel(setState: false, isShow: false);
+			PersistencePanel.Inst.OfficerHoverDetailPanel.SetRenderPanel(false, false);
 			break;
 		}
 	}
@@ -420,7 +420,7 @@ public class InventoryItemToggle : MonoBehaviour, IPointerEnterHandler, IEventSy
 			{
 				PersistencePanel.Inst.PartHoverDetailPanel.SetTextName(uuid.ToString());
 			}
-			PersistencePanel.Inst.PartHoverDetailPanel.SetRenderPanel(setState: true, isShow: false, null);
+			PersistencePanel.Inst.PartHoverDetailPanel.SetRenderPanel(true, false, null);
 			break;
 		case ButtonMode.Officer:
 			if (officerData == null)
@@ -445,7 +445,7 @@ public class InventoryItemToggle : MonoBehaviour, IPointerEnterHandler, IEventSy
 				};
 			}
 			PersistencePanel.Inst.OfficerHoverDetailPanel.DisplayOfficerDetail(officerSave, officerData);
-			PersistencePanel.Inst.OfficerHoverDetailPanel.SetRenderPanel(setState: true, isShow: false);
+			PersistencePanel.Inst.OfficerHoverDetailPanel.SetRenderPanel(true, false);
 			break;
 		case ButtonMode.Airship:
 			if (!string.IsNullOrEmpty(shipId) && magnifyButton != null)

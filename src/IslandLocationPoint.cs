@@ -33,6 +33,8 @@ public class IslandLocationPoint : AbstractLocationPoint
 
 	public int seed;
 
+	private Vector3 size;
+
 	public override LocationType Type => LocationType.ENVIRONMENT;
 
 	public IslandLocationPoint()

@@ -25,6 +25,7 @@ public partial class IslandsSpawner : MonoBehaviour
 
     private int offsetX;
     private int offsetY;
+    private Vector3 lastPlayerPos;
 
 
     private void Awake()

@@ -274,7 +274,7 @@ public class LocationInformation : MonoBehaviour
                 if (refLocationPoint.CacheLocationData.ContainsKey("overallPotency"))
                 {
                     float val = Convert.ToSingle(refLocationPoint.CacheLocationData["overallPotency"]);
-                    Transform playerShip = PlayerManager.Inst.Airship.GetPlayerShip();
+                    Transform playerShip = PlayerManager.Inst.Airship.GetPlayerShip().transform;
 
                     // The value is floored, so 12.9 is shown as "12".
                     firePowerText.text = Mathf.FloorToInt(val).ToString() ?? "";

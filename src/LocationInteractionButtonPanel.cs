@@ -84,11 +84,11 @@ public class LocationInteractionButtonPanel : MonoBehaviour
 						// their click handlers check availability instead.
 						if (refLocationPoint.IsLocationAvailable && !interactionButton.IsButtonEnable())
 						{
-							interactionButton.SetButtonInteractable(interactable: true);
+							interactionButton.SetButtonInteractable(true);
 						}
 						else if (!refLocationPoint.IsLocationAvailable && interactionButton.IsButtonEnable())
 						{
-							interactionButton.SetButtonInteractable(interactable: false);
+							interactionButton.SetButtonInteractable(false);
 						}
 					}
 				}
@@ -136,7 +136,7 @@ public class LocationInteractionButtonPanel : MonoBehaviour
 					refLocationPoint.Interaction();
 					// Cruising stops only after the interaction has started, and only when the
 					// location was available.
-					PlayerManager.Inst.Airship.CruisingProcesser.InterruptCruising(interruptedByPlayer: true);
+					PlayerManager.Inst.Airship.CruisingProcesser.InterruptCruising(true);
 					clickActionCallback?.Invoke();
 				}
 			});
@@ -182,7 +182,7 @@ public class LocationInteractionButtonPanel : MonoBehaviour
 					if (encounterLocation.IsLocationAvailable)
 					{
 						encounterLocation.Interaction(EncounterLocationPoint.EncounterTypes.BATTLE);
-						PlayerManager.Inst.Airship.CruisingProcesser.InterruptCruising(interruptedByPlayer: true);
+						PlayerManager.Inst.Airship.CruisingProcesser.InterruptCruising(true);
 					}
 				});
 				// Created hidden; UpdateActionButtonState shows it once the location reaches
@@ -203,7 +203,7 @@ public class LocationInteractionButtonPanel : MonoBehaviour
 					if (encounterLocation.IsLocationAvailable)
 					{
 						encounterLocation.Interaction(EncounterLocationPoint.EncounterTypes.TRADE);
-						PlayerManager.Inst.Airship.CruisingProcesser.InterruptCruising(interruptedByPlayer: true);
+						PlayerManager.Inst.Airship.CruisingProcesser.InterruptCruising(true);
 						clickActionCallback?.Invoke();
 					}
 				});
@@ -222,7 +222,7 @@ public class LocationInteractionButtonPanel : MonoBehaviour
 					if (encounterLocation.IsLocationAvailable)
 					{
 						encounterLocation.Interaction(EncounterLocationPoint.EncounterTypes.HARVEST);
-						PlayerManager.Inst.Airship.CruisingProcesser.InterruptCruising(interruptedByPlayer: true);
+						PlayerManager.Inst.Airship.CruisingProcesser.InterruptCruising(true);
 						clickActionCallback?.Invoke();
 					}
 				});
@@ -241,7 +241,7 @@ public class LocationInteractionButtonPanel : MonoBehaviour
 					if (encounterLocation.IsLocationAvailable)
 					{
 						encounterLocation.Interaction(EncounterLocationPoint.EncounterTypes.CONVERSATION);
-						PlayerManager.Inst.Airship.CruisingProcesser.InterruptCruising(interruptedByPlayer: true);
+						PlayerManager.Inst.Airship.CruisingProcesser.InterruptCruising(true);
 						clickActionCallback?.Invoke();
 					}
 				});
@@ -282,7 +282,7 @@ public class LocationInteractionButtonPanel : MonoBehaviour
 				if (!interactionButton.gameObject.activeInHierarchy)
 				{
 					interactionButton.gameObject.SetActive(value: true);
-					interactionButton.SetButtonInteractable(interactable: true);
+					interactionButton.SetButtonInteractable(true);
 					return interactionButton;
 				}
 			}
@@ -321,8 +321,8 @@ public class LocationInteractionButtonPanel : MonoBehaviour
 		PlayerManager.Inst.Input.CancelManualControl();
 		PlayerManager.Inst.Airship.Location.GotoInterestPoint(refLocationPoint);
 		WorldMap.FetchVoyageData();
-		WorldMap.OverrideIsPauseVoyage(isPauseVoyage: false);
-		SceneController.Inst.GetGameController<TravelController>().ExteriorTravelInfoPanel.EnableExteriorTravelInfo(display: true);
+		WorldMap.OverrideIsPauseVoyage(false);
+		SceneController.Inst.GetGameController<TravelController>().ExteriorTravelInfoPanel.EnableExteriorTravelInfo(true);
 		PersistencePanel.Inst.worldmap.SetupAirshipSpeedSFX();
 		PersistencePanel.Inst.worldmap.TravelInfoPanel.SetupPanelWithLocationPoint(refLocationPoint);
 		PersistencePanel.Inst.worldmap.TravelInfoPanel.PlayTransitionIn();

@@ -187,7 +187,7 @@ public class LocationToggle : MonoBehaviour, IPointerEnterHandler, IPointerExitH
                                 else
                                 {
                                     //check arrived item condition
-                                    List<ItemCondition> checkedItemCondi = facilityData.Arrivalitemconditions[iconIndex];
+                                    string checkedItemCondi = facilityData.Arrivalitemconditions[iconIndex];
 
                                     if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(checkedItemCondi))
                                     {

@@ -2344,9 +2344,9 @@ public class PartHoverDetailPanel : MonoBehaviour
    /// Both layouts hide the stack size, durability and condition displays and clear the quality
    /// glyph. Callers showing those must switch them on afterwards.
    /// </summary>
-   public void SetLayoutToDisplayKeyItem(bool isKeyitemLayout)
+   public void SetLayoutToDisplayKeyItem(bool isKeyItem)
    {
-      if (isKeyitemLayout)
+      if (isKeyItem)
       {
          DisactiveMainStatusRows();
          DisableTagRow();

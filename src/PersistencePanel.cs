@@ -955,11 +955,11 @@ public class PersistencePanel : MonoBehaviour
     }
 
     #region Confirmation Panel
-    public void OpenConfirmationPanel(string header, string subtext, string confirmText, string backText, Action onConfirm = null, Action onCancel = null)
+    public void OpenConfirmationPanel(string header, string subtext, string confirmText, string backText, Action confirmCallback = null, Action onCancel = null)
     {
         confirmationPanel.SetHeaderText(header);
         confirmationPanel.SetSubText(subtext);
-        confirmationPanel.SetOnConfirm(onConfirm);
+        confirmationPanel.SetOnConfirm(confirmCallback);
         confirmationPanel.SetOnCancel(onCancel);
         confirmationPanel.SetButtonText(confirmText, backText);
         confirmationPanel.OpenPopup();

@@ -80,7 +80,7 @@ public class PlayerQuests : BasePlayerSaveObject
         SetStringList(PROGRESS_TABLE_NAME, questLineId, NOTI_KEY_VALUE_NAME, notificationKey);
     }
 
-    public void UpdateProgressQuestItem(string itemId, int addingAmount)
+    public void UpdateProgressQuestItem(string itemId, int addingAmount = 1)
     {
         ICollection<string> entriesList = GetEntryList(PROGRESS_TABLE_NAME);
         foreach (string questProgress in entriesList)

@@ -586,6 +586,10 @@ public partial class ShipControllerCanvas : MonoBehaviour
 		}
 	}
 
+	public enum SpdIndColor { normal = 1, acceleration, highestSpd, cancelDrive }
+
+	public void ChangeColorMode(SpdIndColor mode) => ChangeColorMode((int)mode);
+
 	/// <summary>
 	/// Modes 1 to 5 read modes[0] to modes[4], so that array needs at least five entries; an
 	/// unknown mode uses mode 1.

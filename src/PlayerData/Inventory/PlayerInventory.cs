@@ -125,7 +125,7 @@ namespace PlayerData.Inventory
             return this.Add(item.Id, location, locationId, callback, condition, quality);
         }
 
-        public int Add(string id, LOCATION_TYPES location, int locationId, Action<ItemSaveData> callback = null, ItemCondition condition = ItemCondition.Regula, ItemQuality quality = ItemQuality.I)
+        public int Add(string id, LOCATION_TYPES location, int locationId = 0, Action<ItemSaveData> callback = null, ItemCondition condition = ItemCondition.Regula, ItemQuality quality = ItemQuality.I)
         {
             // Achievement and officer checks run before the item exists in the world manager.
             PlayerManager.Inst.achievements.CheckPlayerAchievementByType(id, AchievementType.Add_item);

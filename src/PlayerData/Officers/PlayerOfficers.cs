@@ -304,7 +304,7 @@ namespace PlayerData.Officers
         /// only where no items are needed, because items are neither checked beforehand nor removed
         /// here.
         /// </summary>
-        public int IncreaseOfficerPoint(string uuid, int exp, int victory)
+        public int IncreaseOfficerPoint(string uuid, int exp, int victory = 0)
         {
             OfficerSaveData officerSaveData = GetOfficerSaveByUUID(uuid);
             if (officerSaveData != null)
