@@ -141,7 +141,7 @@ public class LobbyPlayerFleetPanel : MonoBehaviour
             shipNameText.SetText(LocalizationManager.Inst.GetLocalizedValue(shipData.ShipName));
         }
 
-        shipIcon.Setup(shipData, -1, false, ShipSlotToggleState.ViewOnly, true, isFrameSprite, DefaultFrameBlueprint: true);
+        shipIcon.Setup(shipData, -1, false, ShipSlotToggleState.ViewOnly, true, isFrameSprite, isHideMagnifyButton: true);
         shipIcon.EnableFrameSprite(isFrameSprite);
         shipIcon.EnableSlotMsg(!isFrameSprite && !shipData.isObsolete);
         shipIcon.UpdateShipCostText();
@@ -231,7 +231,7 @@ public class LobbyPlayerFleetPanel : MonoBehaviour
     }
 
     private void ResetShipIconOnRemove() {
-        shipIcon.Setup(null, -1, false, ShipSlotToggleState.ViewOnly, true, true, DefaultFrameBlueprint: true);
+        shipIcon.Setup(null, -1, false, ShipSlotToggleState.ViewOnly, true, true, isHideMagnifyButton: true);
         shipIcon.EnableSlotMsg(false);
         shipIcon.UpdateShipCostText();
 
