@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public class Component : Object
     {
         internal GameObject go;
@@ -19,7 +17,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
-        public Component GetComponent(string type) => go.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public bool TryGetComponent(Type type, out Component component) => go.TryGetComponent(type, out component);
         public T[] GetComponents<T>() => go.GetComponents<T>();
@@ -44,7 +41,7 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (destroyed || this is Transform) return;
-            if (this is Behaviour b && b.enabled && go.activeInHierarchy) { Engine.Send(this, "OnDisable"); (this as MonoBehaviour)?.StopAllCoroutines(); }
+            if (awoken && this is Behaviour b && b.enabled && go.activeInHierarchy) Engine.Send(this, "OnDisable");
             if (awoken) Engine.Send(this, "OnDestroy");
             go.components.Remove(this);
             MarkDestroyed();

@@ -36,7 +36,8 @@ namespace UnityEngine
             foreach (var op in pendingOps.Distinct().ToArray())
             {
                 pendingOps.Remove(op);
-                if (op.allowSceneActivation) op.Finish(); else op.progress = 0.9f;
+                if (!op.allowSceneActivation) op.progress = 0.9f;
+                else try { op.Finish(); } catch (Exception e) { Debug.LogException(e); }
             }
             FlushStarts();
             while (Time.fixedDeltaTime > 0f && Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
@@ -123,11 +124,6 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogException(e, target); }
         }
 
-        public static void SendToAll(string msg, params object[] args)
-        {
-            foreach (var mb in Sorted()) if (mb.isActiveAndEnabled) Send(mb, msg, args);
-        }
-
         internal static void Added(Component c, bool wake = true)
         {
             if (c is MonoBehaviour mb) { behaviours.Add(mb); sorted = null; }
@@ -164,9 +160,9 @@ namespace UnityEngine
             {
                 if (c.destroyed) continue;
                 if (on) { if (g.activeInHierarchy) Wake(c); }
-                else if (c.awoken && c is Behaviour b && b.enabled)
+                else
                 {
-                    Send(c, "OnDisable");
+                    if (c.awoken && c is Behaviour b && b.enabled) Send(c, "OnDisable");
                     (c as MonoBehaviour)?.StopAllCoroutines();
                 }
             }
@@ -178,6 +174,23 @@ namespace UnityEngine
             if (!g.activeInHierarchy) return;
             foreach (var c in g.components.ToArray()) if (!c.awoken && !c.destroyed && g.activeInHierarchy) Wake(c);
             foreach (var child in g.transform.children.ToArray()) if (child.gameObject.activeSelf) WakeTree(child.gameObject);
+        }
+
+        internal static void RunInitializers(bool afterSceneLoad)
+        {
+            var stubs = typeof(Object).Assembly;
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().Where(a => a == stubs || a.GetReferencedAssemblies().Any(r => r.Name == stubs.GetName().Name)))
+            {
+                Type[] types;
+                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                foreach (var m in types.SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)))
+                {
+                    var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+                    if (a == null || (a.loadType == RuntimeInitializeLoadType.AfterSceneLoad) != afterSceneLoad || m.GetParameters().Length != 0) continue;
+                    try { m.Invoke(null, null); }
+                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+                }
+            }
         }
 
         internal static void QueueDestroy(Object o)

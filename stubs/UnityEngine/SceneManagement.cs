@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement. Scenes are not files: the host registers each scene with
 // SceneManager.RegisterScene(name, builder); loading runs the builder, and the objects created meanwhile belong to that scene.
+// The first load also runs the [RuntimeInitializeOnLoadMethod] methods (BeforeSceneLoad kinds before it, AfterSceneLoad after).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,10 +15,8 @@ namespace UnityEngine.SceneManagement
         internal int handle;
         SceneManager.Data D => SceneManager.data.TryGetValue(handle, out var d) ? d : null;
         public string name => D?.name;
-        public string path => D == null ? "" : "Assets/Scenes/" + D.name + ".unity";
         public int buildIndex => D?.buildIndex ?? -1;
         public bool isLoaded => D?.loaded ?? false;
-        public int rootCount => GetRootGameObjects().Length;
         public bool IsValid() => D != null;
         public GameObject[] GetRootGameObjects() { var h = handle; return GameObject.Roots().Where(g => g.ownScene.handle == h).ToArray(); }
         public bool Equals(Scene other) => handle == other.handle;
@@ -71,7 +70,7 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { if (!active.IsValid()) _ = creationScene; return active; }
         public static Scene GetSceneAt(int index) => loaded[index];
         public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
-        public static Scene GetSceneByBuildIndex(int buildIndex) => loaded.FirstOrDefault(s => s.buildIndex == buildIndex);
+        static Scene GetSceneByBuildIndex(int buildIndex) => loaded.FirstOrDefault(s => s.buildIndex == buildIndex);
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.isLoaded || !loaded.Contains(scene)) return false;
@@ -104,8 +103,13 @@ namespace UnityEngine.SceneManagement
             return null;
         }
 
+        static bool initialized;
+
         static void Load(string name, LoadSceneMode mode)
         {
+            bool first = !initialized;
+            initialized = true;
+            if (first) Engine.RunInitializers(false);
             if (mode == LoadSceneMode.Single)
                 foreach (var s in loaded.ToArray()) Unload(s, false);
             var scene = NewScene(name, buildOrder.IndexOf(name));
@@ -120,6 +124,7 @@ namespace UnityEngine.SceneManagement
                 foreach (var g in GameObject.Roots().ToArray()) Engine.WakeTree(g);
             if (mode == LoadSceneMode.Single || !active.IsValid() || !active.isLoaded) SetActiveScene(scene);
             sceneLoaded?.Invoke(scene, mode);
+            if (first) Engine.RunInitializers(true);
         }
 
         static void Unload(Scene s, bool pickActive)
