@@ -12,6 +12,8 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class Airship : BaseAirship
 {
+    public enum AirshipType { FLAGSHIP, FIRST_ESCORT, SECOND_ESCORT, LENGTH }
+
     public float shipExplosionOffset;//adjust recalculated scale of explosion effect at normal ship
 
     [HideInInspector] public AirshipMaterialVariation airshipMaterial;

@@ -406,7 +406,7 @@ public class OfficerSkillManager : MonoBehaviour
     /// A skillID of -1 means an empty slot, so the icon is reset instead of looked up. Any other id
     /// must be a valid index into the active skill list.
     /// </summary>
-    public void SetupActiveSkillIcons(SkillLevelIcon activeSkillIcon, int skillID, bool setLvTxt)
+    public void SetupActiveSkillIcons(SkillLevelIcon activeSkillIcon, int skillID, bool setLvTxt = false)
     {
         if (skillID != -1)
         {
@@ -429,7 +429,7 @@ public class OfficerSkillManager : MonoBehaviour
     /// A skillID of -1 clears the icon. Any other id must index the passive skill list, or
     /// GetPassiveSkill throws.
     /// </summary>
-    public void SetupPassiveSkillIcons(SkillLevelIcon passiveSkillIcons, int skillID, bool setLvTxt)
+    public void SetupPassiveSkillIcons(SkillLevelIcon passiveSkillIcons, int skillID, bool setLvTxt = false)
     {
         if (skillID != -1)
         {

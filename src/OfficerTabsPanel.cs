@@ -24,6 +24,7 @@ public partial class OfficerTabsPanel : MonoBehaviour
     [SerializeField] private MessageSystem.EMessageSpeakerSide speakerSide;
 
     [SerializeField, Header("UI")] private Image pipeBG;
+    [SerializeField] private Vector3 pipeOffset;
     
     private void Awake()
     {

@@ -31,7 +31,7 @@ public class PVPAirship : NetworkBehaviour
     [SerializeField][Networked] public PVPShipData playerShipData { get; set; }
     [SerializeField][Networked] private PVPShipDetailData playerShipDetailData { get; set; }
     [SerializeField][Networked][Capacity(15)] private NetworkLinkedList<PVPOfficerSaveData> officersSave { get; }
-    [SerializeField][Networked][Capacity(30)] private string PlayerName { get; set; }
+    [SerializeField][Networked][Capacity(30)] public string PlayerName { get; set; }
     [SerializeField][Networked] public sbyte TeamIndex { get; set; }
     [SerializeField][Networked] private sbyte SlotIndex { get; set; }
     [Networked(OnChanged = nameof(OnSelectPlayAgain))] public NetworkBool IsPlayagain { get; set; } = false;

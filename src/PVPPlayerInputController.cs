@@ -181,7 +181,7 @@ public class PVPPlayerInputController : NetworkBehaviour, INetworkRunnerCallback
                 // In travel, a zero manual direction means the autopilot steers. The marker shows
                 // its destination, or is hidden when there is none.
                 if( ship.StateController.GetManualDirection() == Vector3.zero ) {
-                    if( ship.StateController.GetDestinationPos() is Vector3 dest ) {
+                    if( ship.StateController.GetDestinationPos() is WorldCoords dest ) {
                         Vector3 scenePos = WorldOriginManager.GetScenePosFromWorldCoords( dest );
                         shipControlCanvas.SetAutoPilotDestination( scenePos );
                         shipControlCanvas.SetDirectionalEnable( true );
@@ -217,7 +217,7 @@ public class PVPPlayerInputController : NetworkBehaviour, INetworkRunnerCallback
 
                 if( autoDirection ) {
                     // With no destination the canvas keeps whatever marker state it had.
-                    if( ship.StateController.GetDestinationPos() is Vector3 dest ) {
+                    if( ship.StateController.GetDestinationPos() is WorldCoords dest ) {
                         Vector3 scenePos = WorldOriginManager.GetScenePosFromWorldCoords( dest );
                         shipControlCanvas.SetAutoPilotDestination( scenePos );
                         shipControlCanvas.SetControlModeAndUpdateSpeedMaterial( autoDirection );

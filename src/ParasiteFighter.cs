@@ -118,6 +118,7 @@ public class ParasiteFighter : TargetAbleObject
     protected float currentTurning;
     protected float currentPortStarboardSpeed;
     protected RaycastHit[] raycastHits;
+    protected Vector3 halfExtents;
     protected Collider[] explodeColliders;
     protected ParasiteFighterShield projectileShield;
     public Airship CurrentAirship { get => currentAirship; set => currentAirship = value; }

@@ -321,7 +321,7 @@ public class PartHoverDetailPanel : MonoBehaviour
 
       // Condition, quality and durability are looked up per instance by UUID. Max durability comes
       // from the item definition instead.
-      int condition = ItemWorldManager.Inst.GetItemCondition(UUID); //get from UUID
+      ItemCondition condition = ItemWorldManager.Inst.GetItemCondition(UUID); //get from UUID
       ItemQuality quanlity = ItemWorldManager.Inst.GetItemQuality(UUID); //get from UUID
       int durability = ItemWorldManager.Inst.GetItemDurability(UUID); //get from UUID
       int maxDurability = GameItemManager.Inst.GetDurabilityByID(itemData.Id); //get from definintion

@@ -1261,14 +1261,14 @@ public class PerformanceSystem {
                 case PartTypes.Command:
                     CurrentAmmoStorage += ((CommandPart)part).AmmoStorage;
                     currentRepairTeam += ((CommandPart)part).RepairTeam;
-                    int battleAddValue = ((CommandPart)part).RepairTeam * BATTLE_REPAIR_RATE;
-                    int battleNoMatAddValue = ((CommandPart)part).RepairTeam * BATTLE_REPAIR_NO_MAT_RATE;
+                    battleAddValue = ((CommandPart)part).RepairTeam * BATTLE_REPAIR_RATE;
+                    battleNoMatAddValue = ((CommandPart)part).RepairTeam * BATTLE_REPAIR_NO_MAT_RATE;
                     battleAddValue += (int)(currentAirship.OfficerSkillSystem.RepairTeamRepairPerSecPercent/HUNDRED * battleAddValue);
                     battleNoMatAddValue += (int)(currentAirship.OfficerSkillSystem.RepairTeamRepairPerSecPercent/HUNDRED * battleNoMatAddValue);
                     currentBattleRepairRate += battleAddValue;
                     currentBattleRepairRateNoMat += battleNoMatAddValue;
-                    int travelAddValue = ((CommandPart)part).RepairTeam * TRAVEL_REPAIR_RATE;
-                    int travelNoMatAddValue = ((CommandPart)part).RepairTeam * TRAVEL_REPAIR_NO_MAT_RATE;
+                    travelAddValue = ((CommandPart)part).RepairTeam * TRAVEL_REPAIR_RATE;
+                    travelNoMatAddValue = ((CommandPart)part).RepairTeam * TRAVEL_REPAIR_NO_MAT_RATE;
                     travelAddValue += (int)(currentAirship.OfficerSkillSystem.RepairTeamRepairPerSecPercent/HUNDRED * travelAddValue);
                     travelNoMatAddValue += (int)(currentAirship.OfficerSkillSystem.RepairTeamRepairPerSecPercent/HUNDRED * travelNoMatAddValue);
                     currentTravelRepairRate += travelAddValue;

@@ -763,7 +763,7 @@ public class PersistencePanel : MonoBehaviour
         return merchantPanel.IsPanelActive();
     }
 
-    public void OpenMerchantPanel(string merchantID, bool isRemoteAccessMode, int portID, OnCloseFacilityPopup onCloseMerchantPopup, bool isForceCloseOtherPopups = true)
+    public void OpenMerchantPanel(string merchantID, bool isRemoteAccessMode, int portID, OnCloseFacilityPopup onCloseMerchantPopup = null, bool isForceCloseOtherPopups = true)
     {
         merchantPanel.OpenPopup(merchantID, isRemoteAccessMode, portID, onCloseMerchantPopup, isForceCloseOtherPopups);
     }
@@ -778,7 +778,7 @@ public class PersistencePanel : MonoBehaviour
         return factoryPanel.IsPanelActive();
     }
 
-    public void OpenFactoryPanel(string factoryID, int portID, string portName, int facilityId, OnCloseFacilityPopup onCloseProductionPopup, bool isViewOnlyMode = false, bool isForceCloseOtherPopups = true)
+    public void OpenFactoryPanel(string factoryID, int portID, string portName, int facilityId, OnCloseFacilityPopup onCloseProductionPopup = null, bool isViewOnlyMode = false, bool isForceCloseOtherPopups = true)
     {
         factoryPanel.OpenPopup(factoryID, portID, portName, facilityId, onCloseProductionPopup, isViewOnlyMode, isForceCloseOtherPopups);
     }

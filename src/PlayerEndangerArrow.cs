@@ -135,7 +135,7 @@ public class PlayerEndangerArrow : MonoBehaviour
                 // fading out.
                 PlayScaleTransition(10, 20, 0.5f, ETransitionState.EnemyInRange);
 
-                ((SceneController.Inst.GetGameController(AbstractGameModeController.GameMode.TRAVEL.ToString()) as TravelController).RequestPlayHostileAlertSfx());
+                (SceneController.Inst.GetGameController(AbstractGameModeController.GameMode.TRAVEL.ToString()) as TravelController).RequestPlayHostileAlertSfx();
             }
             Vector3 dir3 = battleLocationPoint.transform.position - PlayerManager.Inst.Airship.GetPlayerShip().Position();
             // Flattened to the horizontal plane so the arrow only yaws; if ship and point share X

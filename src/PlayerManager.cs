@@ -12,6 +12,7 @@ public class PlayerManager : MonoBehaviour
 {
     public const string TEMP_SAVE_DIRECTORY_NAME = ".tmpSave";
     public static PlayerManager Inst;
+    public bool isSimulation;
     public PlayerCommander Commander { get; private set; }
     public PlayerAirship Airship { get; private set; }
     public PlayerProfile Profile { get; private set; }

@@ -36,7 +36,7 @@ public class PlayerQuests : BasePlayerSaveObject
     /// </summary>
     /// <param name="questList"> the quest line</param>
     /// <param name="questId"> the id of the quest</param>
-    public QuestSaveData AddNewQuestLineData(QuestList questList, int questId)
+    public QuestSaveData AddNewQuestLineData(QuestList questList, int questId = 0)
     {
         QuestSaveData newQuestSaveData = new QuestSaveData()
         {

@@ -473,7 +473,7 @@ public class PortController : AbstractGameModeController
             PersistencePanel.Inst.ContextSensitivePanel.SetContextSensitiveCallback(PlayTakeOffGuide);
         }
     }
-    public void StartRenderPort(string streamingPath, UnityEngine.Events.UnityAction onFinishedRenderPort)
+    public void StartRenderPort(string streamingPath, UnityEngine.Events.UnityAction onFinishedRenderPort = null)
     {
         StartCoroutine(RenderPort(streamingPath, onFinishedRenderPort));
     }

@@ -18,19 +18,19 @@ public class PortFacilityIcon : MonoBehaviour
     [SerializeField]
     private TextMeshProUGUI levelText;
 
-    public void Setup(string titleName, Sprite icon, FacilityConnectionTypes type, int currentFacilityLevel, float customAlpha=0.6f, bool isTooltipActive = true)
+    public void Setup(string titleName, Sprite icon, FacilityConnectionTypes type, int currentFacilityLevel, float scaleValue=0.6f, bool isTooltipActive = true)
     {
 
         tooltip.enabled = isTooltipActive;
         tooltip.SetTooltipMessage(titleName);
         facilityIcon.sprite = icon;
 
-        // Only unbuilt factories use customAlpha. Merchants at level 0 stay opaque with no
+        // Only unbuilt factories use scaleValue. Merchants at level 0 stay opaque with no
         // numeral.
         if (type == FacilityConnectionTypes.Factory && currentFacilityLevel <= 0)
         {
             levelText.text = "";
-            facilityIcon.color = new Color(1, 1, 1, customAlpha);
+            facilityIcon.color = new Color(1, 1, 1, scaleValue);
         }
         else
         {

@@ -142,6 +142,9 @@ public partial class ProjectilePreviewManager : MonoBehaviour
     [SerializeField]
     private Transform weaponPartParent;
 
+    [SerializeField]
+    private Transform weaponPartTarget;
+
     void Start()
     {
         bulletPool = BulletPoolManager.Inst;

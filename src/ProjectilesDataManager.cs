@@ -10,6 +10,9 @@ public class ProjectilesDataManager : MonoBehaviour
     //Static Inst
     public static ProjectilesDataManager Inst;
 
+    // A ship's pool is full once every networked slot holds a live projectile.
+    public const int MAX_PROJECTILE_PER_SHIP = PVPProjectiles.PVP_PROJECTILE_CAPACITY_PER_POOL;
+
     //---Database---
     //Ref Name
     private readonly string refName = "projectile";

@@ -8,6 +8,7 @@ using UnityEngine;
 public class ProjectilesManager : MonoBehaviour
 {
     public static int AIRSHIP_LAYER_MASK;
+    public static int BOX_HIT_LAYER_MASK;
     public static int EXPLOSION_HIT_LAYER_MASK;
     public static int PLAYER_HIT_LAYER_MASK;
     public static int ENEMY_HIT_LAYER_MASK;
@@ -61,6 +62,8 @@ public class ProjectilesManager : MonoBehaviour
         cacheParasiteInertiaTensor = new Dictionary<string, float>();
 
         AIRSHIP_LAYER_MASK = LayerMask.GetMask("AirshipBody");
+        // Fighters box-cast their firing arc against the ships' master colliders.
+        BOX_HIT_LAYER_MASK = AIRSHIP_LAYER_MASK;
         // Explosions hit both sides plus harvest objects; the per-side masks below cover only one
         // side and the harvest layer.
         EXPLOSION_HIT_LAYER_MASK = LayerMask.GetMask("WhiteAirShip", "BlackAirShip", "BlackProjectile", "WhiteProjectile", "HarvestObject");

@@ -34,7 +34,7 @@ public class QuestPanel : MonoBehaviour
     [SerializeField] AnimationCurve questClearAnimCurve = AnimationCurve.EaseInOut(0, 0, 1, 1);
     [SerializeField] float questClearStampDuration = 0.5f;
     private QuestSystem.QuestList currentQuestList = null;
-    private QuestSystem.QuestList.Quest currentQuest = null;
+    private QuestSystem.QuestList.Quest currentQuest;
     private Dictionary<int, string> demandItemsRemoving = null;
     private Dictionary<string, int> demandCurrenciesRemoving = null;
 

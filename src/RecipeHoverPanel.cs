@@ -24,7 +24,7 @@ public class RecipeHoverPanel : MonoBehaviour
 		{
 			case ItemTypes.ShipPart:
                 PersistencePanel.Inst.PartHoverDetailPanel.SetLayoutToDisplayKeyItem(false);
-				PersistencePanel.Inst.PartHoverDetailPanel.DisplayPartDetail(itemData as PartData);
+				PersistencePanel.Inst.PartHoverDetailPanel.DisplayPartDetail(itemData);
 				break;
 			case ItemTypes.Currency:
 			case ItemTypes.KeyItem:
@@ -37,7 +37,7 @@ public class RecipeHoverPanel : MonoBehaviour
 			case ItemTypes.Permit:
 			case ItemTypes.Valuable:
                 PersistencePanel.Inst.PartHoverDetailPanel.SetLayoutToDisplayKeyItem(true);
-                PersistencePanel.Inst.PartHoverDetailPanel.DisplayKeyItemDetail(itemData as KeyItemData, -1);
+                PersistencePanel.Inst.PartHoverDetailPanel.DisplayKeyItemDetail(itemData, -1);
 				break;
 			case ItemTypes.Officer:
 				// The ref ID must start with the "Tofficer_" prefix and the rest must parse as an

@@ -671,7 +671,7 @@ public class ResourceSystem
         }
     }
 
-    public void SetCrew(float value, bool percent)
+    public void SetCrew(float value, bool percent = false)
     {
         if (percent)
         {

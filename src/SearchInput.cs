@@ -36,7 +36,7 @@ public class SearchInput : MonoBehaviour
     public void OnValueChanged(string value)
     {
         // Clearing the field counts as a reset, and the value-changed callback is not raised.
-        if (value.IsNullOrEmpty())
+        if (string.IsNullOrEmpty(value))
         {
             OnReset();
             return;

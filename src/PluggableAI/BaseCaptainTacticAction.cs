@@ -64,7 +64,7 @@ namespace PluggableAI
         /// </summary>
         protected float OutsideBoardingPlusFirePowerCoverage( Airship airship)
         {
-            var finalDistance = BoardingActionManager.BOARDING_DISTANCE;
+            float finalDistance = BoardingActionManager.BOARDING_DISTANCE;
             finalDistance += airship.PerformanceSystem.GetCoverageDistanceBasedOnWeaponRange(
                     airship.StateController.FixedEngageSide.GetValueOrDefault(), FocusFirePowerPercent);
 
@@ -75,7 +75,7 @@ namespace PluggableAI
 
         protected float OutsideBoardingPlusRangeCoverageToFirepower(Airship airship)
         {
-            var finalDistance = BoardingActionManager.BOARDING_DISTANCE;
+            float finalDistance = BoardingActionManager.BOARDING_DISTANCE;
             finalDistance += airship.PerformanceSystem.GetCoverageDistanceBasedOnWeaponRange(
                     airship.StateController.FixedEngageSide.GetValueOrDefault(), FocusFirePowerPercent);
             

@@ -18,6 +18,7 @@ namespace PluggableAI
         private OrientationTypes section;
         private float minimumDistance;
         private float distanceFromTarget;
+        private Vector3 directionToTarget;
         private float errorDistance;
         private float errorAngle;
 

@@ -18,6 +18,8 @@ namespace PluggableAI
         private ParasiteState remainState;
         private BattleOfficerActiveStates officersActiveState;
         private WorldCoords? destinationPos;
+        private Vector3 manualDirection;
+        private Vector3 directionFromTarget;
         private Quaternion targetRotation;
         private OrientationTypes? fixedEngageSide;
         private CustomTransform[] actionWaypoints;

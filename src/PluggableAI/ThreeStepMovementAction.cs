@@ -13,6 +13,7 @@ namespace PluggableAI
         /// </summary>
         private GameObject destObject;
         private CustomTransform destTransform;
+        private Vector3 prevDestObjectPos;
         private MovementInfo movementInfo;
         private List<RoutePoint> waypointList = new List<RoutePoint>();
         private float turningRadius;

@@ -114,8 +114,8 @@ namespace ProceduralGeneration
                 float[,] map = GenerateMapInternal(seed);
                 mapGenerated.Invoke(map);
 
-                Texture2D texture = map.MapToTexture2D();
-                textureGenerated.Invoke(texture);
+                Texture2D mapTexture = map.MapToTexture2D();
+                textureGenerated.Invoke(mapTexture);
 
                 yield break;
             }

@@ -143,7 +143,7 @@ namespace ProceduralGeneration
         /// skips null vertices. Mirroring must come after the triangle pass because it copies the
         /// triangle lists already built. Normals come last so they see the final positions.
         /// </summary>
-        public void GenerateData(Action onComplete)
+        public void GenerateData(Action onComplete = null)
         {
             if (terrainName == "TopTerrain" || terrainName == "GeoTerrain")
                 GenerateWater();

@@ -173,7 +173,7 @@ namespace QuestSystem
         /// main quest icon.
         /// </summary>
         public static GuideMapIconType  GetMapIconEnumFromMapIconStringName(string iconID) {
-            if (iconID.IsNullOrEmpty()) { return GuideMapIconType.MSQ; }
+            if (string.IsNullOrEmpty(iconID)) { return GuideMapIconType.MSQ; }
             switch (iconID) {
                 case "MSQ" : return GuideMapIconType.MSQ;
                 case "AQ" : return GuideMapIconType.AQ;

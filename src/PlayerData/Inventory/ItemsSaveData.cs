@@ -9,7 +9,7 @@ namespace PlayerData.Inventory
 
         public int LocationId;
         string locationString;
-        public ItemLocation(LOCATION_TYPES locationType, int baseId)
+        public ItemLocation(LOCATION_TYPES locationType, int baseId = 0)
         {
             LocationType = locationType;
             // A location type of 0 always stores slot 0, so every item there shares the same key.

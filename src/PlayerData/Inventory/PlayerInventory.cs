@@ -120,7 +120,7 @@ namespace PlayerData.Inventory
         /// Add Item
         /// </summary>
         /// <param name="item"> Item Data</param>
-        public int Add(ItemData item, LOCATION_TYPES location, int locationId, Action<ItemSaveData> callback = null, ItemCondition condition = ItemCondition.Regula, ItemQuality quality = ItemQuality.I)
+        public int Add(ItemData item, LOCATION_TYPES location, int locationId = 0, Action<ItemSaveData> callback = null, ItemCondition condition = ItemCondition.Regula, ItemQuality quality = ItemQuality.I)
         {
             return this.Add(item.Id, location, locationId, callback, condition, quality);
         }

@@ -331,7 +331,7 @@ namespace PlayerData.Officers
         /// <summary>
         /// The callback runs exactly once, whether or not any item was waiting.
         /// </summary>
-        public void CheckAllOfficerChapterRegister(UnityAction callback)
+        public void CheckAllOfficerChapterRegister(UnityAction callback = null)
         {
             if (itemIdsInWaiting.Count == 0)
             {
@@ -727,7 +727,7 @@ namespace PlayerData.Officers
                     itemIdPair.Add(itemSave.UUID, itemSave.Id);
                 }
 
-                List<KeyValuePair<int, string>> warehouseItems = PlayerManager.Inst.Inventory.GetFleetCargoAndWarehouseItems();
+                Dictionary<int, string> warehouseItems = PlayerManager.Inst.Inventory.GetFleetCargoAndWarehouseItems();
                 foreach (KeyValuePair<int, string> item in warehouseItems)
                 {
                     itemIdPair.Add(item.Key, item.Value);
@@ -778,7 +778,7 @@ namespace PlayerData.Officers
                     itemIdPair.Add(itemSave.UUID, itemSave.Id);
                 }
 
-                List<KeyValuePair<int, string>> warehouseItems = PlayerManager.Inst.Inventory.GetFleetCargoAndWarehouseItems();
+                Dictionary<int, string> warehouseItems = PlayerManager.Inst.Inventory.GetFleetCargoAndWarehouseItems();
                 foreach (KeyValuePair<int, string> item in warehouseItems)
                 {
                     itemIdPair.Add(item.Key, item.Value);

@@ -8,7 +8,7 @@ namespace ProceduralGeneration.ShapeFilters
         /// Values are taken as 0..1 grey. Lerp clamps its t, so values outside that range saturate
         /// to black or white.
         /// </summary>
-        public static Texture2D MapToTexture2D(float[,] noiseMap)
+        public static Texture2D MapToTexture2D(this float[,] noiseMap)
         {
             int width = noiseMap.GetLength(0);
             int height = noiseMap.GetLength(1);
@@ -59,7 +59,7 @@ namespace ProceduralGeneration.ShapeFilters
         /// SetPixels expects exactly resolution*resolution colours, in row order starting at the
         /// bottom-left.
         /// </summary>
-        public static Texture2D BufferToTexture2D(Color[] colors, int resolution)
+        public static Texture2D BufferToTexture2D(this Color[] colors, int resolution)
         {
             Texture2D texture2d = new Texture2D(resolution, resolution);
             texture2d.SetPixels(colors);
