@@ -331,7 +331,7 @@ namespace PlayerData.Officers
         /// <summary>
         /// The callback runs exactly once, whether or not any item was waiting.
         /// </summary>
-        public void CheckAllOfficerChapterRegister(UnityAction callback)
+        public void CheckAllOfficerChapterRegister(UnityAction callback = null)
         {
             if (itemIdsInWaiting.Count == 0)
             {
