@@ -1,0 +1,145 @@
+// The start: plays the engine's part. Loads "LanguageSelection", runs frames, then reads commands from standard input
+// (README.md names them). Debug.Log output goes to standard output.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            Start(args.Length > 0 && int.TryParse(args[0], out var n) ? n : 300);
+            string line;
+            while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                try { if (!Command(line)) break; }
+                catch (Exception e) { Console.WriteLine("[host] " + (e is TargetInvocationException t ? t.InnerException : e)); }
+            }
+            return 0;
+        }
+
+        public static void Start(int frames)
+        {
+            Scenes.Register();
+            SceneManager.LoadScene("LanguageSelection");
+            Frames(frames);
+        }
+
+        public static void Frames(int n)
+        {
+            for (int i = 0; i < n && !Engine.QuitRequested; i++)
+            {
+                InputSystem.Update();
+                Engine.RunFrame();
+            }
+        }
+
+        // One command; false to quit.
+        public static bool Command(string line)
+        {
+            var words = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToArray();
+            if (words.Length == 0 || words[0].StartsWith("#")) return true;
+            bool hold = words.Contains("hold"), release = words.Contains("release");
+            switch (words[0])
+            {
+                case "quit":
+                    return false;
+                case "frames":
+                    Frames(words.Length > 1 ? int.Parse(words[1]) : 1);
+                    break;
+                case "key":
+                    var key = Keyboard.current[Enum.Parse<Key>(words[1], true)];
+                    if (release) key.Release(); else key.Press(hold);
+                    Frames(1);
+                    break;
+                case "click":
+                    var button = (words.Length > 1 ? words[1] : "left") switch { "right" => Mouse.current.rightButton, "middle" => Mouse.current.middleButton, _ => Mouse.current.leftButton };
+                    if (release) button.Release(); else button.Press(hold);
+                    Frames(1);
+                    break;
+                case "action":
+                    var action = Engine.LiveObjects.OfType<InputActionAsset>().Select(a => a.FindAction(words[1])).FirstOrDefault(a => a != null);
+                    if (action == null) { Console.WriteLine($"[host] no input action {words[1]}"); break; }
+                    if (release) action.Release(); else action.Press(ActionValue(words.Skip(2).FirstOrDefault(w => w != "hold")), hold);
+                    Frames(1);
+                    break;
+                case "call":
+                    Call(words[1], words[2], words.Skip(3).ToArray());
+                    break;
+                case "list":
+                    List(words.Length > 1 ? words[1] : null);
+                    break;
+                default:
+                    Console.WriteLine("[host] commands: frames N | key KEY [hold|release] | click [left|right|middle] [hold|release] | action MAP/ACTION [VALUE] [hold|release] | call TYPE METHOD [ARGS] | list [TEXT] | quit");
+                    break;
+            }
+            return true;
+        }
+
+        static object ActionValue(string word)
+        {
+            if (word == null) return null;
+            var xy = word.Split(',');
+            if (xy.Length == 2) return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+            return float.Parse(word, CultureInfo.InvariantCulture);
+        }
+
+        // What a button's wired listener does: a public method of the live object of a type (or a static one).
+        public static object Call(string typeName, string methodName, params string[] args)
+        {
+            var type = Scenes.FindType(typeName) ?? throw new ArgumentException($"no type {typeName} in the build");
+            var methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+                .Where(m => m.Name == methodName && !m.IsGenericMethodDefinition && args.Length <= m.GetParameters().Length && args.Length >= m.GetParameters().Count(p => !p.IsOptional))
+                .OrderBy(m => m.GetParameters().Length).ToArray();
+            if (methods.Length == 0) throw new ArgumentException($"no public method {typeName}.{methodName} taking {args.Length} arguments");
+            var method = methods[0];
+            object target = null;
+            if (!method.IsStatic)
+            {
+                target = Live(type) ?? throw new ArgumentException($"no live {typeName}");
+            }
+            var ps = method.GetParameters();
+            var values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+            var result = method.Invoke(target, values);
+            if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
+            else if (method.ReturnType != typeof(void)) Console.WriteLine($"[host] {typeName}.{methodName} returned {result ?? "null"}");
+            return result;
+        }
+
+        static Object Live(Type type) =>
+            Engine.LiveObjects.Where(type.IsInstanceOfType).OrderByDescending(o => o is Component c && c.gameObject.activeInHierarchy).FirstOrDefault();
+
+        static object Convert(string word, Type type)
+        {
+            if (word == "null") return null;
+            type = Nullable.GetUnderlyingType(type) ?? type;
+            if (type == typeof(string)) return word;
+            if (type.IsEnum) return Enum.Parse(type, word, true);
+            if (typeof(Object).IsAssignableFrom(type)) return Live(Scenes.FindType(word) ?? type);
+            return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
+        }
+
+        static void List(string text)
+        {
+            for (int i = 0; i < SceneManager.sceneCount; i++)
+                Console.WriteLine($"scene {SceneManager.GetSceneAt(i).name}{(SceneManager.GetSceneAt(i) == SceneManager.GetActiveScene() ? " (active)" : "")}");
+            foreach (var go in Engine.LiveObjects.OfType<GameObject>())
+            {
+                var line = $"[{go.scene.name}] {Path(go.transform)}{(go.activeInHierarchy ? "" : " (inactive)")}: {string.Join(", ", go.GetComponents<Component>().Select(c => c.GetType().Name))}";
+                if (text == null || line.Contains(text, StringComparison.OrdinalIgnoreCase)) Console.WriteLine(line);
+            }
+        }
+
+        static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+    }
+}

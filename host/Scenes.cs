@@ -1,0 +1,186 @@
+// The scenes, which are not written: each scene name to the root scripts it holds, and what Unity's loader gives
+// a serialized field that no scene filled. A script missing from the build is skipped with a log line.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    public static class Scenes
+    {
+        // "A+B" puts components A and B on one object; "P/C" puts an object with C under the object of P.
+        public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["LanguageSelection"] = new[] { "LanguageSelectionMenu" },
+            ["PersistenceScene"] = new[]
+            {
+                "SceneController", "PersistencePanel+Canvas", "PreGameController", "PlayerManager+PlayerAirship+PlayerInputController",
+                "GameDataCenter", "PlayerDataCenter", "WorldDataCenter", "RecordDataCenter", "AccountDataCenter",
+                "GameDataCenter/AirframesManager", "GameDataCenter/DLCDataManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
+                "GameDataCenter/HarvestDataManager", "GameDataCenter/LandscapeDataManager", "GameDataCenter/LootListDataManager", "GameDataCenter/MerchantManager",
+                "GameDataCenter/NarrativeDataManager", "GameDataCenter/OfficerActiveSkillsDataManager", "GameDataCenter/OfficerDataManager",
+                "GameDataCenter/OfficerPassiveSkillsDataManager", "GameDataCenter/OfficerSaveDefaultDataManager", "GameDataCenter/OfficerSaveNPCDataManager",
+                "GameDataCenter/OfficerVisualDataManager", "GameDataCenter/ParasiteFighterDataManager", "GameDataCenter/PortsTravelDataManager",
+                "GameDataCenter/ProductionFacilityDataManager", "GameDataCenter/ProjectilesDataManager", "GameDataCenter/QuestListDataManager",
+                "GameDataCenter/RandomEncounterDataManager", "GameDataCenter/RecipeDataManager", "GameDataCenter/ScriptedEncounterDataManager",
+                "GameDataCenter/ShipDefaultDataManager", "GameDataCenter/ShipPartDataManager", "GameDataCenter/ShipPartLayoutDataManager",
+                "GameDataCenter/StoreManager", "GameDataCenter/StoryLineManager", "GameDataCenter/SupplyStationDataManager", "GameDataCenter/AchievementDatabase",
+                "WorldDataCenter/IndustryWorldManager", "WorldDataCenter/ItemWorldManager", "WorldDataCenter/MerchantWorldManager",
+                "WorldDataCenter/OfficerWorldManager", "WorldDataCenter/ShipWorldManager", "WorldDataCenter/PartWorldManager",
+                "RecordDataCenter/TransactionRecordManager",
+                "SoundManager", "CameraManager", "InputSystemManager", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
+                "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
+                "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
+                "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
+            },
+            ["MAINMENU"] = new[] { "MainMenuController" },
+            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager" },
+            ["PORT"] = new[] { "PortController" },
+            ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "AINavManager", "BulletPoolManager", "ProjectilesManager", "FiringArcManager", "OfficerSkillManager" },
+            ["PVPMenu"] = new[] { "PVPMenuController" },
+            ["PVP"] = new[] { "PVPController", "PVPBattleManager", "AIManager", "AINavManager", "NetworkBulletPoolManager", "ProjectilesManager", "FiringArcManager", "OfficerSkillManager" },
+            ["Tutorial_Combat"] = new[] { "TutorialCombatController", "GameManager", "AIManager", "AINavManager", "BulletPoolManager", "ProjectilesManager", "FiringArcManager", "OfficerSkillManager" },
+            ["Tutorial_Shipyard"] = new[] { "TutorialShipyardController" },
+            ["Shipyard"] = new[] { "ShipEditorManager" },
+            ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager" },
+            ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
+        };
+
+        static Type[] gameTypes;
+
+        public static void Register()
+        {
+            foreach (var entry in Table)
+            {
+                var roots = entry.Value;
+                SceneManager.RegisterScene(entry.Key, scene => Build(scene, roots));
+            }
+        }
+
+        // A type by its name (or full name): the game's first, then the stand-ins'.
+        public static Type FindType(string name)
+        {
+            if (gameTypes == null)
+            {
+                var asms = new[] { Assembly.Load("Game"), typeof(Object).Assembly };
+                gameTypes = asms.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } }).ToArray();
+            }
+            return gameTypes.FirstOrDefault(t => t.FullName == name) ?? gameTypes.FirstOrDefault(t => t.Name == name);
+        }
+
+        static void Build(Scene scene, string[] roots)
+        {
+            var loader = new Loader();
+            var objects = new Dictionary<string, GameObject>();
+            foreach (var root in roots)
+            {
+                var path = root.Split('/');
+                var names = path[path.Length - 1].Split('+');
+                var types = names.Select(FindType).ToArray();
+                var missing = names.Where((n, i) => types[i] == null || !typeof(Component).IsAssignableFrom(types[i])).ToArray();
+                if (missing.Length > 0) Debug.Log($"[host] {scene.name}: {string.Join(", ", missing)} not in the build; skipped");
+                if (missing.Contains(names[0])) continue;
+                var go = new GameObject(names[0]);
+                go.SetActive(false);
+                if (path.Length > 1 && objects.TryGetValue(path[0], out var parent)) go.transform.SetParent(parent.transform, false);
+                foreach (var t in types.Where(t => t != null && typeof(Component).IsAssignableFrom(t))) loader.roots.Add(go.AddComponent(t));
+                objects[names[0]] = go;
+            }
+            foreach (var c in loader.roots.ToArray()) loader.Fill(c);
+            foreach (var go in objects.Values) go.SetActive(true);
+        }
+
+        // Unity's loader for the fields no scene filled: empty arrays and lists, new serializable objects, "" strings,
+        // the scene's own root for a reference of its type, else one blank placeholder per type.
+        class Loader
+        {
+            public readonly List<Component> roots = new List<Component>();
+            readonly Dictionary<Type, Object> placeholders = new Dictionary<Type, Object>();
+            readonly HashSet<Type> filling = new HashSet<Type>();
+
+            public void Fill(object target)
+            {
+                var type = target.GetType();
+                if (!filling.Add(type)) return;
+                try
+                {
+                    foreach (var f in SerializedFields(type))
+                    {
+                        var value = f.GetValue(target);
+                        var filled = Value(f.FieldType, value);
+                        if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
+                    }
+                }
+                finally { filling.Remove(type); }
+            }
+
+            static IEnumerable<FieldInfo> SerializedFields(Type type)
+            {
+                for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
+                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsInitOnly && !f.IsNotSerialized && !f.IsDefined(typeof(NonSerializedAttribute)))
+                            yield return f;
+            }
+
+            static bool IsSerializableClass(Type t) =>
+                (t.IsClass || (t.IsValueType && !t.IsPrimitive && !t.IsEnum)) && t.IsSerializable && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
+                && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System") && !(t.Namespace ?? "").StartsWith("UnityEngine")
+                || typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(t) && !t.IsAbstract;
+
+            object Value(Type type, object value)
+            {
+                if (type == typeof(string)) return value ?? "";
+                if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
+                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : Reference(type);
+                if (IsSerializableClass(type))
+                {
+                    if (value == null)
+                    {
+                        if (filling.Contains(type) || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null && type.IsClass) return null;
+                        value = Activator.CreateInstance(type, true);
+                    }
+                    Fill(value);
+                }
+                return value;
+            }
+
+            Object Reference(Type type)
+            {
+                var root = roots.FirstOrDefault(type.IsInstanceOfType);
+                if (root != null) return root;
+                if (placeholders.TryGetValue(type, out var p)) return p;
+                if (type.IsAbstract || type == typeof(Object) || type == typeof(Component)) return null;
+                if (type == typeof(GameObject)) return placeholders[type] = new GameObject(nameof(GameObject));
+                if (typeof(Component).IsAssignableFrom(type))
+                {
+                    var go = new GameObject(type.Name);
+                    go.SetActive(false);
+                    var c = go.AddComponent(type);
+                    placeholders[type] = c;
+                    Fill(c);
+                    go.SetActive(true);
+                    return c;
+                }
+                if (typeof(ScriptableObject).IsAssignableFrom(type))
+                {
+                    var so = ScriptableObject.CreateInstance(type);
+                    so.name = type.Name;
+                    placeholders[type] = so;
+                    Fill(so);
+                    return so;
+                }
+                var ctor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).OrderBy(c => c.GetParameters().Length).FirstOrDefault();
+                if (ctor == null) return null;
+                var blank = (Object)ctor.Invoke(ctor.GetParameters().Select(a => a.ParameterType.IsValueType ? Activator.CreateInstance(a.ParameterType) : null).ToArray());
+                blank.name = type.Name;
+                return placeholders[type] = blank;
+            }
+        }
+    }
+}
