@@ -102,14 +102,18 @@ namespace Host
                 .Where(m => m.Name == methodName && !m.IsGenericMethodDefinition && args.Length <= m.GetParameters().Length && args.Length >= m.GetParameters().Count(p => !p.IsOptional))
                 .OrderBy(m => m.GetParameters().Length).ToArray();
             if (methods.Length == 0) throw new ArgumentException($"no public method {typeName}.{methodName} taking {args.Length} arguments");
-            var method = methods[0];
+            MethodInfo method = null;
+            object[] values = null;
+            foreach (var m in methods)
+            {
+                try { values = m.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray(); method = m; break; }
+                catch (Exception) when (m != methods[methods.Length - 1]) { }
+            }
             object target = null;
             if (!method.IsStatic)
             {
                 target = Live(type) ?? throw new ArgumentException($"no live {typeName}");
             }
-            var ps = method.GetParameters();
-            var values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
             var result = method.Invoke(target, values);
             if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
             else if (method.ReturnType != typeof(void)) Console.WriteLine($"[host] {typeName}.{methodName} returned {result ?? "null"}");

@@ -51,7 +51,9 @@ namespace UnityEngine
 
         internal static void Raise(string condition, string stack, LogType type)
         {
-            logMessageReceived?.Invoke(condition, stack, type);
+            // A handler that throws is reported on standard error and the caller goes on, as the engine does.
+            try { logMessageReceived?.Invoke(condition, stack, type); }
+            catch (Exception e) { Console.Error.WriteLine($"{e.GetType().Name} in a log handler: {e.Message}"); }
         }
 
         public static void Quit() => Quit(0);
