@@ -80,7 +80,7 @@ namespace Host
                     List(words.Length > 1 ? words[1] : null);
                     break;
                 default:
-                    Console.WriteLine("[host] commands: frames N | key KEY [hold|release] | click [left|right|middle] [hold|release] | action MAP/ACTION [VALUE] [hold|release] | call TYPE METHOD [ARGS] | list [TEXT] | quit");
+                    Console.WriteLine("[host] commands: frames N | key KEY [hold|release] | click [left|right|middle] [hold|release] | action MAP/ACTION [VALUE] [hold|release] | call TYPE[@TEXT] METHOD [ARGS] | list [TEXT] | quit");
                     break;
             }
             return true;
@@ -97,7 +97,8 @@ namespace Host
         // What a button's wired listener does: a public method of the live object of a type (or a static one).
         public static object Call(string typeName, string methodName, params string[] args)
         {
-            var type = Scenes.FindType(typeName) ?? throw new ArgumentException($"no type {typeName} in the build");
+            var at = typeName.Split('@');
+            var type = Scenes.FindType(at[0]) ?? throw new ArgumentException($"no type {at[0]} in the build");
             var methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
                 .Where(m => m.Name == methodName && !m.IsGenericMethodDefinition && args.Length <= m.GetParameters().Length && args.Length >= m.GetParameters().Count(p => !p.IsOptional))
                 .OrderBy(m => m.GetParameters().Length).ToArray();
@@ -112,7 +113,7 @@ namespace Host
             object target = null;
             if (!method.IsStatic)
             {
-                target = Live(type) ?? throw new ArgumentException($"no live {typeName}");
+                target = Live(type, at.Length > 1 ? at[1] : null) ?? throw new ArgumentException($"no live {typeName}");
             }
             var result = method.Invoke(target, values);
             if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
@@ -120,8 +121,10 @@ namespace Host
             return result;
         }
 
-        static Object Live(Type type) =>
-            Engine.LiveObjects.Where(type.IsInstanceOfType).OrderByDescending(o => o is Component c && c.gameObject.activeInHierarchy).FirstOrDefault();
+        // The live object of a type (an active one first); with TEXT, one whose scene or object path holds it.
+        static Object Live(Type type, string text = null) =>
+            Engine.LiveObjects.Where(type.IsInstanceOfType).Where(o => text == null || o is Component c && (c.gameObject.scene.name + "/" + Path(c.transform)).Contains(text, StringComparison.OrdinalIgnoreCase))
+                .OrderByDescending(o => o is Component c && c.gameObject.activeInHierarchy).FirstOrDefault();
 
         static object Convert(string word, Type type)
         {

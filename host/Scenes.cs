@@ -19,7 +19,7 @@ namespace Host
             ["LanguageSelection"] = new[] { "LanguageSelectionMenu" },
             ["PersistenceScene"] = new[]
             {
-                "SceneController", "PersistencePanel+Canvas", "PreGameController", "PlayerManager+PlayerAirship+PlayerInputController",
+                "SceneController", "PersistencePanel+Canvas", "PreGameController", "PlayerManager+PlayerAirship+PlayerInputController", "HomeNationPanel",
                 "GameDataCenter", "PlayerDataCenter", "WorldDataCenter", "RecordDataCenter", "AccountDataCenter",
                 "GameDataCenter/AirframesManager", "GameDataCenter/DLCDataManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
                 "GameDataCenter/HarvestDataManager", "GameDataCenter/LandscapeDataManager", "GameDataCenter/LootListDataManager", "GameDataCenter/MerchantManager",
@@ -38,7 +38,7 @@ namespace Host
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
             },
-            ["MAINMENU"] = new[] { "MainMenuController" },
+            ["MAINMENU"] = new[] { "MainMenuController", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
             ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager" },
             ["PORT"] = new[] { "PortController" },
             ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "AINavManager", "BulletPoolManager", "ProjectilesManager", "FiringArcManager", "OfficerSkillManager" },
@@ -52,6 +52,8 @@ namespace Host
         };
 
         static Type[] gameTypes;
+        // The data centers' Databox assets, which a scene gives them (host/DataAssets.cs, once the data centers build).
+        static readonly MethodInfo fillData = typeof(Scenes).Assembly.GetType("DataAssets")?.GetMethod("Fill");
 
         public static void Register()
         {
@@ -91,7 +93,7 @@ namespace Host
                 foreach (var t in types.Where(t => t != null && typeof(Component).IsAssignableFrom(t))) loader.roots.Add(go.AddComponent(t));
                 objects[names[0]] = go;
             }
-            foreach (var c in loader.roots.ToArray()) loader.Fill(c);
+            foreach (var c in loader.roots.ToArray()) { loader.Fill(c); fillData?.Invoke(null, new object[] { c }); }
             foreach (var go in objects.Values) go.SetActive(true);
         }
 

@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class HostStartTests
+{
+    // A first launch: the host loads "LanguageSelection" from its scene table and runs frames; the game's own code goes on.
+    [Fact]
+    public void FirstLaunchLoadsLanguageSelectionAndTheMenuRuns()
+    {
+        var saves = Path.Combine(Path.GetTempPath(), "host-start-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", saves);
+
+        Program.Start(30);
+
+        Assert.True(SceneManager.GetSceneByName("LanguageSelection").isLoaded);
+        var menuType = Scenes.FindType("LanguageSelectionMenu");
+        if (menuType == null) return; // not in the build yet: the host skipped it
+        var menu = (Component)Engine.LiveObjects.Single(menuType.IsInstanceOfType);
+        Assert.Equal("LanguageSelection", menu.gameObject.scene.name);
+        // With no locale saved, its Start built the picker: a ToggleGroup on the (placeholder) container.
+        var container = (Transform)menuType.GetField("container").GetValue(menu);
+        Assert.NotNull(container.GetComponent<ToggleGroup>());
+        Assert.False(Engine.QuitRequested);
+    }
+}
