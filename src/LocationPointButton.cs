@@ -337,6 +337,11 @@ public partial class LocationPointButton : MonoBehaviour, IPointerEnterHandler, 
             gameObject.SetActive(referenceLocationPoint.isActiveAndEnabled);
     }
 
+    // Only map icons of encounters carry a spawn range image.
+    public virtual void ActiveSpawnRangeImg()
+    {
+    }
+
     public void EnableVFXImage(bool enable)
     {
         // vfxMapIcon is optional, so markers without a VFX image are skipped.

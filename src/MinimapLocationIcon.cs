@@ -383,7 +383,7 @@ public class MinimapLocationIcon : LocationPointButton
     }
     #endregion
 
-    public void ActiveSpawnRangeImg()
+    public override void ActiveSpawnRangeImg()
     {
         spawnRangeImg.gameObject.SetActive(true);
     }

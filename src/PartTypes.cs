@@ -13,4 +13,5 @@ public enum PartTypes
     Protection,
     Utility,
     RiderBay,
+    Decoration,
 }

@@ -202,7 +202,7 @@ public class PlayerShipDetail : BasePlayerSaveObject
     /// Destination and transfer time are stored together so they stay paired; the current Location
     /// is left unchanged.
     /// </summary>
-    public void SetTransferLocation(int shipIndex, ItemLocation toLocation, long timeTransferred)
+    public void SetTransferLocation(int shipIndex, ItemLocation toLocation = default, long timeTransferred = -1)
     {
         var loadedData = GetShipDetailData(shipDetailTableName, shipIndex.ToString(), shipDetailValueName);
         loadedData.ToLocation = toLocation;

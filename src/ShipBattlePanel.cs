@@ -107,7 +107,7 @@ public class ShipBattlePanel : MonoBehaviour
         cacheFloatingCommandPrefix = "battle_floating_command_";
     }
 
-    public void BindAirship(Airship airship, bool isPVP)
+    public void BindAirship(Airship airship, bool isPVP = false)
     {
         isInPvP = isPVP;
         bindedAirship = airship;

@@ -26,6 +26,7 @@ public partial class ShipLocationIndicator : MonoBehaviour
 	[SerializeField]
 	private RectTransform parentCanvasRt;
 
+	private Vector3 currentplayerPosition;
 	private WorldCoords currentShipCoords;
 
 	private Dictionary<int, IndicatorLocationIcon> locationIconDict = new Dictionary<int, IndicatorLocationIcon>();

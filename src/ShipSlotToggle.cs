@@ -182,7 +182,7 @@ public class ShipSlotToggle : ShipSlot, IPointerEnterHandler, IPointerExitHandle
     /// previous binding. The magnify button is bound only for a real ship with an index of 0 or
     /// more. NPC ships pass the index as a string, and player ships pass it as an int.
     /// </summary>
-    public void Setup(ShipData shipDataIn , int shipIndexIn , bool isInPort , ShipSlotToggleState state = ShipSlotToggleState.Normal , bool isNPCIn = false , bool ShowAirShipIcon = true , bool isHideMagnifyButton = false)
+    public void Setup(ShipData shipDataIn , int shipIndexIn , bool isInPort , ShipSlotToggleState state = ShipSlotToggleState.Normal , bool isNPCIn = false , bool ShowAirShipIcon = true , bool isHideMagnifyButton = false , bool showFleetPower = false)
     {
         isNPC = isNPCIn;
         isBindingMagnifyButton = false;
@@ -224,6 +224,12 @@ public class ShipSlotToggle : ShipSlot, IPointerEnterHandler, IPointerExitHandle
         // Runs on every setup, including for a null ship, so the location label always matches the
         // given state.
         SetLocationBG(state, isInPort);
+
+        // The roster shows each airframe's fleet power in the number text; an empty slot clears it.
+        if (showFleetPower && shipCostTxt != null)
+        {
+            shipCostTxt.text = shipData != null ? AirframesManager.Inst.GetFleetPowerByID(shipData.FrameId).ToString("N0") : string.Empty;
+        }
         
         if (!(SceneController.Inst.GetCurrentGameMode() == AbstractGameModeController.GameMode.PVP || SceneController.Inst.GetCurrentGameMode() == AbstractGameModeController.GameMode.PVPMenu) && !isNPC && shipData != null && shipIndex > -1)
         {

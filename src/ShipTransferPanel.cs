@@ -189,7 +189,7 @@ public class ShipTransferPanel : BaseFullScreenPopup
         {
             // The cruising factor multiplies the propulsion that has already been scaled by thrust
             // efficiency, then goes through the same speed formula as the normal speed.
-            long cruisingPropulsion = totalPropulsion * AirframesManager.Inst.GetMaxCruisingDriveFactor(currentShipData.FrameId);
+            long cruisingPropulsion = (long)(totalPropulsion * AirframesManager.Inst.GetMaxCruisingDriveFactor(currentShipData.FrameId));
             shipSpeed = (((float)cruisingPropulsion / (float)(0.8 /*balance*/) - (Time.fixedDeltaTime * cruisingPropulsion)) / (float)totalMass) * 3.6f/* convert to km/hr*/;
         }
         // Speed is turned back into metres per second before dividing, so distance must be in
@@ -394,7 +394,7 @@ public class ShipTransferPanel : BaseFullScreenPopup
     {
         if (isCruiseEnabled)
         {
-            long cruisingPropulsion = totalPropulsion * AirframesManager.Inst.GetMaxCruisingDriveFactor(currentShipData.FrameId);
+            long cruisingPropulsion = (long)(totalPropulsion * AirframesManager.Inst.GetMaxCruisingDriveFactor(currentShipData.FrameId));
             float cruisingSpeed = (((float)cruisingPropulsion / (float)(0.8 /*balance*/) - (Time.fixedDeltaTime * cruisingPropulsion)) / (float)totalMass) * 3.6f/* convert to km/hr*/;
             speedText.text = cruisingSpeed.ToString("F2") + " <style=\"lightgray2\">" + LocalizationManager.Inst.GetLocalizedValue("metric_kilometerhour") + "</style>";
             cruiseCostText.text = CalculateCruisingCost().ToString("N0");

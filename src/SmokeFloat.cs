@@ -4,6 +4,7 @@ public partial class SmokeFloat : MonoBehaviour
 {
     public ParticleSystem SourceParticle;
     public ParticleSystem SmokeParticle;
+    public Vector3 SmokeOffset;
     ParticleSystem.ShapeModule SmokeParticleShape;
     // Start is called before the first frame update
     void Start()

@@ -47,6 +47,7 @@ public partial class TestAirshipRigging : MonoBehaviour
 
     private bool isAddForce = false;
     [SerializeField] private float force = 85000f;
+    [SerializeField] private Vector3 offset;
 
     void Start()
     {

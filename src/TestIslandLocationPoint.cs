@@ -21,6 +21,8 @@ public partial class TestIslandLocationPoint : MonoBehaviour
 
     public int seed;
 
+    private Vector3 size;
+
     public TestIslandLocationPoint()
     {
 		// size is declared in another part of this partial class; it becomes the object's local

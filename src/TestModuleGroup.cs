@@ -6,6 +6,7 @@ public partial class TestModuleGroup : MonoBehaviour
 {
     public List<ModuleGroup> moduleGroups;
     public Vector2Int testValue;
+    private Dictionary<Vector2, Vector3> damageModules;
 
     [SerializeField] private ParticleSystem smokeParticle;
     [SerializeField] private ParticleSystem fireParticle;
@@ -115,7 +116,9 @@ public partial class ModuleGroup {
     /// and (2,4).
     /// </summary>
     protected List<Vector2Int> edgeTiles;
+    protected Dictionary<Vector2Int, Vector3> modules;
     protected float avgIntegrity;
+    protected Vector3 centerPos;
     private ParticleSystem currentParticle;
 
     public List<Vector2Int> EdgeTiles {

@@ -4,6 +4,8 @@ public partial class TorpedoIndicator : MonoBehaviour
 {
     [SerializeField]
     float lifetime;
+    [SerializeField]
+    Vector3 offset;
 
     bool isInit;
     Transform torpedoTransform;

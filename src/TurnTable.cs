@@ -8,6 +8,7 @@ public partial class TurnTable : MonoBehaviour {
     /// </summary>
     public Vector3 turnRate = new Vector3(0,1,0); //try to set only one, like (0,1,0);
     float magnitude;
+    Vector3 turnAxis;
 
     void Update() {
         magnitude  = Vector3.Magnitude(turnRate);

@@ -234,7 +234,7 @@ public class TutorialCombatController : BaseTutorialController {
 
         enemyAirship.transform.SetPositionAndRotation(pos, Quaternion.Euler(rotation));
 
-        enemyAirship.ResourceSystem.InitResource();
+        enemyAirship.ResourceSystem.ForceResetResource();
         
         enemyAirship.NavData.SetIsInBattle(true);
 

@@ -9,6 +9,8 @@ public partial class TweenPositionAnimation : MonoBehaviour
     /// </summary>
     public float timer;
     public AnimationCurve curve;
+    public Vector3 from;
+    public Vector3 to;
 
     Transform target;
     bool isTweening;

@@ -119,7 +119,7 @@ public partial class UiBar : MonoBehaviour
         }
     }
 
-    public void SetBarValue(float primaryVal, float secondaryVal, int in_refillVal = 0)
+    public void SetBarValue(float primaryVal, float secondaryVal = 0, int in_refillVal = 0)
     {
         maxBarCurrentValue = Mathf.Max(1, maxBarCurrentValue);
         primaryBarTargetValue = primaryVal;

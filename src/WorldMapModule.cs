@@ -1535,7 +1535,7 @@ Tile Pixel : {debugData.tilePixel:F6}");
         fixatedMarker = null;
     }
 
-    public WorldCoords PositionToWorldCoords(Vector2 pos, PositionType inputPositionType)
+    public WorldCoords PositionToWorldCoords(Vector2 pos, PositionType inputPositionType = PositionType.WorldPosition)
     {
         DebugDataPayload dummy;
         return PositionToWorldCoords(pos, inputPositionType, out dummy);

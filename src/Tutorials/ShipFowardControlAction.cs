@@ -21,6 +21,7 @@ namespace Tutorials
         private float holdingTiming;
         private bool isPressing;
         private bool isPassed;
+        private Vector3 startPostion;
         public override void OnActivate(AbstractGameModeController controller)
         {
             InputSystemManager.Inst.onForward += OnPressForward;

@@ -10,6 +10,10 @@ namespace Tutorials
     {
         [SerializeField]
         private int shipId;
+        [SerializeField]
+        private Vector3 position;
+        [SerializeField]
+        private Vector3 rotation;
 
         public override void OnActivate(AbstractGameModeController controller)
         {

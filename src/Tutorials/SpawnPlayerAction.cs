@@ -12,6 +12,10 @@ namespace Tutorials
         private int shipId;
         [SerializeField]
         private string shipName;
+        [SerializeField]
+        private Vector3 position;
+        [SerializeField]
+        private Vector3 rotation;
 
         public override void OnActivate(AbstractGameModeController controller)
         {
