@@ -223,7 +223,7 @@ public class AINavManager : MonoBehaviour
 
     public void ClearPlayerFleetFloatingText()
     {
-        List<Airship> playerFleet = PlayerManager.Inst.Airship.GetPlayerShip().StateController.GetAllyShips();
+        var playerFleet = PlayerManager.Inst.Airship.GetPlayerShip().StateController.GetAllyShips();
 
         foreach (Airship ship in playerFleet)
         {

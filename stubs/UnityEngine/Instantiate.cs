@@ -79,11 +79,12 @@ namespace UnityEngine
 
         static void CopyPlacement(Transform s, Transform d)
         {
+            d.localPosition = s.localPosition;
             if (s is RectTransform sr && d is RectTransform dr)
             {
                 dr.anchorMin = sr.anchorMin; dr.anchorMax = sr.anchorMax; dr.pivot = sr.pivot; dr.sizeDelta = sr.sizeDelta;
+                dr.anchoredPosition = sr.anchoredPosition;
             }
-            d.localPosition = s.localPosition;
             d.localRotation = s.localRotation;
             d.localScale = s.localScale;
         }
@@ -109,7 +110,7 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(Fields))
                 {
                     if (f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute)) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    if (!all && !((f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference))) && Serialized(f.FieldType))) continue;
+                    if (!all && !((f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serialized(f.FieldType))) continue;
                     f.SetValue(dst, Copy(f.GetValue(src), map, depth + 1));
                 }
             }
