@@ -36,7 +36,7 @@ public class PlayerQuests : BasePlayerSaveObject
     /// </summary>
     /// <param name="questList"> the quest line</param>
     /// <param name="questId"> the id of the quest</param>
-    public QuestSaveData AddNewQuestLineData(QuestList questList, int questId)
+    public QuestSaveData AddNewQuestLineData(QuestList questList, int questId = 0)
     {
         QuestSaveData newQuestSaveData = new QuestSaveData()
         {
@@ -80,7 +80,7 @@ public class PlayerQuests : BasePlayerSaveObject
         SetStringList(PROGRESS_TABLE_NAME, questLineId, NOTI_KEY_VALUE_NAME, notificationKey);
     }
 
-    public void UpdateProgressQuestItem(string itemId, int addingAmount)
+    public void UpdateProgressQuestItem(string itemId, int addingAmount = 1)
     {
         ICollection<string> entriesList = GetEntryList(PROGRESS_TABLE_NAME);
         foreach (string questProgress in entriesList)

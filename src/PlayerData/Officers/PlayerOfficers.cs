@@ -304,7 +304,7 @@ namespace PlayerData.Officers
         /// only where no items are needed, because items are neither checked beforehand nor removed
         /// here.
         /// </summary>
-        public int IncreaseOfficerPoint(string uuid, int exp, int victory)
+        public int IncreaseOfficerPoint(string uuid, int exp, int victory = 0)
         {
             OfficerSaveData officerSaveData = GetOfficerSaveByUUID(uuid);
             if (officerSaveData != null)
@@ -331,7 +331,7 @@ namespace PlayerData.Officers
         /// <summary>
         /// The callback runs exactly once, whether or not any item was waiting.
         /// </summary>
-        public void CheckAllOfficerChapterRegister(UnityAction callback)
+        public void CheckAllOfficerChapterRegister(UnityAction callback = null)
         {
             if (itemIdsInWaiting.Count == 0)
             {
@@ -727,7 +727,7 @@ namespace PlayerData.Officers
                     itemIdPair.Add(itemSave.UUID, itemSave.Id);
                 }
 
-                List<KeyValuePair<int, string>> warehouseItems = PlayerManager.Inst.Inventory.GetFleetCargoAndWarehouseItems();
+                Dictionary<int, string> warehouseItems = PlayerManager.Inst.Inventory.GetFleetCargoAndWarehouseItems();
                 foreach (KeyValuePair<int, string> item in warehouseItems)
                 {
                     itemIdPair.Add(item.Key, item.Value);
@@ -778,7 +778,7 @@ namespace PlayerData.Officers
                     itemIdPair.Add(itemSave.UUID, itemSave.Id);
                 }
 
-                List<KeyValuePair<int, string>> warehouseItems = PlayerManager.Inst.Inventory.GetFleetCargoAndWarehouseItems();
+                Dictionary<int, string> warehouseItems = PlayerManager.Inst.Inventory.GetFleetCargoAndWarehouseItems();
                 foreach (KeyValuePair<int, string> item in warehouseItems)
                 {
                     itemIdPair.Add(item.Key, item.Value);
