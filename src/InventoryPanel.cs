@@ -155,12 +155,12 @@ public class InventoryPanel : MonoBehaviour
 	}
 	#endregion
 
-	public void GenerateInventoryItems(bool isTransferMode)
+	public void GenerateInventoryItems(bool isCanDisableSelect)
     {
         switch (mode)
         {
             case PanelMode.Items:
-                GenerateItemsButton(isTransferMode);
+                GenerateItemsButton(isCanDisableSelect);
                 break;
             case PanelMode.Officers:
                 GenerateOfficerButton();

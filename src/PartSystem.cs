@@ -119,7 +119,7 @@ public class PartSystem
     /// Weapons fire and reload (reload slowed by the ship's crew ratio), bays run their fighters,
     /// self-repairing parts heal, and the ship's total integrity is passed on.
     /// </summary>
-    public void UpdateAllPart(float deltaTime)
+    public void UpdateAllPart(float deltaTime = 0f)
     {
         float reloadDeltaTime = deltaTime * currentAirship.ResourceSystem.ReloadWeaponSpeedRatio();
         int integrity = 0;

@@ -374,7 +374,7 @@ public class ShipStatusPanel : MonoBehaviour
     /// total with that part added on the matching bars. toEquip is not read, so an unequip preview
     /// also adds the part's stats.
     /// </summary>
-    public void PreviewStatsChange(BasePartData selectingPart, bool toEquip)
+    public void PreviewStatsChange(BasePartData selectingPart, bool toEquip = true)
     {
         // Only one preview part exists at a time; the previous one is destroyed first.
         if(previewPart != null)

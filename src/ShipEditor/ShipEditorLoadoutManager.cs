@@ -998,7 +998,7 @@ namespace ShipEditor
 
             InputSystemManager.Inst.SetInternalShipyardControl(false);
             SetCanvasRender(false);
-            WorldOriginManager.ResetWorldCoordsAndUpdateSkyboxOrigin(centerOnPlayer: true);
+            WorldOriginManager.ResetWorldCoordsAndUpdateSkyboxOrigin(toSilberblumHq: true);
             GlobalTooltipPanel.inst.HideTooltip();
 
             // The control mode is switched before ResetAirShip so the reset runs with the ship in

@@ -1610,7 +1610,7 @@ namespace ShipEditor
                     allItems.Remove(uuid);
                 }
             }
-            var dict = allItems.GetSortedItemsDataDict(out Dictionary<int, List<int>> placeholder,ignoreJunk: false);
+            var dict = allItems.GetSortedItemsDataDict(out Dictionary<int, List<int>> placeholder,isDebug: false);
             return dict.Count;
         }
 
@@ -1634,7 +1634,7 @@ namespace ShipEditor
                     itemInWarehouse.Remove(uuid);
                 }
             }
-            var dict = itemInWarehouse.GetSortedItemsDataDict(out Dictionary<int, List<int>> placeholder, ignoreJunk: false);
+            var dict = itemInWarehouse.GetSortedItemsDataDict(out Dictionary<int, List<int>> placeholder, isDebug: false);
             return dict.Count;
         }
 
