@@ -414,7 +414,10 @@ public class ShipGridPanel : MonoBehaviour
         isPanning = false;
     }
 
-    private void Update()
+    /// <summary>
+    /// Runs after the editors' Update, so a click finds their mouse state of this frame.
+    /// </summary>
+    private void LateUpdate()
     {
         if (userGridsDataList.Count == 0 || !canvas.enabled)
         {

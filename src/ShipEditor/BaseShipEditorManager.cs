@@ -193,8 +193,8 @@ namespace ShipEditor
 
         /// <summary>
         /// The held part or officer follows the mouse; the middle button turns a held part and the
-        /// right button drops the selection. Holding the right button with nothing in hand is the
-        /// remove mode.
+        /// right button off the grid drops the selection. Holding the right button with nothing in
+        /// hand is the remove mode.
         /// </summary>
         protected virtual void Update()
         {
@@ -214,7 +214,7 @@ namespace ShipEditor
                     ProcessUserGridEnter(currentEnterGrid.Pos.x, currentEnterGrid.Pos.y);
                 }
             }
-            else if (Mouse.current.rightButton.wasPressedThisFrame)
+            else if (Mouse.current.rightButton.wasPressedThisFrame && currentEditGrid == null)
             {
                 CancelSelect();
             }
@@ -331,6 +331,7 @@ namespace ShipEditor
 
         protected virtual void OnUserGridExit(int x, int y)
         {
+            currentEditGrid = null;
             currentEnterGrid = null;
             if (selectingPart != null)
             {
@@ -351,8 +352,8 @@ namespace ShipEditor
         }
 
         /// <summary>
-        /// Left click places the held part or picks a placed part up; right click deletes the part
-        /// under the mouse when nothing is held.
+        /// Left click places the held part or picks a placed part up; right click drops what is
+        /// held, or deletes the part under the mouse when nothing is.
         /// </summary>
         protected virtual void OnClickEditPart(int x, int y)
         {
@@ -374,7 +375,11 @@ namespace ShipEditor
             }
             else if (Mouse.current.rightButton.isPressed)
             {
-                if (selectingPart == null && selectingOfficer == null && shipGridPanel.UserGridsData[x, y].Part != null)
+                if (selectingPart != null || selectingOfficer != null)
+                {
+                    CancelSelect();
+                }
+                else if (shipGridPanel.UserGridsData[x, y].Part != null)
                 {
                     OnDeletePart(x, y);
                 }
@@ -714,6 +719,7 @@ namespace ShipEditor
                 for (int i = 0; i < commandPart.OfficerTypeAllow.Length; i++)
                 {
                     OfficerSlotButton officerSlotButton = Instantiate(officerSlotTemplate, officerGroup);
+                    officerSlotButton.name = officerSlotButton.name.Replace("*", "");
                     officerSlotButton.gameObject.SetActive(true);
                     officerSlotButton.Part = commandPart;
                     officerSlotButton.SetSlotIndex(i);
@@ -1096,11 +1102,18 @@ namespace ShipEditor
             shipGridPanel.SetEnableCanvas(isRender);
         }
 
+        /// <summary>
+        /// Children named with a leading "*" are templates and stay.
+        /// </summary>
         protected void ClearChildren(Transform parent)
         {
-            for (int i = parent.childCount - 1; i >= 0; i--)
+            for (int i = 0; i < parent.childCount; i++)
             {
-                Destroy(parent.GetChild(i).gameObject);
+                Transform child = parent.GetChild(i);
+                if (!child.name.StartsWith("*"))
+                {
+                    Destroy(child.gameObject);
+                }
             }
         }
 
