@@ -20,6 +20,7 @@ namespace UnityEngine
         internal GameObject(string name, bool unused, Type[] types)
         {
             this.name = name;
+            all[GetInstanceID()] = this;
             ownScene = SceneManager.creationScene;
             bool rect = types != null && types.Any(t => typeof(RectTransform).IsAssignableFrom(t));
             tr = rect ? new RectTransform() : new Transform();
@@ -144,15 +145,16 @@ namespace UnityEngine
         {
             if (destroyed) return;
             if (activeInHierarchy) Engine.ActivationChanged(this, false);
-            var all = SelfAndDescendants().ToList();
-            foreach (var g in all)
+            var tree = SelfAndDescendants().ToList();
+            foreach (var g in tree)
                 foreach (var c in g.components.ToArray())
                     if (c.awoken) Engine.Send(c, "OnDestroy");
             tr.SetParentRaw(null);
-            foreach (var g in all)
+            foreach (var g in tree)
             {
                 foreach (var c in g.components) { c.MarkDestroyed(); Engine.Removed(c); }
                 g.MarkDestroyed();
+                GameObject.all.Remove(g.GetInstanceID());
             }
         }
 
@@ -175,7 +177,8 @@ namespace UnityEngine
         }
         public static GameObject FindGameObjectWithTag(string tag) => All().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
 
-        internal static IEnumerable<GameObject> All() => live.Values.OfType<GameObject>().Where(g => !g.destroyed).ToArray();
-        internal static IEnumerable<GameObject> Roots() => All().Where(g => g.tr.parent == null);
+        internal static readonly SortedDictionary<int, GameObject> all = new SortedDictionary<int, GameObject>();
+        internal static IEnumerable<GameObject> All() => all.Values;
+        internal static IEnumerable<GameObject> Roots() => all.Values.Where(g => g.tr.parent == null).ToArray();
     }
 }

@@ -81,7 +81,7 @@ namespace UnityEngine
 
         static IEnumerable<Object> Find(Type type, bool includeInactive)
         {
-            foreach (var o in live.Values.ToArray())
+            foreach (var o in live.Values)
             {
                 if (o.destroyed || !type.IsInstanceOfType(o)) continue;
                 if (o is Component c && !includeInactive && !c.gameObject.activeInHierarchy) continue;
