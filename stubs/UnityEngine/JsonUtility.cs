@@ -28,6 +28,9 @@ namespace UnityEngine
             {
                 var p = base.CreateProperty(member, memberSerialization);
                 p.Readable = p.Writable = true;
+                var t = p.PropertyType;
+                if (t == typeof(string) || t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                    p.ValueProvider = new NoNulls(p.ValueProvider, t);
                 return p;
             }
             protected override JsonContract CreateContract(Type objectType)
@@ -42,6 +45,16 @@ namespace UnityEngine
                 }
                 return c;
             }
+        }
+
+        // Unity writes no nulls for strings, arrays and lists: "" and [] instead.
+        class NoNulls : IValueProvider
+        {
+            readonly IValueProvider inner;
+            readonly Type type;
+            public NoNulls(IValueProvider inner, Type type) { this.inner = inner; this.type = type; }
+            public void SetValue(object target, object value) => inner.SetValue(target, value);
+            public object GetValue(object target) => inner.GetValue(target) ?? (type == typeof(string) ? "" : type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type));
         }
 
         static JsonSerializerSettings Settings(bool pretty) => new JsonSerializerSettings
