@@ -51,7 +51,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool isEnabled = true;
+        internal bool isEnabled = true;
         public bool enabled
         {
             get => isEnabled;

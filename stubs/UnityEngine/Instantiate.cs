@@ -65,6 +65,7 @@ namespace UnityEngine
             {
                 if (c is Transform) continue;
                 var n = dst.AddComponentSilently(c.GetType());
+                if (c is Behaviour b) ((Behaviour)n).isEnabled = b.enabled;
                 map[c] = n;
                 pairs.Add((c, n));
             }
@@ -99,7 +100,7 @@ namespace UnityEngine
             return o;
         }
 
-        static bool Stop(Type t) => t == null || t == typeof(object) || t == typeof(Object) || t == typeof(Component) || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject) || t == typeof(Transform) || t == typeof(RectTransform) || t == typeof(GameObject);
+        static bool Stop(Type t) => t == null || t == typeof(object) || t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject) || t == typeof(Transform) || t == typeof(RectTransform) || t == typeof(GameObject);
 
         static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
         {
