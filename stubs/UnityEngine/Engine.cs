@@ -1,6 +1,7 @@
 // Stand-in for Unity's player loop. The host calls Engine.RunFrame()/RunFrames(n): each frame advances Time, finishes
 // pending scene loads, calls Start, FixedUpdate steps, Update, Invoke timers, coroutines, LateUpdate, end-of-frame
 // coroutines, then destroys what was destroyed. Engine.LiveObjects lists the live objects; Engine.QuitRequested is set by Application.Quit.
+// A frame lasts Time.frameStep (1/60 s by default). Scenes: SceneManager.RegisterScene; blank assets: Resources.CreatePlaceholder.
 using System;
 using System.Collections;
 using System.Collections.Generic;
