@@ -132,10 +132,10 @@ namespace UnityEngine
         {
             if (c is MonoBehaviour mb)
             {
-                behaviours.Remove(mb);
+                behaviours.RemoveAll(b => ReferenceEquals(b, mb));
                 snapshot = null;
                 mb.StopAllCoroutines();
-                invokes.RemoveAll(i => i.owner == mb);
+                invokes.RemoveAll(i => ReferenceEquals(i.owner, mb));
             }
         }
 
