@@ -1,4 +1,4 @@
-// Stand-in for Unity's EventSystems (uGUI): the current EventSystem with its selection, the event data, the handler interfaces and ExecuteEvents, through which the host sends clicks and pointer events to components.
+// Stand-in for Unity's EventSystems (uGUI): the current EventSystem with its selection, the event data, the handler interfaces and ExecuteEvents. No raycasts are made: the host sends clicks and pointer events to a component with ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -100,7 +100,8 @@ namespace UnityEngine.EventSystems
         public InputButton button;
         GameObject press;
         public GameObject pointerPress { get => press; set { if (press != value) { lastPress = press; press = value; } } }
-        public GameObject enterEventCamera => null;
+        public Camera enterEventCamera => pointerCurrentRaycast.module != null ? pointerCurrentRaycast.module.eventCamera : null;
+        public Camera pressEventCamera => pointerPressRaycast.module != null ? pointerPressRaycast.module.eventCamera : null;
         public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
         public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
     }

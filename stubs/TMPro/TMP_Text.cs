@@ -105,57 +105,28 @@ namespace TMPro
         public Color32[] colors32;
     }
 
-    public struct TMP_LineInfo
-    {
-        public int characterCount;
-        public int firstCharacterIndex;
-        public int lastCharacterIndex;
-    }
-
-    public struct TMP_LinkInfo
-    {
-        public int linkIdFirstCharacterIndex;
-        public int linkTextfirstCharacterIndex;
-        public int linkTextLength;
-        string id;
-        string text;
-        public TMP_LinkInfo(string id, string text, int first) { this.id = id; this.text = text; linkIdFirstCharacterIndex = first; linkTextfirstCharacterIndex = first; linkTextLength = text.Length; }
-        public string GetLinkID() => id;
-        public string GetLinkText() => text;
-    }
-
     public class TMP_TextInfo
     {
         public TMP_Text textComponent;
         public int characterCount;
-        public int spriteCount;
         public int spaceCount;
         public int wordCount;
-        public int linkCount;
         public int lineCount;
         public int pageCount = 1;
         public int materialCount = 1;
         public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
-        public TMP_LineInfo[] lineInfo = new TMP_LineInfo[0];
-        public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
         public TMP_MeshInfo[] meshInfo = new TMP_MeshInfo[1];
 
         public TMP_TextInfo() { }
         public TMP_TextInfo(TMP_Text textComponent) { this.textComponent = textComponent; }
 
-        static readonly Regex Link = new Regex("<link=\"?([^\">]*)\"?>(.*?)</link>", RegexOptions.Singleline);
-
-        // Fills the character, line, word and link counts from the text with its rich-text tags removed.
+        // Fills the character, line and word counts from the text with its rich-text tags removed.
         internal void Parse(string text, bool richText, Color32 color)
         {
-            var links = new List<TMP_LinkInfo>();
-            if (richText)
-                foreach (Match m in Link.Matches(text)) links.Add(new TMP_LinkInfo(m.Groups[1].Value, TMP_Text.StripTags(m.Groups[2].Value), 0));
             string plain = richText ? TMP_Text.StripTags(text) : text;
             characterCount = plain.Length;
             characterInfo = new TMP_CharacterInfo[characterCount];
-            var lines = new List<TMP_LineInfo>();
-            int line = 0, lineStart = 0;
+            int line = 0;
             spaceCount = 0; wordCount = 0;
             bool inWord = false;
             for (int i = 0; i < characterCount; i++)
@@ -164,18 +135,9 @@ namespace TMPro
                 characterInfo[i] = new TMP_CharacterInfo { character = c, index = i, lineNumber = line, vertexIndex = i * 4, isVisible = !char.IsWhiteSpace(c), color = color };
                 if (c == ' ') spaceCount++;
                 if (char.IsLetterOrDigit(c)) { if (!inWord) wordCount++; inWord = true; } else inWord = false;
-                if (c == '\n')
-                {
-                    lines.Add(new TMP_LineInfo { firstCharacterIndex = lineStart, lastCharacterIndex = i, characterCount = i - lineStart + 1 });
-                    line++; lineStart = i + 1;
-                }
+                if (c == '\n') line++;
             }
-            if (lineStart < characterCount || characterCount == 0)
-                lines.Add(new TMP_LineInfo { firstCharacterIndex = lineStart, lastCharacterIndex = Math.Max(lineStart, characterCount - 1), characterCount = characterCount - lineStart });
-            lineInfo = lines.ToArray();
-            lineCount = characterCount == 0 ? 0 : lines.Count;
-            linkInfo = links.ToArray();
-            linkCount = links.Count;
+            lineCount = characterCount == 0 ? 0 : line + (plain.EndsWith("\n") ? 0 : 1);
             var colors = new Color32[characterCount * 4];
             for (int i = 0; i < colors.Length; i++) colors[i] = color;
             meshInfo = new[] { new TMP_MeshInfo { vertices = new Vector3[characterCount * 4], colors32 = colors } };
