@@ -65,6 +65,7 @@ namespace UnityEngine
             {
                 if (c is Transform) continue;
                 var n = dst.AddComponentSilently(c.GetType());
+                if (c is Behaviour b) ((Behaviour)n).isEnabled = b.enabled;
                 map[c] = n;
                 pairs.Add((c, n));
             }
@@ -79,11 +80,12 @@ namespace UnityEngine
 
         static void CopyPlacement(Transform s, Transform d)
         {
+            d.localPosition = s.localPosition;
             if (s is RectTransform sr && d is RectTransform dr)
             {
                 dr.anchorMin = sr.anchorMin; dr.anchorMax = sr.anchorMax; dr.pivot = sr.pivot; dr.sizeDelta = sr.sizeDelta;
+                dr.anchoredPosition = sr.anchoredPosition;
             }
-            d.localPosition = s.localPosition;
             d.localRotation = s.localRotation;
             d.localScale = s.localScale;
         }
@@ -98,7 +100,7 @@ namespace UnityEngine
             return o;
         }
 
-        static bool Stop(Type t) => t == null || t == typeof(object) || t == typeof(Object) || t == typeof(Component) || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject) || t == typeof(Transform) || t == typeof(RectTransform) || t == typeof(GameObject);
+        static bool Stop(Type t) => t == null || t == typeof(object) || t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || t == typeof(ScriptableObject) || t == typeof(Transform) || t == typeof(RectTransform) || t == typeof(GameObject);
 
         static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth)
         {
