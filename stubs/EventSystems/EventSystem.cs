@@ -24,7 +24,7 @@ namespace UnityEngine.EventSystems
             set { systems.Remove(value); if (value != null) systems.Insert(0, value); }
         }
 
-        GameObject selected;
+        [NonSerialized] GameObject selected;
         bool selecting;
         public bool sendNavigationEvents = true;
         public GameObject firstSelectedGameObject;

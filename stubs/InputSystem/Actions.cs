@@ -18,7 +18,7 @@ namespace UnityEngine.InputSystem
         public string name;
         public string id;
         public string path;
-        public string overridePath;
+        [NonSerialized] public string overridePath;
         public string interactions;
         public string processors;
         public string groups;
@@ -287,9 +287,30 @@ namespace UnityEngine.InputSystem
         }
     }
 
-    public class InputActionAsset : ScriptableObject
+    // Read from the .inputactions JSON layout (as a Resources asset, or through FromJson/LoadFromJson):
+    // {"name", "maps": [{"name", "id", "actions": [{"name", "type", "id", "expectedControlType"}], "bindings": [InputBinding fields]}]}.
+    public class InputActionAsset : ScriptableObject, ISerializationCallbackReceiver
     {
-        internal InputActionMap[] m_ActionMaps = new InputActionMap[0];
+        [Serializable]
+        public class ActionData
+        {
+            public string name;
+            public string type;
+            public string id;
+            public string expectedControlType;
+        }
+
+        [Serializable]
+        public class MapData
+        {
+            public string name;
+            public string id;
+            public ActionData[] actions;
+            public InputBinding[] bindings;
+        }
+
+        public MapData[] maps;
+        [NonSerialized] internal InputActionMap[] m_ActionMaps = new InputActionMap[0];
         public ReadOnlyArray<InputActionMap> actionMaps => new ReadOnlyArray<InputActionMap>(m_ActionMaps);
         public bool enabled => m_ActionMaps.Any(m => m.enabled);
         public InputAction this[string actionNameOrId] => FindAction(actionNameOrId, true);
@@ -315,42 +336,44 @@ namespace UnityEngine.InputSystem
 
         public static InputActionAsset FromJson(string json)
         {
-            var asset = ScriptableObject.CreateInstance<InputActionAsset>();
+            var asset = CreateInstance<InputActionAsset>();
             asset.LoadFromJson(json);
             return asset;
         }
 
-        // Reads the .inputactions JSON layout: {"name", "maps": [{"name", "id", "actions": [{"name", "type", "id", "expectedControlType"}], "bindings": [{"name", "id", "path", "interactions", "processors", "groups", "action", "isComposite", "isPartOfComposite"}]}]}.
         public void LoadFromJson(string json)
         {
-            var root = JObject.Parse(json);
-            name = (string)root["name"] ?? name;
-            var maps = new List<InputActionMap>();
-            foreach (var jm in root["maps"] ?? new JArray())
+            JsonUtility.FromJsonOverwrite(json, this);
+            string n = (string)JObject.Parse(json)["name"];
+            if (!string.IsNullOrEmpty(n)) name = n;
+            Build();
+        }
+
+        public void OnBeforeSerialize() { }
+        public void OnAfterDeserialize() => Build();
+
+        void Build()
+        {
+            var built = new List<InputActionMap>();
+            foreach (var md in maps ?? new MapData[0])
             {
-                var map = new InputActionMap((string)jm["name"]) { m_Asset = this };
-                if (Guid.TryParse((string)jm["id"], out var mid)) map.id = mid;
-                foreach (var ja in jm["actions"] ?? new JArray())
+                var map = new InputActionMap(md.name) { m_Asset = this };
+                if (Guid.TryParse(md.id, out var mid)) map.id = mid;
+                foreach (var ad in md.actions ?? new ActionData[0])
                 {
-                    Enum.TryParse((string)ja["type"] ?? "Value", out InputActionType type);
-                    var a = map.AddAction((string)ja["name"], type);
-                    a.expectedControlType = (string)ja["expectedControlType"];
-                    if (Guid.TryParse((string)ja["id"], out var aid)) a.id = aid;
+                    Enum.TryParse(string.IsNullOrEmpty(ad.type) ? "Value" : ad.type, out InputActionType type);
+                    var a = map.AddAction(ad.name, type);
+                    a.expectedControlType = ad.expectedControlType;
+                    if (Guid.TryParse(ad.id, out var aid)) a.id = aid;
                 }
-                foreach (var jb in jm["bindings"] ?? new JArray())
+                foreach (var b in md.bindings ?? new InputBinding[0])
                 {
-                    var b = new InputBinding
-                    {
-                        name = (string)jb["name"], id = (string)jb["id"], path = (string)jb["path"], interactions = (string)jb["interactions"],
-                        processors = (string)jb["processors"], groups = (string)jb["groups"], action = (string)jb["action"],
-                        isComposite = (bool?)jb["isComposite"] ?? false, isPartOfComposite = (bool?)jb["isPartOfComposite"] ?? false
-                    };
                     var a = map.FindAction(b.action ?? "");
                     if (a != null) a.m_Bindings = a.m_Bindings.Append(b).ToArray();
                 }
-                maps.Add(map);
+                built.Add(map);
             }
-            m_ActionMaps = maps.ToArray();
+            m_ActionMaps = built.ToArray();
         }
     }
 
@@ -358,7 +381,7 @@ namespace UnityEngine.InputSystem
     {
         [SerializeField] InputActionAsset m_Asset;
         [SerializeField] string m_ActionId;
-        InputAction m_Action;
+        [NonSerialized] InputAction m_Action;
         public InputActionAsset asset => m_Asset;
         public InputAction action => m_Action ??= m_Asset != null && !string.IsNullOrEmpty(m_ActionId) ? m_Asset.FindAction(m_ActionId) : null;
 

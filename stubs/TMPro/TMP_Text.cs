@@ -149,8 +149,8 @@ namespace TMPro
         [SerializeField] protected string m_text = string.Empty;
         [SerializeField] protected float m_fontSize = 36f;
         [SerializeField] protected TMP_FontAsset m_fontAsset;
-        protected Material m_fontMaterial;
-        protected TMP_TextInfo m_textInfo;
+        [NonSerialized] protected Material m_fontMaterial;
+        [NonSerialized] protected TMP_TextInfo m_textInfo;
         protected bool m_havePropertiesChanged = true;
 
         public virtual string text

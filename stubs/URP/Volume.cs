@@ -80,7 +80,7 @@ namespace UnityEngine.Rendering
         public float weight = 1f;
         public float blendDistance;
         public VolumeProfile sharedProfile;
-        VolumeProfile m_InternalProfile;
+        [NonSerialized] VolumeProfile m_InternalProfile;
         public VolumeProfile profile
         {
             get
