@@ -239,7 +239,7 @@ namespace UnityEngine.UI
 
         public ToggleTransition toggleTransition = ToggleTransition.Fade;
         public Graphic graphic;
-        [SerializeField] ToggleGroup m_Group;
+        ToggleGroup m_Group;
         [SerializeField] bool m_IsOn;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
