@@ -1,3 +1,4 @@
+// Stand-in for ThreadNinja's Task, kept beside the rest of CielaSpike that the game ships (TaskState, Ninja).
 using System;
 using System.Collections;
 using System.Threading;

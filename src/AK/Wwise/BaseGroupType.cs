@@ -1,3 +1,4 @@
+// Stand-in for the Wwise integration's base object types (AK.Wwise.BaseType, BaseGroupType, Event), kept beside WwiseObjectType, which they name.
 using System;
 using UnityEngine;
 
