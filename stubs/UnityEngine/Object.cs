@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.Object and ScriptableObject: identity, destroyed-is-null comparison, Instantiate, Destroy, Find.
+// Live objects (for Find and Engine.LiveObjects) are GameObjects, components and ScriptableObjects; other assets are left to the GC.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +15,11 @@ namespace UnityEngine
         string objName = "";
 
         public Object() { Register(); }
-        internal void Register() { instanceId = ++nextId; live[instanceId] = this; }
+        internal void Register()
+        {
+            instanceId = System.Threading.Interlocked.Increment(ref nextId);
+            if (this is GameObject || this is Component || this is ScriptableObject) live[instanceId] = this;
+        }
 
         public virtual string name { get => objName; set => objName = value ?? ""; }
         public int GetInstanceID() => instanceId;
