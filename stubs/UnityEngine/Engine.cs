@@ -1,6 +1,7 @@
 // Stand-in for Unity's player loop. The host calls Engine.RunFrame()/RunFrames(n): each frame advances Time, finishes
 // pending scene loads, calls Start, FixedUpdate steps, Update, Invoke timers, coroutines, LateUpdate, end-of-frame
-// coroutines, then destroys what was destroyed. Engine.LiveObjects lists the live objects; Engine.QuitRequested is set by Application.Quit.
+// coroutines, then destroys what was destroyed. Engine.LiveObjects lists the live objects; Engine.QuitRequested is set by Application.Quit;
+// at the end of that frame scripts get OnApplicationQuit, then every object is destroyed (OnDisable, OnDestroy).
 // A frame lasts Time.frameStep (1/60 s by default). Scenes: SceneManager.RegisterScene; blank assets: Resources.CreatePlaceholder.
 using System;
 using System.Collections;
@@ -69,6 +70,7 @@ namespace UnityEngine
             {
                 quitSent = true;
                 foreach (var mb in Snapshot()) if (!mb.destroyed) Send(mb, "OnApplicationQuit");
+                foreach (var g in GameObject.Roots()) g.DestroyNow();
                 PlayerPrefs.Save();
                 Application.isPlaying = false;
             }
