@@ -19,8 +19,7 @@ namespace UnityEngine.InputSystem
         NumpadEnter, NumpadDivide, NumpadMultiply, NumpadPlus, NumpadMinus, NumpadPeriod, NumpadEquals,
         Numpad0, Numpad1, Numpad2, Numpad3, Numpad4, Numpad5, Numpad6, Numpad7, Numpad8, Numpad9,
         F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        OEM1, OEM2, OEM3, OEM4, OEM5,
-        AltGr = RightAlt, LeftWindows = LeftMeta, RightWindows = RightMeta, LeftApple = LeftMeta, RightApple = RightMeta, LeftCommand = LeftMeta, RightCommand = RightMeta
+        OEM1, OEM2, OEM3, OEM4, OEM5
     }
 
     public abstract class InputControl
