@@ -307,6 +307,10 @@ public class ShipGridPanel : MonoBehaviour
 
     public void RestoreGridsOriginalColor()
     {
+        if (userGridsDataList.Count == 0)
+        {
+            return;
+        }
         foreach (var grid in userGridsDataList)
         {
             grid.RestoreGridOriginalColor();

@@ -961,10 +961,7 @@ namespace ShipEditor
             SetSelectingImage(null);
             SetSelectingArrow(false);
             replacableIconObj.SetActive(false);
-            if (shipGridPanel.UserGridsDataList.Count > 0)
-            {
-                shipGridPanel.RestoreGridsOriginalColor();
-            }
+            shipGridPanel.RestoreGridsOriginalColor();
             foreach (var officerSlotButton in officerSlotButtons)
             {
                 officerSlotButton.DisactiveHighlightBG();
