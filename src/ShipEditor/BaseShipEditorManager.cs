@@ -506,7 +506,7 @@ namespace ShipEditor
         private void OnEditGridType(int x, int y, GridTypes gridType)
         {
             var grid = shipGridPanel.UserGridsData[x, y];
-            if (grid.GridType == gridType)
+            if (!Mouse.current.leftButton.isPressed || grid.GridType == gridType)
             {
                 return;
             }
