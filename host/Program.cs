@@ -20,11 +20,14 @@ namespace Host
         {
             Start(args.Length > 0 && int.TryParse(args[0], out var n) ? n : 300);
             string line;
-            while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+            while (Application.isPlaying && (line = Console.ReadLine()) != null)
             {
                 try { if (!Command(line)) break; }
                 catch (Exception e) { Console.WriteLine("[host] " + (e is TargetInvocationException t ? t.InnerException : e)); }
             }
+            // Quitting: the scripts get OnApplicationQuit and PlayerPrefs are saved in the next frame.
+            Application.Quit();
+            Frames(1);
             return 0;
         }
 
@@ -37,7 +40,7 @@ namespace Host
 
         public static void Frames(int n)
         {
-            for (int i = 0; i < n && !Engine.QuitRequested; i++)
+            for (int i = 0; i < n && Application.isPlaying; i++)
             {
                 InputSystem.Update();
                 Engine.RunFrame();
