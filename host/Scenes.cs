@@ -52,8 +52,6 @@ namespace Host
         };
 
         static Type[] gameTypes;
-        // The data centers' Databox assets, which a scene gives them (host/DataAssets.cs, once the data centers build).
-        static readonly MethodInfo fillData = typeof(Scenes).Assembly.GetType("DataAssets")?.GetMethod("Fill");
 
         public static void Register()
         {
@@ -93,7 +91,7 @@ namespace Host
                 foreach (var t in types.Where(t => t != null && typeof(Component).IsAssignableFrom(t))) loader.roots.Add(go.AddComponent(t));
                 objects[names[0]] = go;
             }
-            foreach (var c in loader.roots.ToArray()) { loader.Fill(c); fillData?.Invoke(null, new object[] { c }); }
+            foreach (var c in loader.roots.ToArray()) { loader.Fill(c); DataAssets.Fill(c); }
             foreach (var go in objects.Values) go.SetActive(true);
         }
 
