@@ -129,8 +129,7 @@ namespace Host
 
             static bool IsSerializableClass(Type t) =>
                 (t.IsClass || (t.IsValueType && !t.IsPrimitive && !t.IsEnum)) && t.IsSerializable && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
-                && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System") && !(t.Namespace ?? "").StartsWith("UnityEngine")
-                || typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(t) && !t.IsAbstract;
+                && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System");
 
             object Value(Type type, object value)
             {
