@@ -37,9 +37,10 @@ namespace Host
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
+                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas",
             },
             ["MAINMENU"] = new[] { "MainMenuController", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
-            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager" },
+            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
             ["PORT"] = new[] { "PortController" },
             ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "AINavManager", "BulletPoolManager", "ProjectilesManager", "FiringArcManager", "OfficerSkillManager" },
             ["PVPMenu"] = new[] { "PVPMenuController" },
@@ -51,6 +52,7 @@ namespace Host
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
         };
 
+        static readonly Assembly Game = Assembly.Load("Game");
         static Type[] gameTypes;
 
         public static void Register()
@@ -67,7 +69,7 @@ namespace Host
         {
             if (gameTypes == null)
             {
-                var asms = new[] { Assembly.Load("Game"), typeof(Object).Assembly };
+                var asms = new[] { Game, typeof(Object).Assembly };
                 gameTypes = asms.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } }).ToArray();
             }
             return gameTypes.FirstOrDefault(t => t.FullName == name) ?? gameTypes.FirstOrDefault(t => t.Name == name);
@@ -91,7 +93,8 @@ namespace Host
                 foreach (var t in types.Where(t => t != null && typeof(Component).IsAssignableFrom(t))) loader.roots.Add(go.AddComponent(t));
                 objects[names[0]] = go;
             }
-            foreach (var c in loader.roots.ToArray()) { loader.Fill(c); DataAssets.Fill(c); }
+            foreach (var go in objects.Values) loader.FillObject(go);
+            foreach (var c in loader.roots) DataAssets.Fill(c);
             foreach (var go in objects.Values) go.SetActive(true);
         }
 
@@ -102,6 +105,13 @@ namespace Host
             public readonly List<Component> roots = new List<Component>();
             readonly Dictionary<Type, Object> placeholders = new Dictionary<Type, Object>();
             readonly HashSet<Type> filling = new HashSet<Type>();
+
+            // The game's scripts on an object, those that [RequireComponent] added too; the engine's own components stay as added.
+            public void FillObject(GameObject go)
+            {
+                foreach (var c in go.GetComponents<Component>())
+                    if (c.GetType().Assembly == Game) Fill(c);
+            }
 
             public void Fill(object target)
             {
@@ -162,7 +172,7 @@ namespace Host
                     go.SetActive(false);
                     var c = go.AddComponent(type);
                     placeholders[type] = c;
-                    Fill(c);
+                    FillObject(go);
                     go.SetActive(true);
                     return c;
                 }
@@ -171,7 +181,7 @@ namespace Host
                     var so = ScriptableObject.CreateInstance(type);
                     so.name = type.Name;
                     placeholders[type] = so;
-                    Fill(so);
+                    if (type.Assembly == Game) Fill(so);
                     return so;
                 }
                 var ctor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).OrderBy(c => c.GetParameters().Length).FirstOrDefault();

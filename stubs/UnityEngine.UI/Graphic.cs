@@ -11,7 +11,8 @@ namespace UnityEngine.UI
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] protected Material m_Material;
         [SerializeField] bool m_RaycastTarget = true;
-        public static Material defaultGraphicMaterial => null;
+        static Material s_DefaultGraphicMaterial;
+        public static Material defaultGraphicMaterial => s_DefaultGraphicMaterial ??= new Material(Shader.Find("UI/Default"));
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public Vector4 raycastPadding;
