@@ -1,4 +1,4 @@
-// Stand-in for uGUI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar, InputField, Dropdown): they hold their values and fire their events when set or clicked.
+// Stand-in for uGUI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar, InputField): they hold their values and fire their events when set or clicked.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -439,56 +439,5 @@ namespace UnityEngine.UI
         public void DeactivateInputField() { if (!isFocused) return; isFocused = false; onEndEdit.Invoke(m_Text); }
         public virtual void OnSubmit(BaseEventData eventData) { if (!IsActive() || !IsInteractable()) return; onSubmit.Invoke(m_Text); DeactivateInputField(); }
         public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
-    }
-
-    public class Dropdown : Selectable, IPointerClickHandler, ISubmitHandler
-    {
-        [Serializable]
-        public class OptionData
-        {
-            public string text;
-            public Sprite image;
-            public OptionData() { }
-            public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
-        }
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-
-        public Text captionText;
-        public Image captionImage;
-        public List<OptionData> options = new List<OptionData>();
-        public DropdownEvent onValueChanged = new DropdownEvent();
-        [SerializeField] int m_Value;
-        public bool IsExpanded { get; private set; }
-
-        public int value { get => m_Value; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
-
-        void Set(int input, bool sendCallback)
-        {
-            if (options.Count == 0) return;
-            input = Mathf.Clamp(input, 0, options.Count - 1);
-            if (m_Value == input) return;
-            m_Value = input;
-            RefreshShownValue();
-            if (sendCallback) onValueChanged.Invoke(m_Value);
-        }
-
-        public void RefreshShownValue()
-        {
-            var data = options.Count > 0 && m_Value >= 0 && m_Value < options.Count ? options[m_Value] : null;
-            if (captionText != null) captionText.text = data?.text ?? string.Empty;
-            if (captionImage != null) captionImage.sprite = data?.image;
-        }
-
-        public void AddOptions(List<OptionData> options) { this.options.AddRange(options); RefreshShownValue(); }
-        public void AddOptions(List<string> options) { foreach (var s in options) this.options.Add(new OptionData(s)); RefreshShownValue(); }
-        public void AddOptions(List<Sprite> options) { foreach (var s in options) this.options.Add(new OptionData(s)); RefreshShownValue(); }
-        public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
-        public void Show() { if (IsActive() && IsInteractable()) IsExpanded = true; }
-        public void Hide() => IsExpanded = false;
-        public virtual void OnPointerClick(PointerEventData eventData) => Show();
-        public virtual void OnSubmit(BaseEventData eventData) => Show();
     }
 }
