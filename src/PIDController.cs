@@ -4,9 +4,9 @@
 /// </summary>
 public class PIDController
 {
-    public float proportionalGain = 1f;
-    public float integralGain = 0f;
-    public float derivativeGain = 0f;
+    private float proportionalGain = 1f;
+    private float integralGain = 0f;
+    private float derivativeGain = 0f;
 
     private float integral;
     private float lastError;
