@@ -103,7 +103,7 @@ namespace Host
         class Loader
         {
             public readonly List<Component> roots = new List<Component>();
-            readonly Dictionary<Type, Object> placeholders = new Dictionary<Type, Object>();
+            readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly HashSet<Type> filling = new HashSet<Type>();
 
             // The game's scripts on an object, those that [RequireComponent] added too; the engine's own components stay as added.
@@ -122,7 +122,7 @@ namespace Host
                     foreach (var f in SerializedFields(type))
                     {
                         var value = f.GetValue(target);
-                        var filled = Value(f.FieldType, value);
+                        var filled = Value(f.FieldType, value, f.Name.Contains("prefab", StringComparison.OrdinalIgnoreCase));
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
                     }
                 }
@@ -141,12 +141,12 @@ namespace Host
                 (t.IsClass || (t.IsValueType && !t.IsPrimitive && !t.IsEnum)) && t.IsSerializable && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
                 && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System");
 
-            object Value(Type type, object value)
+            object Value(Type type, object value, bool prefab)
             {
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : Reference(type);
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : Reference(type, prefab);
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -159,36 +159,27 @@ namespace Host
                 return value;
             }
 
-            Object Reference(Type type)
+            // A prefab (a field so named) is a blank asset, which doesn't run until it is instantiated; any other
+            // component or GameObject is an object of the scene; art, sound and data are blank assets.
+            Object Reference(Type type, bool prefab)
             {
-                var root = roots.FirstOrDefault(type.IsInstanceOfType);
+                var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
-                if (placeholders.TryGetValue(type, out var p)) return p;
+                if (placeholders.TryGetValue((type, prefab), out var o)) return o;
                 if (type.IsAbstract || type == typeof(Object) || type == typeof(Component)) return null;
-                if (type == typeof(GameObject)) return placeholders[type] = new GameObject(nameof(GameObject));
-                if (typeof(Component).IsAssignableFrom(type))
+                if (!prefab && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
                 {
                     var go = new GameObject(type.Name);
                     go.SetActive(false);
-                    var c = go.AddComponent(type);
-                    placeholders[type] = c;
+                    o = placeholders[(type, prefab)] = type == typeof(GameObject) ? go : go.AddComponent(type);
                     FillObject(go);
                     go.SetActive(true);
-                    return c;
+                    return o;
                 }
-                if (typeof(ScriptableObject).IsAssignableFrom(type))
-                {
-                    var so = ScriptableObject.CreateInstance(type);
-                    so.name = type.Name;
-                    placeholders[type] = so;
-                    if (type.Assembly == Game) Fill(so);
-                    return so;
-                }
-                var ctor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).OrderBy(c => c.GetParameters().Length).FirstOrDefault();
-                if (ctor == null) return null;
-                var blank = (Object)ctor.Invoke(ctor.GetParameters().Select(a => a.ParameterType.IsValueType ? Activator.CreateInstance(a.ParameterType) : null).ToArray());
-                blank.name = type.Name;
-                return placeholders[type] = blank;
+                o = placeholders[(type, prefab)] = Resources.CreatePlaceholder(type, type.Name);
+                if (o is Component c) FillObject(c.gameObject);
+                else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
+                return o;
             }
         }
     }
