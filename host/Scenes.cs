@@ -138,7 +138,7 @@ namespace Host
             }
 
             static bool IsSerializableClass(Type t) =>
-                (t.IsClass || (t.IsValueType && !t.IsPrimitive && !t.IsEnum)) && (t.Attributes & TypeAttributes.Serializable) != 0 && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
+                (t.IsClass || (t.IsValueType && !t.IsPrimitive && !t.IsEnum)) && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
                 && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System");
 
             object Value(Type type, object value, bool prefab)
