@@ -87,7 +87,7 @@ namespace Host
                 var missing = names.Where((n, i) => types[i] == null || !typeof(Component).IsAssignableFrom(types[i])).ToArray();
                 if (missing.Length > 0) Debug.Log($"[host] {scene.name}: {string.Join(", ", missing)} not in the build; skipped");
                 if (missing.Contains(names[0])) continue;
-                var go = new GameObject(names[0]);
+                var go = new GameObject(names[0], typeof(RectTransform));
                 go.SetActive(false);
                 if (path.Length > 1 && objects.TryGetValue(path[0], out var parent)) go.transform.SetParent(parent.transform, false);
                 foreach (var t in types.Where(t => t != null && typeof(Component).IsAssignableFrom(t))) loader.roots.Add(go.AddComponent(t));
@@ -160,18 +160,23 @@ namespace Host
             }
 
             // A prefab (a field so named) is a blank asset, which doesn't run until it is instantiated; any other
-            // component or GameObject is an object of the scene; art, sound and data are blank assets.
+            // component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike): one per type for the
+            // game's scripts, one per field for the engine's own components and GameObjects, which no two fields share.
+            // Art, sound and data are blank assets.
             Object Reference(Type type, bool prefab)
             {
                 var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
-                if (placeholders.TryGetValue((type, prefab), out var o)) return o;
+                bool sceneObject = !prefab && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type));
+                bool shared = !sceneObject || type.Assembly == Game;
+                if (shared && placeholders.TryGetValue((type, prefab), out var o)) return o;
                 if (type.IsAbstract || type == typeof(Object) || type == typeof(Component)) return null;
-                if (!prefab && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+                if (sceneObject)
                 {
-                    var go = new GameObject(type.Name);
+                    var go = new GameObject(type.Name, typeof(RectTransform));
                     go.SetActive(false);
-                    o = placeholders[(type, prefab)] = type == typeof(GameObject) ? go : go.AddComponent(type);
+                    o = type == typeof(GameObject) ? go : go.AddComponent(type);
+                    if (shared) placeholders[(type, prefab)] = o;
                     FillObject(go);
                     go.SetActive(true);
                     return o;
