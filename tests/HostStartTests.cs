@@ -7,6 +7,9 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
+// The engine stand-in is one static world that isn't made for threads: tests that make objects run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 public class HostStartTests
 {
     // A first launch: the host loads "LanguageSelection" from its scene table and runs frames; the game's own code goes on.
