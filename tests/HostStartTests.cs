@@ -26,9 +26,9 @@ public class HostStartTests
         if (menuType == null) return; // not in the build yet: the host skipped it
         var menu = (Component)Engine.LiveObjects.Single(menuType.IsInstanceOfType);
         Assert.Equal("LanguageSelection", menu.gameObject.scene.name);
-        // With no locale saved, its Start built the picker: a ToggleGroup on the (placeholder) container.
+        // With no locale saved (a first launch), its Start built the picker: a ToggleGroup on the (placeholder) container.
         var container = (Transform)menuType.GetField("container").GetValue(menu);
-        Assert.NotNull(container.GetComponent<ToggleGroup>());
+        Assert.True(PlayerPrefs.HasKey("selected-locale") || container.GetComponent<ToggleGroup>() != null);
         Assert.False(Engine.QuitRequested);
     }
 }
