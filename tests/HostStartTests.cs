@@ -22,13 +22,10 @@ public class HostStartTests
         Program.Start(30);
 
         Assert.True(SceneManager.GetSceneByName("LanguageSelection").isLoaded);
-        var menuType = Scenes.FindType("LanguageSelectionMenu");
-        if (menuType == null) return; // not in the build yet: the host skipped it
-        var menu = (Component)Engine.LiveObjects.Single(menuType.IsInstanceOfType);
+        var menu = Engine.LiveObjects.OfType<LanguageSelectionMenu>().Single();
         Assert.Equal("LanguageSelection", menu.gameObject.scene.name);
         // With no locale saved (a first launch), its Start built the picker: a ToggleGroup on the (placeholder) container.
-        var container = (Transform)menuType.GetField("container").GetValue(menu);
-        Assert.True(PlayerPrefs.HasKey("selected-locale") || container.GetComponent<ToggleGroup>() != null);
+        Assert.True(PlayerPrefs.HasKey("selected-locale") || menu.container.GetComponent<ToggleGroup>() != null);
         Assert.False(Engine.QuitRequested);
     }
 }
