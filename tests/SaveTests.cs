@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using Xunit;
+
+// Save slots, autosave and load, through PlayerManager and the save objects over PlayerDataCenter.
+public class SaveFixture : IDisposable
+{
+    public readonly PlayerManager pm;
+
+    public SaveFixture(string slot)
+    {
+        Stage.Center<PlayerDataCenter>("Commander", "Profile");
+        pm = Stage.Add<PlayerManager>();
+        pm.InitSaveInfo();
+        pm.Commander.InitData("Commander");
+        pm.Commander.CreateDefault();
+        Slot = pm.SaveInfo.saveDirectory + slot + "\\";
+    }
+
+    public string Slot { get; }
+    public string FileOf(string slot) => pm.SaveInfo.saveDirectory + slot + "\\Commander";
+
+    public void Dispose()
+    {
+        Stage.Reset();
+        if (Directory.Exists(Stage.TempRoot)) Directory.Delete(Stage.TempRoot, true);
+    }
+}
+
+[Collection("Game")]
+public class SaveTests
+{
+    static void Done() { }
+
+    [Fact]
+    public void ManualSaveThenLoadRestoresTheCommander()
+    {
+        using var f = new SaveFixture("s1");
+        f.pm.Commander.FirstName = "Ada";
+        f.pm.Commander.NationalityId = 2;
+        f.pm.Commander.ManualSave("s1");
+
+        f.pm.Commander.CreateDefault();
+        f.pm.Commander.Load(f.Slot);
+
+        Assert.Equal("Ada", f.pm.Commander.FirstName);
+        Assert.Equal(2, f.pm.Commander.NationalityId);
+    }
+
+    [Fact]
+    public void LoadingAnEmptySlotGivesDefaultsAndTheNextAutosaveWritesThem()
+    {
+        using var f = new SaveFixture("none");
+        f.pm.Commander.FirstName = "Stale";
+        f.pm.Commander.Load(f.Slot);
+        Assert.Equal("", f.pm.Commander.FirstName);
+
+        f.pm.AutoSaveSlot = "a1";
+        f.pm.Commander.AutoSave(Done);
+        Assert.True(File.Exists(f.FileOf("a1")));
+    }
+
+    [Fact]
+    public void AutosaveWritesOnlyChangedDataUnlessForced()
+    {
+        using var f = new SaveFixture("s1");
+        f.pm.AutoSaveSlot = "a2";
+        f.pm.Commander.AutoSave(Done);
+        Assert.True(File.Exists(f.FileOf("a2")));
+
+        File.Delete(f.FileOf("a2"));
+        f.pm.Commander.AutoSave(Done);
+        Assert.False(File.Exists(f.FileOf("a2")));
+
+        f.pm.Commander.AutoSave(Done, true);
+        Assert.True(File.Exists(f.FileOf("a2")));
+    }
+
+    [Fact]
+    public void SaveToTempWritesTheTempFolderAndCallsBack()
+    {
+        using var f = new SaveFixture("s1");
+        int called = 0;
+        f.pm.Commander.SaveToTemp(() => called++);
+        Assert.Equal(1, called);
+        Assert.True(File.Exists(f.FileOf(PlayerManager.TEMP_SAVE_DIRECTORY_NAME)));
+
+        f.pm.AutoSaveSlot = "a3";
+        f.pm.Commander.AutoSave(Done);
+        Assert.False(File.Exists(f.FileOf("a3")));
+    }
+
+    [Fact]
+    public void SaveRootIsCreatedEmptyAndHasNoAutosave()
+    {
+        using var f = new SaveFixture("s1");
+        Assert.False(f.pm.IsSaveDataExists());
+        Assert.True(Directory.Exists(f.pm.SaveInfo.saveDirectory));
+        Assert.Equal(default(DateTime), f.pm.GetLastAutoSaveTime());
+    }
+}

@@ -1,0 +1,68 @@
+// Shared setup for the game's tests: save files go to a fresh temporary folder, data centers are built in memory with named
+// Databox objects, and every object made for a test is destroyed and every static instance set for it cleared again.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Databox;
+using UnityEngine;
+
+static class Stage
+{
+    [ModuleInitializer]
+    internal static void UseTempSaveRoot()
+    {
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")))
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(TempRoot, "root"));
+    }
+
+    // The save code joins paths with backslashes, which are plain name characters here: its files land beside the root.
+    public static readonly string TempRoot = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+
+    const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+    static readonly List<GameObject> made = new List<GameObject>();
+    static readonly List<FieldInfo> statics = new List<FieldInfo>();
+
+    // Adds T on a new object, as a scene would hold it, and remembers its static Inst/inst so that Reset clears it.
+    public static T Add<T>() where T : MonoBehaviour
+    {
+        var go = new GameObject(typeof(T).Name);
+        made.Add(go);
+        foreach (var name in new[] { "Inst", "inst", "Instance" })
+        {
+            var f = typeof(T).GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f != null && !statics.Contains(f)) statics.Add(f);
+        }
+        return go.AddComponent<T>();
+    }
+
+    // A data center whose databoxDict holds an empty Databox object under each name.
+    public static T Center<T>(params string[] names) where T : DataCenterDatabox
+    {
+        var center = Add<T>();
+        var dict = new NameDataboxObjectDictionary();
+        foreach (var n in names) dict[n] = ScriptableObject.CreateInstance<DataboxObject>();
+        typeof(DataCenterDatabox).GetField("databoxDict", Any).SetValue(center, dict);
+        typeof(DataCenterDatabox).GetField("databoxManagerDict", Any).SetValue(center, new NameDataboxManagerDictionary());
+        return center;
+    }
+
+    public static void Set(object target, string field, object value)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, Any | BindingFlags.DeclaredOnly);
+            if (f != null) { f.SetValue(target, value); return; }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+
+    public static void Reset()
+    {
+        foreach (var go in made) UnityEngine.Object.DestroyImmediate(go);
+        made.Clear();
+        foreach (var f in statics) f.SetValue(null, null);
+        statics.Clear();
+    }
+}
