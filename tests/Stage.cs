@@ -48,6 +48,11 @@ static class Stage
         return center;
     }
 
+    public static DataboxObject Db(DataCenterDatabox center, string name)
+    {
+        return ((NameDataboxObjectDictionary)typeof(DataCenterDatabox).GetField("databoxDict", Any).GetValue(center))[name];
+    }
+
     public static void Set(object target, string field, object value)
     {
         for (var t = target.GetType(); t != null; t = t.BaseType)
