@@ -25,10 +25,9 @@ static class Stage
     static readonly List<FieldInfo> statics = new List<FieldInfo>();
 
     // Adds T on a new object, as a scene would hold it, and remembers its static Inst/inst so that Reset clears it.
-    public static T Add<T>() where T : MonoBehaviour
+    public static T Add<T>(GameObject go = null) where T : MonoBehaviour
     {
-        var go = new GameObject(typeof(T).Name);
-        made.Add(go);
+        if (go == null) made.Add(go = new GameObject(typeof(T).Name));
         foreach (var name in new[] { "Inst", "inst", "Instance" })
         {
             var f = typeof(T).GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
