@@ -52,6 +52,16 @@ static class Stage
         return ((NameDataboxObjectDictionary)typeof(DataCenterDatabox).GetField("databoxDict", Any).GetValue(center))[name];
     }
 
+    // A Databox object reached as "manager:id", the colon form the game uses for per-port and per-line tables.
+    public static DataboxObject Managed(DataCenterDatabox center, string manager, string id)
+    {
+        var managers = (NameDataboxManagerDictionary)typeof(DataCenterDatabox).GetField("databoxManagerDict", Any).GetValue(center);
+        if (!managers.TryGetValue(manager, out var m)) managers[manager] = m = ScriptableObject.CreateInstance<DataboxObjectManager>();
+        var db = ScriptableObject.CreateInstance<DataboxObject>();
+        m.dataObjects.Add(new DataboxObjectManager.DataboxObjectEntry { id = id, dataObject = db });
+        return db;
+    }
+
     public static void Set(object target, string field, object value)
     {
         for (var t = target.GetType(); t != null; t = t.BaseType)
@@ -68,5 +78,6 @@ static class Stage
         made.Clear();
         foreach (var f in statics) f.SetValue(null, null);
         statics.Clear();
+        ((System.Collections.IDictionary)typeof(Facilities.PortFacilities).GetField("portFacilitieCaches", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
     }
 }

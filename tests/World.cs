@@ -21,6 +21,8 @@ class World
         Stage.Add<GameItemManager>();
         Stage.Add<ItemWorldManager>();
         Stage.Add<OfficerWorldManager>();
+        Stage.Add<IndustryWorldManager>();
+        Stage.Add<PortsTravelDataManager>();
         Stage.Add<AchievementDatabase>();
         Stage.Add<StoryLineManager>();
         Stage.Add<QuestLogManager>();
@@ -39,6 +41,18 @@ class World
         pm.achievements.InitData("Achievements");
         pm.Airship.InitData();
         Engine.RunFrames(1);
+    }
+
+    // A port whose warehouse starts at level 1 with 2 slots and grows to 4, and one factory (facility 0) with 1 then 2 slots.
+    public void Port(int id, string name)
+    {
+        gdc.SetString("ports_travel", id.ToString(), "PortsTravelData", "StreamAssetsName", name);
+        Stage.Managed(gdc, "port_facilities", name);
+        var ports = "port_facilities:" + name;
+        gdc.SetInt(ports, "0", "Warehouse", "StartLevel", 1);
+        gdc.SetIntList(ports, "0", "Warehouse", "UpgradedValue", new List<int> { 2, 4 });
+        gdc.SetStringList(ports, "0", "Warehouse", "ExpansionItem", new List<string> { "rope:1", "rope:2|currency1:500" });
+        gdc.SetIntList(ports, "0", "Facilities", "UpgradedValue", new List<int> { 1, 2 });
     }
 
     public void Item(string id, ItemTypes type, int price = 100, int stack = 1)
