@@ -14,7 +14,6 @@ public class FacilityFixture : IDisposable
         w.Item("rope", ItemTypes.Goods);
         w.Item("coal", ItemTypes.Resource, stack: 10);
         w.Port(100000, "Sil");
-        w.pm.Inventory.AddDatabaseTable("Items");
     }
 
     public void Dispose() => Stage.Reset();

@@ -13,7 +13,6 @@ public class IndustryFixture : IDisposable
     {
         w.Port(100000, "Sil");
         w.Item("rope", ItemTypes.Goods);
-        w.pm.Inventory.AddDatabaseTable("Items");
         w.pm.Inventory.SetCurrency("currency1", 0);
         w.pm.PortFacilities.SetUpgradableFacilityUpgradeTime("Sil", 0, 2);
         ipm = Stage.Add<IndustryProductionManager>();

@@ -13,8 +13,6 @@ public class InventoryFixture : IDisposable
     {
         w.Item("rope", ItemTypes.Goods);
         w.Item("currency1", ItemTypes.Currency);
-        inv.AddDatabaseTable("Items");
-        w.pm.Profile.FirstEscortShipIndex = w.pm.Profile.SecondEscortShipIndex = -1;
     }
 
     public void Dispose() => Stage.Reset();

@@ -23,6 +23,7 @@ class World
         Stage.Add<OfficerWorldManager>();
         Stage.Add<IndustryWorldManager>();
         Stage.Add<PortsTravelDataManager>();
+        Stage.Add<OfficersManager>();
         Stage.Add<AchievementDatabase>();
         Stage.Add<StoryLineManager>();
         Stage.Add<QuestLogManager>();
@@ -40,6 +41,8 @@ class World
         pm.Notification.InitData("Notification");
         pm.achievements.InitData("Achievements");
         pm.Airship.InitData();
+        pm.Inventory.AddDatabaseTable("Items");
+        pm.Profile.FirstEscortShipIndex = pm.Profile.SecondEscortShipIndex = -1;
         Engine.RunFrames(1);
     }
 

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using GameData.Item;
+using GameData.Officers;
+using PlayerData.Inventory;
+using Xunit;
+
+// Officers: experience and promotion, promotions that need items, where officers are kept.
+public class OfficerFixture : IDisposable
+{
+    internal readonly World w = new World();
+    public OfficerSaveData officer;
+
+    public OfficerFixture()
+    {
+        w.gdc.SetStringList("officer_detail", "0", "OfficersData", "PromoteRequirements", new List<string> { "3-medal:2" });
+        Stage.Add<OfficerDataManager>();
+        w.Item("medal", ItemTypes.KeyItem);
+        officer = w.pm.Officers.Add(OfficersManager.Inst.GetOfficerData(0), LOCATION_TYPES.Warehouse, 100000, true);
+    }
+
+    public void Dispose() => Stage.Reset();
+}
+
+[Collection("Game")]
+public class OfficerTests
+{
+    [Fact]
+    public void ExperiencePromotesAndKeepsTheRemainder()
+    {
+        using var f = new OfficerFixture();
+        Assert.Equal(1, f.officer.CurrentLevel);
+        Assert.Equal(2, f.w.pm.Officers.IncreaseOfficerPoint(f.officer.UUID, 7));
+        var saved = f.w.pm.Officers.GetOfficerSaveByUUID(f.officer.UUID);
+        Assert.Equal(2, saved.CurrentEXP);
+        Assert.Equal(-1, f.w.pm.Officers.IncreaseOfficerPoint("nobody", 7));
+    }
+
+    [Fact]
+    public void APromotionThatNeedsItemsWaitsForThemAndTakesThem()
+    {
+        using var f = new OfficerFixture();
+        var officers = f.w.pm.Officers;
+        officers.IncreaseOfficerPoint(f.officer.UUID, 5);
+        Assert.Equal(2, officers.IncreaseOfficerPoint(f.officer.UUID, 10));
+        var saved = officers.GetOfficerSaveByUUID(f.officer.UUID);
+        Assert.False(officers.CheckAllPromoteRequirementMet(saved));
+
+        f.w.pm.Inventory.Add("medal", LOCATION_TYPES.Treasury, 0);
+        f.w.pm.Inventory.Add("medal", LOCATION_TYPES.Ship, 0);
+        Assert.True(officers.CheckAllPromoteRequirementMet(saved));
+        saved = officers.CalculateOfficerPoint(saved, true, false, true);
+        Assert.Equal(3, saved.CurrentLevel);
+        Assert.False(f.w.pm.Inventory.IsPlayerHasItem("medal", 1));
+    }
+
+    [Fact]
+    public void OfficersAreFoundWhereTheyWereMoved()
+    {
+        using var f = new OfficerFixture();
+        var officers = f.w.pm.Officers;
+        officers.MoveLocation(f.officer.UUID, new ItemLocation(LOCATION_TYPES.Ship, 1));
+        Assert.Empty(officers.GetOfficerInLocation(LOCATION_TYPES.Warehouse, 100000));
+        Assert.Equal(f.officer.UUID, Assert.Single(officers.GetOfficerInLocation(LOCATION_TYPES.Ship, 1)).UUID);
+        officers.Remove(f.officer.UUID);
+        Assert.Null(officers.GetOfficerSaveByUUID(f.officer.UUID));
+    }
+}
