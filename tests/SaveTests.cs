@@ -12,6 +12,7 @@ public class SaveFixture : IDisposable
         Stage.Center<PlayerDataCenter>("Commander", "Profile");
         pm = Stage.Add<PlayerManager>();
         pm.InitSaveInfo();
+        Stage.Wipe(pm.SaveInfo.saveDirectory);
         pm.Commander.InitData("Commander");
         pm.Commander.CreateDefault();
         Slot = pm.SaveInfo.saveDirectory + slot + "\\";
@@ -22,8 +23,8 @@ public class SaveFixture : IDisposable
 
     public void Dispose()
     {
+        Stage.Wipe(pm.SaveInfo.saveDirectory);
         Stage.Reset();
-        if (Directory.Exists(Stage.TempRoot)) Directory.Delete(Stage.TempRoot, true);
     }
 }
 

@@ -13,12 +13,12 @@ static class Stage
     [ModuleInitializer]
     internal static void UseTempSaveRoot()
     {
-        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")))
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(TempRoot, "root"));
+        if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"))) return;
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(TempRoot, "root"));
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (Directory.Exists(TempRoot)) Directory.Delete(TempRoot, true); };
     }
 
-    // The save code joins paths with backslashes, which are plain name characters here: its files land beside the root.
-    public static readonly string TempRoot = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+    static readonly string TempRoot = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
     static readonly List<GameObject> made = new List<GameObject>();
@@ -60,6 +60,20 @@ static class Stage
         var db = ScriptableObject.CreateInstance<DataboxObject>();
         m.dataObjects.Add(new DataboxObjectManager.DataboxObjectEntry { id = id, dataObject = db });
         return db;
+    }
+
+    // Deletes what was saved under a save root. The save code joins paths with backslashes, which are plain name
+    // characters outside Windows, so its files and folders sit beside the root with names that start with it.
+    public static void Wipe(string root)
+    {
+        var dir = Path.GetDirectoryName(root);
+        if (!Directory.Exists(dir)) return;
+        foreach (var p in Directory.GetFileSystemEntries(dir))
+            if (p.StartsWith(root))
+            {
+                if (Directory.Exists(p)) Directory.Delete(p, true);
+                else File.Delete(p);
+            }
     }
 
     public static void Set(object target, string field, object value)
