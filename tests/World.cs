@@ -12,7 +12,7 @@ class World
     public World()
     {
         gdc = Stage.Center<GameDataCenter>("gameitem", "achievement", "storyline", "store", "merchant", "airframe", "ship_default",
-            "officer_detail", "quest", "ports_travel");
+            "officer_detail", "quest", "ports_travel", "shippart_layout");
         Stage.Center<PlayerDataCenter>("Profile", "Inventory", "Officers", "Quests", "Commander", "GameSession", "Notification",
             "PortFacilities", "Ships", "ShipDetails", "ShipPart");
         Stage.Center<AccountDataCenter>("Achievements", "Loadout", "Tutorials");
