@@ -85,9 +85,9 @@ public struct WorldCoords : IEquatable<WorldCoords>
             //Using integer division can round strangely, so an if is used to check for exact turn over value.
             int newCoordinate = (int)currentCoordinate.x / tileSize;
 
-            // The truncated value decides the step down, so -50 stays at -1 while -0.5 becomes -1
+            // The remainder decides the step down, so -50 stays at -1 while -0.5 becomes -1
             // and 49.5.
-            if (((int)currentCoordinate.x) % tileSize != 0 && currentCoordinate.x < 0)
+            if (currentCoordinate.x % tileSize != 0 && currentCoordinate.x < 0)
             {
                 newCoordinate -= 1;
             }
@@ -115,7 +115,7 @@ public struct WorldCoords : IEquatable<WorldCoords>
             //Using integer division can round strangely, so an if is used to check for exact turn over value.
             int newCoordinate = (int)currentCoordinate.y / tileSize;
 
-            if (((int)currentCoordinate.y) % tileSize != 0 && currentCoordinate.y < 0)
+            if (currentCoordinate.y % tileSize != 0 && currentCoordinate.y < 0)
             {
                 newCoordinate -= 1;
             }
