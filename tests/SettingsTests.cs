@@ -14,11 +14,10 @@ public class SettingsTests : IDisposable
     static readonly string[] audioKeys = { "Audio-Master", "Audio-Music", "Audio-SFX", "Audio-VO" };
     const string pauseKey = "RebindsTravel/Pause";
     readonly Camera cam;
-    static readonly System.Collections.Generic.List<GameObject> built = new System.Collections.Generic.List<GameObject>();
 
     public SettingsTests()
     {
-        cam = new GameObject("cam").AddComponent<Camera>();
+        cam = Scene.Part<Camera>();
         Stage.Add<CameraManager>().MainCamera = cam;
         Clear();
     }
@@ -26,10 +25,7 @@ public class SettingsTests : IDisposable
     public void Dispose()
     {
         Clear();
-        UnityEngine.Object.DestroyImmediate(cam.gameObject);
-        foreach (var go in built) UnityEngine.Object.DestroyImmediate(go);
-        built.Clear();
-        Stage.Reset();
+        Scene.Clear();
     }
 
     static void Clear()
@@ -39,27 +35,15 @@ public class SettingsTests : IDisposable
         AkSoundEngine.RTPCValues.Clear();
     }
 
-    // A component whose serialized fields are filled before its Awake runs, as a scene loads it.
-    static T Built<T>(params (string field, object value)[] fields) where T : MonoBehaviour
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        built.Add(go);
-        var c = go.AddComponent<T>();
-        foreach (var (f, v) in fields) Stage.Set(c, f, v);
-        go.SetActive(true);
-        return c;
-    }
-
     float Rtpc(string name) => AkSoundEngine.RTPCValues[(AkSoundEngine.GetIDFromString(name), cam.gameObject)];
 
     static OptionGroupBar Bar() => Bar(out _);
 
     static OptionGroupBar Bar(out Slider slider)
     {
-        slider = new GameObject("slider").AddComponent<Slider>();
+        slider = Scene.Part<Slider>();
         slider.maxValue = 100;
-        return Built<OptionGroupBar>(("slider", slider), ("textField", new GameObject("t").AddComponent<TextMeshProUGUI>()));
+        return Scene.Built<OptionGroupBar>(("slider", slider), ("textField", Scene.Part<TextMeshProUGUI>()));
     }
 
     [Fact]
@@ -71,8 +55,6 @@ public class SettingsTests : IDisposable
         Assert.Equal(45f, Rtpc("BGM_Volume"));
         Assert.Equal(100f, Rtpc("Main_Volume"));
         Assert.Equal(60f, Rtpc("SFX_Volume"));
-        UnityEngine.Object.DestroyImmediate(SoundManager.Inst.gameObject);
-        SoundManager.Inst = null;
     }
 
     [Fact]
@@ -80,7 +62,7 @@ public class SettingsTests : IDisposable
     {
         Stage.Add<SoundManager>();
         PlayerPrefs.SetFloat("Audio-SFX", 40);
-        var panel = Built<AudioSettingPanel>(("masterBar", Bar()), ("musicBar", Bar()), ("sfxBar", Bar(out var sfx)), ("voBar", Bar()));
+        var panel = Scene.Built<AudioSettingPanel>(("masterBar", Bar()), ("musicBar", Bar()), ("sfxBar", Bar(out var sfx)), ("voBar", Bar()));
         panel.SetSFXVolume(90);
         Assert.Equal(90f, Rtpc("SFX_Volume"));
         panel.ResetSetting();
@@ -91,7 +73,6 @@ public class SettingsTests : IDisposable
         Assert.Equal(70f, PlayerPrefs.GetFloat("Audio-SFX"));
         panel.ResetToDefault();
         Assert.Equal(60f, PlayerPrefs.GetFloat("Audio-SFX"));
-        SoundManager.Inst = null;
     }
 
     // A "Pause" action of the "Travel" map bound to space, with its rebinding button.
@@ -99,8 +80,8 @@ public class SettingsTests : IDisposable
     {
         var action = InputActionAsset.FromJson("{\"maps\":[{\"name\":\"Travel\",\"actions\":[{\"name\":\"Pause\",\"type\":\"Button\"}]," +
             "\"bindings\":[{\"path\":\"<Keyboard>/space\",\"action\":\"Pause\"}]}]}").FindActionMap("Travel").FindAction("Pause");
-        var button = Built<RebindingButton>(("button", new GameObject("b").AddComponent<Button>()),
-            ("text", new GameObject("t").AddComponent<TextMeshProUGUI>()), ("actionReference", InputActionReference.Create(action)));
+        var button = Scene.Built<RebindingButton>(("button", Scene.Part<Button>()),
+            ("text", Scene.Part<TextMeshProUGUI>()), ("actionReference", InputActionReference.Create(action)));
         button.InitRebindingKey(null, config);
         return (action, button);
     }
@@ -108,7 +89,7 @@ public class SettingsTests : IDisposable
     [Fact]
     public void ClickingABindingAndPressingAKeyRebindsItAndTheChoiceIsKeptAcrossSessions()
     {
-        Built<LocalizationManager>(("_dynamicLocalizedStringTable", new LocalizedStringTable()));
+        Scene.Built<LocalizationManager>(("_dynamicLocalizedStringTable", new LocalizedStringTable()));
         var (action, button) = PauseButton(new StartingConfigurationData());
         button.Button.onClick.Invoke();
         Keyboard.current.pKey.Press();
@@ -119,7 +100,6 @@ public class SettingsTests : IDisposable
 
         var (again, _) = PauseButton(new StartingConfigurationData());
         Assert.Equal("<Keyboard>/p", again.bindings[0].effectivePath);
-        LocalizationManager.Inst = null;
     }
 
     [Fact]
