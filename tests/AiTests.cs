@@ -1,0 +1,76 @@
+using System;
+using PluggableAI;
+using UnityEngine;
+using Xunit;
+
+// Job 14: the ships' AI as states and transitions. The state machine and its geometry run headless;
+// the actions and most decisions steer and read a live airship in a battle scene.
+[Collection("Game")]
+public class AiTests
+{
+    class Answer : Decision
+    {
+        public bool value;
+        public override bool Decide(Airship airship) => value;
+    }
+
+    static State Go(State from, Decision decision, State whenTrue, State whenFalse)
+    {
+        from.transitions = new[] { new Transition { decision = decision, trueState = whenTrue, falseState = whenFalse } };
+        return from;
+    }
+
+    static (StateController ai, State patrol, State engage, State remain) Setup()
+    {
+        var patrol = ScriptableObject.CreateInstance<State>();
+        var engage = ScriptableObject.CreateInstance<State>();
+        var remain = ScriptableObject.CreateInstance<State>();
+        var airshipState = ScriptableObject.CreateInstance<AirshipState>();
+        airshipState.defaultState = patrol;
+        airshipState.remainState = remain;
+        var ai = new StateController(null);
+        ai.SetAirshipState(airshipState);
+        return (ai, patrol, engage, remain);
+    }
+
+    [Fact]
+    public void AShipMovesToTheStateItsDecisionPicksAndStaysWhenItPicksRemain()
+    {
+        var (ai, patrol, engage, remain) = Setup();
+        var sighted = ScriptableObject.CreateInstance<Answer>();
+        Go(patrol, sighted, engage, remain);
+        Go(engage, ScriptableObject.CreateInstance<ActiveStateDecision>(), patrol, remain);
+
+        ai.UpdateState(0.02f);
+        Assert.Same(patrol, ai.GetCurrentState());
+        sighted.value = true;
+        ai.UpdateState(0.02f);
+        Assert.Same(engage, ai.GetCurrentState());
+        ai.UpdateState(0.02f);
+        Assert.Same(engage, ai.GetCurrentState());
+    }
+
+    [Fact]
+    public void WhenSeveralTransitionsFireTheLastOneWins()
+    {
+        var (ai, patrol, engage, remain) = Setup();
+        var flee = ScriptableObject.CreateInstance<State>();
+        var yes = ScriptableObject.CreateInstance<Answer>();
+        yes.value = true;
+        patrol.transitions = new[]
+        {
+            new Transition { decision = yes, trueState = engage, falseState = remain },
+            new Transition { decision = yes, trueState = flee, falseState = remain },
+        };
+        ai.UpdateState(0.02f);
+        Assert.Same(flee, ai.GetCurrentState());
+    }
+
+    [Fact]
+    public void TheGapToTheEngagementCircleFollowsTheTurningRadius()
+    {
+        var ai = new StateController(null);
+        Assert.Equal(22.54f, ai.CalculateDistanceFromCircleWhileTurning(100f, 20f), 2);
+        Assert.True(float.IsNaN(ai.CalculateDistanceFromCircleWhileTurning(30f, 20f)));
+    }
+}
