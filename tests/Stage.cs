@@ -13,22 +13,21 @@ static class Stage
     [ModuleInitializer]
     internal static void UseTempSaveRoot()
     {
-        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")))
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(TempRoot, "root"));
+        if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"))) return;
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(TempRoot, "root"));
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (Directory.Exists(TempRoot)) Directory.Delete(TempRoot, true); };
     }
 
-    // The save code joins paths with backslashes, which are plain name characters here: its files land beside the root.
-    public static readonly string TempRoot = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+    static readonly string TempRoot = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 
     const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
     static readonly List<GameObject> made = new List<GameObject>();
     static readonly List<FieldInfo> statics = new List<FieldInfo>();
 
     // Adds T on a new object, as a scene would hold it, and remembers its static Inst/inst so that Reset clears it.
-    public static T Add<T>() where T : MonoBehaviour
+    public static T Add<T>(GameObject go = null) where T : MonoBehaviour
     {
-        var go = new GameObject(typeof(T).Name);
-        made.Add(go);
+        if (go == null) made.Add(go = new GameObject(typeof(T).Name));
         foreach (var name in new[] { "Inst", "inst", "Instance" })
         {
             var f = typeof(T).GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
@@ -48,6 +47,35 @@ static class Stage
         return center;
     }
 
+    public static DataboxObject Db(DataCenterDatabox center, string name)
+    {
+        return ((NameDataboxObjectDictionary)typeof(DataCenterDatabox).GetField("databoxDict", Any).GetValue(center))[name];
+    }
+
+    // A Databox object reached as "manager:id", the colon form the game uses for per-port and per-line tables.
+    public static DataboxObject Managed(DataCenterDatabox center, string manager, string id)
+    {
+        var managers = (NameDataboxManagerDictionary)typeof(DataCenterDatabox).GetField("databoxManagerDict", Any).GetValue(center);
+        if (!managers.TryGetValue(manager, out var m)) managers[manager] = m = ScriptableObject.CreateInstance<DataboxObjectManager>();
+        var db = ScriptableObject.CreateInstance<DataboxObject>();
+        m.dataObjects.Add(new DataboxObjectManager.DataboxObjectEntry { id = id, dataObject = db });
+        return db;
+    }
+
+    // Deletes what was saved under a save root. The save code joins paths with backslashes, which are plain name
+    // characters outside Windows, so its files and folders sit beside the root with names that start with it.
+    public static void Wipe(string root)
+    {
+        var dir = Path.GetDirectoryName(root);
+        if (!Directory.Exists(dir)) return;
+        foreach (var p in Directory.GetFileSystemEntries(dir))
+            if (p.StartsWith(root))
+            {
+                if (Directory.Exists(p)) Directory.Delete(p, true);
+                else File.Delete(p);
+            }
+    }
+
     public static void Set(object target, string field, object value)
     {
         for (var t = target.GetType(); t != null; t = t.BaseType)
@@ -64,5 +92,6 @@ static class Stage
         made.Clear();
         foreach (var f in statics) f.SetValue(null, null);
         statics.Clear();
+        ((System.Collections.IDictionary)typeof(Facilities.PortFacilities).GetField("portFacilitieCaches", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
     }
 }
