@@ -23,8 +23,8 @@ public class LoadoutTests : IDisposable
 
     public void Dispose()
     {
+        Stage.Wipe(pm.SaveInfo.saveDirectory);
         Stage.Reset();
-        if (System.IO.Directory.Exists(Stage.TempRoot)) System.IO.Directory.Delete(Stage.TempRoot, true);
     }
 
     void Design(string origin, int frame)

@@ -15,11 +15,7 @@ public class NarrativeTests : IDisposable
         Stage.Add<NarrativeDataManager>();
     }
 
-    public void Dispose()
-    {
-        Stage.Reset();
-        if (System.IO.Directory.Exists(Stage.TempRoot)) System.IO.Directory.Delete(Stage.TempRoot, true);
-    }
+    public void Dispose() => Stage.Reset();
 
     // Dialogues/Branch/d01.json: a red narration line that shakes a portrait, then a plain one.
     static void WriteDialogueFile()
