@@ -1,7 +1,8 @@
-// Stand-in for UnityEngine's animation types (Animator, Animation, controllers, clips, state info): parameters are kept and layer 0 follows the controller's state graph, given as plain data; nothing is animated.
+// Stand-in for UnityEngine's animation types (Animator, Animation, controllers, clips, state info): parameters are kept, layer 0 follows the controller's state graph, given as plain data, and its states' clips send their events; nothing is animated.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -9,48 +10,52 @@ namespace UnityEngine
     public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
+    public class AnimationEvent { public string functionName = ""; public float time; }
+
     public class AnimationClip : Object
     {
         public float length, frameRate = 60f;
         public WrapMode wrapMode;
         public bool legacy;
+        public AnimationEvent[] events = new AnimationEvent[0];
     }
 
-    // The graph the engine reads from a .controller asset, kept as plain data (layer 0): states, and transitions with their conditions.
+    // The graph the engine reads from a .controller asset, kept as plain data (layer 0): states with their clip (motion; a state
+    // without one lasts `length`), and transitions with their conditions.
     public class RuntimeAnimatorController : Object
     {
         public enum ConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
-        [Serializable] public class State { public string name = ""; public float length = 1f, speed = 1f; public bool loop; }
+        [Serializable] public class State { public string name = ""; public AnimationClip motion; public float length = 1f, speed = 1f; public bool loop; }
         [Serializable] public class Condition { public string parameter = ""; public ConditionMode mode = ConditionMode.If; public float threshold; }
         [Serializable] public class Transition { public string from = "", to = ""; public bool hasExitTime; public float exitTime = 1f; public List<Condition> conditions = new List<Condition>(); }
 
-        public AnimationClip[] animationClips = new AnimationClip[0];
         public string defaultState = "";
         public List<State> states = new List<State>();
         public List<Transition> transitions = new List<Transition>();
+        public AnimationClip[] animationClips => graph.states.Select(s => s.motion).Where(c => c != null).Distinct().ToArray();
         internal virtual RuntimeAnimatorController graph => this;
+        internal virtual AnimationClip Clip(AnimationClip c) => c;
         internal State Find(string name) => graph.states.Find(x => x.name == name);
     }
 
+    // A state plays the overriding clip of its own clip where one is set (not null), else its own.
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
         Dictionary<AnimationClip, AnimationClip> overrides = new Dictionary<AnimationClip, AnimationClip>();
         public RuntimeAnimatorController runtimeAnimatorController;
         public AnimatorOverrideController() { }
+        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
         internal override RuntimeAnimatorController graph => runtimeAnimatorController != null ? runtimeAnimatorController.graph : this;
-        public AnimatorOverrideController(RuntimeAnimatorController controller)
-        {
-            runtimeAnimatorController = controller;
-            if (controller != null) animationClips = (AnimationClip[])controller.animationClips.Clone();
-        }
+        internal override AnimationClip Clip(AnimationClip c) =>
+            c != null && overrides.TryGetValue(c, out var o) && o != null ? o : runtimeAnimatorController != null ? runtimeAnimatorController.Clip(c) : c;
         public AnimationClip this[string name]
         {
-            get { foreach (var c in animationClips) if (c != null && c.name == name) return overrides.TryGetValue(c, out var o) && o != null ? o : c; return null; }
-            set { foreach (var c in animationClips) if (c != null && c.name == name) overrides[c] = value; }
+            get { var c = Array.Find(animationClips, x => x.name == name); return c == null ? null : Clip(c); }
+            set { foreach (var c in animationClips) if (c.name == name) overrides[c] = value; }
         }
         public AnimationClip this[AnimationClip clip]
         {
-            get => clip != null && overrides.TryGetValue(clip, out var o) ? o : clip;
+            get => Clip(clip);
             set { if (clip != null) overrides[clip] = value; }
         }
         public int overridesCount => animationClips.Length;
@@ -118,19 +123,26 @@ namespace UnityEngine
         public void ResetTrigger(int id) => triggers.Remove(id);
         public bool IsTriggerSet(int id) => triggers.Contains(id);
 
-        // Layer 0 follows the controller's graph, stepped when it is asked about: a transition is taken once its
-        // conditions hold (triggers are used up) and, with an exit time, once the state has played that far.
+        // Layer 0 follows the controller's graph, stepped each frame after Update (Engine.RunFrame): the state plays its clip, whose
+        // events are sent as messages to the object's scripts when the state's time passes theirs (events at 0 on entering, each
+        // cycle of a looping state); then a transition is taken once its conditions hold (triggers are used up) and, with an exit
+        // time, once the state has played that far. Asked about before its first step, it is in the default state.
         RuntimeAnimatorController.State current;
         RuntimeAnimatorController m_Graph;
-        float enteredAt;
+        AnimationClip m_Clip;
+        float enteredAt, played;
         float Now => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
+        float Length => m_Clip != null ? m_Clip.length : current.length;
         void Enter(RuntimeAnimatorController.State st, float normalizedTime = 0f)
         {
             current = st;
+            m_Clip = runtimeAnimatorController.Clip(st.motion);
             states[0] = StringToHash(st.name);
-            enteredAt = Now - Mathf.Max(0f, normalizedTime) * st.length / Mathf.Max(1e-4f, Mathf.Abs(speed * st.speed));
+            enteredAt = Now - Mathf.Max(0f, normalizedTime) * Length / Mathf.Max(1e-4f, Mathf.Abs(speed * st.speed));
+            played = normalizedTime > 0f ? normalizedTime * Length : -1f;
         }
-        float NormalizedTime() => current == null || current.length <= 0f ? 1f : (Now - enteredAt) * speed * current.speed / current.length;
+        float Played() => (Now - enteredAt) * speed * current.speed;
+        float NormalizedTime() => Length <= 0f ? 1f : Played() / Length;
         bool Holds(RuntimeAnimatorController.Condition c)
         {
             int id = StringToHash(c.parameter);
@@ -146,22 +158,39 @@ namespace UnityEngine
                 _ => v != c.threshold,
             };
         }
-        void Step()
+        bool Init()
         {
             var ctrl = runtimeAnimatorController;
-            if (ctrl == null || !isActiveAndEnabled) return;
-            var g = ctrl.graph;
-            if (m_Graph != g || current == null)
+            if (ctrl == null || !isActiveAndEnabled) return false;
+            if (m_Graph != ctrl.graph || current == null)
             {
-                m_Graph = g;
-                var first = ctrl.Find(g.defaultState) ?? (g.states.Count > 0 ? g.states[0] : null);
-                if (first == null) return;
+                m_Graph = ctrl.graph;
+                var first = ctrl.Find(m_Graph.defaultState) ?? (m_Graph.states.Count > 0 ? m_Graph.states[0] : null);
+                if (first == null) return false;
                 Enter(first);
             }
-            for (int guard = 0; guard < 8; guard++)
+            return true;
+        }
+        void FireEvents()
+        {
+            float from = played, to = played = Played(), len = m_Clip == null ? 0f : m_Clip.length;
+            if (m_Clip == null || !fireEvents || to <= from) return;
+            bool cycles = current.loop && len > 0f;
+            for (float c = cycles && from > 0f ? Mathf.Floor(from / len) * len : 0f; c <= to; c += len)
             {
+                foreach (var e in m_Clip.events)
+                    if (c + e.time > from && c + e.time <= to)
+                        foreach (var mb in GetComponents<MonoBehaviour>()) Engine.Send(mb, e.functionName);
+                if (!cycles) break;
+            }
+        }
+        internal void Tick()
+        {
+            for (int guard = 0; guard < 8 && Init(); guard++)
+            {
+                FireEvents();
                 RuntimeAnimatorController.Transition taken = null;
-                foreach (var t in g.transitions)
+                foreach (var t in m_Graph.transitions)
                 {
                     if (t.from != "" && t.from != current.name) continue;
                     if (t.from == "" && t.to == current.name) continue;
@@ -169,7 +198,7 @@ namespace UnityEngine
                     if (!t.hasExitTime && t.conditions.Count == 0) continue;
                     if (t.conditions.TrueForAll(Holds)) { taken = t; break; }
                 }
-                var next = taken == null ? null : ctrl.Find(taken.to);
+                var next = taken == null ? null : runtimeAnimatorController.Find(taken.to);
                 if (next == null) return;
                 foreach (var c in taken.conditions) triggers.Remove(StringToHash(c.parameter));
                 Enter(next);
@@ -179,7 +208,7 @@ namespace UnityEngine
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
-            Step();
+            Init();
             var st = runtimeAnimatorController?.graph.states.Find(x => StringToHash(x.name) == stateNameHash);
             if (st != null && layer <= 0) Enter(st, float.IsInfinity(normalizedTime) ? 0f : normalizedTime);
             else states[Math.Max(0, layer)] = stateNameHash;
@@ -188,9 +217,9 @@ namespace UnityEngine
         public void CrossFadeInFixedTime(string stateName, float duration, int layer = -1) => Play(stateName, layer);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
         {
-            Step();
+            Init();
             var info = new AnimatorStateInfo { m_Hash = states.TryGetValue(layer, out var h) ? h : 0, speed = speed };
-            if (layer == 0 && current != null) { info.length = current.length; info.loop = current.loop; info.speed = speed * current.speed; info.normalizedTime = NormalizedTime(); }
+            if (layer == 0 && current != null) { info.length = Length; info.loop = current.loop; info.speed = speed * current.speed; info.normalizedTime = NormalizedTime(); }
             return info;
         }
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layer) => default;
@@ -198,7 +227,7 @@ namespace UnityEngine
         public bool HasState(int layer, int stateId) => false;
         public void SetLayerWeight(int layer, float w) { }
         public float GetLayerWeight(int layer) => layer == 0 ? 1f : 0f;
-        public void Rebind() { floats.Clear(); ints.Clear(); bools.Clear(); triggers.Clear(); states.Clear(); current = null; }
+        public void Rebind() { floats.Clear(); ints.Clear(); bools.Clear(); triggers.Clear(); states.Clear(); current = null; m_Graph = null; }
         public void Update(float deltaTime) { }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Debug: log lines to standard output/error and to Application.logMessageReceived; drawing calls do nothing.
+// Stand-in for UnityEngine.Debug: log lines (an exception with its stack) to standard output/error and to Application.logMessageReceived; drawing calls do nothing.
 using System;
 
 namespace UnityEngine
@@ -11,7 +11,7 @@ namespace UnityEngine
 
         internal static void Write(LogType type, string msg, string stack = "")
         {
-            var line = type == LogType.Log || type == LogType.Exception ? msg : $"{type}: {msg}";
+            var line = type == LogType.Log ? msg : type == LogType.Exception ? (msg + "\n" + stack).TrimEnd() : $"{type}: {msg}";
             if (type == LogType.Log || type == LogType.Warning) Console.Out.WriteLine(line); else Console.Error.WriteLine(line);
             Application.Raise(msg, stack, type);
         }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop. The host calls Engine.RunFrame()/RunFrames(n): each frame advances Time, finishes
-// pending scene loads, calls Start, FixedUpdate steps, Update, Invoke timers, coroutines, LateUpdate, end-of-frame
+// pending scene loads, calls Start, FixedUpdate steps, Update, Invoke timers, coroutines, Animators, LateUpdate, end-of-frame
 // coroutines, then destroys what was destroyed. Engine.LiveObjects lists the live objects; Engine.QuitRequested is set by Application.Quit;
 // at the end of that frame scripts get OnApplicationQuit, then every object is destroyed (OnDisable, OnDestroy).
 // A frame lasts Time.frameStep (1/60 s by default). Scenes: SceneManager.RegisterScene; blank assets: Resources.CreatePlaceholder.
@@ -20,6 +20,7 @@ namespace UnityEngine
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static readonly List<AsyncOperation> pendingOps = new List<AsyncOperation>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        static readonly List<Animator> animators = new List<Animator>();
         static MonoBehaviour[] snapshot;
         static readonly List<Object> destroyQueue = new List<Object>();
         static readonly List<(Object obj, float at)> delayed = new List<(Object, float)>();
@@ -61,6 +62,7 @@ namespace UnityEngine
                 Send(inv.owner, inv.method);
             }
             StepCoroutines(Phase.Update);
+            foreach (var a in animators.ToArray()) if (!a.destroyed) a.Tick();
             Call("LateUpdate");
             StepCoroutines(Phase.EndOfFrame);
             foreach (var d in delayed.ToArray())
@@ -127,11 +129,13 @@ namespace UnityEngine
         internal static void Added(Component c, bool wake = true)
         {
             if (c is MonoBehaviour mb) { behaviours.Add(mb); snapshot = null; }
+            if (c is Animator a) animators.Add(a);
             if (wake && suspended == 0 && c.go.activeInHierarchy) Wake(c);
         }
 
         internal static void Removed(Component c)
         {
+            if (c is Animator a) animators.Remove(a);
             if (c is MonoBehaviour mb)
             {
                 behaviours.RemoveAll(b => ReferenceEquals(b, mb));
