@@ -13,6 +13,7 @@ namespace UnityEngine.UI
         public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class LayoutElement : UIBehaviour
     {
         public bool ignoreLayout;
@@ -25,6 +26,7 @@ namespace UnityEngine.UI
         public int layoutPriority = 1;
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public abstract class LayoutGroup : UIBehaviour
     {
         public TextAnchor childAlignment;
@@ -60,6 +62,7 @@ namespace UnityEngine.UI
         public int constraintCount = 2;
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class ContentSizeFitter : UIBehaviour
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
@@ -81,6 +84,7 @@ namespace UnityEngine.UI
         public float matchWidthOrHeight;
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Mask : UIBehaviour
     {
         public bool showMaskGraphic = true;
@@ -88,6 +92,7 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class RectMask2D : UIBehaviour
     {
         public Vector4 padding;
@@ -118,6 +123,7 @@ namespace UnityEngine.UI
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IScrollHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public enum MovementType { Unrestricted, Elastic, Clamped }
