@@ -37,9 +37,10 @@ namespace Host
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
+                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas",
             },
             ["MAINMENU"] = new[] { "MainMenuController", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
-            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager" },
+            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
             ["PORT"] = new[] { "PortController" },
             ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "AINavManager", "BulletPoolManager", "ProjectilesManager", "FiringArcManager", "OfficerSkillManager" },
             ["PVPMenu"] = new[] { "PVPMenuController" },
@@ -51,6 +52,7 @@ namespace Host
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
         };
 
+        static readonly Assembly Game = Assembly.Load("Game");
         static Type[] gameTypes;
 
         public static void Register()
@@ -67,7 +69,7 @@ namespace Host
         {
             if (gameTypes == null)
             {
-                var asms = new[] { Assembly.Load("Game"), typeof(Object).Assembly };
+                var asms = new[] { Game, typeof(Object).Assembly };
                 gameTypes = asms.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } }).ToArray();
             }
             return gameTypes.FirstOrDefault(t => t.FullName == name) ?? gameTypes.FirstOrDefault(t => t.Name == name);
@@ -85,13 +87,14 @@ namespace Host
                 var missing = names.Where((n, i) => types[i] == null || !typeof(Component).IsAssignableFrom(types[i])).ToArray();
                 if (missing.Length > 0) Debug.Log($"[host] {scene.name}: {string.Join(", ", missing)} not in the build; skipped");
                 if (missing.Contains(names[0])) continue;
-                var go = new GameObject(names[0]);
+                var go = new GameObject(names[0], typeof(RectTransform));
                 go.SetActive(false);
                 if (path.Length > 1 && objects.TryGetValue(path[0], out var parent)) go.transform.SetParent(parent.transform, false);
                 foreach (var t in types.Where(t => t != null && typeof(Component).IsAssignableFrom(t))) loader.roots.Add(go.AddComponent(t));
                 objects[names[0]] = go;
             }
-            foreach (var c in loader.roots.ToArray()) { loader.Fill(c); DataAssets.Fill(c); }
+            foreach (var go in objects.Values) loader.FillObject(go);
+            foreach (var c in loader.roots) DataAssets.Fill(c);
             foreach (var go in objects.Values) go.SetActive(true);
         }
 
@@ -100,8 +103,15 @@ namespace Host
         class Loader
         {
             public readonly List<Component> roots = new List<Component>();
-            readonly Dictionary<Type, Object> placeholders = new Dictionary<Type, Object>();
+            readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly HashSet<Type> filling = new HashSet<Type>();
+
+            // The game's scripts on an object, those that [RequireComponent] added too; the engine's own components stay as added.
+            public void FillObject(GameObject go)
+            {
+                foreach (var c in go.GetComponents<Component>())
+                    if (c.GetType().Assembly == Game) Fill(c);
+            }
 
             public void Fill(object target)
             {
@@ -112,7 +122,7 @@ namespace Host
                     foreach (var f in SerializedFields(type))
                     {
                         var value = f.GetValue(target);
-                        var filled = Value(f.FieldType, value);
+                        var filled = Value(f.FieldType, value, f.Name.Contains("prefab", StringComparison.OrdinalIgnoreCase));
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
                     }
                 }
@@ -128,15 +138,15 @@ namespace Host
             }
 
             static bool IsSerializableClass(Type t) =>
-                (t.IsClass || (t.IsValueType && !t.IsPrimitive && !t.IsEnum)) && t.IsSerializable && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
+                (t.IsClass || (t.IsValueType && !t.IsPrimitive && !t.IsEnum)) && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
                 && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System");
 
-            object Value(Type type, object value)
+            object Value(Type type, object value, bool prefab)
             {
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : Reference(type);
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : Reference(type, prefab);
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -149,36 +159,32 @@ namespace Host
                 return value;
             }
 
-            Object Reference(Type type)
+            // A prefab (a field so named) is a blank asset, which doesn't run until it is instantiated; any other
+            // component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike): one per type for the
+            // game's scripts, one per field for the engine's own components and GameObjects, which no two fields share.
+            // Art, sound and data are blank assets.
+            Object Reference(Type type, bool prefab)
             {
-                var root = roots.FirstOrDefault(type.IsInstanceOfType);
+                var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
-                if (placeholders.TryGetValue(type, out var p)) return p;
+                bool sceneObject = !prefab && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type));
+                bool shared = !sceneObject || type.Assembly == Game;
+                if (shared && placeholders.TryGetValue((type, prefab), out var o)) return o;
                 if (type.IsAbstract || type == typeof(Object) || type == typeof(Component)) return null;
-                if (type == typeof(GameObject)) return placeholders[type] = new GameObject(nameof(GameObject));
-                if (typeof(Component).IsAssignableFrom(type))
+                if (sceneObject)
                 {
-                    var go = new GameObject(type.Name);
+                    var go = new GameObject(type.Name, typeof(RectTransform));
                     go.SetActive(false);
-                    var c = go.AddComponent(type);
-                    placeholders[type] = c;
-                    Fill(c);
+                    o = type == typeof(GameObject) ? go : go.AddComponent(type);
+                    if (shared) placeholders[(type, prefab)] = o;
+                    FillObject(go);
                     go.SetActive(true);
-                    return c;
+                    return o;
                 }
-                if (typeof(ScriptableObject).IsAssignableFrom(type))
-                {
-                    var so = ScriptableObject.CreateInstance(type);
-                    so.name = type.Name;
-                    placeholders[type] = so;
-                    Fill(so);
-                    return so;
-                }
-                var ctor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).OrderBy(c => c.GetParameters().Length).FirstOrDefault();
-                if (ctor == null) return null;
-                var blank = (Object)ctor.Invoke(ctor.GetParameters().Select(a => a.ParameterType.IsValueType ? Activator.CreateInstance(a.ParameterType) : null).ToArray());
-                blank.name = type.Name;
-                return placeholders[type] = blank;
+                o = placeholders[(type, prefab)] = Resources.CreatePlaceholder(type, type.Name);
+                if (o is Component c) FillObject(c.gameObject);
+                else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
+                return o;
             }
         }
     }
