@@ -3,9 +3,6 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// One engine per process: the tests that run frames must not run at the same time.
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
-
 public class AnimatorEventTests
 {
     public class Receiver : MonoBehaviour
