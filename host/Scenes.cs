@@ -176,11 +176,13 @@ namespace Host
                     var go = new GameObject(type.Name, typeof(RectTransform));
                     go.SetActive(false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
+                    if (o is Animator animator) animator.runtimeAnimatorController = (RuntimeAnimatorController)Assets.Default(typeof(RuntimeAnimatorController));
                     if (shared) placeholders[(type, prefab)] = o;
                     FillObject(go);
                     go.SetActive(true);
                     return o;
                 }
+                if (Assets.Default(type) is Object asset) return placeholders[(type, prefab)] = asset;
                 o = placeholders[(type, prefab)] = Resources.CreatePlaceholder(type, type.Name);
                 if (o is Component c) FillObject(c.gameObject);
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
