@@ -105,6 +105,7 @@ namespace Host
             public readonly List<Component> roots = new List<Component>();
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly HashSet<Type> filling = new HashSet<Type>();
+            readonly List<Object> owners = new List<Object>();
 
             // The game's scripts on an object, those that [RequireComponent] added too; the engine's own components stay as added.
             public void FillObject(GameObject go)
@@ -116,17 +117,18 @@ namespace Host
             public void Fill(object target)
             {
                 var type = target.GetType();
-                if (!filling.Add(type)) return;
+                if (!filling.Add(type) && !(target is Object)) return;
+                if (target is Object owner) owners.Add(owner);
                 try
                 {
                     foreach (var f in SerializedFields(type))
                     {
                         var value = f.GetValue(target);
-                        var filled = Value(f.FieldType, value, f.Name.Contains("prefab", StringComparison.OrdinalIgnoreCase));
+                        var filled = Value(f.FieldType, value, f);
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
                     }
                 }
-                finally { filling.Remove(type); }
+                finally { filling.Remove(type); if (target is Object) owners.RemoveAt(owners.Count - 1); }
             }
 
             static IEnumerable<FieldInfo> SerializedFields(Type type)
@@ -141,12 +143,12 @@ namespace Host
                 (t.IsClass || (t.IsValueType && !t.IsPrimitive && !t.IsEnum)) && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
                 && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System");
 
-            object Value(Type type, object value, bool prefab)
+            object Value(Type type, object value, FieldInfo field)
             {
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : Reference(type, prefab);
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field));
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -159,16 +161,20 @@ namespace Host
                 return value;
             }
 
-            // A prefab (a field so named) is a blank asset, which doesn't run until it is instantiated; any other
-            // component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike): one per type for the
-            // game's scripts, one per field for the engine's own components and GameObjects, which no two fields share.
-            // Art, sound and data are blank assets.
+            // A template (a field named as a prefab or template) is a blank asset, which doesn't run until it is instantiated;
+            // any other component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike), one per
+            // field, save a singleton manager's (a static Inst of its type), which is the one live object of its type or one per
+            // scene. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
             Object Reference(Type type, bool prefab)
             {
-                var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType);
+                if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
+                // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
+                var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
                 bool sceneObject = !prefab && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type));
-                bool shared = !sceneObject || type.Assembly == Game;
+                bool singleton = type.GetField("Inst", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)?.FieldType.IsAssignableFrom(type) == true;
+                if (sceneObject && singleton && Engine.LiveObjects.FirstOrDefault(type.IsInstanceOfType) is Object live) return live;
+                bool shared = !sceneObject || singleton;
                 if (shared && placeholders.TryGetValue((type, prefab), out var o)) return o;
                 if (type.IsAbstract || type == typeof(Object) || type == typeof(Component)) return null;
                 if (sceneObject)
@@ -188,6 +194,15 @@ namespace Host
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
             }
+
+            static bool IsTemplate(FieldInfo f) =>
+                f.Name.Contains("prefab", StringComparison.OrdinalIgnoreCase) || f.Name.Contains("template", StringComparison.OrdinalIgnoreCase);
+
+            static readonly Dictionary<Type, Type> Concrete = new Dictionary<Type, Type>
+            {
+                [typeof(TMPro.TMP_Text)] = typeof(TMPro.TextMeshProUGUI), [typeof(UnityEngine.UI.Graphic)] = typeof(UnityEngine.UI.Image),
+                [typeof(UnityEngine.UI.MaskableGraphic)] = typeof(UnityEngine.UI.Image), [typeof(Collider)] = typeof(BoxCollider), [typeof(Renderer)] = typeof(MeshRenderer),
+            };
         }
     }
 }
