@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 public static class Assets
 {
     const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-    static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new Resolver() };
+    static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new Resolver(), TypeNameHandling = TypeNameHandling.Auto };
 
     public static Object Default(Type type)
     {

@@ -13,7 +13,7 @@ namespace Host
 {
     public static class Scenes
     {
-        // "A+B" puts components A and B on one object; "P/C" puts an object with C under the object of P.
+        // "A+B" puts components A and B on one object; "P/C" puts an object with C under the object of P; "A#T" tags A's object T.
         public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
         {
             ["LanguageSelection"] = new[] { "LanguageSelectionMenu" },
@@ -33,7 +33,7 @@ namespace Host
                 "WorldDataCenter/IndustryWorldManager", "WorldDataCenter/ItemWorldManager", "WorldDataCenter/MerchantWorldManager",
                 "WorldDataCenter/OfficerWorldManager", "WorldDataCenter/ShipWorldManager", "WorldDataCenter/PartWorldManager",
                 "RecordDataCenter/TransactionRecordManager",
-                "SoundManager", "CameraManager", "InputSystemManager", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
+                "SoundManager", "CameraManager", "CameraManager/Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
@@ -50,6 +50,14 @@ namespace Host
             ["Shipyard"] = new[] { "ShipEditorManager" },
             ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager" },
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
+        };
+
+        // Arrays the code indexes by an enum, one slot per value (TYPE.field -> the enum): a scene holds an object in each slot.
+        public static readonly Dictionary<string, Type> Slots = new Dictionary<string, Type>
+        {
+            ["KeyBindingPanel.bindingUiTransitions"] = typeof(KeyBindingPanel.KeyBindingTab),
+            ["DefaultKeyBindingPanel.bindingUi"] = typeof(DefaultKeyBindingPanel.KeyBindingTab),
+            ["DefaultKeyBindingPanel.dotToggles"] = typeof(DefaultKeyBindingPanel.KeyBindingTab),
         };
 
         static readonly Assembly Game = Assembly.Load("Game");
@@ -82,13 +90,15 @@ namespace Host
             foreach (var root in roots)
             {
                 var path = root.Split('/');
-                var names = path[path.Length - 1].Split('+');
+                var spec = path[path.Length - 1].Split('#');
+                var names = spec[0].Split('+');
                 var types = names.Select(FindType).ToArray();
                 var missing = names.Where((n, i) => types[i] == null || !typeof(Component).IsAssignableFrom(types[i])).ToArray();
                 if (missing.Length > 0) Debug.Log($"[host] {scene.name}: {string.Join(", ", missing)} not in the build; skipped");
                 if (missing.Contains(names[0])) continue;
                 var go = new GameObject(names[0], typeof(RectTransform));
                 go.SetActive(false);
+                if (spec.Length > 1) go.tag = spec[1];
                 if (path.Length > 1 && objects.TryGetValue(path[0], out var parent)) go.transform.SetParent(parent.transform, false);
                 foreach (var t in types.Where(t => t != null && typeof(Component).IsAssignableFrom(t))) loader.roots.Add(go.AddComponent(t));
                 objects[names[0]] = go;
@@ -107,11 +117,15 @@ namespace Host
             readonly HashSet<Type> filling = new HashSet<Type>();
             readonly List<Object> owners = new List<Object>();
 
-            // The game's scripts on an object, those that [RequireComponent] added too; the engine's own components stay as added.
+            // The game's scripts on an object, those that [RequireComponent] added too; the engine's own components stay as
+            // added, save an asset field of a type with a shipped default (a volume's profile).
             public void FillObject(GameObject go)
             {
                 foreach (var c in go.GetComponents<Component>())
                     if (c.GetType().Assembly == Game) Fill(c);
+                    else
+                        foreach (var f in SerializedFields(c.GetType()))
+                            if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && Assets.Default(f.FieldType) is Object asset) f.SetValue(c, asset);
             }
 
             public void Fill(object target)
@@ -125,6 +139,12 @@ namespace Host
                     {
                         var value = f.GetValue(target);
                         var filled = Value(f.FieldType, value, f);
+                        if (filled is Array { Length: 0 } && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
+                        {
+                            var array = Array.CreateInstance(f.FieldType.GetElementType(), Enum.GetValues(slots).Length);
+                            for (int i = 0; i < array.Length; i++) array.SetValue(Reference(f.FieldType.GetElementType(), false), i);
+                            filled = array;
+                        }
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
                     }
                 }
