@@ -60,6 +60,26 @@ namespace Host
             ["DefaultKeyBindingPanel.dotToggles"] = typeof(DefaultKeyBindingPanel.KeyBindingTab),
         };
 
+        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..."), where the holder's code fixes them.
+        public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
+        {
+            ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
+            ["Minimap.mapModule"] = "mapMode=Minimap",
+        };
+
+        // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
+        public static readonly Dictionary<string, string[]> Beside = new Dictionary<string, string[]>
+        {
+            ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
+        };
+
+        static void AddBeside(GameObject go, Type type)
+        {
+            if (!Beside.TryGetValue(type.Name, out var names)) return;
+            foreach (var t in names.Select(FindType))
+                if (go.GetComponent(t) == null) go.AddComponent(t);
+        }
+
         static readonly Assembly Game = Assembly.Load("Game");
         static Type[] gameTypes;
 
@@ -100,7 +120,7 @@ namespace Host
                 go.SetActive(false);
                 if (spec.Length > 1) go.tag = spec[1];
                 if (path.Length > 1 && objects.TryGetValue(path[0], out var parent)) go.transform.SetParent(parent.transform, false);
-                foreach (var t in types.Where(t => t != null && typeof(Component).IsAssignableFrom(t))) loader.roots.Add(go.AddComponent(t));
+                foreach (var t in types.Where(t => t != null && typeof(Component).IsAssignableFrom(t))) { loader.roots.Add(go.AddComponent(t)); AddBeside(go, t); }
                 objects[names[0]] = go;
             }
             foreach (var go in objects.Values) loader.FillObject(go);
@@ -138,7 +158,7 @@ namespace Host
                     foreach (var f in SerializedFields(type))
                     {
                         var value = f.GetValue(target);
-                        var filled = Value(f.FieldType, value, f);
+                        var filled = Value(f.FieldType, value, f, type);
                         if (filled is Array { Length: 0 } && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
                         {
                             var array = Array.CreateInstance(f.FieldType.GetElementType(), Enum.GetValues(slots).Length);
@@ -163,12 +183,12 @@ namespace Host
                 (t.IsClass || (t.IsValueType && !t.IsPrimitive && !t.IsEnum)) && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
                 && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System");
 
-            object Value(Type type, object value, FieldInfo field)
+            object Value(Type type, object value, FieldInfo field, Type owner)
             {
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field));
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue(owner.Name + "." + field.Name, out var set) ? set : null);
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -185,7 +205,7 @@ namespace Host
             // any other component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike), one per
             // field, save a singleton manager's (a static Inst of its type), which is the one live object of its type or one per
             // scene. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
-            Object Reference(Type type, bool prefab)
+            Object Reference(Type type, bool prefab, string set = null)
             {
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
@@ -202,6 +222,12 @@ namespace Host
                     var go = new GameObject(type.Name, typeof(RectTransform));
                     go.SetActive(false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
+                    AddBeside(go, type);
+                    foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
+                    {
+                        var f = SerializedFields(type).First(f => f.Name == pair[0]);
+                        f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                    }
                     if (o is Animator animator) animator.runtimeAnimatorController = (RuntimeAnimatorController)Assets.Default(typeof(RuntimeAnimatorController));
                     if (shared) placeholders[(type, prefab)] = o;
                     FillObject(go);
