@@ -60,17 +60,21 @@ namespace Host
             ["DefaultKeyBindingPanel.dotToggles"] = typeof(DefaultKeyBindingPanel.KeyBindingTab),
         };
 
-        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..."), where the holder's code fixes them.
+        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
+        // scene keeps inactive until the holder's code shows it), where the holder's code fixes them.
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
             ["Minimap.mapModule"] = "mapMode=Minimap",
+            ["TimelineManager.cinematicDummyShip"] = "active=false",
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
         public static readonly Dictionary<string, string[]> Beside = new Dictionary<string, string[]>
         {
             ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
+            ["LocationDetailPanel"] = new[] { "Canvas" },
+            ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
         };
 
         static void AddBeside(GameObject go, Type type)
@@ -223,15 +227,17 @@ namespace Host
                     go.SetActive(false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddBeside(go, type);
+                    bool active = true;
                     foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                     {
+                        if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
                         var f = SerializedFields(type).First(f => f.Name == pair[0]);
                         f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                     }
                     if (o is Animator animator) animator.runtimeAnimatorController = (RuntimeAnimatorController)Assets.Default(typeof(RuntimeAnimatorController));
                     if (shared) placeholders[(type, prefab)] = o;
                     FillObject(go);
-                    go.SetActive(true);
+                    go.SetActive(active);
                     return o;
                 }
                 if (Assets.Default(type) is Object asset) return placeholders[(type, prefab)] = asset;
