@@ -13,13 +13,14 @@ namespace Host
 {
     public static class Scenes
     {
-        // "A+B" puts components A and B on one object; "P/C" puts an object with C under the object of P; "A#T" tags A's object T.
+        // "A+B" puts components A and B on one object; "P/C" puts an object with C under the object of P; "A#T" tags A's object T;
+        // "!A" adds A disabled (its code enables it).
         public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
         {
             ["LanguageSelection"] = new[] { "LanguageSelectionMenu" },
             ["PersistenceScene"] = new[]
             {
-                "SceneController", "PersistencePanel+Canvas", "PreGameController", "PlayerManager+PlayerAirship+PlayerInputController", "HomeNationPanel",
+                "SceneController", "PersistencePanel+Canvas", "PreGameController", "PlayerManager+PlayerAirship+!PlayerInputController", "HomeNationPanel",
                 "GameDataCenter", "PlayerDataCenter", "WorldDataCenter", "RecordDataCenter", "AccountDataCenter",
                 "GameDataCenter/AirframesManager", "GameDataCenter/DLCDataManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
                 "GameDataCenter/HarvestDataManager", "GameDataCenter/LandscapeDataManager", "GameDataCenter/LootListDataManager", "GameDataCenter/MerchantManager",
@@ -115,7 +116,8 @@ namespace Host
             {
                 var path = root.Split('/');
                 var spec = path[path.Length - 1].Split('#');
-                var names = spec[0].Split('+');
+                var names = spec[0].Split('+').Select(n => n.TrimStart('!')).ToArray();
+                var disabled = spec[0].Split('+').Select(n => n.StartsWith("!")).ToArray();
                 var types = names.Select(FindType).ToArray();
                 var missing = names.Where((n, i) => types[i] == null || !typeof(Component).IsAssignableFrom(types[i])).ToArray();
                 if (missing.Length > 0) Debug.Log($"[host] {scene.name}: {string.Join(", ", missing)} not in the build; skipped");
@@ -124,7 +126,14 @@ namespace Host
                 go.SetActive(false);
                 if (spec.Length > 1) go.tag = spec[1];
                 if (path.Length > 1 && objects.TryGetValue(path[0], out var parent)) go.transform.SetParent(parent.transform, false);
-                foreach (var t in types.Where(t => t != null && typeof(Component).IsAssignableFrom(t))) { loader.roots.Add(go.AddComponent(t)); AddBeside(go, t); }
+                for (int i = 0; i < types.Length; i++)
+                {
+                    if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
+                    var c = go.AddComponent(types[i]);
+                    if (disabled[i]) ((Behaviour)c).enabled = false;
+                    loader.roots.Add(c);
+                    AddBeside(go, types[i]);
+                }
                 objects[names[0]] = go;
             }
             foreach (var go in objects.Values) loader.FillObject(go);
