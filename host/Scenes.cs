@@ -13,7 +13,8 @@ namespace Host
 {
     public static class Scenes
     {
-        // "A+B" puts components A and B on one object; "P/C" puts an object with C under the object of P; "A#T" tags A's object T;
+        // "A+B" puts components A and B on one object; "P/C" puts an object with C under the object of P ("P/X/Y/C" under
+        // its child X/Y); "N=A+B" names the object N; "A#T" tags A's object T;
         // "!A" adds A disabled (its code enables it).
         public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
         {
@@ -34,7 +35,8 @@ namespace Host
                 "WorldDataCenter/IndustryWorldManager", "WorldDataCenter/ItemWorldManager", "WorldDataCenter/MerchantWorldManager",
                 "WorldDataCenter/OfficerWorldManager", "WorldDataCenter/ShipWorldManager", "WorldDataCenter/PartWorldManager",
                 "RecordDataCenter/TransactionRecordManager",
-                "SoundManager", "CameraManager", "CameraManager/Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
+                "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig=!TravelCamera+!PortCamera+!BattleCamera",
+                "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
@@ -60,6 +62,9 @@ namespace Host
             ["DefaultKeyBindingPanel.bindingUi"] = typeof(DefaultKeyBindingPanel.KeyBindingTab),
             ["DefaultKeyBindingPanel.dotToggles"] = typeof(DefaultKeyBindingPanel.KeyBindingTab),
         };
+
+        // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
+        public static readonly HashSet<string> RootLists = new HashSet<string> { "CameraManager.cameraObjects" };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
         // scene keeps inactive until the holder's code shows it), where the holder's code fixes them.
@@ -116,16 +121,24 @@ namespace Host
             {
                 var path = root.Split('/');
                 var spec = path[path.Length - 1].Split('#');
-                var names = spec[0].Split('+').Select(n => n.TrimStart('!')).ToArray();
-                var disabled = spec[0].Split('+').Select(n => n.StartsWith("!")).ToArray();
+                var named = spec[0].Split('=');
+                var list = named[named.Length - 1].Split('+');
+                var names = list.Select(n => n.TrimStart('!')).ToArray();
+                var disabled = list.Select(n => n.StartsWith("!")).ToArray();
                 var types = names.Select(FindType).ToArray();
                 var missing = names.Where((n, i) => types[i] == null || !typeof(Component).IsAssignableFrom(types[i])).ToArray();
                 if (missing.Length > 0) Debug.Log($"[host] {scene.name}: {string.Join(", ", missing)} not in the build; skipped");
-                if (missing.Contains(names[0])) continue;
-                var go = new GameObject(names[0], typeof(RectTransform));
+                if (named.Length == 1 && missing.Contains(names[0])) continue;
+                var go = new GameObject(named.Length > 1 ? named[0] : names[0], typeof(RectTransform));
                 go.SetActive(false);
                 if (spec.Length > 1) go.tag = spec[1];
-                if (path.Length > 1 && objects.TryGetValue(path[0], out var parent)) go.transform.SetParent(parent.transform, false);
+                if (path.Length > 1 && objects.TryGetValue(path[0], out var parent))
+                {
+                    var at = parent.transform;
+                    foreach (var name in path.Skip(1).Take(path.Length - 2))
+                        at = at.Find(name) ?? new GameObject(name, typeof(RectTransform)) { transform = { parent = at } }.transform;
+                    go.transform.SetParent(at, false);
+                }
                 for (int i = 0; i < types.Length; i++)
                 {
                     if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
@@ -134,7 +147,7 @@ namespace Host
                     loader.roots.Add(c);
                     AddBeside(go, types[i]);
                 }
-                objects[names[0]] = go;
+                objects[go.name] = go;
             }
             foreach (var go in objects.Values) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
@@ -178,6 +191,8 @@ namespace Host
                             for (int i = 0; i < array.Length; i++) array.SetValue(Reference(f.FieldType.GetElementType(), false), i);
                             filled = array;
                         }
+                        if (filled is IList { Count: 0 } items && RootLists.Contains(f.DeclaringType.Name + "." + f.Name))
+                            foreach (var r in roots.Where(f.FieldType.GetGenericArguments()[0].IsInstanceOfType)) items.Add(r);
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
                     }
                 }
