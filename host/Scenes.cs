@@ -61,6 +61,10 @@ namespace Host
             ["KeyBindingPanel.bindingUiTransitions"] = typeof(KeyBindingPanel.KeyBindingTab),
             ["DefaultKeyBindingPanel.bindingUi"] = typeof(DefaultKeyBindingPanel.KeyBindingTab),
             ["DefaultKeyBindingPanel.dotToggles"] = typeof(DefaultKeyBindingPanel.KeyBindingTab),
+            ["CareerProfileCreation.nationStarterShipSlots"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationStarterShipNames"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationToggles"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationVideoPath"] = typeof(StarterShipBlueprintVisualize.Nation),
         };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
@@ -188,7 +192,8 @@ namespace Host
                         if (filled is Array { Length: 0 } && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
                         {
                             var array = Array.CreateInstance(f.FieldType.GetElementType(), Enum.GetValues(slots).Length);
-                            for (int i = 0; i < array.Length; i++) array.SetValue(Reference(f.FieldType.GetElementType(), false), i);
+                            var element = f.FieldType.GetElementType();
+                            for (int i = 0; i < array.Length; i++) array.SetValue(typeof(Object).IsAssignableFrom(element) ? Reference(element, false) : Value(element, null, f, type), i);
                             filled = array;
                         }
                         if (filled is IList { Count: 0 } items && RootLists.Contains(f.DeclaringType.Name + "." + f.Name))
