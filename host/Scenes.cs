@@ -65,6 +65,7 @@ namespace Host
             ["CareerProfileCreation.nationStarterShipNames"] = typeof(StarterShipBlueprintVisualize.Nation),
             ["CareerProfileCreation.nationToggles"] = typeof(StarterShipBlueprintVisualize.Nation),
             ["CareerProfileCreation.nationVideoPath"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["ShipSlot.colorBGSprite"] = typeof(AirframeClass),
         };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
@@ -189,12 +190,17 @@ namespace Host
                     {
                         var value = f.GetValue(target);
                         var filled = Value(f.FieldType, value, f, type);
-                        if (filled is Array { Length: 0 } && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
+                        if (filled is IList { Count: 0 } slotted && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
                         {
-                            var array = Array.CreateInstance(f.FieldType.GetElementType(), Enum.GetValues(slots).Length);
-                            var element = f.FieldType.GetElementType();
-                            for (int i = 0; i < array.Length; i++) array.SetValue(typeof(Object).IsAssignableFrom(element) ? Reference(element, false) : Value(element, null, f, type), i);
-                            filled = array;
+                            var element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+                            int n = Enum.GetValues(slots).Length;
+                            if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
+                            for (int i = 0; i < n; i++)
+                            {
+                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false) : Value(element, null, f, type);
+                                if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
+                            }
+                            filled = slotted;
                         }
                         if (filled is IList { Count: 0 } items && RootLists.Contains(f.DeclaringType.Name + "." + f.Name))
                             foreach (var r in roots.Where(f.FieldType.GetGenericArguments()[0].IsInstanceOfType)) items.Add(r);
