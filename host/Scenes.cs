@@ -55,8 +55,9 @@ namespace Host
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
         };
 
-        // Arrays the code indexes by an enum, one slot per value (TYPE.field -> the enum): a scene holds an object in each slot.
-        public static readonly Dictionary<string, Type> Slots = new Dictionary<string, Type>
+        // Arrays and lists the code indexes by an enum, one slot per value (TYPE.field -> the enum), or by a fixed count of its
+        // own (-> the count): a scene holds an object in each slot.
+        public static readonly Dictionary<string, object> Slots = new Dictionary<string, object>
         {
             ["KeyBindingPanel.bindingUiTransitions"] = typeof(KeyBindingPanel.KeyBindingTab),
             ["DefaultKeyBindingPanel.bindingUi"] = typeof(DefaultKeyBindingPanel.KeyBindingTab),
@@ -65,6 +66,12 @@ namespace Host
             ["CareerProfileCreation.nationStarterShipNames"] = typeof(StarterShipBlueprintVisualize.Nation),
             ["CareerProfileCreation.nationToggles"] = typeof(StarterShipBlueprintVisualize.Nation),
             ["CareerProfileCreation.nationVideoPath"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationalityTextList"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationalityEmblemSpriteList"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationalityFlagSpriteList"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationalityShipSpriteList"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.careerBgToggles"] = 3, // careers 0 to 2 (OnCareerBgChanged, SwitchTab)
+            ["CareerProfileCreation.careerBgTextList"] = 3,
             ["ShipSlot.colorBGSprite"] = typeof(AirframeClass),
         };
 
@@ -193,11 +200,11 @@ namespace Host
                         if (filled is IList { Count: 0 } slotted && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
                         {
                             var element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
-                            int n = Enum.GetValues(slots).Length;
+                            int n = slots is Type e ? Enum.GetValues(e).Length : (int)slots;
                             if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
                             for (int i = 0; i < n; i++)
                             {
-                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false) : Value(element, null, f, type);
+                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, null, $"{f.Name}[{i}]") : Value(element, null, f, type);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
                             }
                             filled = slotted;
@@ -227,7 +234,7 @@ namespace Host
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue(owner.Name + "." + field.Name, out var set) ? set : null);
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue(owner.Name + "." + field.Name, out var set) ? set : null, field.Name);
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -241,10 +248,10 @@ namespace Host
             }
 
             // A template (a field named as a prefab or template) is a blank asset, which doesn't run until it is instantiated;
-            // any other component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike), one per
-            // field, save a singleton manager's (a static Inst of its type), which is the one live object of its type or one per
+            // any other component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike) named as its
+            // field, one per field, save a singleton manager's (a static Inst of its type), which is the one live object of its type or one per
             // scene. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
-            Object Reference(Type type, bool prefab, string set = null)
+            Object Reference(Type type, bool prefab, string set = null, string name = null)
             {
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
@@ -258,7 +265,7 @@ namespace Host
                 if (type.IsAbstract || type == typeof(Object) || type == typeof(Component)) return null;
                 if (sceneObject)
                 {
-                    var go = new GameObject(type.Name, typeof(RectTransform));
+                    var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddBeside(go, type);
@@ -270,6 +277,9 @@ namespace Host
                         f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                     }
                     if (o is Animator animator) animator.runtimeAnimatorController = (RuntimeAnimatorController)Assets.Default(typeof(RuntimeAnimatorController));
+                    // A control as the editor's UI menu makes it: its target graphic (a toggle's also its check mark) on a child.
+                    if (o is UnityEngine.UI.Selectable control) control.targetGraphic = new GameObject("Background", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
+                    if (o is UnityEngine.UI.Toggle toggle) toggle.graphic = new GameObject("Checkmark", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
                     if (shared) placeholders[(type, prefab)] = o;
                     FillObject(go);
                     go.SetActive(active);
