@@ -79,12 +79,13 @@ namespace Host
         public static readonly HashSet<string> RootLists = new HashSet<string> { "CameraManager.cameraObjects" };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
-        // scene keeps inactive until the holder's code shows it), where the holder's code fixes them.
+        // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it), where the holder's code fixes them.
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
             ["Minimap.mapModule"] = "mapMode=Minimap",
             ["TimelineManager.cinematicDummyShip"] = "active=false",
+            ["CareerProfileCreation.careerBgToggles"] = "+Animator", // Select/Deselect triggers
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -204,7 +205,7 @@ namespace Host
                             if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
                             for (int i = 0; i < n; i++)
                             {
-                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, null, $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.GetValueOrDefault(f.DeclaringType.Name + "." + f.Name), $"{f.Name}[{i}]") : Value(element, null, f, type);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
                             }
                             filled = slotted;
@@ -273,10 +274,11 @@ namespace Host
                     foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                     {
                         if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
+                        if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); continue; }
                         var f = SerializedFields(type).First(f => f.Name == pair[0]);
                         f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                     }
-                    if (o is Animator animator) animator.runtimeAnimatorController = (RuntimeAnimatorController)Assets.Default(typeof(RuntimeAnimatorController));
+                    Animate(o);
                     // A control as the editor's UI menu makes it: its target graphic (a toggle's also its check mark) on a child.
                     if (o is UnityEngine.UI.Selectable control) control.targetGraphic = new GameObject("Background", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
                     if (o is UnityEngine.UI.Toggle toggle) toggle.graphic = new GameObject("Checkmark", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
@@ -290,6 +292,11 @@ namespace Host
                 if (o is Component c) FillObject(c.gameObject);
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
+            }
+
+            static void Animate(Object o)
+            {
+                if (o is Animator animator) animator.runtimeAnimatorController = (RuntimeAnimatorController)Assets.Default(typeof(RuntimeAnimatorController));
             }
 
             static bool IsTemplate(FieldInfo f) =>
