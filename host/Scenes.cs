@@ -78,6 +78,13 @@ namespace Host
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
         public static readonly HashSet<string> RootLists = new HashSet<string> { "CameraManager.cameraObjects" };
 
+        // Lists of prefabs a field holds (TYPE.field -> for each prefab, the values of its root component as in Set), where the
+        // game's data names them: one airship per airframe prefab id in the airframe table.
+        public static readonly Dictionary<string, string[]> PrefabLists = new Dictionary<string, string[]>
+        {
+            ["AirshipManager.airships"] = new[] { "prefabId=StarterFrigate" },
+        };
+
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
         // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it), where the holder's code fixes them.
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
@@ -94,13 +101,14 @@ namespace Host
             ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
             ["LocationDetailPanel"] = new[] { "Canvas" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
+            ["Airship"] = new[] { "AirshipAnimation", "Animator" },
         };
 
         static void AddBeside(GameObject go, Type type)
         {
             if (!Beside.TryGetValue(type.Name, out var names)) return;
             foreach (var t in names.Select(FindType))
-                if (go.GetComponent(t) == null) go.AddComponent(t);
+                if (go.GetComponent(t) == null) Loader.Animate(go.AddComponent(t));
         }
 
         static readonly Assembly Game = Assembly.Load("Game");
@@ -172,9 +180,10 @@ namespace Host
         class Loader
         {
             public readonly List<Component> roots = new List<Component>();
+            public bool prefabs;
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly HashSet<Type> filling = new HashSet<Type>();
-            readonly List<Object> owners = new List<Object>();
+            public readonly List<Object> owners = new List<Object>();
 
             // The game's scripts on an object, those that [RequireComponent] added too; the engine's own components stay as
             // added, save an asset field of a type with a shipped default (a volume's profile).
@@ -210,6 +219,8 @@ namespace Host
                             }
                             filled = slotted;
                         }
+                        if (filled is IList { Count: 0 } assets && PrefabLists.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var specs))
+                            foreach (var spec in specs) assets.Add(Prefab(f.FieldType.GetGenericArguments()[0], spec));
                         if (filled is IList { Count: 0 } items && RootLists.Contains(f.DeclaringType.Name + "." + f.Name))
                             foreach (var r in roots.Where(f.FieldType.GetGenericArguments()[0].IsInstanceOfType)) items.Add(r);
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
@@ -255,6 +266,7 @@ namespace Host
             Object Reference(Type type, bool prefab, string set = null, string name = null)
             {
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
+                prefab |= prefabs;
                 // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
                 var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
@@ -270,14 +282,7 @@ namespace Host
                     go.SetActive(false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddBeside(go, type);
-                    bool active = true;
-                    foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
-                    {
-                        if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
-                        if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); continue; }
-                        var f = SerializedFields(type).First(f => f.Name == pair[0]);
-                        f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
-                    }
+                    bool active = Apply(o, set);
                     Animate(o);
                     // A control as the editor's UI menu makes it: its target graphic (a toggle's also its check mark) on a child.
                     if (o is UnityEngine.UI.Selectable control) control.targetGraphic = new GameObject("Background", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
@@ -294,7 +299,34 @@ namespace Host
                 return o;
             }
 
-            static void Animate(Object o)
+            // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
+            static bool Apply(Object o, string set)
+            {
+                bool active = true;
+                var go = o as GameObject ?? ((Component)o).gameObject;
+                foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
+                {
+                    if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
+                    if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); continue; }
+                    var f = SerializedFields(o.GetType()).First(f => f.Name == pair[0]);
+                    f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                }
+                return active;
+            }
+
+            // A prefab asset of a component type with the values of a Set entry; what it references is blank assets too.
+            Object Prefab(Type type, string set)
+            {
+                var go = (GameObject)Resources.CreatePlaceholder(typeof(GameObject), type.Name);
+                var o = go.AddComponent(type);
+                AddBeside(go, type);
+                Apply(o, set);
+                Animate(o);
+                new Loader { prefabs = true, owners = { o } }.FillObject(go);
+                return o;
+            }
+
+            public static void Animate(Object o)
             {
                 if (o is Animator animator) animator.runtimeAnimatorController = (RuntimeAnimatorController)Assets.Default(typeof(RuntimeAnimatorController));
             }
