@@ -78,11 +78,19 @@ namespace Host
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
         public static readonly HashSet<string> RootLists = new HashSet<string> { "CameraManager.cameraObjects" };
 
-        // Lists of prefabs a field holds (TYPE.field -> for each prefab, the values of its root component as in Set), where the
-        // game's data names them: one airship per airframe prefab id in the airframe table.
+        // Lists of prefabs a field holds (TYPE.field -> for each prefab, "COMPONENT TYPE;" if not the element type, then the values
+        // of its root component as in Set), where the game's data or code names them: one airship per airframe prefab id in the
+        // airframe table; a part prefab per part type (its first is used), the weapons' one per ProjectileTypes value.
         public static readonly Dictionary<string, string[]> PrefabLists = new Dictionary<string, string[]>
         {
             ["AirshipManager.airships"] = new[] { "prefabId=StarterFrigate" },
+            ["PartManager.PrefabCommandParts"] = new[] { "CommandPart" },
+            ["PartManager.PrefabEngineParts"] = new[] { "EnginePart" },
+            ["PartManager.PrefabPowerPlantParts"] = new[] { "PowerPlantPart" },
+            ["PartManager.PrefabStorageParts"] = new[] { "StoragePart" },
+            ["PartManager.PrefabProtectionParts"] = new[] { "ProtectionPart" },
+            ["PartManager.PrefabRiderBayParts"] = new[] { "RiderBayPart" },
+            ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
         };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
@@ -101,7 +109,7 @@ namespace Host
             ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
             ["LocationDetailPanel"] = new[] { "Canvas" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
-            ["Airship"] = new[] { "AirshipAnimation", "Animator" },
+            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody" },
         };
 
         static void AddBeside(GameObject go, Type type)
@@ -317,6 +325,8 @@ namespace Host
             // A prefab asset of a component type with the values of a Set entry; what it references is blank assets too.
             Object Prefab(Type type, string set)
             {
+                var first = set.Split(';')[0];
+                if (first != "" && !first.Contains('=') && !first.StartsWith("+")) { type = FindType(first); set = set.Substring(first.Length); }
                 var go = (GameObject)Resources.CreatePlaceholder(typeof(GameObject), type.Name);
                 var o = go.AddComponent(type);
                 AddBeside(go, type);
