@@ -101,6 +101,9 @@ namespace Host
             ["Minimap.mapModule"] = "mapMode=Minimap",
             ["TimelineManager.cinematicDummyShip"] = "active=false",
             ["CareerProfileCreation.careerBgToggles"] = "+Animator", // Select/Deselect triggers
+            ["LanguageSelectionMenu.languageTogglePrefab"] = "+Toggle;+TextMeshProUGUI",
+            ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
+            ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -109,7 +112,7 @@ namespace Host
             ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
             ["LocationDetailPanel"] = new[] { "Canvas" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
-            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody" },
+            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking" },
         };
 
         static void AddBeside(GameObject go, Type type)
@@ -281,7 +284,7 @@ namespace Host
                 bool sceneObject = !prefab && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type));
                 bool singleton = type.GetField("Inst", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)?.FieldType.IsAssignableFrom(type) == true;
                 if (sceneObject && singleton && Engine.LiveObjects.FirstOrDefault(type.IsInstanceOfType) is Object live) return live;
-                bool shared = !sceneObject || singleton;
+                bool shared = (!sceneObject || singleton) && set == null;
                 if (shared && placeholders.TryGetValue((type, prefab), out var o)) return o;
                 if (type.IsAbstract || type == typeof(Object) || type == typeof(Component)) return null;
                 if (sceneObject)
@@ -301,7 +304,9 @@ namespace Host
                     return o;
                 }
                 if (Assets.Default(type) is Object asset) return placeholders[(type, prefab)] = asset;
-                o = placeholders[(type, prefab)] = Resources.CreatePlaceholder(type, type.Name);
+                o = Resources.CreatePlaceholder(type, type.Name);
+                if (shared) placeholders[(type, prefab)] = o;
+                if (set != null) Apply(o, set);
                 if (o is Component c) FillObject(c.gameObject);
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
@@ -330,7 +335,7 @@ namespace Host
                 var go = (GameObject)Resources.CreatePlaceholder(typeof(GameObject), type.Name);
                 var o = go.AddComponent(type);
                 AddBeside(go, type);
-                Apply(o, set);
+                if (set != null) Apply(o, set);
                 Animate(o);
                 new Loader { prefabs = true, owners = { o } }.FillObject(go);
                 return o;
