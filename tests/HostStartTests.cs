@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Host;
@@ -27,5 +28,50 @@ public class HostStartTests
         // With no locale saved (a first launch), its Start built the picker: a ToggleGroup on the (placeholder) container.
         Assert.True(PlayerPrefs.HasKey("selected-locale") || menu.container.GetComponent<ToggleGroup>() != null);
         Assert.False(Engine.QuitRequested);
+    }
+
+    // The whole start, in a process of its own as `dotnet run --project host` runs it: after the language is confirmed the game
+    // loads the persistence scene and the main menu by its own code; a key skips the welcome screen and MainMenuController's
+    // AfterSceneTransition marks the main menu transition done. No exception is logged (the game would quit at the first).
+    // A launch with a locale saved goes on by itself.
+    [Fact]
+    public void TheStartReachesTheMainMenuByTheGamesOwnCode()
+    {
+        var saves = Path.Combine(Path.GetTempPath(), "host-start-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            var first = RunHost(saves, "call LanguageSelectionMenu OnConfirmSelectLanguage", "frames 600", "key Space", "frames 300",
+                "call PersistencePanel get_MainMenuTransitioningDone", "list", "quit");
+            Assert.DoesNotContain("Exception", first);
+            Assert.Contains("scene PersistenceScene", first);
+            Assert.Contains("scene MAINMENU (active)", first);
+            Assert.Contains("[host] PersistencePanel.get_MainMenuTransitioningDone returned True", first);
+
+            var saved = Path.Combine(saves, "saved");
+            Directory.CreateDirectory(saved);
+            File.WriteAllText(Path.Combine(saved, "PlayerPrefs.json"), "{ \"strings\": { \"selected-locale\": \"en\" } }");
+            var second = RunHost(saved, "frames 600", "key Space", "frames 300", "call PersistencePanel get_MainMenuTransitioningDone", "list", "quit");
+            Assert.DoesNotContain("Exception", second);
+            Assert.Contains("scene MAINMENU (active)", second);
+            Assert.Contains("[host] PersistencePanel.get_MainMenuTransitioningDone returned True", second);
+        }
+        finally
+        {
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        }
+    }
+
+    static string RunHost(string saves, params string[] commands)
+    {
+        var info = new ProcessStartInfo("dotnet", $"\"{typeof(Program).Assembly.Location}\"") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        info.Environment["UNITY_PERSISTENT_DATA_PATH"] = saves;
+        info.Environment["UNITY_DATA_PATH"] = Application.dataPath;
+        using var host = Process.Start(info);
+        var error = host.StandardError.ReadToEndAsync();
+        foreach (var c in commands) host.StandardInput.WriteLine(c);
+        host.StandardInput.Close();
+        var output = host.StandardOutput.ReadToEnd();
+        Assert.True(host.WaitForExit(120000));
+        return output + error.Result;
     }
 }
