@@ -95,7 +95,8 @@ namespace Host
         };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
-        // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it), where the holder's code fixes them.
+        // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it; a
+        // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them.
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -105,6 +106,7 @@ namespace Host
             ["LanguageSelectionMenu.languageTogglePrefab"] = "+Toggle;+TextMeshProUGUI",
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
+            ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -278,6 +280,8 @@ namespace Host
             Object Reference(Type type, bool prefab, string set = null, string name = null)
             {
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
+                var first = set?.Split(';')[0];
+                if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.StartsWith("+")) { type = FindType(first); set = set.Substring(first.Length); }
                 prefab |= prefabs;
                 // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
                 var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
