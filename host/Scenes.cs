@@ -115,7 +115,7 @@ namespace Host
             ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
             ["LocationDetailPanel"] = new[] { "Canvas" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
-            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation" },
+            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider" },
         };
 
         static void AddBeside(GameObject go, Type type)
