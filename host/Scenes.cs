@@ -56,7 +56,8 @@ namespace Host
         };
 
         // Arrays and lists the code indexes by an enum, one slot per value (TYPE.field -> the enum), or by a fixed count of its
-        // own (-> the count): a scene holds an object in each slot.
+        // own (-> the count), or by the keys of a class of constants (-> the class; each entry's "key" is one): a scene holds an
+        // object in each slot.
         public static readonly Dictionary<string, object> Slots = new Dictionary<string, object>
         {
             ["KeyBindingPanel.bindingUiTransitions"] = typeof(KeyBindingPanel.KeyBindingTab),
@@ -73,6 +74,7 @@ namespace Host
             ["CareerProfileCreation.careerBgToggles"] = 3, // careers 0 to 2 (OnCareerBgChanged, SwitchTab)
             ["CareerProfileCreation.careerBgTextList"] = 3,
             ["ShipSlot.colorBGSprite"] = typeof(AirframeClass),
+            ["WorldMapModule.mapMarkerTypeSetting"] = typeof(MapMarkerTypeKeys), // "each must match the asset key it is looked up with"
             ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
         };
 
@@ -224,11 +226,14 @@ namespace Host
                         if (filled is IList { Count: 0 } slotted && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
                         {
                             var element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
-                            int n = slots is Type e ? Enum.GetValues(e).Length : (int)slots;
+                            // A static class of string constants: one entry per constant, its "key" that constant.
+                            var keys = slots is Type { IsAbstract: true, IsSealed: true } k ? k.GetFields().Where(c => c.IsLiteral).Select(c => (string)c.GetValue(null)).ToArray() : null;
+                            int n = keys?.Length ?? (slots is Type e ? Enum.GetValues(e).Length : (int)slots);
                             if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
                             for (int i = 0; i < n; i++)
                             {
                                 var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.GetValueOrDefault(f.DeclaringType.Name + "." + f.Name), $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                if (keys != null) element.GetField("key")?.SetValue(v, keys[i]);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
                             }
                             filled = slotted;
