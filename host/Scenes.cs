@@ -75,6 +75,7 @@ namespace Host
             ["CareerProfileCreation.careerBgTextList"] = 3,
             ["ShipSlot.colorBGSprite"] = typeof(AirframeClass),
             ["WorldMapModule.mapMarkerTypeSetting"] = typeof(MapMarkerTypeKeys), // "each must match the asset key it is looked up with"
+            ["TravelFleetPanel.shipFleetSlotToggles"] = typeof(ShipSelectedMode), // "a slot for every such value"
             ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
         };
 
