@@ -117,6 +117,7 @@ namespace Host
         {
             ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
             ["LocationDetailPanel"] = new[] { "Canvas" },
+            ["TravelFleetPanel"] = new[] { "Canvas" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
             ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider" },
         };
