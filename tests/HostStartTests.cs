@@ -61,6 +61,31 @@ public class HostStartTests
         }
     }
 
+    // A new game typed through the career creation: a nation, a career, the names, and the letter creates the profile and the
+    // player's airship from the starter airframe, with no exception logged. (Frames after this load TRAVEL, where the world
+    // map needs the scene's partial maps and zoom levels.)
+    [Fact]
+    public void ANewGameTypedThroughTheCareerCreationMakesThePlayersAirship()
+    {
+        var saves = Path.Combine(Path.GetTempPath(), "host-start-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            var output = RunHost(saves, "call LanguageSelectionMenu OnConfirmSelectLanguage", "frames 600", "key Space", "frames 300",
+                "call MainMenuController NewGame", "frames 120",
+                "call Toggle@nationToggles[0] set_isOn true", "call CareerProfileCreation OnNationToggleValueChanged true", "call CareerProfileCreation Next", "frames 120",
+                "call Toggle@careerBgToggles[0] set_isOn true", "call CareerProfileCreation OnCareerBgChanged 0", "call CareerProfileCreation Next", "frames 120",
+                "call TMP_InputField@firstNameField set_text Ann", "call TMP_InputField@lastNameField set_text Smith", "call TMP_InputField@aliasField set_text Ace",
+                "call CareerProfileCreation OnEditName", "call CareerProfileCreation Next",
+                "call PlayerAirship GetPlayerShip", "quit");
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("[host] PlayerAirship.GetPlayerShip returned Starter Frigate (Airship)", output);
+        }
+        finally
+        {
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        }
+    }
+
     static string RunHost(string saves, params string[] commands)
     {
         var info = new ProcessStartInfo("dotnet", $"\"{typeof(Program).Assembly.Location}\"") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
