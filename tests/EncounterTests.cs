@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using Xunit;
 
 // Job 11: random and scripted encounters. The encounter tables and the hour windows run headless;
-// placing the encounters on the map needs the scene's prefabs.
+// placing the encounters on the map needs the scene's prefabs. Job 55: the world map editor's save of
+// an encounter (its panel and markers need the scene).
 [Collection("Game")]
 public class EncounterTests : IDisposable
 {
@@ -42,5 +43,24 @@ public class EncounterTests : IDisposable
         clock.GetTimeOfDay(TimeSpan.FromHours(1).Ticks); // 08:45
         var encounters = Stage.Add<EncounterManager>();
         Assert.Equal(spawns, encounters.IsTimeToSpawn(new List<int>(window)));
+    }
+
+    [Fact]
+    public void AnEncounterMovedInTheWorldMapEditorIsSavedToItsTableFile()
+    {
+        var gdc = Stage.Center<GameDataCenter>("random_encounter", "random_spectacle");
+        Stage.Db(gdc, "random_encounter").fileName = "editor/random_encounter.json";
+        gdc.SetFloat("random_encounter", "12", "RandomEncounterData", "AreaRange", 800f);
+        var encounter = Stage.Add<RandomEncounterDataManager>().RandomEncounterDataList[0];
+
+        encounter.SetLocation(new List<float> { 62, -18, 10, 20, 30, 40 });
+        encounter.SetArearange(1200f);
+        encounter.Save();
+        gdc.Clear("random_encounter");
+        encounter.Load();
+
+        var reread = new RandomEncounterData("random_encounter", "12");
+        Assert.Equal(1200f, reread.Arearange);
+        Assert.Equal(new List<float> { 62, -18, 10, 20, 30, 40 }, reread.Location);
     }
 }
