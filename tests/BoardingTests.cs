@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 using Xunit;
 
 // Job 16: boarding. How hard a boarding party hits and holds follows its crew, its morale and the
@@ -7,30 +6,14 @@ using Xunit;
 [Collection("Game")]
 public class BoardingTests : IDisposable
 {
-    readonly GameObject go = new GameObject("ship");
-
-    public void Dispose()
-    {
-        UnityEngine.Object.DestroyImmediate(go);
-        Scene.Clear();
-    }
-
-    Airship Ship(int morale, int moraleCapacity)
-    {
-        go.SetActive(false);
-        go.AddComponent<AirshipAnimation>();
-        var ship = go.AddComponent<Airship>();
-        Stage.Set(ship, "shipOffsetRig", Scene.Part<Transform>());
-        go.SetActive(true);
-        Stage.Set(ship.ResourceSystem, "currentMorale", morale);
-        Stage.Set(ship.ResourceSystem, "currentMoraleCapacity", moraleCapacity);
-        return ship;
-    }
+    public void Dispose() => Scene.Clear();
 
     [Fact]
     public void ThirtyCrewHitAndHoldByTheirMorale()
     {
-        var ship = Ship(100, 100);
+        var ship = Scene.Airship();
+        Stage.Set(ship.ResourceSystem, "currentMorale", 100);
+        Stage.Set(ship.ResourceSystem, "currentMoraleCapacity", 100);
         Assert.Equal(3.5f, BoardingActionManager.BoardingAction.CalculateBoardingDamage(ship, 30), 3);
         Assert.Equal(2f, BoardingActionManager.BoardingAction.CalculateBoardingDefend(ship, 30), 3);
 

@@ -28,6 +28,19 @@ static class Scene
         return go.AddComponent<T>();
     }
 
+    // An airship as a battle scene holds one: its rig and animation in place, no parts fitted.
+    public static Airship Airship()
+    {
+        var go = new GameObject("ship");
+        go.SetActive(false);
+        built.Add(go);
+        go.AddComponent<AirshipAnimation>();
+        var ship = go.AddComponent<Airship>();
+        Stage.Set(ship, "shipOffsetRig", Part<Transform>());
+        go.SetActive(true);
+        return ship;
+    }
+
     public static void Clear()
     {
         foreach (var go in built) Object.DestroyImmediate(go);
