@@ -88,9 +88,9 @@ namespace PluggableAI
 
             Vector3 desPos = airship.transform.TransformPoint(selfDir);
 
-            // Scales the world position itself, not an offset from the ship, so the result moves
-            // away from the world origin.
-            desPos *= safeDistanceOffset + airship.PerformanceSystem.MaximumDistance;
+            // The offset from the ship is scaled, so the destination lies on the side away from the
+            // enemies wherever the ship is.
+            desPos = airship.transform.position + (desPos - airship.transform.position) * (safeDistanceOffset + airship.PerformanceSystem.MaximumDistance);
 
             airship.StateController.SetDestinationPos(WorldOriginManager.GetWorldCoordsFromScenePos(desPos));
 
