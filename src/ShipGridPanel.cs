@@ -307,6 +307,10 @@ public class ShipGridPanel : MonoBehaviour
 
     public void RestoreGridsOriginalColor()
     {
+        if (userGridsDataList.Count == 0)
+        {
+            return;
+        }
         foreach (var grid in userGridsDataList)
         {
             grid.RestoreGridOriginalColor();
@@ -414,7 +418,10 @@ public class ShipGridPanel : MonoBehaviour
         isPanning = false;
     }
 
-    private void Update()
+    /// <summary>
+    /// Runs after the editors' Update, so a click finds their mouse state of this frame.
+    /// </summary>
+    private void LateUpdate()
     {
         if (userGridsDataList.Count == 0 || !canvas.enabled)
         {
