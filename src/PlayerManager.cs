@@ -184,7 +184,7 @@ public class PlayerManager : MonoBehaviour
         Notification.SaveToTemp(OnAutoSaved);
         Officers.SaveToTemp(OnAutoSaved);
         Quests.SaveToTemp(OnAutoSaved);
-        Airship.AutoSave(OnAutoSaved, false);
+        Airship.AutoSave(OnAutoSaved, true);
         Commander.SaveToTemp(OnAutoSaved);
         GameSession.SaveToTemp(OnAutoSaved);
         WorldDataCenter.Inst.TriggerAutoSave(OnAutoSaved);
@@ -193,7 +193,7 @@ public class PlayerManager : MonoBehaviour
 
         // Stamps the slot folder so the rotation picks it last next time, and so
         // GetLastAutoSaveTime reports it.
-        currentSavedDirectory = new DirectoryInfo(SaveInfo.saveDirectory + autoSaveSlot)
+        currentSavedDirectory = new DirectoryInfo(SaveInfo.saveDirectory + autoSaveSlot + "\\")
         {
             LastWriteTime = System.DateTime.Now
         };

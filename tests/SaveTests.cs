@@ -28,6 +28,37 @@ public class SaveFixture : IDisposable
     }
 }
 
+// The autosave through PlayerManager.TriggerAutoSave: every saved part of the player and the world reports back, then the
+// temp folder is emptied into the oldest of the rotating slots a1..a5.
+public class AutosaveFixture : IDisposable
+{
+    internal readonly World w = new World();
+    public string Root => w.pm.SaveInfo.saveDirectory;
+
+    public AutosaveFixture()
+    {
+        Stage.Wipe(Root);
+        Stage.Add<MerchantWorldManager>();
+        Stage.Add<TransactionRecordManager>();
+        Stage.Add<IndustryProductionManager>().Init();
+        Stage.Add<ServerTime>();
+        w.pm.Commander.InitData("Commander");
+        var camera = CameraManager.Inst.gameObject.AddComponent<UnityEngine.Camera>();
+        camera.targetTexture = new UnityEngine.RenderTexture(4, 4, 0);
+        Stage.Set(CameraManager.Inst, "ssCamera", camera);
+    }
+
+    public bool Finished => !Directory.Exists(Root + PlayerManager.TEMP_SAVE_DIRECTORY_NAME + "\\");
+
+    public void Dispose()
+    {
+        UnityEngine.Object.DestroyImmediate(CameraManager.Inst.gameObject);
+        typeof(CameraManager).GetField("isInit", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+        Stage.Wipe(Root);
+        Stage.Reset();
+    }
+}
+
 [Collection("Game")]
 public class SaveTests
 {
@@ -89,6 +120,22 @@ public class SaveTests
         f.pm.AutoSaveSlot = "a3";
         f.pm.Commander.AutoSave(Done);
         Assert.False(File.Exists(f.FileOf("a3")));
+    }
+
+    [Fact]
+    public void EachAutosaveCompletesIntoTheNextRotatingSlot()
+    {
+        using var f = new AutosaveFixture();
+        f.w.pm.TriggerAutoSave();
+        UnityEngine.Engine.RunFrames(2);
+        Assert.Equal("a1", f.w.pm.AutoSaveSlot);
+        Assert.True(f.Finished);
+
+        f.w.pm.TriggerAutoSave();
+        UnityEngine.Engine.RunFrames(2);
+        Assert.Equal("a2", f.w.pm.AutoSaveSlot);
+        Assert.True(f.Finished);
+        Assert.NotEqual(default(DateTime), f.w.pm.GetLastAutoSaveTime());
     }
 
     [Fact]
