@@ -48,6 +48,31 @@ public class AutosaveFixture : IDisposable
         Stage.Set(CameraManager.Inst, "ssCamera", camera);
     }
 
+    // Writes a small game into a slot the way each part saves itself: a commander, a rope in the treasury, one officer.
+    public void SaveGameInto(string slot)
+    {
+        var pm = w.pm;
+        w.Item("rope", GameData.Item.ItemTypes.Goods);
+        w.gdc.SetStringList("storyline", "0", StoryLineManager.TableName, "ActUnlockItemIds", new System.Collections.Generic.List<string>());
+        w.gdc.SetString("officer_detail", "0", "OfficersData", "Name", "Bo");
+        Stage.Add<OfficerDataManager>();
+        pm.Profile.CreateDefault();
+        pm.GameSession.CreateDefault();
+        pm.Quests.CreateDefault();
+        pm.Commander.CreateDefault();
+        pm.Commander.FirstName = "Ada";
+        pm.Inventory.Add("rope", PlayerData.Inventory.LOCATION_TYPES.Treasury, 0);
+        pm.Officers.Add(OfficersManager.Inst.GetOfficerData(0), PlayerData.Inventory.LOCATION_TYPES.Warehouse, 100000, true);
+        foreach (BasePlayerSaveObject part in new BasePlayerSaveObject[] { pm.Profile, pm.GameSession, pm.Notification, pm.PortFacilities,
+            pm.Inventory, pm.Quests, pm.Officers, pm.Commander })
+            part.ManualSave(slot);
+        WorldDataCenter.Inst.ManualSave(slot);
+        RecordDataCenter.Inst.ManualSave(slot);
+        pm.Commander.CreateDefault();
+        pm.Inventory.Clear();
+        ItemWorldManager.Inst.Clear();
+    }
+
     public bool Finished => !Directory.Exists(Root + PlayerManager.TEMP_SAVE_DIRECTORY_NAME + "\\");
 
     public void Dispose()
@@ -136,6 +161,23 @@ public class SaveTests
         Assert.Equal("a2", f.w.pm.AutoSaveSlot);
         Assert.True(f.Finished);
         Assert.NotEqual(default(DateTime), f.w.pm.GetLastAutoSaveTime());
+    }
+
+    [Fact]
+    public void LoadingASlotRestoresThePlayerAndSkipsTheNextAutosave()
+    {
+        using var f = new AutosaveFixture();
+        f.SaveGameInto("s1");
+        f.w.pm.LoadAllPlayerData("s1");
+
+        Assert.Equal("Ada", f.w.pm.Commander.FirstName);
+        Assert.Equal("rope", Assert.Single(f.w.pm.Inventory.GetAllTreasuryItems()).Id);
+        Assert.Single(f.w.pm.Officers.GetAllOfficers());
+
+        f.w.pm.TriggerAutoSave();
+        Assert.Null(f.w.pm.AutoSaveSlot);
+        f.w.pm.TriggerAutoSave();
+        Assert.Equal("a1", f.w.pm.AutoSaveSlot);
     }
 
     [Fact]
