@@ -37,6 +37,23 @@ public class OfficerTests
     }
 
     [Fact]
+    public void ExperienceForSeveralLevelsPaysEachLevelInTurn()
+    {
+        using var f = new OfficerFixture();
+        f.w.pm.Officers.SetOfficerLevelAndEXP(f.officer.UUID, 3, 0);
+        Assert.Equal(5, f.w.pm.Officers.IncreaseOfficerPoint(f.officer.UUID, 70));
+        Assert.Equal(10, f.w.pm.Officers.GetOfficerSaveByUUID(f.officer.UUID).CurrentEXP);
+    }
+
+    [Fact]
+    public void ExperienceForSeveralLevelsStopsAtALevelThatNeedsItems()
+    {
+        using var f = new OfficerFixture();
+        Assert.Equal(2, f.w.pm.Officers.IncreaseOfficerPoint(f.officer.UUID, 15));
+        Assert.Equal(10, f.w.pm.Officers.GetOfficerSaveByUUID(f.officer.UUID).CurrentEXP);
+    }
+
+    [Fact]
     public void APromotionThatNeedsItemsWaitsForThemAndTakesThem()
     {
         using var f = new OfficerFixture();

@@ -433,8 +433,7 @@ namespace PlayerData.Officers
             int currentLevel = officerSaveData.CurrentLevel;
 
             OfficersData officersData = OfficersManager.Inst.GetOfficerData(officerSaveData.BaseID);
-            // Looked up before the loop and never refreshed, so later steps reuse the first step's
-            // item requirement.
+            // Looked up again for each level in the loop below.
             OfficerPromoteRequirement nextLevelReq = officersData.GetPromotionRequirementAtLevel(officerSaveData.CurrentLevel + 1);
             bool levelIsRequireItem = false;
             // At max level no item requirement applies, so that level is treated as EXP-only.
@@ -450,6 +449,8 @@ namespace PlayerData.Officers
 
             for (int level = startingLevel; level <= OfficersManager.MaxLevel; level++)
             {
+                nextLevelReq = officersData.GetPromotionRequirementAtLevel(currentLevel + 1);
+                levelIsRequireItem = currentLevel + 1 <= OfficersManager.MaxLevel && nextLevelReq != null && nextLevelReq.ItemIDs.Count > 0;
                 bool allRequired = false;
                 allRequired = true;
                 // Only the EXP condition is checked; the Quest and VictoryPoint cases always pass.
@@ -530,6 +531,7 @@ namespace PlayerData.Officers
                         // When the level went up, EXP becomes the remainder over this threshold;
                         // otherwise it is kept as it was.
                         officerSaveData.CurrentEXP = remainsEXP;
+                        currentEXP = remainsEXP;
                     }
                     else // if the level does not upgrade, then does not remove EXP
                     {
