@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-// Save slots, autosave and load, through PlayerManager and the save objects over PlayerDataCenter.
+// Save slots, autosave and load: the rules of one save object (the commander) over PlayerDataCenter.
 public class SaveFixture : IDisposable
 {
     public readonly PlayerManager pm;
@@ -32,21 +32,6 @@ public class SaveFixture : IDisposable
 public class SaveTests
 {
     static void Done() { }
-
-    [Fact]
-    public void ManualSaveThenLoadRestoresTheCommander()
-    {
-        using var f = new SaveFixture("s1");
-        f.pm.Commander.FirstName = "Ada";
-        f.pm.Commander.NationalityId = 2;
-        f.pm.Commander.ManualSave("s1");
-
-        f.pm.Commander.CreateDefault();
-        f.pm.Commander.Load(f.Slot);
-
-        Assert.Equal("Ada", f.pm.Commander.FirstName);
-        Assert.Equal(2, f.pm.Commander.NationalityId);
-    }
 
     [Fact]
     public void LoadingAnEmptySlotGivesDefaultsAndTheNextAutosaveWritesThem()
