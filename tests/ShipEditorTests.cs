@@ -4,12 +4,14 @@ using UnityEngine.UI;
 using ShipEditor;
 using Xunit;
 
-// Job 29: the shipyard's placement rules on a frame's grid. The editor screens, the airship rebuilt
-// from the layout and the merchant tab need the scene.
+// Job 29: the shipyard's placement rules on a frame's grid layout (the panel's own orientation and
+// cell-type rules are in ShipGridPanelTests). The editor screens, the airship rebuilt from the layout
+// and the merchant tab need the scene.
 [Collection("Game")]
 public class ShipEditorTests : IDisposable
 {
     readonly ShipGridPanel panel;
+    readonly ShipEditorManager editor;
 
     // A 4 x 3 frame: an engine row at y = 0, interior at y = 1, exterior at y = 2, plating at (3, 2).
     public ShipEditorTests()
@@ -25,14 +27,25 @@ public class ShipEditorTests : IDisposable
             layout.PartGrid[x] = new[] { (int)GridTypes.Engine, (int)GridTypes.Interior, (int)GridTypes.Exterior };
         layout.PartGrid[3][2] = (int)GridTypes.Plating;
         panel.LoadShipGridButtonData(4, 3, layout);
+        Stage.Center<GameDataCenter>("shippart");
+        var go = new GameObject("editor");
+        go.SetActive(false);
+        editor = Stage.Add<ShipEditorManager>(go);
+        Stage.Set(editor, "shipGridPanel", panel);
     }
 
-    public void Dispose() => Stage.Reset();
+    public void Dispose()
+    {
+        UnityEngine.Object.DestroyImmediate(editor.gameObject);
+        Stage.Reset();
+    }
 
+    // The shipyard's own check, on an editor whose grid panel is the one above.
     bool Fits(int x, int y, int sizeX, int sizeY, OrientationTypes o, PartTypes type)
     {
-        var cells = panel.GetGridDataFromOrientation(x, y, sizeX, sizeY, o);
-        return cells != null && cells.TrueForAll(c => c.Part == null && BaseShipEditorManager.IsPartTypeCanPlaceInGridType(c.GridType, type));
+        var part = new BasePartData("shippart", "part", "Part") { SizeX = sizeX, SizeY = sizeY, PartType = type };
+        return (bool)typeof(BaseShipEditorManager).GetMethod("IsPartCanPlaceInGrid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .Invoke(editor, new object[] { x, y, part, o, false });
     }
 
     [Fact]
@@ -45,36 +58,5 @@ public class ShipEditorTests : IDisposable
         // Armour goes on plating; a gun does not.
         Assert.True(Fits(3, 2, 1, 1, OrientationTypes.Bow, PartTypes.Protection));
         Assert.False(Fits(3, 2, 1, 1, OrientationTypes.Bow, PartTypes.Weapon));
-    }
-
-    [Theory]
-    [InlineData(OrientationTypes.Bow, 2, 1, 3, 1)]
-    [InlineData(OrientationTypes.Starboard, 2, 1, 2, 0)]
-    [InlineData(OrientationTypes.Stern, 2, 1, 1, 1)]
-    [InlineData(OrientationTypes.Port, 2, 1, 2, 2)]
-    public void TurningAPartMovesItsFarCell(OrientationTypes o, int x, int y, int farX, int farY)
-    {
-        var cells = panel.GetGridDataFromOrientation(x, y, 2, 1, o);
-        Assert.Equal(new Vector2Int(x, y), cells[0].Pos);
-        Assert.Equal(new Vector2Int(farX, farY), cells[1].Pos);
-    }
-
-    [Fact]
-    public void APartReachingPastTheFrameIsRefusedOrCutToTheCellsInside()
-    {
-        Assert.Null(panel.GetGridDataFromOrientation(3, 1, 2, 1, OrientationTypes.Bow));
-        Assert.Single(panel.GetGridDataFromOrientation(3, 1, 2, 1, OrientationTypes.Bow, false));
-    }
-
-    [Theory]
-    [InlineData(GridTypes.Interior, PartTypes.Utility, true)]
-    [InlineData(GridTypes.Exterior, PartTypes.Utility, true)]
-    [InlineData(GridTypes.Interior, PartTypes.Weapon, false)]
-    [InlineData(GridTypes.Storage, PartTypes.Storage, true)]
-    [InlineData(GridTypes.Plating, PartTypes.Storage, false)]
-    [InlineData(GridTypes.None, PartTypes.Decoration, false)]
-    public void EachCellTypeTakesItsPartTypes(GridTypes grid, PartTypes part, bool takes)
-    {
-        Assert.Equal(takes, BaseShipEditorManager.IsPartTypeCanPlaceInGridType(grid, part));
     }
 }
