@@ -8,10 +8,8 @@ public class ClockTests : IDisposable
 {
     public ClockTests()
     {
-        Stage.Add<CameraManager>().MainCamera = new GameObject("cam").AddComponent<Camera>();
-        var player = new GameObject("player");
-        player.AddComponent<PlayerAirship>();
-        player.AddComponent<PlayerManager>();
+        Stage.Add<CameraManager>().MainCamera = Scene.Part<Camera>();
+        Stage.Add<PlayerManager>(Stage.Add<PlayerAirship>().gameObject);
         AkSoundEngine.PostedEvents.Clear();
         LocalTimeManager.SetTimeEnable(true);
         LocalTimeManager.SetTimeScaleMode(LocalTimeManager.TIME_MODE.X1, false);
@@ -21,9 +19,7 @@ public class ClockTests : IDisposable
     {
         LocalTimeManager.SetTimeScaleMode(LocalTimeManager.TIME_MODE.X1, false);
         LocalTimeManager.SetTimeEnable(false);
-        UnityEngine.Object.DestroyImmediate(PlayerManager.Inst.gameObject);
-        PlayerManager.Inst = null;
-        Stage.Reset();
+        Scene.Clear();
     }
 
     [Fact]

@@ -19,8 +19,8 @@ public class ShipEditorTests : IDisposable
         panel = Stage.Add<ShipGridPanel>();
         foreach (var name in new[] { "gridTypeTexture", "floorsGrids", "shipPartsGrids", "bondingGrid", "partConditionGrids",
                      "itemQualityGrids", "itemConditionGrids", "clearanceGrids", "highlightGrids" })
-            Stage.Set(panel, name, new GameObject(name, typeof(RectTransform), typeof(RawImage)).AddComponent<ShipGridsTexture>());
-        Stage.Set(panel, "rangeCanvas", new GameObject("range").AddComponent<ShipGridCanvas>());
+            Stage.Set(panel, name, Child(name, typeof(RectTransform), typeof(RawImage)).AddComponent<ShipGridsTexture>());
+        Stage.Set(panel, "rangeCanvas", Child("range").AddComponent<ShipGridCanvas>());
         panel.GenerateGrid(4, 3);
         var layout = new ShipGridData { PartGrid = new int[4][] };
         for (int x = 0; x < 4; x++)
@@ -32,6 +32,13 @@ public class ShipEditorTests : IDisposable
         go.SetActive(false);
         editor = Stage.Add<ShipEditorManager>(go);
         Stage.Set(editor, "shipGridPanel", panel);
+    }
+
+    GameObject Child(string name, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        go.transform.SetParent(panel.transform, false);
+        return go;
     }
 
     public void Dispose()
