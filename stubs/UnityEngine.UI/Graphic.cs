@@ -6,12 +6,14 @@ using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] protected Material m_Material;
         [SerializeField] bool m_RaycastTarget = true;
-        public static Material defaultGraphicMaterial => null;
+        static Material s_DefaultGraphicMaterial;
+        public static Material defaultGraphicMaterial => s_DefaultGraphicMaterial ??= new Material(Shader.Find("UI/Default"));
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public Vector4 raycastPadding;
