@@ -4,8 +4,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class ShipGridPanelTests
+[Collection("Game")]
+public class ShipGridPanelTests : System.IDisposable
 {
+    public void Dispose()
+    {
+        foreach (var panel in Object.FindObjectsOfType<ShipGridPanel>()) Object.DestroyImmediate(panel.gameObject);
+    }
+
     static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
