@@ -26,6 +26,7 @@ public class CostListType : DataboxType
             List<CostType> temp = value;
             if (temp == costTypeList)
                 return;
+            costTypeList = temp;
         }
     }
 

@@ -27,6 +27,7 @@ public class ItemConditionEnumListType : DataboxType
             List<ItemCondition> temp = value;
             if (temp == itemConditionList)
                 return;
+            itemConditionList = temp;
         }
     }
 

@@ -26,6 +26,7 @@ public class ItemQualityEnumListType : DataboxType
             List<ItemQuality> temp = value;
             if (temp == itemQualityList)
                 return;
+            itemQualityList = temp;
         }
     }
 
