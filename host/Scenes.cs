@@ -13,13 +13,15 @@ namespace Host
 {
     public static class Scenes
     {
-        // "A+B" puts components A and B on one object; "P/C" puts an object with C under the object of P.
+        // "A+B" puts components A and B on one object; "P/C" puts an object with C under the object of P ("P/X/Y/C" under
+        // its child X/Y); "N=A+B" names the object N; "A#T" tags A's object T;
+        // "!A" adds A disabled (its code enables it).
         public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
         {
             ["LanguageSelection"] = new[] { "LanguageSelectionMenu" },
             ["PersistenceScene"] = new[]
             {
-                "SceneController", "PersistencePanel+Canvas", "PreGameController", "PlayerManager+PlayerAirship+PlayerInputController", "HomeNationPanel",
+                "SceneController", "PersistencePanel+Canvas", "PreGameController", "PlayerManager+PlayerAirship+!PlayerInputController", "HomeNationPanel",
                 "GameDataCenter", "PlayerDataCenter", "WorldDataCenter", "RecordDataCenter", "AccountDataCenter",
                 "GameDataCenter/AirframesManager", "GameDataCenter/DLCDataManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
                 "GameDataCenter/HarvestDataManager", "GameDataCenter/LandscapeDataManager", "GameDataCenter/LootListDataManager", "GameDataCenter/MerchantManager",
@@ -33,11 +35,12 @@ namespace Host
                 "WorldDataCenter/IndustryWorldManager", "WorldDataCenter/ItemWorldManager", "WorldDataCenter/MerchantWorldManager",
                 "WorldDataCenter/OfficerWorldManager", "WorldDataCenter/ShipWorldManager", "WorldDataCenter/PartWorldManager",
                 "RecordDataCenter/TransactionRecordManager",
-                "SoundManager", "CameraManager", "InputSystemManager", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
+                "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig=!TravelCamera+!PortCamera+!BattleCamera",
+                "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
-                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas",
+                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager",
             },
             ["MAINMENU"] = new[] { "MainMenuController", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
             ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
@@ -51,6 +54,74 @@ namespace Host
             ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager" },
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
         };
+
+        // Arrays and lists the code indexes by an enum, one slot per value (TYPE.field -> the enum), or by a fixed count of its
+        // own (-> the count): a scene holds an object in each slot.
+        public static readonly Dictionary<string, object> Slots = new Dictionary<string, object>
+        {
+            ["KeyBindingPanel.bindingUiTransitions"] = typeof(KeyBindingPanel.KeyBindingTab),
+            ["DefaultKeyBindingPanel.bindingUi"] = typeof(DefaultKeyBindingPanel.KeyBindingTab),
+            ["DefaultKeyBindingPanel.dotToggles"] = typeof(DefaultKeyBindingPanel.KeyBindingTab),
+            ["CareerProfileCreation.nationStarterShipSlots"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationStarterShipNames"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationToggles"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationVideoPath"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationalityTextList"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationalityEmblemSpriteList"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationalityFlagSpriteList"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.nationalityShipSpriteList"] = typeof(StarterShipBlueprintVisualize.Nation),
+            ["CareerProfileCreation.careerBgToggles"] = 3, // careers 0 to 2 (OnCareerBgChanged, SwitchTab)
+            ["CareerProfileCreation.careerBgTextList"] = 3,
+            ["ShipSlot.colorBGSprite"] = typeof(AirframeClass),
+            ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
+        };
+
+        // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
+        public static readonly HashSet<string> RootLists = new HashSet<string> { "CameraManager.cameraObjects" };
+
+        // Lists of prefabs a field holds (TYPE.field -> for each prefab, "COMPONENT TYPE;" if not the element type, then the values
+        // of its root component as in Set), where the game's data or code names them: one airship per airframe prefab id in the
+        // airframe table; a part prefab per part type (its first is used), the weapons' one per ProjectileTypes value.
+        public static readonly Dictionary<string, string[]> PrefabLists = new Dictionary<string, string[]>
+        {
+            ["AirshipManager.airships"] = new[] { "prefabId=StarterFrigate" },
+            ["PartManager.PrefabCommandParts"] = new[] { "CommandPart" },
+            ["PartManager.PrefabEngineParts"] = new[] { "EnginePart" },
+            ["PartManager.PrefabPowerPlantParts"] = new[] { "PowerPlantPart" },
+            ["PartManager.PrefabStorageParts"] = new[] { "StoragePart" },
+            ["PartManager.PrefabProtectionParts"] = new[] { "ProtectionPart" },
+            ["PartManager.PrefabRiderBayParts"] = new[] { "RiderBayPart" },
+            ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
+        };
+
+        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
+        // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it), where the holder's code fixes them.
+        public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
+        {
+            ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
+            ["Minimap.mapModule"] = "mapMode=Minimap",
+            ["TimelineManager.cinematicDummyShip"] = "active=false",
+            ["CareerProfileCreation.careerBgToggles"] = "+Animator", // Select/Deselect triggers
+            ["LanguageSelectionMenu.languageTogglePrefab"] = "+Toggle;+TextMeshProUGUI",
+            ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
+            ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
+        };
+
+        // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
+        public static readonly Dictionary<string, string[]> Beside = new Dictionary<string, string[]>
+        {
+            ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
+            ["LocationDetailPanel"] = new[] { "Canvas" },
+            ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
+            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking" },
+        };
+
+        static void AddBeside(GameObject go, Type type)
+        {
+            if (!Beside.TryGetValue(type.Name, out var names)) return;
+            foreach (var t in names.Select(FindType))
+                if (go.GetComponent(t) == null) Loader.Animate(go.AddComponent(t));
+        }
 
         static readonly Assembly Game = Assembly.Load("Game");
         static Type[] gameTypes;
@@ -82,16 +153,34 @@ namespace Host
             foreach (var root in roots)
             {
                 var path = root.Split('/');
-                var names = path[path.Length - 1].Split('+');
+                var spec = path[path.Length - 1].Split('#');
+                var named = spec[0].Split('=');
+                var list = named[named.Length - 1].Split('+');
+                var names = list.Select(n => n.TrimStart('!')).ToArray();
+                var disabled = list.Select(n => n.StartsWith("!")).ToArray();
                 var types = names.Select(FindType).ToArray();
                 var missing = names.Where((n, i) => types[i] == null || !typeof(Component).IsAssignableFrom(types[i])).ToArray();
                 if (missing.Length > 0) Debug.Log($"[host] {scene.name}: {string.Join(", ", missing)} not in the build; skipped");
-                if (missing.Contains(names[0])) continue;
-                var go = new GameObject(names[0], typeof(RectTransform));
+                if (named.Length == 1 && missing.Contains(names[0])) continue;
+                var go = new GameObject(named.Length > 1 ? named[0] : names[0], typeof(RectTransform));
                 go.SetActive(false);
-                if (path.Length > 1 && objects.TryGetValue(path[0], out var parent)) go.transform.SetParent(parent.transform, false);
-                foreach (var t in types.Where(t => t != null && typeof(Component).IsAssignableFrom(t))) loader.roots.Add(go.AddComponent(t));
-                objects[names[0]] = go;
+                if (spec.Length > 1) go.tag = spec[1];
+                if (path.Length > 1 && objects.TryGetValue(path[0], out var parent))
+                {
+                    var at = parent.transform;
+                    foreach (var name in path.Skip(1).Take(path.Length - 2))
+                        at = at.Find(name) ?? new GameObject(name, typeof(RectTransform)) { transform = { parent = at } }.transform;
+                    go.transform.SetParent(at, false);
+                }
+                for (int i = 0; i < types.Length; i++)
+                {
+                    if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
+                    var c = go.AddComponent(types[i]);
+                    if (disabled[i]) ((Behaviour)c).enabled = false;
+                    loader.roots.Add(c);
+                    AddBeside(go, types[i]);
+                }
+                objects[go.name] = go;
             }
             foreach (var go in objects.Values) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
@@ -103,30 +192,53 @@ namespace Host
         class Loader
         {
             public readonly List<Component> roots = new List<Component>();
+            public bool prefabs;
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly HashSet<Type> filling = new HashSet<Type>();
+            public readonly List<Object> owners = new List<Object>();
 
-            // The game's scripts on an object, those that [RequireComponent] added too; the engine's own components stay as added.
+            // The game's scripts on an object, those that [RequireComponent] added too; the engine's own components stay as
+            // added, save an asset field of a type with a shipped default (a volume's profile).
             public void FillObject(GameObject go)
             {
                 foreach (var c in go.GetComponents<Component>())
                     if (c.GetType().Assembly == Game) Fill(c);
+                    else
+                        foreach (var f in SerializedFields(c.GetType()))
+                            if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && Assets.Default(f.FieldType) is Object asset) f.SetValue(c, asset);
             }
 
             public void Fill(object target)
             {
                 var type = target.GetType();
-                if (!filling.Add(type)) return;
+                if (!filling.Add(type) && !(target is Object)) return;
+                if (target is Object owner) owners.Add(owner);
                 try
                 {
                     foreach (var f in SerializedFields(type))
                     {
                         var value = f.GetValue(target);
-                        var filled = Value(f.FieldType, value, f.Name.Contains("prefab", StringComparison.OrdinalIgnoreCase));
+                        var filled = Value(f.FieldType, value, f, type);
+                        if (filled is IList { Count: 0 } slotted && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
+                        {
+                            var element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+                            int n = slots is Type e ? Enum.GetValues(e).Length : (int)slots;
+                            if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
+                            for (int i = 0; i < n; i++)
+                            {
+                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.GetValueOrDefault(f.DeclaringType.Name + "." + f.Name), $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
+                            }
+                            filled = slotted;
+                        }
+                        if (filled is IList { Count: 0 } assets && PrefabLists.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var specs))
+                            foreach (var spec in specs) assets.Add(Prefab(f.FieldType.GetGenericArguments()[0], spec));
+                        if (filled is IList { Count: 0 } items && RootLists.Contains(f.DeclaringType.Name + "." + f.Name))
+                            foreach (var r in roots.Where(f.FieldType.GetGenericArguments()[0].IsInstanceOfType)) items.Add(r);
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
                     }
                 }
-                finally { filling.Remove(type); }
+                finally { filling.Remove(type); if (target is Object) owners.RemoveAt(owners.Count - 1); }
             }
 
             static IEnumerable<FieldInfo> SerializedFields(Type type)
@@ -141,12 +253,12 @@ namespace Host
                 (t.IsClass || (t.IsValueType && !t.IsPrimitive && !t.IsEnum)) && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
                 && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System");
 
-            object Value(Type type, object value, bool prefab)
+            object Value(Type type, object value, FieldInfo field, Type owner)
             {
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : Reference(type, prefab);
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue(owner.Name + "." + field.Name, out var set) ? set : null, field.Name);
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -159,35 +271,90 @@ namespace Host
                 return value;
             }
 
-            // A prefab (a field so named) is a blank asset, which doesn't run until it is instantiated; any other
-            // component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike): one per type for the
-            // game's scripts, one per field for the engine's own components and GameObjects, which no two fields share.
-            // Art, sound and data are blank assets.
-            Object Reference(Type type, bool prefab)
+            // A template (a field named as a prefab or template) is a blank asset, which doesn't run until it is instantiated;
+            // any other component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike) named as its
+            // field, one per field, save a singleton manager's (a static Inst of its type), which is the one live object of its type or one per
+            // scene. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
+            Object Reference(Type type, bool prefab, string set = null, string name = null)
             {
-                var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType);
+                if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
+                prefab |= prefabs;
+                // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
+                var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
                 bool sceneObject = !prefab && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type));
-                bool shared = !sceneObject || type.Assembly == Game;
+                bool singleton = type.GetField("Inst", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)?.FieldType.IsAssignableFrom(type) == true;
+                if (sceneObject && singleton && Engine.LiveObjects.FirstOrDefault(type.IsInstanceOfType) is Object live) return live;
+                bool shared = (!sceneObject || singleton) && set == null;
                 if (shared && placeholders.TryGetValue((type, prefab), out var o)) return o;
                 if (type.IsAbstract || type == typeof(Object) || type == typeof(Component)) return null;
                 if (sceneObject)
                 {
-                    var go = new GameObject(type.Name, typeof(RectTransform));
+                    var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
-                    if (o is Animator animator) animator.runtimeAnimatorController = (RuntimeAnimatorController)Assets.Default(typeof(RuntimeAnimatorController));
+                    AddBeside(go, type);
+                    bool active = Apply(o, set);
+                    Animate(o);
+                    // A control as the editor's UI menu makes it: its target graphic (a toggle's also its check mark) on a child.
+                    if (o is UnityEngine.UI.Selectable control) control.targetGraphic = new GameObject("Background", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
+                    if (o is UnityEngine.UI.Toggle toggle) toggle.graphic = new GameObject("Checkmark", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
                     if (shared) placeholders[(type, prefab)] = o;
                     FillObject(go);
-                    go.SetActive(true);
+                    go.SetActive(active);
                     return o;
                 }
                 if (Assets.Default(type) is Object asset) return placeholders[(type, prefab)] = asset;
-                o = placeholders[(type, prefab)] = Resources.CreatePlaceholder(type, type.Name);
+                o = Resources.CreatePlaceholder(type, type.Name);
+                if (shared) placeholders[(type, prefab)] = o;
+                if (set != null) Apply(o, set);
                 if (o is Component c) FillObject(c.gameObject);
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
             }
+
+            // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
+            static bool Apply(Object o, string set)
+            {
+                bool active = true;
+                var go = o as GameObject ?? ((Component)o).gameObject;
+                foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
+                {
+                    if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
+                    if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); continue; }
+                    var f = SerializedFields(o.GetType()).First(f => f.Name == pair[0]);
+                    f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                }
+                return active;
+            }
+
+            // A prefab asset of a component type with the values of a Set entry; what it references is blank assets too.
+            Object Prefab(Type type, string set)
+            {
+                var first = set.Split(';')[0];
+                if (first != "" && !first.Contains('=') && !first.StartsWith("+")) { type = FindType(first); set = set.Substring(first.Length); }
+                var go = (GameObject)Resources.CreatePlaceholder(typeof(GameObject), type.Name);
+                var o = go.AddComponent(type);
+                AddBeside(go, type);
+                if (set != null) Apply(o, set);
+                Animate(o);
+                new Loader { prefabs = true, owners = { o } }.FillObject(go);
+                return o;
+            }
+
+            public static void Animate(Object o)
+            {
+                if (o is Animator animator) animator.runtimeAnimatorController = (RuntimeAnimatorController)Assets.Default(typeof(RuntimeAnimatorController));
+            }
+
+            static bool IsTemplate(FieldInfo f) =>
+                f.Name.Contains("prefab", StringComparison.OrdinalIgnoreCase) || f.Name.Contains("template", StringComparison.OrdinalIgnoreCase);
+
+            static readonly Dictionary<Type, Type> Concrete = new Dictionary<Type, Type>
+            {
+                [typeof(TMPro.TMP_Text)] = typeof(TMPro.TextMeshProUGUI), [typeof(UnityEngine.UI.Graphic)] = typeof(UnityEngine.UI.Image),
+                [typeof(UnityEngine.UI.MaskableGraphic)] = typeof(UnityEngine.UI.Image), [typeof(Collider)] = typeof(BoxCollider), [typeof(Renderer)] = typeof(MeshRenderer),
+            };
         }
     }
 }
