@@ -31,7 +31,6 @@ namespace UnityEngine
     {
         List<string> kernels = new List<string>();
         public int FindKernel(string name) { int i = kernels.IndexOf(name); if (i < 0) { kernels.Add(name); i = kernels.Count - 1; } return i; }
-        public bool HasKernel(string name) => kernels.Contains(name);
         public void SetFloat(string name, float v) { }
         public void SetFloat(int id, float v) { }
         public void SetInt(string name, int v) { }
@@ -39,13 +38,10 @@ namespace UnityEngine
         public void SetBool(string name, bool v) { }
         public void SetVector(string name, Vector4 v) { }
         public void SetVector(int id, Vector4 v) { }
-        public void SetFloats(string name, params float[] v) { }
-        public void SetInts(string name, params int[] v) { }
         public void SetBuffer(int kernel, string name, ComputeBuffer buffer) { }
         public void SetBuffer(int kernel, int id, ComputeBuffer buffer) { }
         public void SetTexture(int kernel, string name, Texture texture) { }
         public void SetTexture(int kernel, int id, Texture texture) { }
         public void Dispatch(int kernel, int x, int y, int z) { }
-        public void GetKernelThreadGroupSizes(int kernel, out uint x, out uint y, out uint z) { x = 8; y = 8; z = 1; }
     }
 }

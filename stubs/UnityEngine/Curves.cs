@@ -51,8 +51,6 @@ namespace UnityEngine
             if (i >= 0) SmoothTangents(i);
             return i;
         }
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
-        public int MoveKey(int index, Keyframe key) { m_Keys.RemoveAt(index); return AddKey(key); }
         public void SmoothTangents(int index, float weight = 0f)
         {
             Keyframe k = m_Keys[index];

@@ -23,7 +23,6 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, Text(message));
         public static void LogError(object message) => Write(LogType.Error, Text(message));
         public static void LogError(object message, Object context) => Write(LogType.Error, Text(message));
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogException(Exception exception) => LogException(exception, null);
         public static void LogException(Exception exception, Object context) => Write(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? "");
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }

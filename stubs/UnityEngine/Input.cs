@@ -36,15 +36,12 @@ namespace UnityEngine
         static ButtonControl Button(int button) => button == 0 ? Mouse.current.leftButton : button == 1 ? Mouse.current.rightButton : Mouse.current.middleButton;
 
         public static bool GetKey(KeyCode key) => Control(key)?.isPressed ?? false;
-        public static bool GetKeyDown(KeyCode key) => Control(key)?.wasPressedThisFrame ?? false;
         public static bool GetKeyUp(KeyCode key) => Control(key)?.wasReleasedThisFrame ?? false;
         public static bool GetMouseButton(int button) => Button(button).isPressed;
         public static bool GetMouseButtonDown(int button) => Button(button).wasPressedThisFrame;
         public static bool GetMouseButtonUp(int button) => Button(button).wasReleasedThisFrame;
         public static bool anyKey => Keyboard.current.anyKey.isPressed || GetMouseButton(0) || GetMouseButton(1) || GetMouseButton(2);
-        public static bool anyKeyDown => Keyboard.current.anyKey.wasPressedThisFrame || GetMouseButtonDown(0) || GetMouseButtonDown(1) || GetMouseButtonDown(2);
         public static Vector3 mousePosition => Mouse.current.position.ReadValue();
-        public static Vector2 mouseScrollDelta => Mouse.current.scroll.ReadValue() / 120f;
 
         static float Pair(KeyCode neg, KeyCode neg2, KeyCode pos, KeyCode pos2) => ((GetKey(pos) || GetKey(pos2)) ? 1f : 0f) - ((GetKey(neg) || GetKey(neg2)) ? 1f : 0f);
         public static float GetAxisRaw(string axis) => axis switch

@@ -9,15 +9,11 @@ namespace Unity.Collections
     public enum Allocator { Invalid = 0, None = 1, Temp = 2, TempJob = 3, Persistent = 4 }
     public enum NativeArrayOptions { UninitializedMemory = 0, ClearMemory = 1 }
 
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Parameter)] public sealed class ReadOnlyAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Parameter)] public sealed class WriteOnlyAttribute : Attribute { }
-
     public struct NativeArray<T> : IDisposable, IEnumerable<T> where T : struct
     {
         T[] m_Array;
         public NativeArray(int length, Allocator allocator, NativeArrayOptions options = NativeArrayOptions.ClearMemory) { m_Array = new T[length]; }
         public NativeArray(T[] array, Allocator allocator) { m_Array = (T[])array.Clone(); }
-        public bool IsCreated => m_Array != null;
         public int Length => m_Array?.Length ?? 0;
         public T this[int index] { get => m_Array[index]; set => m_Array[index] = value; }
         public void Dispose() { m_Array = null; }
@@ -35,8 +31,6 @@ namespace Unity.Jobs
     {
         public bool IsCompleted => true;
         public void Complete() { }
-        public static void ScheduleBatchedJobs() { }
-        public static JobHandle CombineDependencies(JobHandle a, JobHandle b) => default;
     }
 
     public interface IJob { void Execute(); }
@@ -45,7 +39,6 @@ namespace Unity.Jobs
     public static class IJobExtensions
     {
         public static JobHandle Schedule<T>(this T job, JobHandle dependsOn = default) where T : struct, IJob { job.Execute(); return default; }
-        public static void Run<T>(this T job) where T : struct, IJob => job.Execute();
     }
 
     public static class IJobParallelForExtensions
@@ -55,7 +48,6 @@ namespace Unity.Jobs
             for (int i = 0; i < arrayLength; i++) job.Execute(i);
             return default;
         }
-        public static void Run<T>(this T job, int arrayLength) where T : struct, IJobParallelFor { for (int i = 0; i < arrayLength; i++) job.Execute(i); }
     }
 }
 
@@ -85,8 +77,6 @@ namespace UnityEngine.Jobs
         public int capacity { get => m_List.Capacity; set => m_List.Capacity = value; }
         public Transform this[int index] { get => m_List[index]; set => m_List[index] = value; }
         public void Add(Transform t) => m_List.Add(t);
-        public void RemoveAtSwapBack(int index) { m_List[index] = m_List[m_List.Count - 1]; m_List.RemoveAt(m_List.Count - 1); }
-        public void SetTransforms(Transform[] transforms) { m_List.Clear(); m_List.AddRange(transforms); }
         public void Dispose() { m_List = null; }
     }
 
@@ -109,6 +99,5 @@ namespace Unity.Burst
     public sealed class BurstCompileAttribute : Attribute
     {
         public BurstCompileAttribute() { }
-        public bool CompileSynchronously { get; set; }
     }
 }

@@ -37,7 +37,7 @@ namespace UnityEngine
         {
             public ParticleSystemGradientMode mode;
             public Color colorMin, colorMax;
-            public Gradient gradientMin, gradientMax;
+            public Gradient gradientMax;
             public MinMaxGradient(Color color) : this() { colorMax = color; }
             public MinMaxGradient(Color min, Color max) : this() { mode = ParticleSystemGradientMode.TwoColors; colorMin = min; colorMax = max; }
             public MinMaxGradient(Gradient gradient) : this() { mode = ParticleSystemGradientMode.Gradient; gradientMax = gradient; }
@@ -59,22 +59,20 @@ namespace UnityEngine
 
         public struct Particle
         {
-            public Vector3 position, velocity, rotation3D, angularVelocity3D, startSize3D;
-            public float remainingLifetime, startLifetime, rotation, angularVelocity, startSize;
+            public Vector3 position, velocity;
+            public float startLifetime, rotation, angularVelocity, startSize;
             public Color32 startColor;
-            public uint randomSeed;
         }
 
         public struct EmitParams
         {
             bool setPos;
             Vector3 m_Position;
-            public Vector3 velocity, rotation3D;
+            public Vector3 velocity;
             public float startSize, startLifetime, rotation;
             public Color32 startColor;
             public bool applyShapeToPosition;
             public Vector3 position { get => m_Position; set { m_Position = value; setPos = true; } }
-            public void ResetPosition() { setPos = false; m_Position = Vector3.zero; }
         }
 
         internal sealed class Settings
@@ -116,11 +114,8 @@ namespace UnityEngine
             public float simulationSpeed { get => s.simulationSpeed; set => s.simulationSpeed = value; }
             public ParticleSystemSimulationSpace simulationSpace { get => s.simulationSpace; set => s.simulationSpace = value; }
             public MinMaxCurve startSize { get => s.startSize; set => s.startSize = value; }
-            public float startSizeMultiplier { get => s.startSize.constant; set => s.startSize.constant = value; }
             public MinMaxCurve startSpeed { get => s.startSpeed; set => s.startSpeed = value; }
-            public float startSpeedMultiplier { get => s.startSpeed.constant; set => s.startSpeed.constant = value; }
             public MinMaxCurve startLifetime { get => s.startLifetime; set => s.startLifetime = value; }
-            public float startLifetimeMultiplier { get => s.startLifetime.constant; set => s.startLifetime.constant = value; }
             public MinMaxCurve startRotation { get => s.startRotation; set => s.startRotation = value; }
             public MinMaxGradient startColor { get => s.startColor; set => s.startColor = value; }
             public MinMaxCurve gravityModifier { get => s.gravityModifier; set => s.gravityModifier = value.constant; }
@@ -134,11 +129,7 @@ namespace UnityEngine
             public MinMaxCurve rateOverTime { get => s.rateOverTime; set => s.rateOverTime = value; }
             public float rateOverTimeMultiplier { get => s.rateOverTime.constant; set => s.rateOverTime.constant = value; }
             public MinMaxCurve rateOverDistance { get => s.rateOverDistance; set => s.rateOverDistance = value; }
-            public float rateOverDistanceMultiplier { get => s.rateOverDistance.constant; set => s.rateOverDistance.constant = value; }
-            public int burstCount { get => s.bursts.Count; set { while (s.bursts.Count > value) s.bursts.RemoveAt(s.bursts.Count - 1); while (s.bursts.Count < value) s.bursts.Add(new Burst(0f, 0)); } }
             public void SetBurst(int index, Burst burst) { while (s.bursts.Count <= index) s.bursts.Add(new Burst(0f, 0)); s.bursts[index] = burst; }
-            public Burst GetBurst(int index) => s.bursts[index];
-            public void SetBursts(Burst[] bursts) { s.bursts.Clear(); s.bursts.AddRange(bursts); }
         }
 
         public struct ShapeModule
@@ -170,7 +161,6 @@ namespace UnityEngine
             internal NoiseModule(Settings s) { this.s = s; }
             public bool enabled { get => s.noiseEnabled; set => s.noiseEnabled = value; }
             public MinMaxCurve strength { get => s.noiseStrength; set => s.noiseStrength = value; }
-            public float strengthMultiplier { get => s.noiseStrength.constant; set => s.noiseStrength.constant = value; }
             public float frequency { get => s.noiseFrequency; set => s.noiseFrequency = value; }
         }
 
@@ -178,12 +168,8 @@ namespace UnityEngine
         {
             readonly Settings s;
             internal SubEmittersModule(Settings s) { this.s = s; }
-            public int subEmittersCount => s.subSystems.Count;
             public ParticleSystem GetSubEmitterSystem(int index) => index >= 0 && index < s.subSystems.Count ? s.subSystems[index] : null;
-            public float GetSubEmitterEmitProbability(int index) => s.subProbabilities[index];
             public void SetSubEmitterEmitProbability(int index, float p) { if (index >= 0 && index < s.subProbabilities.Count) s.subProbabilities[index] = p; }
-            public void AddSubEmitter(ParticleSystem sub, int type, int properties) { s.subSystems.Add(sub); s.subProbabilities.Add(1f); }
-            public void RemoveSubEmitter(int index) { s.subSystems.RemoveAt(index); s.subProbabilities.RemoveAt(index); }
         }
 
         bool paused;
@@ -199,11 +185,7 @@ namespace UnityEngine
         public float time { get; set; }
         public int particleCount => 0;
         public bool isPlaying => false;
-        public bool isEmitting => false;
-        public bool isStopped => !paused;
         public bool isPaused => paused;
-        public bool useAutoRandomSeed = true;
-        public uint randomSeed;
 
         IEnumerable<ParticleSystem> Tree(bool withChildren)
         {
@@ -215,7 +197,6 @@ namespace UnityEngine
         public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting) { foreach (var p in Tree(withChildren)) { p.paused = false; p.time = 0f; } }
         public void Pause(bool withChildren = true) { foreach (var p in Tree(withChildren)) p.paused = true; }
         public void Clear(bool withChildren = true) { }
-        public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true) { }
         public bool IsAlive(bool withChildren = true) => false;
         public void Emit(int count) { }
         public void Emit(EmitParams emitParams, int count) { }
@@ -227,9 +208,6 @@ namespace UnityEngine
 
     public class ParticleSystemRenderer : Renderer
     {
-        public ParticleSystemRenderMode renderMode;
         public Mesh mesh;
-        public Material trailMaterial;
-        public float lengthScale = 2f, velocityScale, minParticleSize, maxParticleSize = 0.5f;
     }
 }

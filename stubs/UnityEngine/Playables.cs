@@ -18,7 +18,6 @@ namespace UnityEngine.Playables
         public event Action<PlayableDirector> played, paused, stopped;
         public PlayableAsset playableAsset;
         public DirectorWrapMode extrapolationMode = DirectorWrapMode.Hold;
-        public DirectorUpdateMode timeUpdateMode = DirectorUpdateMode.GameTime;
         public bool playOnAwake = true;
         public double time, initialTime;
         public PlayState state { get; private set; }
@@ -30,6 +29,5 @@ namespace UnityEngine.Playables
         public void Resume() { if (state == PlayState.Paused) { state = PlayState.Playing; played?.Invoke(this); } }
         public void Stop() { bool was = state == PlayState.Playing; state = PlayState.Paused; time = initialTime; if (was) stopped?.Invoke(this); }
         public void Evaluate() { }
-        public void RebuildGraph() { }
     }
 }

@@ -87,7 +87,6 @@ namespace UnityEngine
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
         public bool receiveShadows = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         public bool isVisible => false;
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
@@ -110,7 +109,6 @@ namespace UnityEngine
             for (int i = 0; i < m_Materials.Length; i++) if (m_Materials[i] != null) m_Materials[i] = new Material(m_Materials[i]);
             m_Instanced = true;
         }
-        public bool HasPropertyBlock() => m_Block != null;
         public void GetPropertyBlock(MaterialPropertyBlock dest) { dest.Clear(); if (m_Block != null) dest.CopyFrom(m_Block); }
         public void SetPropertyBlock(MaterialPropertyBlock block) { if (block == null) m_Block = null; else { m_Block = new MaterialPropertyBlock(); m_Block.CopyFrom(block); } }
     }
@@ -131,18 +129,14 @@ namespace UnityEngine
     {
         Dictionary<int, float> weights = new Dictionary<int, float>();
         public Mesh sharedMesh;
-        public Transform rootBone;
-        public Transform[] bones = new Transform[0];
         public override Bounds bounds => sharedMesh != null ? Bounds.World(transform, sharedMesh.bounds.center, sharedMesh.bounds.size) : base.bounds;
         public void SetBlendShapeWeight(int index, float value) => weights[index] = value;
-        public float GetBlendShapeWeight(int index) => weights.TryGetValue(index, out var v) ? v : 0f;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     public class LineRenderer : Renderer
@@ -152,12 +146,10 @@ namespace UnityEngine
         public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
         public AnimationCurve widthCurve = new AnimationCurve(new Keyframe(0f, 1f));
         public Gradient colorGradient = new Gradient();
-        public bool useWorldSpace = true, loop;
         public int positionCount { get => m_Positions.Length; set => Array.Resize(ref m_Positions, Math.Max(0, value)); }
         public void SetPosition(int index, Vector3 position) { if (index >= 0 && index < m_Positions.Length) m_Positions[index] = position; else Debug.LogError("LineRenderer.SetPosition index out of bounds!"); }
         public Vector3 GetPosition(int index) => index >= 0 && index < m_Positions.Length ? m_Positions[index] : Vector3.zero;
         public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < m_Positions.Length; i++) m_Positions[i] = positions[i]; }
-        public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, m_Positions.Length); Array.Copy(m_Positions, positions, n); return n; }
     }
 
     public class TrailRenderer : Renderer
@@ -165,12 +157,10 @@ namespace UnityEngine
         List<Vector3> m_Positions = new List<Vector3>();
         public float time = 5f, startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
         public Color startColor = Color.white, endColor = Color.white;
-        public bool emitting = true;
         public int positionCount => m_Positions.Count;
         public void Clear() => m_Positions.Clear();
         public Vector3 GetPosition(int index) => index >= 0 && index < m_Positions.Count ? m_Positions[index] : Vector3.zero;
         public void SetPosition(int index, Vector3 position) { if (index >= 0 && index < m_Positions.Count) m_Positions[index] = position; else Debug.LogError("TrailRenderer.SetPosition index out of bounds!"); }
-        public void AddPosition(Vector3 position) => m_Positions.Add(position);
     }
 
     // Values kept by name id, shared by Material, MaterialPropertyBlock and Shader globals.
@@ -196,22 +186,12 @@ namespace UnityEngine
         public static Shader Find(string name) => new Shader { name = name };
         public static void SetGlobalFloat(string name, float v) => globals.values[PropertyToID(name)] = v;
         public static void SetGlobalFloat(int id, float v) => globals.values[id] = v;
-        public static void SetGlobalInt(string name, int v) => globals.values[PropertyToID(name)] = (float)v;
-        public static void SetGlobalInt(int id, int v) => globals.values[id] = (float)v;
         public static void SetGlobalInteger(string name, int v) => globals.values[PropertyToID(name)] = v;
         public static void SetGlobalInteger(int id, int v) => globals.values[id] = v;
         public static void SetGlobalVector(string name, Vector4 v) => globals.values[PropertyToID(name)] = v;
         public static void SetGlobalVector(int id, Vector4 v) => globals.values[id] = v;
         public static void SetGlobalColor(string name, Color v) => globals.values[PropertyToID(name)] = v;
         public static void SetGlobalColor(int id, Color v) => globals.values[id] = v;
-        public static void SetGlobalTexture(string name, Texture v) => globals.values[PropertyToID(name)] = v;
-        public static void SetGlobalTexture(int id, Texture v) => globals.values[id] = v;
-        public static float GetGlobalFloat(string name) => globals.Get(PropertyToID(name), 0f);
-        public static float GetGlobalFloat(int id) => globals.Get(id, 0f);
-        public static Vector4 GetGlobalVector(string name) => globals.Get(PropertyToID(name), Vector4.zero);
-        public static Vector4 GetGlobalVector(int id) => globals.Get(id, Vector4.zero);
-        public static Color GetGlobalColor(string name) => globals.Get(PropertyToID(name), Color.clear);
-        public static Color GetGlobalColor(int id) => globals.Get(id, Color.clear);
     }
 
     public class Material : Object
@@ -229,13 +209,7 @@ namespace UnityEngine
         }
         static readonly int s_Color = Shader.PropertyToID("_Color"), s_MainTex = Shader.PropertyToID("_MainTex");
         public Color color { get => GetColor(s_Color); set => SetColor(s_Color, value); }
-        public Texture mainTexture { get => GetTexture(s_MainTex); set => SetTexture(s_MainTex, value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-        public string[] shaderKeywords { get => keywords.ToArray(); set { keywords.Clear(); keywords.AddRange(value); } }
 
-        public bool HasProperty(string name) => sheet.values.ContainsKey(Shader.PropertyToID(name));
-        public bool HasProperty(int id) => sheet.values.ContainsKey(id);
         public void SetFloat(string name, float v) => SetFloat(Shader.PropertyToID(name), v);
         public void SetFloat(int id, float v) => sheet.values[id] = v;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
@@ -263,19 +237,13 @@ namespace UnityEngine
         public Vector2 GetTextureOffset(string name) => sheet.Get(Shader.PropertyToID(name + "_ST_Offset"), Vector2.zero);
         public void SetTextureScale(string name, Vector2 v) => sheet.values[Shader.PropertyToID(name + "_ST_Scale")] = v;
         public Vector2 GetTextureScale(string name) => sheet.Get(Shader.PropertyToID(name + "_ST_Scale"), Vector2.one);
-        public void EnableKeyword(string k) { if (!keywords.Contains(k)) keywords.Add(k); }
-        public void DisableKeyword(string k) => keywords.Remove(k);
-        public bool IsKeywordEnabled(string k) => keywords.Contains(k);
-        public void CopyPropertiesFromMaterial(Material m) { foreach (var kv in m.sheet.values) sheet.values[kv.Key] = kv.Value; }
     }
 
     public sealed class MaterialPropertyBlock
     {
         PropertySheet sheet = new PropertySheet();
-        public bool isEmpty => sheet.values.Count == 0;
         public void Clear() => sheet.values.Clear();
         internal void CopyFrom(MaterialPropertyBlock o) { foreach (var kv in o.sheet.values) sheet.values[kv.Key] = kv.Value; }
-        public bool HasProperty(int id) => sheet.values.ContainsKey(id);
         public void SetFloat(string name, float v) => sheet.values[Shader.PropertyToID(name)] = v;
         public void SetFloat(int id, float v) => sheet.values[id] = v;
         public float GetFloat(string name) => sheet.Get(Shader.PropertyToID(name), 0f);
@@ -303,7 +271,6 @@ namespace UnityEngine
         public virtual int height { get => m_Height; set => m_Height = value; }
         public FilterMode filterMode = FilterMode.Bilinear;
         public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-        public int anisoLevel = 1, mipmapCount = 1;
     }
 
     public class Texture2D : Texture
@@ -320,9 +287,7 @@ namespace UnityEngine
         }
         public override int width { get => m_Width; set { } }
         public override int height { get => m_Height; set { } }
-        public static Texture2D whiteTexture => new Texture2D(4, 4);
         public static Texture2D blackTexture { get { var t = new Texture2D(4, 4); t.SetPixels(new Color[16]); return t; } }
-        public bool Reinitialize(int width, int height) { m_Width = width; m_Height = height; pixels = new Color[width * height]; return true; }
 
         int Index(int x, int y)
         {
@@ -417,10 +382,7 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { m_Width = width; m_Height = height; this.depth = depth; this.format = format; }
         public bool Create() { created = true; return true; }
-        public bool IsCreated() => created;
         public void Release() { created = false; }
-        public static RenderTexture GetTemporary(int width, int height, int depth = 0) => new RenderTexture(width, height, depth);
-        public static void ReleaseTemporary(RenderTexture rt) => rt?.Release();
     }
 
     public class Sprite : Object
@@ -450,9 +412,7 @@ namespace UnityEngine
         public Bounds bounds;
         public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])value.Clone(); }
         public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = (Vector3[])value.Clone(); }
-        public Vector4[] tangents { get => (Vector4[])m_Tangents.Clone(); set => m_Tangents = (Vector4[])value.Clone(); }
         public Vector2[] uv { get => (Vector2[])m_Uv.Clone(); set => m_Uv = (Vector2[])value.Clone(); }
-        public Vector2[] uv2 { get => (Vector2[])m_Uv2.Clone(); set => m_Uv2 = (Vector2[])value.Clone(); }
         public Color[] colors { get => (Color[])m_Colors.Clone(); set => m_Colors = (Color[])value.Clone(); }
         public Color32[] colors32
         {
@@ -461,22 +421,12 @@ namespace UnityEngine
         }
         public int[] triangles { get => (int[])m_Triangles.Clone(); set { m_Triangles = (int[])value.Clone(); RecalculateBounds(); } }
         public int vertexCount => m_Vertices.Length;
-        public int subMeshCount => 1;
         public void Clear() { m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Tangents = new Vector4[0]; m_Uv = new Vector2[0]; m_Uv2 = new Vector2[0]; m_Colors = new Color[0]; m_Triangles = new int[0]; bounds = default; }
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
         public void SetVertices(List<Vector3> v) => m_Vertices = v.ToArray();
         public void GetVertices(List<Vector3> v) { v.Clear(); v.AddRange(m_Vertices); }
         public void GetNormals(List<Vector3> v) { v.Clear(); v.AddRange(m_Normals); }
         public void GetColors(List<Color> v) { v.Clear(); v.AddRange(m_Colors); }
         public void GetColors(List<Color32> v) { v.Clear(); foreach (var c in m_Colors) v.Add(c); }
-        public void SetColors(List<Color32> v) { m_Colors = new Color[v.Count]; for (int i = 0; i < v.Count; i++) m_Colors[i] = v[i]; }
-        public void SetNormals(List<Vector3> v) => m_Normals = v.ToArray();
-        public void SetColors(List<Color> v) => m_Colors = v.ToArray();
-        public void SetUVs(int channel, List<Vector2> v) { if (channel == 0) m_Uv = v.ToArray(); else m_Uv2 = v.ToArray(); }
-        public void SetTriangles(List<int> t, int submesh) { m_Triangles = t.ToArray(); RecalculateBounds(); }
-        public void SetTriangles(int[] t, int submesh) { m_Triangles = (int[])t.Clone(); RecalculateBounds(); }
-        public int[] GetTriangles(int submesh) => triangles;
         public void RecalculateBounds()
         {
             if (m_Vertices.Length == 0) { bounds = default; return; }
@@ -577,7 +527,6 @@ namespace UnityEngine
         public static int vSyncCount = 1, antiAliasing;
         public static string[] names = { "Low", "Medium", "High" };
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = index;
-        public static int GetQualityLevel() => level;
     }
 
     public struct Resolution
@@ -591,9 +540,7 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static float dpi => 96f;
         public static FullScreenMode fullScreenMode = FullScreenMode.FullScreenWindow;
-        public static bool fullScreen { get => fullScreenMode != FullScreenMode.Windowed; set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static Resolution[] resolutions => new[]
         {
@@ -611,8 +558,6 @@ namespace UnityEngine
         public static Display[] displays { get; } = { main };
         public int systemWidth => 1920;
         public int systemHeight => 1080;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
     }
 
     public static class Cursor

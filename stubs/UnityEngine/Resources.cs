@@ -86,7 +86,6 @@ namespace UnityEngine
             Engine.pendingOps.Add(op);
             return op;
         }
-        public static void UnloadAsset(Object assetToUnload) { }
 
         static Object FromFile(string file, Type type)
         {

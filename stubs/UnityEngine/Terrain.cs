@@ -15,7 +15,6 @@ namespace UnityEngine
     public sealed class TreePrototype
     {
         public GameObject prefab;
-        public float bendFactor;
     }
 
     public sealed class TerrainData : Object
@@ -25,7 +24,6 @@ namespace UnityEngine
         public Vector3 size = new Vector3(1000f, 600f, 1000f);
         public TreeInstance[] treeInstances = new TreeInstance[0];
         public TreePrototype[] treePrototypes = new TreePrototype[0];
-        public int treeInstanceCount => treeInstances.Length;
         public int heightmapResolution
         {
             get => m_Resolution;
@@ -37,12 +35,6 @@ namespace UnityEngine
             for (int y = 0; y < heights.GetLength(0); y++)
                 for (int x = 0; x < heights.GetLength(1); x++)
                     if (yBase + y < m_Resolution && xBase + x < m_Resolution) m_Heights[yBase + y, xBase + x] = Mathf.Clamp01(heights[y, x]);
-        }
-        public float[,] GetHeights(int xBase, int yBase, int width, int height)
-        {
-            var r = new float[height, width];
-            for (int y = 0; y < height; y++) for (int x = 0; x < width; x++) r[y, x] = m_Heights[yBase + y, xBase + x];
-            return r;
         }
         public float GetHeight(int x, int y) => m_Heights[Math.Clamp(y, 0, m_Resolution - 1), Math.Clamp(x, 0, m_Resolution - 1)] * size.y;
         public float GetInterpolatedHeight(float x, float y)
@@ -60,7 +52,6 @@ namespace UnityEngine
         public TerrainData terrainData;
         public Material materialTemplate;
         public bool drawHeightmap = true, drawTreesAndFoliage = true;
-        public float treeDistance = 5000f, heightmapPixelError = 5f;
         public void Flush() { }
         public void AddTreeInstance(TreeInstance instance)
         {
@@ -68,29 +59,10 @@ namespace UnityEngine
             var list = new List<TreeInstance>(terrainData.treeInstances) { instance };
             terrainData.treeInstances = list.ToArray();
         }
-        public float SampleHeight(Vector3 worldPosition)
-        {
-            if (terrainData == null) return 0f;
-            Vector3 l = worldPosition - transform.position;
-            return terrainData.GetInterpolatedHeight(l.x / terrainData.size.x, l.z / terrainData.size.z);
-        }
     }
 
     public sealed class TerrainCollider : Collider
     {
         public TerrainData terrainData;
-    }
-
-    public sealed class WindZone : Component
-    {
-        public float windMain = 1f, windTurbulence = 1f, windPulseMagnitude = 0.5f, windPulseFrequency = 0.01f, radius = 20f;
-    }
-
-    public class LODGroup : Component
-    {
-        public bool enabled = true;
-        public int lodCount => 0;
-        public void ForceLOD(int index) { }
-        public void RecalculateBounds() { }
     }
 }

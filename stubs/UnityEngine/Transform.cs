@@ -138,8 +138,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
-        public int GetSiblingIndex() => parentTr == null ? 0 : parentTr.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (parentTr == null) return;

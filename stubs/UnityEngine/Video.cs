@@ -9,9 +9,8 @@ namespace UnityEngine.Video
 
     public sealed class VideoClip : Object
     {
-        public double length, frameRate = 30;
+        public double length;
         public ulong frameCount;
-        public string originalPath = "";
         public uint width, height;
     }
 
@@ -20,7 +19,6 @@ namespace UnityEngine.Video
         public delegate void EventHandler(VideoPlayer source);
         public delegate void ErrorEventHandler(VideoPlayer source, string message);
         public event EventHandler prepareCompleted, started, loopPointReached;
-        public event ErrorEventHandler errorReceived;
 
         bool playing, paused;
         float startTime, elapsedAtPause;
@@ -28,12 +26,8 @@ namespace UnityEngine.Video
         public VideoClip clip;
         public string url = "";
         public VideoSource source;
-        public VideoRenderMode renderMode = VideoRenderMode.RenderTexture;
-        public VideoAudioOutputMode audioOutputMode = VideoAudioOutputMode.Direct;
         public RenderTexture targetTexture;
-        public Camera targetCamera;
         public bool playOnAwake = true, isLooping, waitForFirstFrame = true, skipOnDrop = true;
-        public float playbackSpeed = 1f;
         public bool isPrepared { get; private set; }
         public double length => clip != null ? clip.length : 0;
         public double time { get => !playing ? 0 : paused ? elapsedAtPause : Time.unscaledTime - startTime; set { } }
