@@ -1,4 +1,4 @@
-// Stand-in for Unity's EventSystems (uGUI): the current EventSystem with its selection, the event data, the handler interfaces and ExecuteEvents. No raycasts are made: the host sends clicks and pointer events to a component with ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler).
+// Stand-in for Unity's EventSystems (uGUI): the current EventSystem with its selection, the event data, the handler interfaces and ExecuteEvents. No raycasts are made.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -26,8 +26,6 @@ namespace UnityEngine.EventSystems
 
         [NonSerialized] GameObject selected;
         bool selecting;
-        public bool sendNavigationEvents = true;
-        public GameObject firstSelectedGameObject;
         public GameObject currentSelectedGameObject => selected;
         public bool alreadySelecting => selecting;
         public BaseInputModule currentInputModule => GetComponent<BaseInputModule>();
@@ -46,16 +44,11 @@ namespace UnityEngine.EventSystems
             ExecuteEvents.Execute(selected, pointer, ExecuteEvents.selectHandler);
             selecting = false;
         }
-
-        public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
-        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) => raycastResults.Clear();
     }
 
     public abstract class AbstractEventData
     {
         protected bool m_Used;
-        public virtual bool used => m_Used;
         public virtual void Use() => m_Used = true;
         public virtual void Reset() => m_Used = false;
     }
@@ -75,35 +68,20 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-        public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public GameObject pointerEnter;
         public GameObject lastPress;
-        public GameObject rawPointerPress;
-        public GameObject pointerDrag;
-        public GameObject pointerClick;
         public RaycastResult pointerCurrentRaycast;
         public RaycastResult pointerPressRaycast;
         public List<GameObject> hovered = new List<GameObject>();
-        public bool eligibleForClick;
         public int pointerId;
         public Vector2 position;
         public Vector2 delta;
-        public Vector2 pressPosition;
-        public float clickTime;
-        public int clickCount;
         public Vector2 scrollDelta;
-        public bool useDragThreshold = true;
-        public bool dragging;
         public InputButton button;
         GameObject press;
-        public GameObject pointerPress { get => press; set { if (press != value) { lastPress = press; press = value; } } }
-        public Camera enterEventCamera => pointerCurrentRaycast.module != null ? pointerCurrentRaycast.module.eventCamera : null;
-        public Camera pressEventCamera => pointerPressRaycast.module != null ? pointerPressRaycast.module.eventCamera : null;
-        public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
-        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
     }
 
     public enum MoveDirection { Left, Up, Right, Down, None }
@@ -122,11 +100,8 @@ namespace UnityEngine.EventSystems
         public float distance;
         public float index;
         public int depth;
-        public int sortingLayer;
         public int sortingOrder;
         public Vector3 worldPosition;
-        public Vector3 worldNormal;
-        public Vector2 screenPosition;
         public bool isValid => module != null && gameObject != null;
         public void Clear() => this = default;
     }
@@ -141,23 +116,16 @@ namespace UnityEngine.EventSystems
     {
         protected EventSystem eventSystem => GetComponent<EventSystem>();
         public virtual void Process() { }
-        public virtual bool IsPointerOverGameObject(int pointerId) => false;
     }
 
     public abstract class PointerInputModule : BaseInputModule
     {
-        public const int kMouseLeftId = -1;
-        public const int kMouseRightId = -2;
-        public const int kMouseMiddleId = -3;
         protected Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
         protected PointerEventData GetLastPointerEventData(int id) => m_PointerData.TryGetValue(id, out var data) ? data : null;
     }
 
     public class StandaloneInputModule : PointerInputModule
     {
-        public string horizontalAxis = "Horizontal";
-        public string verticalAxis = "Vertical";
-        public string submitButton = "Submit";
         public string cancelButton = "Cancel";
     }
 
@@ -191,24 +159,8 @@ namespace UnityEngine.EventSystems
             throw new ArgumentException("Invalid type: " + data.GetType() + " passed to event expecting " + typeof(T));
         }
 
-        public static readonly EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
-        public static readonly EventFunction<IPointerExitHandler> pointerExitHandler = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
-        public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
-        public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
-        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
-        public static readonly EventFunction<IPointerMoveHandler> pointerMoveHandler = (h, d) => h.OnPointerMove(ValidateEventData<PointerEventData>(d));
-        public static readonly EventFunction<IInitializePotentialDragHandler> initializePotentialDrag = (h, d) => h.OnInitializePotentialDrag(ValidateEventData<PointerEventData>(d));
-        public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
-        public static readonly EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
-        public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
-        public static readonly EventFunction<IDropHandler> dropHandler = (h, d) => h.OnDrop(ValidateEventData<PointerEventData>(d));
-        public static readonly EventFunction<IScrollHandler> scrollHandler = (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
-        public static readonly EventFunction<IUpdateSelectedHandler> updateSelectedHandler = (h, d) => h.OnUpdateSelected(d);
         public static readonly EventFunction<ISelectHandler> selectHandler = (h, d) => h.OnSelect(d);
         public static readonly EventFunction<IDeselectHandler> deselectHandler = (h, d) => h.OnDeselect(d);
-        public static readonly EventFunction<IMoveHandler> moveHandler = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
-        public static readonly EventFunction<ISubmitHandler> submitHandler = (h, d) => h.OnSubmit(d);
-        public static readonly EventFunction<ICancelHandler> cancelHandler = (h, d) => h.OnCancel(d);
 
         static List<T> Handlers<T>(GameObject go) where T : IEventSystemHandler
         {
@@ -238,12 +190,5 @@ namespace UnityEngine.EventSystems
         }
 
         public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler => Handlers<T>(go).Count > 0;
-
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            var handler = GetEventHandler<T>(root);
-            if (handler != null) Execute(handler, eventData, callbackFunction);
-            return handler;
-        }
     }
 }

@@ -7,32 +7,8 @@ namespace UnityEngine
 
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode;
-        public Camera worldCamera;
-        public float planeDistance = 100f;
         public int sortingOrder;
-        public int sortingLayerID;
-        public string sortingLayerName = "Default";
-        public bool overrideSorting;
-        public bool pixelPerfect;
         public float scaleFactor = 1f;
-        public float referencePixelsPerUnit = 100f;
-        public int targetDisplay;
-        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
-        public Canvas rootCanvas
-        {
-            get
-            {
-                Canvas root = this;
-                for (var t = transform.parent; t != null; t = t.parent)
-                {
-                    var c = t.GetComponent<Canvas>();
-                    if (c != null) root = c;
-                }
-                return root;
-            }
-        }
-        public static void ForceUpdateCanvases() { }
     }
 
     public class CanvasGroup : Behaviour
@@ -40,19 +16,15 @@ namespace UnityEngine
         [SerializeField] float m_Alpha = 1f;
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
         public bool interactable = true;
-        public bool blocksRaycasts = true;
         public bool ignoreParentGroups;
     }
 
     public class CanvasRenderer : Component
     {
         Color color = Color.white;
-        public bool cull;
-        public bool cullTransparentMesh;
         public void SetColor(Color color) => this.color = color;
         public Color GetColor() => color;
         public void SetAlpha(float alpha) => color.a = alpha;
-        public float GetAlpha() => color.a;
         public void Clear() { }
     }
 

@@ -32,10 +32,6 @@ namespace UnityEngine.UI
     [Serializable]
     public struct SpriteState
     {
-        public Sprite highlightedSprite;
-        public Sprite pressedSprite;
-        public Sprite selectedSprite;
-        public Sprite disabledSprite;
     }
 
     [Serializable]
@@ -43,7 +39,6 @@ namespace UnityEngine.UI
     {
         [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
         public Mode mode;
-        public bool wrapAround;
         public Selectable selectOnUp;
         public Selectable selectOnDown;
         public Selectable selectOnLeft;
@@ -57,15 +52,12 @@ namespace UnityEngine.UI
         protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
 
         static readonly List<Selectable> s_Selectables = new List<Selectable>();
-        public static Selectable[] allSelectablesArray => s_Selectables.ToArray();
-        public static int allSelectableCount => s_Selectables.Count;
 
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
         public Navigation navigation = Navigation.defaultNavigation;
         public Transition transition = Transition.ColorTint;
         public ColorBlock colors = ColorBlock.defaultColorBlock;
-        public SpriteState spriteState;
         public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
         public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
         public Animator animator => GetComponent<Animator>();
@@ -237,7 +229,6 @@ namespace UnityEngine.UI
         public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
         public Graphic graphic;
         ToggleGroup m_Group;
         [SerializeField] bool m_IsOn;
@@ -322,7 +313,6 @@ namespace UnityEngine.UI
         public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
         public void UnregisterToggle(Toggle toggle) => m_Toggles.Remove(toggle);
         public bool AnyTogglesOn() => m_Toggles.Exists(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => m_Toggles.FindAll(t => t.isOn);
         public Toggle GetFirstActiveToggle() => m_Toggles.Find(t => t.isOn);
 
         public void SetAllTogglesOff(bool sendCallback = true)
@@ -354,19 +344,12 @@ namespace UnityEngine.UI
         [SerializeField] bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         public RectTransform fillRect;
-        public RectTransform handleRect;
         public Direction direction;
         public SliderEvent onValueChanged = new SliderEvent();
 
         public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value, true); } }
         public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value, true); }
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         protected virtual void Set(float input, bool sendCallback = true)
@@ -386,7 +369,6 @@ namespace UnityEngine.UI
 
         [SerializeField] float m_Value;
         [SerializeField] float m_Size = 0.2f;
-        public RectTransform handleRect;
         public Direction direction;
         public int numberOfSteps;
         public ScrollEvent onValueChanged = new ScrollEvent();
@@ -415,8 +397,6 @@ namespace UnityEngine.UI
         public Text textComponent;
         public Graphic placeholder;
         public int characterLimit;
-        public ContentType contentType;
-        public bool readOnly;
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public EndEditEvent onEndEdit = new EndEditEvent();
         public SubmitEvent onSubmit = new SubmitEvent();
