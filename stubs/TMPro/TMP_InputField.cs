@@ -20,13 +20,8 @@ namespace TMPro
         public TMP_Text textComponent;
         public Graphic placeholder;
         public int characterLimit;
-        public ContentType contentType;
-        public LineType lineType;
-        public bool readOnly;
         public bool richText = true;
         public bool restoreOriginalTextOnEscape = true;
-        public bool onFocusSelectAll = true;
-        public bool resetOnDeActivation = true;
         public int caretPosition;
         public int stringPosition;
         public int selectionAnchorPosition;
@@ -68,7 +63,6 @@ namespace TMPro
         }
 
         public void MoveTextEnd(bool shift) { caretPosition = stringPosition = m_Text.Length; if (!shift) selectionAnchorPosition = selectionFocusPosition = caretPosition; }
-        public void MoveTextStart(bool shift) { caretPosition = stringPosition = 0; if (!shift) selectionAnchorPosition = selectionFocusPosition = 0; }
 
         public void Cancel()
         {

@@ -49,13 +49,11 @@ namespace TMPro
         public int hashCode => m_Name == null ? 0 : m_Name.GetHashCode();
         public string styleOpeningDefinition => m_OpeningDefinition;
         public string styleClosingDefinition => m_ClosingDefinition;
-        public static TMP_Style NormalStyle => new TMP_Style("Normal", string.Empty, string.Empty);
     }
 
     public class TMP_StyleSheet : ScriptableObject
     {
         [SerializeField] List<TMP_Style> m_StyleList = new List<TMP_Style>();
-        public List<TMP_Style> styles => m_StyleList;
         public TMP_Style GetStyle(string name) => m_StyleList.Find(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
         public TMP_Style GetStyle(int hashCode) => m_StyleList.Find(s => s.hashCode == hashCode);
     }
@@ -84,8 +82,6 @@ namespace TMPro
                 return instance.m_defaultStyleSheet;
             }
         }
-
-        public static TMP_FontAsset defaultFontAsset => instance.m_defaultFontAsset;
     }
 
     public struct TMP_CharacterInfo
@@ -112,8 +108,6 @@ namespace TMPro
         public int spaceCount;
         public int wordCount;
         public int lineCount;
-        public int pageCount = 1;
-        public int materialCount = 1;
         public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
         public TMP_MeshInfo[] meshInfo = new TMP_MeshInfo[1];
 
@@ -160,34 +154,15 @@ namespace TMPro
         }
 
         public float fontSize { get => m_fontSize; set { m_fontSize = value; m_havePropertiesChanged = true; } }
-        public float fontSizeMin;
-        public float fontSizeMax;
-        public bool enableAutoSizing;
         public TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft;
-        public FontStyles fontStyle;
         public TMP_Style textStyle;
         public bool richText = true;
-        public bool enableWordWrapping = true;
-        public bool enableKerning = true;
-        public bool isRightToLeftText;
-        public TextOverflowModes overflowMode;
         public Vector4 margin;
         public float characterSpacing;
-        public float wordSpacing;
         public float lineSpacing;
-        public float paragraphSpacing;
-        public int maxVisibleCharacters = 99999;
-        public int maxVisibleWords = 99999;
-        public int maxVisibleLines = 99999;
-        public int firstVisibleCharacter;
-        public int pageToDisplay = 1;
-        public bool autoSizeTextContainer;
-        public bool havePropertiesChanged { get => m_havePropertiesChanged; set => m_havePropertiesChanged = value; }
         public Color32 faceColor = new Color32(255, 255, 255, 255);
         public Color32 outlineColor = new Color32(0, 0, 0, 255);
-        public float outlineWidth;
 
-        public TMP_FontAsset font { get => m_fontAsset; set { m_fontAsset = value; m_fontMaterial = null; } }
         public virtual Material fontSharedMaterial { get => m_fontAsset != null ? m_fontAsset.material : m_Material; set => m_Material = value; }
         public virtual Material fontMaterial
         {
@@ -214,22 +189,8 @@ namespace TMPro
             }
         }
 
-        public bool isTextOverflowing
-        {
-            get
-            {
-                var rt = rectTransform;
-                if (rt == null) return false;
-                var size = GetPreferredValues(m_text);
-                var r = rt.rect;
-                return size.y > r.height - margin.y - margin.w;
-            }
-        }
-
         public float preferredWidth => GetPreferredValues(m_text).x;
         public float preferredHeight => GetPreferredValues(m_text).y;
-        public float renderedWidth => preferredWidth;
-        public float renderedHeight => preferredHeight;
 
         public void SetText(string sourceText) => text = sourceText;
         public void SetText(string sourceText, bool syncTextInputBox) => text = sourceText;
@@ -257,8 +218,6 @@ namespace TMPro
         static readonly Regex Tag = new Regex(@"<\/?[a-zA-Z#][^<>]*>");
         internal static string StripTags(string s) => string.IsNullOrEmpty(s) ? string.Empty : Tag.Replace(s, string.Empty);
 
-        public string GetParsedText() => richText ? StripTags(m_text) : m_text;
-
         public virtual void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)
         {
             m_textInfo ??= new TMP_TextInfo(this);
@@ -275,7 +234,6 @@ namespace TMPro
 
         public virtual void UpdateVertexData() { }
         public virtual void UpdateVertexData(TMP_VertexDataUpdateFlags flags) { }
-        public virtual void UpdateMeshPadding() { }
 
         // Estimated size: half the font size per character across the longest line, 1.2 font sizes per line down.
         public Vector2 GetPreferredValues(string text)
@@ -299,10 +257,5 @@ namespace TMPro
 
     public static class TMP_TextUtilities
     {
-        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera) => -1;
-        public static int FindIntersectingCharacter(TMP_Text text, Vector3 position, Camera camera, bool visibleOnly) => -1;
-        public static int FindIntersectingWord(TMP_Text text, Vector3 position, Camera camera) => -1;
-        public static bool IsIntersectingRectTransform(RectTransform rectTransform, Vector3 position, Camera camera) =>
-            RectTransformUtility.RectangleContainsScreenPoint(rectTransform, position, camera);
     }
 }

@@ -44,12 +44,6 @@ namespace UnityEngine.Rendering
     }
 
     [Serializable]
-    public class BoolParameter : VolumeParameter<bool>
-    {
-        public BoolParameter(bool value, bool overrideState = false) : base(value, overrideState) { }
-    }
-
-    [Serializable]
     public class Vector4Parameter : VolumeParameter<Vector4>
     {
         public Vector4Parameter(Vector4 value, bool overrideState = false) : base(value, overrideState) { }
@@ -75,10 +69,8 @@ namespace UnityEngine.Rendering
 
     public class Volume : MonoBehaviour
     {
-        public bool isGlobal = true;
         public float priority;
         public float weight = 1f;
-        public float blendDistance;
         public VolumeProfile sharedProfile;
         [NonSerialized] VolumeProfile m_InternalProfile;
         public VolumeProfile profile
