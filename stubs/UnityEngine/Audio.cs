@@ -10,7 +10,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f, spatialBlend, time, panStereo, minDistance = 1f, maxDistance = 500f;
         public bool loop, playOnAwake = true;
         public int priority = 128;
         public bool isPlaying => false;

@@ -98,10 +98,6 @@ namespace UnityEngine
             a.m20 * v.x + a.m21 * v.y + a.m22 * v.z + a.m23 * v.w,
             a.m30 * v.x + a.m31 * v.y + a.m32 * v.z + a.m33 * v.w);
 
-        public Matrix4x4 transpose
-        {
-            get { var r = new Matrix4x4(); for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = this[j, i]; return r; }
-        }
         public float determinant
         {
             get

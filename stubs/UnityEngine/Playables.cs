@@ -6,7 +6,6 @@ namespace UnityEngine.Playables
 {
     public enum PlayState { Paused = 0, Playing = 1 }
     public enum DirectorWrapMode { Hold = 0, Loop = 1, None = 2 }
-    public enum DirectorUpdateMode { DSPClock = 0, GameTime = 1, UnscaledGameTime = 2, Manual = 3 }
 
     public abstract class PlayableAsset : ScriptableObject
     {

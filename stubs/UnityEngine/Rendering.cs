@@ -233,10 +233,6 @@ namespace UnityEngine
         public void SetTexture(int id, Texture v) => sheet.values[id] = v;
         public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
         public Texture GetTexture(int id) => sheet.Get<Texture>(id, null);
-        public void SetTextureOffset(string name, Vector2 v) => sheet.values[Shader.PropertyToID(name + "_ST_Offset")] = v;
-        public Vector2 GetTextureOffset(string name) => sheet.Get(Shader.PropertyToID(name + "_ST_Offset"), Vector2.zero);
-        public void SetTextureScale(string name, Vector2 v) => sheet.values[Shader.PropertyToID(name + "_ST_Scale")] = v;
-        public Vector2 GetTextureScale(string name) => sheet.Get(Shader.PropertyToID(name + "_ST_Scale"), Vector2.one);
     }
 
     public sealed class MaterialPropertyBlock

@@ -37,14 +37,6 @@ namespace UnityEngine
                     if (yBase + y < m_Resolution && xBase + x < m_Resolution) m_Heights[yBase + y, xBase + x] = Mathf.Clamp01(heights[y, x]);
         }
         public float GetHeight(int x, int y) => m_Heights[Math.Clamp(y, 0, m_Resolution - 1), Math.Clamp(x, 0, m_Resolution - 1)] * size.y;
-        public float GetInterpolatedHeight(float x, float y)
-        {
-            float fx = Mathf.Clamp01(x) * (m_Resolution - 1), fy = Mathf.Clamp01(y) * (m_Resolution - 1);
-            int x0 = (int)fx, y0 = (int)fy;
-            float a = Mathf.LerpUnclamped(GetHeight(x0, y0), GetHeight(x0 + 1, y0), fx - x0);
-            float b = Mathf.LerpUnclamped(GetHeight(x0, y0 + 1), GetHeight(x0 + 1, y0 + 1), fx - x0);
-            return Mathf.LerpUnclamped(a, b, fy - y0);
-        }
     }
 
     public sealed class Terrain : Behaviour

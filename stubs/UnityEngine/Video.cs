@@ -4,8 +4,6 @@ using UnityEngine;
 namespace UnityEngine.Video
 {
     public enum VideoSource { VideoClip = 0, Url = 1 }
-    public enum VideoRenderMode { CameraFarPlane = 0, CameraNearPlane = 1, RenderTexture = 2, MaterialOverride = 3, APIOnly = 4 }
-    public enum VideoAudioOutputMode { None = 0, AudioSource = 1, Direct = 2, APIOnly = 3 }
 
     public sealed class VideoClip : Object
     {
@@ -17,7 +15,6 @@ namespace UnityEngine.Video
     public sealed class VideoPlayer : Behaviour
     {
         public delegate void EventHandler(VideoPlayer source);
-        public delegate void ErrorEventHandler(VideoPlayer source, string message);
         public event EventHandler prepareCompleted, started, loopPointReached;
 
         bool playing, paused;
