@@ -21,11 +21,6 @@ namespace TMPro
     }
 
     [Flags]
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
-
-    public enum TextOverflowModes { Overflow, Ellipsis, Masking, Truncate, ScrollRect, Page, Linked }
-
-    [Flags]
     public enum TMP_VertexDataUpdateFlags { None = 0, Vertices = 1, Uv0 = 2, Uv2 = 4, Uv4 = 8, Colors32 = 16, All = 255 }
 
     public class TMP_FontAsset : ScriptableObject
@@ -190,7 +185,6 @@ namespace TMPro
         }
 
         public float preferredWidth => GetPreferredValues(m_text).x;
-        public float preferredHeight => GetPreferredValues(m_text).y;
 
         public void SetText(string sourceText) => text = sourceText;
         public void SetText(string sourceText, bool syncTextInputBox) => text = sourceText;

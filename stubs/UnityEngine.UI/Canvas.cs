@@ -1,10 +1,8 @@
-// Stand-in for the UI module's engine types (Canvas, CanvasGroup, CanvasRenderer, RectTransformUtility): they hold their settings; the rect maths is real.
+// Stand-in for the UI module's engine types (Canvas, CanvasGroup, RectTransformUtility): they hold their settings; the rect maths is real.
 using UnityEngine;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     public class Canvas : Behaviour
     {
         public int sortingOrder;
@@ -17,15 +15,6 @@ namespace UnityEngine
         public float alpha { get => m_Alpha; set => m_Alpha = Mathf.Clamp01(value); }
         public bool interactable = true;
         public bool ignoreParentGroups;
-    }
-
-    public class CanvasRenderer : Component
-    {
-        Color color = Color.white;
-        public void SetColor(Color color) => this.color = color;
-        public Color GetColor() => color;
-        public void SetAlpha(float alpha) => color.a = alpha;
-        public void Clear() { }
     }
 
     public static class RectTransformUtility

@@ -17,7 +17,6 @@ namespace UnityEngine.UI
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public virtual Material defaultMaterial => defaultGraphicMaterial;
         public virtual Material material { get => m_Material != null ? m_Material : defaultMaterial; set => m_Material = value; }
-        public virtual Texture mainTexture => null;
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>();
         public int depth => -1;
@@ -41,7 +40,6 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
@@ -50,7 +48,6 @@ namespace UnityEngine.UI
         Sprite m_OverrideSprite;
         public Type type = Type.Simple;
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
 
         public override void SetNativeSize()
         {
@@ -65,7 +62,6 @@ namespace UnityEngine.UI
         [SerializeField] Texture m_Texture;
         public Texture texture { get => m_Texture; set => m_Texture = value; }
         public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
-        public override Texture mainTexture => m_Texture;
 
         public override void SetNativeSize()
         {

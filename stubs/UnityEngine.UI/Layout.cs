@@ -17,7 +17,6 @@ namespace UnityEngine.UI
     {
         public bool ignoreLayout;
         public float preferredWidth = -1f;
-        public float preferredHeight = -1f;
     }
 
     public abstract class LayoutGroup : UIBehaviour
@@ -41,12 +40,6 @@ namespace UnityEngine.UI
     public abstract class BaseMeshEffect : UIBehaviour
     {
         protected Graphic graphic => GetComponent<Graphic>();
-    }
-
-    public class Shadow : BaseMeshEffect
-    {
-        public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
-        public Vector2 effectDistance = new Vector2(1f, -1f);
     }
 
     public class GraphicRaycaster : BaseRaycaster

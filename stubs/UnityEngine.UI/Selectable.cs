@@ -1,4 +1,4 @@
-// Stand-in for uGUI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar, InputField): they hold their values and fire their events when set or clicked.
+// Stand-in for uGUI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider, InputField): they hold their values and fire their events when set or clicked.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -27,11 +27,6 @@ namespace UnityEngine.UI
             colorMultiplier = 1f,
             fadeDuration = 0.1f
         };
-    }
-
-    [Serializable]
-    public struct SpriteState
-    {
     }
 
     [Serializable]
@@ -226,7 +221,6 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         public Graphic graphic;
@@ -362,33 +356,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Scrollbar : Selectable
-    {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-
-        [SerializeField] float m_Value;
-        [SerializeField] float m_Size = 0.2f;
-        public Direction direction;
-        public int numberOfSteps;
-        public ScrollEvent onValueChanged = new ScrollEvent();
-        public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
-        public float value { get => m_Value; set => Set(value, true); }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
-        void Set(float input, bool sendCallback)
-        {
-            float v = Mathf.Clamp01(input);
-            if (numberOfSteps > 1) v = Mathf.Round(v * (numberOfSteps - 1)) / (numberOfSteps - 1);
-            if (m_Value == v) return;
-            m_Value = v;
-            if (sendCallback) onValueChanged.Invoke(v);
-        }
-    }
-
     public class InputField : Selectable, ISubmitHandler
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class EndEditEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
