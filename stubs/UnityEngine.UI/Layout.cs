@@ -37,11 +37,6 @@ namespace UnityEngine.UI
         public RectTransform rectTransform => transform as RectTransform;
     }
 
-    public abstract class BaseMeshEffect : UIBehaviour
-    {
-        protected Graphic graphic => GetComponent<Graphic>();
-    }
-
     public class GraphicRaycaster : BaseRaycaster
     {
         public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
