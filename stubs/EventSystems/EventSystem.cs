@@ -78,7 +78,6 @@ namespace UnityEngine.EventSystems
         public Vector2 delta;
         public Vector2 scrollDelta;
         public InputButton button;
-        GameObject press;
     }
 
     public enum MoveDirection { Left, Up, Right, Down, None }

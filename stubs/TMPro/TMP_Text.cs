@@ -57,7 +57,6 @@ namespace TMPro
     {
         static TMP_Settings s_Instance;
         [SerializeField] TMP_StyleSheet m_defaultStyleSheet;
-        [SerializeField] TMP_FontAsset m_defaultFontAsset;
 
         public static TMP_Settings instance
         {

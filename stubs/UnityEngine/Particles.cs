@@ -65,13 +65,12 @@ namespace UnityEngine
 
         public struct EmitParams
         {
-            bool setPos;
             Vector3 m_Position;
             public Vector3 velocity;
             public float startSize, startLifetime, rotation;
             public Color32 startColor;
             public bool applyShapeToPosition;
-            public Vector3 position { get => m_Position; set { m_Position = value; setPos = true; } }
+            public Vector3 position { get => m_Position; set { m_Position = value; } }
         }
 
         internal sealed class Settings

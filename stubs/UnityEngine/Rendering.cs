@@ -207,7 +207,7 @@ namespace UnityEngine
             foreach (var kv in source.sheet.values) sheet.values[kv.Key] = kv.Value;
             keywords.AddRange(source.keywords);
         }
-        static readonly int s_Color = Shader.PropertyToID("_Color"), s_MainTex = Shader.PropertyToID("_MainTex");
+        static readonly int s_Color = Shader.PropertyToID("_Color");
         public Color color { get => GetColor(s_Color); set => SetColor(s_Color, value); }
 
         public void SetFloat(string name, float v) => SetFloat(Shader.PropertyToID(name), v);
@@ -370,15 +370,14 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        bool created;
         public static RenderTexture active;
         public int depth;
         public RenderTextureFormat format;
         public bool useMipMap, autoGenerateMips = true, enableRandomWrite;
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { m_Width = width; m_Height = height; this.depth = depth; this.format = format; }
-        public bool Create() { created = true; return true; }
-        public void Release() { created = false; }
+        public bool Create() { return true; }
+        public void Release() { }
     }
 
     public class Sprite : Object
@@ -402,7 +401,7 @@ namespace UnityEngine
     {
         Vector3[] m_Vertices = new Vector3[0], m_Normals = new Vector3[0];
         Vector4[] m_Tangents = new Vector4[0];
-        Vector2[] m_Uv = new Vector2[0], m_Uv2 = new Vector2[0];
+        Vector2[] m_Uv = new Vector2[0];
         Color[] m_Colors = new Color[0];
         int[] m_Triangles = new int[0];
         public Bounds bounds;
@@ -417,7 +416,7 @@ namespace UnityEngine
         }
         public int[] triangles { get => (int[])m_Triangles.Clone(); set { m_Triangles = (int[])value.Clone(); RecalculateBounds(); } }
         public int vertexCount => m_Vertices.Length;
-        public void Clear() { m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Tangents = new Vector4[0]; m_Uv = new Vector2[0]; m_Uv2 = new Vector2[0]; m_Colors = new Color[0]; m_Triangles = new int[0]; bounds = default; }
+        public void Clear() { m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Tangents = new Vector4[0]; m_Uv = new Vector2[0]; m_Colors = new Color[0]; m_Triangles = new int[0]; bounds = default; }
         public void SetVertices(List<Vector3> v) => m_Vertices = v.ToArray();
         public void GetVertices(List<Vector3> v) { v.Clear(); v.AddRange(m_Vertices); }
         public void GetNormals(List<Vector3> v) { v.Clear(); v.AddRange(m_Normals); }
@@ -519,10 +518,9 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        static int level;
         public static int vSyncCount = 1, antiAliasing;
         public static string[] names = { "Low", "Medium", "High" };
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = index;
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { }
     }
 
     public struct Resolution
