@@ -31,8 +31,6 @@ namespace UnityEngine
             get => m_Keys.ToArray();
             set { m_Keys = new List<Keyframe>(value ?? Array.Empty<Keyframe>()); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
         }
-        public int length => m_Keys.Count;
-        public Keyframe this[int i] => m_Keys[i];
 
         public int AddKey(Keyframe key)
         {

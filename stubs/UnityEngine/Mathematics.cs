@@ -8,8 +8,6 @@ namespace Unity.Mathematics
     {
         public static float remap(float a, float b, float c, float d, float x) => c + (x - a) / (b - a) * (d - c);
         public static float clamp(float x, float a, float b) => MathF.Max(a, MathF.Min(b, x));
-        public static int clamp(int x, int a, int b) => Math.Max(a, Math.Min(b, x));
         public static float round(float x) => MathF.Round(x, MidpointRounding.ToEven);
-        public static double round(double x) => Math.Round(x, MidpointRounding.ToEven);
     }
 }
