@@ -120,13 +120,7 @@ namespace UnityEngine
         bool allow = true;
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get => allow; set { allow = value; if (value && progress >= 0.9f && !isDone) Engine.pendingOps.Add(this); } }
-        public event Action<AsyncOperation> completed
-        {
-            add { if (isDone) value(this); else onCompleted += value; }
-            remove => onCompleted -= value;
-        }
         Action<AsyncOperation> onCompleted;
 
         internal void Finish()

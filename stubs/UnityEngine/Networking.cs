@@ -8,7 +8,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler
     {
         public byte[] data { get; internal set; }
-        public string text => data == null ? null : System.Text.Encoding.UTF8.GetString(data);
         public string error { get; internal set; }
         internal virtual void Received() { }
     }
@@ -28,14 +27,12 @@ namespace UnityEngine.Networking
     {
         public enum Result { InProgress = 0, Success = 1, ConnectionError = 2, ProtocolError = 3, DataProcessingError = 4 }
         public string url { get; set; }
-        public string method { get; set; } = "GET";
         public DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; }
         public string error { get; private set; }
         public long responseCode { get; private set; }
         public bool isDone { get; private set; }
         public UnityWebRequest(string url) { this.url = url; downloadHandler = new DownloadHandler(); }
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -60,7 +57,6 @@ namespace UnityEngine.Networking
     public static class UnityWebRequestTexture
     {
         public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri) { downloadHandler = new DownloadHandlerTexture() };
-        public static UnityWebRequest GetTexture(string uri, bool nonReadable) => GetTexture(uri);
     }
 
     // Non-interlaced 8-bit greyscale, grey+alpha, RGB and RGBA PNGs.

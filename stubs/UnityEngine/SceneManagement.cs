@@ -46,8 +46,6 @@ namespace UnityEngine.SceneManagement
             builders[name] = builder;
         }
 
-        public static void RegisterScene(string name, Action builder) => RegisterScene(name, s => builder());
-
         static Scene NewScene(string name, int buildIndex)
         {
             var s = new Scene { handle = nextHandle++ };
@@ -82,12 +80,10 @@ namespace UnityEngine.SceneManagement
         }
 
         public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
         public static void LoadScene(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) =>
             sceneBuildIndex >= 0 && sceneBuildIndex < buildOrder.Count ? LoadSceneAsync(buildOrder[sceneBuildIndex], mode) : Missing(sceneBuildIndex.ToString());
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             if (!builders.ContainsKey(sceneName)) return Missing(sceneName);
