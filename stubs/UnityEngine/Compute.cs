@@ -14,7 +14,6 @@ namespace UnityEngine
         public int stride { get; }
         public ComputeBuffer(int count, int stride) : this(count, stride, ComputeBufferType.Default) { }
         public ComputeBuffer(int count, int stride, ComputeBufferType type) { this.count = count; this.stride = stride; data = new byte[(long)count * stride]; }
-        public bool IsValid() => data != null;
         public void SetData<T>(T[] source) where T : struct => Put(MemoryMarshal.AsBytes(source.AsSpan()));
         public void SetData<T>(List<T> source) where T : struct => Put(MemoryMarshal.AsBytes(CollectionsMarshal.AsSpan(source)));
         public void GetData<T>(T[] dest) where T : struct
@@ -32,16 +31,11 @@ namespace UnityEngine
         List<string> kernels = new List<string>();
         public int FindKernel(string name) { int i = kernels.IndexOf(name); if (i < 0) { kernels.Add(name); i = kernels.Count - 1; } return i; }
         public void SetFloat(string name, float v) { }
-        public void SetFloat(int id, float v) { }
         public void SetInt(string name, int v) { }
-        public void SetInt(int id, int v) { }
         public void SetBool(string name, bool v) { }
         public void SetVector(string name, Vector4 v) { }
-        public void SetVector(int id, Vector4 v) { }
         public void SetBuffer(int kernel, string name, ComputeBuffer buffer) { }
-        public void SetBuffer(int kernel, int id, ComputeBuffer buffer) { }
         public void SetTexture(int kernel, string name, Texture texture) { }
-        public void SetTexture(int kernel, int id, Texture texture) { }
         public void Dispatch(int kernel, int x, int y, int z) { }
     }
 }

@@ -17,16 +17,13 @@ namespace UnityEngine.Playables
         public event Action<PlayableDirector> played, paused, stopped;
         public PlayableAsset playableAsset;
         public DirectorWrapMode extrapolationMode = DirectorWrapMode.Hold;
-        public bool playOnAwake = true;
         public double time, initialTime;
         public PlayState state { get; private set; }
-        public double duration => playableAsset != null ? playableAsset.duration : 0;
         public void Play() { state = PlayState.Playing; played?.Invoke(this); }
         public void Play(PlayableAsset asset) { playableAsset = asset; time = initialTime; Play(); }
         public void Play(PlayableAsset asset, DirectorWrapMode mode) { extrapolationMode = mode; Play(asset); }
         public void Pause() { state = PlayState.Paused; paused?.Invoke(this); }
         public void Resume() { if (state == PlayState.Paused) { state = PlayState.Playing; played?.Invoke(this); } }
         public void Stop() { bool was = state == PlayState.Playing; state = PlayState.Paused; time = initialTime; if (was) stopped?.Invoke(this); }
-        public void Evaluate() { }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine
     public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGBAHalf = 17, RGBAFloat = 20 }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11, RFloat = 14 }
-    public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
     public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
     public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
@@ -24,9 +23,7 @@ namespace UnityEngine
         public bool orthographic;
         public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture;
-        public Rect rect = new Rect(0, 0, 1, 1);
 
         static readonly List<Camera> s_All = new List<Camera>();
         public Camera() { s_All.Add(this); }
@@ -86,8 +83,6 @@ namespace UnityEngine
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
         public bool receiveShadows = true;
-        public int sortingOrder;
-        public bool isVisible => false;
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
         public Material sharedMaterial
@@ -136,7 +131,6 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class LineRenderer : Renderer
@@ -145,18 +139,13 @@ namespace UnityEngine
         public Color startColor = Color.white, endColor = Color.white;
         public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
         public AnimationCurve widthCurve = new AnimationCurve(new Keyframe(0f, 1f));
-        public Gradient colorGradient = new Gradient();
-        public int positionCount { get => m_Positions.Length; set => Array.Resize(ref m_Positions, Math.Max(0, value)); }
         public void SetPosition(int index, Vector3 position) { if (index >= 0 && index < m_Positions.Length) m_Positions[index] = position; else Debug.LogError("LineRenderer.SetPosition index out of bounds!"); }
-        public Vector3 GetPosition(int index) => index >= 0 && index < m_Positions.Length ? m_Positions[index] : Vector3.zero;
         public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < m_Positions.Length; i++) m_Positions[i] = positions[i]; }
     }
 
     public class TrailRenderer : Renderer
     {
         List<Vector3> m_Positions = new List<Vector3>();
-        public float time = 5f, startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
-        public Color startColor = Color.white, endColor = Color.white;
         public int positionCount => m_Positions.Count;
         public void Clear() => m_Positions.Clear();
         public Vector3 GetPosition(int index) => index >= 0 && index < m_Positions.Count ? m_Positions[index] : Vector3.zero;
@@ -187,10 +176,8 @@ namespace UnityEngine
         public static void SetGlobalFloat(string name, float v) => globals.values[PropertyToID(name)] = v;
         public static void SetGlobalFloat(int id, float v) => globals.values[id] = v;
         public static void SetGlobalInteger(string name, int v) => globals.values[PropertyToID(name)] = v;
-        public static void SetGlobalInteger(int id, int v) => globals.values[id] = v;
         public static void SetGlobalVector(string name, Vector4 v) => globals.values[PropertyToID(name)] = v;
         public static void SetGlobalVector(int id, Vector4 v) => globals.values[id] = v;
-        public static void SetGlobalColor(string name, Color v) => globals.values[PropertyToID(name)] = v;
         public static void SetGlobalColor(int id, Color v) => globals.values[id] = v;
     }
 
@@ -214,25 +201,14 @@ namespace UnityEngine
         public void SetFloat(int id, float v) => sheet.values[id] = v;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int id) => sheet.Get(id, 0f);
-        public void SetInt(string name, int v) => SetFloat(name, v);
-        public void SetInt(int id, int v) => SetFloat(id, v);
-        public int GetInt(string name) => (int)GetFloat(name);
-        public int GetInt(int id) => (int)GetFloat(id);
-        public void SetInteger(string name, int v) => sheet.values[Shader.PropertyToID(name)] = v;
-        public void SetInteger(int id, int v) => sheet.values[id] = v;
-        public int GetInteger(string name) => sheet.Get(Shader.PropertyToID(name), 0);
         public void SetColor(string name, Color v) => SetColor(Shader.PropertyToID(name), v);
         public void SetColor(int id, Color v) => sheet.values[id] = v;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Color GetColor(int id) => sheet.Get(id, Color.white);
         public void SetVector(string name, Vector4 v) => SetVector(Shader.PropertyToID(name), v);
         public void SetVector(int id, Vector4 v) => sheet.values[id] = v;
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
         public Vector4 GetVector(int id) => sheet.Get(id, Vector4.zero);
         public void SetTexture(string name, Texture v) => SetTexture(Shader.PropertyToID(name), v);
         public void SetTexture(int id, Texture v) => sheet.values[id] = v;
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-        public Texture GetTexture(int id) => sheet.Get<Texture>(id, null);
     }
 
     public sealed class MaterialPropertyBlock
@@ -242,22 +218,11 @@ namespace UnityEngine
         internal void CopyFrom(MaterialPropertyBlock o) { foreach (var kv in o.sheet.values) sheet.values[kv.Key] = kv.Value; }
         public void SetFloat(string name, float v) => sheet.values[Shader.PropertyToID(name)] = v;
         public void SetFloat(int id, float v) => sheet.values[id] = v;
-        public float GetFloat(string name) => sheet.Get(Shader.PropertyToID(name), 0f);
-        public float GetFloat(int id) => sheet.Get(id, 0f);
         public void SetInt(string name, int v) => SetFloat(name, v);
-        public void SetInt(int id, int v) => SetFloat(id, v);
-        public int GetInt(int id) => (int)GetFloat(id);
         public void SetColor(string name, Color v) => sheet.values[Shader.PropertyToID(name)] = v;
         public void SetColor(int id, Color v) => sheet.values[id] = v;
-        public Color GetColor(string name) => sheet.Get(Shader.PropertyToID(name), Color.clear);
-        public Color GetColor(int id) => sheet.Get(id, Color.clear);
         public void SetVector(string name, Vector4 v) => sheet.values[Shader.PropertyToID(name)] = v;
-        public void SetVector(int id, Vector4 v) => sheet.values[id] = v;
-        public Vector4 GetVector(string name) => sheet.Get(Shader.PropertyToID(name), Vector4.zero);
-        public Vector4 GetVector(int id) => sheet.Get(id, Vector4.zero);
         public void SetTexture(string name, Texture v) => sheet.values[Shader.PropertyToID(name)] = v;
-        public void SetTexture(int id, Texture v) => sheet.values[id] = v;
-        public Texture GetTexture(int id) => sheet.Get<Texture>(id, null);
     }
 
     public class Texture : Object
@@ -283,7 +248,6 @@ namespace UnityEngine
         }
         public override int width { get => m_Width; set { } }
         public override int height { get => m_Height; set { } }
-        public static Texture2D blackTexture { get { var t = new Texture2D(4, 4); t.SetPixels(new Color[16]); return t; } }
 
         int Index(int x, int y)
         {
@@ -316,13 +280,11 @@ namespace UnityEngine
             for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) pixels[(y + j) * m_Width + x + i] = colors[j * w + i];
         }
         public Color32[] GetPixels32() { var r = new Color32[pixels.Length]; for (int i = 0; i < r.Length; i++) r[i] = pixels[i]; return r; }
-        public void SetPixels32(Color32[] colors) { for (int i = 0; i < colors.Length && i < pixels.Length; i++) pixels[i] = colors[i]; }
         public void SetPixels32(int x, int y, int w, int h, Color32[] colors)
         {
             for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) pixels[(y + j) * m_Width + x + i] = colors[j * w + i];
         }
         public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
         // Nothing is ever rendered, so the source target holds nothing: the block reads as clear.
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
@@ -392,7 +354,6 @@ namespace UnityEngine
         public Vector2 textureRectOffset => Vector2.zero;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Bounds bounds => new Bounds(new Vector3((rect.width / 2f - pivot.x) / pixelsPerUnit, (rect.height / 2f - pivot.y) / pixelsPerUnit, 0f), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight)
             => new Sprite { m_Texture = texture, m_Rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
     }
@@ -416,11 +377,9 @@ namespace UnityEngine
         }
         public int[] triangles { get => (int[])m_Triangles.Clone(); set { m_Triangles = (int[])value.Clone(); RecalculateBounds(); } }
         public int vertexCount => m_Vertices.Length;
-        public void Clear() { m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Tangents = new Vector4[0]; m_Uv = new Vector2[0]; m_Colors = new Color[0]; m_Triangles = new int[0]; bounds = default; }
         public void SetVertices(List<Vector3> v) => m_Vertices = v.ToArray();
         public void GetVertices(List<Vector3> v) { v.Clear(); v.AddRange(m_Vertices); }
         public void GetNormals(List<Vector3> v) { v.Clear(); v.AddRange(m_Normals); }
-        public void GetColors(List<Color> v) { v.Clear(); v.AddRange(m_Colors); }
         public void GetColors(List<Color32> v) { v.Clear(); foreach (var c in m_Colors) v.Add(c); }
         public void RecalculateBounds()
         {
@@ -498,7 +457,6 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public LightType type = LightType.Point;
         public Color color = Color.white;
         public float intensity = 1f, range = 10f, spotAngle = 30f, shadowStrength = 1f;
         public LightShadows shadows = LightShadows.None;
@@ -519,7 +477,6 @@ namespace UnityEngine
     public static class QualitySettings
     {
         public static int vSyncCount = 1, antiAliasing;
-        public static string[] names = { "Low", "Medium", "High" };
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { }
     }
 
@@ -535,7 +492,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static FullScreenMode fullScreenMode = FullScreenMode.FullScreenWindow;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static Resolution[] resolutions => new[]
         {
             new Resolution { width = 1280, height = 720, refreshRate = 60 },
@@ -543,13 +499,11 @@ namespace UnityEngine
             new Resolution { width = 1920, height = 1080, refreshRate = 60 },
         };
         public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; }
-        public static void SetResolution(int w, int h, bool full) => SetResolution(w, h, full ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
     }
 
     public class Display
     {
         public static Display main { get; } = new Display();
-        public static Display[] displays { get; } = { main };
         public int systemWidth => 1920;
         public int systemHeight => 1080;
     }
@@ -557,12 +511,10 @@ namespace UnityEngine
     public static class Cursor
     {
         public static CursorLockMode lockState = CursorLockMode.None;
-        public static bool visible = true;
     }
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
         public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera = null, int submeshIndex = 0, MaterialPropertyBlock properties = null) { }
     }
@@ -575,7 +527,6 @@ namespace UnityEngine
             layerNames[0] = "Default"; layerNames[1] = "TransparentFX"; layerNames[2] = "Ignore Raycast"; layerNames[4] = "Water"; layerNames[5] = "UI";
         }
         int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask m) => m.m_Mask;
         public static implicit operator LayerMask(int v) => new LayerMask { m_Mask = v };
         // The project's own layers live in its settings, which are not here: each new name takes the next free user layer.
@@ -608,7 +559,6 @@ namespace UnityEngine
         public static Color color = Color.white;
         public static Matrix4x4 matrix = Matrix4x4.identity;
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }

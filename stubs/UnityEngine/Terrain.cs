@@ -14,7 +14,6 @@ namespace UnityEngine
 
     public sealed class TreePrototype
     {
-        public GameObject prefab;
     }
 
     public sealed class TerrainData : Object

@@ -3,13 +3,9 @@ using UnityEngine;
 
 namespace UnityEngine.Video
 {
-    public enum VideoSource { VideoClip = 0, Url = 1 }
-
     public sealed class VideoClip : Object
     {
         public double length;
-        public ulong frameCount;
-        public uint width, height;
     }
 
     public sealed class VideoPlayer : Behaviour
@@ -22,12 +18,10 @@ namespace UnityEngine.Video
         int startFrame;
         public VideoClip clip;
         public string url = "";
-        public VideoSource source;
         public RenderTexture targetTexture;
         public bool playOnAwake = true, isLooping, waitForFirstFrame = true, skipOnDrop = true;
         public bool isPrepared { get; private set; }
         public double length => clip != null ? clip.length : 0;
-        public double time { get => !playing ? 0 : paused ? elapsedAtPause : Time.unscaledTime - startTime; set { } }
         public bool isPaused => playing && paused;
         public bool isPlaying
         {
@@ -55,7 +49,6 @@ namespace UnityEngine.Video
             playing = true; paused = false; startTime = Time.unscaledTime; startFrame = Time.frameCount;
             started?.Invoke(this);
         }
-        public void Pause() { if (playing && !paused) { elapsedAtPause = Time.unscaledTime - startTime; paused = true; } }
         public void Stop() { playing = false; paused = false; isPrepared = false; }
     }
 }
