@@ -57,7 +57,6 @@ namespace UnityEngine.EventSystems
     {
         readonly EventSystem eventSystem;
         public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
-        public BaseInputModule currentInputModule => eventSystem != null ? eventSystem.currentInputModule : null;
         public GameObject selectedObject
         {
             get => eventSystem != null ? eventSystem.currentSelectedGameObject : null;
@@ -73,9 +72,7 @@ namespace UnityEngine.EventSystems
 
         public GameObject pointerEnter;
         public RaycastResult pointerCurrentRaycast;
-        public List<GameObject> hovered = new List<GameObject>();
         public Vector2 position;
-        public Vector2 delta;
         public Vector2 scrollDelta;
         public InputButton button;
     }
@@ -85,21 +82,12 @@ namespace UnityEngine.EventSystems
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 moveVector;
         public MoveDirection moveDir;
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public BaseRaycaster module;
-        public float distance;
-        public float index;
-        public int depth;
-        public int sortingOrder;
-        public Vector3 worldPosition;
-        public bool isValid => module != null && gameObject != null;
-        public void Clear() => this = default;
     }
 
     public abstract class BaseRaycaster : UIBehaviour
@@ -121,7 +109,6 @@ namespace UnityEngine.EventSystems
 
     public class StandaloneInputModule : PointerInputModule
     {
-        public string cancelButton = "Cancel";
     }
 
     public interface IEventSystemHandler { }

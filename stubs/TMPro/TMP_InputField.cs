@@ -16,9 +16,7 @@ namespace TMPro
 
         [SerializeField] protected string m_Text = string.Empty;
         public TMP_Text textComponent;
-        public Graphic placeholder;
         public int characterLimit;
-        public bool richText = true;
         public bool restoreOriginalTextOnEscape = true;
         public int caretPosition;
         public int stringPosition;
@@ -62,12 +60,6 @@ namespace TMPro
 
         public void MoveTextEnd(bool shift) { caretPosition = stringPosition = m_Text.Length; if (!shift) selectionAnchorPosition = selectionFocusPosition = caretPosition; }
 
-        public void Cancel()
-        {
-            if (restoreOriginalTextOnEscape && isFocused) text = originalText;
-            DeactivateInputField();
-        }
-
         public override void OnSelect(BaseEventData eventData)
         {
             base.OnSelect(eventData);
@@ -104,8 +96,6 @@ namespace TMPro
             public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
@@ -115,9 +105,6 @@ namespace TMPro
         public DropdownEvent onValueChanged = new DropdownEvent();
         [SerializeField] int m_Value;
         public bool IsExpanded { get; private set; }
-
-        public int value { get => m_Value; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
 
         void Set(int input, bool sendCallback)
         {
@@ -136,12 +123,9 @@ namespace TMPro
             if (captionImage != null) captionImage.sprite = data?.image;
         }
 
-        public void AddOptions(List<OptionData> options) { this.options.AddRange(options); RefreshShownValue(); }
         public void AddOptions(List<string> options) { foreach (var s in options) this.options.Add(new OptionData(s)); RefreshShownValue(); }
-        public void AddOptions(List<Sprite> options) { foreach (var s in options) this.options.Add(new OptionData(s)); RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
         public void Show() { if (IsActive() && IsInteractable()) IsExpanded = true; }
-        public void Hide() => IsExpanded = false;
         public virtual void OnPointerClick(PointerEventData eventData) => Show();
         public virtual void OnSubmit(BaseEventData eventData) => Show();
     }

@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's text components (TMP_Text, TextMeshProUGUI, TextMeshPro) and their data types: the text is kept as set, formats are filled in, and sizes are estimated from the character count and font size; nothing is drawn.
+// Stand-in for TextMesh Pro's text components (TMP_Text, TextMeshProUGUI) and their data types: the text is kept as set, formats are filled in, and sizes are estimated from the character count and font size; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -34,23 +34,13 @@ namespace TMPro
         [SerializeField] string m_Name;
         [SerializeField] string m_OpeningDefinition = string.Empty;
         [SerializeField] string m_ClosingDefinition = string.Empty;
-        public TMP_Style(string styleName, string styleOpeningDefinition, string styleClosingDefinition)
-        {
-            m_Name = styleName;
-            m_OpeningDefinition = styleOpeningDefinition;
-            m_ClosingDefinition = styleClosingDefinition;
-        }
         public string name { get => m_Name; set => m_Name = value; }
-        public int hashCode => m_Name == null ? 0 : m_Name.GetHashCode();
-        public string styleOpeningDefinition => m_OpeningDefinition;
-        public string styleClosingDefinition => m_ClosingDefinition;
     }
 
     public class TMP_StyleSheet : ScriptableObject
     {
         [SerializeField] List<TMP_Style> m_StyleList = new List<TMP_Style>();
         public TMP_Style GetStyle(string name) => m_StyleList.Find(s => string.Equals(s.name, name, StringComparison.OrdinalIgnoreCase));
-        public TMP_Style GetStyle(int hashCode) => m_StyleList.Find(s => s.hashCode == hashCode);
     }
 
     public class TMP_Settings : ScriptableObject
@@ -154,8 +144,6 @@ namespace TMPro
         public Vector4 margin;
         public float characterSpacing;
         public float lineSpacing;
-        public Color32 faceColor = new Color32(255, 255, 255, 255);
-        public Color32 outlineColor = new Color32(0, 0, 0, 255);
 
         public virtual Material fontSharedMaterial { get => m_fontAsset != null ? m_fontAsset.material : m_Material; set => m_Material = value; }
         public virtual Material fontMaterial
@@ -183,12 +171,8 @@ namespace TMPro
             }
         }
 
-        public float preferredWidth => GetPreferredValues(m_text).x;
-
         public void SetText(string sourceText) => text = sourceText;
         public void SetText(string sourceText, bool syncTextInputBox) => text = sourceText;
-        public void SetText(StringBuilder sourceText) => text = sourceText?.ToString();
-        public void SetText(char[] sourceText) => text = sourceText == null ? string.Empty : new string(sourceText);
         public void SetText(string sourceText, float arg0) => text = Format(sourceText, arg0, 0, 0);
         public void SetText(string sourceText, float arg0, float arg1) => text = Format(sourceText, arg0, arg1, 0);
         public void SetText(string sourceText, float arg0, float arg1, float arg2) => text = Format(sourceText, arg0, arg1, arg2);
@@ -239,16 +223,7 @@ namespace TMPro
             float h = (plain.Length == 0 ? 0 : lines.Length) * m_fontSize * (1.2f + lineSpacing * 0.01f) + margin.y + margin.w;
             return new Vector2(w, h);
         }
-        public Vector2 GetPreferredValues() => GetPreferredValues(m_text);
-        public Vector2 GetPreferredValues(float width, float height) => GetPreferredValues(m_text);
-        public Vector2 GetPreferredValues(string text, float width, float height) => GetPreferredValues(text);
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-
-    public class TextMeshPro : TMP_Text { }
-
-    public static class TMP_TextUtilities
-    {
-    }
 }

@@ -69,8 +69,6 @@ namespace UnityEngine.Rendering
 
     public class Volume : MonoBehaviour
     {
-        public float priority;
-        public float weight = 1f;
         public VolumeProfile sharedProfile;
         [NonSerialized] VolumeProfile m_InternalProfile;
         public VolumeProfile profile
@@ -91,19 +89,9 @@ namespace UnityEngine.Rendering
 
 namespace UnityEngine.Rendering.Universal
 {
-    public enum DepthOfFieldMode { Off, Gaussian, Bokeh }
-
-    [Serializable]
-    public sealed class DepthOfFieldModeParameter : VolumeParameter<DepthOfFieldMode>
-    {
-        public DepthOfFieldModeParameter(DepthOfFieldMode value, bool overrideState = false) : base(value, overrideState) { }
-    }
 
     public sealed class DepthOfField : VolumeComponent
     {
-        public DepthOfFieldModeParameter mode = new DepthOfFieldModeParameter(DepthOfFieldMode.Off);
-        public MinFloatParameter gaussianStart = new MinFloatParameter(10f, 0f);
-        public MinFloatParameter gaussianEnd = new MinFloatParameter(30f, 0f);
         public MinFloatParameter focusDistance = new MinFloatParameter(10f, 0.1f);
         public ClampedFloatParameter aperture = new ClampedFloatParameter(5.6f, 1f, 32f);
         public ClampedFloatParameter focalLength = new ClampedFloatParameter(50f, 1f, 300f);
@@ -111,15 +99,12 @@ namespace UnityEngine.Rendering.Universal
 
     public sealed class LiftGammaGain : VolumeComponent
     {
-        public Vector4Parameter lift = new Vector4Parameter(new Vector4(1f, 1f, 1f, 0f));
         public Vector4Parameter gamma = new Vector4Parameter(new Vector4(1f, 1f, 1f, 0f));
-        public Vector4Parameter gain = new Vector4Parameter(new Vector4(1f, 1f, 1f, 0f));
     }
 
     public class ScriptableRendererFeature : ScriptableObject
     {
         [SerializeField] bool m_Active = true;
-        public bool isActive => m_Active;
         public void SetActive(bool active) => m_Active = active;
     }
 

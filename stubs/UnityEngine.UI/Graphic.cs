@@ -18,8 +18,6 @@ namespace UnityEngine.UI
         public virtual Material defaultMaterial => defaultGraphicMaterial;
         public virtual Material material { get => m_Material != null ? m_Material : defaultMaterial; set => m_Material = value; }
         public RectTransform rectTransform => transform as RectTransform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
-        public int depth => -1;
         public virtual void SetAllDirty() { SetLayoutDirty(); SetVerticesDirty(); SetMaterialDirty(); }
         public virtual void SetLayoutDirty() { }
         public virtual void SetVerticesDirty() { }
@@ -39,14 +37,11 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; set => m_OverrideSprite = value; }
         Sprite m_OverrideSprite;
-        public Type type = Type.Simple;
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
 
         public override void SetNativeSize()
@@ -75,6 +70,5 @@ namespace UnityEngine.UI
         [SerializeField] protected string m_Text = string.Empty;
         public virtual string text { get => m_Text; set => m_Text = value ?? string.Empty; }
         public bool supportRichText = true;
-        public int fontSize = 14;
     }
 }

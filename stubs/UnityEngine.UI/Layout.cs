@@ -26,16 +26,9 @@ namespace UnityEngine.UI
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        public float spacing;
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-
-    public class Mask : UIBehaviour
-    {
-        public Graphic graphic => GetComponent<Graphic>();
-        public RectTransform rectTransform => transform as RectTransform;
-    }
 
     public class GraphicRaycaster : BaseRaycaster
     {
@@ -46,15 +39,11 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour, IScrollHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
-        public RectTransform content;
         public bool horizontal = true;
         public bool vertical = true;
-        public bool inertia = true;
         public float scrollSensitivity = 1f;
-        public Vector2 velocity;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         Vector2 m_Position = new Vector2(0f, 1f);
 

@@ -55,7 +55,6 @@ namespace UnityEngine.UI
         public ColorBlock colors = ColorBlock.defaultColorBlock;
         public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
         public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
-        public Animator animator => GetComponent<Animator>();
         bool groupsAllowInteraction = true;
         protected bool isPointerInside { get; set; }
         protected bool isPointerDown { get; set; }
@@ -330,7 +329,6 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] float m_MinValue;
@@ -338,7 +336,6 @@ namespace UnityEngine.UI
         [SerializeField] bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         public RectTransform fillRect;
-        public Direction direction;
         public SliderEvent onValueChanged = new SliderEvent();
 
         public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value, true); } }
@@ -364,7 +361,6 @@ namespace UnityEngine.UI
 
         [SerializeField] protected string m_Text = string.Empty;
         public Text textComponent;
-        public Graphic placeholder;
         public int characterLimit;
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public EndEditEvent onEndEdit = new EndEditEvent();
@@ -372,7 +368,6 @@ namespace UnityEngine.UI
         public bool isFocused { get; private set; }
 
         public string text { get => m_Text; set => SetText(value, true); }
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
 
         void SetText(string value, bool sendCallback)
         {
@@ -384,7 +379,6 @@ namespace UnityEngine.UI
             if (sendCallback) onValueChanged.Invoke(value);
         }
 
-        public void ActivateInputField() { if (IsInteractable()) isFocused = true; }
         public void DeactivateInputField() { if (!isFocused) return; isFocused = false; onEndEdit.Invoke(m_Text); }
         public virtual void OnSubmit(BaseEventData eventData) { if (!IsActive() || !IsInteractable()) return; onSubmit.Invoke(m_Text); DeactivateInputField(); }
         public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }

@@ -48,11 +48,6 @@ public static class AkSoundEngine
         return Post(in_eventID, null, in_gameObjectID, 0, null, null);
     }
 
-    public static uint PostEvent(uint in_eventID, GameObject in_gameObjectID, uint in_uFlags, AkCallbackManager.EventCallback in_pfnCallback, object in_pCookie)
-    {
-        return Post(in_eventID, null, in_gameObjectID, in_uFlags, in_pfnCallback, in_pCookie);
-    }
-
     static uint Post(uint eventId, string name, GameObject gameObject, uint flags, AkCallbackManager.EventCallback callback, object cookie)
     {
         uint playingId = ++lastPlayingId;
@@ -65,7 +60,6 @@ public static class AkSoundEngine
     public static AKRESULT PostTrigger(uint in_triggerID, GameObject in_gameObjectID) { return AKRESULT.AK_Success; }
 
     public static void StopAll(GameObject in_gameObjectID) { }
-    public static void StopAll() { }
 
     public static uint GetEventIDFromPlayingID(uint in_playingID)
     {
@@ -81,7 +75,6 @@ public static class AkSoundEngine
     }
 
     public static AKRESULT SetRTPCValue(string in_pszRtpcName, float in_value, GameObject in_gameObjectID) { return SetRTPCValue(GetIDFromString(in_pszRtpcName), in_value, in_gameObjectID); }
-    public static AKRESULT SetRTPCValue(string in_pszRtpcName, float in_value) { return SetRTPCValue(GetIDFromString(in_pszRtpcName), in_value, null); }
     public static AKRESULT SetRTPCValue(uint in_rtpcID, float in_value) { return SetRTPCValue(in_rtpcID, in_value, null); }
 
     public static AKRESULT SetRTPCValue(uint in_rtpcID, float in_value, GameObject in_gameObjectID)
