@@ -28,7 +28,6 @@ namespace TMPro
         public SelectionEvent onSelect = new SelectionEvent();
         public SelectionEvent onDeselect = new SelectionEvent();
         public bool isFocused { get; private set; }
-        string originalText;
 
         public string text { get => m_Text; set => SetText(value, true); }
         public void SetTextWithoutNotify(string input) => SetText(input, false);
@@ -48,7 +47,6 @@ namespace TMPro
         {
             if (!IsActive() || !IsInteractable() || isFocused) return;
             isFocused = true;
-            originalText = m_Text;
         }
 
         public void DeactivateInputField(bool clearSelection = false)
@@ -105,16 +103,6 @@ namespace TMPro
         public DropdownEvent onValueChanged = new DropdownEvent();
         [SerializeField] int m_Value;
         public bool IsExpanded { get; private set; }
-
-        void Set(int input, bool sendCallback)
-        {
-            if (options.Count == 0) return;
-            input = Mathf.Clamp(input, 0, options.Count - 1);
-            if (m_Value == input) return;
-            m_Value = input;
-            RefreshShownValue();
-            if (sendCallback) onValueChanged.Invoke(m_Value);
-        }
 
         public void RefreshShownValue()
         {

@@ -32,8 +32,6 @@ namespace TMPro
     public class TMP_Style
     {
         [SerializeField] string m_Name;
-        [SerializeField] string m_OpeningDefinition = string.Empty;
-        [SerializeField] string m_ClosingDefinition = string.Empty;
         public string name { get => m_Name; set => m_Name = value; }
     }
 

@@ -121,7 +121,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get => allow; set { allow = value; if (value && progress >= 0.9f && !isDone) Engine.pendingOps.Add(this); } }
-        Action<AsyncOperation> onCompleted;
 
         internal void Finish()
         {
@@ -129,7 +128,6 @@ namespace UnityEngine
             onActivate?.Invoke();
             progress = 1f;
             isDone = true;
-            onCompleted?.Invoke(this);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace UnityEngine
         public struct MinMaxGradient
         {
             public ParticleSystemGradientMode mode;
-            public Color colorMin, colorMax;
+            public Color colorMax;
             public Gradient gradientMax;
             public MinMaxGradient(Color color) : this() { colorMax = color; }
             public MinMaxGradient(Gradient gradient) : this() { mode = ParticleSystemGradientMode.Gradient; gradientMax = gradient; }
@@ -56,11 +56,11 @@ namespace UnityEngine
 
         internal sealed class Settings
         {
-            public float duration = 5f, startDelay, gravityModifier, simulationSpeed = 1f;
-            public bool loop = true, playOnAwake = true, prewarm;
+            public float duration = 5f;
+            public bool loop = true, playOnAwake = true;
             public int maxParticles = 1000;
             public ParticleSystemSimulationSpace simulationSpace;
-            public MinMaxCurve startSize = 1f, startSpeed = 5f, startLifetime = 5f, startRotation = 0f;
+            public MinMaxCurve startSize = 1f, startSpeed = 5f, startRotation = 0f;
             public MinMaxGradient startColor = Color.white;
             public MinMaxCurve rateOverTime = 10f, rateOverDistance = 0f;
             public List<Burst> bursts = new List<Burst>();

@@ -25,7 +25,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~4, AllLayers = -1, IgnoreRaycastLayer = 4;
+        public const int DefaultRaycastLayers = ~4, AllLayers = -1;
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
@@ -42,7 +42,7 @@ namespace UnityEngine
         Vector3 m_InertiaTensor = Vector3.one;
         public Vector3 velocity, angularVelocity, centerOfMass;
         public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f, sleepThreshold = 0.005f;
-        public bool useGravity = true, isKinematic, detectCollisions = true;
+        public bool useGravity = true, isKinematic;
         public RigidbodyConstraints constraints;
         public CollisionDetectionMode collisionDetectionMode;
         public RigidbodyInterpolation interpolation;

@@ -137,7 +137,7 @@ namespace UnityEngine
     {
         Vector3[] m_Positions = { Vector3.zero, Vector3.forward };
         public Color startColor = Color.white, endColor = Color.white;
-        public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
+        public float widthMultiplier = 1f;
         public AnimationCurve widthCurve = new AnimationCurve(new Keyframe(0f, 1f));
         public void SetPosition(int index, Vector3 position) { if (index >= 0 && index < m_Positions.Length) m_Positions[index] = position; else Debug.LogError("LineRenderer.SetPosition index out of bounds!"); }
         public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < m_Positions.Length; i++) m_Positions[i] = positions[i]; }
@@ -458,7 +458,7 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public Color color = Color.white;
-        public float intensity = 1f, range = 10f, spotAngle = 30f, shadowStrength = 1f;
+        public float intensity = 1f, range = 10f, shadowStrength = 1f;
         public LightShadows shadows = LightShadows.None;
     }
 
@@ -469,14 +469,14 @@ namespace UnityEngine
         public static AmbientMode ambientMode = AmbientMode.Skybox;
         public static DefaultReflectionMode defaultReflectionMode = DefaultReflectionMode.Skybox;
         public static Texture customReflection;
-        public static float reflectionIntensity = 1f, fogDensity = 0.01f;
+        public static float reflectionIntensity = 1f;
         public static int reflectionBounces = 1;
         public static bool fog;
     }
 
     public static class QualitySettings
     {
-        public static int vSyncCount = 1, antiAliasing;
+        public static int vSyncCount = 1;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { }
     }
 

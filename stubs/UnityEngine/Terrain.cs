@@ -42,7 +42,7 @@ namespace UnityEngine
     {
         public TerrainData terrainData;
         public Material materialTemplate;
-        public bool drawHeightmap = true, drawTreesAndFoliage = true;
+        public bool drawHeightmap = true;
         public void Flush() { }
         public void AddTreeInstance(TreeInstance instance)
         {

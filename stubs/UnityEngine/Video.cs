@@ -19,7 +19,7 @@ namespace UnityEngine.Video
         public VideoClip clip;
         public string url = "";
         public RenderTexture targetTexture;
-        public bool playOnAwake = true, isLooping, waitForFirstFrame = true, skipOnDrop = true;
+        public bool playOnAwake = true, isLooping;
         public bool isPrepared { get; private set; }
         public double length => clip != null ? clip.length : 0;
         public bool isPaused => playing && paused;
