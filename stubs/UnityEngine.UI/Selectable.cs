@@ -118,7 +118,6 @@ namespace UnityEngine.UI
 
         void OnSetProperty() => DoStateTransition(currentSelectionState, false);
         protected void EvaluateAndTransitionToSelectionState() { if (IsActive()) DoStateTransition(currentSelectionState, false); }
-        protected virtual void InstantClearState() { isPointerInside = isPointerDown = hasSelection = false; DoStateTransition(SelectionState.Normal, true); }
 
         protected virtual void DoStateTransition(SelectionState state, bool instant)
         {
