@@ -3,6 +3,7 @@ using UnityEngine;
 
 namespace UnityEngine
 {
+    [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
         public int sortingOrder;

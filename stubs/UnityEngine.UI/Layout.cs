@@ -13,12 +13,14 @@ namespace UnityEngine.UI
         public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class LayoutElement : UIBehaviour
     {
         public bool ignoreLayout;
         public float preferredWidth = -1f;
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public abstract class LayoutGroup : UIBehaviour
     {
         public TextAnchor childAlignment;
@@ -37,6 +39,7 @@ namespace UnityEngine.UI
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IScrollHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
