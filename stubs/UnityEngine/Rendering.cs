@@ -12,7 +12,6 @@ namespace UnityEngine
     public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGBAHalf = 17, RGBAFloat = 20 }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11, RFloat = 14 }
-    public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
     public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
     public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
@@ -24,9 +23,7 @@ namespace UnityEngine
         public bool orthographic;
         public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture;
-        public Rect rect = new Rect(0, 0, 1, 1);
 
         static readonly List<Camera> s_All = new List<Camera>();
         public Camera() { s_All.Add(this); }
@@ -86,9 +83,6 @@ namespace UnityEngine
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
         public bool receiveShadows = true;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
-        public bool isVisible => false;
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
         public Material sharedMaterial
@@ -110,7 +104,6 @@ namespace UnityEngine
             for (int i = 0; i < m_Materials.Length; i++) if (m_Materials[i] != null) m_Materials[i] = new Material(m_Materials[i]);
             m_Instanced = true;
         }
-        public bool HasPropertyBlock() => m_Block != null;
         public void GetPropertyBlock(MaterialPropertyBlock dest) { dest.Clear(); if (m_Block != null) dest.CopyFrom(m_Block); }
         public void SetPropertyBlock(MaterialPropertyBlock block) { if (block == null) m_Block = null; else { m_Block = new MaterialPropertyBlock(); m_Block.CopyFrom(block); } }
     }
@@ -131,46 +124,32 @@ namespace UnityEngine
     {
         Dictionary<int, float> weights = new Dictionary<int, float>();
         public Mesh sharedMesh;
-        public Transform rootBone;
-        public Transform[] bones = new Transform[0];
         public override Bounds bounds => sharedMesh != null ? Bounds.World(transform, sharedMesh.bounds.center, sharedMesh.bounds.size) : base.bounds;
         public void SetBlendShapeWeight(int index, float value) => weights[index] = value;
-        public float GetBlendShapeWeight(int index) => weights.TryGetValue(index, out var v) ? v : 0f;
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     public class LineRenderer : Renderer
     {
         Vector3[] m_Positions = { Vector3.zero, Vector3.forward };
         public Color startColor = Color.white, endColor = Color.white;
-        public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
+        public float widthMultiplier = 1f;
         public AnimationCurve widthCurve = new AnimationCurve(new Keyframe(0f, 1f));
-        public Gradient colorGradient = new Gradient();
-        public bool useWorldSpace = true, loop;
-        public int positionCount { get => m_Positions.Length; set => Array.Resize(ref m_Positions, Math.Max(0, value)); }
         public void SetPosition(int index, Vector3 position) { if (index >= 0 && index < m_Positions.Length) m_Positions[index] = position; else Debug.LogError("LineRenderer.SetPosition index out of bounds!"); }
-        public Vector3 GetPosition(int index) => index >= 0 && index < m_Positions.Length ? m_Positions[index] : Vector3.zero;
         public void SetPositions(Vector3[] positions) { for (int i = 0; i < positions.Length && i < m_Positions.Length; i++) m_Positions[i] = positions[i]; }
-        public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, m_Positions.Length); Array.Copy(m_Positions, positions, n); return n; }
     }
 
     public class TrailRenderer : Renderer
     {
         List<Vector3> m_Positions = new List<Vector3>();
-        public float time = 5f, startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
-        public Color startColor = Color.white, endColor = Color.white;
-        public bool emitting = true;
         public int positionCount => m_Positions.Count;
         public void Clear() => m_Positions.Clear();
         public Vector3 GetPosition(int index) => index >= 0 && index < m_Positions.Count ? m_Positions[index] : Vector3.zero;
         public void SetPosition(int index, Vector3 position) { if (index >= 0 && index < m_Positions.Count) m_Positions[index] = position; else Debug.LogError("TrailRenderer.SetPosition index out of bounds!"); }
-        public void AddPosition(Vector3 position) => m_Positions.Add(position);
     }
 
     // Values kept by name id, shared by Material, MaterialPropertyBlock and Shader globals.
@@ -196,22 +175,10 @@ namespace UnityEngine
         public static Shader Find(string name) => new Shader { name = name };
         public static void SetGlobalFloat(string name, float v) => globals.values[PropertyToID(name)] = v;
         public static void SetGlobalFloat(int id, float v) => globals.values[id] = v;
-        public static void SetGlobalInt(string name, int v) => globals.values[PropertyToID(name)] = (float)v;
-        public static void SetGlobalInt(int id, int v) => globals.values[id] = (float)v;
         public static void SetGlobalInteger(string name, int v) => globals.values[PropertyToID(name)] = v;
-        public static void SetGlobalInteger(int id, int v) => globals.values[id] = v;
         public static void SetGlobalVector(string name, Vector4 v) => globals.values[PropertyToID(name)] = v;
         public static void SetGlobalVector(int id, Vector4 v) => globals.values[id] = v;
-        public static void SetGlobalColor(string name, Color v) => globals.values[PropertyToID(name)] = v;
         public static void SetGlobalColor(int id, Color v) => globals.values[id] = v;
-        public static void SetGlobalTexture(string name, Texture v) => globals.values[PropertyToID(name)] = v;
-        public static void SetGlobalTexture(int id, Texture v) => globals.values[id] = v;
-        public static float GetGlobalFloat(string name) => globals.Get(PropertyToID(name), 0f);
-        public static float GetGlobalFloat(int id) => globals.Get(id, 0f);
-        public static Vector4 GetGlobalVector(string name) => globals.Get(PropertyToID(name), Vector4.zero);
-        public static Vector4 GetGlobalVector(int id) => globals.Get(id, Vector4.zero);
-        public static Color GetGlobalColor(string name) => globals.Get(PropertyToID(name), Color.clear);
-        public static Color GetGlobalColor(int id) => globals.Get(id, Color.clear);
     }
 
     public class Material : Object
@@ -227,73 +194,35 @@ namespace UnityEngine
             foreach (var kv in source.sheet.values) sheet.values[kv.Key] = kv.Value;
             keywords.AddRange(source.keywords);
         }
-        static readonly int s_Color = Shader.PropertyToID("_Color"), s_MainTex = Shader.PropertyToID("_MainTex");
+        static readonly int s_Color = Shader.PropertyToID("_Color");
         public Color color { get => GetColor(s_Color); set => SetColor(s_Color, value); }
-        public Texture mainTexture { get => GetTexture(s_MainTex); set => SetTexture(s_MainTex, value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-        public string[] shaderKeywords { get => keywords.ToArray(); set { keywords.Clear(); keywords.AddRange(value); } }
 
-        public bool HasProperty(string name) => sheet.values.ContainsKey(Shader.PropertyToID(name));
-        public bool HasProperty(int id) => sheet.values.ContainsKey(id);
         public void SetFloat(string name, float v) => SetFloat(Shader.PropertyToID(name), v);
         public void SetFloat(int id, float v) => sheet.values[id] = v;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int id) => sheet.Get(id, 0f);
-        public void SetInt(string name, int v) => SetFloat(name, v);
-        public void SetInt(int id, int v) => SetFloat(id, v);
-        public int GetInt(string name) => (int)GetFloat(name);
-        public int GetInt(int id) => (int)GetFloat(id);
-        public void SetInteger(string name, int v) => sheet.values[Shader.PropertyToID(name)] = v;
-        public void SetInteger(int id, int v) => sheet.values[id] = v;
-        public int GetInteger(string name) => sheet.Get(Shader.PropertyToID(name), 0);
         public void SetColor(string name, Color v) => SetColor(Shader.PropertyToID(name), v);
         public void SetColor(int id, Color v) => sheet.values[id] = v;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Color GetColor(int id) => sheet.Get(id, Color.white);
         public void SetVector(string name, Vector4 v) => SetVector(Shader.PropertyToID(name), v);
         public void SetVector(int id, Vector4 v) => sheet.values[id] = v;
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
         public Vector4 GetVector(int id) => sheet.Get(id, Vector4.zero);
         public void SetTexture(string name, Texture v) => SetTexture(Shader.PropertyToID(name), v);
         public void SetTexture(int id, Texture v) => sheet.values[id] = v;
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-        public Texture GetTexture(int id) => sheet.Get<Texture>(id, null);
-        public void SetTextureOffset(string name, Vector2 v) => sheet.values[Shader.PropertyToID(name + "_ST_Offset")] = v;
-        public Vector2 GetTextureOffset(string name) => sheet.Get(Shader.PropertyToID(name + "_ST_Offset"), Vector2.zero);
-        public void SetTextureScale(string name, Vector2 v) => sheet.values[Shader.PropertyToID(name + "_ST_Scale")] = v;
-        public Vector2 GetTextureScale(string name) => sheet.Get(Shader.PropertyToID(name + "_ST_Scale"), Vector2.one);
-        public void EnableKeyword(string k) { if (!keywords.Contains(k)) keywords.Add(k); }
-        public void DisableKeyword(string k) => keywords.Remove(k);
-        public bool IsKeywordEnabled(string k) => keywords.Contains(k);
-        public void CopyPropertiesFromMaterial(Material m) { foreach (var kv in m.sheet.values) sheet.values[kv.Key] = kv.Value; }
     }
 
     public sealed class MaterialPropertyBlock
     {
         PropertySheet sheet = new PropertySheet();
-        public bool isEmpty => sheet.values.Count == 0;
         public void Clear() => sheet.values.Clear();
         internal void CopyFrom(MaterialPropertyBlock o) { foreach (var kv in o.sheet.values) sheet.values[kv.Key] = kv.Value; }
-        public bool HasProperty(int id) => sheet.values.ContainsKey(id);
         public void SetFloat(string name, float v) => sheet.values[Shader.PropertyToID(name)] = v;
         public void SetFloat(int id, float v) => sheet.values[id] = v;
-        public float GetFloat(string name) => sheet.Get(Shader.PropertyToID(name), 0f);
-        public float GetFloat(int id) => sheet.Get(id, 0f);
         public void SetInt(string name, int v) => SetFloat(name, v);
-        public void SetInt(int id, int v) => SetFloat(id, v);
-        public int GetInt(int id) => (int)GetFloat(id);
         public void SetColor(string name, Color v) => sheet.values[Shader.PropertyToID(name)] = v;
         public void SetColor(int id, Color v) => sheet.values[id] = v;
-        public Color GetColor(string name) => sheet.Get(Shader.PropertyToID(name), Color.clear);
-        public Color GetColor(int id) => sheet.Get(id, Color.clear);
         public void SetVector(string name, Vector4 v) => sheet.values[Shader.PropertyToID(name)] = v;
-        public void SetVector(int id, Vector4 v) => sheet.values[id] = v;
-        public Vector4 GetVector(string name) => sheet.Get(Shader.PropertyToID(name), Vector4.zero);
-        public Vector4 GetVector(int id) => sheet.Get(id, Vector4.zero);
         public void SetTexture(string name, Texture v) => sheet.values[Shader.PropertyToID(name)] = v;
-        public void SetTexture(int id, Texture v) => sheet.values[id] = v;
-        public Texture GetTexture(int id) => sheet.Get<Texture>(id, null);
     }
 
     public class Texture : Object
@@ -303,7 +232,6 @@ namespace UnityEngine
         public virtual int height { get => m_Height; set => m_Height = value; }
         public FilterMode filterMode = FilterMode.Bilinear;
         public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-        public int anisoLevel = 1, mipmapCount = 1;
     }
 
     public class Texture2D : Texture
@@ -320,9 +248,6 @@ namespace UnityEngine
         }
         public override int width { get => m_Width; set { } }
         public override int height { get => m_Height; set { } }
-        public static Texture2D whiteTexture => new Texture2D(4, 4);
-        public static Texture2D blackTexture { get { var t = new Texture2D(4, 4); t.SetPixels(new Color[16]); return t; } }
-        public bool Reinitialize(int width, int height) { m_Width = width; m_Height = height; pixels = new Color[width * height]; return true; }
 
         int Index(int x, int y)
         {
@@ -355,13 +280,11 @@ namespace UnityEngine
             for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) pixels[(y + j) * m_Width + x + i] = colors[j * w + i];
         }
         public Color32[] GetPixels32() { var r = new Color32[pixels.Length]; for (int i = 0; i < r.Length; i++) r[i] = pixels[i]; return r; }
-        public void SetPixels32(Color32[] colors) { for (int i = 0; i < colors.Length && i < pixels.Length; i++) pixels[i] = colors[i]; }
         public void SetPixels32(int x, int y, int w, int h, Color32[] colors)
         {
             for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) pixels[(y + j) * m_Width + x + i] = colors[j * w + i];
         }
         public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
         // Nothing is ever rendered, so the source target holds nothing: the block reads as clear.
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
@@ -409,18 +332,14 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        bool created;
         public static RenderTexture active;
         public int depth;
         public RenderTextureFormat format;
         public bool useMipMap, autoGenerateMips = true, enableRandomWrite;
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { m_Width = width; m_Height = height; this.depth = depth; this.format = format; }
-        public bool Create() { created = true; return true; }
-        public bool IsCreated() => created;
-        public void Release() { created = false; }
-        public static RenderTexture GetTemporary(int width, int height, int depth = 0) => new RenderTexture(width, height, depth);
-        public static void ReleaseTemporary(RenderTexture rt) => rt?.Release();
+        public bool Create() { return true; }
+        public void Release() { }
     }
 
     public class Sprite : Object
@@ -435,7 +354,6 @@ namespace UnityEngine
         public Vector2 textureRectOffset => Vector2.zero;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Bounds bounds => new Bounds(new Vector3((rect.width / 2f - pivot.x) / pixelsPerUnit, (rect.height / 2f - pivot.y) / pixelsPerUnit, 0f), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f));
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f, uint extrude = 0, SpriteMeshType meshType = SpriteMeshType.Tight)
             => new Sprite { m_Texture = texture, m_Rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
     }
@@ -444,15 +362,13 @@ namespace UnityEngine
     {
         Vector3[] m_Vertices = new Vector3[0], m_Normals = new Vector3[0];
         Vector4[] m_Tangents = new Vector4[0];
-        Vector2[] m_Uv = new Vector2[0], m_Uv2 = new Vector2[0];
+        Vector2[] m_Uv = new Vector2[0];
         Color[] m_Colors = new Color[0];
         int[] m_Triangles = new int[0];
         public Bounds bounds;
         public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])value.Clone(); }
         public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = (Vector3[])value.Clone(); }
-        public Vector4[] tangents { get => (Vector4[])m_Tangents.Clone(); set => m_Tangents = (Vector4[])value.Clone(); }
         public Vector2[] uv { get => (Vector2[])m_Uv.Clone(); set => m_Uv = (Vector2[])value.Clone(); }
-        public Vector2[] uv2 { get => (Vector2[])m_Uv2.Clone(); set => m_Uv2 = (Vector2[])value.Clone(); }
         public Color[] colors { get => (Color[])m_Colors.Clone(); set => m_Colors = (Color[])value.Clone(); }
         public Color32[] colors32
         {
@@ -461,22 +377,10 @@ namespace UnityEngine
         }
         public int[] triangles { get => (int[])m_Triangles.Clone(); set { m_Triangles = (int[])value.Clone(); RecalculateBounds(); } }
         public int vertexCount => m_Vertices.Length;
-        public int subMeshCount => 1;
-        public void Clear() { m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Tangents = new Vector4[0]; m_Uv = new Vector2[0]; m_Uv2 = new Vector2[0]; m_Colors = new Color[0]; m_Triangles = new int[0]; bounds = default; }
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
         public void SetVertices(List<Vector3> v) => m_Vertices = v.ToArray();
         public void GetVertices(List<Vector3> v) { v.Clear(); v.AddRange(m_Vertices); }
         public void GetNormals(List<Vector3> v) { v.Clear(); v.AddRange(m_Normals); }
-        public void GetColors(List<Color> v) { v.Clear(); v.AddRange(m_Colors); }
         public void GetColors(List<Color32> v) { v.Clear(); foreach (var c in m_Colors) v.Add(c); }
-        public void SetColors(List<Color32> v) { m_Colors = new Color[v.Count]; for (int i = 0; i < v.Count; i++) m_Colors[i] = v[i]; }
-        public void SetNormals(List<Vector3> v) => m_Normals = v.ToArray();
-        public void SetColors(List<Color> v) => m_Colors = v.ToArray();
-        public void SetUVs(int channel, List<Vector2> v) { if (channel == 0) m_Uv = v.ToArray(); else m_Uv2 = v.ToArray(); }
-        public void SetTriangles(List<int> t, int submesh) { m_Triangles = t.ToArray(); RecalculateBounds(); }
-        public void SetTriangles(int[] t, int submesh) { m_Triangles = (int[])t.Clone(); RecalculateBounds(); }
-        public int[] GetTriangles(int submesh) => triangles;
         public void RecalculateBounds()
         {
             if (m_Vertices.Length == 0) { bounds = default; return; }
@@ -553,9 +457,8 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public LightType type = LightType.Point;
         public Color color = Color.white;
-        public float intensity = 1f, range = 10f, spotAngle = 30f, shadowStrength = 1f;
+        public float intensity = 1f, range = 10f, shadowStrength = 1f;
         public LightShadows shadows = LightShadows.None;
     }
 
@@ -566,18 +469,15 @@ namespace UnityEngine
         public static AmbientMode ambientMode = AmbientMode.Skybox;
         public static DefaultReflectionMode defaultReflectionMode = DefaultReflectionMode.Skybox;
         public static Texture customReflection;
-        public static float reflectionIntensity = 1f, fogDensity = 0.01f;
+        public static float reflectionIntensity = 1f;
         public static int reflectionBounces = 1;
         public static bool fog;
     }
 
     public static class QualitySettings
     {
-        static int level;
-        public static int vSyncCount = 1, antiAliasing;
-        public static string[] names = { "Low", "Medium", "High" };
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = index;
-        public static int GetQualityLevel() => level;
+        public static int vSyncCount = 1;
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { }
     }
 
     public struct Resolution
@@ -591,10 +491,7 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static float dpi => 96f;
         public static FullScreenMode fullScreenMode = FullScreenMode.FullScreenWindow;
-        public static bool fullScreen { get => fullScreenMode != FullScreenMode.Windowed; set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static Resolution[] resolutions => new[]
         {
             new Resolution { width = 1280, height = 720, refreshRate = 60 },
@@ -602,28 +499,22 @@ namespace UnityEngine
             new Resolution { width = 1920, height = 1080, refreshRate = 60 },
         };
         public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; }
-        public static void SetResolution(int w, int h, bool full) => SetResolution(w, h, full ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
     }
 
     public class Display
     {
         public static Display main { get; } = new Display();
-        public static Display[] displays { get; } = { main };
         public int systemWidth => 1920;
         public int systemHeight => 1080;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
     }
 
     public static class Cursor
     {
         public static CursorLockMode lockState = CursorLockMode.None;
-        public static bool visible = true;
     }
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
         public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera = null, int submeshIndex = 0, MaterialPropertyBlock properties = null) { }
     }
@@ -636,7 +527,6 @@ namespace UnityEngine
             layerNames[0] = "Default"; layerNames[1] = "TransparentFX"; layerNames[2] = "Ignore Raycast"; layerNames[4] = "Water"; layerNames[5] = "UI";
         }
         int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask m) => m.m_Mask;
         public static implicit operator LayerMask(int v) => new LayerMask { m_Mask = v };
         // The project's own layers live in its settings, which are not here: each new name takes the next free user layer.
@@ -669,7 +559,6 @@ namespace UnityEngine
         public static Color color = Color.white;
         public static Matrix4x4 matrix = Matrix4x4.identity;
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
