@@ -10,23 +10,14 @@ namespace TMPro
 {
     public class TMP_InputField : Selectable, ISubmitHandler, IPointerClickHandler
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SelectionEvent : UnityEvent<string> { }
 
         [SerializeField] protected string m_Text = string.Empty;
         public TMP_Text textComponent;
-        public Graphic placeholder;
         public int characterLimit;
-        public ContentType contentType;
-        public LineType lineType;
-        public bool readOnly;
-        public bool richText = true;
         public bool restoreOriginalTextOnEscape = true;
-        public bool onFocusSelectAll = true;
-        public bool resetOnDeActivation = true;
         public int caretPosition;
         public int stringPosition;
         public int selectionAnchorPosition;
@@ -37,7 +28,6 @@ namespace TMPro
         public SelectionEvent onSelect = new SelectionEvent();
         public SelectionEvent onDeselect = new SelectionEvent();
         public bool isFocused { get; private set; }
-        string originalText;
 
         public string text { get => m_Text; set => SetText(value, true); }
         public void SetTextWithoutNotify(string input) => SetText(input, false);
@@ -57,7 +47,6 @@ namespace TMPro
         {
             if (!IsActive() || !IsInteractable() || isFocused) return;
             isFocused = true;
-            originalText = m_Text;
         }
 
         public void DeactivateInputField(bool clearSelection = false)
@@ -68,13 +57,6 @@ namespace TMPro
         }
 
         public void MoveTextEnd(bool shift) { caretPosition = stringPosition = m_Text.Length; if (!shift) selectionAnchorPosition = selectionFocusPosition = caretPosition; }
-        public void MoveTextStart(bool shift) { caretPosition = stringPosition = 0; if (!shift) selectionAnchorPosition = selectionFocusPosition = 0; }
-
-        public void Cancel()
-        {
-            if (restoreOriginalTextOnEscape && isFocused) text = originalText;
-            DeactivateInputField();
-        }
 
         public override void OnSelect(BaseEventData eventData)
         {
@@ -112,8 +94,6 @@ namespace TMPro
             public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
@@ -124,19 +104,6 @@ namespace TMPro
         [SerializeField] int m_Value;
         public bool IsExpanded { get; private set; }
 
-        public int value { get => m_Value; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
-
-        void Set(int input, bool sendCallback)
-        {
-            if (options.Count == 0) return;
-            input = Mathf.Clamp(input, 0, options.Count - 1);
-            if (m_Value == input) return;
-            m_Value = input;
-            RefreshShownValue();
-            if (sendCallback) onValueChanged.Invoke(m_Value);
-        }
-
         public void RefreshShownValue()
         {
             var data = options.Count > 0 && m_Value >= 0 && m_Value < options.Count ? options[m_Value] : null;
@@ -144,12 +111,9 @@ namespace TMPro
             if (captionImage != null) captionImage.sprite = data?.image;
         }
 
-        public void AddOptions(List<OptionData> options) { this.options.AddRange(options); RefreshShownValue(); }
         public void AddOptions(List<string> options) { foreach (var s in options) this.options.Add(new OptionData(s)); RefreshShownValue(); }
-        public void AddOptions(List<Sprite> options) { foreach (var s in options) this.options.Add(new OptionData(s)); RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
         public void Show() { if (IsActive() && IsInteractable()) IsExpanded = true; }
-        public void Hide() => IsExpanded = false;
         public virtual void OnPointerClick(PointerEventData eventData) => Show();
         public virtual void OnSubmit(BaseEventData eventData) => Show();
     }

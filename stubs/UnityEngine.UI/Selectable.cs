@@ -1,4 +1,4 @@
-// Stand-in for uGUI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar, InputField): they hold their values and fire their events when set or clicked.
+// Stand-in for uGUI's selectables (Selectable, Button, Toggle, ToggleGroup, Slider, InputField): they hold their values and fire their events when set or clicked.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -30,20 +30,10 @@ namespace UnityEngine.UI
     }
 
     [Serializable]
-    public struct SpriteState
-    {
-        public Sprite highlightedSprite;
-        public Sprite pressedSprite;
-        public Sprite selectedSprite;
-        public Sprite disabledSprite;
-    }
-
-    [Serializable]
     public struct Navigation
     {
         [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
         public Mode mode;
-        public bool wrapAround;
         public Selectable selectOnUp;
         public Selectable selectOnDown;
         public Selectable selectOnLeft;
@@ -57,18 +47,14 @@ namespace UnityEngine.UI
         protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
 
         static readonly List<Selectable> s_Selectables = new List<Selectable>();
-        public static Selectable[] allSelectablesArray => s_Selectables.ToArray();
-        public static int allSelectableCount => s_Selectables.Count;
 
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
         public Navigation navigation = Navigation.defaultNavigation;
         public Transition transition = Transition.ColorTint;
         public ColorBlock colors = ColorBlock.defaultColorBlock;
-        public SpriteState spriteState;
         public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
         public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
-        public Animator animator => GetComponent<Animator>();
         bool groupsAllowInteraction = true;
         protected bool isPointerInside { get; set; }
         protected bool isPointerDown { get; set; }
@@ -132,7 +118,6 @@ namespace UnityEngine.UI
 
         void OnSetProperty() => DoStateTransition(currentSelectionState, false);
         protected void EvaluateAndTransitionToSelectionState() { if (IsActive()) DoStateTransition(currentSelectionState, false); }
-        protected virtual void InstantClearState() { isPointerInside = isPointerDown = hasSelection = false; DoStateTransition(SelectionState.Normal, true); }
 
         protected virtual void DoStateTransition(SelectionState state, bool instant)
         {
@@ -234,10 +219,8 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
         public Graphic graphic;
         ToggleGroup m_Group;
         [SerializeField] bool m_IsOn;
@@ -322,7 +305,6 @@ namespace UnityEngine.UI
         public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
         public void UnregisterToggle(Toggle toggle) => m_Toggles.Remove(toggle);
         public bool AnyTogglesOn() => m_Toggles.Exists(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => m_Toggles.FindAll(t => t.isOn);
         public Toggle GetFirstActiveToggle() => m_Toggles.Find(t => t.isOn);
 
         public void SetAllTogglesOff(bool sendCallback = true)
@@ -346,7 +328,6 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] float m_MinValue;
@@ -354,19 +335,11 @@ namespace UnityEngine.UI
         [SerializeField] bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         public RectTransform fillRect;
-        public RectTransform handleRect;
-        public Direction direction;
         public SliderEvent onValueChanged = new SliderEvent();
 
         public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value, true); } }
         public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value, true); }
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         protected virtual void Set(float input, bool sendCallback = true)
@@ -379,51 +352,21 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Scrollbar : Selectable
-    {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-
-        [SerializeField] float m_Value;
-        [SerializeField] float m_Size = 0.2f;
-        public RectTransform handleRect;
-        public Direction direction;
-        public int numberOfSteps;
-        public ScrollEvent onValueChanged = new ScrollEvent();
-        public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
-        public float value { get => m_Value; set => Set(value, true); }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
-        void Set(float input, bool sendCallback)
-        {
-            float v = Mathf.Clamp01(input);
-            if (numberOfSteps > 1) v = Mathf.Round(v * (numberOfSteps - 1)) / (numberOfSteps - 1);
-            if (m_Value == v) return;
-            m_Value = v;
-            if (sendCallback) onValueChanged.Invoke(v);
-        }
-    }
-
     public class InputField : Selectable, ISubmitHandler
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class EndEditEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] protected string m_Text = string.Empty;
         public Text textComponent;
-        public Graphic placeholder;
         public int characterLimit;
-        public ContentType contentType;
-        public bool readOnly;
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public EndEditEvent onEndEdit = new EndEditEvent();
         public SubmitEvent onSubmit = new SubmitEvent();
         public bool isFocused { get; private set; }
 
         public string text { get => m_Text; set => SetText(value, true); }
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
 
         void SetText(string value, bool sendCallback)
         {
@@ -435,7 +378,6 @@ namespace UnityEngine.UI
             if (sendCallback) onValueChanged.Invoke(value);
         }
 
-        public void ActivateInputField() { if (IsInteractable()) isFocused = true; }
         public void DeactivateInputField() { if (!isFocused) return; isFocused = false; onEndEdit.Invoke(m_Text); }
         public virtual void OnSubmit(BaseEventData eventData) { if (!IsActive() || !IsInteractable()) return; onSubmit.Invoke(m_Text); DeactivateInputField(); }
         public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }

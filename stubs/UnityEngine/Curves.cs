@@ -31,8 +31,6 @@ namespace UnityEngine
             get => m_Keys.ToArray();
             set { m_Keys = new List<Keyframe>(value ?? Array.Empty<Keyframe>()); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
         }
-        public int length => m_Keys.Count;
-        public Keyframe this[int i] => m_Keys[i];
 
         public int AddKey(Keyframe key)
         {
@@ -51,8 +49,6 @@ namespace UnityEngine
             if (i >= 0) SmoothTangents(i);
             return i;
         }
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
-        public int MoveKey(int index, Keyframe key) { m_Keys.RemoveAt(index); return AddKey(key); }
         public void SmoothTangents(int index, float weight = 0f)
         {
             Keyframe k = m_Keys[index];
