@@ -294,7 +294,8 @@ namespace Host
                 var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
                 bool sceneObject = !prefab && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type));
-                bool singleton = type.GetField("Inst", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)?.FieldType.IsAssignableFrom(type) == true;
+                const BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
+                bool singleton = (type.GetField("Inst", statics)?.FieldType ?? type.GetProperty("Inst", statics)?.PropertyType)?.IsAssignableFrom(type) == true;
                 if (sceneObject && singleton && Engine.LiveObjects.FirstOrDefault(type.IsInstanceOfType) is Object live) return live;
                 bool shared = (!sceneObject || singleton) && set == null;
                 if (shared && placeholders.TryGetValue((type, prefab), out var o)) return o;
