@@ -1,5 +1,6 @@
-// The scenes, which are not written: each scene name to the root scripts it holds, and what Unity's loader gives
-// a serialized field that no scene filled. A script missing from the build is skipped with a log line.
+// The scenes, which are not written: each scene name to the objects it holds, what Unity's loader gives a serialized field
+// that no scene filled, and small tables of what the game's code fixes that a scene would hold (slots, components beside a
+// script, values of the object behind a field, prefab lists). A script missing from the build is skipped with a log line.
 using System;
 using System.Collections;
 using System.Collections.Generic;
