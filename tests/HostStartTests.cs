@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Host;
@@ -40,7 +39,7 @@ public class HostStartTests
         var saves = Path.Combine(Path.GetTempPath(), "host-start-" + Guid.NewGuid().ToString("N"));
         try
         {
-            var first = RunHost(saves, "call LanguageSelectionMenu OnConfirmSelectLanguage", "frames 600", "key Space", "frames 300",
+            var first = HostRun.Run(saves, "call LanguageSelectionMenu OnConfirmSelectLanguage", "frames 600", "key Space", "frames 300",
                 "call PersistencePanel get_MainMenuTransitioningDone", "list", "quit");
             Assert.DoesNotContain("Exception", first);
             Assert.Contains("scene PersistenceScene", first);
@@ -50,7 +49,7 @@ public class HostStartTests
             var saved = Path.Combine(saves, "saved");
             Directory.CreateDirectory(saved);
             File.WriteAllText(Path.Combine(saved, "PlayerPrefs.json"), "{ \"strings\": { \"selected-locale\": \"en\" } }");
-            var second = RunHost(saved, "frames 600", "key Space", "frames 300", "call PersistencePanel get_MainMenuTransitioningDone", "list", "quit");
+            var second = HostRun.Run(saved, "frames 600", "key Space", "frames 300", "call PersistencePanel get_MainMenuTransitioningDone", "list", "quit");
             Assert.DoesNotContain("Exception", second);
             Assert.Contains("scene MAINMENU (active)", second);
             Assert.Contains("[host] PersistencePanel.get_MainMenuTransitioningDone returned True", second);
@@ -70,13 +69,7 @@ public class HostStartTests
         var saves = Path.Combine(Path.GetTempPath(), "host-start-" + Guid.NewGuid().ToString("N"));
         try
         {
-            var output = RunHost(saves, "call LanguageSelectionMenu OnConfirmSelectLanguage", "frames 600", "key Space", "frames 300",
-                "call MainMenuController NewGame", "frames 120",
-                "call Toggle@nationToggles[0] set_isOn true", "call CareerProfileCreation OnNationToggleValueChanged true", "call CareerProfileCreation Next", "frames 120",
-                "call Toggle@careerBgToggles[0] set_isOn true", "call CareerProfileCreation OnCareerBgChanged 0", "call CareerProfileCreation Next", "frames 120",
-                "call TMP_InputField@firstNameField set_text Ann", "call TMP_InputField@lastNameField set_text Smith", "call TMP_InputField@aliasField set_text Ace",
-                "call CareerProfileCreation OnEditName", "call CareerProfileCreation Next",
-                "call PlayerAirship GetPlayerShip", "quit");
+            var output = HostRun.Run(saves, HostRun.NewGame.Concat(new[] { "call PlayerAirship GetPlayerShip", "quit" }).ToArray());
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("[host] PlayerAirship.GetPlayerShip returned Starter Frigate (Airship)", output);
         }
@@ -84,19 +77,5 @@ public class HostStartTests
         {
             if (Directory.Exists(saves)) Directory.Delete(saves, true);
         }
-    }
-
-    static string RunHost(string saves, params string[] commands)
-    {
-        var info = new ProcessStartInfo("dotnet", $"\"{typeof(Program).Assembly.Location}\"") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-        info.Environment["UNITY_PERSISTENT_DATA_PATH"] = saves;
-        info.Environment["UNITY_DATA_PATH"] = Application.dataPath;
-        using var host = Process.Start(info);
-        var error = host.StandardError.ReadToEndAsync();
-        foreach (var c in commands) host.StandardInput.WriteLine(c);
-        host.StandardInput.Close();
-        var output = host.StandardOutput.ReadToEnd();
-        Assert.True(host.WaitForExit(120000));
-        return output + error.Result;
     }
 }
