@@ -36,7 +36,7 @@ public abstract class BasePlayerSaveObject
 	/// </summary>
 	public void SaveToTemp(DataCenterBase.DataCenterEvents onSavedCallback)
 	{
-		Save(PlayerManager.Inst.SaveInfo.saveDirectory + ".tmpSave\\", onSavedCallback);
+		Save(PlayerManager.Inst.SaveInfo.saveDirectory + ".tmpSave/", onSavedCallback);
 		isDataChanged = false;
 	}
 
@@ -48,9 +48,9 @@ public abstract class BasePlayerSaveObject
 	{
 		if (isDataChanged || forceSave)
 		{
-			// The path is saveDirectory plus slot plus a trailing backslash; SetDataPath then
-			// appends refName, giving for example "<saveDirectory>Auto1\\Commander".
-			Save(PlayerManager.Inst.SaveInfo.saveDirectory + PlayerManager.Inst.AutoSaveSlot + "\\", onSavedCallback);
+			// The path is saveDirectory plus slot plus a trailing separator; SetDataPath then
+			// appends refName, giving for example "<saveDirectory>Auto1/Commander".
+			Save(PlayerManager.Inst.SaveInfo.saveDirectory + PlayerManager.Inst.AutoSaveSlot + "/", onSavedCallback);
 		}
 		isDataChanged = false;
 	}
@@ -61,7 +61,7 @@ public abstract class BasePlayerSaveObject
 	/// </summary>
 	public void ManualSave(string slot)
 	{
-		Save(PlayerManager.Inst.SaveInfo.saveDirectory + slot + "\\");
+		Save(PlayerManager.Inst.SaveInfo.saveDirectory + slot + "/");
 	}
 
 	/// <summary>

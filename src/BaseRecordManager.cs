@@ -28,9 +28,9 @@ public class BaseRecordManager : MonoBehaviour {
         // The non-short-circuit | is used, but both sides are plain bools, so it works the same as
         // ||.
         if(isDataChanged | forceSave) {
-            // The path ends in a backslash because SetDataPath appends refName straight onto it,
-            // giving "<saveDirectory><slot>\<refName>".
-            Save(PlayerManager.Inst.SaveInfo.saveDirectory + PlayerManager.Inst.AutoSaveSlot + @"\");
+            // The path ends in a separator because SetDataPath appends refName straight onto it,
+            // giving "<saveDirectory><slot>/<refName>".
+            Save(PlayerManager.Inst.SaveInfo.saveDirectory + PlayerManager.Inst.AutoSaveSlot + "/");
         }
         // The flag is reset even when nothing was saved, so a change marked during the save is not
         // kept for the next call.
@@ -40,7 +40,7 @@ public class BaseRecordManager : MonoBehaviour {
         if(isDataChanged | forceSave) {
             // A fixed ".tmpSave" folder is used, so each temporary save overwrites the previous
             // one.
-            Save(PlayerManager.Inst.SaveInfo.saveDirectory + @".tmpSave" + @"\", onSavedCallback);
+            Save(PlayerManager.Inst.SaveInfo.saveDirectory + @".tmpSave" + "/", onSavedCallback);
         }
         isDataChanged = false; //保存完後重設flag
     }
@@ -48,7 +48,7 @@ public class BaseRecordManager : MonoBehaviour {
     // 手動保存
     public void ManualSave(string slot) {
         // A manual save always writes, whatever the changed flag says.
-        Save(PlayerManager.Inst.SaveInfo.saveDirectory + slot + @"\");
+        Save(PlayerManager.Inst.SaveInfo.saveDirectory + slot + "/");
     }
 
     public virtual void Load(string path) {

@@ -32,9 +32,9 @@ public class BaseWorldManager : MonoBehaviour {
     public void AutoSave(bool forceSave = false) {
         // The non-short-circuit | makes no difference here, because both sides are plain bools.
         if(isDataChanged | forceSave) {
-            // The path ends in a backslash because SetDataPath appends refName to it, giving
-            // "<saveDirectory><slot>\<refName>".
-            Save(PlayerManager.Inst.SaveInfo.saveDirectory + PlayerManager.Inst.AutoSaveSlot + @"\");
+            // The path ends in a separator because SetDataPath appends refName to it, giving
+            // "<saveDirectory><slot>/<refName>".
+            Save(PlayerManager.Inst.SaveInfo.saveDirectory + PlayerManager.Inst.AutoSaveSlot + "/");
         }
         // The flag is cleared whether or not a save happened, so changes marked during the save
         // are not carried over.
@@ -43,7 +43,7 @@ public class BaseWorldManager : MonoBehaviour {
     public void AutoSaveToTemp(DataCenterBase.DataCenterEvents onSavedCallback, bool forceSave = false) {
         if(isDataChanged | forceSave) {
             // All temporary saves share one ".tmpSave" folder, so each overwrites the last.
-            Save(PlayerManager.Inst.SaveInfo.saveDirectory + @".tmpSave" + @"\", onSavedCallback);
+            Save(PlayerManager.Inst.SaveInfo.saveDirectory + @".tmpSave" + "/", onSavedCallback);
         }
         isDataChanged = false; //保存完後重設flag
     }
@@ -51,7 +51,7 @@ public class BaseWorldManager : MonoBehaviour {
     // 手動保存
     public void ManualSave(string slot) {
         // Writes every time, ignoring the changed flag.
-        Save(PlayerManager.Inst.SaveInfo.saveDirectory + slot + @"\");
+        Save(PlayerManager.Inst.SaveInfo.saveDirectory + slot + "/");
     }
 
     public virtual void Load(string path) {

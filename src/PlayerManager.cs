@@ -109,11 +109,11 @@ public class PlayerManager : MonoBehaviour
     {
         if (Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor)
         {
-            SaveInfo = new SaveInfoData(Application.dataPath + "\\..\\..\\Documents\\AKA\\");
+            SaveInfo = new SaveInfoData(Application.dataPath + "/../../Documents/AKA/");
         }
         else
         {
-            SaveInfo = new SaveInfoData(Application.persistentDataPath + "\\AKA\\");
+            SaveInfo = new SaveInfoData(Application.persistentDataPath + "/AKA/");
         }
     }
 
@@ -121,7 +121,7 @@ public class PlayerManager : MonoBehaviour
     {
         // Slot folders sit under the save root, and every component reads from the same folder
         // path.
-        string rootPath = SaveInfo.saveDirectory + slot + "\\";
+        string rootPath = SaveInfo.saveDirectory + slot + "/";
 
         WorldDataCenter.Inst.LoadAllWorldData(rootPath);
         RecordDataCenter.Inst.LoadAllRecordData(rootPath);
@@ -189,11 +189,11 @@ public class PlayerManager : MonoBehaviour
         GameSession.SaveToTemp(OnAutoSaved);
         WorldDataCenter.Inst.TriggerAutoSave(OnAutoSaved);
         RecordDataCenter.Inst.TriggerAutoSave(OnAutoSaved);
-        StartCoroutine(TakeScreenshotCoroutine(SaveInfo.saveDirectory + TEMP_SAVE_DIRECTORY_NAME + "\\", OnAutoSaved));
+        StartCoroutine(TakeScreenshotCoroutine(SaveInfo.saveDirectory + TEMP_SAVE_DIRECTORY_NAME + "/", OnAutoSaved));
 
         // Stamps the slot folder so the rotation picks it last next time, and so
         // GetLastAutoSaveTime reports it.
-        currentSavedDirectory = new DirectoryInfo(SaveInfo.saveDirectory + autoSaveSlot + "\\")
+        currentSavedDirectory = new DirectoryInfo(SaveInfo.saveDirectory + autoSaveSlot + "/")
         {
             LastWriteTime = System.DateTime.Now
         };
@@ -210,9 +210,9 @@ public class PlayerManager : MonoBehaviour
         // early.
         if (currentSavedCount == 12)
         {
-            string saveDirectoryPath = SaveInfo.saveDirectory + autoSaveSlot + "\\";
+            string saveDirectoryPath = SaveInfo.saveDirectory + autoSaveSlot + "/";
 
-            DirectoryInfo tempDirectory = new DirectoryInfo(SaveInfo.saveDirectory + TEMP_SAVE_DIRECTORY_NAME + "\\");
+            DirectoryInfo tempDirectory = new DirectoryInfo(SaveInfo.saveDirectory + TEMP_SAVE_DIRECTORY_NAME + "/");
             if (tempDirectory.Exists && tempDirectory.GetFiles().Length > 0)
             {
                 foreach (var file in tempDirectory.GetFiles())
@@ -231,7 +231,7 @@ public class PlayerManager : MonoBehaviour
 
     private void CreateTempDirectory()
     {
-        DirectoryInfo tempDirectory = new DirectoryInfo(SaveInfo.saveDirectory + TEMP_SAVE_DIRECTORY_NAME + "\\");
+        DirectoryInfo tempDirectory = new DirectoryInfo(SaveInfo.saveDirectory + TEMP_SAVE_DIRECTORY_NAME + "/");
         if (!tempDirectory.Exists)
         {
             tempDirectory.Create();
@@ -267,7 +267,7 @@ public class PlayerManager : MonoBehaviour
         {
             string saveSlot = "a" + i;
 
-            DirectoryInfo directory = new DirectoryInfo(SaveInfo.saveDirectory + saveSlot + "\\");
+            DirectoryInfo directory = new DirectoryInfo(SaveInfo.saveDirectory + saveSlot + "/");
             if (!directory.Exists)
             {
                 autoSaveSlot = saveSlot;
@@ -282,7 +282,7 @@ public class PlayerManager : MonoBehaviour
             }
         }
 
-        DirectoryInfo oldestDirectory = new DirectoryInfo(SaveInfo.saveDirectory + saveSlotName + "\\");
+        DirectoryInfo oldestDirectory = new DirectoryInfo(SaveInfo.saveDirectory + saveSlotName + "/");
         if (oldestDirectory.Exists)
         {
             if (oldestDirectory.GetFiles().Length > 0)
@@ -308,7 +308,7 @@ public class PlayerManager : MonoBehaviour
         {
             string saveSlot = "a" + i;
 
-            DirectoryInfo directory = new DirectoryInfo(SaveInfo.saveDirectory + saveSlot + "\\");
+            DirectoryInfo directory = new DirectoryInfo(SaveInfo.saveDirectory + saveSlot + "/");
             if (directory.Exists)
             {
                 if (directory.LastWriteTime > lastDateTime)
@@ -335,7 +335,7 @@ public class PlayerManager : MonoBehaviour
 
         currentSavedCount = 0;
 
-        string outputPath = SaveInfo.saveDirectory + slot + "\\";
+        string outputPath = SaveInfo.saveDirectory + slot + "/";
 
         currentSavedDirectory = new DirectoryInfo(outputPath);
         if (!currentSavedDirectory.Exists)
@@ -356,7 +356,7 @@ public class PlayerManager : MonoBehaviour
         // callback differs.
         WorldDataCenter.Inst.TriggerAutoSave(OnManualSaved);
         RecordDataCenter.Inst.TriggerAutoSave(OnManualSaved);
-        StartCoroutine(TakeScreenshotCoroutine(SaveInfo.saveDirectory + TEMP_SAVE_DIRECTORY_NAME + "\\", OnManualSaved));
+        StartCoroutine(TakeScreenshotCoroutine(SaveInfo.saveDirectory + TEMP_SAVE_DIRECTORY_NAME + "/", OnManualSaved));
 
         currentSavedDirectory.LastWriteTime = System.DateTime.Now;
         currentSavedDirectory.Refresh();
@@ -367,13 +367,13 @@ public class PlayerManager : MonoBehaviour
         currentSavedCount++;
         if (currentSavedCount == 12)
         {
-            DirectoryInfo tempDirectory = new DirectoryInfo(SaveInfo.saveDirectory + TEMP_SAVE_DIRECTORY_NAME + "\\");
+            DirectoryInfo tempDirectory = new DirectoryInfo(SaveInfo.saveDirectory + TEMP_SAVE_DIRECTORY_NAME + "/");
             if (tempDirectory.Exists && tempDirectory.GetFiles().Length > 0)
             {
                 foreach (var file in tempDirectory.GetFiles())
                 {
                     // FullName is used without a separator. This relies on outputPath ending with
-                    // a backslash, which DirectoryInfo keeps in FullName.
+                    // a separator, which DirectoryInfo keeps in FullName.
                     file.MoveTo(currentSavedDirectory.FullName + file.Name);
                 }
             }
@@ -385,7 +385,7 @@ public class PlayerManager : MonoBehaviour
 
     public void DeleteSaveSlot(string slot)
     {
-        DirectoryInfo directory = new DirectoryInfo(SaveInfo.saveDirectory + slot + "\\");
+        DirectoryInfo directory = new DirectoryInfo(SaveInfo.saveDirectory + slot + "/");
         if (directory.Exists)
         {
             directory.Delete(true);

@@ -244,9 +244,9 @@ public class SaveLoadPanel : BaseFullScreenPopup {
             if (i >= saveSlotSorted.Count)
                 break;
 
-            // Slot paths are built by joining the save directory, the folder name and a backslash,
+            // Slot paths are built by joining the save directory, the folder name and a separator,
             // so the save directory must already end in a separator.
-            string path = PlayerManager.Inst.SaveInfo.saveDirectory + saveSlotSorted[i] + "\\";
+            string path = PlayerManager.Inst.SaveInfo.saveDirectory + saveSlotSorted[i] + "/";
             if (new DirectoryInfo(path).Exists)
             {
 
@@ -410,7 +410,7 @@ public class SaveLoadPanel : BaseFullScreenPopup {
         // folder, so the overwritten save becomes a manual one under a new name.
         if (currentSelectSlot.SlotDir.Contains("a"))
         {
-            DirectoryInfo destinateDir = new DirectoryInfo(PlayerManager.Inst.SaveInfo.saveDirectory + currentSelectSlot.SlotDir + "\\");
+            DirectoryInfo destinateDir = new DirectoryInfo(PlayerManager.Inst.SaveInfo.saveDirectory + currentSelectSlot.SlotDir + "/");
 
             if (destinateDir.Exists)
             {
@@ -421,7 +421,7 @@ public class SaveLoadPanel : BaseFullScreenPopup {
         }
         else
         {
-            DirectoryInfo destinateDir = new DirectoryInfo(PlayerManager.Inst.SaveInfo.saveDirectory + currentSelectSlot.SlotDir + "\\");
+            DirectoryInfo destinateDir = new DirectoryInfo(PlayerManager.Inst.SaveInfo.saveDirectory + currentSelectSlot.SlotDir + "/");
 
             if (destinateDir.Exists)
             {
@@ -445,7 +445,7 @@ public class SaveLoadPanel : BaseFullScreenPopup {
         // 1000 are taken, directory stays empty.
         for (int i = 0; i < 1000; i++)
         {
-            if (!(new DirectoryInfo(PlayerManager.Inst.SaveInfo.saveDirectory + i.ToString() + "\\").Exists))
+            if (!(new DirectoryInfo(PlayerManager.Inst.SaveInfo.saveDirectory + i.ToString() + "/").Exists))
             {
                 directory = i.ToString();
                 break;
@@ -554,7 +554,7 @@ public class SaveLoadPanel : BaseFullScreenPopup {
     {
         if (!currentSelectSlot.isNewSaveFileSlot)
         {
-            string path = PlayerManager.Inst.SaveInfo.saveDirectory + currentSelectSlot.SlotDir + "\\";
+            string path = PlayerManager.Inst.SaveInfo.saveDirectory + currentSelectSlot.SlotDir + "/";
             DirectoryInfo destinateDir = new DirectoryInfo(path);
 
             detailWealthText.SetText(currentSelectSlot.Currency);
@@ -683,7 +683,7 @@ public class SaveLoadPanel : BaseFullScreenPopup {
     /// </summary>
     bool IsValidSave(string slot)
     {
-        DirectoryInfo dir = new System.IO.DirectoryInfo(PlayerManager.Inst.SaveInfo.saveDirectory + slot + "\\");
+        DirectoryInfo dir = new System.IO.DirectoryInfo(PlayerManager.Inst.SaveInfo.saveDirectory + slot + "/");
         if (dir.Exists)
         {
             foreach (var fileName in SAVE_FILE_NAME)
@@ -799,7 +799,7 @@ public class SaveLoadPanel : BaseFullScreenPopup {
     /// </summary>
     public List<string> GetLastestSaveSlotMissingDLCItems()
     {
-        string path = PlayerManager.Inst.SaveInfo.saveDirectory + lastestSaveSlot + "\\";
+        string path = PlayerManager.Inst.SaveInfo.saveDirectory + lastestSaveSlot + "/";
         DirectoryInfo destinateDir = new DirectoryInfo(path);
         if (destinateDir.Exists)//startup has save or not
         {

@@ -122,7 +122,7 @@ public class SaveLoadSlot : MonoBehaviour
     {
         // A missing folder is skipped rather than treated as an error, so confirming twice does
         // not throw.
-        var f = new System.IO.DirectoryInfo(PlayerManager.Inst.SaveInfo.saveDirectory + this.slotDir + "\\");
+        var f = new System.IO.DirectoryInfo(PlayerManager.Inst.SaveInfo.saveDirectory + this.slotDir + "/");
         if (f.Exists)
         {
             f.Delete(true);

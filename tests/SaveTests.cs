@@ -12,18 +12,18 @@ public class SaveFixture : IDisposable
         Stage.Center<PlayerDataCenter>("Commander", "Profile");
         pm = Stage.Add<PlayerManager>();
         pm.InitSaveInfo();
-        Stage.Wipe(pm.SaveInfo.saveDirectory);
+        if (System.IO.Directory.Exists(pm.SaveInfo.saveDirectory)) System.IO.Directory.Delete(pm.SaveInfo.saveDirectory, true);
         pm.Commander.InitData("Commander");
         pm.Commander.CreateDefault();
-        Slot = pm.SaveInfo.saveDirectory + slot + "\\";
+        Slot = pm.SaveInfo.saveDirectory + slot + "/";
     }
 
     public string Slot { get; }
-    public string FileOf(string slot) => pm.SaveInfo.saveDirectory + slot + "\\Commander";
+    public string FileOf(string slot) => pm.SaveInfo.saveDirectory + slot + "/Commander";
 
     public void Dispose()
     {
-        Stage.Wipe(pm.SaveInfo.saveDirectory);
+        if (System.IO.Directory.Exists(pm.SaveInfo.saveDirectory)) System.IO.Directory.Delete(pm.SaveInfo.saveDirectory, true);
         Stage.Reset();
     }
 }

@@ -11,7 +11,7 @@ public class SlotFixture : IDisposable
 
     public SlotFixture()
     {
-        Stage.Wipe(Root);
+        if (System.IO.Directory.Exists(Root)) System.IO.Directory.Delete(Root, true);
         Stage.Add<MerchantWorldManager>();
         Stage.Add<TransactionRecordManager>();
         Stage.Add<IndustryProductionManager>().Init();
@@ -47,13 +47,13 @@ public class SlotFixture : IDisposable
         ItemWorldManager.Inst.Clear();
     }
 
-    public bool Finished => !Directory.Exists(Root + PlayerManager.TEMP_SAVE_DIRECTORY_NAME + "\\");
+    public bool Finished => !Directory.Exists(Root + PlayerManager.TEMP_SAVE_DIRECTORY_NAME + "/");
 
     public void Dispose()
     {
         UnityEngine.Object.DestroyImmediate(CameraManager.Inst.gameObject);
         typeof(CameraManager).GetField("isInit", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
-        Stage.Wipe(Root);
+        if (System.IO.Directory.Exists(Root)) System.IO.Directory.Delete(Root, true);
         Stage.Reset();
     }
 }
@@ -87,10 +87,10 @@ public class SlotTests
         UnityEngine.Engine.RunFrames(2);
         Assert.Equal(1, done);
         Assert.True(f.Finished);
-        Assert.True(Directory.Exists(f.Root + "s2\\"));
+        Assert.True(Directory.Exists(f.Root + "s2/"));
 
         f.w.pm.DeleteSaveSlot("s2");
-        Assert.False(Directory.Exists(f.Root + "s2\\"));
+        Assert.False(Directory.Exists(f.Root + "s2/"));
     }
 
     [Fact]

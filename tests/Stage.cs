@@ -62,20 +62,6 @@ static class Stage
         return db;
     }
 
-    // Deletes what was saved under a save root. The save code joins paths with backslashes, which are plain name
-    // characters outside Windows, so its files and folders sit beside the root with names that start with it.
-    public static void Wipe(string root)
-    {
-        var dir = Path.GetDirectoryName(root);
-        if (!Directory.Exists(dir)) return;
-        foreach (var p in Directory.GetFileSystemEntries(dir))
-            if (p.StartsWith(root))
-            {
-                if (Directory.Exists(p)) Directory.Delete(p, true);
-                else File.Delete(p);
-            }
-    }
-
     public static void Set(object target, string field, object value)
     {
         for (var t = target.GetType(); t != null; t = t.BaseType)

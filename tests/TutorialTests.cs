@@ -18,7 +18,7 @@ public class TutorialTests : IDisposable
 
     public void Dispose()
     {
-        Stage.Wipe(pm.SaveInfo.saveDirectory);
+        if (System.IO.Directory.Exists(pm.SaveInfo.saveDirectory)) System.IO.Directory.Delete(pm.SaveInfo.saveDirectory, true);
         Stage.Reset();
     }
 

@@ -71,10 +71,10 @@ namespace GameData.ShipParts
         // Load data from the player's ship parts file in persistent data
         public static ShipPartSaveData LoadPlayerShipPartDataByIndex(int shipIndex, string slot)
         {
-            // The path is relative and uses backslashes, for example slot "A" and index 2 give
-            // "A\ShipPartLayout\2.json". On failure this logs and returns null, so callers must
+            // The path is relative, for example slot "A" and index 2 give
+            // "A/ShipPartLayout/2.json". On failure this logs and returns null, so callers must
             // check for null.
-            ShipPartSaveData data = JSONHelper.LoadUserJSONAsObject<ShipPartSaveData>(slot + "\\ShipPartLayout\\" + string.Concat(shipIndex.ToString(), ".json"));
+            ShipPartSaveData data = JSONHelper.LoadUserJSONAsObject<ShipPartSaveData>(slot + "/ShipPartLayout/" + string.Concat(shipIndex.ToString(), ".json"));
             if (data == null)
                 Debug.LogError("Error :: Can't Deserialize ship part index " + shipIndex.ToString());
 
@@ -85,7 +85,7 @@ namespace GameData.ShipParts
         public static ShipPartSaveData LoadLoadoutShipPartDataByIndex(int shipIndex)
         {
             // This path is shared by all save slots, unlike the player layout above.
-            ShipPartSaveData data = JSONHelper.LoadUserJSONAsObject<ShipPartSaveData>("LoadoutShipPartLayout\\" + string.Concat(shipIndex.ToString(), ".json"));
+            ShipPartSaveData data = JSONHelper.LoadUserJSONAsObject<ShipPartSaveData>("LoadoutShipPartLayout/" + string.Concat(shipIndex.ToString(), ".json"));
             if (data == null)
                 Debug.LogError("Error :: Can't Deserialize loadout ship part index " + shipIndex.ToString());
 
@@ -97,7 +97,7 @@ namespace GameData.ShipParts
         {
             // It uses the same path scheme as LoadPlayerShipPartDataByIndex, so a delete matches
             // what that method loads.
-            JSONHelper.DeleteUserJSON(slot + "\\ShipPartLayout\\" + string.Concat(shipIndex.ToString(), ".json"));
+            JSONHelper.DeleteUserJSON(slot + "/ShipPartLayout/" + string.Concat(shipIndex.ToString(), ".json"));
         }
 
         public static ShipPartSaveData LoadShipPartLayout(int shipId)
