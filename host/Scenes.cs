@@ -78,6 +78,11 @@ namespace Host
             ["WorldMapModule.mapMarkerTypeSetting"] = typeof(MapMarkerTypeKeys), // "each must match the asset key it is looked up with"
             ["TravelFleetPanel.shipFleetSlotToggles"] = typeof(ShipSelectedMode), // "a slot for every such value"
             ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
+            ["ShipBattlePanel.commandImageIcons"] = 8, // escort commands' icons 0 to 6, 7 the default
+            ["WorldmapQuestLogGroup.tabs"] = 6, // "at most six tracked quests are shown"
+            ["PortEncounterDetailPanel.portFacilityIcons"] = 6, // "the inspector needs at least six entries"
+            ["ShipControllerCanvas.modes"] = 5, // speed colour modes 1 to 5
+            ["SceneBGM.bgmWwiseEvents"] = 2, // travel's calm (0) and hostile (1) tracks
         };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
@@ -98,9 +103,10 @@ namespace Host
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
         };
 
-        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
-        // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it; a
-        // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them.
+        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value names a
+        // blank asset, or is its type's default), "active=false" for an object the scene keeps inactive until the holder's code shows it, "+TYPE" for a
+        // component beside it, "CHILD/+TYPE" for one on a child; a leading "TYPE;" gives an abstract field its concrete type;
+        // "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes them.
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -111,6 +117,28 @@ namespace Host
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
+            // The map markers' prefabs, by their key (MapMarkerTypeKeys): the location buttons, the pin's animator, the range labels' text.
+            ["MapMarkerTypeSetting.prefab[LocationButton_Port]"] = "+LocationPointButton",
+            ["MapMarkerTypeSetting.prefab[LocationButton_Battle]"] = "+LocationPointButton",
+            ["MapMarkerTypeSetting.prefab[Pin]"] = "+Animator",
+            ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText0.5km]"] = "Text/+TextMeshProUGUI",
+            ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText1km]"] = "Text/+TextMeshProUGUI",
+            ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText2.5km]"] = "Text/+TextMeshProUGUI",
+            ["TimelineManager.startSequenceGrp"] = "TimelineSubtitleText/+TextMeshProUGUI",
+            ["CareerProfileCreation.nationVideoPlayer"] = "targetTexture=NationVideoTexture", // released when the page closes
+            ["IndicatorLocationIcon.arrowRotationPivot"] = "+Image",
+            ["IndicatorLocationIcon.quickInteractionAction"] = "m_Asset=InputActionAsset;m_ActionId=GeneralControl/QuickInteraction",
+            ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
+        };
+
+        // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
+        // in it are filled as any other), where no code or data fixes it: the world map's plainest partial map and zoom level.
+        public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
+        {
+            ["WorldMapModule.partialMapSetting"] = "[{key:'Sagson',mapSizeKm:{x:11025,y:8100},shard:{x:-56,y:-110}}]",
+            ["WorldMapModule.zoomSetting"] = "[{key:'World',desiredPixelPerKm:0.1}]",
+            ["WorldMapModule.defaultZoomSetting"] = "['World']",
+            ["WorldMapModule.minimapZoomSetting"] = "['World']",
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -119,15 +147,27 @@ namespace Host
             ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
             ["LocationDetailPanel"] = new[] { "Canvas" },
             ["TravelFleetPanel"] = new[] { "Canvas" },
+            ["OfficerTabsPanel"] = new[] { "UiTransitionComponent" },
+            ["PersistencePanel"] = new[] { "ForceAspectRatioContainer/TopPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/ActivityPanel/UiTransitionComponent" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
             ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider" },
         };
 
-        static void AddBeside(GameObject go, Type type)
+        // "PATH/TYPE": on the child the script finds by that path; the children made are returned to be filled.
+        static List<GameObject> AddBeside(GameObject go, Type type)
         {
-            if (!Beside.TryGetValue(type.Name, out var names)) return;
-            foreach (var t in names.Select(FindType))
-                if (go.GetComponent(t) == null) Loader.Animate(go.AddComponent(t));
+            var children = new List<GameObject>();
+            if (!Beside.TryGetValue(type.Name, out var names)) return children;
+            foreach (var name in names)
+            {
+                var at = go;
+                foreach (var part in name.Split('/').SkipLast(1))
+                    at = at.transform.Find(part)?.gameObject ?? new GameObject(part, typeof(RectTransform)) { transform = { parent = at.transform } };
+                var t = FindType(name.Split('/').Last());
+                if (at.GetComponent(t) == null) Loader.Animate(at.AddComponent(t));
+                if (at != go) children.Add(at);
+            }
+            return children;
         }
 
         static readonly Assembly Game = Assembly.Load("Game");
@@ -157,6 +197,7 @@ namespace Host
         {
             var loader = new Loader();
             var objects = new Dictionary<string, GameObject>();
+            var children = new List<GameObject>();
             foreach (var root in roots)
             {
                 var path = root.Split('/');
@@ -185,11 +226,11 @@ namespace Host
                     var c = go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
                     loader.roots.Add(c);
-                    AddBeside(go, types[i]);
+                    children.AddRange(AddBeside(go, types[i]));
                 }
                 objects[go.name] = go;
             }
-            foreach (var go in objects.Values) loader.FillObject(go);
+            foreach (var go in objects.Values.Concat(children)) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
             foreach (var go in objects.Values) go.SetActive(true);
         }
@@ -203,6 +244,7 @@ namespace Host
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly HashSet<Type> filling = new HashSet<Type>();
             public readonly List<Object> owners = new List<Object>();
+            string slotKey;
 
             // The game's scripts on an object, those that [RequireComponent] added too; the engine's own components stay as
             // added, save an asset field of a type with a shipped default (a volume's profile).
@@ -224,6 +266,7 @@ namespace Host
                 {
                     foreach (var f in SerializedFields(type))
                     {
+                        if (Values.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var json)) JsonUtility.FromJsonOverwrite($"{{'{f.Name}':{json}}}", target);
                         var value = f.GetValue(target);
                         var filled = Value(f.FieldType, value, f, type);
                         if (filled is IList { Count: 0 } slotted && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
@@ -235,7 +278,9 @@ namespace Host
                             if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
                             for (int i = 0; i < n; i++)
                             {
+                                slotKey = keys?[i];
                                 var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.GetValueOrDefault(f.DeclaringType.Name + "." + f.Name), $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                slotKey = null;
                                 if (keys != null) element.GetField("key")?.SetValue(v, keys[i]);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
                             }
@@ -268,7 +313,7 @@ namespace Host
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue(owner.Name + "." + field.Name, out var set) ? set : null, field.Name);
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue($"{owner.Name}.{field.Name}[{slotKey}]", out var set) || Set.TryGetValue(owner.Name + "." + field.Name, out set) ? set : null, field.Name);
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -289,7 +334,7 @@ namespace Host
             {
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 var first = set?.Split(';')[0];
-                if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.StartsWith("+")) { type = FindType(first); set = set.Substring(first.Length); }
+                if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.Contains('+')) { type = FindType(first); set = set.Substring(first.Length); }
                 prefab |= prefabs;
                 // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
                 var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
@@ -309,9 +354,7 @@ namespace Host
                     AddBeside(go, type);
                     bool active = Apply(o, set);
                     Animate(o);
-                    // A control as the editor's UI menu makes it: its target graphic (a toggle's also its check mark) on a child.
-                    if (o is UnityEngine.UI.Selectable control) control.targetGraphic = new GameObject("Background", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
-                    if (o is UnityEngine.UI.Toggle toggle) toggle.graphic = new GameObject("Checkmark", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
+                    Dress(go);
                     if (shared) placeholders[(type, prefab)] = o;
                     FillObject(go);
                     go.SetActive(active);
@@ -326,16 +369,34 @@ namespace Host
                 return o;
             }
 
+            // A control as the editor's UI menu makes it (one that a [RequireComponent] brings too): its target graphic (a
+            // toggle's also its check mark) on a child.
+            static void Dress(GameObject go)
+            {
+                foreach (var control in go.GetComponents<UnityEngine.UI.Selectable>().Where(c => c.targetGraphic == null))
+                {
+                    control.targetGraphic = new GameObject("Background", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
+                    if (control is UnityEngine.UI.Toggle toggle) toggle.graphic = new GameObject("Checkmark", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
+                }
+            }
+
             // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
             static bool Apply(Object o, string set)
             {
                 bool active = true;
-                var go = o as GameObject ?? ((Component)o).gameObject;
+                var go = o as GameObject ?? (o as Component)?.gameObject;
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
-                    if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); continue; }
+                    if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
+                    if (pair[0].Contains("/+"))
+                    {
+                        var child = pair[0].Substring(0, pair[0].IndexOf("/+"));
+                        new GameObject(child, typeof(RectTransform), FindType(pair[0].Substring(child.Length + 2))) { transform = { parent = go.transform } };
+                        continue;
+                    }
                     var f = SerializedFields(o.GetType()).First(f => f.Name == pair[0]);
+                    if (typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(o, Assets.Default(f.FieldType) ?? Resources.CreatePlaceholder(f.FieldType, pair[1])); continue; }
                     f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 return active;
@@ -345,7 +406,7 @@ namespace Host
             Object Prefab(Type type, string set)
             {
                 var first = set.Split(';')[0];
-                if (first != "" && !first.Contains('=') && !first.StartsWith("+")) { type = FindType(first); set = set.Substring(first.Length); }
+                if (first != "" && !first.Contains('=') && !first.Contains('+')) { type = FindType(first); set = set.Substring(first.Length); }
                 var go = (GameObject)Resources.CreatePlaceholder(typeof(GameObject), type.Name);
                 var o = go.AddComponent(type);
                 AddBeside(go, type);

@@ -61,8 +61,7 @@ public class HostStartTests
     }
 
     // A new game typed through the career creation: a nation, a career, the names, and the letter creates the profile and the
-    // player's airship from the starter airframe, with no exception logged. (Frames after this load TRAVEL, where the world
-    // map needs the scene's partial maps and zoom levels.)
+    // player's airship from the starter airframe, with no exception logged. (Frames after this load TRAVEL: TravelJobsTests.)
     [Fact]
     public void ANewGameTypedThroughTheCareerCreationMakesThePlayersAirship()
     {

@@ -1,0 +1,25 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// The travel jobs from the start, each in a host process of its own, after a new game typed through the career creation.
+public class TravelJobsTests
+{
+    static string Run(params string[] commands)
+    {
+        var saves = HostRun.Saves();
+        try { return HostRun.Run(saves, HostRun.NewGame.Concat(commands).Append("quit").ToArray()); }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
+    // A new game loads TRAVEL and sets up the world map and the minimap from the scene's design data; the intro timeline's
+    // signal begins the game (a typed call) and the travel mode transitions in, with no exception logged.
+    [Fact]
+    public void ANewGameBeginsInTravel()
+    {
+        var output = Run("frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController get_CurrentGameMode", "list TRAVEL");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("scene TRAVEL (active)", output);
+        Assert.Contains("[host] TravelController.get_CurrentGameMode returned TRAVEL", output);
+    }
+}
