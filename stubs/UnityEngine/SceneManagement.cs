@@ -117,9 +117,10 @@ namespace UnityEngine.SceneManagement
             try { builders[name](scene); }
             catch (Exception e) { Debug.LogException(e); }
             finally { Engine.suspended--; loading = prev; }
+            // A scene loaded alone is the active one before its objects wake, as in Unity.
+            if (mode == LoadSceneMode.Single || !active.IsValid() || !active.isLoaded) SetActiveScene(scene);
             if (Engine.suspended == 0)
                 foreach (var g in GameObject.Roots().ToArray()) Engine.WakeTree(g);
-            if (mode == LoadSceneMode.Single || !active.IsValid() || !active.isLoaded) SetActiveScene(scene);
             sceneLoaded?.Invoke(scene, mode);
             if (first) Engine.RunInitializers(true);
         }
