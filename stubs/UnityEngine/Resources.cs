@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources and TextAsset: reads assets/Resources. Text files give TextAssets, JSON (or .asset)
-// files ScriptableObjects of the asked type; art files give a blank placeholder of the asked type if their kind fits
+// files ScriptableObjects of the asked type, or of the class their "m_Script" names (an asset of a subclass); a reference
+// to another asset is its path under Resources, as Load takes it. Art files give a blank placeholder of the asked type if their kind fits
 // (images: Texture/Sprite, .wav/.ogg/.mp3: AudioClip, .prefab: GameObject, .mat: Material; other extensions: any type).
 // Nothing is returned where no file exists. Resources.CreatePlaceholder(type, name) (also for the host) makes such a blank;
 // a GameObject or component placeholder is an asset like a prefab: in no scene, never awake, Instantiate gives live copies.
@@ -9,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -92,12 +94,18 @@ namespace UnityEngine
             if (typeof(TextAsset).IsAssignableFrom(type)) o = text ? new TextAsset(File.ReadAllBytes(file)) : null;
             else if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
-                if (ext != ".json" && ext != ".asset" || type.IsAbstract) return null;
-                var so = (ScriptableObject)Activator.CreateInstance(type, true);
-                if (ext == ".json")
-                    try { JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so); }
-                    catch (Exception e) { Debug.LogError($"Resources: {file}: {e.Message}"); }
+                if (ext != ".json" && ext != ".asset") return null;
+                var json = ext == ".json" ? Parse(file) : null;
+                var script = json?["m_Script"]?.ToString();
+                var own = string.IsNullOrEmpty(script) ? type : ScriptType(script);
+                if (own == null || own.IsAbstract || !type.IsAssignableFrom(own)) return null;
+                var so = (ScriptableObject)Activator.CreateInstance(own, true);
                 so.name = Path.GetFileNameWithoutExtension(file);
+                // Kept before its references are read, so two assets may point at each other.
+                cache[(file, type)] = so;
+                if (json != null)
+                    try { JsonUtility.FromJsonOverwrite(json.ToString(), so); Link(so, json); }
+                    catch (Exception e) { Debug.LogError($"Resources: {file}: {e.Message}"); }
                 so.Wake();
                 o = so;
             }
@@ -108,6 +116,44 @@ namespace UnityEngine
             cache[(file, type)] = o;
             return o;
         }
+
+        static JObject Parse(string file)
+        {
+            try { return JObject.Parse(File.ReadAllText(file)); }
+            catch (Exception e) { Debug.LogError($"Resources: {file}: {e.Message}"); return null; }
+        }
+
+        static Type ScriptType(string name) =>
+            AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
+                .FirstOrDefault(t => t.FullName == name || t.Name == name);
+
+        // The object references of an asset's fields (and of the serializable objects it holds): each a path under Resources.
+        static void Link(object target, JToken json)
+        {
+            if (target == null || !(json is JObject fields)) return;
+            for (var t = target.GetType(); t != null && t != typeof(Object) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute)) || !fields.TryGetValue(f.Name, out var value)) continue;
+                    var element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
+                    if (typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(target, Reference(value, f.FieldType));
+                    else if (element != null && value is JArray items)
+                    {
+                        if (typeof(Object).IsAssignableFrom(element))
+                        {
+                            var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+                            foreach (var item in items) list.Add(Reference(item, element));
+                            if (f.FieldType.IsArray) { var arr = Array.CreateInstance(element, list.Count); list.CopyTo(arr, 0); f.SetValue(target, arr); }
+                            else f.SetValue(target, list);
+                        }
+                        else if (f.GetValue(target) is System.Collections.IList held)
+                            for (int i = 0; i < held.Count && i < items.Count; i++) Link(held[i], items[i]);
+                    }
+                    else Link(f.GetValue(target), value);
+                }
+        }
+
+        static Object Reference(JToken value, Type type) => value.Type == JTokenType.String && value.ToString() != "" ? Load(value.ToString(), type) : null;
 
         public static Object CreatePlaceholder(Type type, string name)
         {
