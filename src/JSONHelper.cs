@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 using UnityEngine;
 
 /// <summary>
@@ -11,14 +12,15 @@ using UnityEngine;
 public static class JSONHelper
 {
     /// <summary>
-    /// The content tools write to StreamingAssets with toStreamingAssets, otherwise under
-    /// Application.dataPath.
+    /// The content tools write where LoadJSONAsObject reads: the project's StreamingAssets folder,
+    /// which in the editor is Application.streamingAssetsPath whether toStreamingAssets is set or
+    /// not. Enums are written by name, as the shipped files hold them.
     /// </summary>
     public static void SaveJSONObject(string filename, object obj, bool toStreamingAssets)
     {
-        string path = (toStreamingAssets ? Application.streamingAssetsPath : Application.dataPath) + "/" + filename;
+        string path = Application.streamingAssetsPath + "/" + filename;
         Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllText(path, JsonConvert.SerializeObject(obj, Formatting.Indented));
+        File.WriteAllText(path, JsonConvert.SerializeObject(obj, Formatting.Indented, new StringEnumConverter()));
     }
 
     /// <summary>
