@@ -1249,9 +1249,9 @@ namespace ShipEditor
         }
 
         /// <summary>
-        /// Writes the current cell types to ShipsData/GridLayout/&lt;FrameId&gt;.json as
-        /// PartGrid[x][y], with x running over the width and y over the length. Airframe data is
-        /// saved afterwards.
+        /// Writes the current cell types to ShipsData/GridLayout/&lt;row&gt;.json as PartGrid[x][y],
+        /// with x running over the width and y over the length, for the airframe row being edited (a
+        /// new frame's row, not the frame it was seeded from). Airframe data is saved afterwards.
         /// </summary>
         public void SaveFrameGrid(){
 
@@ -1274,7 +1274,7 @@ namespace ShipEditor
                 }
             }
 
-            Grid.SaveJSON($"ShipsData/GridLayout/{currentShip.FrameId}.json");
+            Grid.SaveJSON($"ShipsData/GridLayout/{airframeDataPanel.selectingFrameSlot}.json");
 
 
 
