@@ -591,14 +591,44 @@ public class AIEditor : MonoBehaviour
         stateName = input;
     }
 
+    /// <summary>
+    /// Adds an empty state, named from the working name, to the list on screen; Apply then loads it
+    /// into the editor like any other once its slot is picked.
+    /// </summary>
     public void CreateNewState()
     {
+        PluggableAI.State tmp = ScriptableObject.CreateInstance<PluggableAI.State>();
+        tmp.name = stateName;
 
+        switch (currentState)
+        {
+            case State.AiTypeStateSelection:
+                AITypeState.Add(tmp);
+                GenerateAITypeStateSelectionSlot();
+                break;
+            case State.SubStateSelection:
+                SubState.Add(tmp);
+                GenerateSubStateSelectionSlot();
+                break;
+        }
     }
 
+    /// <summary>
+    /// Takes the picked state out of the list on screen.
+    /// </summary>
     public void RemoveState()
     {
-
+        switch (currentState)
+        {
+            case State.AiTypeStateSelection:
+                AITypeState.Remove(selectedState);
+                GenerateAITypeStateSelectionSlot();
+                break;
+            case State.SubStateSelection:
+                SubState.Remove(selectedState);
+                GenerateSubStateSelectionSlot();
+                break;
+        }
     }
 
     /// <summary>
