@@ -108,6 +108,11 @@ public class MapGeneratorManager : MonoBehaviour
         Inst = this;
     }
 
+    private void Start()
+    {
+        Init();
+    }
+
     public void Init()
     {
         if (PlayerManager.Inst != null)
@@ -226,8 +231,79 @@ public class MapGeneratorManager : MonoBehaviour
     
 
  
+    /// <summary>
+    /// Marks the grid tiles the camera sees, from the nearest terrain row in front of the player to
+    /// the far edge of the view, creates the tiles not made yet, drops those gone out of view, then
+    /// builds the new tiles' heightmaps and meshes. A pass still running is left to finish, and
+    /// nothing is redone while the camera and the first row stay the same.
+    /// </summary>
     public void UpdateMap()
     {
+        if (task != null && task.State == TaskState.Running)
+        {
+            return;
+        }
+
+        if (currentCamera == null)
+        {
+            currentCamera = Camera.main;
+        }
+
+        Vector3 camPos = currentCamera.transform.position;
+        bool cameraChanged = camPos.y != lastCamY || currentCamera.fieldOfView != lastCamFov;
+        if (cameraChanged)
+        {
+            EasyCameraParameterCalculate();
+            lastCamY = camPos.y;
+            lastCamFov = currentCamera.fieldOfView;
+        }
+
+        Vector3 nearPos = new Vector3(playerTransform.position.x, -groundHeight, camPos.z + cameraX);
+        Vector2Int startGridIndex = GetGridIndex(nearPos);
+        if (!cameraChanged && startGridIndex == lastStartGridIndex && terrains.Count > 0)
+        {
+            return;
+        }
+        lastStartGridIndex = startGridIndex;
+
+        int rows = terrainDistance / worldGridSize + 1;
+        int halfColumns = GetFrustumWidth(nearPos + Vector3.forward * terrainDistance) / worldGridSize / 2 + 1;
+
+        currentScreenGrid.Clear();
+        for (int z = 0; z <= rows; z++)
+        {
+            for (int x = -halfColumns; x <= halfColumns; x++)
+            {
+                Vector2Int location = new Vector2Int(startGridIndex.x + x, startGridIndex.y + z);
+                Vector3 gridPos = WorldOriginManager.GetScenePosFromWorldCoordsPrecise(new WorldCoords(new Vector3(worldGridSize * location.x, 0, worldGridSize * location.y)));
+                gridPos.y = -groundHeight;
+                if (!IsGridOnCameraVisible(gridPos))
+                {
+                    continue;
+                }
+
+                int hashKey = GenerateVector2Hash(location);
+                currentScreenGrid[hashKey] = location;
+                if (!terrains.ContainsKey(hashKey))
+                {
+                    // A tile with no coastline in it stays null, and the later passes skip it.
+                    terrains.Add(hashKey, CreateTerrainGenerator(location));
+                }
+            }
+        }
+
+        RemoveMapGridOutSideArea();
+        this.StartCoroutineAsync(ProcessTerrainGrids(), out task);
+    }
+
+    /// <summary>
+    /// The tile whose centre is nearest a scene position; tile (x, y) is centred on world
+    /// position (worldGridSize * x, worldGridSize * y).
+    /// </summary>
+    private Vector2Int GetGridIndex(Vector3 scenePos)
+    {
+        Vector3 worldPos = WorldOriginManager.GetWorldPosFromWorldCoords(WorldOriginManager.GetWorldCoordsFromScenePos(scenePos));
+        return new Vector2Int(Mathf.RoundToInt(worldPos.x / worldGridSize), Mathf.RoundToInt(worldPos.z / worldGridSize));
     }
 
     /// <summary>
