@@ -1,5 +1,6 @@
-// The start: plays the engine's part. Loads "LanguageSelection", runs frames, then reads commands from standard input
-// (README.md names them). Debug.Log output goes to standard output.
+// The start: plays the engine's part. Loads "LanguageSelection" (or the scene its first argument names), runs frames (300,
+// or the count its last argument gives), then reads commands from standard input (README.md names them). Debug.Log output
+// goes to standard output.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,9 +19,10 @@ namespace Host
     {
         public static int Main(string[] args)
         {
-            Start(args.Length > 0 && int.TryParse(args[0], out var n) ? n : 300);
+            var scene = args.Length > 0 && !int.TryParse(args[0], out _) ? args[0] : "LanguageSelection";
+            Start(args.Length > 0 && int.TryParse(args[args.Length - 1], out var n) ? n : 300, scene);
             string line;
-            while (Application.isPlaying && (line = Console.ReadLine()) != null)
+            while (Application.isPlaying && !Engine.QuitRequested && (line = Console.ReadLine()) != null)
             {
                 try { if (!Command(line)) break; }
                 catch (Exception e) { Console.WriteLine("[host] " + (e is TargetInvocationException t ? t.InnerException : e)); }
@@ -31,10 +33,10 @@ namespace Host
             return 0;
         }
 
-        public static void Start(int frames)
+        public static void Start(int frames, string scene = "LanguageSelection")
         {
             Scenes.Register();
-            SceneManager.LoadScene("LanguageSelection");
+            SceneManager.LoadScene(scene);
             Frames(frames);
         }
 
@@ -76,6 +78,12 @@ namespace Host
                     if (release) action.Release(); else action.Press(ActionValue(words.Skip(2).FirstOrDefault(w => w != "hold")), hold);
                     Frames(1);
                     break;
+                case "pointer":
+                    var position = (Vector2)ActionValue(words[1]);
+                    Mouse.current.delta.Set(position - Mouse.current.position.ReadValue());
+                    Mouse.current.position.Set(position);
+                    Frames(1);
+                    break;
                 case "call":
                     Call(words[1], words[2], words.Skip(3).ToArray());
                     break;
@@ -83,7 +91,7 @@ namespace Host
                     List(words.Length > 1 ? words[1] : null);
                     break;
                 default:
-                    Console.WriteLine("[host] commands: frames N | key KEY [hold|release] | click [left|right|middle] [hold|release] | action MAP/ACTION [VALUE] [hold|release] | call TYPE[@TEXT] METHOD [ARGS] | list [TEXT] | quit");
+                    Console.WriteLine("[host] commands: frames N | key KEY [hold|release] | click [left|right|middle] [hold|release] | pointer X,Y | action MAP/ACTION [VALUE] [hold|release] | call TYPE[@TEXT] METHOD [ARGS] | list [TEXT] | quit");
                     break;
             }
             return true;
@@ -118,7 +126,10 @@ namespace Host
             {
                 target = Live(type, at.Length > 1 ? at[1] : null) ?? throw new ArgumentException($"no live {typeName}");
             }
-            var result = method.Invoke(target, values);
+            object result;
+            // An exception the method raises is logged as the engine logs one from a button's listener.
+            try { result = method.Invoke(target, values); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException, target as Object); return null; }
             if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
             else if (method.ReturnType != typeof(void)) Console.WriteLine($"[host] {typeName}.{methodName} returned {result ?? "null"}");
             return result;
