@@ -1,6 +1,7 @@
 // Stand-in for Unity's player loop. The host calls Engine.RunFrame()/RunFrames(n): each frame advances Time, finishes
 // pending scene loads, calls Start, FixedUpdate steps, Update, Invoke timers, coroutines, Animators, LateUpdate, end-of-frame
-// coroutines, then destroys what was destroyed. Engine.LiveObjects lists the live objects; Engine.QuitRequested is set by Application.Quit;
+// coroutines, then destroys what was destroyed. The frame loop's thread has Unity's synchronization context: what an await
+// posts back (an async void method's exception too) runs after the coroutines' Update step, an exception logged. Engine.LiveObjects lists the live objects; Engine.QuitRequested is set by Application.Quit;
 // at the end of that frame scripts get OnApplicationQuit, then every object is destroyed (OnDisable, OnDestroy).
 // A frame lasts Time.frameStep (1/60 s by default). Scenes: SceneManager.RegisterScene; blank assets: Resources.CreatePlaceholder.
 using System;
@@ -8,6 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -35,6 +37,7 @@ namespace UnityEngine
 
         public static void RunFrame()
         {
+            if (!(SynchronizationContext.Current is UnitySynchronizationContext)) SynchronizationContext.SetSynchronizationContext(new UnitySynchronizationContext());
             Time.Advance();
             foreach (var op in pendingOps.Distinct().ToArray())
             {
@@ -62,6 +65,7 @@ namespace UnityEngine
                 Send(inv.owner, inv.method);
             }
             StepCoroutines(Phase.Update);
+            UnitySynchronizationContext.ExecuteTasks();
             foreach (var a in animators.ToArray()) if (!a.destroyed) a.Tick();
             Call("LateUpdate");
             StepCoroutines(Phase.EndOfFrame);
@@ -213,6 +217,35 @@ namespace UnityEngine
                 var batch = destroyQueue.ToArray();
                 destroyQueue.Clear();
                 foreach (var o in batch) o.DestroyNow();
+            }
+        }
+    }
+
+    // The work posted back to the frame loop's thread, from any thread; each piece runs in the next frame's Update step.
+    sealed class UnitySynchronizationContext : SynchronizationContext
+    {
+        static readonly List<(SendOrPostCallback, object)> posted = new List<(SendOrPostCallback, object)>();
+
+        public override void Post(SendOrPostCallback d, object state) { lock (posted) posted.Add((d, state)); }
+
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            if (Current == this) { d(state); return; }
+            using var done = new ManualResetEventSlim();
+            Post(s => { try { d(s); } finally { done.Set(); } }, state);
+            done.Wait();
+        }
+
+        public override SynchronizationContext CreateCopy() => this;
+
+        internal static void ExecuteTasks()
+        {
+            (SendOrPostCallback, object)[] work;
+            lock (posted) { work = posted.ToArray(); posted.Clear(); }
+            foreach (var (d, state) in work)
+            {
+                try { d(state); }
+                catch (Exception e) { Debug.LogException(e); }
             }
         }
     }
