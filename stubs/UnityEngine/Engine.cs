@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop. The host calls Engine.RunFrame()/RunFrames(n): each frame advances Time, finishes
-// pending scene loads, calls Start, FixedUpdate steps, Update, Invoke timers, coroutines, Animators, LateUpdate, end-of-frame
+// pending scene loads, calls Start, FixedUpdate steps (each followed by the physics step), Update, Invoke timers, coroutines, Animators, LateUpdate, end-of-frame
 // coroutines, then destroys what was destroyed. Engine.LiveObjects lists the live objects; Engine.QuitRequested is set by Application.Quit;
 // at the end of that frame scripts get OnApplicationQuit, then every object is destroyed (OnDisable, OnDestroy).
 // A frame lasts Time.frameStep (1/60 s by default). Scenes: SceneManager.RegisterScene; blank assets: Resources.CreatePlaceholder.
@@ -49,6 +49,7 @@ namespace UnityEngine
                 Time.fixedTime += Time.fixedDeltaTime;
                 FlushStarts();
                 Call("FixedUpdate");
+                Physics.Step(Time.fixedDeltaTime);
                 StepCoroutines(Phase.Fixed);
                 Time.inFixed = false;
             }
@@ -130,12 +131,14 @@ namespace UnityEngine
         {
             if (c is MonoBehaviour mb) { behaviours.Add(mb); snapshot = null; }
             if (c is Animator a) animators.Add(a);
+            Physics.Added(c);
             if (wake && suspended == 0 && c.go.activeInHierarchy) Wake(c);
         }
 
         internal static void Removed(Component c)
         {
             if (c is Animator a) animators.Remove(a);
+            Physics.Removed(c);
             if (c is MonoBehaviour mb)
             {
                 behaviours.RemoveAll(b => ReferenceEquals(b, mb));

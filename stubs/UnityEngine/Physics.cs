@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's physics (Physics queries, Rigidbody, colliders, Collision, RaycastHit): no physics engine runs; queries meet nothing.
+// Stand-in for UnityEngine's physics (Physics queries, Rigidbody, colliders, Collision, RaycastHit): bodies move on the fixed step,
+// triggers and queries work on collider bounds (see Physics below).
 using System;
 using System.Collections.Generic;
 
@@ -23,23 +24,159 @@ namespace UnityEngine
         public Transform transform => collider != null ? collider.transform : null;
     }
 
+    // The plainest physics that lets the game's scripts run: each fixed step, after FixedUpdate, bodies integrate their
+    // forces, gravity and drag; then trigger pairs whose collider bounds start or stop overlapping get OnTriggerEnter/Exit
+    // (at least one collider a trigger, one with a body, their layers meeting in the project's settings). Queries test
+    // collider bounds. No contact solver: solid colliders pass through each other and send no collision messages.
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4, AllLayers = -1;
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+        public static bool queriesHitTriggers = true;
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
-        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
-        public static int BoxCastNonAlloc(Vector3 center, Vector3 halfExtents, Vector3 direction, RaycastHit[] results, Quaternion orientation, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => new Collider[0];
-        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
+        static readonly List<Rigidbody> bodies = new List<Rigidbody>();
+        static readonly List<Collider> colliders = new List<Collider>();
+        static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        internal static void Added(Component c)
+        {
+            if (c is Rigidbody rb) bodies.Add(rb);
+            else if (c is Collider col) colliders.Add(col);
+        }
+        internal static void Removed(Component c)
+        {
+            if (c is Rigidbody rb) bodies.Remove(rb);
+            else if (c is Collider col) colliders.Remove(col);
+        }
+
+        internal static void Step(float dt)
+        {
+            foreach (var rb in bodies.ToArray()) if (rb.gameObject.activeInHierarchy) rb.Integrate(dt);
+            var live = new List<(Collider c, Bounds b)>();
+            foreach (var c in colliders) if (c.Live()) live.Add((c, c.bounds));
+            live.Sort((x, y) => x.b.min.x.CompareTo(y.b.min.x));
+            var now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < live.Count; i++)
+                for (int j = i + 1; j < live.Count && live[j].b.min.x <= live[i].b.max.x; j++)
+                {
+                    var (a, b) = (live[i].c, live[j].c);
+                    if (!a.isTrigger && !b.isTrigger || !live[i].b.Intersects(live[j].b)) continue;
+                    Rigidbody ra = a.Body(), rb = b.Body();
+                    if (ra == null && rb == null || ra == rb || !LayerMask.Meet(a.gameObject.layer, b.gameObject.layer)) continue;
+                    now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
+                }
+            foreach (var pair in touching)
+                if (!now.Contains(pair) && pair.Item1.Live() && pair.Item2.Live()) Tell(pair, "OnTriggerExit");
+            foreach (var pair in now)
+                if (!touching.Contains(pair)) Tell(pair, "OnTriggerEnter");
+            touching.Clear();
+            touching.UnionWith(now);
+        }
+
+        static void Tell((Collider a, Collider b) pair, string msg)
+        {
+            TellSide(pair.a, pair.b, msg);
+            TellSide(pair.b, pair.a, msg);
+        }
+        static void TellSide(Collider self, Collider other, string msg)
+        {
+            if (!self.Live() || !other.Live()) return;
+            var body = self.Body();
+            foreach (var go in body == null || body.gameObject == self.gameObject ? new[] { self.gameObject } : new[] { self.gameObject, body.gameObject })
+                foreach (var c in go.components.ToArray())
+                    if (c is MonoBehaviour && !c.destroyed) Engine.Send(c, msg, other);
+        }
+
+        static IEnumerable<Collider> Queried(int layerMask, QueryTriggerInteraction q)
+        {
+            bool triggers = q == QueryTriggerInteraction.Collide || q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers;
+            foreach (var c in colliders.ToArray())
+                if (c.Live() && (layerMask & (1 << c.gameObject.layer)) != 0 && (triggers || !c.isTrigger)) yield return c;
+        }
+
+        // Where a ray first enters a box, if it does within maxDistance; a ray that starts inside meets nothing.
+        static bool Enter(Bounds box, Vector3 origin, Vector3 dir, float maxDistance, out float distance, out Vector3 normal)
+        {
+            distance = 0f; normal = Vector3.zero;
+            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            Vector3 min = box.min, max = box.max;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float o = origin[axis], d = dir[axis];
+                if (MathF.Abs(d) < 1e-9f)
+                {
+                    if (o < min[axis] || o > max[axis]) return false;
+                    continue;
+                }
+                float t1 = (min[axis] - o) / d, t2 = (max[axis] - o) / d;
+                if (t1 > t2) (t1, t2) = (t2, t1);
+                if (t1 > near) { near = t1; normal = Vector3.zero; normal[axis] = d > 0 ? -1f : 1f; }
+                far = MathF.Min(far, t2);
+                if (near > far) return false;
+            }
+            if (near < 0f || near > maxDistance) return false;
+            distance = near;
+            return true;
+        }
+
+        static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, Vector3 halfExtents, float maxDistance, int layerMask, QueryTriggerInteraction q, bool startOverlaps)
+        {
+            var hits = new List<RaycastHit>();
+            Vector3 dir = direction.normalized;
+            if (dir == Vector3.zero) return hits;
+            foreach (var c in Queried(layerMask, q))
+            {
+                Bounds b = c.bounds;
+                b.Expand(halfExtents * 2f);
+                if (startOverlaps && b.Contains(origin))
+                    hits.Add(new RaycastHit { collider = c, normal = -dir });
+                else if (Enter(b, origin, dir, maxDistance, out float d, out Vector3 n))
+                    hits.Add(new RaycastHit { collider = c, distance = d, normal = n, point = c.bounds.ClosestPoint(origin + dir * d) });
+            }
+            hits.Sort((x, y) => x.distance.CompareTo(y.distance));
+            return hits;
+        }
+
+        static int Fill<T>(List<T> found, T[] results)
+        {
+            int n = Math.Min(found.Count, results.Length);
+            found.CopyTo(0, results, 0, n);
+            return n;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        {
+            var hits = Cast(origin, direction, Vector3.zero, maxDistance, layerMask, q, false);
+            hitInfo = hits.Count > 0 ? hits[0] : default;
+            return hits.Count > 0;
+        }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Raycast(origin, direction, out _, maxDistance, layerMask, q);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, q);
+        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+            => Fill(Cast(origin, direction, Vector3.zero, maxDistance, layerMask, q, false), results);
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+            => Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask, q);
+        // The box is swept as its world-aligned bounds; colliders it overlaps at the start are hit at distance 0 (point zero).
+        public static int BoxCastNonAlloc(Vector3 center, Vector3 halfExtents, Vector3 direction, RaycastHit[] results, Quaternion orientation, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        {
+            Vector3 x = orientation * new Vector3(halfExtents.x, 0, 0), y = orientation * new Vector3(0, halfExtents.y, 0), z = orientation * new Vector3(0, 0, halfExtents.z);
+            var reach = new Vector3(MathF.Abs(x.x) + MathF.Abs(y.x) + MathF.Abs(z.x), MathF.Abs(x.y) + MathF.Abs(y.y) + MathF.Abs(z.y), MathF.Abs(x.z) + MathF.Abs(y.z) + MathF.Abs(z.z));
+            return Fill(Cast(center, direction, reach, maxDistance, layerMask, q, true), results);
+        }
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+        {
+            var found = new List<Collider>();
+            foreach (var c in Queried(layerMask, q))
+                if ((c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius) found.Add(c);
+            return found.ToArray();
+        }
+        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
+            => Fill(new List<Collider>(OverlapSphere(position, radius, layerMask, q)), results);
     }
 
     public class Rigidbody : Component
     {
-        Vector3 m_InertiaTensor = Vector3.one;
+        Vector3 m_InertiaTensor = Vector3.one, pushed, turned;
         public Vector3 velocity, angularVelocity, centerOfMass;
         public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f, sleepThreshold = 0.005f;
         public bool useGravity = true, isKinematic;
@@ -70,10 +207,11 @@ namespace UnityEngine
             if (((int)c & (8 << shift)) != 0) v.z = 0;
             return v;
         }
+        // Pushes gather until the next physics step, as in Unity: the velocity they give is seen after it.
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             if (isKinematic || mass <= 0f) return;
-            velocity += Mask(Change(force, mode, mass), constraints, 0);
+            pushed += Change(force, mode, mass);
         }
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
@@ -83,12 +221,26 @@ namespace UnityEngine
             local = new Vector3(I.x > 0 ? local.x / I.x : 0, I.y > 0 ? local.y / I.y : 0, I.z > 0 ? local.z / I.z : 0);
             Vector3 dw = mode == ForceMode.Acceleration || mode == ForceMode.VelocityChange ? torque : frame * local;
             if (mode == ForceMode.Force || mode == ForceMode.Acceleration) dw *= Time.fixedDeltaTime;
-            angularVelocity = Vector3.ClampMagnitude(angularVelocity + Mask(dw, constraints, 3), maxAngularVelocity);
+            turned += dw;
         }
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
         {
             AddForce(force, mode);
             AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
+        }
+
+        // One step: gathered pushes and gravity, then drag, then the move; frozen axes neither move nor turn.
+        internal void Integrate(float dt)
+        {
+            Vector3 dv = pushed, dw = turned;
+            pushed = turned = Vector3.zero;
+            if (isKinematic) return;
+            if (useGravity) dv += Physics.gravity * dt;
+            velocity = Mask((velocity + dv) * MathF.Max(0f, 1f - drag * dt), constraints, 0);
+            angularVelocity = Mask(Vector3.ClampMagnitude((angularVelocity + dw) * MathF.Max(0f, 1f - angularDrag * dt), maxAngularVelocity), constraints, 3);
+            transform.position += velocity * dt;
+            float turn = angularVelocity.magnitude * dt * Mathf.Rad2Deg;
+            if (turn > 0f) transform.rotation = Quaternion.AngleAxis(turn, angularVelocity.normalized) * transform.rotation;
         }
     }
 
@@ -97,6 +249,13 @@ namespace UnityEngine
         public bool enabled = true, isTrigger;
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         public virtual Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
+        internal bool Live() => enabled && !destroyed && gameObject.activeInHierarchy;
+        internal Rigidbody Body()
+        {
+            for (var t = transform; t != null; t = t.parent)
+                if (t.GetComponent<Rigidbody>() is Rigidbody rb && !rb.destroyed) return rb;
+            return null;
+        }
         public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
 
         protected Bounds WorldBoxOf(Vector3 center, Vector3 size) => Bounds.World(transform, center, size);

@@ -522,28 +522,32 @@ namespace UnityEngine
     public struct LayerMask
     {
         static readonly string[] layerNames = new string[32];
+        static readonly int[] meets = new int[32];
+        // The project's layers and which of them meet, from its settings (assets/ProjectSettings/Layers.json): "layers" names
+        // the 32 layers by number; a layer named under "collisions" meets only the layers listed for it, any other meets all.
         static LayerMask()
         {
-            layerNames[0] = "Default"; layerNames[1] = "TransparentFX"; layerNames[2] = "Ignore Raycast"; layerNames[4] = "Water"; layerNames[5] = "UI";
+            for (int i = 0; i < 32; i++) meets[i] = -1;
+            string path = Path.Combine(Application.dataPath, "ProjectSettings", "Layers.json");
+            if (!File.Exists(path)) return;
+            var settings = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(path));
+            var names = settings["layers"].ToObject<string[]>();
+            for (int i = 0; i < 32 && i < names.Length; i++) layerNames[i] = string.IsNullOrEmpty(names[i]) ? null : names[i];
+            if (settings["collisions"] is Newtonsoft.Json.Linq.JObject collisions)
+                foreach (var p in collisions.Properties())
+                {
+                    int l = NameToLayer(p.Name);
+                    if (l >= 0) meets[l] = GetMask(p.Value.ToObject<string[]>());
+                }
         }
         int m_Mask;
         public static implicit operator int(LayerMask m) => m.m_Mask;
         public static implicit operator LayerMask(int v) => new LayerMask { m_Mask = v };
-        // The project's own layers live in its settings, which are not here: each new name takes the next free user layer.
         public static int NameToLayer(string name)
         {
             if (string.IsNullOrEmpty(name)) return -1;
-            lock (layerNames)
-            {
-                int free = -1;
-                for (int i = 0; i < 32; i++)
-                {
-                    if (layerNames[i] == name) return i;
-                    if (free < 0 && i >= 6 && layerNames[i] == null) free = i;
-                }
-                if (free >= 0) layerNames[free] = name;
-                return free;
-            }
+            for (int i = 0; i < 32; i++) if (layerNames[i] == name) return i;
+            return -1;
         }
         public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layerNames[layer] ?? "" : "";
         public static int GetMask(params string[] names)
@@ -552,6 +556,7 @@ namespace UnityEngine
             foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
             return m;
         }
+        internal static bool Meet(int a, int b) => (meets[a & 31] & (1 << (b & 31))) != 0 && (meets[b & 31] & (1 << (a & 31))) != 0;
     }
 
     public static class Gizmos
