@@ -25,9 +25,10 @@ namespace UnityEngine
     }
 
     // The plainest physics that lets the game's scripts run: each fixed step, after FixedUpdate, bodies integrate their
-    // forces, gravity and drag; then trigger pairs whose collider bounds start or stop overlapping get OnTriggerEnter/Exit
-    // (at least one collider a trigger, one with a body, their layers meeting in the project's settings). Queries test
-    // collider bounds. No contact solver: solid colliders pass through each other and send no collision messages.
+    // forces, gravity and drag; then pairs of colliders whose bounds start or stop overlapping, their layers meeting in the
+    // project's settings, get OnTriggerEnter/Exit (one of them a trigger, one with a body) or OnCollisionEnter/Exit (both
+    // solid, one with a moving body; one contact at the middle of the overlap, the impulse that would stop them together).
+    // A moving body's colliders count with the room they swept in the step. Queries test collider bounds. No contact solver: solid colliders pass through each other.
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4, AllLayers = -1;
@@ -53,38 +54,65 @@ namespace UnityEngine
         {
             foreach (var rb in bodies.ToArray()) if (rb.gameObject.activeInHierarchy) rb.Integrate(dt);
             var live = new List<(Collider c, Bounds b)>();
-            foreach (var c in colliders) if (c.Live()) live.Add((c, c.bounds));
+            foreach (var c in colliders)
+            {
+                if (!c.Live()) continue;
+                Bounds b = c.bounds;
+                if (c.Body() is Rigidbody body && body.moved != Vector3.zero) { Bounds from = b; from.center -= body.moved; b.Encapsulate(from); }
+                live.Add((c, b));
+            }
             live.Sort((x, y) => x.b.min.x.CompareTo(y.b.min.x));
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < live.Count; i++)
                 for (int j = i + 1; j < live.Count && live[j].b.min.x <= live[i].b.max.x; j++)
                 {
                     var (a, b) = (live[i].c, live[j].c);
-                    if (!a.isTrigger && !b.isTrigger || !live[i].b.Intersects(live[j].b)) continue;
+                    if (!live[i].b.Intersects(live[j].b) || !LayerMask.Meet(a.gameObject.layer, b.gameObject.layer)) continue;
                     Rigidbody ra = a.Body(), rb = b.Body();
-                    if (ra == null && rb == null || ra == rb || !LayerMask.Meet(a.gameObject.layer, b.gameObject.layer)) continue;
-                    now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
+                    if (ra == rb) continue;
+                    bool meet = a.isTrigger || b.isTrigger ? ra != null || rb != null : ra != null && !ra.isKinematic || rb != null && !rb.isKinematic;
+                    if (meet) now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
                 }
             foreach (var pair in touching)
-                if (!now.Contains(pair) && pair.Item1.Live() && pair.Item2.Live()) Tell(pair, "OnTriggerExit");
+                if (!now.Contains(pair) && pair.Item1.Live() && pair.Item2.Live()) Tell(pair, "Exit");
             foreach (var pair in now)
-                if (!touching.Contains(pair)) Tell(pair, "OnTriggerEnter");
+                if (!touching.Contains(pair)) Tell(pair, "Enter");
             touching.Clear();
             touching.UnionWith(now);
         }
 
-        static void Tell((Collider a, Collider b) pair, string msg)
+        // OnTrigger<phase> with the other collider, or OnCollision<phase> with a Collision, to the scripts of both colliders'
+        // objects and of their bodies' objects.
+        static void Tell((Collider a, Collider b) pair, string phase)
         {
-            TellSide(pair.a, pair.b, msg);
-            TellSide(pair.b, pair.a, msg);
+            bool trigger = pair.a.isTrigger || pair.b.isTrigger;
+            TellSide(pair.a, pair.b, trigger, phase);
+            TellSide(pair.b, pair.a, trigger, phase);
         }
-        static void TellSide(Collider self, Collider other, string msg)
+        static void TellSide(Collider self, Collider other, bool trigger, string phase)
         {
             if (!self.Live() || !other.Live()) return;
+            object arg = other;
+            if (!trigger)
+            {
+                Bounds mine = self.bounds, theirs = other.bounds;
+                Bounds both = new Bounds();
+                both.SetMinMax(Vector3.Max(mine.min, theirs.min), Vector3.Min(mine.max, theirs.max));
+                Rigidbody a = self.Body(), b = other.Body();
+                Vector3 va = a != null ? a.velocity : Vector3.zero, vb = b != null ? b.velocity : Vector3.zero;
+                float ma = a != null && !a.isKinematic ? a.mass : float.PositiveInfinity, mb = b != null && !b.isKinematic ? b.mass : float.PositiveInfinity;
+                float reduced = float.IsInfinity(ma) ? mb : float.IsInfinity(mb) ? ma : ma * mb / (ma + mb);
+                arg = new Collision
+                {
+                    collider = other, rigidbody = b, impulse = (vb - va) * reduced,
+                    contacts = new[] { new ContactPoint { point = both.center, normal = (mine.center - theirs.center).normalized, thisCollider = self, otherCollider = other } },
+                };
+            }
+            string msg = (trigger ? "OnTrigger" : "OnCollision") + phase;
             var body = self.Body();
             foreach (var go in body == null || body.gameObject == self.gameObject ? new[] { self.gameObject } : new[] { self.gameObject, body.gameObject })
                 foreach (var c in go.components.ToArray())
-                    if (c is MonoBehaviour && !c.destroyed) Engine.Send(c, msg, other);
+                    if (c is MonoBehaviour && !c.destroyed) Engine.Send(c, msg, arg);
         }
 
         static IEnumerable<Collider> Queried(int layerMask, QueryTriggerInteraction q)
@@ -177,6 +205,7 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         Vector3 m_InertiaTensor = Vector3.one, pushed, turned;
+        internal Vector3 moved;
         public Vector3 velocity, angularVelocity, centerOfMass;
         public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f, sleepThreshold = 0.005f;
         public bool useGravity = true, isKinematic;
@@ -233,12 +262,13 @@ namespace UnityEngine
         internal void Integrate(float dt)
         {
             Vector3 dv = pushed, dw = turned;
-            pushed = turned = Vector3.zero;
+            pushed = turned = moved = Vector3.zero;
             if (isKinematic) return;
             if (useGravity) dv += Physics.gravity * dt;
             velocity = Mask((velocity + dv) * MathF.Max(0f, 1f - drag * dt), constraints, 0);
             angularVelocity = Mask(Vector3.ClampMagnitude((angularVelocity + dw) * MathF.Max(0f, 1f - angularDrag * dt), maxAngularVelocity), constraints, 3);
-            transform.position += velocity * dt;
+            moved = velocity * dt;
+            transform.position += moved;
             float turn = angularVelocity.magnitude * dt * Mathf.Rad2Deg;
             if (turn > 0f) transform.rotation = Quaternion.AngleAxis(turn, angularVelocity.normalized) * transform.rotation;
         }
