@@ -128,6 +128,8 @@ namespace Host
             ["CareerProfileCreation.nationVideoPlayer"] = "targetTexture=NationVideoTexture", // released when the page closes
             ["IndicatorLocationIcon.arrowRotationPivot"] = "+Image",
             ["IndicatorLocationIcon.quickInteractionAction"] = "m_Asset=InputActionAsset;m_ActionId=GeneralControl/QuickInteraction",
+            ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
+            ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
         };
 
@@ -148,6 +150,7 @@ namespace Host
             ["LocationDetailPanel"] = new[] { "Canvas" },
             ["TravelFleetPanel"] = new[] { "Canvas" },
             ["OfficerTabsPanel"] = new[] { "UiTransitionComponent" },
+            ["TextTypingComponent"] = new[] { "TextMeshProUGUI" },
             ["PersistencePanel"] = new[] { "ForceAspectRatioContainer/TopPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/ActivityPanel/UiTransitionComponent" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
             ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider" },

@@ -285,8 +285,8 @@ public class EncounterManager : MonoBehaviour
             else
             {
                 // Relocation on scene transition happens only on a full init, so refresh passes
-                // never move existing encounters.
-                if (!isRefresh)
+                // never move existing encounters. An obsolete row that was never created has none.
+                if (!isRefresh && scriptedLocations.ContainsKey(encounterData.Encounterid))
                 {
                     EncounterLocationPoint encounter = scriptedLocations[encounterData.Encounterid];
                     foreach (MoveConditions condition in encounterData.MOVECONDITIONS)

@@ -13,13 +13,17 @@ public class TravelJobsTests
     }
 
     // A new game loads TRAVEL and sets up the world map and the minimap from the scene's design data; the intro timeline's
-    // signal begins the game (a typed call) and the travel mode transitions in, with no exception logged.
+    // signals are typed calls: BeginNewGame starts it and the travel mode transitions in, AllowSkipSequence lets Escape skip
+    // it, and the skip spawns the intro's scripted encounter (ScriptedEncounterDataList[60]) beside the player, with no
+    // exception logged.
     [Fact]
-    public void ANewGameBeginsInTravel()
+    public void ANewGameBeginsInTravelAndTheIntroSpawnsItsEncounter()
     {
-        var output = Run("frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController get_CurrentGameMode", "list TRAVEL");
+        var output = Run("frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController get_CurrentGameMode",
+            "call TimelineManager AllowSkipSequence", "key Escape", "frames 300", "list \"locationContainer/Pirate Raider\"");
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("scene TRAVEL (active)", output);
         Assert.Contains("[host] TravelController.get_CurrentGameMode returned TRAVEL", output);
+        Assert.Contains("[TRAVEL] locationContainer/Pirate Raider: Transform, BoxCollider, MoveAbleObject, BattleLocationPoint", output);
     }
 }
