@@ -58,19 +58,16 @@ namespace Multiplayer.FusionHelpers
             ConnectionCallback?.Invoke(Runner, status, reason);
         }
 
+        // In a shared session each player spawns its own avatar once connected, before the connection is reported.
         public void OnConnectedToServer(NetworkRunner runner)
         {
-            SetConnectionStatus(ConnectionStatus.Connected, "");
             if (runner.IsSharedModeMasterClient)
                 _spawnWorldCallback?.Invoke(runner);
+            SpawnPlayerCallback?.Invoke(runner, runner.LocalPlayer);
+            SetConnectionStatus(ConnectionStatus.Connected, "");
         }
 
-        // In a shared session each player spawns its own avatar.
-        public void OnPlayerJoined(NetworkRunner runner, PlayerRef player)
-        {
-            if (player == runner.LocalPlayer)
-                SpawnPlayerCallback?.Invoke(runner, player);
-        }
+        public void OnPlayerJoined(NetworkRunner runner, PlayerRef player) { }
 
         public void OnPlayerLeft(NetworkRunner runner, PlayerRef player) => DespawnPlayerCallback?.Invoke(runner, player);
         public void OnShutdown(NetworkRunner runner, ShutdownReason shutdownReason) => SetConnectionStatus(ConnectionStatus.Disconnected, shutdownReason.ToString());
