@@ -67,6 +67,12 @@ public class PartSystem
             ColliderList.Add(part.PartCollider);
         }
 
+        // A hull with no parts still gets the collider container whose layer the ship sets.
+        if (ColliderList.Count == 0)
+        {
+            currentAirship.DestroyCollider(currentAirship.CreateColliderBlock(0, 0, 1, 1, OrientationTypes.Bow));
+        }
+
         if (shieldCollider == null && (GetProtectionParts().Exists(p => p.IsShieldActivate || p.BaseShieldCapacity > 0)
             || currentAirship.OfficerSkillSystem.ShipShieldCapacityAmount > 0))
         {
