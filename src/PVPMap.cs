@@ -51,10 +51,14 @@ public class PVPFactionSpawnPoints
 
     /// <summary>
     /// Maps each team transform to its children as spawn points; a team with no children gets no
-    /// entry.
+    /// entry. A spawn point read before the map's Start has already initialized it.
     /// </summary>
     public void Initialize()
     {
+        if (initialized)
+        {
+            return;
+        }
         for (int i = 0; i < Teams.Length; i++)
         {
             var tmp = new Transform[Teams[i].childCount];
