@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
@@ -76,6 +77,12 @@ namespace Host
                     if (release) action.Release(); else action.Press(ActionValue(words.Skip(2).FirstOrDefault(w => w != "hold")), hold);
                     Frames(1);
                     break;
+                case "type":
+                    var field = EventSystem.current?.currentSelectedGameObject?.GetComponent<TMPro.TMP_InputField>();
+                    if (field == null) { Console.WriteLine("[host] no input field selected"); break; }
+                    field.text += string.Join(" ", words.Skip(1));
+                    Frames(1);
+                    break;
                 case "call":
                     Call(words[1], words[2], words.Skip(3).ToArray());
                     break;
@@ -83,7 +90,7 @@ namespace Host
                     List(words.Length > 1 ? words[1] : null);
                     break;
                 default:
-                    Console.WriteLine("[host] commands: frames N | key KEY [hold|release] | click [left|right|middle] [hold|release] | action MAP/ACTION [VALUE] [hold|release] | call TYPE[@TEXT] METHOD [ARGS] | list [TEXT] | quit");
+                    Console.WriteLine("[host] commands: frames N | key KEY [hold|release] | click [left|right|middle] [hold|release] | action MAP/ACTION [VALUE] [hold|release] | type TEXT | call TYPE[@TEXT] METHOD [ARGS] | list [TEXT] | quit");
                     break;
             }
             return true;

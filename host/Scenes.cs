@@ -37,7 +37,7 @@ namespace Host
                 "WorldDataCenter/OfficerWorldManager", "WorldDataCenter/ShipWorldManager", "WorldDataCenter/PartWorldManager",
                 "RecordDataCenter/TransactionRecordManager",
                 "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig=!TravelCamera+!PortCamera+!BattleCamera",
-                "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
+                "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager+PlayerInput", "EventSystem+InputSystemUIInputModule", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
@@ -100,7 +100,8 @@ namespace Host
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
         // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it; a
-        // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them.
+        // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them; or a root component of
+        // the scenes (TYPE -> "field=value;...").
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -111,6 +112,7 @@ namespace Host
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
+            ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -184,6 +186,7 @@ namespace Host
                     if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
                     var c = go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
+                    if (Set.TryGetValue(names[i], out var values)) Loader.Apply(c, values);
                     loader.roots.Add(c);
                     AddBeside(go, types[i]);
                 }
@@ -212,7 +215,14 @@ namespace Host
                     if (c.GetType().Assembly == Game) Fill(c);
                     else
                         foreach (var f in SerializedFields(c.GetType()))
-                            if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && Assets.Default(f.FieldType) is Object asset) f.SetValue(c, asset);
+                            if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && DefaultAsset(f.FieldType) is Object asset) f.SetValue(c, asset);
+            }
+
+            // A shipped default asset, one per type in the scene, as every field that refers to the asset file gets the same one.
+            Object DefaultAsset(Type type)
+            {
+                if (placeholders.TryGetValue((type, false), out var o)) return o;
+                return Assets.Default(type) is Object asset ? placeholders[(type, false)] = asset : null;
             }
 
             public void Fill(object target)
@@ -327,7 +337,7 @@ namespace Host
             }
 
             // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
-            static bool Apply(Object o, string set)
+            public static bool Apply(Object o, string set)
             {
                 bool active = true;
                 var go = o as GameObject ?? ((Component)o).gameObject;
