@@ -37,7 +37,7 @@ namespace Host
                 "WorldDataCenter/OfficerWorldManager", "WorldDataCenter/ShipWorldManager", "WorldDataCenter/PartWorldManager",
                 "RecordDataCenter/TransactionRecordManager",
                 "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig=!TravelCamera+!PortCamera+!BattleCamera",
-                "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
+                "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager+PlayerInput", "EventSystem+InputSystemUIInputModule", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
@@ -83,6 +83,9 @@ namespace Host
             ["PortEncounterDetailPanel.portFacilityIcons"] = 6, // "the inspector needs at least six entries"
             ["ShipControllerCanvas.modes"] = 5, // speed colour modes 1 to 5
             ["SceneBGM.bgmWwiseEvents"] = 2, // travel's calm (0) and hostile (1) tracks
+            ["MatchLobbyPanel.playerTeams"] = 2, // the white and black teams (TeamIndex 0 or not)
+            ["LobbyTeamPanel.playerFleetPanels"] = (int)PVPGameSettings.MAX_SHIPS, // a slot per player in a team
+            ["FiringChainWithDetailPanel.orientationToggles"] = typeof(OrientationTypes), // "ordered like OrientationTypes"
         };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
@@ -104,9 +107,10 @@ namespace Host
         };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value names a
-        // blank asset, or is its type's default), "active=false" for an object the scene keeps inactive until the holder's code shows it, "+TYPE" for a
-        // component beside it, "CHILD/+TYPE" for one on a child; a leading "TYPE;" gives an abstract field its concrete type;
-        // "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes them.
+        // blank asset, or is its type's default), "active=false" for an object the scene keeps inactive until the holder's code
+        // shows it, "+TYPE" for a component beside it, "CHILD/+TYPE" for one on a child; a leading "TYPE;" gives an abstract
+        // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
+        // them; or a root component of the scenes (TYPE -> "field=value;...").
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -131,6 +135,7 @@ namespace Host
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
+            ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
         };
 
         // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
@@ -153,7 +158,7 @@ namespace Host
             ["TextTypingComponent"] = new[] { "TextMeshProUGUI" },
             ["PersistencePanel"] = new[] { "ForceAspectRatioContainer/TopPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/ActivityPanel/UiTransitionComponent" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
-            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider" },
+            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider", "ShipDecay" },
         };
 
         // "PATH/TYPE": on the child the script finds by that path; the children made are returned to be filled.
@@ -228,6 +233,7 @@ namespace Host
                     if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
                     var c = go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
+                    if (Set.TryGetValue(names[i], out var values)) Loader.Apply(c, values);
                     loader.roots.Add(c);
                     children.AddRange(AddBeside(go, types[i]));
                 }
@@ -257,7 +263,14 @@ namespace Host
                     if (c.GetType().Assembly == Game) Fill(c);
                     else
                         foreach (var f in SerializedFields(c.GetType()))
-                            if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && Assets.Default(f.FieldType) is Object asset) f.SetValue(c, asset);
+                            if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && DefaultAsset(f.FieldType) is Object asset) f.SetValue(c, asset);
+            }
+
+            // A shipped default asset, one per type in the scene, as every field that refers to the asset file gets the same one.
+            Object DefaultAsset(Type type)
+            {
+                if (placeholders.TryGetValue((type, false), out var o)) return o;
+                return Assets.Default(type) is Object asset ? placeholders[(type, false)] = asset : null;
             }
 
             public void Fill(object target)
@@ -384,7 +397,7 @@ namespace Host
             }
 
             // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
-            static bool Apply(Object o, string set)
+            public static bool Apply(Object o, string set)
             {
                 bool active = true;
                 var go = o as GameObject ?? (o as Component)?.gameObject;
