@@ -221,11 +221,12 @@ namespace Host
                             if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && DefaultAsset(f.FieldType) is Object asset) f.SetValue(c, asset);
             }
 
-            // A shipped default asset, one per type in the scene, as every field that refers to the asset file gets the same one.
-            Object DefaultAsset(Type type)
+            // A shipped default asset, loaded once, as every field in every scene that refers to the asset file gets the same one.
+            static readonly Dictionary<Type, Object> defaults = new Dictionary<Type, Object>();
+            static Object DefaultAsset(Type type)
             {
-                if (placeholders.TryGetValue((type, false), out var o)) return o;
-                return Assets.Default(type) is Object asset ? placeholders[(type, false)] = asset : null;
+                if (defaults.TryGetValue(type, out var o) && o != null) return o;
+                return Assets.Default(type) is Object asset ? defaults[type] = asset : null;
             }
 
             public void Fill(object target)
@@ -330,7 +331,7 @@ namespace Host
                     go.SetActive(active);
                     return o;
                 }
-                if (Assets.Default(type) is Object asset) return placeholders[(type, prefab)] = asset;
+                if (DefaultAsset(type) is Object asset) return placeholders[(type, prefab)] = asset;
                 o = Resources.CreatePlaceholder(type, type.Name);
                 if (shared) placeholders[(type, prefab)] = o;
                 if (set != null) Apply(o, set);
