@@ -110,7 +110,7 @@ namespace Host
         // blank asset, or is its type's default), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it, "CHILD/+TYPE" for one on a child; a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
-        // them; or a root component of the scenes (TYPE -> "field=value;...").
+        // them; or a root component of the scenes (TYPE -> "field=value;..."), or one beside a script (SCRIPT+TYPE).
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -135,17 +135,19 @@ namespace Host
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
+            ["AirshipManager"] = "cruiseState=PlayerAIBehavior/AirshipStates/CruiseState", // the player's travel AI
+            ["Airship+Rigidbody"] = "drag=0.5;useGravity=false", // an airship's body floats; its drag as the airframe's (top speed is propulsion / drag)
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
         };
 
         // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
-        // in it are filled as any other), where no code or data fixes it: the world map's plainest partial map and zoom level.
+        // in it are filled as any other), where no code or data fixes it: the world map's plainest partial map and zoom levels.
         public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
         {
             ["WorldMapModule.partialMapSetting"] = "[{key:'Sagson',mapSizeKm:{x:11025,y:8100},shard:{x:-56,y:-110}}]",
-            ["WorldMapModule.zoomSetting"] = "[{key:'World',desiredPixelPerKm:0.1}]",
-            ["WorldMapModule.defaultZoomSetting"] = "['World']",
-            ["WorldMapModule.minimapZoomSetting"] = "['World']",
+            ["WorldMapModule.zoomSetting"] = "[{key:'World',desiredPixelPerKm:0.01},{key:'Region',desiredPixelPerKm:0.1},{key:'Local',desiredPixelPerKm:1}]",
+            ["WorldMapModule.defaultZoomSetting"] = "['World','Region','Local']", // a port's focus opens at level 2
+            ["WorldMapModule.minimapZoomSetting"] = "['Local']",
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -156,6 +158,7 @@ namespace Host
             ["TravelFleetPanel"] = new[] { "Canvas" },
             ["OfficerTabsPanel"] = new[] { "UiTransitionComponent" },
             ["TextTypingComponent"] = new[] { "TextMeshProUGUI" },
+            ["InteractionLocationHeader"] = new[] { "Canvas", "UiTransitionComponent" },
             ["PersistencePanel"] = new[] { "ForceAspectRatioContainer/TopPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/ActivityPanel/UiTransitionComponent" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
             ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider", "ShipDecay" },
@@ -172,8 +175,11 @@ namespace Host
                 foreach (var part in name.Split('/').SkipLast(1))
                     at = at.transform.Find(part)?.gameObject ?? new GameObject(part, typeof(RectTransform)) { transform = { parent = at.transform } };
                 var t = FindType(name.Split('/').Last());
-                if (at.GetComponent(t) == null) Loader.Animate(at.AddComponent(t));
                 if (at != go) children.Add(at);
+                if (at.GetComponent(t) != null) continue;
+                var c = at.AddComponent(t);
+                Loader.Animate(c);
+                if (Set.TryGetValue(type.Name + "+" + t.Name, out var values)) Loader.Apply(c, values);
             }
             return children;
         }
@@ -381,7 +387,7 @@ namespace Host
                 o = Resources.CreatePlaceholder(type, type.Name);
                 if (shared) placeholders[(type, prefab)] = o;
                 if (set != null) Apply(o, set);
-                if (o is Component c) FillObject(c.gameObject);
+                if (o is Component c) { AddBeside(c.gameObject, type); FillObject(c.gameObject); }
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
             }
@@ -413,7 +419,7 @@ namespace Host
                         continue;
                     }
                     var f = SerializedFields(o.GetType()).First(f => f.Name == pair[0]);
-                    if (typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(o, Assets.Default(f.FieldType) ?? Resources.CreatePlaceholder(f.FieldType, pair[1])); continue; }
+                    if (typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(o, Resources.Load(pair[1], f.FieldType) ?? Assets.Default(f.FieldType) ?? Resources.CreatePlaceholder(f.FieldType, pair[1])); continue; }
                     f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 return active;
