@@ -54,6 +54,20 @@ namespace Host
             ["Shipyard"] = new[] { "ShipEditorManager" },
             ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager" },
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
+            // The content tools, opened alone in the editor: no SceneController, no PlayerManager.
+            ["UserShipEditorStandAlone"] = new[]
+            {
+                "GameDataCenter", "GameDataCenter/AirframesManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
+                "GameDataCenter/HarvestDataManager", "GameDataCenter/LootListDataManager", "GameDataCenter/OfficerDataManager", "GameDataCenter/OfficerSaveNPCDataManager",
+                "GameDataCenter/OfficerVisualDataManager", "GameDataCenter/PortsTravelDataManager", "GameDataCenter/RandomEncounterDataManager",
+                "GameDataCenter/ScriptedEncounterDataManager", "GameDataCenter/ShipDefaultDataManager", "GameDataCenter/ShipPartDataManager",
+                "GameDataCenter/ShipPartLayoutDataManager", "GameDataCenter/ProjectilesDataManager", "GameDataCenter/ParasiteFighterDataManager",
+                "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera#MainCamera", "InputSystemManager", "DebugConsoleManager",
+                "LocalizationManager", "IconSpriteManager", "PartManager", "AirshipManager", "AIManager", "ServerTime", "ItemTrackingManager",
+                "ContentCreationManager", "ManagePlayerTool", "ManageAirShipTool", "ManageAirShipTool/ShipEditorStandAloneManager",
+                "ShipEditorStandAloneManager/AirframeDataPanel", "ManageAirShipTool/FleetEditor", "ManageAirShipTool/AIEditor", "ManagePlacesTool",
+                "ManagePlacesTool/WorldMapEditor",
+            },
         };
 
         // Arrays and lists the code indexes by an enum, one slot per value (TYPE.field -> the enum), or by a fixed count of its
@@ -78,6 +92,9 @@ namespace Host
             ["WorldMapModule.mapMarkerTypeSetting"] = typeof(MapMarkerTypeKeys), // "each must match the asset key it is looked up with"
             ["TravelFleetPanel.shipFleetSlotToggles"] = typeof(ShipSelectedMode), // "a slot for every such value"
             ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
+            ["BackgroundCareerPanel.itemToggles_Combatant"] = 4, // a career's items, at most 4 (AddItem)
+            ["BackgroundCareerPanel.itemToggles_Logistician"] = 4,
+            ["BackgroundCareerPanel.itemToggles_Industrialist"] = 4,
         };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
@@ -99,7 +116,8 @@ namespace Host
         };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
-        // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it; a
+        // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it, "/PATH=TYPE" for a child its
+        // code finds by that path, with that component, "under=holder" for an object under the holder's (its code reaches its parent); a
         // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them.
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
@@ -111,6 +129,16 @@ namespace Host
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
+            ["ManagePlayerTool.startingConfigurationPanel"] = "+StartingConfigurationPanel", // each panel's Inst is used once its object is shown
+            ["ManagePlayerTool.startingInventoryPanel"] = "+StartingInventoryPanel",
+            ["ManagePlayerTool.homeNationPanel"] = "+HomeNationPanel",
+            ["ManagePlayerTool.backgroundCareerPanel"] = "+BackgroundCareerPanel",
+            ["StartingInventoryPanel.slotTemplate"] = "+Toggle;/Image=Image;/ItemName=TextMeshProUGUI;/ItemShotName=TextMeshProUGUI;/LocationType=TextMeshProUGUI",
+            ["StartingInventoryPanel.itemSlotTemplate"] = "+Toggle;/Image=Image;/ItemName=TextMeshProUGUI;/ItemShotName=TextMeshProUGUI;/Type=TextMeshProUGUI",
+            ["BackgroundCareerPanel.slotTemplate"] = "+Toggle;/Image=Image;/ItemName=TextMeshProUGUI;/ItemShotName=TextMeshProUGUI;/LocationType=TextMeshProUGUI",
+            ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;/Image=Image;/ItemName=TextMeshProUGUI;/ItemShotName=TextMeshProUGUI;/Type=TextMeshProUGUI",
+            ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
+            ["HomeNationPanel.slotTemplate"] = "+Toggle;/Image=Image;/ShipName=TextMeshProUGUI;/ShipAirframe=TextMeshProUGUI",
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -305,6 +333,7 @@ namespace Host
                 {
                     var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
+                    if (set != null && set.Split(';').Contains("under=holder") && owners.LastOrDefault() is Component holder) go.transform.SetParent(holder.transform, false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddBeside(go, type);
                     bool active = Apply(o, set);
@@ -334,11 +363,31 @@ namespace Host
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
+                    if (pair[0] == "under") continue;
                     if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); continue; }
+                    if (pair[0].StartsWith("/")) { Animate(Child(go, pair[0].Substring(1)).AddComponent(FindType(pair[1]))); continue; }
                     var f = SerializedFields(o.GetType()).First(f => f.Name == pair[0]);
                     f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 return active;
+            }
+
+            // The child at a path under an object, made where missing (an asset's children are assets too).
+            static GameObject Child(GameObject go, string path)
+            {
+                var at = go.transform;
+                foreach (var name in path.Split('/'))
+                {
+                    var next = at.Find(name);
+                    if (next == null)
+                    {
+                        var child = go.scene.IsValid() ? new GameObject(name, typeof(RectTransform)) : (GameObject)Resources.CreatePlaceholder(typeof(GameObject), name);
+                        child.transform.SetParent(at, false);
+                        next = child.transform;
+                    }
+                    at = next;
+                }
+                return at.gameObject;
             }
 
             // A prefab asset of a component type with the values of a Set entry; what it references is blank assets too.
