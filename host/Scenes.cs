@@ -68,6 +68,8 @@ namespace Host
                 "ShipEditorStandAloneManager/AirframeDataPanel", "ManageAirShipTool/FleetEditor", "ManageAirShipTool/AIEditor", "ManagePlacesTool",
                 "ManagePlacesTool/WorldMapEditor",
             },
+            // The terrain test bed named in MapGeneratorManager.Init: no PlayerManager, a "PlayerShip" and the main camera.
+            ["worldGenTest"] = new[] { "MapGeneratorManager+RasterGeometries", "PlayerShip=TestMove+Rigidbody", "CameraManager", "Main Camera=Camera#MainCamera" },
         };
 
         // Arrays and lists the code indexes by an enum, one slot per value (TYPE.field -> the enum), or by a fixed count of its
@@ -92,6 +94,7 @@ namespace Host
             ["WorldMapModule.mapMarkerTypeSetting"] = typeof(MapMarkerTypeKeys), // "each must match the asset key it is looked up with"
             ["TravelFleetPanel.shipFleetSlotToggles"] = typeof(ShipSelectedMode), // "a slot for every such value"
             ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
+            ["MapGeneratorManager.detailLevels"] = 1, // one detail level at least (CalculateTerrainLOD)
             ["BackgroundCareerPanel.itemToggles_Combatant"] = 4, // a career's items, at most 4 (AddItem)
             ["BackgroundCareerPanel.itemToggles_Logistician"] = 4,
             ["BackgroundCareerPanel.itemToggles_Industrialist"] = 4,
@@ -118,7 +121,8 @@ namespace Host
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
         // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it, "/PATH=TYPE" for a child its
         // code finds by that path, with that component, "under=holder" for an object under the holder's (its code reaches its parent); a
-        // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them.
+        // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them; TYPE alone -> the values
+        // of a scene's root script of that type.
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -137,6 +141,7 @@ namespace Host
             ["StartingInventoryPanel.itemSlotTemplate"] = "+Toggle;/Image=Image;/ItemName=TextMeshProUGUI;/ItemShotName=TextMeshProUGUI;/Type=TextMeshProUGUI",
             ["BackgroundCareerPanel.slotTemplate"] = "+Toggle;/Image=Image;/ItemName=TextMeshProUGUI;/ItemShotName=TextMeshProUGUI;/LocationType=TextMeshProUGUI",
             ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;/Image=Image;/ItemName=TextMeshProUGUI;/ItemShotName=TextMeshProUGUI;/Type=TextMeshProUGUI",
+            ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
             ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
             ["HomeNationPanel.slotTemplate"] = "+Toggle;/Image=Image;/ShipName=TextMeshProUGUI;/ShipAirframe=TextMeshProUGUI",
         };
@@ -218,6 +223,7 @@ namespace Host
                 objects[go.name] = go;
             }
             foreach (var go in objects.Values) loader.FillObject(go);
+            foreach (var c in loader.roots) if (Set.TryGetValue(c.GetType().Name, out var values)) Loader.Apply(c, values);
             foreach (var c in loader.roots) DataAssets.Fill(c);
             foreach (var go in objects.Values) go.SetActive(true);
         }
@@ -356,7 +362,7 @@ namespace Host
             }
 
             // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
-            static bool Apply(Object o, string set)
+            public static bool Apply(Object o, string set)
             {
                 bool active = true;
                 var go = o as GameObject ?? ((Component)o).gameObject;
