@@ -69,6 +69,9 @@ namespace Host
                 "ManagePlacesTool/WorldMapEditor",
             },
             // The terrain test bed named in MapGeneratorManager.Init: no PlayerManager, a "PlayerShip" and the main camera.
+            // The procedural island: its height and moisture generators (wired in Listeners), the terrain two levels under the island
+            // (TerrainGenerator.Generate takes the island as its parent's parent), the trees.
+            ["ProceduralIsland"] = new[] { "ProceduralIsland", "ProceduralIsland/Terrain/TerrainGenerator", "ProceduralIsland/TreeGeneratorFromMoistureMap" },
             ["worldGenTest"] = new[] { "MapGeneratorManager+RasterGeometries", "PlayerShip=TestMove+Rigidbody", "CameraManager", "Main Camera=Camera#MainCamera" },
         };
 
@@ -120,7 +123,8 @@ namespace Host
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
         // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it, "/PATH=TYPE" for a child its
-        // code finds by that path, with that component, "under=holder" for an object under the holder's (its code reaches its parent); a
+        // code finds by that path, with that component, "under=holder" for an object under the holder's (its code reaches its parent), "none" for a field the scene leaves empty (its
+        // code checks for null); a
         // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them; TYPE alone -> the values
         // of a scene's root script of that type.
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
@@ -142,6 +146,9 @@ namespace Host
             ["BackgroundCareerPanel.slotTemplate"] = "+Toggle;/Image=Image;/ItemName=TextMeshProUGUI;/ItemShotName=TextMeshProUGUI;/LocationType=TextMeshProUGUI",
             ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;/Image=Image;/ItemName=TextMeshProUGUI;/ItemShotName=TextMeshProUGUI;/Type=TextMeshProUGUI",
             ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
+            ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
+            ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
+            ["ProceduralIsland.moistureMapGenerator"] = "resolution=128",
             ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
             ["HomeNationPanel.slotTemplate"] = "+Toggle;/Image=Image;/ShipName=TextMeshProUGUI;/ShipAirframe=TextMeshProUGUI",
         };
@@ -155,6 +162,35 @@ namespace Host
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
             ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider" },
         };
+
+        // The listeners a scene wires to an event of the object behind a field (HOLDER TYPE.field.event -> "ROOT TYPE.Method" of
+        // the scene's roots, the overload that takes the event's arguments).
+        public static readonly Dictionary<string, string[]> Listeners = new Dictionary<string, string[]>
+        {
+            ["ProceduralIsland.heightMapGenerator.resolutionUpdated"] = new[] { "TerrainGenerator.SetResolution", "TreeGeneratorFromMoistureMap.SetResolution" },
+            ["ProceduralIsland.heightMapGenerator.textureGenerated"] = new[] { "TerrainGenerator.GenerateTerrain", "TreeGeneratorFromMoistureMap.SetHeightMap" },
+            ["ProceduralIsland.moistureMapGenerator.textureGenerated"] = new[] { "TerrainGenerator.SetMoistureMap", "TreeGeneratorFromMoistureMap.SetMoistureMap" },
+        };
+
+        static void Wire(Component holder, List<Component> roots)
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            foreach (var entry in Listeners.Where(e => e.Key.StartsWith(holder.GetType().Name + ".")))
+            {
+                var path = entry.Key.Split('.');
+                var source = holder.GetType().GetField(path[1], all)?.GetValue(holder);
+                var unityEvent = source?.GetType().GetField(path[2], all)?.GetValue(source);
+                if (unityEvent == null) continue;
+                var args = unityEvent.GetType().BaseType.GetGenericArguments();
+                var add = unityEvent.GetType().GetMethod("AddListener");
+                foreach (var target in entry.Value.Select(t => t.Split('.')))
+                {
+                    var receiver = roots.FirstOrDefault(r => r.GetType().Name == target[0]);
+                    var method = receiver?.GetType().GetMethods().FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(args));
+                    if (method != null) add.Invoke(unityEvent, new object[] { Delegate.CreateDelegate(add.GetParameters()[0].ParameterType, receiver, method) });
+                }
+            }
+        }
 
         static void AddBeside(GameObject go, Type type)
         {
@@ -224,6 +260,7 @@ namespace Host
             }
             foreach (var go in objects.Values) loader.FillObject(go);
             foreach (var c in loader.roots) if (Set.TryGetValue(c.GetType().Name, out var values)) Loader.Apply(c, values);
+            foreach (var c in loader.roots) Wire(c, loader.roots);
             foreach (var c in loader.roots) DataAssets.Fill(c);
             foreach (var go in objects.Values) go.SetActive(true);
         }
@@ -321,6 +358,7 @@ namespace Host
             // scene. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
             Object Reference(Type type, bool prefab, string set = null, string name = null)
             {
+                if (set == "none") return null;
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 var first = set?.Split(';')[0];
                 if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.StartsWith("+")) { type = FindType(first); set = set.Substring(first.Length); }
