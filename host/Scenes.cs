@@ -15,7 +15,7 @@ namespace Host
     public static class Scenes
     {
         // "A+B" puts components A and B on one object; "P/C" puts an object with C under the object of P ("P/X/Y/C" under
-        // its child X/Y); "N=A+B" names the object N; "A#T" tags A's object T;
+        // its child X/Y); "N=A+B" names the object N ("N=" an object with none); "A#T" tags A's object T;
         // "!A" adds A disabled (its code enables it).
         public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
         {
@@ -72,6 +72,8 @@ namespace Host
             // The procedural island: its height and moisture generators (wired in Listeners), the terrain two levels under the island
             // (TerrainGenerator.Generate takes the island as its parent's parent), the trees.
             ["ProceduralIsland"] = new[] { "ProceduralIsland", "ProceduralIsland/Terrain/TerrainGenerator", "ProceduralIsland/TreeGeneratorFromMoistureMap" },
+            // The port preview: the main camera under a rotation pivot under a position pivot (PortPreviewManager.Start).
+            ["PortPreview"] = new[] { "PortPreviewManager", "camPos=", "camPos/camRot/Main Camera=Camera#MainCamera" },
             ["worldGenTest"] = new[] { "MapGeneratorManager+RasterGeometries", "PlayerShip=TestMove+Rigidbody", "CameraManager", "Main Camera=Camera#MainCamera" },
         };
 
@@ -146,6 +148,7 @@ namespace Host
             ["BackgroundCareerPanel.slotTemplate"] = "+Toggle;/Image=Image;/ItemName=TextMeshProUGUI;/ItemShotName=TextMeshProUGUI;/LocationType=TextMeshProUGUI",
             ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;/Image=Image;/ItemName=TextMeshProUGUI;/ItemShotName=TextMeshProUGUI;/Type=TextMeshProUGUI",
             ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
+            ["PortPreviewManager.portData"] = "fileName=Databox/GameDataCenter/ports_travel.json;selectedApplicationPath=1", // the ports table (SetupPort)
             ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
             ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
             ["ProceduralIsland.moistureMapGenerator"] = "resolution=128",
@@ -235,7 +238,7 @@ namespace Host
                 var names = list.Select(n => n.TrimStart('!')).ToArray();
                 var disabled = list.Select(n => n.StartsWith("!")).ToArray();
                 var types = names.Select(FindType).ToArray();
-                var missing = names.Where((n, i) => types[i] == null || !typeof(Component).IsAssignableFrom(types[i])).ToArray();
+                var missing = names.Where((n, i) => n != "" && (types[i] == null || !typeof(Component).IsAssignableFrom(types[i]))).ToArray();
                 if (missing.Length > 0) Debug.Log($"[host] {scene.name}: {string.Join(", ", missing)} not in the build; skipped");
                 if (named.Length == 1 && missing.Contains(names[0])) continue;
                 var go = new GameObject(named.Length > 1 ? named[0] : names[0], typeof(RectTransform));
@@ -394,6 +397,8 @@ namespace Host
                 o = Resources.CreatePlaceholder(type, type.Name);
                 if (shared) placeholders[(type, prefab)] = o;
                 if (set != null) Apply(o, set);
+                // A database asset holds its tables, as the one it names holds them.
+                if (o is Databox.DataboxObject database && database.fileName != "") database.LoadDatabase();
                 if (o is Component c) FillObject(c.gameObject);
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
@@ -403,7 +408,7 @@ namespace Host
             public static bool Apply(Object o, string set)
             {
                 bool active = true;
-                var go = o as GameObject ?? ((Component)o).gameObject;
+                var go = o as GameObject ?? (o as Component)?.gameObject;
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
