@@ -74,6 +74,7 @@ namespace Host
             ["ProceduralIsland"] = new[] { "ProceduralIsland", "ProceduralIsland/Terrain/TerrainGenerator", "ProceduralIsland/TreeGeneratorFromMoistureMap" },
             // The port preview: the main camera under a rotation pivot under a position pivot (PortPreviewManager.Start).
             ["PortPreview"] = new[] { "PortPreviewManager", "camPos=", "camPos/camRot/Main Camera=Camera#MainCamera" },
+            ["TestRiverGenerator"] = new[] { "TestRiverGenerator" },
             ["worldGenTest"] = new[] { "MapGeneratorManager+RasterGeometries", "PlayerShip=TestMove+Rigidbody", "CameraManager", "Main Camera=Camera#MainCamera" },
         };
 
@@ -126,7 +127,7 @@ namespace Host
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
         // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it, "/PATH=TYPE" for a child its
         // code finds by that path, with that component, "under=holder" for an object under the holder's (its code reaches its parent), "none" for a field the scene leaves empty (its
-        // code checks for null); a
+        // code checks for null), "new=ARGS" for an asset made with those arguments (an image's size); a
         // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them; TYPE alone -> the values
         // of a scene's root script of that type.
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
@@ -149,6 +150,7 @@ namespace Host
             ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;/Image=Image;/ItemName=TextMeshProUGUI;/ItemShotName=TextMeshProUGUI;/Type=TextMeshProUGUI",
             ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
             ["PortPreviewManager.portData"] = "fileName=Databox/GameDataCenter/ports_travel.json;selectedApplicationPath=1", // the ports table (SetupPort)
+            ["TestRiverGenerator.colorMapTexture"] = "new=256,256", // a colour map of its resolution (FlattenColorArray, DrawTexture)
             ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
             ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
             ["ProceduralIsland.moistureMapGenerator"] = "resolution=128",
@@ -394,7 +396,9 @@ namespace Host
                     return o;
                 }
                 if (Assets.Default(type) is Object asset) return placeholders[(type, prefab)] = asset;
-                o = Resources.CreatePlaceholder(type, type.Name);
+                // "new=ARGS": an asset made with those arguments (an image of that size).
+                var made = set?.Split(';').FirstOrDefault(p => p.StartsWith("new="));
+                o = made != null ? (Object)Activator.CreateInstance(type, made.Substring(4).Split(',').Select(int.Parse).Cast<object>().ToArray()) : Resources.CreatePlaceholder(type, type.Name);
                 if (shared) placeholders[(type, prefab)] = o;
                 if (set != null) Apply(o, set);
                 // A database asset holds its tables, as the one it names holds them.
@@ -412,7 +416,7 @@ namespace Host
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
-                    if (pair[0] == "under") continue;
+                    if (pair[0] == "under" || pair[0] == "new") continue;
                     if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); continue; }
                     if (pair[0].StartsWith("/")) { Animate(Child(go, pair[0].Substring(1)).AddComponent(FindType(pair[1]))); continue; }
                     var f = SerializedFields(o.GetType()).First(f => f.Name == pair[0]);
