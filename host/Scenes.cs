@@ -75,6 +75,8 @@ namespace Host
             // The port preview: the main camera under a rotation pivot under a position pivot (PortPreviewManager.Start).
             ["PortPreview"] = new[] { "PortPreviewManager", "camPos=", "camPos/camRot/Main Camera=Camera#MainCamera" },
             ["TestRiverGenerator"] = new[] { "TestRiverGenerator" },
+            // The camera test bed: the rig (AbstractCamera.Init takes the camera's parent as its pivot) and the test ship.
+            ["TestBedCamera"] = new[] { "TestBedCamera+Animator", "TestBedCamera/Pivot/Main Camera=Camera#MainCamera" },
             ["worldGenTest"] = new[] { "MapGeneratorManager+RasterGeometries", "PlayerShip=TestMove+Rigidbody", "CameraManager", "Main Camera=Camera#MainCamera" },
         };
 
@@ -151,6 +153,7 @@ namespace Host
             ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
             ["PortPreviewManager.portData"] = "fileName=Databox/GameDataCenter/ports_travel.json;selectedApplicationPath=1", // the ports table (SetupPort)
             ["TestRiverGenerator.colorMapTexture"] = "new=256,256", // a colour map of its resolution (FlattenColorArray, DrawTexture)
+            ["TestBedCamera.testShipObject"] = "+PlayerShipMovementController;/Ship=Rigidbody;/Ship=MeshRenderer", // the ship's model its first child
             ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
             ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
             ["ProceduralIsland.moistureMapGenerator"] = "resolution=128",
