@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
@@ -41,9 +42,9 @@ namespace Host
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
-                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager",
+                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager", "GameMenuEvents",
             },
-            ["MAINMENU"] = new[] { "MainMenuController", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
+            ["MAINMENU"] = new[] { "MainMenuController", "ApplicationManager", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
             ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
             ["PORT"] = new[] { "PortController" },
             ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "FiringArcManager", "OfficerSkillManager" },
@@ -111,6 +112,7 @@ namespace Host
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
+            ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page scrolls (GetScrollRects)
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -121,6 +123,31 @@ namespace Host
             ["TravelFleetPanel"] = new[] { "Canvas" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
             ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider" },
+            ["AudioSettingPanel"] = new[] { "UiTransitionComponent" },
+            ["DisplayManager"] = new[] { "UiTransitionComponent" },
+            ["GamePlaySettingPanel"] = new[] { "UiTransitionComponent" },
+            ["ContentSettingPanel"] = new[] { "UiTransitionComponent" },
+            ["KeyBindingPanel"] = new[] { "UiTransitionComponent" },
+            ["GraphicSettingPanel"] = new[] { "UiTransitionComponent" },
+        };
+
+        // Fields the scene fills with the object another field holds, or its component of the field's type (TYPE.field ->
+        // HOLDER TYPE.field, the holder being the object filled or one being filled that holds it): the settings menu's display
+        // tab is its display manager, the key-binding tab opens through its own transition, and every tab's apply button is
+        // the menu's one, the only one whose clicks the menu listens to.
+        public static readonly Dictionary<string, string> Same = new Dictionary<string, string>
+        {
+            ["SettingMenuPanel.displayManager"] = "SettingMenuPanel.displayPanel",
+            ["SettingMenuPanel.keyBindingTransition"] = "SettingMenuPanel.bindingPanel",
+            ["AbstractSettingPanel.applyButton"] = "SettingMenuPanel.applyButton",
+        };
+
+        // Objects a scene holds under a script's object, which its code gathers with GetComponentsInChildren (TYPE -> each
+        // one's component and values as in Set; an input action reference as MAP/ACTION of the live action asset): the key
+        // binding page's rebinding buttons.
+        public static readonly Dictionary<string, string[]> Under = new Dictionary<string, string[]>
+        {
+            ["KeyBindingPanel"] = new[] { "RebindingButton;actionReference=GeneralControl/OpenMap", "RebindingButton;actionReference=GeneralControl/OpenCargo" },
         };
 
         static void AddBeside(GameObject go, Type type)
@@ -268,6 +295,7 @@ namespace Host
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
+                if (typeof(Object).IsAssignableFrom(type) && value as Object == null && Same.TryGetValue(field.DeclaringType.Name + "." + field.Name, out var same) && SameAs(same, type) is Object other) return other;
                 if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue(owner.Name + "." + field.Name, out var set) ? set : null, field.Name);
                 if (IsSerializableClass(type))
                 {
@@ -279,6 +307,18 @@ namespace Host
                     Fill(value);
                 }
                 return value;
+            }
+
+            // The object a holder's field holds (HOLDER.field, the holder being filled), filled first if it is not yet, or its
+            // component of the type asked for.
+            Object SameAs(string spec, Type type)
+            {
+                var at = spec.Split('.');
+                var holderType = FindType(at[0]);
+                if (!(owners.LastOrDefault(holderType.IsInstanceOfType) is Object holder)) return null;
+                var f = SerializedFields(holderType).First(f => f.Name == at[1]);
+                if (!(f.GetValue(holder) is Object o) || o == null) f.SetValue(holder, o = (Object)Value(f.FieldType, null, f, holderType));
+                return type.IsInstanceOfType(o) ? o : ((Component)o).GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
             }
 
             // A template (a field named as a prefab or template) is a blank asset, which doesn't run until it is instantiated;
@@ -314,6 +354,12 @@ namespace Host
                     if (o is UnityEngine.UI.Toggle toggle) toggle.graphic = new GameObject("Checkmark", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
                     if (shared) placeholders[(type, prefab)] = o;
                     FillObject(go);
+                    foreach (var under in Under.GetValueOrDefault(type.Name) ?? new string[0])
+                    {
+                        var child = new GameObject(under.Split(';')[0], typeof(RectTransform)) { transform = { parent = go.transform } };
+                        Apply(child.AddComponent(FindType(under.Split(';')[0])), under.Substring(under.IndexOf(';') + 1));
+                        FillObject(child);
+                    }
                     go.SetActive(active);
                     return o;
                 }
@@ -327,7 +373,7 @@ namespace Host
             }
 
             // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
-            static bool Apply(Object o, string set)
+            bool Apply(Object o, string set)
             {
                 bool active = true;
                 var go = o as GameObject ?? ((Component)o).gameObject;
@@ -336,6 +382,7 @@ namespace Host
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
                     if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); continue; }
                     var f = SerializedFields(o.GetType()).First(f => f.Name == pair[0]);
+                    if (f.FieldType == typeof(InputActionReference)) { f.SetValue(o, InputActionReference.Create(((InputActionAsset)Reference(typeof(InputActionAsset), false)).FindAction(pair[1], true))); continue; }
                     f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 return active;

@@ -264,7 +264,8 @@ namespace UnityEngine.Localization.Settings
 
         public static LocalizedStringDatabase StringDatabase => s_StringDatabase;
 
-        // The saved choice first, then the system language, then the first locale.
+        // The saved choice first, then the system language, then the first locale. As the player-prefs selector does once
+        // initialization is done (a frame later), the selected locale is saved.
         public static Locale SelectedLocale
         {
             get
@@ -274,6 +275,7 @@ namespace UnityEngine.Localization.Settings
                 if (PlayerPrefs.HasKey(PrefKey)) s_Selected = locales.GetLocale(PlayerPrefs.GetString(PrefKey));
                 s_Selected ??= locales.GetLocale(CultureInfo.CurrentUICulture.Name) ?? locales.GetLocale(CultureInfo.CurrentUICulture.TwoLetterISOLanguageName);
                 s_Selected ??= locales.Locales.FirstOrDefault();
+                Engine.pendingOps.Add(new AsyncOperation { onActivate = () => { if (s_Selected != null) PlayerPrefs.SetString(PrefKey, s_Selected.Identifier.Code); } });
                 return s_Selected;
             }
             set
