@@ -79,6 +79,9 @@ namespace Host
             ["WorldMapModule.mapMarkerTypeSetting"] = typeof(MapMarkerTypeKeys), // "each must match the asset key it is looked up with"
             ["TravelFleetPanel.shipFleetSlotToggles"] = typeof(ShipSelectedMode), // "a slot for every such value"
             ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
+            ["HowToPlayPanel.tabGrpList"] = 3, // the pages' tabs (Under)
+            ["HowToPlayPanel.tabToggleList"] = 3,
+            ["HowToPlayPanel.defaultToggleInTabList"] = 3,
         };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
@@ -142,12 +145,19 @@ namespace Host
             ["AbstractSettingPanel.applyButton"] = "SettingMenuPanel.applyButton",
         };
 
-        // Objects a scene holds under a script's object, which its code gathers with GetComponentsInChildren (TYPE -> each
-        // one's component and values as in Set; an input action reference as MAP/ACTION of the live action asset): the key
-        // binding page's rebinding buttons.
+        // Objects a scene holds under a script's object or the object behind a field (TYPE or HOLDER TYPE.field), which the code
+        // gathers by GetComponentsInChildren or GetChild: each one's "NAME=" and component, then values as in Set ("a.b=v" sets
+        // b of the object behind a; an input action reference as MAP/ACTION of the scene's action asset). The key-binding page's
+        // rebinding buttons; the how-to-play pages (named tab, topic, page as the code opens them; a "*" one is hidden).
         public static readonly Dictionary<string, string[]> Under = new Dictionary<string, string[]>
         {
             ["KeyBindingPanel"] = new[] { "RebindingButton;actionReference=GeneralControl/OpenMap", "RebindingButton;actionReference=GeneralControl/OpenCargo" },
+            ["HowToPlayPanel.contentGrp"] = new[]
+            {
+                "011=HowToPlayPageDetail;subIndex=1;subCountMax=2", "012=HowToPlayPageDetail;subIndex=2;subCountMax=2", "*000=HowToPlayPageDetail",
+                "021=HowToPlayPageDetail;subIndex=1;subCountMax=1", "131=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=1",
+                "211=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=2", "221=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=2",
+            },
         };
 
         static void AddBeside(GameObject go, Type type)
@@ -296,7 +306,7 @@ namespace Host
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
                 if (typeof(Object).IsAssignableFrom(type) && value as Object == null && Same.TryGetValue(field.DeclaringType.Name + "." + field.Name, out var same) && SameAs(same, type) is Object other) return other;
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue(owner.Name + "." + field.Name, out var set) ? set : null, field.Name);
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue(owner.Name + "." + field.Name, out var set) ? set : null, field.Name, Under.GetValueOrDefault(field.DeclaringType.Name + "." + field.Name));
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -325,7 +335,7 @@ namespace Host
             // any other component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike) named as its
             // field, one per field, save a singleton manager's (a static Inst of its type), which is the one live object of its type or one per
             // scene. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
-            Object Reference(Type type, bool prefab, string set = null, string name = null)
+            Object Reference(Type type, bool prefab, string set = null, string name = null, string[] under = null)
             {
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 var first = set?.Split(';')[0];
@@ -354,11 +364,13 @@ namespace Host
                     if (o is UnityEngine.UI.Toggle toggle) toggle.graphic = new GameObject("Checkmark", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
                     if (shared) placeholders[(type, prefab)] = o;
                     FillObject(go);
-                    foreach (var under in Under.GetValueOrDefault(type.Name) ?? new string[0])
+                    foreach (var spec in under ?? Under.GetValueOrDefault(type.Name) ?? new string[0])
                     {
-                        var child = new GameObject(under.Split(';')[0], typeof(RectTransform)) { transform = { parent = go.transform } };
-                        Apply(child.AddComponent(FindType(under.Split(';')[0])), under.Substring(under.IndexOf(';') + 1));
+                        var named = spec.Split(';')[0].Split('=');
+                        var child = new GameObject(named[0], typeof(RectTransform)) { transform = { parent = go.transform } };
+                        var part = child.AddComponent(FindType(named[named.Length - 1]));
                         FillObject(child);
+                        Apply(part, spec.Substring(spec.Split(';')[0].Length));
                     }
                     go.SetActive(active);
                     return o;
@@ -381,9 +393,12 @@ namespace Host
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
                     if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); continue; }
-                    var f = SerializedFields(o.GetType()).First(f => f.Name == pair[0]);
-                    if (f.FieldType == typeof(InputActionReference)) { f.SetValue(o, InputActionReference.Create(((InputActionAsset)Reference(typeof(InputActionAsset), false)).FindAction(pair[1], true))); continue; }
-                    f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                    object at = o;
+                    var names = pair[0].Split('.');
+                    foreach (var n in names.SkipLast(1)) at = SerializedFields(at.GetType()).First(f => f.Name == n).GetValue(at);
+                    var f = SerializedFields(at.GetType()).First(f => f.Name == names[^1]);
+                    if (f.FieldType == typeof(InputActionReference)) { f.SetValue(at, InputActionReference.Create(((InputActionAsset)Reference(typeof(InputActionAsset), false)).FindAction(pair[1], true))); continue; }
+                    f.SetValue(at, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 return active;
             }
