@@ -104,7 +104,8 @@ namespace Host
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
         // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it; a
-        // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them.
+        // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them; or a root component of
+        // the scenes (TYPE -> "field=value;...").
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -116,6 +117,8 @@ namespace Host
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
             ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page scrolls (GetScrollRects)
+            ["TutorialCombatController"] = "sceneBGMWwiseEvents=SceneBGM/SceneSetting_Battle_BGM", // the music PlayBGM(0) plays
+            ["TutorialShipyardController"] = "sceneBGMWwiseEvents=SceneBGM/SceneSetting_Port_BGM",
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -147,8 +150,9 @@ namespace Host
 
         // Objects a scene holds under a script's object or the object behind a field (TYPE or HOLDER TYPE.field), which the code
         // gathers by GetComponentsInChildren or GetChild: each one's "NAME=" and component, then values as in Set ("a.b=v" sets
-        // b of the object behind a; an input action reference as MAP/ACTION of the scene's action asset). The key-binding page's
-        // rebinding buttons; the how-to-play pages (named tab, topic, page as the code opens them; a "*" one is hidden).
+        // b of the object behind a; an input action reference as MAP/ACTION of the scene's action asset, another asset as its
+        // path under Resources). The key-binding page's rebinding buttons; the how-to-play pages (named tab, topic, page as the
+        // code opens them; a "*" one is hidden); a lesson of each tutorial type in the tutorials list.
         public static readonly Dictionary<string, string[]> Under = new Dictionary<string, string[]>
         {
             ["KeyBindingPanel"] = new[] { "RebindingButton;actionReference=GeneralControl/OpenMap", "RebindingButton;actionReference=GeneralControl/OpenCargo" },
@@ -158,6 +162,7 @@ namespace Host
                 "021=HowToPlayPageDetail;subIndex=1;subCountMax=1", "131=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=1",
                 "211=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=2", "221=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=2",
             },
+            ["TutorialsPanel.tutorialsContainer"] = new[] { "Combat=TutorialLessonPanel;lesson=Tutorials/Lesson_Combat_01", "Shipyard=TutorialLessonPanel;lesson=Tutorials/Lesson_Shipyard_01" },
         };
 
         static void AddBeside(GameObject go, Type type)
@@ -221,6 +226,7 @@ namespace Host
                     if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
                     var c = go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
+                    if (Set.TryGetValue(names[i], out var values)) loader.Apply(c, values);
                     loader.roots.Add(c);
                     AddBeside(go, types[i]);
                 }
@@ -385,7 +391,7 @@ namespace Host
             }
 
             // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
-            bool Apply(Object o, string set)
+            public bool Apply(Object o, string set)
             {
                 bool active = true;
                 var go = o as GameObject ?? ((Component)o).gameObject;
@@ -398,6 +404,7 @@ namespace Host
                     foreach (var n in names.SkipLast(1)) at = SerializedFields(at.GetType()).First(f => f.Name == n).GetValue(at);
                     var f = SerializedFields(at.GetType()).First(f => f.Name == names[^1]);
                     if (f.FieldType == typeof(InputActionReference)) { f.SetValue(at, InputActionReference.Create(((InputActionAsset)Reference(typeof(InputActionAsset), false)).FindAction(pair[1], true))); continue; }
+                    if (typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(at, Resources.Load(pair[1], f.FieldType)); continue; }
                     f.SetValue(at, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 return active;
