@@ -38,7 +38,7 @@ namespace Host
                 "WorldDataCenter/OfficerWorldManager", "WorldDataCenter/ShipWorldManager", "WorldDataCenter/PartWorldManager",
                 "RecordDataCenter/TransactionRecordManager",
                 "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig=!TravelCamera+!PortCamera+!BattleCamera",
-                "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
+                "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager+PlayerInput", "EventSystem+InputSystemUIInputModule", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
@@ -82,6 +82,9 @@ namespace Host
             ["HowToPlayPanel.tabGrpList"] = 3, // the pages' tabs (Under)
             ["HowToPlayPanel.tabToggleList"] = 3,
             ["HowToPlayPanel.defaultToggleInTabList"] = 3,
+            ["MatchLobbyPanel.playerTeams"] = 2, // the white and black teams (TeamIndex 0 or not)
+            ["LobbyTeamPanel.playerFleetPanels"] = (int)PVPGameSettings.MAX_SHIPS, // a slot per player in a team
+            ["FiringChainWithDetailPanel.orientationToggles"] = typeof(OrientationTypes), // "ordered like OrientationTypes"
         };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
@@ -119,6 +122,7 @@ namespace Host
             ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page scrolls (GetScrollRects)
             ["TutorialCombatController"] = "sceneBGMWwiseEvents=SceneBGM/SceneSetting_Battle_BGM", // the music PlayBGM(0) plays
             ["TutorialShipyardController"] = "sceneBGMWwiseEvents=SceneBGM/SceneSetting_Port_BGM",
+            ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -128,7 +132,7 @@ namespace Host
             ["LocationDetailPanel"] = new[] { "Canvas" },
             ["TravelFleetPanel"] = new[] { "Canvas" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
-            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider" },
+            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider", "ShipDecay" },
             ["AudioSettingPanel"] = new[] { "UiTransitionComponent" },
             ["DisplayManager"] = new[] { "UiTransitionComponent" },
             ["GamePlaySettingPanel"] = new[] { "UiTransitionComponent" },
@@ -255,7 +259,14 @@ namespace Host
                     if (c.GetType().Assembly == Game) Fill(c);
                     else
                         foreach (var f in SerializedFields(c.GetType()))
-                            if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && Assets.Default(f.FieldType) is Object asset) f.SetValue(c, asset);
+                            if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && DefaultAsset(f.FieldType) is Object asset) f.SetValue(c, asset);
+            }
+
+            // A shipped default asset, one per type in the scene, as every field that refers to the asset file gets the same one.
+            Object DefaultAsset(Type type)
+            {
+                if (placeholders.TryGetValue((type, false), out var o)) return o;
+                return Assets.Default(type) is Object asset ? placeholders[(type, false)] = asset : null;
             }
 
             public void Fill(object target)
