@@ -143,9 +143,14 @@ namespace Host
         }
 
         // The live object of a type (an active one first); with TEXT, one whose scene or object path holds it.
-        static Object Live(Type type, string text = null) =>
-            Engine.LiveObjects.Where(type.IsInstanceOfType).Where(o => text == null || o is Component c && (c.gameObject.scene.name + "/" + Path(c.transform)).Contains(text, StringComparison.OrdinalIgnoreCase))
-                .OrderByDescending(o => o is Component c && c.gameObject.activeInHierarchy).FirstOrDefault();
+        // TEXT#N: the Nth of them (from 0), for copies of one template that share a path.
+        static Object Live(Type type, string text = null)
+        {
+            int n = text != null && text.LastIndexOf('#') is int hash and >= 0 && int.TryParse(text.Substring(hash + 1), out var nth) ? nth : 0;
+            if (n > 0 || text?.EndsWith("#0") == true) text = text.Substring(0, text.LastIndexOf('#'));
+            return Engine.LiveObjects.Where(type.IsInstanceOfType).Where(o => text == null || o is Component c && (c.gameObject.scene.name + "/" + Path(c.transform)).Contains(text, StringComparison.OrdinalIgnoreCase))
+                .OrderByDescending(o => o is Component c && c.gameObject.activeInHierarchy).Skip(n).FirstOrDefault();
+        }
 
         static object Convert(string word, Type type)
         {
