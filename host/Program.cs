@@ -143,9 +143,14 @@ namespace Host
         }
 
         // The live object of a type (an active one first); with TEXT, one whose scene or object path holds it.
-        static Object Live(Type type, string text = null) =>
-            Engine.LiveObjects.Where(type.IsInstanceOfType).Where(o => text == null || o is Component c && (c.gameObject.scene.name + "/" + Path(c.transform)).Contains(text, StringComparison.OrdinalIgnoreCase))
-                .OrderByDescending(o => o is Component c && c.gameObject.activeInHierarchy).FirstOrDefault();
+        // TEXT#N: the Nth of them (from 0), for copies of one template that share a path.
+        static Object Live(Type type, string text = null)
+        {
+            int n = text != null && text.LastIndexOf('#') is int hash and >= 0 && int.TryParse(text.Substring(hash + 1), out var nth) ? nth : 0;
+            if (n > 0 || text?.EndsWith("#0") == true) text = text.Substring(0, text.LastIndexOf('#'));
+            return Engine.LiveObjects.Where(type.IsInstanceOfType).Where(o => text == null || o is Component c && (c.gameObject.scene.name + "/" + Path(c.transform)).Contains(text, StringComparison.OrdinalIgnoreCase))
+                .OrderByDescending(o => o is Component c && c.gameObject.activeInHierarchy).Skip(n).FirstOrDefault();
+        }
 
         static object Convert(string word, Type type)
         {
@@ -153,7 +158,7 @@ namespace Host
             type = Nullable.GetUnderlyingType(type) ?? type;
             if (type == typeof(string)) return word;
             if (type.IsEnum) return Enum.Parse(type, word, true);
-            if (typeof(Object).IsAssignableFrom(type)) return Live(Scenes.FindType(word) ?? type);
+            if (typeof(Object).IsAssignableFrom(type)) { var at = word.Split('@'); return Live(Scenes.FindType(at[0]) ?? type, at.Length > 1 ? at[1] : null); }
             return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
         }
 
