@@ -98,6 +98,13 @@ namespace Host
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
         };
 
+        // Prefab files under Resources (their path -> the root's components, "A+B"), where the code takes a component from the
+        // object it loads: the port island each port's streaming assets name. Their references hold nothing (no terrain, no trees).
+        public static readonly Dictionary<string, string> ResourcePrefabs = new Dictionary<string, string>
+        {
+            ["Ports/PF_PortAsset_StarterPort"] = "PortIsland",
+        };
+
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
         // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it; a
         // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them.
@@ -111,6 +118,7 @@ namespace Host
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
+            ["PortController.buildingButtonTemplate"] = "+ParentNotifyableUI", // a district's facilities notify through its button
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -140,6 +148,13 @@ namespace Host
                 var roots = entry.Value;
                 SceneManager.RegisterScene(entry.Key, scene => Build(scene, roots));
             }
+            Resources.FillPrefab = (path, go) =>
+            {
+                if (!ResourcePrefabs.TryGetValue(path, out var names)) return;
+                foreach (var t in names.Split('+').Select(FindType))
+                    if (go.GetComponent(t) == null) { Loader.Animate(go.AddComponent(t)); AddBeside(go, t); }
+                new Loader { prefabs = true, bare = true }.FillObject(go);
+            };
         }
 
         // A type by its name (or full name): the game's first, then the stand-ins'.
@@ -199,7 +214,7 @@ namespace Host
         class Loader
         {
             public readonly List<Component> roots = new List<Component>();
-            public bool prefabs;
+            public bool prefabs, bare;
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly HashSet<Type> filling = new HashSet<Type>();
             public readonly List<Object> owners = new List<Object>();
@@ -268,7 +283,7 @@ namespace Host
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue(owner.Name + "." + field.Name, out var set) ? set : null, field.Name);
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) || bare ? null : Reference(type, IsTemplate(field), Set.TryGetValue(owner.Name + "." + field.Name, out var set) ? set : null, field.Name);
                 if (IsSerializableClass(type))
                 {
                     if (value == null)

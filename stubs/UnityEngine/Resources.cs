@@ -3,6 +3,7 @@
 // (images: Texture/Sprite, .wav/.ogg/.mp3: AudioClip, .prefab: GameObject, .mat: Material; other extensions: any type).
 // Nothing is returned where no file exists. Resources.CreatePlaceholder(type, name) (also for the host) makes such a blank;
 // a GameObject or component placeholder is an asset like a prefab: in no scene, never awake, Instantiate gives live copies.
+// A prefab file's object gets its parts from FillPrefab (the host's), by its path under Resources.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,6 +41,7 @@ namespace UnityEngine
         };
         static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
         static string Root => Path.Combine(Application.dataPath, "Resources");
+        public static Action<string, GameObject> FillPrefab;
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static Object Load(string path, Type systemTypeInstance)
@@ -104,6 +106,7 @@ namespace UnityEngine
             else if (text || ext == ".asset" || kinds.TryGetValue(ext, out var ks) && !ks.Any(k => k.IsAssignableFrom(type))) return null;
             else o = CreatePlaceholder(type, Path.GetFileNameWithoutExtension(file));
             if (o == null) return null;
+            if (ext == ".prefab") FillPrefab?.Invoke(Path.ChangeExtension(Path.GetRelativePath(Root, file), null).Replace('\\', '/'), o as GameObject ?? ((Component)o).gameObject);
             o.name = Path.GetFileNameWithoutExtension(file);
             cache[(file, type)] = o;
             return o;
