@@ -260,7 +260,7 @@ public class ShipsRosterPanel : BaseFullScreenPopup
         // 16 rather than (Count - 1) / 16. Example: 16 ships with undo needs pages 0 and 1 because
         // only 15 ships fit per page, while 16 ships without undo fit on page 0.
         maxPage = undo ? sortedShipData.Count / MAX_PAGE_INVENTORY : (sortedShipData.Count - 1) / MAX_PAGE_INVENTORY;
-        pagingRow.ReloadMaxpage(maxPage);
+        pagingRow.ReloadMaxpage(maxPage, false);
         
         for (int i = 0; i < MAX_PAGE_INVENTORY; i++)
         {
