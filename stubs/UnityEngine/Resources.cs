@@ -2,7 +2,8 @@
 // files ScriptableObjects of the asked type; art files give a blank placeholder of the asked type if their kind fits
 // (images: Texture/Sprite, .wav/.ogg/.mp3: AudioClip, .prefab: GameObject, .mat: Material; other extensions: any type).
 // Nothing is returned where no file exists. Resources.CreatePlaceholder(type, name) (also for the host) makes such a blank;
-// a GameObject or component placeholder is an asset like a prefab: in no scene, never awake, Instantiate gives live copies.
+// a GameObject or component placeholder is an asset like a prefab (its root a RectTransform, which serves UI and 3D alike):
+// in no scene, never awake, Instantiate gives live copies.
 // A prefab file's object gets its parts from FillPrefab (the host's), by its path under Resources.
 using System;
 using System.Collections.Generic;
@@ -117,7 +118,7 @@ namespace UnityEngine
             Object o;
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                var go = new GameObject(name);
+                var go = new GameObject(name, typeof(RectTransform));
                 go.asset = true;
                 go.MoveToScene(default);
                 o = type == typeof(GameObject) ? go : typeof(Transform).IsAssignableFrom(type) ? go.AddComponent(type) : type.IsAbstract ? null : go.AddComponent(type);
