@@ -790,12 +790,15 @@ public class PersistencePanel : MonoBehaviour
 
     /// <summary>
     /// This walks from the end so that, if ClosePopup takes the popup out of this list, the indices
-    /// still to visit stay valid and no entry is skipped.
+    /// still to visit stay valid and no entry is skipped. A popup can also close the ones it opened
+    /// (the side settings close their save and load panels), so an index past the shortened list is
+    /// passed over.
     /// </summary>
     public void CloseAllPopups()
     {
         for (int i = openPopupList.Count - 1; i >= 0; i--)
         {
+            if (i >= openPopupList.Count) continue;
             openPopupList[i].ClosePopup();
         }
     }
@@ -812,6 +815,7 @@ public class PersistencePanel : MonoBehaviour
         // else closes, bottom of the stack first.
         for (int i = openPopupList.Count - 1; i >= 0; i--)
         {
+            if (i >= openPopupList.Count) continue;
             BaseStackAbleUI popup = openPopupList[i];
             if (!exceptType.IsInstanceOfType(popup))
             {
