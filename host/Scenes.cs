@@ -78,6 +78,7 @@ namespace Host
             ["WorldMapModule.mapMarkerTypeSetting"] = typeof(MapMarkerTypeKeys), // "each must match the asset key it is looked up with"
             ["TravelFleetPanel.shipFleetSlotToggles"] = typeof(ShipSelectedMode), // "a slot for every such value"
             ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
+            ["LocationInformation.portFacilityIcons"] = 6, // "at most six facility icons are shown"
             ["TradingItemButton.shipColorBG"] = typeof(AirframeClass),
             ["MerchantPlayerOfferSection.locationFilterTab"] = typeof(MerchantPlayerOfferFilter),
             ["MerchantPlayerOfferSection.filterBG"] = typeof(MerchantPlayerOfferFilter),
