@@ -79,6 +79,14 @@ namespace Host
             ["TravelFleetPanel.shipFleetSlotToggles"] = typeof(ShipSelectedMode), // "a slot for every such value"
             ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
             ["LocationInformation.portFacilityIcons"] = 6, // "at most six facility icons are shown"
+            ["InteractionLocationHeader.portFacilityIcons"] = 6, // "there are at most six slots"
+            ["ItemTrackingLocationSorting.sellLocations"] = 3, // rows per page ("7 entries over 3 rows gives 2")
+            ["ItemTrackingLocationSorting.buyLocations"] = 3,
+            ["OfficerListPanel.OfficerLabels"] = 6, // "the first officer on a page is page * 6"
+            ["OfficerCareerTab.skillTrays"] = 10, // levels 1 to 10, level i in slot i - 1
+            ["QuestLogPanel.QuestLogTabs"] = 5, // "11 entries with 5 tabs gives (11-1)/5 = 2"
+            ["SaveLoadPanel.detailShipSlot"] = (int)Airship.AirshipType.LENGTH, // the flagship and two escorts
+            ["SaveLoadSlot.badgeImageLibrary"] = Enum.GetValues(typeof(StarterShipBlueprintVisualize.Nation)).Length * 3, // a badge per nation and career (3 careers)
             ["TradingItemButton.shipColorBG"] = typeof(AirframeClass),
             ["MerchantPlayerOfferSection.locationFilterTab"] = typeof(MerchantPlayerOfferFilter),
             ["MerchantPlayerOfferSection.filterBG"] = typeof(MerchantPlayerOfferFilter),
@@ -121,7 +129,7 @@ namespace Host
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value names a
         // blank asset, or is its type's default), "active=false" for an object the scene keeps inactive until the holder's code
-        // shows it, "+TYPE" for a component beside it, "CHILD/+TYPE" for one on a child; a leading "TYPE;" gives an abstract
+        // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child; a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
         // them; or a root component of the scenes (TYPE -> "field=value;...").
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
@@ -135,6 +143,11 @@ namespace Host
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
             ["PortController.buildingButtonTemplate"] = "+ParentNotifyableUI", // a district's facilities notify through its button
+            ["SaveLoadPanel.newSaveSlot"] = "+SaveLoadSlot;isNewSaveFileSlot=true", // the slot a new save goes to
+            ["InGameSideSettingsPanel.saveGamePanel"] = "panelMode=Save",
+            ["InGameSideSettingsPanel.loadGamePanel"] = "panelMode=Load",
+            ["MainMenuController.loadGamePanel"] = "panelMode=Load",
+            ["GameOverManager.loadGamePanel"] = "panelMode=Load",
             // The map markers' prefabs, by their key (MapMarkerTypeKeys): the location buttons, the pin's animator, the range labels' text.
             ["MapMarkerTypeSetting.prefab[LocationButton_Port]"] = "+LocationPointButton",
             ["MapMarkerTypeSetting.prefab[LocationButton_Battle]"] = "+LocationPointButton",
@@ -426,7 +439,7 @@ namespace Host
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
-                    if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
+                    if (pair[0].StartsWith("+")) { Animate(o = go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
                     if (pair[0].Contains("/+"))
                     {
                         var child = pair[0].Substring(0, pair[0].IndexOf("/+"));
