@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
@@ -15,7 +16,7 @@ namespace Host
     public static class Scenes
     {
         // "A+B" puts components A and B on one object; "P/C" puts an object with C under the object of P ("P/X/Y/C" under
-        // its child X/Y); "N=A+B" names the object N; "A#T" tags A's object T;
+        // its child X/Y); "N=A+B" names the object N ("N=" an object with none); "A#T" tags A's object T;
         // "!A" adds A disabled (its code enables it).
         public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
         {
@@ -41,9 +42,9 @@ namespace Host
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
-                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager", "FiringArcManager",
+                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager", "GameMenuEvents", "FiringArcManager",
             },
-            ["MAINMENU"] = new[] { "MainMenuController", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
+            ["MAINMENU"] = new[] { "MainMenuController", "ApplicationManager", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
             ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
             ["PORT"] = new[] { "PortController" },
             ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
@@ -54,6 +55,30 @@ namespace Host
             ["Shipyard"] = new[] { "ShipEditorManager" },
             ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager" },
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
+            // The content tools, opened alone in the editor: no SceneController, no PlayerManager.
+            ["UserShipEditorStandAlone"] = new[]
+            {
+                "GameDataCenter", "GameDataCenter/AirframesManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
+                "GameDataCenter/HarvestDataManager", "GameDataCenter/LootListDataManager", "GameDataCenter/OfficerDataManager", "GameDataCenter/OfficerSaveNPCDataManager",
+                "GameDataCenter/OfficerVisualDataManager", "GameDataCenter/PortsTravelDataManager", "GameDataCenter/RandomEncounterDataManager",
+                "GameDataCenter/ScriptedEncounterDataManager", "GameDataCenter/ShipDefaultDataManager", "GameDataCenter/ShipPartDataManager",
+                "GameDataCenter/ShipPartLayoutDataManager", "GameDataCenter/ProjectilesDataManager", "GameDataCenter/ParasiteFighterDataManager",
+                "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera#MainCamera", "InputSystemManager", "DebugConsoleManager",
+                "LocalizationManager", "IconSpriteManager", "PartManager", "AirshipManager", "AIManager", "ServerTime", "ItemTrackingManager",
+                "ContentCreationManager", "ManagePlayerTool", "ManageAirShipTool", "ManageAirShipTool/ShipEditorStandAloneManager",
+                "ShipEditorStandAloneManager/AirframeDataPanel", "ManageAirShipTool/FleetEditor", "ManageAirShipTool/AIEditor", "ManagePlacesTool",
+                "ManagePlacesTool/WorldMapEditor",
+            },
+            // The terrain test bed named in MapGeneratorManager.Init: no PlayerManager, a "PlayerShip" and the main camera.
+            // The procedural island: its height and moisture generators (wired in Listeners), the terrain two levels under the island
+            // (TerrainGenerator.Generate takes the island as its parent's parent), the trees.
+            ["ProceduralIsland"] = new[] { "ProceduralIsland", "ProceduralIsland/Terrain/TerrainGenerator", "ProceduralIsland/TreeGeneratorFromMoistureMap" },
+            // The port preview: the main camera under a rotation pivot under a position pivot (PortPreviewManager.Start).
+            ["PortPreview"] = new[] { "PortPreviewManager", "camPos=", "camPos/camRot/Main Camera=Camera#MainCamera" },
+            ["TestRiverGenerator"] = new[] { "TestRiverGenerator" },
+            // The camera test bed: the rig (AbstractCamera.Init takes the camera's parent as its pivot) and the test ship.
+            ["TestBedCamera"] = new[] { "TestBedCamera+Animator", "TestBedCamera/Pivot/Main Camera=Camera#MainCamera" },
+            ["worldGenTest"] = new[] { "MapGeneratorManager+RasterGeometries", "PlayerShip=TestMove+Rigidbody", "CameraManager", "Main Camera=Camera#MainCamera" },
         };
 
         // Arrays and lists the code indexes by an enum, one slot per value (TYPE.field -> the enum), or by a fixed count of its
@@ -92,6 +117,9 @@ namespace Host
             ["MerchantPlayerOfferSection.filterBG"] = typeof(MerchantPlayerOfferFilter),
             ["MerchantPlayerOfferSection.subFilterTabGrp"] = typeof(MerchantPlayerOfferFilter),
             ["MerchantPlayerOfferSection.defaultSubFilterTab"] = typeof(MerchantPlayerOfferFilter),
+            ["HowToPlayPanel.tabGrpList"] = 3, // the pages' tabs (Under)
+            ["HowToPlayPanel.tabToggleList"] = 3,
+            ["HowToPlayPanel.defaultToggleInTabList"] = 3,
             ["ShipBattlePanel.commandImageIcons"] = 8, // escort commands' icons 0 to 6, 7 the default
             ["WorldmapQuestLogGroup.tabs"] = 6, // "at most six tracked quests are shown"
             ["PortEncounterDetailPanel.portFacilityIcons"] = 6, // "the inspector needs at least six entries"
@@ -100,6 +128,10 @@ namespace Host
             ["MatchLobbyPanel.playerTeams"] = 2, // the white and black teams (TeamIndex 0 or not)
             ["LobbyTeamPanel.playerFleetPanels"] = (int)PVPGameSettings.MAX_SHIPS, // a slot per player in a team
             ["FiringChainWithDetailPanel.orientationToggles"] = typeof(OrientationTypes), // "ordered like OrientationTypes"
+            ["MapGeneratorManager.detailLevels"] = 1, // one detail level at least (CalculateTerrainLOD)
+            ["BackgroundCareerPanel.itemToggles_Combatant"] = 4, // a career's items, at most 4 (AddItem)
+            ["BackgroundCareerPanel.itemToggles_Logistician"] = 4,
+            ["BackgroundCareerPanel.itemToggles_Industrialist"] = 4,
         };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
@@ -121,15 +153,18 @@ namespace Host
         };
 
         // Prefab files under Resources (their path -> the root's components, "A+B"), where the code takes a component from the
-        // object it loads: the port island each port's streaming assets name. Their references hold nothing (no terrain, no trees).
+        // object it loads: the port island each port's streaming assets name.
         public static readonly Dictionary<string, string> ResourcePrefabs = new Dictionary<string, string>
         {
             ["Ports/PF_PortAsset_StarterPort"] = "PortIsland",
         };
 
-        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value names a
-        // blank asset, or is its type's default), "active=false" for an object the scene keeps inactive until the holder's code
-        // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child; a leading "TYPE;" gives an abstract
+        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its
+        // path under Resources, else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
+        // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
+        // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
+        // under the holder's (its code reaches its parent), "none" for a field the scene leaves empty (its code checks for null),
+        // "new=ARGS" for an asset made with those arguments (an image's size); a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
         // them; or a root component of the scenes (TYPE -> "field=value;...").
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
@@ -143,11 +178,16 @@ namespace Host
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
             ["PortController.buildingButtonTemplate"] = "+ParentNotifyableUI", // a district's facilities notify through its button
+            ["PortIsland.treeGenerator"] = "none", // the plainest port island grows no trees
             ["SaveLoadPanel.newSaveSlot"] = "+SaveLoadSlot;isNewSaveFileSlot=true", // the slot a new save goes to
             ["InGameSideSettingsPanel.saveGamePanel"] = "panelMode=Save",
             ["InGameSideSettingsPanel.loadGamePanel"] = "panelMode=Load",
             ["MainMenuController.loadGamePanel"] = "panelMode=Load",
             ["GameOverManager.loadGamePanel"] = "panelMode=Load",
+            ["ShipEditorLoadoutManager.shipGridPanel"] = "+UiTransitionComponent", // its transition in as the editor starts
+            ["ShipStatusPanel.previewPartParent"] = "active=false", // holds a part only to read its stats
+            ["ShipStatusGrp.previewPartParent"] = "active=false",
+            ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page scrolls (GetScrollRects)
             // The map markers' prefabs, by their key (MapMarkerTypeKeys): the location buttons, the pin's animator, the range labels' text.
             ["MapMarkerTypeSetting.prefab[LocationButton_Port]"] = "+LocationPointButton",
             ["MapMarkerTypeSetting.prefab[LocationButton_Battle]"] = "+LocationPointButton",
@@ -163,6 +203,23 @@ namespace Host
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
+            ["ManagePlayerTool.startingConfigurationPanel"] = "+StartingConfigurationPanel", // each panel's Inst is used once its object is shown
+            ["ManagePlayerTool.startingInventoryPanel"] = "+StartingInventoryPanel",
+            ["ManagePlayerTool.homeNationPanel"] = "+HomeNationPanel",
+            ["ManagePlayerTool.backgroundCareerPanel"] = "+BackgroundCareerPanel",
+            ["StartingInventoryPanel.slotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;LocationType/+TextMeshProUGUI",
+            ["StartingInventoryPanel.itemSlotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;Type/+TextMeshProUGUI",
+            ["BackgroundCareerPanel.slotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;LocationType/+TextMeshProUGUI",
+            ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;Type/+TextMeshProUGUI",
+            ["HomeNationPanel.slotTemplate"] = "+Toggle;Image/+Image;ShipName/+TextMeshProUGUI;ShipAirframe/+TextMeshProUGUI",
+            ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
+            ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
+            ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
+            ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
+            ["ProceduralIsland.moistureMapGenerator"] = "resolution=128",
+            ["PortPreviewManager.portData"] = "fileName=Databox/GameDataCenter/ports_travel.json;selectedApplicationPath=1", // the ports table (SetupPort)
+            ["TestRiverGenerator.colorMapTexture"] = "new=256,256", // a colour map of its resolution (FlattenColorArray, DrawTexture)
+            ["TestBedCamera.testShipObject"] = "+PlayerShipMovementController;Ship/+Rigidbody", // the ship's model its first child
         };
 
         // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
@@ -186,7 +243,69 @@ namespace Host
             ["PersistencePanel"] = new[] { "ForceAspectRatioContainer/TopPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/ActivityPanel/UiTransitionComponent" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
             ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider", "ShipDecay" },
+            ["AudioSettingPanel"] = new[] { "UiTransitionComponent" },
+            ["DisplayManager"] = new[] { "UiTransitionComponent" },
+            ["GamePlaySettingPanel"] = new[] { "UiTransitionComponent" },
+            ["ContentSettingPanel"] = new[] { "UiTransitionComponent" },
+            ["KeyBindingPanel"] = new[] { "UiTransitionComponent" },
+            ["GraphicSettingPanel"] = new[] { "UiTransitionComponent" },
         };
+
+        // Fields the scene fills with the object another field holds, or its component of the field's type (TYPE.field ->
+        // HOLDER TYPE.field, the holder being the object filled or one being filled that holds it): the settings menu's display
+        // tab is its display manager, the key-binding tab opens through its own transition, and every tab's apply button is
+        // the menu's one, the only one whose clicks the menu listens to.
+        public static readonly Dictionary<string, string> Same = new Dictionary<string, string>
+        {
+            ["SettingMenuPanel.displayManager"] = "SettingMenuPanel.displayPanel",
+            ["SettingMenuPanel.keyBindingTransition"] = "SettingMenuPanel.bindingPanel",
+            ["AbstractSettingPanel.applyButton"] = "SettingMenuPanel.applyButton",
+        };
+
+        // Objects a scene holds under a script's object or the object behind a field (TYPE or HOLDER TYPE.field), which the code
+        // gathers by GetComponentsInChildren or GetChild: each one's "NAME=" and component, then values as in Set. The key-binding
+        // page's rebinding buttons; the how-to-play pages (named tab, topic, page as the code opens them; a "*" one is hidden); a
+        // lesson of each tutorial type in the tutorials list.
+        public static readonly Dictionary<string, string[]> Under = new Dictionary<string, string[]>
+        {
+            ["KeyBindingPanel"] = new[] { "RebindingButton;actionReference=GeneralControl/OpenMap", "RebindingButton;actionReference=GeneralControl/OpenCargo" },
+            ["HowToPlayPanel.contentGrp"] = new[]
+            {
+                "011=HowToPlayPageDetail;subIndex=1;subCountMax=2", "012=HowToPlayPageDetail;subIndex=2;subCountMax=2", "*000=HowToPlayPageDetail",
+                "021=HowToPlayPageDetail;subIndex=1;subCountMax=1", "131=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=1",
+                "211=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=2", "221=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=2",
+            },
+            ["TutorialsPanel.tutorialsContainer"] = new[] { "Combat=TutorialLessonPanel;lesson=Tutorials/Lesson_Combat_01", "Shipyard=TutorialLessonPanel;lesson=Tutorials/Lesson_Shipyard_01" },
+        };
+
+        // The listeners a scene wires to an event of the object behind a field (HOLDER TYPE.field.event -> "ROOT TYPE.Method" of
+        // the scene's roots, the overload that takes the event's arguments).
+        public static readonly Dictionary<string, string[]> Listeners = new Dictionary<string, string[]>
+        {
+            ["ProceduralIsland.heightMapGenerator.resolutionUpdated"] = new[] { "TerrainGenerator.SetResolution", "TreeGeneratorFromMoistureMap.SetResolution" },
+            ["ProceduralIsland.heightMapGenerator.textureGenerated"] = new[] { "TerrainGenerator.GenerateTerrain", "TreeGeneratorFromMoistureMap.SetHeightMap" },
+            ["ProceduralIsland.moistureMapGenerator.textureGenerated"] = new[] { "TerrainGenerator.SetMoistureMap", "TreeGeneratorFromMoistureMap.SetMoistureMap" },
+        };
+
+        static void Wire(Component holder, List<Component> roots)
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            foreach (var entry in Listeners.Where(e => e.Key.StartsWith(holder.GetType().Name + ".")))
+            {
+                var path = entry.Key.Split('.');
+                var source = holder.GetType().GetField(path[1], all)?.GetValue(holder);
+                var unityEvent = source?.GetType().GetField(path[2], all)?.GetValue(source);
+                if (unityEvent == null) continue;
+                var args = unityEvent.GetType().BaseType.GetGenericArguments();
+                var add = unityEvent.GetType().GetMethod("AddListener");
+                foreach (var target in entry.Value.Select(t => t.Split('.')))
+                {
+                    var receiver = roots.FirstOrDefault(r => r.GetType().Name == target[0]);
+                    var method = receiver?.GetType().GetMethods().FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(args));
+                    if (method != null) add.Invoke(unityEvent, new object[] { Delegate.CreateDelegate(add.GetParameters()[0].ParameterType, receiver, method) });
+                }
+            }
+        }
 
         // "PATH/TYPE": on the child the script finds by that path; the children made are returned to be filled.
         static List<GameObject> AddBeside(GameObject go, Type type)
@@ -220,7 +339,7 @@ namespace Host
                 if (!ResourcePrefabs.TryGetValue(path, out var names)) return;
                 foreach (var t in names.Split('+').Select(FindType))
                     if (go.GetComponent(t) == null) { Loader.Animate(go.AddComponent(t)); AddBeside(go, t); }
-                new Loader { prefabs = true, bare = true }.FillObject(go);
+                new Loader { prefabs = true }.FillObject(go);
             };
         }
 
@@ -249,7 +368,7 @@ namespace Host
                 var names = list.Select(n => n.TrimStart('!')).ToArray();
                 var disabled = list.Select(n => n.StartsWith("!")).ToArray();
                 var types = names.Select(FindType).ToArray();
-                var missing = names.Where((n, i) => types[i] == null || !typeof(Component).IsAssignableFrom(types[i])).ToArray();
+                var missing = names.Where((n, i) => n != "" && (types[i] == null || !typeof(Component).IsAssignableFrom(types[i]))).ToArray();
                 if (missing.Length > 0) Debug.Log($"[host] {scene.name}: {string.Join(", ", missing)} not in the build; skipped");
                 if (named.Length == 1 && missing.Contains(names[0])) continue;
                 var go = new GameObject(named.Length > 1 ? named[0] : names[0], typeof(RectTransform));
@@ -275,6 +394,7 @@ namespace Host
             }
             foreach (var go in objects.Values.Concat(children)) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
+            foreach (var c in loader.roots) Wire(c, loader.roots);
             foreach (var go in objects.Values) go.SetActive(true);
         }
 
@@ -283,7 +403,7 @@ namespace Host
         class Loader
         {
             public readonly List<Component> roots = new List<Component>();
-            public bool prefabs, bare;
+            public bool prefabs;
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly HashSet<Type> filling = new HashSet<Type>();
             public readonly List<Object> owners = new List<Object>();
@@ -364,7 +484,8 @@ namespace Host
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) || bare ? null : Reference(type, IsTemplate(field), Set.TryGetValue($"{owner.Name}.{field.Name}[{slotKey}]", out var set) || Set.TryGetValue(owner.Name + "." + field.Name, out set) ? set : null, field.Name);
+                if (typeof(Object).IsAssignableFrom(type) && value as Object == null && Same.TryGetValue(field.DeclaringType.Name + "." + field.Name, out var same) && SameAs(same, type) is Object other) return other;
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue($"{owner.Name}.{field.Name}[{slotKey}]", out var set) || Set.TryGetValue(owner.Name + "." + field.Name, out set) ? set : null, field.Name, Under.GetValueOrDefault(field.DeclaringType.Name + "." + field.Name));
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -377,12 +498,25 @@ namespace Host
                 return value;
             }
 
+            // The object a holder's field holds (HOLDER.field, the holder being filled), filled first if it is not yet, or its
+            // component of the type asked for.
+            Object SameAs(string spec, Type type)
+            {
+                var at = spec.Split('.');
+                var holderType = FindType(at[0]);
+                if (!(owners.LastOrDefault(holderType.IsInstanceOfType) is Object holder)) return null;
+                var f = SerializedFields(holderType).First(f => f.Name == at[1]);
+                if (!(f.GetValue(holder) is Object o) || o == null) f.SetValue(holder, o = (Object)Value(f.FieldType, null, f, holderType));
+                return type.IsInstanceOfType(o) ? o : ((Component)o).GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
+            }
+
             // A template (a field named as a prefab or template) is a blank asset, which doesn't run until it is instantiated;
             // any other component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike) named as its
             // field, one per field, save a singleton manager's (a static Inst of its type), which is the one live object of its type or one per
             // scene. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
-            Object Reference(Type type, bool prefab, string set = null, string name = null)
+            Object Reference(Type type, bool prefab, string set = null, string name = null, string[] under = null)
             {
+                if (set == "none") return null;
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 var first = set?.Split(';')[0];
                 if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.Contains('+')) { type = FindType(first); set = set.Substring(first.Length); }
@@ -401,6 +535,7 @@ namespace Host
                 {
                     var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
+                    if (set != null && set.Split(';').Contains("under=holder") && owners.LastOrDefault() is Component holder) go.transform.SetParent(holder.transform, false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddBeside(go, type);
                     bool active = Apply(o, set);
@@ -408,13 +543,25 @@ namespace Host
                     Dress(go);
                     if (shared) placeholders[(type, prefab)] = o;
                     FillObject(go);
+                    foreach (var spec in under ?? Under.GetValueOrDefault(type.Name) ?? new string[0])
+                    {
+                        var named = spec.Split(';')[0].Split('=');
+                        var child = new GameObject(named[0], typeof(RectTransform)) { transform = { parent = go.transform } };
+                        var part = child.AddComponent(FindType(named[named.Length - 1]));
+                        FillObject(child);
+                        Apply(part, spec.Substring(spec.Split(';')[0].Length));
+                    }
                     go.SetActive(active);
                     return o;
                 }
                 if (DefaultAsset(type) is Object asset) return placeholders[(type, prefab)] = asset;
-                o = Resources.CreatePlaceholder(type, type.Name);
+                // "new=ARGS": an asset made with those arguments (an image of that size).
+                var made = set?.Split(';').FirstOrDefault(p => p.StartsWith("new="));
+                o = made != null ? (Object)Activator.CreateInstance(type, made.Substring(4).Split(',').Select(int.Parse).Cast<object>().ToArray()) : Resources.CreatePlaceholder(type, type.Name);
                 if (shared) placeholders[(type, prefab)] = o;
                 if (set != null) Apply(o, set);
+                // A database asset holds its tables, as the one it names holds them.
+                if (o is Databox.DataboxObject database && database.fileName != "") database.LoadDatabase();
                 if (o is Component c) FillObject(c.gameObject);
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
@@ -439,18 +586,41 @@ namespace Host
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
+                    if (pair[0] == "under" || pair[0] == "new") continue;
                     if (pair[0].StartsWith("+")) { Animate(o = go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
                     if (pair[0].Contains("/+"))
                     {
                         var child = pair[0].Substring(0, pair[0].IndexOf("/+"));
-                        new GameObject(child, typeof(RectTransform), FindType(pair[0].Substring(child.Length + 2))) { transform = { parent = go.transform } };
+                        Animate(Child(go, child).AddComponent(FindType(pair[0].Substring(child.Length + 2))));
                         continue;
                     }
-                    var f = SerializedFields(o.GetType()).First(f => f.Name == pair[0]);
-                    if (typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(o, Assets.Default(f.FieldType) ?? Resources.CreatePlaceholder(f.FieldType, pair[1])); continue; }
-                    f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                    object at = o;
+                    var names = pair[0].Split('.');
+                    foreach (var n in names.SkipLast(1)) at = SerializedFields(at.GetType()).First(f => f.Name == n).GetValue(at);
+                    var f = SerializedFields(at.GetType()).First(f => f.Name == names[^1]);
+                    if (f.FieldType == typeof(InputActionReference)) { f.SetValue(at, InputActionReference.Create(((InputActionAsset)DefaultAsset(typeof(InputActionAsset))).FindAction(pair[1], true))); continue; }
+                    if (typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(at, Resources.Load(pair[1], f.FieldType) ?? DefaultAsset(f.FieldType) ?? Resources.CreatePlaceholder(f.FieldType, pair[1])); continue; }
+                    f.SetValue(at, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 return active;
+            }
+
+            // The child at a path under an object, made where missing (an asset's children are assets too).
+            static GameObject Child(GameObject go, string path)
+            {
+                var at = go.transform;
+                foreach (var name in path.Split('/'))
+                {
+                    var next = at.Find(name);
+                    if (next == null)
+                    {
+                        var child = go.scene.IsValid() ? new GameObject(name, typeof(RectTransform)) : (GameObject)Resources.CreatePlaceholder(typeof(GameObject), name);
+                        child.transform.SetParent(at, false);
+                        next = child.transform;
+                    }
+                    at = next;
+                }
+                return at.gameObject;
             }
 
             // A prefab asset of a component type with the values of a Set entry; what it references is blank assets too.
