@@ -42,15 +42,15 @@ namespace Host
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
-                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager", "GameMenuEvents",
+                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager", "GameMenuEvents", "FiringArcManager",
             },
             ["MAINMENU"] = new[] { "MainMenuController", "ApplicationManager", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
             ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
             ["PORT"] = new[] { "PortController" },
-            ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "FiringArcManager", "OfficerSkillManager" },
+            ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
             ["PVPMenu"] = new[] { "PVPMenuController" },
-            ["PVP"] = new[] { "PVPController", "PVPBattleManager", "AIManager", "NetworkBulletPoolManager", "ProjectilesManager", "FiringArcManager", "OfficerSkillManager" },
-            ["Tutorial_Combat"] = new[] { "TutorialCombatController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "FiringArcManager", "OfficerSkillManager" },
+            ["PVP"] = new[] { "PVPController", "PVPBattleManager", "AIManager", "NetworkBulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
+            ["Tutorial_Combat"] = new[] { "TutorialCombatController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
             ["Tutorial_Shipyard"] = new[] { "TutorialShipyardController" },
             ["Shipyard"] = new[] { "ShipEditorManager" },
             ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager" },
@@ -103,6 +103,20 @@ namespace Host
             ["WorldMapModule.mapMarkerTypeSetting"] = typeof(MapMarkerTypeKeys), // "each must match the asset key it is looked up with"
             ["TravelFleetPanel.shipFleetSlotToggles"] = typeof(ShipSelectedMode), // "a slot for every such value"
             ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
+            ["LocationInformation.portFacilityIcons"] = 6, // "at most six facility icons are shown"
+            ["InteractionLocationHeader.portFacilityIcons"] = 6, // "there are at most six slots"
+            ["ItemTrackingLocationSorting.sellLocations"] = 3, // rows per page ("7 entries over 3 rows gives 2")
+            ["ItemTrackingLocationSorting.buyLocations"] = 3,
+            ["OfficerListPanel.OfficerLabels"] = 6, // "the first officer on a page is page * 6"
+            ["OfficerCareerTab.skillTrays"] = 10, // levels 1 to 10, level i in slot i - 1
+            ["QuestLogPanel.QuestLogTabs"] = 5, // "11 entries with 5 tabs gives (11-1)/5 = 2"
+            ["SaveLoadPanel.detailShipSlot"] = (int)Airship.AirshipType.LENGTH, // the flagship and two escorts
+            ["SaveLoadSlot.badgeImageLibrary"] = Enum.GetValues(typeof(StarterShipBlueprintVisualize.Nation)).Length * 3, // a badge per nation and career (3 careers)
+            ["TradingItemButton.shipColorBG"] = typeof(AirframeClass),
+            ["MerchantPlayerOfferSection.locationFilterTab"] = typeof(MerchantPlayerOfferFilter),
+            ["MerchantPlayerOfferSection.filterBG"] = typeof(MerchantPlayerOfferFilter),
+            ["MerchantPlayerOfferSection.subFilterTabGrp"] = typeof(MerchantPlayerOfferFilter),
+            ["MerchantPlayerOfferSection.defaultSubFilterTab"] = typeof(MerchantPlayerOfferFilter),
             ["HowToPlayPanel.tabGrpList"] = 3, // the pages' tabs (Under)
             ["HowToPlayPanel.tabToggleList"] = 3,
             ["HowToPlayPanel.defaultToggleInTabList"] = 3,
@@ -138,10 +152,17 @@ namespace Host
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
         };
 
+        // Prefab files under Resources (their path -> the root's components, "A+B"), where the code takes a component from the
+        // object it loads: the port island each port's streaming assets name.
+        public static readonly Dictionary<string, string> ResourcePrefabs = new Dictionary<string, string>
+        {
+            ["Ports/PF_PortAsset_StarterPort"] = "PortIsland",
+        };
+
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its
         // path under Resources, else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
-        // shows it, "+TYPE" for a component beside it, "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
+        // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
         // under the holder's (its code reaches its parent), "none" for a field the scene leaves empty (its code checks for null),
         // "new=ARGS" for an asset made with those arguments (an image's size); a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
@@ -156,6 +177,13 @@ namespace Host
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
+            ["PortController.buildingButtonTemplate"] = "+ParentNotifyableUI", // a district's facilities notify through its button
+            ["PortIsland.treeGenerator"] = "none", // the plainest port island grows no trees
+            ["SaveLoadPanel.newSaveSlot"] = "+SaveLoadSlot;isNewSaveFileSlot=true", // the slot a new save goes to
+            ["InGameSideSettingsPanel.saveGamePanel"] = "panelMode=Save",
+            ["InGameSideSettingsPanel.loadGamePanel"] = "panelMode=Load",
+            ["MainMenuController.loadGamePanel"] = "panelMode=Load",
+            ["GameOverManager.loadGamePanel"] = "panelMode=Load",
             ["ShipEditorLoadoutManager.shipGridPanel"] = "+UiTransitionComponent", // its transition in as the editor starts
             ["ShipStatusPanel.previewPartParent"] = "active=false", // holds a part only to read its stats
             ["ShipStatusGrp.previewPartParent"] = "active=false",
@@ -312,6 +340,13 @@ namespace Host
                 var roots = entry.Value;
                 SceneManager.RegisterScene(entry.Key, scene => Build(scene, roots));
             }
+            Resources.FillPrefab = (path, go) =>
+            {
+                if (!ResourcePrefabs.TryGetValue(path, out var names)) return;
+                foreach (var t in names.Split('+').Select(FindType))
+                    if (go.GetComponent(t) == null) { Loader.Animate(go.AddComponent(t)); AddBeside(go, t); }
+                new Loader { prefabs = true }.FillObject(go);
+            };
         }
 
         // A type by its name (or full name): the game's first, then the stand-ins'.
@@ -558,7 +593,7 @@ namespace Host
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
                     if (pair[0] == "under" || pair[0] == "new") continue;
-                    if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
+                    if (pair[0].StartsWith("+")) { Animate(o = go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
                     if (pair[0].Contains("/+"))
                     {
                         var child = pair[0].Substring(0, pair[0].IndexOf("/+"));
