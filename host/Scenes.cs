@@ -185,6 +185,17 @@ namespace Host
             ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;Type/+TextMeshProUGUI",
             ["HomeNationPanel.slotTemplate"] = "+Toggle;Image/+Image;ShipName/+TextMeshProUGUI;ShipAirframe/+TextMeshProUGUI",
             ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
+            ["FleetEditor.fleetSlotTemplate"] = "+Toggle;ID/+UnityEngine.UI.Text;FleetName/+UnityEngine.UI.Text;FlashShip/+UnityEngine.UI.Text;Escort1/+UnityEngine.UI.Text;Escort2/+UnityEngine.UI.Text;ThreatLv/+UnityEngine.UI.Text;FleetSpeed/+UnityEngine.UI.Text",
+            ["FleetEditor.shipSlotTemplate"] = "ShipInfo/+Button;ShipInfo/ShipID/+TextMeshProUGUI;ShipInfo/ShipName/+TextMeshProUGUI;ShipInfo/ShipSize/+TextMeshProUGUI;AI/+Button;AI/AIType/+TextMeshProUGUI",
+            ["FleetEditor.shipSelectionSlotTemplate"] = "+Toggle;ShipId/+UnityEngine.UI.Text;FrameName/+UnityEngine.UI.Text;FrameId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text",
+            ["FleetEditor.AISlotTemplate"] = "+Toggle;BehaviorText/+TextMeshProUGUI",
+            ["AIEditor.aITypeStateSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI;UsingFleets/+TextMeshProUGUI",
+            ["AIEditor.subStateSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
+            ["AIEditor.actionSlotTemplate"] = "+Toggle;Name/+TextMeshProUGUI",
+            ["AIEditor.transitionSlotTemplate"] = "+Toggle;DecisionButton/+Button;DecisionButton/Name/+TextMeshProUGUI;TrueStateButton/+Button;TrueStateButton/Name/+TextMeshProUGUI;FalseStateButton/+Button;FalseStateButton/Name/+TextMeshProUGUI",
+            ["AIEditor.stateSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
+            ["AIEditor.actionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
+            ["AIEditor.decisionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
             ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
             ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
