@@ -25,11 +25,14 @@ static class HostRun
     public static string Run(string saves, params string[] commands) => Run(saves, new string[0], commands);
 
     // args: the host's own arguments (a first scene, a frame count).
-    public static string Run(string saves, string[] args, params string[] commands)
+    public static string Run(string saves, string[] args, params string[] commands) => RunIn(Application.dataPath, saves, args, commands);
+
+    // data: the assets folder the host reads (and the content tools write).
+    public static string RunIn(string data, string saves, string[] args, params string[] commands)
     {
         var info = new ProcessStartInfo("dotnet", $"\"{typeof(Program).Assembly.Location}\" {string.Join(" ", args)}") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
         info.Environment["UNITY_PERSISTENT_DATA_PATH"] = saves;
-        info.Environment["UNITY_DATA_PATH"] = Application.dataPath;
+        info.Environment["UNITY_DATA_PATH"] = data;
         using var host = Process.Start(info);
         var error = host.StandardError.ReadToEndAsync();
         foreach (var c in commands) host.StandardInput.WriteLine(c);
