@@ -163,7 +163,7 @@ namespace Host
         // path under Resources, else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
-        // under the holder's (its code reaches its parent), "none" for a field the scene leaves empty (its code checks for null),
+        // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null),
         // "new=ARGS" for an asset made with those arguments (an image's size); a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
         // them; or a root component of the scenes (TYPE -> "field=value;..."), or one beside a script (SCRIPT+TYPE).
@@ -202,6 +202,10 @@ namespace Host
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
+            // The ship's wave trails, two levels under it (they reach the AirshipVFX there); a wave prefab each.
+            ["AirshipVFX.groupVFXForward"] = "under=holder/Waves",
+            ["AirshipVFX.groupVFXBackward"] = "under=holder/Waves",
+            ["ShipWaveParticleGroup.divergentWavePrefab"] = "+ParticleSystemRenderer;+DivergentWaveController",
             ["AirshipManager"] = "cruiseState=PlayerAIBehavior/AirshipStates/CruiseState", // the player's travel AI
             ["Airship+Rigidbody"] = "drag=0.5;useGravity=false", // an airship's body floats; its drag as the airframe's (top speed is propulsion / drag)
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
@@ -256,7 +260,7 @@ namespace Host
             ["InteractionLocationHeader"] = new[] { "Canvas", "UiTransitionComponent" },
             ["PersistencePanel"] = new[] { "ForceAspectRatioContainer/TopPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/ActivityPanel/UiTransitionComponent" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
-            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider", "ShipDecay" },
+            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider", "ShipDecay", "AirshipVFX" },
             ["AudioSettingPanel"] = new[] { "UiTransitionComponent" },
             ["DisplayManager"] = new[] { "UiTransitionComponent" },
             ["GamePlaySettingPanel"] = new[] { "UiTransitionComponent" },
@@ -552,7 +556,7 @@ namespace Host
                 {
                     var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
-                    if (set != null && set.Split(';').Contains("under=holder") && owners.LastOrDefault() is Component holder) go.transform.SetParent(holder.transform, false);
+                    PutUnder(go, set);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddBeside(go, type);
                     bool active = Apply(o, set);
@@ -579,9 +583,17 @@ namespace Host
                 if (set != null) Apply(o, set);
                 // A database asset holds its tables, as the one it names holds them.
                 if (o is Databox.DataboxObject database && database.fileName != "") database.LoadDatabase();
-                if (o is Component c) { AddBeside(c.gameObject, type); FillObject(c.gameObject); }
+                if (o is Component c) { PutUnder(c.gameObject, set); AddBeside(c.gameObject, type); FillObject(c.gameObject); }
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
+            }
+
+            // "under=holder": the object goes under the holder's object ("under=holder/PATH": under its child at PATH).
+            void PutUnder(GameObject go, string set)
+            {
+                var under = set?.Split(';').FirstOrDefault(p => p == "under=holder" || p.StartsWith("under=holder/"));
+                if (under != null && owners.LastOrDefault() is Component holder)
+                    go.transform.SetParent(under.Length > 12 ? Child(holder.gameObject, under.Substring(13)).transform : holder.transform, false);
             }
 
             // A control as the editor's UI menu makes it (one that a [RequireComponent] brings too): its target graphic (a
