@@ -40,7 +40,7 @@ namespace Host
                 "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
-                "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
+                "AirshipManager", "OfficerSkillManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
                 "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager",
             },
             ["MAINMENU"] = new[] { "MainMenuController", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
@@ -114,6 +114,20 @@ namespace Host
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
+        };
+
+        // The project's assets a scene's field holds (TYPE.field -> their paths under assets/Resources, one for a single
+        // reference): the officers' talents, looked up by the skills' asset names, and the ships' AI states.
+        public static readonly Dictionary<string, string[]> AssetRefs = new Dictionary<string, string[]>
+        {
+            ["OfficersManager.activeSkillActions"] = new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction",
+                "SternRakeAction", "OutmaneuverAction", "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction",
+                "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction" }.Select(n => "EnemyAIBehavior/Actions/" + n).ToArray(),
+            ["AirshipManager.battleState"] = new[] { "EnemyAIBehavior/AirshipStates/BattleState" },
+            ["PlayerAirship.BattleState"] = new[] { "EnemyAIBehavior/AirshipStates/BattleState" },
+            ["AirshipManager.orbitConversationState"] = new[] { "EnemyAIBehavior/AirshipStates/OrbitConversationState" },
+            ["AirshipManager.surrenderedState"] = new[] { "EnemyAIBehavior/AirshipStates/SurrenderedState" },
+            ["AirshipManager.idleState"] = new[] { "EnemyAIBehavior/AirshipStates/IdleState" },
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -227,6 +241,7 @@ namespace Host
                 {
                     foreach (var f in SerializedFields(type))
                     {
+                        if (AssetRefs.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var paths)) { f.SetValue(target, Load(f.FieldType, paths)); continue; }
                         var value = f.GetValue(target);
                         var filled = Value(f.FieldType, value, f, type);
                         if (filled is IList { Count: 0 } slotted && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
@@ -252,6 +267,19 @@ namespace Host
                     }
                 }
                 finally { filling.Remove(type); if (target is Object) owners.RemoveAt(owners.Count - 1); }
+            }
+
+            static object Load(Type type, string[] paths)
+            {
+                var element = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : type;
+                var assets = paths.Select(p => Resources.Load(p, element)).ToArray();
+                if (element == type) return assets[0];
+                var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+                foreach (var a in assets) list.Add(a);
+                if (!type.IsArray) return list;
+                var array = Array.CreateInstance(element, list.Count);
+                list.CopyTo(array, 0);
+                return array;
             }
 
             static IEnumerable<FieldInfo> SerializedFields(Type type)

@@ -421,6 +421,15 @@ public class OfficerSkillSystem
             AddBonuses(bonuses, skill.PerformanceTypeList, skill.ModTypes, skill.BonusList);
             AddBonuses(activeBonuses, skill.PerformanceTypeList, skill.ModTypes, skill.BonusList);
         }
+
+        // The parts read their final stats from these bonuses, so they take them again.
+        if (currentAirship.PartSystem?.PartList != null)
+        {
+            foreach (var part in currentAirship.PartSystem.PartList)
+            {
+                part.CalculateAllModification();
+            }
+        }
     }
 
     private static void AddBonuses(float[,] table, List<PerformanceTypes> types, List<ModTypes> modTypes, List<float> values)
