@@ -81,6 +81,10 @@ namespace Host
             ["MatchLobbyPanel.playerTeams"] = 2, // the white and black teams (TeamIndex 0 or not)
             ["LobbyTeamPanel.playerFleetPanels"] = (int)PVPGameSettings.MAX_SHIPS, // a slot per player in a team
             ["FiringChainWithDetailPanel.orientationToggles"] = typeof(OrientationTypes), // "ordered like OrientationTypes"
+            ["BattleUiController.enemyPanels"] = (int)Airship.AirshipType.LENGTH, // a panel per enemy fleet ship
+            ["BattleUiController.allyPanels"] = (int)Airship.AirshipType.LENGTH - 1, // a panel per escort
+            ["TeamIndicatorPrefab.allySpr"] = (int)Airship.AirshipType.LENGTH, // a sprite per fleet index
+            ["TeamIndicatorPrefab.enemySpr"] = (int)Airship.AirshipType.LENGTH,
         };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
@@ -91,7 +95,7 @@ namespace Host
         // airframe table; a part prefab per part type (its first is used), the weapons' one per ProjectileTypes value.
         public static readonly Dictionary<string, string[]> PrefabLists = new Dictionary<string, string[]>
         {
-            ["AirshipManager.airships"] = new[] { "prefabId=StarterFrigate" },
+            ["AirshipManager.airships"] = new[] { "prefabId=StarterFrigate;layer=Shuttle" }, // on the layer the weapons cast for
             ["PartManager.PrefabCommandParts"] = new[] { "CommandPart" },
             ["PartManager.PrefabEngineParts"] = new[] { "EnginePart" },
             ["PartManager.PrefabPowerPlantParts"] = new[] { "PowerPlantPart" },
@@ -103,7 +107,8 @@ namespace Host
         };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
-        // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it; a
+        // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it, "layer=NAME" its object's
+        // layer, "subEmitters=N" a particle system's sub-emitters; a
         // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them.
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
@@ -115,6 +120,10 @@ namespace Host
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
+            ["PersistencePanel.enemyOfficerTabsPanel"] = "speakerSide=Enemy", // the enemy officers' trays speak for the enemy side
+            ["FiringArcManager.firingArcTemplate"] = "+FiringArcComponent;+MeshRenderer", // the arc drawn around each ship
+            ["BoardingActionUI.boardingGaugePrefab"] = "+CanvasGroup", // the gauge over two ships in boarding range
+            ["AirshipVFX.impactParticle"] = "subEmitters=2", // a hit's sparks (0) and a ramming's debris (1)
         };
 
         // The project's assets a scene's field holds (TYPE.field -> their paths under assets/Resources, one for a single
@@ -138,7 +147,7 @@ namespace Host
             ["LocationDetailPanel"] = new[] { "Canvas" },
             ["TravelFleetPanel"] = new[] { "Canvas" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
-            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider", "ShipDecay" },
+            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider", "ShipDecay", "AirshipBoardingVFX" },
         };
 
         static void AddBeside(GameObject go, Type type)
@@ -366,6 +375,14 @@ namespace Host
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
+                    if (pair[0] == "layer") { go.layer = LayerMask.NameToLayer(pair[1]); continue; }
+                    if (pair[0] == "subEmitters")
+                    {
+                        for (int i = 0; i < int.Parse(pair[1]); i++)
+                            ((ParticleSystem)o).subEmitters.AddSubEmitter(new GameObject("SubEmitter" + i) { transform = { parent = go.transform } }.AddComponent<ParticleSystem>(),
+                                ParticleSystemSubEmitterType.Birth, ParticleSystemSubEmitterProperties.InheritNothing);
+                        continue;
+                    }
                     if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); continue; }
                     var f = SerializedFields(o.GetType()).First(f => f.Name == pair[0]);
                     f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));

@@ -6,6 +6,8 @@ namespace UnityEngine
 {
     public enum ParticleSystemSimulationSpace { Local = 0, World = 1, Custom = 2 }
     public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
+    public enum ParticleSystemSubEmitterType { Birth = 0, Collision = 1, Death = 2, Trigger = 3, Manual = 4 }
+    public enum ParticleSystemSubEmitterProperties { InheritNothing = 0 }
     public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
     public enum ParticleSystemGradientMode { Color = 0, Gradient = 1, TwoColors = 2, TwoGradients = 3, RandomColor = 4 }
 
@@ -127,6 +129,7 @@ namespace UnityEngine
             internal SubEmittersModule(Settings s) { this.s = s; }
             public ParticleSystem GetSubEmitterSystem(int index) => index >= 0 && index < s.subSystems.Count ? s.subSystems[index] : null;
             public void SetSubEmitterEmitProbability(int index, float p) { if (index >= 0 && index < s.subProbabilities.Count) s.subProbabilities[index] = p; }
+            public void AddSubEmitter(ParticleSystem subEmitter, ParticleSystemSubEmitterType type, ParticleSystemSubEmitterProperties properties) { s.subSystems.Add(subEmitter); s.subProbabilities.Add(1f); }
         }
 
         bool paused;
