@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
@@ -84,6 +85,12 @@ namespace Host
                     Mouse.current.position.Set(position);
                     Frames(1);
                     break;
+                case "type":
+                    var field = EventSystem.current?.currentSelectedGameObject?.GetComponent<TMPro.TMP_InputField>();
+                    if (field == null) { Console.WriteLine("[host] no input field selected"); break; }
+                    field.text += string.Join(" ", words.Skip(1));
+                    Frames(1);
+                    break;
                 case "call":
                     Call(words[1], words[2], words.Skip(3).ToArray());
                     break;
@@ -91,7 +98,7 @@ namespace Host
                     List(words.Length > 1 ? words[1] : null);
                     break;
                 default:
-                    Console.WriteLine("[host] commands: frames N | key KEY [hold|release] | click [left|right|middle] [hold|release] | pointer X,Y | action MAP/ACTION [VALUE] [hold|release] | call TYPE[@TEXT] METHOD [ARGS] | list [TEXT] | quit");
+                    Console.WriteLine("[host] commands: frames N | key KEY [hold|release] | click [left|right|middle] [hold|release] | pointer X,Y | action MAP/ACTION [VALUE] [hold|release] | type TEXT | call TYPE[@TEXT] METHOD [ARGS] | list [TEXT] | quit");
                     break;
             }
             return true;
@@ -146,7 +153,7 @@ namespace Host
             type = Nullable.GetUnderlyingType(type) ?? type;
             if (type == typeof(string)) return word;
             if (type.IsEnum) return Enum.Parse(type, word, true);
-            if (typeof(Object).IsAssignableFrom(type)) return Live(Scenes.FindType(word) ?? type);
+            if (typeof(Object).IsAssignableFrom(type)) { var at = word.Split('@'); return Live(Scenes.FindType(at[0]) ?? type, at.Length > 1 ? at[1] : null); }
             return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
         }
 

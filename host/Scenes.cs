@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
@@ -37,13 +38,13 @@ namespace Host
                 "WorldDataCenter/OfficerWorldManager", "WorldDataCenter/ShipWorldManager", "WorldDataCenter/PartWorldManager",
                 "RecordDataCenter/TransactionRecordManager",
                 "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig=!TravelCamera+!PortCamera+!BattleCamera",
-                "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
+                "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager+PlayerInput", "EventSystem+InputSystemUIInputModule", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "OfficerSkillManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
-                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager",
+                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager", "GameMenuEvents",
             },
-            ["MAINMENU"] = new[] { "MainMenuController", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
+            ["MAINMENU"] = new[] { "MainMenuController", "ApplicationManager", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
             ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
             ["PORT"] = new[] { "PortController" },
             ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "FiringArcManager", "OfficerSkillManager" },
@@ -78,6 +79,14 @@ namespace Host
             ["WorldMapModule.mapMarkerTypeSetting"] = typeof(MapMarkerTypeKeys), // "each must match the asset key it is looked up with"
             ["TravelFleetPanel.shipFleetSlotToggles"] = typeof(ShipSelectedMode), // "a slot for every such value"
             ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
+            ["HowToPlayPanel.tabGrpList"] = 3, // the pages' tabs (Under)
+            ["HowToPlayPanel.tabToggleList"] = 3,
+            ["HowToPlayPanel.defaultToggleInTabList"] = 3,
+            ["ShipBattlePanel.commandImageIcons"] = 8, // escort commands' icons 0 to 6, 7 the default
+            ["WorldmapQuestLogGroup.tabs"] = 6, // "at most six tracked quests are shown"
+            ["PortEncounterDetailPanel.portFacilityIcons"] = 6, // "the inspector needs at least six entries"
+            ["ShipControllerCanvas.modes"] = 5, // speed colour modes 1 to 5
+            ["SceneBGM.bgmWwiseEvents"] = 2, // travel's calm (0) and hostile (1) tracks
             ["MatchLobbyPanel.playerTeams"] = 2, // the white and black teams (TeamIndex 0 or not)
             ["LobbyTeamPanel.playerFleetPanels"] = (int)PVPGameSettings.MAX_SHIPS, // a slot per player in a team
             ["FiringChainWithDetailPanel.orientationToggles"] = typeof(OrientationTypes), // "ordered like OrientationTypes"
@@ -102,14 +111,18 @@ namespace Host
             ["PartManager.PrefabStorageParts"] = new[] { "StoragePart" },
             ["PartManager.PrefabProtectionParts"] = new[] { "ProtectionPart" },
             ["PartManager.PrefabRiderBayParts"] = new[] { "RiderBayPart" },
-            ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile;+BoxCollider;+Rigidbody" },
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
+            ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile;+BoxCollider;+Rigidbody" },
         };
 
-        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
-        // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it, "layer=NAME" its object's
-        // layer, "subEmitters=N" a particle system's sub-emitters; a
-        // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them.
+        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its
+        // path under Resources (an asset list's, their paths separated by ","), else names a blank asset or is its type's default;
+        // an input action reference's is MAP/ACTION of
+        // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
+        // shows it, "+TYPE" for a component beside it, "CHILD/+TYPE" for one on a child, "layer=NAME" its object's layer,
+        // "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
+        // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
+        // them; or a root component of the scenes (TYPE -> "field=value;...").
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -120,24 +133,43 @@ namespace Host
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
+            ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page scrolls (GetScrollRects)
+            // The map markers' prefabs, by their key (MapMarkerTypeKeys): the location buttons, the pin's animator, the range labels' text.
+            ["MapMarkerTypeSetting.prefab[LocationButton_Port]"] = "+LocationPointButton",
+            ["MapMarkerTypeSetting.prefab[LocationButton_Battle]"] = "+LocationPointButton",
+            ["MapMarkerTypeSetting.prefab[Pin]"] = "+Animator",
+            ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText0.5km]"] = "Text/+TextMeshProUGUI",
+            ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText1km]"] = "Text/+TextMeshProUGUI",
+            ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText2.5km]"] = "Text/+TextMeshProUGUI",
+            ["TimelineManager.startSequenceGrp"] = "TimelineSubtitleText/+TextMeshProUGUI",
+            ["CareerProfileCreation.nationVideoPlayer"] = "targetTexture=NationVideoTexture", // released when the page closes
+            ["IndicatorLocationIcon.arrowRotationPivot"] = "+Image",
+            ["IndicatorLocationIcon.quickInteractionAction"] = "m_Asset=InputActionAsset;m_ActionId=GeneralControl/QuickInteraction",
+            ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
+            ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
+            ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
+            ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
             ["PersistencePanel.enemyOfficerTabsPanel"] = "speakerSide=Enemy", // the enemy officers' trays speak for the enemy side
             ["FiringArcManager.firingArcTemplate"] = "+FiringArcComponent;+MeshRenderer", // the arc drawn around each ship
             ["BoardingActionUI.boardingGaugePrefab"] = "+CanvasGroup", // the gauge over two ships in boarding range
             ["AirshipVFX.impactParticle"] = "subEmitters=2", // a hit's sparks (0) and a ramming's debris (1)
+            ["GameManager"] = "spawnDistance=600", // the enemy's distance at the battle's start, within the guns' range
+            // The ships' AI states in battle and the officers' talents, which the skills name.
+            ["AirshipManager"] = "battleState=EnemyAIBehavior/AirshipStates/BattleState;orbitConversationState=EnemyAIBehavior/AirshipStates/OrbitConversationState;"
+                + "surrenderedState=EnemyAIBehavior/AirshipStates/SurrenderedState;idleState=EnemyAIBehavior/AirshipStates/IdleState",
+            ["PlayerAirship"] = "BattleState=EnemyAIBehavior/AirshipStates/BattleState",
+            ["OfficersManager"] = "activeSkillActions=" + string.Join(",", new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction", "SternRakeAction", "OutmaneuverAction",
+                "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction" }.Select(n => "EnemyAIBehavior/Actions/" + n)),
         };
 
-        // The project's assets a scene's field holds (TYPE.field -> their paths under assets/Resources, one for a single
-        // reference): the officers' talents, looked up by the skills' asset names, and the ships' AI states.
-        public static readonly Dictionary<string, string[]> AssetRefs = new Dictionary<string, string[]>
+        // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
+        // in it are filled as any other), where no code or data fixes it: the world map's plainest partial map and zoom level.
+        public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
         {
-            ["OfficersManager.activeSkillActions"] = new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction",
-                "SternRakeAction", "OutmaneuverAction", "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction",
-                "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction" }.Select(n => "EnemyAIBehavior/Actions/" + n).ToArray(),
-            ["AirshipManager.battleState"] = new[] { "EnemyAIBehavior/AirshipStates/BattleState" },
-            ["PlayerAirship.BattleState"] = new[] { "EnemyAIBehavior/AirshipStates/BattleState" },
-            ["AirshipManager.orbitConversationState"] = new[] { "EnemyAIBehavior/AirshipStates/OrbitConversationState" },
-            ["AirshipManager.surrenderedState"] = new[] { "EnemyAIBehavior/AirshipStates/SurrenderedState" },
-            ["AirshipManager.idleState"] = new[] { "EnemyAIBehavior/AirshipStates/IdleState" },
+            ["WorldMapModule.partialMapSetting"] = "[{key:'Sagson',mapSizeKm:{x:11025,y:8100},shard:{x:-56,y:-110}}]",
+            ["WorldMapModule.zoomSetting"] = "[{key:'World',desiredPixelPerKm:0.1}]",
+            ["WorldMapModule.defaultZoomSetting"] = "['World']",
+            ["WorldMapModule.minimapZoomSetting"] = "['World']",
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -146,15 +178,61 @@ namespace Host
             ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
             ["LocationDetailPanel"] = new[] { "Canvas" },
             ["TravelFleetPanel"] = new[] { "Canvas" },
+            ["OfficerTabsPanel"] = new[] { "UiTransitionComponent" },
+            ["TextTypingComponent"] = new[] { "TextMeshProUGUI" },
+            ["PersistencePanel"] = new[] { "ForceAspectRatioContainer/TopPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/ActivityPanel/UiTransitionComponent" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
             ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider", "ShipDecay", "AirshipBoardingVFX" },
+            ["AudioSettingPanel"] = new[] { "UiTransitionComponent" },
+            ["DisplayManager"] = new[] { "UiTransitionComponent" },
+            ["GamePlaySettingPanel"] = new[] { "UiTransitionComponent" },
+            ["ContentSettingPanel"] = new[] { "UiTransitionComponent" },
+            ["KeyBindingPanel"] = new[] { "UiTransitionComponent" },
+            ["GraphicSettingPanel"] = new[] { "UiTransitionComponent" },
         };
 
-        static void AddBeside(GameObject go, Type type)
+        // Fields the scene fills with the object another field holds, or its component of the field's type (TYPE.field ->
+        // HOLDER TYPE.field, the holder being the object filled or one being filled that holds it): the settings menu's display
+        // tab is its display manager, the key-binding tab opens through its own transition, and every tab's apply button is
+        // the menu's one, the only one whose clicks the menu listens to.
+        public static readonly Dictionary<string, string> Same = new Dictionary<string, string>
         {
-            if (!Beside.TryGetValue(type.Name, out var names)) return;
-            foreach (var t in names.Select(FindType))
-                if (go.GetComponent(t) == null) Loader.Animate(go.AddComponent(t));
+            ["SettingMenuPanel.displayManager"] = "SettingMenuPanel.displayPanel",
+            ["SettingMenuPanel.keyBindingTransition"] = "SettingMenuPanel.bindingPanel",
+            ["AbstractSettingPanel.applyButton"] = "SettingMenuPanel.applyButton",
+        };
+
+        // Objects a scene holds under a script's object or the object behind a field (TYPE or HOLDER TYPE.field), which the code
+        // gathers by GetComponentsInChildren or GetChild: each one's "NAME=" and component, then values as in Set. The key-binding
+        // page's rebinding buttons; the how-to-play pages (named tab, topic, page as the code opens them; a "*" one is hidden); a
+        // lesson of each tutorial type in the tutorials list.
+        public static readonly Dictionary<string, string[]> Under = new Dictionary<string, string[]>
+        {
+            ["KeyBindingPanel"] = new[] { "RebindingButton;actionReference=GeneralControl/OpenMap", "RebindingButton;actionReference=GeneralControl/OpenCargo" },
+            ["HowToPlayPanel.contentGrp"] = new[]
+            {
+                "011=HowToPlayPageDetail;subIndex=1;subCountMax=2", "012=HowToPlayPageDetail;subIndex=2;subCountMax=2", "*000=HowToPlayPageDetail",
+                "021=HowToPlayPageDetail;subIndex=1;subCountMax=1", "131=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=1",
+                "211=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=2", "221=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=2",
+            },
+            ["TutorialsPanel.tutorialsContainer"] = new[] { "Combat=TutorialLessonPanel;lesson=Tutorials/Lesson_Combat_01", "Shipyard=TutorialLessonPanel;lesson=Tutorials/Lesson_Shipyard_01" },
+        };
+
+        // "PATH/TYPE": on the child the script finds by that path; the children made are returned to be filled.
+        static List<GameObject> AddBeside(GameObject go, Type type)
+        {
+            var children = new List<GameObject>();
+            if (!Beside.TryGetValue(type.Name, out var names)) return children;
+            foreach (var name in names)
+            {
+                var at = go;
+                foreach (var part in name.Split('/').SkipLast(1))
+                    at = at.transform.Find(part)?.gameObject ?? new GameObject(part, typeof(RectTransform)) { transform = { parent = at.transform } };
+                var t = FindType(name.Split('/').Last());
+                if (at.GetComponent(t) == null) Loader.Animate(at.AddComponent(t));
+                if (at != go) children.Add(at);
+            }
+            return children;
         }
 
         static readonly Assembly Game = Assembly.Load("Game");
@@ -184,6 +262,7 @@ namespace Host
         {
             var loader = new Loader();
             var objects = new Dictionary<string, GameObject>();
+            var children = new List<GameObject>();
             foreach (var root in roots)
             {
                 var path = root.Split('/');
@@ -211,12 +290,13 @@ namespace Host
                     if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
                     var c = go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
+                    if (Set.TryGetValue(names[i], out var values)) Loader.Apply(c, values);
                     loader.roots.Add(c);
-                    AddBeside(go, types[i]);
+                    children.AddRange(AddBeside(go, types[i]));
                 }
                 objects[go.name] = go;
             }
-            foreach (var go in objects.Values) loader.FillObject(go);
+            foreach (var go in objects.Values.Concat(children)) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
             foreach (var go in objects.Values) go.SetActive(true);
         }
@@ -230,6 +310,7 @@ namespace Host
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly HashSet<Type> filling = new HashSet<Type>();
             public readonly List<Object> owners = new List<Object>();
+            string slotKey;
 
             // The game's scripts on an object, those that [RequireComponent] added too; the engine's own components stay as
             // added, save an asset field of a type with a shipped default (a volume's profile).
@@ -239,7 +320,15 @@ namespace Host
                     if (c.GetType().Assembly == Game) Fill(c);
                     else
                         foreach (var f in SerializedFields(c.GetType()))
-                            if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && Assets.Default(f.FieldType) is Object asset) f.SetValue(c, asset);
+                            if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && DefaultAsset(f.FieldType) is Object asset) f.SetValue(c, asset);
+            }
+
+            // A shipped default asset, loaded once, as every field in every scene that refers to the asset file gets the same one.
+            static readonly Dictionary<Type, Object> defaults = new Dictionary<Type, Object>();
+            static Object DefaultAsset(Type type)
+            {
+                if (defaults.TryGetValue(type, out var o) && o != null) return o;
+                return Assets.Default(type) is Object asset ? defaults[type] = asset : null;
             }
 
             public void Fill(object target)
@@ -251,7 +340,7 @@ namespace Host
                 {
                     foreach (var f in SerializedFields(type))
                     {
-                        if (AssetRefs.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var paths)) { f.SetValue(target, Load(f.FieldType, paths)); continue; }
+                        if (Values.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var json)) JsonUtility.FromJsonOverwrite($"{{'{f.Name}':{json}}}", target);
                         var value = f.GetValue(target);
                         var filled = Value(f.FieldType, value, f, type);
                         if (filled is IList { Count: 0 } slotted && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
@@ -263,7 +352,9 @@ namespace Host
                             if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
                             for (int i = 0; i < n; i++)
                             {
+                                slotKey = keys?[i];
                                 var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.GetValueOrDefault(f.DeclaringType.Name + "." + f.Name), $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                slotKey = null;
                                 if (keys != null) element.GetField("key")?.SetValue(v, keys[i]);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
                             }
@@ -277,19 +368,6 @@ namespace Host
                     }
                 }
                 finally { filling.Remove(type); if (target is Object) owners.RemoveAt(owners.Count - 1); }
-            }
-
-            static object Load(Type type, string[] paths)
-            {
-                var element = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : type;
-                var assets = paths.Select(p => Resources.Load(p, element)).ToArray();
-                if (element == type) return assets[0];
-                var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
-                foreach (var a in assets) list.Add(a);
-                if (!type.IsArray) return list;
-                var array = Array.CreateInstance(element, list.Count);
-                list.CopyTo(array, 0);
-                return array;
             }
 
             static IEnumerable<FieldInfo> SerializedFields(Type type)
@@ -309,7 +387,8 @@ namespace Host
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue(owner.Name + "." + field.Name, out var set) ? set : null, field.Name);
+                if (typeof(Object).IsAssignableFrom(type) && value as Object == null && Same.TryGetValue(field.DeclaringType.Name + "." + field.Name, out var same) && SameAs(same, type) is Object other) return other;
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue($"{owner.Name}.{field.Name}[{slotKey}]", out var set) || Set.TryGetValue(owner.Name + "." + field.Name, out set) ? set : null, field.Name, Under.GetValueOrDefault(field.DeclaringType.Name + "." + field.Name));
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -322,15 +401,27 @@ namespace Host
                 return value;
             }
 
+            // The object a holder's field holds (HOLDER.field, the holder being filled), filled first if it is not yet, or its
+            // component of the type asked for.
+            Object SameAs(string spec, Type type)
+            {
+                var at = spec.Split('.');
+                var holderType = FindType(at[0]);
+                if (!(owners.LastOrDefault(holderType.IsInstanceOfType) is Object holder)) return null;
+                var f = SerializedFields(holderType).First(f => f.Name == at[1]);
+                if (!(f.GetValue(holder) is Object o) || o == null) f.SetValue(holder, o = (Object)Value(f.FieldType, null, f, holderType));
+                return type.IsInstanceOfType(o) ? o : ((Component)o).GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
+            }
+
             // A template (a field named as a prefab or template) is a blank asset, which doesn't run until it is instantiated;
             // any other component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike) named as its
             // field, one per field, save a singleton manager's (a static Inst of its type), which is the one live object of its type or one per
             // scene. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
-            Object Reference(Type type, bool prefab, string set = null, string name = null)
+            Object Reference(Type type, bool prefab, string set = null, string name = null, string[] under = null)
             {
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 var first = set?.Split(';')[0];
-                if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.StartsWith("+")) { type = FindType(first); set = set.Substring(first.Length); }
+                if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.Contains('+')) { type = FindType(first); set = set.Substring(first.Length); }
                 prefab |= prefabs;
                 // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
                 var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
@@ -350,15 +441,21 @@ namespace Host
                     AddBeside(go, type);
                     bool active = Apply(o, set);
                     Animate(o);
-                    // A control as the editor's UI menu makes it: its target graphic (a toggle's also its check mark) on a child.
-                    if (o is UnityEngine.UI.Selectable control) control.targetGraphic = new GameObject("Background", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
-                    if (o is UnityEngine.UI.Toggle toggle) toggle.graphic = new GameObject("Checkmark", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
+                    Dress(go);
                     if (shared) placeholders[(type, prefab)] = o;
                     FillObject(go);
+                    foreach (var spec in under ?? Under.GetValueOrDefault(type.Name) ?? new string[0])
+                    {
+                        var named = spec.Split(';')[0].Split('=');
+                        var child = new GameObject(named[0], typeof(RectTransform)) { transform = { parent = go.transform } };
+                        var part = child.AddComponent(FindType(named[named.Length - 1]));
+                        FillObject(child);
+                        Apply(part, spec.Substring(spec.Split(';')[0].Length));
+                    }
                     go.SetActive(active);
                     return o;
                 }
-                if (Assets.Default(type) is Object asset) return placeholders[(type, prefab)] = asset;
+                if (DefaultAsset(type) is Object asset) return placeholders[(type, prefab)] = asset;
                 o = Resources.CreatePlaceholder(type, type.Name);
                 if (shared) placeholders[(type, prefab)] = o;
                 if (set != null) Apply(o, set);
@@ -367,11 +464,22 @@ namespace Host
                 return o;
             }
 
+            // A control as the editor's UI menu makes it (one that a [RequireComponent] brings too): its target graphic (a
+            // toggle's also its check mark) on a child.
+            static void Dress(GameObject go)
+            {
+                foreach (var control in go.GetComponents<UnityEngine.UI.Selectable>().Where(c => c.targetGraphic == null))
+                {
+                    control.targetGraphic = new GameObject("Background", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
+                    if (control is UnityEngine.UI.Toggle toggle) toggle.graphic = new GameObject("Checkmark", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
+                }
+            }
+
             // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
-            static bool Apply(Object o, string set)
+            public static bool Apply(Object o, string set)
             {
                 bool active = true;
-                var go = o as GameObject ?? ((Component)o).gameObject;
+                var go = o as GameObject ?? (o as Component)?.gameObject;
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
@@ -383,9 +491,27 @@ namespace Host
                                 ParticleSystemSubEmitterType.Birth, ParticleSystemSubEmitterProperties.InheritNothing);
                         continue;
                     }
-                    if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); continue; }
-                    var f = SerializedFields(o.GetType()).First(f => f.Name == pair[0]);
-                    f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                    if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
+                    if (pair[0].Contains("/+"))
+                    {
+                        var child = pair[0].Substring(0, pair[0].IndexOf("/+"));
+                        new GameObject(child, typeof(RectTransform), FindType(pair[0].Substring(child.Length + 2))) { transform = { parent = go.transform } };
+                        continue;
+                    }
+                    object at = o;
+                    var names = pair[0].Split('.');
+                    foreach (var n in names.SkipLast(1)) at = SerializedFields(at.GetType()).First(f => f.Name == n).GetValue(at);
+                    var f = SerializedFields(at.GetType()).First(f => f.Name == names[^1]);
+                    if (f.FieldType == typeof(InputActionReference)) { f.SetValue(at, InputActionReference.Create(((InputActionAsset)DefaultAsset(typeof(InputActionAsset))).FindAction(pair[1], true))); continue; }
+                    if (typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(at, Resources.Load(pair[1], f.FieldType) ?? DefaultAsset(f.FieldType) ?? Resources.CreatePlaceholder(f.FieldType, pair[1])); continue; }
+                    if (f.FieldType.IsGenericType && typeof(Object).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]))
+                    {
+                        var list = (IList)Activator.CreateInstance(f.FieldType);
+                        foreach (var path in pair[1].Split(',')) list.Add(Resources.Load(path, f.FieldType.GetGenericArguments()[0]));
+                        f.SetValue(at, list);
+                        continue;
+                    }
+                    f.SetValue(at, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 return active;
             }
@@ -394,7 +520,7 @@ namespace Host
             Object Prefab(Type type, string set)
             {
                 var first = set.Split(';')[0];
-                if (first != "" && !first.Contains('=') && !first.StartsWith("+")) { type = FindType(first); set = set.Substring(first.Length); }
+                if (first != "" && !first.Contains('=') && !first.Contains('+')) { type = FindType(first); set = set.Substring(first.Length); }
                 var go = (GameObject)Resources.CreatePlaceholder(typeof(GameObject), type.Name);
                 var o = go.AddComponent(type);
                 AddBeside(go, type);
