@@ -172,7 +172,7 @@ namespace Host
         // "new=ARGS" for an asset made with those arguments (an image's size);
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
-        // them; or a root component of the scenes (TYPE -> "field=value;...").
+        // them; or a root component of the scenes (TYPE -> "field=value;..."), or one beside a script (SCRIPT+TYPE).
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -208,6 +208,8 @@ namespace Host
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
+            ["AirshipManager"] = "cruiseState=PlayerAIBehavior/AirshipStates/CruiseState", // the player's travel AI
+            ["Airship+Rigidbody"] = "drag=0.5;useGravity=false", // an airship's body floats; its drag as the airframe's (top speed is propulsion / drag)
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
             ["ManagePlayerTool.startingConfigurationPanel"] = "+StartingConfigurationPanel", // each panel's Inst is used once its object is shown
             ["ManagePlayerTool.startingInventoryPanel"] = "+StartingInventoryPanel",
@@ -251,13 +253,13 @@ namespace Host
         };
 
         // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
-        // in it are filled as any other), where no code or data fixes it: the world map's plainest partial map and zoom level.
+        // in it are filled as any other), where no code or data fixes it: the world map's plainest partial map and zoom levels.
         public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
         {
             ["WorldMapModule.partialMapSetting"] = "[{key:'Sagson',mapSizeKm:{x:11025,y:8100},shard:{x:-56,y:-110}}]",
-            ["WorldMapModule.zoomSetting"] = "[{key:'World',desiredPixelPerKm:0.1}]",
-            ["WorldMapModule.defaultZoomSetting"] = "['World']",
-            ["WorldMapModule.minimapZoomSetting"] = "['World']",
+            ["WorldMapModule.zoomSetting"] = "[{key:'World',desiredPixelPerKm:0.01},{key:'Region',desiredPixelPerKm:0.1},{key:'Local',desiredPixelPerKm:1}]",
+            ["WorldMapModule.defaultZoomSetting"] = "['World','Region','Local']", // a port's focus opens at level 2
+            ["WorldMapModule.minimapZoomSetting"] = "['Local']",
         };
 
         // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
@@ -268,6 +270,7 @@ namespace Host
             ["TravelFleetPanel"] = new[] { "Canvas" },
             ["OfficerTabsPanel"] = new[] { "UiTransitionComponent" },
             ["TextTypingComponent"] = new[] { "TextMeshProUGUI" },
+            ["InteractionLocationHeader"] = new[] { "Canvas", "UiTransitionComponent" },
             ["PersistencePanel"] = new[] { "ForceAspectRatioContainer/TopPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/ActivityPanel/UiTransitionComponent" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
             ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider", "ShipDecay", "AirshipBoardingVFX" },
@@ -346,8 +349,11 @@ namespace Host
                 foreach (var part in name.Split('/').SkipLast(1))
                     at = at.transform.Find(part)?.gameObject ?? new GameObject(part, typeof(RectTransform)) { transform = { parent = at.transform } };
                 var t = FindType(name.Split('/').Last());
-                if (at.GetComponent(t) == null) Loader.Animate(at.AddComponent(t));
                 if (at != go) children.Add(at);
+                if (at.GetComponent(t) != null) continue;
+                var c = at.AddComponent(t);
+                Loader.Animate(c);
+                if (Set.TryGetValue(type.Name + "+" + t.Name, out var values)) Loader.Apply(c, values);
             }
             return children;
         }
@@ -590,7 +596,7 @@ namespace Host
                 if (set != null) Apply(o, set);
                 // A database asset holds its tables, as the one it names holds them.
                 if (o is Databox.DataboxObject database && database.fileName != "") database.LoadDatabase();
-                if (o is Component c) FillObject(c.gameObject);
+                if (o is Component c) { AddBeside(c.gameObject, type); FillObject(c.gameObject); }
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
             }
