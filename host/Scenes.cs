@@ -215,6 +215,8 @@ namespace Host
             ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;Type/+TextMeshProUGUI",
             ["HomeNationPanel.slotTemplate"] = "+Toggle;Image/+Image;ShipName/+TextMeshProUGUI;ShipAirframe/+TextMeshProUGUI",
             ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
+            ["RebindingButton.button"] = "under=holder", // its button and label sit under it (InitRebindingKey looks there when unset)
+            ["RebindingButton.text"] = "under=holder",
             ["FleetEditor.fleetSlotTemplate"] = "+Toggle;ID/+UnityEngine.UI.Text;FleetName/+UnityEngine.UI.Text;FlashShip/+UnityEngine.UI.Text;Escort1/+UnityEngine.UI.Text;Escort2/+UnityEngine.UI.Text;ThreatLv/+UnityEngine.UI.Text;FleetSpeed/+UnityEngine.UI.Text",
             ["FleetEditor.shipSlotTemplate"] = "ShipInfo/+Button;ShipInfo/ShipID/+TextMeshProUGUI;ShipInfo/ShipName/+TextMeshProUGUI;ShipInfo/ShipSize/+TextMeshProUGUI;AI/+Button;AI/AIType/+TextMeshProUGUI",
             ["FleetEditor.shipSelectionSlotTemplate"] = "+Toggle;ShipId/+UnityEngine.UI.Text;FrameName/+UnityEngine.UI.Text;FrameId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text",
@@ -282,7 +284,7 @@ namespace Host
         // lesson of each tutorial type in the tutorials list.
         public static readonly Dictionary<string, string[]> Under = new Dictionary<string, string[]>
         {
-            ["KeyBindingPanel"] = new[] { "RebindingButton;actionReference=GeneralControl/OpenMap", "RebindingButton;actionReference=GeneralControl/OpenCargo" },
+            ["KeyBindingPanel"] = new[] { "OpenMap=RebindingButton;actionReference=GeneralControl/OpenMap", "OpenCargo=RebindingButton;actionReference=GeneralControl/OpenCargo" },
             ["HowToPlayPanel.contentGrp"] = new[]
             {
                 "011=HowToPlayPageDetail;subIndex=1;subCountMax=2", "012=HowToPlayPageDetail;subIndex=2;subCountMax=2", "*000=HowToPlayPageDetail",
