@@ -41,7 +41,7 @@ namespace Host
                 "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager+PlayerInput", "EventSystem+InputSystemUIInputModule", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
-                "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
+                "AirshipManager", "OfficerSkillManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
                 "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager", "GameMenuEvents", "FiringArcManager",
             },
             ["MAINMENU"] = new[] { "MainMenuController", "ApplicationManager", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
@@ -132,6 +132,10 @@ namespace Host
             ["BackgroundCareerPanel.itemToggles_Combatant"] = 4, // a career's items, at most 4 (AddItem)
             ["BackgroundCareerPanel.itemToggles_Logistician"] = 4,
             ["BackgroundCareerPanel.itemToggles_Industrialist"] = 4,
+            ["BattleUiController.enemyPanels"] = (int)Airship.AirshipType.LENGTH, // a panel per enemy fleet ship
+            ["BattleUiController.allyPanels"] = (int)Airship.AirshipType.LENGTH - 1, // a panel per escort
+            ["TeamIndicatorPrefab.allySpr"] = (int)Airship.AirshipType.LENGTH, // a sprite per fleet index
+            ["TeamIndicatorPrefab.enemySpr"] = (int)Airship.AirshipType.LENGTH,
         };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
@@ -142,7 +146,7 @@ namespace Host
         // airframe table; a part prefab per part type (its first is used), the weapons' one per ProjectileTypes value.
         public static readonly Dictionary<string, string[]> PrefabLists = new Dictionary<string, string[]>
         {
-            ["AirshipManager.airships"] = new[] { "prefabId=StarterFrigate" },
+            ["AirshipManager.airships"] = new[] { "prefabId=StarterFrigate;layer=Shuttle" }, // on the layer the weapons cast for
             ["PartManager.PrefabCommandParts"] = new[] { "CommandPart" },
             ["PartManager.PrefabEngineParts"] = new[] { "EnginePart" },
             ["PartManager.PrefabPowerPlantParts"] = new[] { "PowerPlantPart" },
@@ -150,6 +154,7 @@ namespace Host
             ["PartManager.PrefabProtectionParts"] = new[] { "ProtectionPart" },
             ["PartManager.PrefabRiderBayParts"] = new[] { "RiderBayPart" },
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
+            ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile;+BoxCollider;+Rigidbody" },
         };
 
         // Prefab files under Resources (their path -> the root's components, "A+B"), where the code takes a component from the
@@ -160,11 +165,12 @@ namespace Host
         };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its
-        // path under Resources, else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
+        // path under Resources (an asset list's, their paths separated by ","), else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
         // under the holder's (its code reaches its parent), "none" for a field the scene leaves empty (its code checks for null),
-        // "new=ARGS" for an asset made with those arguments (an image's size); a leading "TYPE;" gives an abstract
+        // "new=ARGS" for an asset made with those arguments (an image's size);
+        // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
         // them; or a root component of the scenes (TYPE -> "field=value;..."), or one beside a script (SCRIPT+TYPE).
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
@@ -235,6 +241,17 @@ namespace Host
             ["PortPreviewManager.portData"] = "fileName=Databox/GameDataCenter/ports_travel.json;selectedApplicationPath=1", // the ports table (SetupPort)
             ["TestRiverGenerator.colorMapTexture"] = "new=256,256", // a colour map of its resolution (FlattenColorArray, DrawTexture)
             ["TestBedCamera.testShipObject"] = "+PlayerShipMovementController;Ship/+Rigidbody", // the ship's model its first child
+            ["PersistencePanel.enemyOfficerTabsPanel"] = "speakerSide=Enemy", // the enemy officers' trays speak for the enemy side
+            ["FiringArcManager.firingArcTemplate"] = "+FiringArcComponent;+MeshRenderer", // the arc drawn around each ship
+            ["BoardingActionUI.boardingGaugePrefab"] = "+CanvasGroup", // the gauge over two ships in boarding range
+            ["AirshipVFX.impactParticle"] = "subEmitters=2", // a hit's sparks (0) and a ramming's debris (1)
+            ["GameManager"] = "spawnDistance=600", // the enemy's distance at the battle's start, within the guns' range
+            // The ships' AI states in battle and the officers' talents, which the skills name.
+            ["AirshipManager"] = "battleState=EnemyAIBehavior/AirshipStates/BattleState;orbitConversationState=EnemyAIBehavior/AirshipStates/OrbitConversationState;"
+                + "surrenderedState=EnemyAIBehavior/AirshipStates/SurrenderedState;idleState=EnemyAIBehavior/AirshipStates/IdleState",
+            ["PlayerAirship"] = "BattleState=EnemyAIBehavior/AirshipStates/BattleState",
+            ["OfficersManager"] = "activeSkillActions=" + string.Join(",", new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction", "SternRakeAction", "OutmaneuverAction",
+                "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction" }.Select(n => "EnemyAIBehavior/Actions/" + n)),
         };
 
         // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
@@ -258,7 +275,7 @@ namespace Host
             ["InteractionLocationHeader"] = new[] { "Canvas", "UiTransitionComponent" },
             ["PersistencePanel"] = new[] { "ForceAspectRatioContainer/TopPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/ActivityPanel/UiTransitionComponent" },
             ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
-            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider", "ShipDecay" },
+            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider", "ShipDecay", "AirshipBoardingVFX" },
             ["AudioSettingPanel"] = new[] { "UiTransitionComponent" },
             ["DisplayManager"] = new[] { "UiTransitionComponent" },
             ["GamePlaySettingPanel"] = new[] { "UiTransitionComponent" },
@@ -605,6 +622,14 @@ namespace Host
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
+                    if (pair[0] == "layer") { go.layer = LayerMask.NameToLayer(pair[1]); continue; }
+                    if (pair[0] == "subEmitters")
+                    {
+                        for (int i = 0; i < int.Parse(pair[1]); i++)
+                            ((ParticleSystem)o).subEmitters.AddSubEmitter(new GameObject("SubEmitter" + i) { transform = { parent = go.transform } }.AddComponent<ParticleSystem>(),
+                                ParticleSystemSubEmitterType.Birth, ParticleSystemSubEmitterProperties.InheritNothing);
+                        continue;
+                    }
                     if (pair[0] == "under" || pair[0] == "new") continue;
                     if (pair[0].StartsWith("+")) { Animate(o = go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
                     if (pair[0].Contains("/+"))
@@ -619,6 +644,13 @@ namespace Host
                     var f = SerializedFields(at.GetType()).First(f => f.Name == names[^1]);
                     if (f.FieldType == typeof(InputActionReference)) { f.SetValue(at, InputActionReference.Create(((InputActionAsset)DefaultAsset(typeof(InputActionAsset))).FindAction(pair[1], true))); continue; }
                     if (typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(at, Resources.Load(pair[1], f.FieldType) ?? DefaultAsset(f.FieldType) ?? Resources.CreatePlaceholder(f.FieldType, pair[1])); continue; }
+                    if (f.FieldType.IsGenericType && typeof(Object).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]))
+                    {
+                        var list = (IList)Activator.CreateInstance(f.FieldType);
+                        foreach (var path in pair[1].Split(',')) list.Add(Resources.Load(path, f.FieldType.GetGenericArguments()[0]));
+                        f.SetValue(at, list);
+                        continue;
+                    }
                     f.SetValue(at, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 return active;
