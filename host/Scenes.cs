@@ -111,23 +111,68 @@ namespace Host
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
+            ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page's scroll view (GetScrollRects)
         };
 
-        // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
+        // Components a script's object carries in every scene, which its code (or a base class's) takes with GetComponent on its
+        // own object and uses without a check (a component its [RequireComponent] names is added with it; an abstract one is
+        // given here as the usual concrete type).
         public static readonly Dictionary<string, string[]> Beside = new Dictionary<string, string[]>
         {
-            ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
+            ["AbstractCamera"] = new[] { "Animator" },
+            ["AbstractLocationPoint"] = new[] { "BoxCollider", "MoveAbleObject" },
+            ["AbstractSettingPanel"] = new[] { "UiTransitionComponent" },
+            ["Airship"] = new[] { "AirshipAnimation", "ShipSinking", "AirshipMaterialVariation" },
+            ["AirshipAnimation"] = new[] { "Animator" },
+            ["BarElement"] = new[] { "Canvas" },
+            ["BaseAirship"] = new[] { "Rigidbody", "BoxCollider" },
+            ["BoardingGaugeObj"] = new[] { "CanvasGroup" },
+            ["BoidSpawner"] = new[] { "Flock" },
+            ["BulkTransactionPopup"] = new[] { "UiTransitionComponent" },
+            ["ButtonSoundComponent"] = new[] { "Button" },
+            ["CameraMove"] = new[] { "Camera" },
+            ["CameraPostProcessAutoFocus"] = new[] { "Volume" },
+            ["Canopy"] = new[] { "MeshRenderer", "MeshFilter" },
+            ["CloudParameterChange"] = new[] { "MeshRenderer" },
+            ["DivergentWaveController"] = new[] { "ParticleSystem", "ParticleSystemRenderer" },
+            ["FiringArcComponent"] = new[] { "MeshRenderer" },
+            ["Flock"] = new[] { "BoidSpawner" },
+            ["GenericProjectile"] = new[] { "BoxCollider", "Rigidbody" },
+            ["GizmoGenerator"] = new[] { "MapGeneratorManager" },
+            ["InteractionLocationHeader"] = new[] { "Canvas", "UiTransitionComponent" },
+            ["IslandSurfaceClone"] = new[] { "MeshFilter" },
             ["LocationDetailPanel"] = new[] { "Canvas" },
+            ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
+            ["OfficerTabsPanel"] = new[] { "UiTransitionComponent" },
+            ["ParasiteFighter"] = new[] { "CapsuleCollider", "Rigidbody" },
+            ["PersistencePanel"] = new[] { "Canvas" },
+            ["PursueRangeController"] = new[] { "PursueRingImage" },
+            ["ShipEditorLoadoutManager"] = new[] { "Canvas" },
+            ["ShipEditorManager"] = new[] { "Canvas" },
+            ["ShipEditorTutorialManager"] = new[] { "Canvas" },
+            ["SpeakerPortrait"] = new[] { "UiTransitionComponent" },
+            ["TestAirshipRigging"] = new[] { "Airship", "ShipDecay" },
+            ["TestMove"] = new[] { "Rigidbody" },
+            ["TestParticleMovement"] = new[] { "Rigidbody" },
+            ["TestPhysic"] = new[] { "Rigidbody" },
+            ["TextTypingComponent"] = new[] { "TextMeshProUGUI" },
             ["TravelFleetPanel"] = new[] { "Canvas" },
-            ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
-            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider" },
+            ["VictoryAndKeyItemPanel"] = new[] { "UiTransitionComponent" },
+            ["WarehouseBulkTransferPopup"] = new[] { "UiTransitionComponent" },
+            ["WarehouseLocationPanel"] = new[] { "UiTransitionComponent" },
+            ["WarningBattleSummaryPanel"] = new[] { "UiTransitionComponent" },
+            ["WarningExtraPanel"] = new[] { "UiTransitionComponent" },
+            ["WarningPanel"] = new[] { "UiTransitionComponent" },
+            ["WarningPreBattlePanel"] = new[] { "UiTransitionComponent" },
         };
 
+        // The components Beside names for a type and its base types, and theirs in turn.
         static void AddBeside(GameObject go, Type type)
         {
-            if (!Beside.TryGetValue(type.Name, out var names)) return;
-            foreach (var t in names.Select(FindType))
-                if (go.GetComponent(t) == null) Loader.Animate(go.AddComponent(t));
+            for (var b = type; b != null && b.Assembly == Game; b = b.BaseType)
+                if (Beside.TryGetValue(b.Name, out var names))
+                    foreach (var t in names.Select(FindType))
+                        if (go.GetComponent(t) == null) { Loader.Animate(go.AddComponent(t)); AddBeside(go, t); }
         }
 
         static readonly Assembly Game = Assembly.Load("Game");
@@ -182,7 +227,7 @@ namespace Host
                 for (int i = 0; i < types.Length; i++)
                 {
                     if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
-                    var c = go.AddComponent(types[i]);
+                    var c = go.GetComponent(types[i]) ?? go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
                     loader.roots.Add(c);
                     AddBeside(go, types[i]);
