@@ -166,14 +166,24 @@ namespace Host
             ["WarningPreBattlePanel"] = new[] { "UiTransitionComponent" },
         };
 
-        // The components Beside names for a type and its base types, and theirs in turn.
-        static void AddBeside(GameObject go, Type type)
+        // Children a script finds by path under its own object (TYPE, or a base type) or under the object behind a field (HOLDER
+        // TYPE.field), as the code names them: "PATH=TYPE+TYPE" puts an object at PATH with those components.
+        public static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
         {
-            for (var b = type; b != null && b.Assembly == Game; b = b.BaseType)
-                if (Beside.TryGetValue(b.Name, out var names))
-                    foreach (var t in names.Select(FindType))
-                        if (go.GetComponent(t) == null) { Loader.Animate(go.AddComponent(t)); AddBeside(go, t); }
-        }
+            ["PersistencePanel"] = new[]
+            {
+                "ForceAspectRatioContainer/TopPanel/TopBar=UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar=UiTransitionComponent",
+                "ForceAspectRatioContainer/ActivityPanel=UiTransitionComponent",
+            },
+            ["TimelineManager.startSequenceGrp"] = new[] { "TimelineSubtitleText=TextMeshProUGUI" },
+        };
+
+        // Fields of different scripts that the scene fills with one object, the first met's (a panel they all hold).
+        public static readonly string[][] One =
+        {
+            new[] { "PersistencePanel.minimap", "WorldMap.minimap" },
+            new[] { "PersistencePanel.warehouseStoragePanel", "InventoryPanelV2.warehouseStoragePanel", "WarehouseLocationPanel.warehouseStoragePanel" },
+        };
 
         static readonly Assembly Game = Assembly.Load("Game");
         static Type[] gameTypes;
@@ -201,7 +211,7 @@ namespace Host
         static void Build(Scene scene, string[] roots)
         {
             var loader = new Loader();
-            var objects = new Dictionary<string, GameObject>();
+            var objects = new List<GameObject>();
             foreach (var root in roots)
             {
                 var path = root.Split('/');
@@ -217,7 +227,7 @@ namespace Host
                 var go = new GameObject(named.Length > 1 ? named[0] : names[0], typeof(RectTransform));
                 go.SetActive(false);
                 if (spec.Length > 1) go.tag = spec[1];
-                if (path.Length > 1 && objects.TryGetValue(path[0], out var parent))
+                if (path.Length > 1 && objects.FirstOrDefault(o => o.name == path[0]) is GameObject parent)
                 {
                     var at = parent.transform;
                     foreach (var name in path.Skip(1).Take(path.Length - 2))
@@ -230,13 +240,13 @@ namespace Host
                     var c = go.GetComponent(types[i]) ?? go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
                     loader.roots.Add(c);
-                    AddBeside(go, types[i]);
+                    loader.AddParts(go, types[i]);
                 }
-                objects[go.name] = go;
+                objects.Add(go);
             }
-            foreach (var go in objects.Values) loader.FillObject(go);
+            foreach (var go in objects) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
-            foreach (var go in objects.Values) go.SetActive(true);
+            foreach (var go in objects) go.SetActive(true);
         }
 
         // Unity's loader for the fields no scene filled: empty arrays and lists, new serializable objects, "" strings,
@@ -245,12 +255,15 @@ namespace Host
         {
             public readonly List<Component> roots = new List<Component>();
             public bool prefabs;
+            bool template;
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
+            readonly Dictionary<string[], Object> ones = new Dictionary<string[], Object>();
+            readonly List<GameObject> parts = new List<GameObject>();
             readonly HashSet<Type> filling = new HashSet<Type>();
             public readonly List<Object> owners = new List<Object>();
 
-            // The game's scripts on an object, those that [RequireComponent] added too; the engine's own components stay as
-            // added, save an asset field of a type with a shipped default (a volume's profile).
+            // The game's scripts on an object, those that [RequireComponent] added too, and on the children Children put under it;
+            // the engine's own components stay as added, save an asset field of a type with a shipped default (a volume's profile).
             public void FillObject(GameObject go)
             {
                 foreach (var c in go.GetComponents<Component>())
@@ -258,6 +271,39 @@ namespace Host
                     else
                         foreach (var f in SerializedFields(c.GetType()))
                             if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && Assets.Default(f.FieldType) is Object asset) f.SetValue(c, asset);
+                foreach (var child in parts.Where(p => p.transform.parent == go.transform).ToArray())
+                    if (parts.Remove(child)) FillObject(child);
+            }
+
+            // The components Beside names for a type and its base types (and theirs in turn), and the children Children names for
+            // them or for the field (HOLDER.field) the object fills.
+            public void AddParts(GameObject go, Type type, string key = null)
+            {
+                for (var b = type; b != null && b.Assembly == Game; b = b.BaseType)
+                {
+                    if (Beside.TryGetValue(b.Name, out var names))
+                        foreach (var t in names.Select(FindType))
+                            if (go.GetComponent(t) == null) { Animate(go.AddComponent(t)); AddParts(go, t); }
+                    AddChildren(go, b.Name);
+                }
+                if (key != null) AddChildren(go, key);
+            }
+
+            void AddChildren(GameObject go, string key)
+            {
+                if (!Children.TryGetValue(key, out var specs)) return;
+                foreach (var spec in specs.Select(s => s.Split('=')))
+                {
+                    var at = go.transform;
+                    foreach (var name in spec[0].Split('/'))
+                    {
+                        var next = at.Find(name) ?? new GameObject(name, typeof(RectTransform)).transform;
+                        if (next.parent != at) { next.SetParent(at, false); parts.Add(next.gameObject); }
+                        at = next;
+                    }
+                    foreach (var t in spec.Skip(1).SelectMany(n => n.Split('+')).Select(FindType))
+                        if (at.gameObject.GetComponent(t) == null) { Animate(at.gameObject.AddComponent(t)); AddParts(at.gameObject, t); }
+                }
             }
 
             public void Fill(object target)
@@ -280,7 +326,7 @@ namespace Host
                             if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
                             for (int i = 0; i < n; i++)
                             {
-                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.GetValueOrDefault(f.DeclaringType.Name + "." + f.Name), $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, f.DeclaringType.Name + "." + f.Name, $"{f.Name}[{i}]") : Value(element, null, f, type);
                                 if (keys != null) element.GetField("key")?.SetValue(v, keys[i]);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
                             }
@@ -313,7 +359,7 @@ namespace Host
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue(owner.Name + "." + field.Name, out var set) ? set : null, field.Name);
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), owner.Name + "." + field.Name, field.Name);
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -328,36 +374,49 @@ namespace Host
 
             // A template (a field named as a prefab or template) is a blank asset, which doesn't run until it is instantiated;
             // any other component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike) named as its
-            // field, one per field, save a singleton manager's (a static Inst of its type), which is the one live object of its type or one per
-            // scene. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
-            Object Reference(Type type, bool prefab, string set = null, string name = null)
+            // field, one per field (or per group of One), save a singleton manager's (a static Inst of its type), which is the one
+            // live object of its type or one per scene. The objects a template's or prefab's own fields point at sit under it, so
+            // that a copy has its own. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
+            Object Reference(Type type, bool prefab, string key, string name = null)
             {
+                var set = Set.GetValueOrDefault(key);
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 var first = set?.Split(';')[0];
                 if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.StartsWith("+")) { type = FindType(first); set = set.Substring(first.Length); }
-                prefab |= prefabs;
+                bool scene = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+                const BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
+                bool singleton = (type.GetField("Inst", statics)?.FieldType ?? type.GetProperty("Inst", statics)?.PropertyType)?.IsAssignableFrom(type) == true;
+                prefab |= prefabs && (!scene || singleton);
                 // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
                 var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
-                bool sceneObject = !prefab && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type));
-                const BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
-                bool singleton = (type.GetField("Inst", statics)?.FieldType ?? type.GetProperty("Inst", statics)?.PropertyType)?.IsAssignableFrom(type) == true;
+                bool sceneObject = !prefab && scene;
                 if (sceneObject && singleton && Engine.LiveObjects.FirstOrDefault(type.IsInstanceOfType) is Object live) return live;
-                bool shared = (!sceneObject || singleton) && set == null;
-                if (shared && placeholders.TryGetValue((type, prefab), out var o)) return o;
+                var one = One.FirstOrDefault(g => g.Contains(key));
+                if (one != null && ones.TryGetValue(one, out var o)) return o;
+                bool shared = (!scene || singleton) && set == null && one == null;
+                if (shared && placeholders.TryGetValue((type, prefab), out o)) return o;
                 if (type.IsAbstract || type == typeof(Object) || type == typeof(Component)) return null;
                 if (sceneObject)
                 {
                     var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
+                    if ((template || prefabs) && owners.LastOrDefault() is Object owner) go.transform.SetParent((owner as GameObject ?? ((Component)owner).gameObject).transform, false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
-                    AddBeside(go, type);
+                    AddParts(go, type, key);
                     bool active = Apply(o, set);
                     Animate(o);
-                    // A control as the editor's UI menu makes it: its target graphic (a toggle's also its check mark) on a child.
+                    // A control as the editor's UI menu makes it: its target graphic (a toggle's also its check mark, a slider's
+                    // fill in a fill area) on a child.
                     if (o is UnityEngine.UI.Selectable control) control.targetGraphic = new GameObject("Background", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
                     if (o is UnityEngine.UI.Toggle toggle) toggle.graphic = new GameObject("Checkmark", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
+                    if (o is UnityEngine.UI.Slider slider)
+                    {
+                        var area = new GameObject("Fill Area", typeof(RectTransform)) { transform = { parent = go.transform } };
+                        slider.fillRect = new GameObject("Fill", typeof(RectTransform)) { transform = { parent = area.transform } }.AddComponent<UnityEngine.UI.Image>().rectTransform;
+                    }
                     if (shared) placeholders[(type, prefab)] = o;
+                    if (one != null) ones[one] = o;
                     FillObject(go);
                     go.SetActive(active);
                     return o;
@@ -366,7 +425,15 @@ namespace Host
                 o = Resources.CreatePlaceholder(type, type.Name);
                 if (shared) placeholders[(type, prefab)] = o;
                 if (set != null) Apply(o, set);
-                if (o is Component c) FillObject(c.gameObject);
+                if ((o as GameObject ?? (o as Component)?.gameObject) is GameObject held)
+                {
+                    if (o is Component) AddParts(held, type, key);
+                    else AddChildren(held, key);
+                    bool was = template;
+                    template = true;
+                    try { FillObject(held); }
+                    finally { template = was; }
+                }
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
             }
@@ -386,17 +453,19 @@ namespace Host
                 return active;
             }
 
-            // A prefab asset of a component type with the values of a Set entry; what it references is blank assets too.
+            // A prefab asset of a component type with the values of a Set entry; what its fields point at sits under it, save art
+            // and data (blank assets).
             Object Prefab(Type type, string set)
             {
                 var first = set.Split(';')[0];
                 if (first != "" && !first.Contains('=') && !first.StartsWith("+")) { type = FindType(first); set = set.Substring(first.Length); }
                 var go = (GameObject)Resources.CreatePlaceholder(typeof(GameObject), type.Name);
                 var o = go.AddComponent(type);
-                AddBeside(go, type);
+                var loader = new Loader { prefabs = true, owners = { o } };
+                loader.AddParts(go, type);
                 if (set != null) Apply(o, set);
                 Animate(o);
-                new Loader { prefabs = true, owners = { o } }.FillObject(go);
+                loader.FillObject(go);
                 return o;
             }
 
