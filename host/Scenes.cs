@@ -37,7 +37,7 @@ namespace Host
                 "WorldDataCenter/OfficerWorldManager", "WorldDataCenter/ShipWorldManager", "WorldDataCenter/PartWorldManager",
                 "RecordDataCenter/TransactionRecordManager",
                 "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig=!TravelCamera+!PortCamera+!BattleCamera",
-                "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
+                "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager+PlayerInput", "EventSystem+InputSystemUIInputModule", "DebugConsoleManager", "ServerTime", "TimeOfDay", "LocalizationManager",
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
@@ -78,6 +78,9 @@ namespace Host
             ["WorldMapModule.mapMarkerTypeSetting"] = typeof(MapMarkerTypeKeys), // "each must match the asset key it is looked up with"
             ["TravelFleetPanel.shipFleetSlotToggles"] = typeof(ShipSelectedMode), // "a slot for every such value"
             ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
+            ["MatchLobbyPanel.playerTeams"] = 2, // the white and black teams (TeamIndex 0 or not)
+            ["LobbyTeamPanel.playerFleetPanels"] = (int)PVPGameSettings.MAX_SHIPS, // a slot per player in a team
+            ["FiringChainWithDetailPanel.orientationToggles"] = typeof(OrientationTypes), // "ordered like OrientationTypes"
         };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
@@ -100,7 +103,8 @@ namespace Host
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
         // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it; a
-        // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them.
+        // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them; or a root component of
+        // the scenes (TYPE -> "field=value;...").
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -112,6 +116,8 @@ namespace Host
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
             ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page's scroll view (GetScrollRects)
+            ["OptionGroupBar.slider"] = "m_MaxValue=100", // a setting's 0..100 (SetMinMaxValue's range; the audio defaults 100, 30, 60)
+            ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
         };
 
         // Components a script's object carries in every scene, which its code (or a base class's) takes with GetComponent on its
@@ -122,7 +128,7 @@ namespace Host
             ["AbstractCamera"] = new[] { "Animator" },
             ["AbstractLocationPoint"] = new[] { "BoxCollider", "MoveAbleObject" },
             ["AbstractSettingPanel"] = new[] { "UiTransitionComponent" },
-            ["Airship"] = new[] { "AirshipAnimation", "ShipSinking", "AirshipMaterialVariation" },
+            ["Airship"] = new[] { "AirshipAnimation", "ShipSinking", "AirshipMaterialVariation", "ShipDecay" },
             ["AirshipAnimation"] = new[] { "Animator" },
             ["BarElement"] = new[] { "Canvas" },
             ["BaseAirship"] = new[] { "Rigidbody", "BoxCollider" },
@@ -183,6 +189,7 @@ namespace Host
         {
             new[] { "PersistencePanel.minimap", "WorldMap.minimap" },
             new[] { "PersistencePanel.warehouseStoragePanel", "InventoryPanelV2.warehouseStoragePanel", "WarehouseLocationPanel.warehouseStoragePanel" },
+            new[] { "PVPMenuCanvas.pvpLobbyPanel", "PVPMenuController.matchLobbyPanel" }, // players join the one, its countdown runs on the other
         };
 
         static readonly Assembly Game = Assembly.Load("Game");
@@ -239,6 +246,7 @@ namespace Host
                     if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
                     var c = go.GetComponent(types[i]) ?? go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
+                    if (Set.TryGetValue(names[i], out var values)) Loader.Apply(c, values);
                     loader.roots.Add(c);
                     loader.AddParts(go, types[i]);
                 }
@@ -270,7 +278,7 @@ namespace Host
                     if (c.GetType().Assembly == Game) Fill(c);
                     else
                         foreach (var f in SerializedFields(c.GetType()))
-                            if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && Assets.Default(f.FieldType) is Object asset) f.SetValue(c, asset);
+                            if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && DefaultAsset(f.FieldType) is Object asset) f.SetValue(c, asset);
                 foreach (var child in parts.Where(p => p.transform.parent == go.transform).ToArray())
                     if (parts.Remove(child)) FillObject(child);
             }
@@ -304,6 +312,13 @@ namespace Host
                     foreach (var t in spec.Skip(1).SelectMany(n => n.Split('+')).Select(FindType))
                         if (at.gameObject.GetComponent(t) == null) { Animate(at.gameObject.AddComponent(t)); AddParts(at.gameObject, t); }
                 }
+            }
+
+            // A shipped default asset, one per type in the scene, as every field that refers to the asset file gets the same one.
+            Object DefaultAsset(Type type)
+            {
+                if (placeholders.TryGetValue((type, false), out var o)) return o;
+                return Assets.Default(type) is Object asset ? placeholders[(type, false)] = asset : null;
             }
 
             public void Fill(object target)
@@ -422,7 +437,9 @@ namespace Host
                     return o;
                 }
                 if (Assets.Default(type) is Object asset) return placeholders[(type, prefab)] = asset;
-                o = Resources.CreatePlaceholder(type, type.Name);
+                // A template's object is a RectTransform one too.
+                o = !scene || typeof(Transform).IsAssignableFrom(type) ? Resources.CreatePlaceholder(type, type.Name) : ((RectTransform)Resources.CreatePlaceholder(typeof(RectTransform), type.Name)).gameObject;
+                if (o is GameObject g && type != typeof(GameObject)) o = g.AddComponent(type);
                 if (shared) placeholders[(type, prefab)] = o;
                 if (set != null) Apply(o, set);
                 if ((o as GameObject ?? (o as Component)?.gameObject) is GameObject held)
@@ -439,7 +456,7 @@ namespace Host
             }
 
             // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
-            static bool Apply(Object o, string set)
+            public static bool Apply(Object o, string set)
             {
                 bool active = true;
                 var go = o as GameObject ?? ((Component)o).gameObject;
