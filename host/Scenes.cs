@@ -78,6 +78,11 @@ namespace Host
             ["WorldMapModule.mapMarkerTypeSetting"] = typeof(MapMarkerTypeKeys), // "each must match the asset key it is looked up with"
             ["TravelFleetPanel.shipFleetSlotToggles"] = typeof(ShipSelectedMode), // "a slot for every such value"
             ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
+            ["ShipBattlePanel.commandImageIcons"] = 8, // escort commands' icons 0 to 6, 7 the default
+            ["WorldmapQuestLogGroup.tabs"] = 6, // "at most six tracked quests are shown"
+            ["PortEncounterDetailPanel.portFacilityIcons"] = 6, // "the inspector needs at least six entries"
+            ["ShipControllerCanvas.modes"] = 5, // speed colour modes 1 to 5
+            ["SceneBGM.bgmWwiseEvents"] = 2, // travel's calm (0) and hostile (1) tracks
             ["MatchLobbyPanel.playerTeams"] = 2, // the white and black teams (TeamIndex 0 or not)
             ["LobbyTeamPanel.playerFleetPanels"] = (int)PVPGameSettings.MAX_SHIPS, // a slot per player in a team
             ["FiringChainWithDetailPanel.orientationToggles"] = typeof(OrientationTypes), // "ordered like OrientationTypes"
@@ -101,10 +106,11 @@ namespace Host
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
         };
 
-        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;...", "active=false" for an object the
-        // scene keeps inactive until the holder's code shows it, "+TYPE" for a component beside it; a
-        // leading "TYPE;" gives an abstract field its concrete type), where the holder's code fixes them; or a root component of
-        // the scenes (TYPE -> "field=value;...").
+        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value names a
+        // blank asset, or is its type's default), "active=false" for an object the scene keeps inactive until the holder's code
+        // shows it, "+TYPE" for a component beside it, "CHILD/+TYPE" for one on a child; a leading "TYPE;" gives an abstract
+        // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
+        // them; or a root component of the scenes (TYPE -> "field=value;...").
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -115,9 +121,33 @@ namespace Host
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
+            // The map markers' prefabs, by their key (MapMarkerTypeKeys): the location buttons, the pin's animator, the range labels' text.
+            ["MapMarkerTypeSetting.prefab[LocationButton_Port]"] = "+LocationPointButton",
+            ["MapMarkerTypeSetting.prefab[LocationButton_Battle]"] = "+LocationPointButton",
+            ["MapMarkerTypeSetting.prefab[Pin]"] = "+Animator",
+            ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText0.5km]"] = "Text/+TextMeshProUGUI",
+            ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText1km]"] = "Text/+TextMeshProUGUI",
+            ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText2.5km]"] = "Text/+TextMeshProUGUI",
+            ["TimelineManager.startSequenceGrp"] = "TimelineSubtitleText/+TextMeshProUGUI",
+            ["CareerProfileCreation.nationVideoPlayer"] = "targetTexture=NationVideoTexture", // released when the page closes
+            ["IndicatorLocationIcon.arrowRotationPivot"] = "+Image",
+            ["IndicatorLocationIcon.quickInteractionAction"] = "m_Asset=InputActionAsset;m_ActionId=GeneralControl/QuickInteraction",
+            ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
+            ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
+            ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
             ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page's scroll view (GetScrollRects)
             ["OptionGroupBar.slider"] = "m_MaxValue=100", // a setting's 0..100 (SetMinMaxValue's range; the audio defaults 100, 30, 60)
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
+        };
+
+        // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
+        // in it are filled as any other), where no code or data fixes it: the world map's plainest partial map and zoom level.
+        public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
+        {
+            ["WorldMapModule.partialMapSetting"] = "[{key:'Sagson',mapSizeKm:{x:11025,y:8100},shard:{x:-56,y:-110}}]",
+            ["WorldMapModule.zoomSetting"] = "[{key:'World',desiredPixelPerKm:0.1}]",
+            ["WorldMapModule.defaultZoomSetting"] = "['World']",
+            ["WorldMapModule.minimapZoomSetting"] = "['World']",
         };
 
         // Components a script's object carries in every scene, which its code (or a base class's) takes with GetComponent on its
@@ -151,7 +181,11 @@ namespace Host
             ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
             ["OfficerTabsPanel"] = new[] { "UiTransitionComponent" },
             ["ParasiteFighter"] = new[] { "CapsuleCollider", "Rigidbody" },
-            ["PersistencePanel"] = new[] { "Canvas" },
+            ["PersistencePanel"] = new[]
+            {
+                "Canvas", "ForceAspectRatioContainer/TopPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar/UiTransitionComponent",
+                "ForceAspectRatioContainer/ActivityPanel/UiTransitionComponent",
+            },
             ["PursueRangeController"] = new[] { "PursueRingImage" },
             ["ShipEditorLoadoutManager"] = new[] { "Canvas" },
             ["ShipEditorManager"] = new[] { "Canvas" },
@@ -170,18 +204,6 @@ namespace Host
             ["WarningExtraPanel"] = new[] { "UiTransitionComponent" },
             ["WarningPanel"] = new[] { "UiTransitionComponent" },
             ["WarningPreBattlePanel"] = new[] { "UiTransitionComponent" },
-        };
-
-        // Children a script finds by path under its own object (TYPE, or a base type) or under the object behind a field (HOLDER
-        // TYPE.field), as the code names them: "PATH=TYPE+TYPE" puts an object at PATH with those components.
-        public static readonly Dictionary<string, string[]> Children = new Dictionary<string, string[]>
-        {
-            ["PersistencePanel"] = new[]
-            {
-                "ForceAspectRatioContainer/TopPanel/TopBar=UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar=UiTransitionComponent",
-                "ForceAspectRatioContainer/ActivityPanel=UiTransitionComponent",
-            },
-            ["TimelineManager.startSequenceGrp"] = new[] { "TimelineSubtitleText=TextMeshProUGUI" },
         };
 
         // Fields of different scripts that the scene fills with one object, the first met's (a panel they all hold).
@@ -269,8 +291,9 @@ namespace Host
             readonly List<GameObject> parts = new List<GameObject>();
             readonly HashSet<Type> filling = new HashSet<Type>();
             public readonly List<Object> owners = new List<Object>();
+            string slotKey;
 
-            // The game's scripts on an object, those that [RequireComponent] added too, and on the children Children put under it;
+            // The game's scripts on an object, those that [RequireComponent] added too, and on the children Beside put under it;
             // the engine's own components stay as added, save an asset field of a type with a shipped default (a volume's profile).
             public void FillObject(GameObject go)
             {
@@ -283,42 +306,32 @@ namespace Host
                     if (parts.Remove(child)) FillObject(child);
             }
 
-            // The components Beside names for a type and its base types (and theirs in turn), and the children Children names for
-            // them or for the field (HOLDER.field) the object fills.
-            public void AddParts(GameObject go, Type type, string key = null)
+            // The components Beside names for a type and its base types (and theirs in turn); a "PATH/TYPE" one on the child at
+            // that path, which FillObject fills with its parent.
+            public void AddParts(GameObject go, Type type)
             {
                 for (var b = type; b != null && b.Assembly == Game; b = b.BaseType)
-                {
                     if (Beside.TryGetValue(b.Name, out var names))
-                        foreach (var t in names.Select(FindType))
-                            if (go.GetComponent(t) == null) { Animate(go.AddComponent(t)); AddParts(go, t); }
-                    AddChildren(go, b.Name);
-                }
-                if (key != null) AddChildren(go, key);
+                        foreach (var name in names)
+                        {
+                            var at = go.transform;
+                            foreach (var part in name.Split('/').SkipLast(1))
+                            {
+                                var next = at.Find(part) ?? new GameObject(part, typeof(RectTransform)).transform;
+                                if (next.parent != at) { next.SetParent(at, false); parts.Add(next.gameObject); }
+                                at = next;
+                            }
+                            var t = FindType(name.Split('/').Last());
+                            if (at.gameObject.GetComponent(t) == null) { Animate(at.gameObject.AddComponent(t)); AddParts(at.gameObject, t); }
+                        }
             }
 
-            void AddChildren(GameObject go, string key)
+            // A shipped default asset, loaded once, as every field in every scene that refers to the asset file gets the same one.
+            static readonly Dictionary<Type, Object> defaults = new Dictionary<Type, Object>();
+            static Object DefaultAsset(Type type)
             {
-                if (!Children.TryGetValue(key, out var specs)) return;
-                foreach (var spec in specs.Select(s => s.Split('=')))
-                {
-                    var at = go.transform;
-                    foreach (var name in spec[0].Split('/'))
-                    {
-                        var next = at.Find(name) ?? new GameObject(name, typeof(RectTransform)).transform;
-                        if (next.parent != at) { next.SetParent(at, false); parts.Add(next.gameObject); }
-                        at = next;
-                    }
-                    foreach (var t in spec.Skip(1).SelectMany(n => n.Split('+')).Select(FindType))
-                        if (at.gameObject.GetComponent(t) == null) { Animate(at.gameObject.AddComponent(t)); AddParts(at.gameObject, t); }
-                }
-            }
-
-            // A shipped default asset, one per type in the scene, as every field that refers to the asset file gets the same one.
-            Object DefaultAsset(Type type)
-            {
-                if (placeholders.TryGetValue((type, false), out var o)) return o;
-                return Assets.Default(type) is Object asset ? placeholders[(type, false)] = asset : null;
+                if (defaults.TryGetValue(type, out var o) && o != null) return o;
+                return Assets.Default(type) is Object asset ? defaults[type] = asset : null;
             }
 
             public void Fill(object target)
@@ -330,6 +343,7 @@ namespace Host
                 {
                     foreach (var f in SerializedFields(type))
                     {
+                        if (Values.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var json)) JsonUtility.FromJsonOverwrite($"{{'{f.Name}':{json}}}", target);
                         var value = f.GetValue(target);
                         var filled = Value(f.FieldType, value, f, type);
                         if (filled is IList { Count: 0 } slotted && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
@@ -341,7 +355,9 @@ namespace Host
                             if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
                             for (int i = 0; i < n; i++)
                             {
+                                slotKey = keys?[i];
                                 var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, f.DeclaringType.Name + "." + f.Name, $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                slotKey = null;
                                 if (keys != null) element.GetField("key")?.SetValue(v, keys[i]);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
                             }
@@ -374,7 +390,7 @@ namespace Host
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), owner.Name + "." + field.Name, field.Name);
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.ContainsKey($"{owner.Name}.{field.Name}[{slotKey}]") ? $"{owner.Name}.{field.Name}[{slotKey}]" : owner.Name + "." + field.Name, field.Name);
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -397,7 +413,7 @@ namespace Host
                 var set = Set.GetValueOrDefault(key);
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 var first = set?.Split(';')[0];
-                if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.StartsWith("+")) { type = FindType(first); set = set.Substring(first.Length); }
+                if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.Contains('+')) { type = FindType(first); set = set.Substring(first.Length); }
                 bool scene = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
                 const BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
                 bool singleton = (type.GetField("Inst", statics)?.FieldType ?? type.GetProperty("Inst", statics)?.PropertyType)?.IsAssignableFrom(type) == true;
@@ -418,25 +434,17 @@ namespace Host
                     go.SetActive(false);
                     if ((template || prefabs) && owners.LastOrDefault() is Object owner) go.transform.SetParent((owner as GameObject ?? ((Component)owner).gameObject).transform, false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
-                    AddParts(go, type, key);
+                    AddParts(go, type);
                     bool active = Apply(o, set);
                     Animate(o);
-                    // A control as the editor's UI menu makes it: its target graphic (a toggle's also its check mark, a slider's
-                    // fill in a fill area) on a child.
-                    if (o is UnityEngine.UI.Selectable control) control.targetGraphic = new GameObject("Background", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
-                    if (o is UnityEngine.UI.Toggle toggle) toggle.graphic = new GameObject("Checkmark", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
-                    if (o is UnityEngine.UI.Slider slider)
-                    {
-                        var area = new GameObject("Fill Area", typeof(RectTransform)) { transform = { parent = go.transform } };
-                        slider.fillRect = new GameObject("Fill", typeof(RectTransform)) { transform = { parent = area.transform } }.AddComponent<UnityEngine.UI.Image>().rectTransform;
-                    }
+                    Dress(go);
                     if (shared) placeholders[(type, prefab)] = o;
                     if (one != null) ones[one] = o;
                     FillObject(go);
                     go.SetActive(active);
                     return o;
                 }
-                if (Assets.Default(type) is Object asset) return placeholders[(type, prefab)] = asset;
+                if (DefaultAsset(type) is Object asset) return placeholders[(type, prefab)] = asset;
                 // A template's object is a RectTransform one too.
                 o = !scene || typeof(Transform).IsAssignableFrom(type) ? Resources.CreatePlaceholder(type, type.Name) : ((RectTransform)Resources.CreatePlaceholder(typeof(RectTransform), type.Name)).gameObject;
                 if (o is GameObject g && type != typeof(GameObject)) o = g.AddComponent(type);
@@ -444,8 +452,7 @@ namespace Host
                 if (set != null) Apply(o, set);
                 if ((o as GameObject ?? (o as Component)?.gameObject) is GameObject held)
                 {
-                    if (o is Component) AddParts(held, type, key);
-                    else AddChildren(held, key);
+                    AddParts(held, type);
                     bool was = template;
                     template = true;
                     try { FillObject(held); }
@@ -455,16 +462,39 @@ namespace Host
                 return o;
             }
 
+            // A control as the editor's UI menu makes it (one that a [RequireComponent] brings too): its target graphic (a
+            // toggle's also its check mark, a slider's fill in a fill area) on a child.
+            static void Dress(GameObject go)
+            {
+                foreach (var control in go.GetComponents<UnityEngine.UI.Selectable>().Where(c => c.targetGraphic == null))
+                {
+                    control.targetGraphic = new GameObject("Background", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
+                    if (control is UnityEngine.UI.Toggle toggle) toggle.graphic = new GameObject("Checkmark", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
+                    if (control is UnityEngine.UI.Slider slider)
+                    {
+                        var area = new GameObject("Fill Area", typeof(RectTransform)) { transform = { parent = go.transform } };
+                        slider.fillRect = new GameObject("Fill", typeof(RectTransform)) { transform = { parent = area.transform } }.AddComponent<UnityEngine.UI.Image>().rectTransform;
+                    }
+                }
+            }
+
             // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
             public static bool Apply(Object o, string set)
             {
                 bool active = true;
-                var go = o as GameObject ?? ((Component)o).gameObject;
+                var go = o as GameObject ?? (o as Component)?.gameObject;
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
-                    if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); continue; }
+                    if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
+                    if (pair[0].Contains("/+"))
+                    {
+                        var child = pair[0].Substring(0, pair[0].IndexOf("/+"));
+                        new GameObject(child, typeof(RectTransform), FindType(pair[0].Substring(child.Length + 2))) { transform = { parent = go.transform } };
+                        continue;
+                    }
                     var f = SerializedFields(o.GetType()).First(f => f.Name == pair[0]);
+                    if (typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(o, Assets.Default(f.FieldType) ?? Resources.CreatePlaceholder(f.FieldType, pair[1])); continue; }
                     f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 return active;
@@ -475,7 +505,7 @@ namespace Host
             Object Prefab(Type type, string set)
             {
                 var first = set.Split(';')[0];
-                if (first != "" && !first.Contains('=') && !first.StartsWith("+")) { type = FindType(first); set = set.Substring(first.Length); }
+                if (first != "" && !first.Contains('=') && !first.Contains('+')) { type = FindType(first); set = set.Substring(first.Length); }
                 var go = (GameObject)Resources.CreatePlaceholder(typeof(GameObject), type.Name);
                 var o = go.AddComponent(type);
                 var loader = new Loader { prefabs = true, owners = { o } };
