@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
@@ -41,9 +42,9 @@ namespace Host
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
-                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager",
+                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager", "GameMenuEvents",
             },
-            ["MAINMENU"] = new[] { "MainMenuController", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
+            ["MAINMENU"] = new[] { "MainMenuController", "ApplicationManager", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
             ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
             ["PORT"] = new[] { "PortController" },
             ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "FiringArcManager", "OfficerSkillManager" },
@@ -78,6 +79,9 @@ namespace Host
             ["WorldMapModule.mapMarkerTypeSetting"] = typeof(MapMarkerTypeKeys), // "each must match the asset key it is looked up with"
             ["TravelFleetPanel.shipFleetSlotToggles"] = typeof(ShipSelectedMode), // "a slot for every such value"
             ["ShipIndicatorController.engagementLineArray"] = (int)Airship.AirshipType.LENGTH, // a line per fleet ship
+            ["HowToPlayPanel.tabGrpList"] = 3, // the pages' tabs (Under)
+            ["HowToPlayPanel.tabToggleList"] = 3,
+            ["HowToPlayPanel.defaultToggleInTabList"] = 3,
             ["ShipBattlePanel.commandImageIcons"] = 8, // escort commands' icons 0 to 6, 7 the default
             ["WorldmapQuestLogGroup.tabs"] = 6, // "at most six tracked quests are shown"
             ["PortEncounterDetailPanel.portFacilityIcons"] = 6, // "the inspector needs at least six entries"
@@ -106,8 +110,9 @@ namespace Host
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
         };
 
-        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value names a
-        // blank asset, or is its type's default), "active=false" for an object the scene keeps inactive until the holder's code
+        // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its
+        // path under Resources, else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
+        // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it, "CHILD/+TYPE" for one on a child; a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
         // them; or a root component of the scenes (TYPE -> "field=value;...").
@@ -121,6 +126,7 @@ namespace Host
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
+            ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page scrolls (GetScrollRects)
             // The map markers' prefabs, by their key (MapMarkerTypeKeys): the location buttons, the pin's animator, the range labels' text.
             ["MapMarkerTypeSetting.prefab[LocationButton_Port]"] = "+LocationPointButton",
             ["MapMarkerTypeSetting.prefab[LocationButton_Battle]"] = "+LocationPointButton",
@@ -135,7 +141,6 @@ namespace Host
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
-            ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page's scroll view (GetScrollRects)
             ["OptionGroupBar.slider"] = "m_MaxValue=100", // a setting's 0..100 (SetMinMaxValue's range; the audio defaults 100, 30, 60)
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
         };
@@ -204,14 +209,44 @@ namespace Host
             ["WarningExtraPanel"] = new[] { "UiTransitionComponent" },
             ["WarningPanel"] = new[] { "UiTransitionComponent" },
             ["WarningPreBattlePanel"] = new[] { "UiTransitionComponent" },
+            ["AudioSettingPanel"] = new[] { "UiTransitionComponent" },
+            ["DisplayManager"] = new[] { "UiTransitionComponent" },
+            ["GamePlaySettingPanel"] = new[] { "UiTransitionComponent" },
+            ["ContentSettingPanel"] = new[] { "UiTransitionComponent" },
+            ["KeyBindingPanel"] = new[] { "UiTransitionComponent" },
+            ["GraphicSettingPanel"] = new[] { "UiTransitionComponent" },
         };
 
-        // Fields of different scripts that the scene fills with one object, the first met's (a panel they all hold).
-        public static readonly string[][] One =
+        // Fields the scene fills with the object another field holds, or its component of the field's type (TYPE.field ->
+        // HOLDER TYPE.field, the holder being the object filled or one being filled that holds it): the settings menu's display
+        // tab is its display manager, the key-binding tab opens through its own transition, and every tab's apply button is
+        // the menu's one, the only one whose clicks the menu listens to; a panel several scripts hold (the minimap, the
+        // warehouse panel, the PvP lobby, which players join and whose countdown the menu runs).
+        public static readonly Dictionary<string, string> Same = new Dictionary<string, string>
         {
-            new[] { "PersistencePanel.minimap", "WorldMap.minimap" },
-            new[] { "PersistencePanel.warehouseStoragePanel", "InventoryPanelV2.warehouseStoragePanel", "WarehouseLocationPanel.warehouseStoragePanel" },
-            new[] { "PVPMenuCanvas.pvpLobbyPanel", "PVPMenuController.matchLobbyPanel" }, // players join the one, its countdown runs on the other
+            ["SettingMenuPanel.displayManager"] = "SettingMenuPanel.displayPanel",
+            ["SettingMenuPanel.keyBindingTransition"] = "SettingMenuPanel.bindingPanel",
+            ["AbstractSettingPanel.applyButton"] = "SettingMenuPanel.applyButton",
+            ["WorldMap.minimap"] = "PersistencePanel.minimap",
+            ["InventoryPanelV2.warehouseStoragePanel"] = "PersistencePanel.warehouseStoragePanel",
+            ["WarehouseLocationPanel.warehouseStoragePanel"] = "PersistencePanel.warehouseStoragePanel",
+            ["PVPMenuCanvas.pvpLobbyPanel"] = "PVPMenuController.matchLobbyPanel",
+        };
+
+        // Objects a scene holds under a script's object or the object behind a field (TYPE or HOLDER TYPE.field), which the code
+        // gathers by GetComponentsInChildren or GetChild: each one's "NAME=" and component, then values as in Set. The key-binding
+        // page's rebinding buttons; the how-to-play pages (named tab, topic, page as the code opens them; a "*" one is hidden); a
+        // lesson of each tutorial type in the tutorials list.
+        public static readonly Dictionary<string, string[]> Under = new Dictionary<string, string[]>
+        {
+            ["KeyBindingPanel"] = new[] { "RebindingButton;actionReference=GeneralControl/OpenMap", "RebindingButton;actionReference=GeneralControl/OpenCargo" },
+            ["HowToPlayPanel.contentGrp"] = new[]
+            {
+                "011=HowToPlayPageDetail;subIndex=1;subCountMax=2", "012=HowToPlayPageDetail;subIndex=2;subCountMax=2", "*000=HowToPlayPageDetail",
+                "021=HowToPlayPageDetail;subIndex=1;subCountMax=1", "131=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=1",
+                "211=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=2", "221=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=2",
+            },
+            ["TutorialsPanel.tutorialsContainer"] = new[] { "Combat=TutorialLessonPanel;lesson=Tutorials/Lesson_Combat_01", "Shipyard=TutorialLessonPanel;lesson=Tutorials/Lesson_Shipyard_01" },
         };
 
         static readonly Assembly Game = Assembly.Load("Game");
@@ -287,7 +322,6 @@ namespace Host
             public bool prefabs;
             bool template;
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
-            readonly Dictionary<string[], Object> ones = new Dictionary<string[], Object>();
             readonly List<GameObject> parts = new List<GameObject>();
             readonly HashSet<Type> filling = new HashSet<Type>();
             public readonly List<Object> owners = new List<Object>();
@@ -390,7 +424,8 @@ namespace Host
                 if (type == typeof(string)) return value ?? "";
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.ContainsKey($"{owner.Name}.{field.Name}[{slotKey}]") ? $"{owner.Name}.{field.Name}[{slotKey}]" : owner.Name + "." + field.Name, field.Name);
+                if (typeof(Object).IsAssignableFrom(type) && value as Object == null && Same.TryGetValue(field.DeclaringType.Name + "." + field.Name, out var same) && SameAs(same, type) is Object other) return other;
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.ContainsKey($"{owner.Name}.{field.Name}[{slotKey}]") ? $"{owner.Name}.{field.Name}[{slotKey}]" : owner.Name + "." + field.Name, field.Name, Under.GetValueOrDefault(field.DeclaringType.Name + "." + field.Name));
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -403,12 +438,24 @@ namespace Host
                 return value;
             }
 
+            // The object a holder's field holds (HOLDER.field, the holder being filled), filled first if it is not yet, or its
+            // component of the type asked for.
+            Object SameAs(string spec, Type type)
+            {
+                var at = spec.Split('.');
+                var holderType = FindType(at[0]);
+                if (!(owners.LastOrDefault(holderType.IsInstanceOfType) is Object holder)) return null;
+                var f = SerializedFields(holderType).First(f => f.Name == at[1]);
+                if (!(f.GetValue(holder) is Object o) || o == null) f.SetValue(holder, o = (Object)Value(f.FieldType, null, f, holderType));
+                return type.IsInstanceOfType(o) ? o : ((Component)o).GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
+            }
+
             // A template (a field named as a prefab or template) is a blank asset, which doesn't run until it is instantiated;
             // any other component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike) named as its
-            // field, one per field (or per group of One), save a singleton manager's (a static Inst of its type), which is the one
-            // live object of its type or one per scene. The objects a template's or prefab's own fields point at sit under it, so
-            // that a copy has its own. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
-            Object Reference(Type type, bool prefab, string key, string name = null)
+            // field, one per field, save a singleton manager's (a static Inst of its type), which is the one live object of its
+            // type or one per scene. The objects a template's or prefab's own fields point at sit under it, so that a copy has its
+            // own. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
+            Object Reference(Type type, bool prefab, string key, string name = null, string[] under = null)
             {
                 var set = Set.GetValueOrDefault(key);
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
@@ -423,10 +470,8 @@ namespace Host
                 if (root != null) return root;
                 bool sceneObject = !prefab && scene;
                 if (sceneObject && singleton && Engine.LiveObjects.FirstOrDefault(type.IsInstanceOfType) is Object live) return live;
-                var one = One.FirstOrDefault(g => g.Contains(key));
-                if (one != null && ones.TryGetValue(one, out var o)) return o;
-                bool shared = (!scene || singleton) && set == null && one == null;
-                if (shared && placeholders.TryGetValue((type, prefab), out o)) return o;
+                bool shared = (!scene || singleton) && set == null;
+                if (shared && placeholders.TryGetValue((type, prefab), out var o)) return o;
                 if (type.IsAbstract || type == typeof(Object) || type == typeof(Component)) return null;
                 if (sceneObject)
                 {
@@ -439,8 +484,15 @@ namespace Host
                     Animate(o);
                     Dress(go);
                     if (shared) placeholders[(type, prefab)] = o;
-                    if (one != null) ones[one] = o;
                     FillObject(go);
+                    foreach (var spec in under ?? Under.GetValueOrDefault(type.Name) ?? new string[0])
+                    {
+                        var named = spec.Split(';')[0].Split('=');
+                        var child = new GameObject(named[0], typeof(RectTransform)) { transform = { parent = go.transform } };
+                        var part = child.AddComponent(FindType(named[named.Length - 1]));
+                        FillObject(child);
+                        Apply(part, spec.Substring(spec.Split(';')[0].Length));
+                    }
                     go.SetActive(active);
                     return o;
                 }
@@ -493,9 +545,13 @@ namespace Host
                         new GameObject(child, typeof(RectTransform), FindType(pair[0].Substring(child.Length + 2))) { transform = { parent = go.transform } };
                         continue;
                     }
-                    var f = SerializedFields(o.GetType()).First(f => f.Name == pair[0]);
-                    if (typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(o, Assets.Default(f.FieldType) ?? Resources.CreatePlaceholder(f.FieldType, pair[1])); continue; }
-                    f.SetValue(o, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                    object at = o;
+                    var names = pair[0].Split('.');
+                    foreach (var n in names.SkipLast(1)) at = SerializedFields(at.GetType()).First(f => f.Name == n).GetValue(at);
+                    var f = SerializedFields(at.GetType()).First(f => f.Name == names[^1]);
+                    if (f.FieldType == typeof(InputActionReference)) { f.SetValue(at, InputActionReference.Create(((InputActionAsset)DefaultAsset(typeof(InputActionAsset))).FindAction(pair[1], true))); continue; }
+                    if (typeof(Object).IsAssignableFrom(f.FieldType)) { f.SetValue(at, Resources.Load(pair[1], f.FieldType) ?? DefaultAsset(f.FieldType) ?? Resources.CreatePlaceholder(f.FieldType, pair[1])); continue; }
+                    f.SetValue(at, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 return active;
             }

@@ -20,13 +20,13 @@ public class SceneFillingTests
     public void TheSettingsTabsOpenInTurnWithoutTheNotAppliedPrompt()
     {
         var output = Run("call MainMenuController OpenSettingMenu", "frames 30",
-            "call SettingMenuPanel SwitchToGraphic true", "frames 10", "call SettingMenuPanel SwitchToDisplay true", "frames 10",
-            "call SettingMenuPanel SwitchToAudio true", "frames 10", "call SettingMenuPanel SwitchToKeyBinding true", "frames 10",
-            "call SettingMenuPanel SwitchToContent true", "frames 10", "call SettingMenuPanel SwitchToGamePlay true", "frames 10",
-            "call GraphicSettingPanel IsPopupOpen", "call GamePlaySettingPanel IsPopupOpen", "call ConfirmationPanel IsOpen", "quit");
+            "call SettingMenuPanel@MAINMENU SwitchToGraphic true", "frames 10", "call SettingMenuPanel@MAINMENU SwitchToDisplay true", "frames 10",
+            "call SettingMenuPanel@MAINMENU SwitchToAudio true", "frames 10", "call SettingMenuPanel@MAINMENU SwitchToKeyBinding true", "frames 10",
+            "call SettingMenuPanel@MAINMENU SwitchToContent true", "frames 10", "call SettingMenuPanel@MAINMENU SwitchToGamePlay true", "frames 10",
+            "call GraphicSettingPanel@MAINMENU IsPopupOpen", "call GamePlaySettingPanel@MAINMENU IsPopupOpen", "call ConfirmationPanel IsOpen", "quit");
         Assert.DoesNotContain("Exception", output);
-        Assert.Contains("[host] GraphicSettingPanel.IsPopupOpen returned False", output);
-        Assert.Contains("[host] GamePlaySettingPanel.IsPopupOpen returned True", output);
+        Assert.Contains("[host] GraphicSettingPanel@MAINMENU.IsPopupOpen returned False", output);
+        Assert.Contains("[host] GamePlaySettingPanel@MAINMENU.IsPopupOpen returned True", output);
         Assert.Contains("[host] ConfirmationPanel.IsOpen returned False", output);
     }
 
