@@ -16,7 +16,7 @@ namespace Host
     public static class Scenes
     {
         // "A+B" puts components A and B on one object; "P/C" puts an object with C under the object of P ("P/X/Y/C" under
-        // its child X/Y); "N=A+B" names the object N; "A#T" tags A's object T;
+        // its child X/Y); "N=A+B" names the object N ("N=" an object with none); "A#T" tags A's object T;
         // "!A" adds A disabled (its code enables it).
         public static readonly Dictionary<string, string[]> Table = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase)
         {
@@ -55,6 +55,30 @@ namespace Host
             ["Shipyard"] = new[] { "ShipEditorManager" },
             ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager" },
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
+            // The content tools, opened alone in the editor: no SceneController, no PlayerManager.
+            ["UserShipEditorStandAlone"] = new[]
+            {
+                "GameDataCenter", "GameDataCenter/AirframesManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
+                "GameDataCenter/HarvestDataManager", "GameDataCenter/LootListDataManager", "GameDataCenter/OfficerDataManager", "GameDataCenter/OfficerSaveNPCDataManager",
+                "GameDataCenter/OfficerVisualDataManager", "GameDataCenter/PortsTravelDataManager", "GameDataCenter/RandomEncounterDataManager",
+                "GameDataCenter/ScriptedEncounterDataManager", "GameDataCenter/ShipDefaultDataManager", "GameDataCenter/ShipPartDataManager",
+                "GameDataCenter/ShipPartLayoutDataManager", "GameDataCenter/ProjectilesDataManager", "GameDataCenter/ParasiteFighterDataManager",
+                "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera#MainCamera", "InputSystemManager", "DebugConsoleManager",
+                "LocalizationManager", "IconSpriteManager", "PartManager", "AirshipManager", "AIManager", "ServerTime", "ItemTrackingManager",
+                "ContentCreationManager", "ManagePlayerTool", "ManageAirShipTool", "ManageAirShipTool/ShipEditorStandAloneManager",
+                "ShipEditorStandAloneManager/AirframeDataPanel", "ManageAirShipTool/FleetEditor", "ManageAirShipTool/AIEditor", "ManagePlacesTool",
+                "ManagePlacesTool/WorldMapEditor",
+            },
+            // The terrain test bed named in MapGeneratorManager.Init: no PlayerManager, a "PlayerShip" and the main camera.
+            // The procedural island: its height and moisture generators (wired in Listeners), the terrain two levels under the island
+            // (TerrainGenerator.Generate takes the island as its parent's parent), the trees.
+            ["ProceduralIsland"] = new[] { "ProceduralIsland", "ProceduralIsland/Terrain/TerrainGenerator", "ProceduralIsland/TreeGeneratorFromMoistureMap" },
+            // The port preview: the main camera under a rotation pivot under a position pivot (PortPreviewManager.Start).
+            ["PortPreview"] = new[] { "PortPreviewManager", "camPos=", "camPos/camRot/Main Camera=Camera#MainCamera" },
+            ["TestRiverGenerator"] = new[] { "TestRiverGenerator" },
+            // The camera test bed: the rig (AbstractCamera.Init takes the camera's parent as its pivot) and the test ship.
+            ["TestBedCamera"] = new[] { "TestBedCamera+Animator", "TestBedCamera/Pivot/Main Camera=Camera#MainCamera" },
+            ["worldGenTest"] = new[] { "MapGeneratorManager+RasterGeometries", "PlayerShip=TestMove+Rigidbody", "CameraManager", "Main Camera=Camera#MainCamera" },
         };
 
         // Arrays and lists the code indexes by an enum, one slot per value (TYPE.field -> the enum), or by a fixed count of its
@@ -90,6 +114,10 @@ namespace Host
             ["MatchLobbyPanel.playerTeams"] = 2, // the white and black teams (TeamIndex 0 or not)
             ["LobbyTeamPanel.playerFleetPanels"] = (int)PVPGameSettings.MAX_SHIPS, // a slot per player in a team
             ["FiringChainWithDetailPanel.orientationToggles"] = typeof(OrientationTypes), // "ordered like OrientationTypes"
+            ["MapGeneratorManager.detailLevels"] = 1, // one detail level at least (CalculateTerrainLOD)
+            ["BackgroundCareerPanel.itemToggles_Combatant"] = 4, // a career's items, at most 4 (AddItem)
+            ["BackgroundCareerPanel.itemToggles_Logistician"] = 4,
+            ["BackgroundCareerPanel.itemToggles_Industrialist"] = 4,
         };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
@@ -113,7 +141,9 @@ namespace Host
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its
         // path under Resources, else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
-        // shows it, "+TYPE" for a component beside it, "CHILD/+TYPE" for one on a child; a leading "TYPE;" gives an abstract
+        // shows it, "+TYPE" for a component beside it, "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
+        // under the holder's (its code reaches its parent), "none" for a field the scene leaves empty (its code checks for null),
+        // "new=ARGS" for an asset made with those arguments (an image's size); a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
         // them; or a root component of the scenes (TYPE -> "field=value;...").
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
@@ -126,6 +156,9 @@ namespace Host
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
+            ["ShipEditorLoadoutManager.shipGridPanel"] = "+UiTransitionComponent", // its transition in as the editor starts
+            ["ShipStatusPanel.previewPartParent"] = "active=false", // holds a part only to read its stats
+            ["ShipStatusGrp.previewPartParent"] = "active=false",
             ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page scrolls (GetScrollRects)
             // The map markers' prefabs, by their key (MapMarkerTypeKeys): the location buttons, the pin's animator, the range labels' text.
             ["MapMarkerTypeSetting.prefab[LocationButton_Port]"] = "+LocationPointButton",
@@ -143,6 +176,23 @@ namespace Host
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
             ["OptionGroupBar.slider"] = "m_MaxValue=100", // a setting's 0..100 (SetMinMaxValue's range; the audio defaults 100, 30, 60)
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
+            ["ManagePlayerTool.startingConfigurationPanel"] = "+StartingConfigurationPanel", // each panel's Inst is used once its object is shown
+            ["ManagePlayerTool.startingInventoryPanel"] = "+StartingInventoryPanel",
+            ["ManagePlayerTool.homeNationPanel"] = "+HomeNationPanel",
+            ["ManagePlayerTool.backgroundCareerPanel"] = "+BackgroundCareerPanel",
+            ["StartingInventoryPanel.slotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;LocationType/+TextMeshProUGUI",
+            ["StartingInventoryPanel.itemSlotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;Type/+TextMeshProUGUI",
+            ["BackgroundCareerPanel.slotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;LocationType/+TextMeshProUGUI",
+            ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;Type/+TextMeshProUGUI",
+            ["HomeNationPanel.slotTemplate"] = "+Toggle;Image/+Image;ShipName/+TextMeshProUGUI;ShipAirframe/+TextMeshProUGUI",
+            ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
+            ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
+            ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
+            ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
+            ["ProceduralIsland.moistureMapGenerator"] = "resolution=128",
+            ["PortPreviewManager.portData"] = "fileName=Databox/GameDataCenter/ports_travel.json;selectedApplicationPath=1", // the ports table (SetupPort)
+            ["TestRiverGenerator.colorMapTexture"] = "new=256,256", // a colour map of its resolution (FlattenColorArray, DrawTexture)
+            ["TestBedCamera.testShipObject"] = "+PlayerShipMovementController;Ship/+Rigidbody", // the ship's model its first child
         };
 
         // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
@@ -249,6 +299,35 @@ namespace Host
             ["TutorialsPanel.tutorialsContainer"] = new[] { "Combat=TutorialLessonPanel;lesson=Tutorials/Lesson_Combat_01", "Shipyard=TutorialLessonPanel;lesson=Tutorials/Lesson_Shipyard_01" },
         };
 
+        // The listeners a scene wires to an event of the object behind a field (HOLDER TYPE.field.event -> "ROOT TYPE.Method" of
+        // the scene's roots, the overload that takes the event's arguments).
+        public static readonly Dictionary<string, string[]> Listeners = new Dictionary<string, string[]>
+        {
+            ["ProceduralIsland.heightMapGenerator.resolutionUpdated"] = new[] { "TerrainGenerator.SetResolution", "TreeGeneratorFromMoistureMap.SetResolution" },
+            ["ProceduralIsland.heightMapGenerator.textureGenerated"] = new[] { "TerrainGenerator.GenerateTerrain", "TreeGeneratorFromMoistureMap.SetHeightMap" },
+            ["ProceduralIsland.moistureMapGenerator.textureGenerated"] = new[] { "TerrainGenerator.SetMoistureMap", "TreeGeneratorFromMoistureMap.SetMoistureMap" },
+        };
+
+        static void Wire(Component holder, List<Component> roots)
+        {
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            foreach (var entry in Listeners.Where(e => e.Key.StartsWith(holder.GetType().Name + ".")))
+            {
+                var path = entry.Key.Split('.');
+                var source = holder.GetType().GetField(path[1], all)?.GetValue(holder);
+                var unityEvent = source?.GetType().GetField(path[2], all)?.GetValue(source);
+                if (unityEvent == null) continue;
+                var args = unityEvent.GetType().BaseType.GetGenericArguments();
+                var add = unityEvent.GetType().GetMethod("AddListener");
+                foreach (var target in entry.Value.Select(t => t.Split('.')))
+                {
+                    var receiver = roots.FirstOrDefault(r => r.GetType().Name == target[0]);
+                    var method = receiver?.GetType().GetMethods().FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(args));
+                    if (method != null) add.Invoke(unityEvent, new object[] { Delegate.CreateDelegate(add.GetParameters()[0].ParameterType, receiver, method) });
+                }
+            }
+        }
+
         static readonly Assembly Game = Assembly.Load("Game");
         static Type[] gameTypes;
 
@@ -285,7 +364,7 @@ namespace Host
                 var names = list.Select(n => n.TrimStart('!')).ToArray();
                 var disabled = list.Select(n => n.StartsWith("!")).ToArray();
                 var types = names.Select(FindType).ToArray();
-                var missing = names.Where((n, i) => types[i] == null || !typeof(Component).IsAssignableFrom(types[i])).ToArray();
+                var missing = names.Where((n, i) => n != "" && (types[i] == null || !typeof(Component).IsAssignableFrom(types[i]))).ToArray();
                 if (missing.Length > 0) Debug.Log($"[host] {scene.name}: {string.Join(", ", missing)} not in the build; skipped");
                 if (named.Length == 1 && missing.Contains(names[0])) continue;
                 var go = new GameObject(named.Length > 1 ? named[0] : names[0], typeof(RectTransform));
@@ -311,6 +390,7 @@ namespace Host
             }
             foreach (var go in objects) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
+            foreach (var c in loader.roots) Wire(c, loader.roots);
             foreach (var go in objects) go.SetActive(true);
         }
 
@@ -458,6 +538,7 @@ namespace Host
             Object Reference(Type type, bool prefab, string key, string name = null, string[] under = null)
             {
                 var set = Set.GetValueOrDefault(key);
+                if (set == "none") return null;
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 var first = set?.Split(';')[0];
                 if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.Contains('+')) { type = FindType(first); set = set.Substring(first.Length); }
@@ -477,7 +558,9 @@ namespace Host
                 {
                     var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
-                    if ((template || prefabs) && owners.LastOrDefault() is Object owner) go.transform.SetParent((owner as GameObject ?? ((Component)owner).gameObject).transform, false);
+                    // Under a template's or prefab's object, or "under=holder", the holder's.
+                    if ((template || prefabs || set != null && set.Split(';').Contains("under=holder")) && owners.LastOrDefault() is Object owner)
+                        go.transform.SetParent((owner as GameObject ?? ((Component)owner).gameObject).transform, false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddParts(go, type);
                     bool active = Apply(o, set);
@@ -497,11 +580,15 @@ namespace Host
                     return o;
                 }
                 if (DefaultAsset(type) is Object asset) return placeholders[(type, prefab)] = asset;
-                // A template's object is a RectTransform one too.
-                o = !scene || typeof(Transform).IsAssignableFrom(type) ? Resources.CreatePlaceholder(type, type.Name) : ((RectTransform)Resources.CreatePlaceholder(typeof(RectTransform), type.Name)).gameObject;
+                // "new=ARGS": an asset made with those arguments (an image of that size); a template's object is a RectTransform one.
+                var made = set?.Split(';').FirstOrDefault(p => p.StartsWith("new="));
+                o = made != null ? (Object)Activator.CreateInstance(type, made.Substring(4).Split(',').Select(int.Parse).Cast<object>().ToArray())
+                    : !scene || typeof(Transform).IsAssignableFrom(type) ? Resources.CreatePlaceholder(type, type.Name) : ((RectTransform)Resources.CreatePlaceholder(typeof(RectTransform), type.Name)).gameObject;
                 if (o is GameObject g && type != typeof(GameObject)) o = g.AddComponent(type);
                 if (shared) placeholders[(type, prefab)] = o;
                 if (set != null) Apply(o, set);
+                // A database asset holds its tables, as the one it names holds them.
+                if (o is Databox.DataboxObject database && database.fileName != "") database.LoadDatabase();
                 if ((o as GameObject ?? (o as Component)?.gameObject) is GameObject held)
                 {
                     AddParts(held, type);
@@ -538,11 +625,12 @@ namespace Host
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
+                    if (pair[0] == "under" || pair[0] == "new") continue;
                     if (pair[0].StartsWith("+")) { Animate(go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
                     if (pair[0].Contains("/+"))
                     {
                         var child = pair[0].Substring(0, pair[0].IndexOf("/+"));
-                        new GameObject(child, typeof(RectTransform), FindType(pair[0].Substring(child.Length + 2))) { transform = { parent = go.transform } };
+                        Animate(Child(go, child).AddComponent(FindType(pair[0].Substring(child.Length + 2))));
                         continue;
                     }
                     object at = o;
@@ -554,6 +642,24 @@ namespace Host
                     f.SetValue(at, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, pair[1]) : Convert.ChangeType(pair[1], f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 return active;
+            }
+
+            // The child at a path under an object, made where missing (an asset's children are assets too).
+            static GameObject Child(GameObject go, string path)
+            {
+                var at = go.transform;
+                foreach (var name in path.Split('/'))
+                {
+                    var next = at.Find(name);
+                    if (next == null)
+                    {
+                        var child = go.scene.IsValid() ? new GameObject(name, typeof(RectTransform)) : (GameObject)Resources.CreatePlaceholder(typeof(GameObject), name);
+                        child.transform.SetParent(at, false);
+                        next = child.transform;
+                    }
+                    at = next;
+                }
+                return at.gameObject;
             }
 
             // A prefab asset of a component type with the values of a Set entry; what its fields point at sits under it, save art
