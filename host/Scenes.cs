@@ -380,9 +380,10 @@ namespace Host
             Resources.FillPrefab = (path, go) =>
             {
                 if (!ResourcePrefabs.TryGetValue(path, out var names)) return;
+                var loader = new Loader { prefabs = true };
                 foreach (var t in names.Split('+').Select(FindType))
-                    if (go.GetComponent(t) == null) { Loader.Animate(go.AddComponent(t)); AddBeside(go, t); }
-                new Loader { prefabs = true }.FillObject(go);
+                    if (go.GetComponent(t) == null) { Loader.Animate(go.AddComponent(t)); loader.AddParts(go, t); }
+                loader.FillObject(go);
             };
         }
 
