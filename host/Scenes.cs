@@ -166,7 +166,7 @@ namespace Host
         // under the holder's (its code reaches its parent), "none" for a field the scene leaves empty (its code checks for null),
         // "new=ARGS" for an asset made with those arguments (an image's size); a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
-        // them; or a root component of the scenes (TYPE -> "field=value;...").
+        // them; or a root component of the scenes (TYPE -> "field=value;..."), or one beside a script (SCRIPT+TYPE).
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -203,6 +203,8 @@ namespace Host
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
             ["OptionGroupBar.slider"] = "m_MaxValue=100", // a setting's 0..100 (SetMinMaxValue's range; the audio defaults 100, 30, 60)
+            ["AirshipManager"] = "cruiseState=PlayerAIBehavior/AirshipStates/CruiseState", // the player's travel AI
+            ["Airship+Rigidbody"] = "drag=0.5;useGravity=false", // an airship's body floats; its drag as the airframe's (top speed is propulsion / drag)
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
             ["ManagePlayerTool.startingConfigurationPanel"] = "+StartingConfigurationPanel", // each panel's Inst is used once its object is shown
             ["ManagePlayerTool.startingInventoryPanel"] = "+StartingInventoryPanel",
@@ -235,13 +237,13 @@ namespace Host
         };
 
         // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
-        // in it are filled as any other), where no code or data fixes it: the world map's plainest partial map and zoom level.
+        // in it are filled as any other), where no code or data fixes it: the world map's plainest partial map and zoom levels.
         public static readonly Dictionary<string, string> Values = new Dictionary<string, string>
         {
             ["WorldMapModule.partialMapSetting"] = "[{key:'Sagson',mapSizeKm:{x:11025,y:8100},shard:{x:-56,y:-110}}]",
-            ["WorldMapModule.zoomSetting"] = "[{key:'World',desiredPixelPerKm:0.1}]",
-            ["WorldMapModule.defaultZoomSetting"] = "['World']",
-            ["WorldMapModule.minimapZoomSetting"] = "['World']",
+            ["WorldMapModule.zoomSetting"] = "[{key:'World',desiredPixelPerKm:0.01},{key:'Region',desiredPixelPerKm:0.1},{key:'Local',desiredPixelPerKm:1}]",
+            ["WorldMapModule.defaultZoomSetting"] = "['World','Region','Local']", // a port's focus opens at level 2
+            ["WorldMapModule.minimapZoomSetting"] = "['Local']",
         };
 
         // Components a script's object carries in every scene, which its code (or a base class's) takes with GetComponent on its
@@ -483,7 +485,11 @@ namespace Host
                                 at = next;
                             }
                             var t = FindType(name.Split('/').Last());
-                            if (at.gameObject.GetComponent(t) == null) { Animate(at.gameObject.AddComponent(t)); AddParts(at.gameObject, t); }
+                            var c = at.gameObject.GetComponent(t);
+                            bool added = c == null;
+                            if (added) Animate(c = at.gameObject.AddComponent(t));
+                            if (Set.TryGetValue(type.Name + "+" + t.Name, out var values)) Apply(c, values);
+                            if (added) AddParts(at.gameObject, t);
                         }
             }
 
