@@ -14,16 +14,17 @@ public class TravelJobsTests
 
     // A new game loads TRAVEL and sets up the world map and the minimap from the scene's design data; the intro timeline's
     // signals are typed calls: BeginNewGame starts it and the travel mode transitions in, AllowSkipSequence lets Escape skip
-    // it, and the skip spawns the intro's scripted encounter (ScriptedEncounterDataList[60]) beside the player, with no
-    // exception logged.
+    // it, and the skip spawns the intro's scripted encounter (ScriptedEncounterDataList[60]) beside the player: a hostile
+    // raider, which engages, and the battle scene takes over with that encounter. No exception is logged.
     [Fact]
-    public void ANewGameBeginsInTravelAndTheIntroSpawnsItsEncounter()
+    public void ANewGameBeginsInTravelAndTheIntrosEncounterEngages()
     {
         var output = Run("frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController get_CurrentGameMode",
-            "call TimelineManager AllowSkipSequence", "key Escape", "frames 300", "list \"locationContainer/Pirate Raider\"");
+            "call TimelineManager AllowSkipSequence", "key Escape", "frames 300", "call SceneController GetCurrentGameMode",
+            "call BattleController get_CurrentEncounterLo");
         Assert.DoesNotContain("Exception", output);
-        Assert.Contains("scene TRAVEL (active)", output);
         Assert.Contains("[host] TravelController.get_CurrentGameMode returned TRAVEL", output);
-        Assert.Contains("[TRAVEL] locationContainer/Pirate Raider: Transform, BoxCollider, MoveAbleObject, BattleLocationPoint", output);
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned BATTLE", output);
+        Assert.Contains("[host] BattleController.get_CurrentEncounterLo returned Pirate Raider (BattleLocationPoint)", output);
     }
 }
