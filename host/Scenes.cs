@@ -322,12 +322,6 @@ namespace Host
             ["WarningExtraPanel"] = new[] { "UiTransitionComponent" },
             ["WarningPanel"] = new[] { "UiTransitionComponent" },
             ["WarningPreBattlePanel"] = new[] { "UiTransitionComponent" },
-            ["AudioSettingPanel"] = new[] { "UiTransitionComponent" },
-            ["DisplayManager"] = new[] { "UiTransitionComponent" },
-            ["GamePlaySettingPanel"] = new[] { "UiTransitionComponent" },
-            ["ContentSettingPanel"] = new[] { "UiTransitionComponent" },
-            ["KeyBindingPanel"] = new[] { "UiTransitionComponent" },
-            ["GraphicSettingPanel"] = new[] { "UiTransitionComponent" },
         };
 
         // Fields the scene fills with the object another field holds, or its component of the field's type (TYPE.field ->
