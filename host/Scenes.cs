@@ -163,7 +163,7 @@ namespace Host
         // path under Resources, else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
-        // under the holder's (its code reaches its parent), "none" for a field the scene leaves empty (its code checks for null),
+        // under the holder's (its code reaches its parent; "under=A/B" under those objects under it), "none" for a field the scene leaves empty (its code checks for null),
         // "new=ARGS" for an asset made with those arguments (an image's size); a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
         // them; or a root component of the scenes (TYPE -> "field=value;...").
@@ -213,6 +213,11 @@ namespace Host
             ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;Type/+TextMeshProUGUI",
             ["HomeNationPanel.slotTemplate"] = "+Toggle;Image/+Image;ShipName/+TextMeshProUGUI;ShipAirframe/+TextMeshProUGUI",
             ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
+            ["ShipEditorStandAloneManager.slotTemplate"] = "+Toggle;ShipId/+UnityEngine.UI.Text;FrameName/+UnityEngine.UI.Text;FrameId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingFleet/+UnityEngine.UI.Text;IsError/+Toggle",
+            ["ShipEditorStandAloneManager.frameSlotTemplate"] = "+Toggle;FrameId/+UnityEngine.UI.Text;PrefabId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingShip/+UnityEngine.UI.Text",
+            ["AirframeDataPanel.frameSlotTemplate"] = "+Toggle;FrameId/+UnityEngine.UI.Text;PrefabId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingShip/+UnityEngine.UI.Text",
+            ["AirframeDataPanel.prefabIDSlotTemplate"] = "+Toggle;Name/+UnityEngine.UI.Text",
+            ["AirframeDataPanel.prefabIDSlotParent"] = "under=PrefabIDPicker/Scroll View/Viewport", // a pick closes the picker three levels up
             ["FleetEditor.fleetSlotTemplate"] = "+Toggle;ID/+UnityEngine.UI.Text;FleetName/+UnityEngine.UI.Text;FlashShip/+UnityEngine.UI.Text;Escort1/+UnityEngine.UI.Text;Escort2/+UnityEngine.UI.Text;ThreatLv/+UnityEngine.UI.Text;FleetSpeed/+UnityEngine.UI.Text",
             ["FleetEditor.shipSlotTemplate"] = "ShipInfo/+Button;ShipInfo/ShipID/+TextMeshProUGUI;ShipInfo/ShipName/+TextMeshProUGUI;ShipInfo/ShipSize/+TextMeshProUGUI;AI/+Button;AI/AIType/+TextMeshProUGUI",
             ["FleetEditor.shipSelectionSlotTemplate"] = "+Toggle;ShipId/+UnityEngine.UI.Text;FrameName/+UnityEngine.UI.Text;FrameId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text",
@@ -546,7 +551,8 @@ namespace Host
                 {
                     var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
-                    if (set != null && set.Split(';').Contains("under=holder") && owners.LastOrDefault() is Component holder) go.transform.SetParent(holder.transform, false);
+                    var parent = set?.Split(';').FirstOrDefault(p => p.StartsWith("under="))?.Substring(6);
+                    if (parent != null && owners.LastOrDefault() is Component holder) go.transform.SetParent(parent == "holder" ? holder.transform : Child(holder.gameObject, parent).transform, false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddBeside(go, type);
                     bool active = Apply(o, set);
