@@ -166,7 +166,7 @@ namespace Host
         // under the holder's (its code reaches its parent; "under=A/B" under those objects under it), "none" for a field the scene leaves empty (its code checks for null),
         // "new=ARGS" for an asset made with those arguments (an image's size); a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
-        // them; or a root component of the scenes (TYPE -> "field=value;...").
+        // them; or a root component of the scenes (TYPE -> "field=value;...", "active=false" for its object kept inactive at load).
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -212,7 +212,6 @@ namespace Host
             ["BackgroundCareerPanel.slotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;LocationType/+TextMeshProUGUI",
             ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;Type/+TextMeshProUGUI",
             ["HomeNationPanel.slotTemplate"] = "+Toggle;Image/+Image;ShipName/+TextMeshProUGUI;ShipAirframe/+TextMeshProUGUI",
-            ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
             ["ShipEditorStandAloneManager.slotTemplate"] = "+Toggle;ShipId/+UnityEngine.UI.Text;FrameName/+UnityEngine.UI.Text;FrameId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingFleet/+UnityEngine.UI.Text;IsError/+Toggle",
             ["ShipEditorStandAloneManager.frameSlotTemplate"] = "+Toggle;FrameId/+UnityEngine.UI.Text;PrefabId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingShip/+UnityEngine.UI.Text",
             ["AirframeDataPanel.frameSlotTemplate"] = "+Toggle;FrameId/+UnityEngine.UI.Text;PrefabId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingShip/+UnityEngine.UI.Text",
@@ -229,6 +228,9 @@ namespace Host
             ["AIEditor.stateSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.actionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.decisionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
+            ["ManagePlayerTool"] = "active=false", // the tools' objects are hidden at load, as ContentCreationManager.Start leaves them
+            ["ManageAirShipTool"] = "active=false",
+            ["ManagePlacesTool"] = "active=false",
             ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
             ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
             ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
@@ -293,6 +295,10 @@ namespace Host
             },
             ["TutorialsPanel.tutorialsContainer"] = new[] { "Combat=TutorialLessonPanel;lesson=Tutorials/Lesson_Combat_01", "Shipyard=TutorialLessonPanel;lesson=Tutorials/Lesson_Shipyard_01" },
         };
+
+        // Scenes whose fields' objects lie under the object that holds the field, a tool's whole panel tree under it, so what a
+        // tool hidden at load holds sleeps with it.
+        static readonly HashSet<string> Nested = new HashSet<string> { "UserShipEditorStandAlone" };
 
         // The listeners a scene wires to an event of the object behind a field (HOLDER TYPE.field.event -> "ROOT TYPE.Method" of
         // the scene's roots, the overload that takes the event's arguments).
@@ -372,7 +378,8 @@ namespace Host
 
         static void Build(Scene scene, string[] roots)
         {
-            var loader = new Loader();
+            var loader = new Loader { nested = Nested.Contains(scene.name) };
+            var asleep = new HashSet<GameObject>();
             var objects = new Dictionary<string, GameObject>();
             var children = new List<GameObject>();
             foreach (var root in roots)
@@ -402,7 +409,7 @@ namespace Host
                     if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
                     var c = go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
-                    if (Set.TryGetValue(names[i], out var values)) Loader.Apply(c, values);
+                    if (Set.TryGetValue(names[i], out var values) && !Loader.Apply(c, values)) asleep.Add(go);
                     loader.roots.Add(c);
                     children.AddRange(AddBeside(go, types[i]));
                 }
@@ -411,7 +418,7 @@ namespace Host
             foreach (var go in objects.Values.Concat(children)) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
             foreach (var c in loader.roots) Wire(c, loader.roots);
-            foreach (var go in objects.Values) go.SetActive(true);
+            foreach (var go in objects.Values) go.SetActive(!asleep.Contains(go));
         }
 
         // Unity's loader for the fields no scene filled: empty arrays and lists, new serializable objects, "" strings,
@@ -419,7 +426,7 @@ namespace Host
         class Loader
         {
             public readonly List<Component> roots = new List<Component>();
-            public bool prefabs;
+            public bool prefabs, nested;
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly HashSet<Type> filling = new HashSet<Type>();
             public readonly List<Object> owners = new List<Object>();
@@ -552,7 +559,7 @@ namespace Host
                     var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
                     var parent = set?.Split(';').FirstOrDefault(p => p.StartsWith("under="))?.Substring(6);
-                    if (parent != null && owners.LastOrDefault() is Component holder) go.transform.SetParent(parent == "holder" ? holder.transform : Child(holder.gameObject, parent).transform, false);
+                    if ((parent != null || nested && !shared) && owners.LastOrDefault() is Component holder) go.transform.SetParent(parent == null || parent == "holder" ? holder.transform : Child(holder.gameObject, parent).transform, false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddBeside(go, type);
                     bool active = Apply(o, set);
