@@ -1,6 +1,7 @@
 // The content tools, the terrain generators and the test beds, each started alone in its scene (`-- SCENE`).
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -11,6 +12,54 @@ public class ToolsJobsTests
         var saves = HostRun.Saves();
         try { return HostRun.Run(saves, new[] { scene, "10" }, commands); }
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
+    // A copy of the assets folder, which the content tools write into.
+    static string CopyOfAssets()
+    {
+        var copy = Path.Combine(Path.GetTempPath(), "tools-assets-" + Guid.NewGuid().ToString("N"));
+        foreach (var file in Directory.GetFiles(UnityEngine.Application.dataPath, "*", SearchOption.AllDirectories))
+        {
+            var to = Path.Combine(copy, Path.GetRelativePath(UnityEngine.Application.dataPath, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(file, to);
+        }
+        return copy;
+    }
+
+    // The player setup tool writes the starting inventory (the slot edited to rations kept in the warehouse; removing with no
+    // slot picked does nothing) and the home nation's starting ship; a new game then starts in that ship.
+    [Fact]
+    public void PlayerSetupToolWritesWhatANewGameReads()
+    {
+        var data = CopyOfAssets();
+        var saves = HostRun.Saves();
+        try
+        {
+            var tool = HostRun.RunIn(data, saves, new[] { "UserShipEditorStandAlone", "10" },
+                "call Button@managePlayerButton OnSubmit null", "frames 1", "call Button@StartingInventoryButton OnSubmit null", "frames 1",
+                "call Toggle@startingInventoryPanel/slotParent set_isOn true", "call StartingInventoryPanel OnEdit", "call StartingInventoryPanel OnClickChangeItem",
+                "call TMP_InputField@startingInventoryPanel/searchInput set_text ration", "call Toggle@startingInventoryPanel/itemNameToggle set_isOn true",
+                "call StartingInventoryPanel SearchItemSlot", "call Toggle@itemSlotParent set_isOn true", "call StartingInventoryPanel ChangeLocationType 1",
+                "call StartingInventoryPanel Save", "call StartingInventoryPanel RemoveItem", "call StartingInventoryPanel Save", "call StartingInventoryPanel Back",
+                "call Button@HomeNationButton OnSubmit null", "frames 1", "call HomeNationPanel OnSelectNation AK", "call HomeNationPanel OnClickChangeShip",
+                "call Toggle@homeNationPanel/slotParent#1 set_isOn true", "call HomeNationPanel Save", "quit");
+            Assert.DoesNotContain("Exception", tool);
+            var setup = Path.Combine(data, "StreamingAssets", "ContentCreationData", "ManagePlayer");
+            var inventory = File.ReadAllText(Path.Combine(setup, "StartingInventoryData.json"));
+            Assert.Matches("\\[\\s*\\{\\s*\"itemId\": \"ration_pack\",\\s*\"locationType\": \"Warehouse\"\\s*\\}\\s*\\]", inventory);
+            Assert.Contains("\"defaultShipId_AK\": 1,", File.ReadAllText(Path.Combine(setup, "HomeNationData.json")));
+
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+            var game = HostRun.RunIn(data, saves, new string[0], HostRun.NewGame.Concat(new[] { "call PlayerAirship GetPlayerShip", "quit" }).ToArray());
+            Assert.DoesNotContain("Exception", game);
+            Assert.Contains("[host] PlayerAirship.GetPlayerShip returned Tramp Frigate (Airship)", game);
+        }
+        finally
+        {
+            Directory.Delete(data, true);
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        }
     }
 
     // The terrain tiles the camera sees around the ship are made where the coastline runs and meshed in the background; once the
