@@ -208,7 +208,7 @@ namespace Host
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
-            ["AirshipManager"] = "cruiseState=PlayerAIBehavior/AirshipStates/CruiseState", // the player's travel AI
+            ["OptionGroupBar.slider"] = "m_MaxValue=100", // a setting's 0..100 (SetMinMaxValue's range; the audio defaults 100, 30, 60)
             ["Airship+Rigidbody"] = "drag=0.5;useGravity=false", // an airship's body floats; its drag as the airframe's (top speed is propulsion / drag)
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
             ["ManagePlayerTool.startingConfigurationPanel"] = "+StartingConfigurationPanel", // each panel's Inst is used once its object is shown
@@ -225,6 +225,9 @@ namespace Host
             ["AirframeDataPanel.frameSlotTemplate"] = "+Toggle;FrameId/+UnityEngine.UI.Text;PrefabId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingShip/+UnityEngine.UI.Text",
             ["AirframeDataPanel.prefabIDSlotTemplate"] = "+Toggle;Name/+UnityEngine.UI.Text",
             ["AirframeDataPanel.prefabIDSlotParent"] = "under=PrefabIDPicker/Scroll View/Viewport", // a pick closes the picker three levels up
+            ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
+            ["RebindingButton.button"] = "under=holder", // its button and label sit under it (InitRebindingKey looks there when unset)
+            ["RebindingButton.text"] = "under=holder",
             ["FleetEditor.fleetSlotTemplate"] = "+Toggle;ID/+UnityEngine.UI.Text;FleetName/+UnityEngine.UI.Text;FlashShip/+UnityEngine.UI.Text;Escort1/+UnityEngine.UI.Text;Escort2/+UnityEngine.UI.Text;ThreatLv/+UnityEngine.UI.Text;FleetSpeed/+UnityEngine.UI.Text",
             ["FleetEditor.shipSlotTemplate"] = "ShipInfo/+Button;ShipInfo/ShipID/+TextMeshProUGUI;ShipInfo/ShipName/+TextMeshProUGUI;ShipInfo/ShipSize/+TextMeshProUGUI;AI/+Button;AI/AIType/+TextMeshProUGUI",
             ["FleetEditor.shipSelectionSlotTemplate"] = "+Toggle;ShipId/+UnityEngine.UI.Text;FrameName/+UnityEngine.UI.Text;FrameId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text",
@@ -251,8 +254,8 @@ namespace Host
             ["BoardingActionUI.boardingGaugePrefab"] = "+CanvasGroup", // the gauge over two ships in boarding range
             ["AirshipVFX.impactParticle"] = "subEmitters=2", // a hit's sparks (0) and a ramming's debris (1)
             ["GameManager"] = "spawnDistance=600", // the enemy's distance at the battle's start, within the guns' range
-            // The ships' AI states in battle and the officers' talents, which the skills name.
-            ["AirshipManager"] = "battleState=EnemyAIBehavior/AirshipStates/BattleState;orbitConversationState=EnemyAIBehavior/AirshipStates/OrbitConversationState;"
+            // The player's travel AI, the ships' AI states in battle and the officers' talents, which the skills name.
+            ["AirshipManager"] = "cruiseState=PlayerAIBehavior/AirshipStates/CruiseState;battleState=EnemyAIBehavior/AirshipStates/BattleState;orbitConversationState=EnemyAIBehavior/AirshipStates/OrbitConversationState;"
                 + "surrenderedState=EnemyAIBehavior/AirshipStates/SurrenderedState;idleState=EnemyAIBehavior/AirshipStates/IdleState",
             ["PlayerAirship"] = "BattleState=EnemyAIBehavior/AirshipStates/BattleState",
             ["OfficersManager"] = "activeSkillActions=" + string.Join(",", new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction", "SternRakeAction", "OutmaneuverAction",
@@ -269,18 +272,60 @@ namespace Host
             ["WorldMapModule.minimapZoomSetting"] = "['Local']",
         };
 
-        // Components a script's object carries in every scene, which its code takes with GetComponent on its own object.
+        // Components a script's object carries in every scene, which its code (or a base class's) takes with GetComponent on its
+        // own object and uses without a check (a component its [RequireComponent] names is added with it; an abstract one is
+        // given here as the usual concrete type).
         public static readonly Dictionary<string, string[]> Beside = new Dictionary<string, string[]>
         {
-            ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
-            ["LocationDetailPanel"] = new[] { "Canvas" },
-            ["TravelFleetPanel"] = new[] { "Canvas" },
-            ["OfficerTabsPanel"] = new[] { "UiTransitionComponent" },
-            ["TextTypingComponent"] = new[] { "TextMeshProUGUI" },
+            ["AbstractCamera"] = new[] { "Animator" },
+            ["AbstractLocationPoint"] = new[] { "BoxCollider", "MoveAbleObject" },
+            ["AbstractSettingPanel"] = new[] { "UiTransitionComponent" },
+            ["Airship"] = new[] { "AirshipAnimation", "ShipSinking", "AirshipMaterialVariation", "ShipDecay", "AirshipBoardingVFX" },
+            ["AirshipAnimation"] = new[] { "Animator" },
+            ["BarElement"] = new[] { "Canvas" },
+            ["BaseAirship"] = new[] { "Rigidbody", "BoxCollider" },
+            ["BoardingGaugeObj"] = new[] { "CanvasGroup" },
+            ["BoidSpawner"] = new[] { "Flock" },
+            ["BulkTransactionPopup"] = new[] { "UiTransitionComponent" },
+            ["ButtonSoundComponent"] = new[] { "Button" },
+            ["CameraMove"] = new[] { "Camera" },
+            ["CameraPostProcessAutoFocus"] = new[] { "Volume" },
+            ["Canopy"] = new[] { "MeshRenderer", "MeshFilter" },
+            ["CloudParameterChange"] = new[] { "MeshRenderer" },
+            ["DivergentWaveController"] = new[] { "ParticleSystem", "ParticleSystemRenderer" },
+            ["FiringArcComponent"] = new[] { "MeshRenderer" },
+            ["Flock"] = new[] { "BoidSpawner" },
+            ["GenericProjectile"] = new[] { "BoxCollider", "Rigidbody" },
+            ["GizmoGenerator"] = new[] { "MapGeneratorManager" },
             ["InteractionLocationHeader"] = new[] { "Canvas", "UiTransitionComponent" },
-            ["PersistencePanel"] = new[] { "ForceAspectRatioContainer/TopPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/ActivityPanel/UiTransitionComponent" },
-            ["TestAirshipRigging"] = new[] { "Airship", "AirshipAnimation" },
-            ["Airship"] = new[] { "AirshipAnimation", "Animator", "Rigidbody", "ShipSinking", "AirshipMaterialVariation", "BoxCollider", "ShipDecay", "AirshipBoardingVFX" },
+            ["IslandSurfaceClone"] = new[] { "MeshFilter" },
+            ["LocationDetailPanel"] = new[] { "Canvas" },
+            ["MessagePanel"] = new[] { "UiTransitionComponent", "CurveAnimatedComponent" },
+            ["OfficerTabsPanel"] = new[] { "UiTransitionComponent" },
+            ["ParasiteFighter"] = new[] { "CapsuleCollider", "Rigidbody" },
+            ["PersistencePanel"] = new[]
+            {
+                "Canvas", "ForceAspectRatioContainer/TopPanel/TopBar/UiTransitionComponent", "ForceAspectRatioContainer/HowToPlayPanel/TopBar/UiTransitionComponent",
+                "ForceAspectRatioContainer/ActivityPanel/UiTransitionComponent",
+            },
+            ["PursueRangeController"] = new[] { "PursueRingImage" },
+            ["ShipEditorLoadoutManager"] = new[] { "Canvas" },
+            ["ShipEditorManager"] = new[] { "Canvas" },
+            ["ShipEditorTutorialManager"] = new[] { "Canvas" },
+            ["SpeakerPortrait"] = new[] { "UiTransitionComponent" },
+            ["TestAirshipRigging"] = new[] { "Airship", "ShipDecay" },
+            ["TestMove"] = new[] { "Rigidbody" },
+            ["TestParticleMovement"] = new[] { "Rigidbody" },
+            ["TestPhysic"] = new[] { "Rigidbody" },
+            ["TextTypingComponent"] = new[] { "TextMeshProUGUI" },
+            ["TravelFleetPanel"] = new[] { "Canvas" },
+            ["VictoryAndKeyItemPanel"] = new[] { "UiTransitionComponent" },
+            ["WarehouseBulkTransferPopup"] = new[] { "UiTransitionComponent" },
+            ["WarehouseLocationPanel"] = new[] { "UiTransitionComponent" },
+            ["WarningBattleSummaryPanel"] = new[] { "UiTransitionComponent" },
+            ["WarningExtraPanel"] = new[] { "UiTransitionComponent" },
+            ["WarningPanel"] = new[] { "UiTransitionComponent" },
+            ["WarningPreBattlePanel"] = new[] { "UiTransitionComponent" },
             ["AudioSettingPanel"] = new[] { "UiTransitionComponent" },
             ["DisplayManager"] = new[] { "UiTransitionComponent" },
             ["GamePlaySettingPanel"] = new[] { "UiTransitionComponent" },
@@ -292,12 +337,17 @@ namespace Host
         // Fields the scene fills with the object another field holds, or its component of the field's type (TYPE.field ->
         // HOLDER TYPE.field, the holder being the object filled or one being filled that holds it): the settings menu's display
         // tab is its display manager, the key-binding tab opens through its own transition, and every tab's apply button is
-        // the menu's one, the only one whose clicks the menu listens to.
+        // the menu's one, the only one whose clicks the menu listens to; a panel several scripts hold (the minimap, the
+        // warehouse panel, the PvP lobby, which players join and whose countdown the menu runs).
         public static readonly Dictionary<string, string> Same = new Dictionary<string, string>
         {
             ["SettingMenuPanel.displayManager"] = "SettingMenuPanel.displayPanel",
             ["SettingMenuPanel.keyBindingTransition"] = "SettingMenuPanel.bindingPanel",
             ["AbstractSettingPanel.applyButton"] = "SettingMenuPanel.applyButton",
+            ["WorldMap.minimap"] = "PersistencePanel.minimap",
+            ["InventoryPanelV2.warehouseStoragePanel"] = "PersistencePanel.warehouseStoragePanel",
+            ["WarehouseLocationPanel.warehouseStoragePanel"] = "PersistencePanel.warehouseStoragePanel",
+            ["PVPMenuCanvas.pvpLobbyPanel"] = "PVPMenuController.matchLobbyPanel",
         };
 
         // Objects a scene holds under a script's object or the object behind a field (TYPE or HOLDER TYPE.field), which the code
@@ -306,7 +356,7 @@ namespace Host
         // lesson of each tutorial type in the tutorials list.
         public static readonly Dictionary<string, string[]> Under = new Dictionary<string, string[]>
         {
-            ["KeyBindingPanel"] = new[] { "RebindingButton;actionReference=GeneralControl/OpenMap", "RebindingButton;actionReference=GeneralControl/OpenCargo" },
+            ["KeyBindingPanel"] = new[] { "OpenMap=RebindingButton;actionReference=GeneralControl/OpenMap", "OpenCargo=RebindingButton;actionReference=GeneralControl/OpenCargo" },
             ["HowToPlayPanel.contentGrp"] = new[]
             {
                 "011=HowToPlayPageDetail;subIndex=1;subCountMax=2", "012=HowToPlayPageDetail;subIndex=2;subCountMax=2", "*000=HowToPlayPageDetail",
@@ -349,26 +399,6 @@ namespace Host
             }
         }
 
-        // "PATH/TYPE": on the child the script finds by that path; the children made are returned to be filled.
-        static List<GameObject> AddBeside(GameObject go, Type type)
-        {
-            var children = new List<GameObject>();
-            if (!Beside.TryGetValue(type.Name, out var names)) return children;
-            foreach (var name in names)
-            {
-                var at = go;
-                foreach (var part in name.Split('/').SkipLast(1))
-                    at = at.transform.Find(part)?.gameObject ?? new GameObject(part, typeof(RectTransform)) { transform = { parent = at.transform } };
-                var t = FindType(name.Split('/').Last());
-                if (at != go) children.Add(at);
-                if (at.GetComponent(t) != null) continue;
-                var c = at.AddComponent(t);
-                Loader.Animate(c);
-                if (Set.TryGetValue(type.Name + "+" + t.Name, out var values)) Loader.Apply(c, values);
-            }
-            return children;
-        }
-
         static readonly Assembly Game = Assembly.Load("Game");
         static Type[] gameTypes;
 
@@ -382,9 +412,10 @@ namespace Host
             Resources.FillPrefab = (path, go) =>
             {
                 if (!ResourcePrefabs.TryGetValue(path, out var names)) return;
+                var loader = new Loader { prefabs = true };
                 foreach (var t in names.Split('+').Select(FindType))
-                    if (go.GetComponent(t) == null) { Loader.Animate(go.AddComponent(t)); AddBeside(go, t); }
-                new Loader { prefabs = true }.FillObject(go);
+                    if (go.GetComponent(t) == null) { Loader.Animate(go.AddComponent(t)); loader.AddParts(go, t); }
+                loader.FillObject(go);
             };
         }
 
@@ -403,8 +434,7 @@ namespace Host
         {
             var loader = new Loader { nested = Nested.Contains(scene.name) };
             var asleep = new HashSet<GameObject>();
-            var objects = new Dictionary<string, GameObject>();
-            var children = new List<GameObject>();
+            var objects = new List<GameObject>();
             foreach (var root in roots)
             {
                 var path = root.Split('/');
@@ -420,7 +450,7 @@ namespace Host
                 var go = new GameObject(named.Length > 1 ? named[0] : names[0], typeof(RectTransform));
                 go.SetActive(false);
                 if (spec.Length > 1) go.tag = spec[1];
-                if (path.Length > 1 && objects.TryGetValue(path[0], out var parent))
+                if (path.Length > 1 && objects.FirstOrDefault(o => o.name == path[0]) is GameObject parent)
                 {
                     var at = parent.transform;
                     foreach (var name in path.Skip(1).Take(path.Length - 2))
@@ -430,18 +460,18 @@ namespace Host
                 for (int i = 0; i < types.Length; i++)
                 {
                     if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
-                    var c = go.AddComponent(types[i]);
+                    var c = go.GetComponent(types[i]) ?? go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
                     if (Set.TryGetValue(names[i], out var values) && !Loader.Apply(c, values)) asleep.Add(go);
                     loader.roots.Add(c);
-                    children.AddRange(AddBeside(go, types[i]));
+                    loader.AddParts(go, types[i]);
                 }
-                objects[go.name] = go;
+                objects.Add(go);
             }
-            foreach (var go in objects.Values.Concat(children)) loader.FillObject(go);
+            foreach (var go in objects) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
             foreach (var c in loader.roots) Wire(c, loader.roots);
-            foreach (var go in objects.Values) go.SetActive(!asleep.Contains(go));
+            foreach (var go in objects) go.SetActive(!asleep.Contains(go));
         }
 
         // Unity's loader for the fields no scene filled: empty arrays and lists, new serializable objects, "" strings,
@@ -450,13 +480,15 @@ namespace Host
         {
             public readonly List<Component> roots = new List<Component>();
             public bool prefabs, nested;
+            bool template;
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
+            readonly List<GameObject> parts = new List<GameObject>();
             readonly HashSet<Type> filling = new HashSet<Type>();
             public readonly List<Object> owners = new List<Object>();
             string slotKey;
 
-            // The game's scripts on an object, those that [RequireComponent] added too; the engine's own components stay as
-            // added, save an asset field of a type with a shipped default (a volume's profile).
+            // The game's scripts on an object, those that [RequireComponent] added too, and on the children Beside put under it;
+            // the engine's own components stay as added, save an asset field of a type with a shipped default (a volume's profile).
             public void FillObject(GameObject go)
             {
                 foreach (var c in go.GetComponents<Component>())
@@ -464,6 +496,32 @@ namespace Host
                     else
                         foreach (var f in SerializedFields(c.GetType()))
                             if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(c) as Object == null && DefaultAsset(f.FieldType) is Object asset) f.SetValue(c, asset);
+                foreach (var child in parts.Where(p => p.transform.parent == go.transform).ToArray())
+                    if (parts.Remove(child)) FillObject(child);
+            }
+
+            // The components Beside names for a type and its base types (and theirs in turn); a "PATH/TYPE" one on the child at
+            // that path, which FillObject fills with its parent.
+            public void AddParts(GameObject go, Type type)
+            {
+                for (var b = type; b != null && b.Assembly == Game; b = b.BaseType)
+                    if (Beside.TryGetValue(b.Name, out var names))
+                        foreach (var name in names)
+                        {
+                            var at = go.transform;
+                            foreach (var part in name.Split('/').SkipLast(1))
+                            {
+                                var next = at.Find(part) ?? new GameObject(part, typeof(RectTransform)).transform;
+                                if (next.parent != at) { next.SetParent(at, false); parts.Add(next.gameObject); }
+                                at = next;
+                            }
+                            var t = FindType(name.Split('/').Last());
+                            var c = at.gameObject.GetComponent(t);
+                            bool added = c == null;
+                            if (added) Animate(c = at.gameObject.AddComponent(t));
+                            if (Set.TryGetValue(type.Name + "+" + t.Name, out var values)) Apply(c, values);
+                            if (added) AddParts(at.gameObject, t);
+                        }
             }
 
             // A shipped default asset, loaded once, as every field in every scene that refers to the asset file gets the same one.
@@ -496,7 +554,7 @@ namespace Host
                             for (int i = 0; i < n; i++)
                             {
                                 slotKey = keys?[i];
-                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.GetValueOrDefault(f.DeclaringType.Name + "." + f.Name), $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, f.DeclaringType.Name + "." + f.Name, $"{f.Name}[{i}]") : Value(element, null, f, type);
                                 slotKey = null;
                                 if (keys != null) element.GetField("key")?.SetValue(v, keys[i]);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
@@ -531,7 +589,7 @@ namespace Host
                 if (type.IsArray) return value ?? Array.CreateInstance(type.GetElementType(), 0);
                 if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return value ?? Activator.CreateInstance(type);
                 if (typeof(Object).IsAssignableFrom(type) && value as Object == null && Same.TryGetValue(field.DeclaringType.Name + "." + field.Name, out var same) && SameAs(same, type) is Object other) return other;
-                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.TryGetValue($"{owner.Name}.{field.Name}[{slotKey}]", out var set) || Set.TryGetValue(owner.Name + "." + field.Name, out set) ? set : null, field.Name, Under.GetValueOrDefault(field.DeclaringType.Name + "." + field.Name));
+                if (typeof(Object).IsAssignableFrom(type)) return value as Object != null ? value : field.IsDefined(typeof(HideInInspector)) ? null : Reference(type, IsTemplate(field), Set.ContainsKey($"{owner.Name}.{field.Name}[{slotKey}]") ? $"{owner.Name}.{field.Name}[{slotKey}]" : owner.Name + "." + field.Name, field.Name, Under.GetValueOrDefault(field.DeclaringType.Name + "." + field.Name));
                 if (IsSerializableClass(type))
                 {
                     if (value == null)
@@ -558,33 +616,42 @@ namespace Host
 
             // A template (a field named as a prefab or template) is a blank asset, which doesn't run until it is instantiated;
             // any other component or GameObject is an object of the scene (a RectTransform serves 2D and 3D alike) named as its
-            // field, one per field, save a singleton manager's (a static Inst of its type), which is the one live object of its type or one per
-            // scene. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
-            Object Reference(Type type, bool prefab, string set = null, string name = null, string[] under = null)
+            // field, one per field, save a singleton manager's (a static Inst of its type), which is the one live object of its
+            // type or one per scene. The objects a template's or prefab's own fields point at sit under it, so that a copy has its
+            // own. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
+            Object Reference(Type type, bool prefab, string key, string name = null, string[] under = null)
             {
+                var set = Set.GetValueOrDefault(key);
                 if (set == "none") return null;
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 var first = set?.Split(';')[0];
                 if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.Contains('+')) { type = FindType(first); set = set.Substring(first.Length); }
-                prefab |= prefabs;
+                bool scene = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+                const BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
+                bool singleton = (type.GetField("Inst", statics)?.FieldType ?? type.GetProperty("Inst", statics)?.PropertyType)?.IsAssignableFrom(type) == true;
+                prefab |= prefabs && (!scene || singleton);
                 // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
                 var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
-                bool sceneObject = !prefab && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type));
-                const BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
-                bool singleton = (type.GetField("Inst", statics)?.FieldType ?? type.GetProperty("Inst", statics)?.PropertyType)?.IsAssignableFrom(type) == true;
+                bool sceneObject = !prefab && scene;
                 if (sceneObject && singleton && Engine.LiveObjects.FirstOrDefault(type.IsInstanceOfType) is Object live) return live;
-                bool shared = (!sceneObject || singleton) && set == null;
+                bool shared = (!scene || singleton) && set == null;
                 if (shared && placeholders.TryGetValue((type, prefab), out var o)) return o;
                 if (type.IsAbstract || type == typeof(Object) || type == typeof(Component)) return null;
                 if (sceneObject)
                 {
                     var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
+                    // Under a template's or prefab's object, the holder's in a nested scene, or "under=holder" ("under=A/B": under those
+                    // objects under the holder's).
                     var parent = set?.Split(';').FirstOrDefault(p => p.StartsWith("under="))?.Substring(6);
-                    if ((parent != null || nested && !shared) && owners.LastOrDefault() is Component holder) go.transform.SetParent(parent == null || parent == "holder" ? holder.transform : Child(holder.gameObject, parent).transform, false);
+                    if ((template || prefabs || parent != null || nested && !shared) && owners.LastOrDefault() is Object owner)
+                    {
+                        var at = owner as GameObject ?? ((Component)owner).gameObject;
+                        go.transform.SetParent(parent == null || parent == "holder" ? at.transform : Child(at, parent).transform, false);
+                    }
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
-                    AddBeside(go, type);
+                    AddParts(go, type);
                     bool active = Apply(o, set);
                     Animate(o);
                     Dress(go);
@@ -602,26 +669,40 @@ namespace Host
                     return o;
                 }
                 if (DefaultAsset(type) is Object asset) return placeholders[(type, prefab)] = asset;
-                // "new=ARGS": an asset made with those arguments (an image of that size).
+                // "new=ARGS": an asset made with those arguments (an image of that size); a template's object is a RectTransform one.
                 var made = set?.Split(';').FirstOrDefault(p => p.StartsWith("new="));
-                o = made != null ? (Object)Activator.CreateInstance(type, made.Substring(4).Split(',').Select(int.Parse).Cast<object>().ToArray()) : Resources.CreatePlaceholder(type, type.Name);
+                o = made != null ? (Object)Activator.CreateInstance(type, made.Substring(4).Split(',').Select(int.Parse).Cast<object>().ToArray())
+                    : !scene || typeof(Transform).IsAssignableFrom(type) ? Resources.CreatePlaceholder(type, type.Name) : ((RectTransform)Resources.CreatePlaceholder(typeof(RectTransform), type.Name)).gameObject;
+                if (o is GameObject g && type != typeof(GameObject)) o = g.AddComponent(type);
                 if (shared) placeholders[(type, prefab)] = o;
                 if (set != null) Apply(o, set);
                 // A database asset holds its tables, as the one it names holds them.
                 if (o is Databox.DataboxObject database && database.fileName != "") database.LoadDatabase();
-                if (o is Component c) { AddBeside(c.gameObject, type); FillObject(c.gameObject); }
+                if ((o as GameObject ?? (o as Component)?.gameObject) is GameObject held)
+                {
+                    AddParts(held, type);
+                    bool was = template;
+                    template = true;
+                    try { FillObject(held); }
+                    finally { template = was; }
+                }
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
             }
 
             // A control as the editor's UI menu makes it (one that a [RequireComponent] brings too): its target graphic (a
-            // toggle's also its check mark) on a child.
+            // toggle's also its check mark, a slider's fill in a fill area) on a child.
             static void Dress(GameObject go)
             {
                 foreach (var control in go.GetComponents<UnityEngine.UI.Selectable>().Where(c => c.targetGraphic == null))
                 {
                     control.targetGraphic = new GameObject("Background", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
                     if (control is UnityEngine.UI.Toggle toggle) toggle.graphic = new GameObject("Checkmark", typeof(RectTransform)) { transform = { parent = go.transform } }.AddComponent<UnityEngine.UI.Image>();
+                    if (control is UnityEngine.UI.Slider slider)
+                    {
+                        var area = new GameObject("Fill Area", typeof(RectTransform)) { transform = { parent = go.transform } };
+                        slider.fillRect = new GameObject("Fill", typeof(RectTransform)) { transform = { parent = area.transform } }.AddComponent<UnityEngine.UI.Image>().rectTransform;
+                    }
                 }
             }
 
@@ -685,17 +766,19 @@ namespace Host
                 return at.gameObject;
             }
 
-            // A prefab asset of a component type with the values of a Set entry; what it references is blank assets too.
+            // A prefab asset of a component type with the values of a Set entry; what its fields point at sits under it, save art
+            // and data (blank assets).
             Object Prefab(Type type, string set)
             {
                 var first = set.Split(';')[0];
                 if (first != "" && !first.Contains('=') && !first.Contains('+')) { type = FindType(first); set = set.Substring(first.Length); }
                 var go = (GameObject)Resources.CreatePlaceholder(typeof(GameObject), type.Name);
                 var o = go.AddComponent(type);
-                AddBeside(go, type);
+                var loader = new Loader { prefabs = true, owners = { o } };
+                loader.AddParts(go, type);
                 if (set != null) Apply(o, set);
                 Animate(o);
-                new Loader { prefabs = true, owners = { o } }.FillObject(go);
+                loader.FillObject(go);
                 return o;
             }
 
