@@ -168,7 +168,7 @@ namespace Host
         // path under Resources (an asset list's, their paths separated by ","), else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
-        // under the holder's (its code reaches its parent; "under=A/B" under those objects under it), "none" for a field the scene leaves empty (its code checks for null),
+        // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null),
         // "new=ARGS" for an asset made with those arguments (an image's size);
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
@@ -208,6 +208,10 @@ namespace Host
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
+            // The ship's wave trails, two levels under it (they reach the AirshipVFX there); a wave prefab each.
+            ["AirshipVFX.groupVFXForward"] = "under=holder/Waves",
+            ["AirshipVFX.groupVFXBackward"] = "under=holder/Waves",
+            ["ShipWaveParticleGroup.divergentWavePrefab"] = "+ParticleSystemRenderer;+DivergentWaveController",
             ["OptionGroupBar.slider"] = "m_MaxValue=100", // a setting's 0..100 (SetMinMaxValue's range; the audio defaults 100, 30, 60)
             ["Airship+Rigidbody"] = "drag=0.5;useGravity=false", // an airship's body floats; its drag as the airframe's (top speed is propulsion / drag)
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
@@ -224,7 +228,7 @@ namespace Host
             ["ShipEditorStandAloneManager.frameSlotTemplate"] = "+Toggle;FrameId/+UnityEngine.UI.Text;PrefabId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingShip/+UnityEngine.UI.Text",
             ["AirframeDataPanel.frameSlotTemplate"] = "+Toggle;FrameId/+UnityEngine.UI.Text;PrefabId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingShip/+UnityEngine.UI.Text",
             ["AirframeDataPanel.prefabIDSlotTemplate"] = "+Toggle;Name/+UnityEngine.UI.Text",
-            ["AirframeDataPanel.prefabIDSlotParent"] = "under=PrefabIDPicker/Scroll View/Viewport", // a pick closes the picker three levels up
+            ["AirframeDataPanel.prefabIDSlotParent"] = "under=holder/PrefabIDPicker/Scroll View/Viewport", // a pick closes the picker three levels up
             ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
             ["RebindingButton.button"] = "under=holder", // its button and label sit under it (InitRebindingKey looks there when unset)
             ["RebindingButton.text"] = "under=holder",
@@ -280,7 +284,7 @@ namespace Host
             ["AbstractCamera"] = new[] { "Animator" },
             ["AbstractLocationPoint"] = new[] { "BoxCollider", "MoveAbleObject" },
             ["AbstractSettingPanel"] = new[] { "UiTransitionComponent" },
-            ["Airship"] = new[] { "AirshipAnimation", "ShipSinking", "AirshipMaterialVariation", "ShipDecay", "AirshipBoardingVFX" },
+            ["Airship"] = new[] { "AirshipAnimation", "ShipSinking", "AirshipMaterialVariation", "ShipDecay", "AirshipBoardingVFX", "AirshipVFX" },
             ["AirshipAnimation"] = new[] { "Animator" },
             ["BarElement"] = new[] { "Canvas" },
             ["BaseAirship"] = new[] { "Rigidbody", "BoxCollider" },
@@ -642,14 +646,9 @@ namespace Host
                 {
                     var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
-                    // Under a template's or prefab's object, the holder's in a nested scene, or "under=holder" ("under=A/B": under those
-                    // objects under the holder's).
-                    var parent = set?.Split(';').FirstOrDefault(p => p.StartsWith("under="))?.Substring(6);
-                    if ((template || prefabs || parent != null || nested && !shared) && owners.LastOrDefault() is Object owner)
-                    {
-                        var at = owner as GameObject ?? ((Component)owner).gameObject;
-                        go.transform.SetParent(parent == null || parent == "holder" ? at.transform : Child(at, parent).transform, false);
-                    }
+                    // Under a template's or prefab's object, the holder's in a nested scene, or "under=holder", the holder's.
+                    if ((template || prefabs || nested && !shared) && owners.LastOrDefault() is Object owner) go.transform.SetParent((owner as GameObject ?? ((Component)owner).gameObject).transform, false);
+                    PutUnder(go, set);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddParts(go, type);
                     bool active = Apply(o, set);
@@ -680,6 +679,7 @@ namespace Host
                 if (o is Databox.DataboxObject database && database.fileName != "") database.LoadDatabase();
                 if ((o as GameObject ?? (o as Component)?.gameObject) is GameObject held)
                 {
+                    PutUnder(held, set);
                     AddParts(held, type);
                     bool was = template;
                     template = true;
@@ -688,6 +688,14 @@ namespace Host
                 }
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
+            }
+
+            // "under=holder": the object goes under the holder's object ("under=holder/PATH": under its child at PATH).
+            void PutUnder(GameObject go, string set)
+            {
+                var under = set?.Split(';').FirstOrDefault(p => p == "under=holder" || p.StartsWith("under=holder/"));
+                if (under != null && (owners.LastOrDefault() as GameObject ?? (owners.LastOrDefault() as Component)?.gameObject) is GameObject holder)
+                    go.transform.SetParent(under.Length > 12 ? Child(holder, under.Substring(13)).transform : holder.transform, false);
             }
 
             // A control as the editor's UI menu makes it (one that a [RequireComponent] brings too): its target graphic (a
