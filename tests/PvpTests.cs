@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -5,6 +7,67 @@ using Xunit;
 public class PvpTests : System.IDisposable
 {
     public void Dispose() => Scene.Clear();
+
+    // From the main menu to the PvP menu's loadouts, a new vessel on the starter airframe opened in the loadout editor.
+    static readonly string[] NewVessel =
+    {
+        "call LanguageSelectionMenu OnConfirmSelectLanguage", "frames 600", "key Space", "frames 300",
+        "call MainMenuController OnlineGame", "frames 300", "call PVPMenuController OnOpenLoadoutManagement", "frames 60",
+        "call LoadoutManagement OpenCreateNewVessel", "frames 30", "call \"ShipSlotToggle@Title 0\" Select", "frames 30",
+        "call LoadoutManagement CustomizeNewVessel", "frames 300",
+    };
+
+    // Picks the inventory's Nth part (the list shows one of each kind) and places it on each cell under the mouse; the
+    // starter grid's cells are 32 units wide around the middle of the screen.
+    static string[] Place(int part, params (int x, int y)[] cells) =>
+        new[] { $"call Toggle@PartInventoryButton(Clone)/toggle#{part} set_isOn true", "frames 2" }
+            .Concat(cells.SelectMany(c => new[] { $"pointer {-48 + 32 * c.x},{-64 + 32 * c.y}", "click", "frames 2" })).ToArray();
+
+    [Fact]
+    public void LoadoutDesignedOnTheStarterGridIsSavedOnlyWhenFilled()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var exterior = new[] { (0, 0), (0, 1), (0, 3), (0, 4), (3, 0), (3, 1), (3, 3), (3, 4), (1, 4), (2, 4) };
+            var output = HostRun.Run(saves, NewVessel
+                .Concat(Place(1, (1, 0))).Concat(Place(0, (1, 2))).Concat(Place(2, (1, 1))).Concat(Place(6, (2, 1)))
+                .Concat(new[] { "call ShipEditorLoadoutManager OnCloseShipyard", "frames 5", "list ShipyardLoadout (active)" })
+                .Concat(Place(3, (0, 2), (3, 2))).Concat(Place(5, exterior))
+                .Concat(new[] { "call ShipEditorLoadoutManager OnCloseShipyard", "frames 300", "list shipSlotGroup/Title 3" }).ToArray());
+
+            Assert.Contains("scene ShipyardLoadout (active)", output);
+            Assert.Contains("shipSlotGroup/Title 3: ", output);
+            Assert.DoesNotContain("shipSlotGroup/Title 4", output);
+            Assert.Contains("weapon1", File.ReadAllText(Path.Combine(saves, "AKA", "Loadout")));
+            Assert.DoesNotContain("Exception", output);
+        }
+        finally { Directory.Delete(saves, true); }
+    }
+
+    // One player's lobby: the match's room code, a slot in the white team with a loadout's ship; ready waits for a ship in
+    // the other team too.
+    [Fact]
+    public void LobbyGivesARoomCodeAndASlotWithAShip()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = HostRun.Run(saves,
+                "call LanguageSelectionMenu OnConfirmSelectLanguage", "frames 600", "key Space", "frames 300",
+                "call MainMenuController OnlineGame", "frames 300", "call PVPMenuController OnOpenCreateMatch", "frames 60",
+                "call CreateMatchPanel OnCreateMatch", "frames 120", "call TMP_Text@roomCodeText get_text",
+                "call Button@joinButton#0 OnSubmit null", "frames 10", "call Button@addShipButton#0 OnSubmit null", "frames 60",
+                "call \"ShipSlotToggle@Title 0\" Select", "frames 10", "call LoadoutManagement SelectCurrentShip", "frames 60",
+                "call LobbyTeamPanel@playerTeams[0] IsTeamHasShip", "call Toggle@readyButton get_interactable");
+
+            Assert.Matches(@"roomCodeText\.get_text returned [A-Z2-9]{6}\s", output);
+            Assert.Contains("playerTeams[0].IsTeamHasShip returned True", output);
+            Assert.Contains("readyButton.get_interactable returned False", output);
+            Assert.DoesNotContain("Exception", output);
+        }
+        finally { Directory.Delete(saves, true); }
+    }
 
     // A ship asks for its spawn point as soon as the map is made, before the map's Start sets the points up itself.
     [Fact]
