@@ -42,10 +42,12 @@ namespace Host
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "OfficerSkillManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
-                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager", "GameMenuEvents", "FiringArcManager",
+                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager",
+                "GameMenuEvents", "FiringArcManager",
+                "WorldOriginManager", // the floating origin of travel and battle alike, there before the player's ship registers with it
             },
             ["MAINMENU"] = new[] { "MainMenuController", "ApplicationManager", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
-            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
+            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
             ["PORT"] = new[] { "PortController" },
             ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
             ["PVPMenu"] = new[] { "PVPMenuController" },
@@ -162,6 +164,7 @@ namespace Host
         public static readonly Dictionary<string, string> ResourcePrefabs = new Dictionary<string, string>
         {
             ["Ports/PF_PortAsset_StarterPort"] = "PortIsland",
+            ["Ports/PF_PortAsset_Outpost"] = "PortIsland",
         };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its
@@ -195,10 +198,11 @@ namespace Host
             ["ShipStatusPanel.previewPartParent"] = "active=false", // holds a part only to read its stats
             ["ShipStatusGrp.previewPartParent"] = "active=false",
             ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page scrolls (GetScrollRects)
-            // The map markers' prefabs, by their key (MapMarkerTypeKeys): the location buttons, the pin's animator, the range labels' text.
+            // The map markers' prefabs, by their key (MapMarkerTypeKeys): the location buttons, the pin's animator, a quest's guide, the range labels' text.
             ["MapMarkerTypeSetting.prefab[LocationButton_Port]"] = "+LocationPointButton",
             ["MapMarkerTypeSetting.prefab[LocationButton_Battle]"] = "+LocationPointButton",
             ["MapMarkerTypeSetting.prefab[Pin]"] = "+Animator",
+            ["MapMarkerTypeSetting.prefab[QuestGuide]"] = "+QuestGuideLocation",
             ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText0.5km]"] = "Text/+TextMeshProUGUI",
             ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText1km]"] = "Text/+TextMeshProUGUI",
             ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText2.5km]"] = "Text/+TextMeshProUGUI",
@@ -208,6 +212,7 @@ namespace Host
             ["IndicatorLocationIcon.quickInteractionAction"] = "m_Asset=InputActionAsset;m_ActionId=GeneralControl/QuickInteraction",
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
+            ["UiBar.text"] = "under=holder", // a bar's value label
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
             // The ship's wave trails, two levels under it (they reach the AirshipVFX there); a wave prefab each.
             ["AirshipVFX.groupVFXForward"] = "under=holder/Waves",
