@@ -191,6 +191,8 @@ namespace Host
             ["MainMenuController.loadGamePanel"] = "panelMode=Load",
             ["GameOverManager.loadGamePanel"] = "panelMode=Load",
             ["ShipEditorLoadoutManager.shipGridPanel"] = "+UiTransitionComponent", // its transition in as the editor starts
+            ["ShipEditorManager.shipGridPanel"] = "+UiTransitionComponent",
+            ["DriveSimulatorManager.volCloudTransform"] = "+MeshRenderer", // the test drive's cloud layer, drawn in the transparent queue
             ["ShipStatusPanel.previewPartParent"] = "active=false", // holds a part only to read its stats
             ["ShipStatusGrp.previewPartParent"] = "active=false",
             ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page scrolls (GetScrollRects)
@@ -208,6 +210,7 @@ namespace Host
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
+            ["IconSpriteManager"] = "gridIconSprites=IconSprites/PartGridIcons", // a part size's icon, five sizes a row (GetGridIconByPartSize)
             ["OptionGroupBar.slider"] = "m_MaxValue=100", // a setting's 0..100 (SetMinMaxValue's range; the audio defaults 100, 30, 60)
             ["Airship+Rigidbody"] = "drag=0.5;useGravity=false", // an airship's body floats; its drag as the airframe's (top speed is propulsion / drag)
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
