@@ -168,11 +168,11 @@ namespace Host
         // path under Resources (an asset list's, their paths separated by ","), else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
-        // under the holder's (its code reaches its parent), "none" for a field the scene leaves empty (its code checks for null),
+        // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null),
         // "new=ARGS" for an asset made with those arguments (an image's size);
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
-        // them; or a root component of the scenes (TYPE -> "field=value;..."), or one beside a script (SCRIPT+TYPE).
+        // them; or a root component of the scenes (TYPE -> "field=value;...", "active=false" for its object kept inactive at load), or one beside a script (SCRIPT+TYPE).
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -190,6 +190,7 @@ namespace Host
             ["InGameSideSettingsPanel.loadGamePanel"] = "panelMode=Load",
             ["MainMenuController.loadGamePanel"] = "panelMode=Load",
             ["GameOverManager.loadGamePanel"] = "panelMode=Load",
+            ["ShipSlotToggle.airframeSprite"] = "under=holder/Frame", // EnableFrameSprite shows or hides the group it sits in
             ["ShipEditorLoadoutManager.shipGridPanel"] = "+UiTransitionComponent", // its transition in as the editor starts
             ["ShipEditorManager.shipGridPanel"] = "+UiTransitionComponent",
             ["DriveSimulatorManager.volCloudTransform"] = "+MeshRenderer", // the test drive's cloud layer, drawn in the transparent queue
@@ -211,6 +212,10 @@ namespace Host
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
             ["IconSpriteManager"] = "gridIconSprites=IconSprites/PartGridIcons", // a part size's icon, five sizes a row (GetGridIconByPartSize)
+            // The ship's wave trails, two levels under it (they reach the AirshipVFX there); a wave prefab each.
+            ["AirshipVFX.groupVFXForward"] = "under=holder/Waves",
+            ["AirshipVFX.groupVFXBackward"] = "under=holder/Waves",
+            ["ShipWaveParticleGroup.divergentWavePrefab"] = "+ParticleSystemRenderer;+DivergentWaveController",
             ["OptionGroupBar.slider"] = "m_MaxValue=100", // a setting's 0..100 (SetMinMaxValue's range; the audio defaults 100, 30, 60)
             ["Airship+Rigidbody"] = "drag=0.5;useGravity=false", // an airship's body floats; its drag as the airframe's (top speed is propulsion / drag)
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
@@ -223,6 +228,11 @@ namespace Host
             ["BackgroundCareerPanel.slotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;LocationType/+TextMeshProUGUI",
             ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;Type/+TextMeshProUGUI",
             ["HomeNationPanel.slotTemplate"] = "+Toggle;Image/+Image;ShipName/+TextMeshProUGUI;ShipAirframe/+TextMeshProUGUI",
+            ["ShipEditorStandAloneManager.slotTemplate"] = "+Toggle;ShipId/+UnityEngine.UI.Text;FrameName/+UnityEngine.UI.Text;FrameId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingFleet/+UnityEngine.UI.Text;IsError/+Toggle",
+            ["ShipEditorStandAloneManager.frameSlotTemplate"] = "+Toggle;FrameId/+UnityEngine.UI.Text;PrefabId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingShip/+UnityEngine.UI.Text",
+            ["AirframeDataPanel.frameSlotTemplate"] = "+Toggle;FrameId/+UnityEngine.UI.Text;PrefabId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingShip/+UnityEngine.UI.Text",
+            ["AirframeDataPanel.prefabIDSlotTemplate"] = "+Toggle;Name/+UnityEngine.UI.Text",
+            ["AirframeDataPanel.prefabIDSlotParent"] = "under=holder/PrefabIDPicker/Scroll View/Viewport", // a pick closes the picker three levels up
             ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
             ["RebindingButton.button"] = "under=holder", // its button and label sit under it (InitRebindingKey looks there when unset)
             ["RebindingButton.text"] = "under=holder",
@@ -237,6 +247,9 @@ namespace Host
             ["AIEditor.stateSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.actionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.decisionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
+            ["ManagePlayerTool"] = "active=false", // the tools' objects are hidden at load, as ContentCreationManager.Start leaves them
+            ["ManageAirShipTool"] = "active=false",
+            ["ManagePlacesTool"] = "active=false",
             ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
             ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
             ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
@@ -275,7 +288,7 @@ namespace Host
             ["AbstractCamera"] = new[] { "Animator" },
             ["AbstractLocationPoint"] = new[] { "BoxCollider", "MoveAbleObject" },
             ["AbstractSettingPanel"] = new[] { "UiTransitionComponent" },
-            ["Airship"] = new[] { "AirshipAnimation", "ShipSinking", "AirshipMaterialVariation", "ShipDecay", "AirshipBoardingVFX" },
+            ["Airship"] = new[] { "AirshipAnimation", "ShipSinking", "AirshipMaterialVariation", "ShipDecay", "AirshipBoardingVFX", "AirshipVFX" },
             ["AirshipAnimation"] = new[] { "Animator" },
             ["BarElement"] = new[] { "Canvas" },
             ["BaseAirship"] = new[] { "Rigidbody", "BoxCollider" },
@@ -321,12 +334,6 @@ namespace Host
             ["WarningExtraPanel"] = new[] { "UiTransitionComponent" },
             ["WarningPanel"] = new[] { "UiTransitionComponent" },
             ["WarningPreBattlePanel"] = new[] { "UiTransitionComponent" },
-            ["AudioSettingPanel"] = new[] { "UiTransitionComponent" },
-            ["DisplayManager"] = new[] { "UiTransitionComponent" },
-            ["GamePlaySettingPanel"] = new[] { "UiTransitionComponent" },
-            ["ContentSettingPanel"] = new[] { "UiTransitionComponent" },
-            ["KeyBindingPanel"] = new[] { "UiTransitionComponent" },
-            ["GraphicSettingPanel"] = new[] { "UiTransitionComponent" },
         };
 
         // Fields the scene fills with the object another field holds, or its component of the field's type (TYPE.field ->
@@ -360,6 +367,10 @@ namespace Host
             },
             ["TutorialsPanel.tutorialsContainer"] = new[] { "Combat=TutorialLessonPanel;lesson=Tutorials/Lesson_Combat_01", "Shipyard=TutorialLessonPanel;lesson=Tutorials/Lesson_Shipyard_01" },
         };
+
+        // Scenes whose fields' objects lie under the object that holds the field, a tool's whole panel tree under it, so what a
+        // tool hidden at load holds sleeps with it.
+        static readonly HashSet<string> Nested = new HashSet<string> { "UserShipEditorStandAlone" };
 
         // The listeners a scene wires to an event of the object behind a field (HOLDER TYPE.field.event -> "ROOT TYPE.Method" of
         // the scene's roots, the overload that takes the event's arguments).
@@ -423,7 +434,8 @@ namespace Host
 
         static void Build(Scene scene, string[] roots)
         {
-            var loader = new Loader();
+            var loader = new Loader { nested = Nested.Contains(scene.name) };
+            var asleep = new HashSet<GameObject>();
             var objects = new List<GameObject>();
             foreach (var root in roots)
             {
@@ -452,7 +464,7 @@ namespace Host
                     if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
                     var c = go.GetComponent(types[i]) ?? go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
-                    if (Set.TryGetValue(names[i], out var values)) Loader.Apply(c, values);
+                    if (Set.TryGetValue(names[i], out var values) && !Loader.Apply(c, values)) asleep.Add(go);
                     loader.roots.Add(c);
                     loader.AddParts(go, types[i]);
                 }
@@ -461,7 +473,7 @@ namespace Host
             foreach (var go in objects) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
             foreach (var c in loader.roots) Wire(c, loader.roots);
-            foreach (var go in objects) go.SetActive(true);
+            foreach (var go in objects) go.SetActive(!asleep.Contains(go));
         }
 
         // Unity's loader for the fields no scene filled: empty arrays and lists, new serializable objects, "" strings,
@@ -469,7 +481,7 @@ namespace Host
         class Loader
         {
             public readonly List<Component> roots = new List<Component>();
-            public bool prefabs;
+            public bool prefabs, nested;
             bool template;
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly List<GameObject> parts = new List<GameObject>();
@@ -620,8 +632,9 @@ namespace Host
                 const BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
                 bool singleton = (type.GetField("Inst", statics)?.FieldType ?? type.GetProperty("Inst", statics)?.PropertyType)?.IsAssignableFrom(type) == true;
                 prefab |= prefabs && (!scene || singleton);
-                // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
-                var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
+                // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to);
+                // a field the Set table gives values has an object of its own (the screenshot camera beside the main one).
+                var root = prefab || set != null ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
                 bool sceneObject = !prefab && scene;
                 if (sceneObject && singleton && Engine.LiveObjects.FirstOrDefault(type.IsInstanceOfType) is Object live) return live;
@@ -632,9 +645,9 @@ namespace Host
                 {
                     var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
-                    // Under a template's or prefab's object, or "under=holder", the holder's.
-                    if ((template || prefabs || set != null && set.Split(';').Contains("under=holder")) && owners.LastOrDefault() is Object owner)
-                        go.transform.SetParent((owner as GameObject ?? ((Component)owner).gameObject).transform, false);
+                    // Under a template's or prefab's object, the holder's in a nested scene, or "under=holder", the holder's.
+                    if ((template || prefabs || nested && !shared) && owners.LastOrDefault() is Object owner) go.transform.SetParent((owner as GameObject ?? ((Component)owner).gameObject).transform, false);
+                    PutUnder(go, set);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddParts(go, type);
                     bool active = Apply(o, set);
@@ -665,6 +678,7 @@ namespace Host
                 if (o is Databox.DataboxObject database && database.fileName != "") database.LoadDatabase();
                 if ((o as GameObject ?? (o as Component)?.gameObject) is GameObject held)
                 {
+                    PutUnder(held, set);
                     AddParts(held, type);
                     bool was = template;
                     template = true;
@@ -673,6 +687,14 @@ namespace Host
                 }
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
+            }
+
+            // "under=holder": the object goes under the holder's object ("under=holder/PATH": under its child at PATH).
+            void PutUnder(GameObject go, string set)
+            {
+                var under = set?.Split(';').FirstOrDefault(p => p == "under=holder" || p.StartsWith("under=holder/"));
+                if (under != null && (owners.LastOrDefault() as GameObject ?? (owners.LastOrDefault() as Component)?.gameObject) is GameObject holder)
+                    go.transform.SetParent(under.Length > 12 ? Child(holder, under.Substring(13)).transform : holder.transform, false);
             }
 
             // A control as the editor's UI menu makes it (one that a [RequireComponent] brings too): its target graphic (a
