@@ -647,7 +647,8 @@ public class LocationInformation : MonoBehaviour
                 }
             }
 
-            List<int> visited = PlayerManager.Inst.Profile.SaveVisitedWarehousePortIDList;
+            // The editor's scene holds no player, so it has visited no port.
+            List<int> visited = PlayerManager.Inst != null ? PlayerManager.Inst.Profile.SaveVisitedWarehousePortIDList : new List<int>();
             ClearPortFacilityIcons();
             if (visited.Contains(portLocation.BaseId))
             {
