@@ -55,8 +55,7 @@ namespace Host
             ["Shipyard"] = new[] { "ShipEditorManager" },
             ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager" },
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
-            // The content tools, opened alone in the editor: no SceneController; a PlayerManager whose save the scene never loads
-            // (the item toggles ask it what is tracked; an unloaded profile tracks nothing).
+            // The content tools, opened alone in the editor: no SceneController, no PlayerManager (the editor's code guards it).
             ["UserShipEditorStandAlone"] = new[]
             {
                 "GameDataCenter", "GameDataCenter/AirframesManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
@@ -66,7 +65,7 @@ namespace Host
                 "GameDataCenter/ShipPartLayoutDataManager", "GameDataCenter/ProjectilesDataManager", "GameDataCenter/ParasiteFighterDataManager",
                 "GameDataCenter/OfficerActiveSkillsDataManager", "GameDataCenter/OfficerPassiveSkillsDataManager", "WorldDataCenter", "WorldDataCenter/ItemWorldManager",
                 "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera#MainCamera", "InputSystemManager", "DebugConsoleManager",
-                "PlayerManager+PlayerAirship", "LocalizationManager", "IconSpriteManager", "PartManager", "AirshipManager", "AIManager", "ServerTime", "ItemTrackingManager", "OfficersManager", "OfficerSkillManager", "FloatingTextManager",
+                "LocalizationManager", "IconSpriteManager", "PartManager", "AirshipManager", "AIManager", "ServerTime", "ItemTrackingManager", "OfficersManager", "OfficerSkillManager", "FloatingTextManager",
                 "ContentCreationManager", "ManagePlayerTool", "ManageAirShipTool", "ManageAirShipTool/ShipEditorStandAloneManager",
                 "ShipEditorStandAloneManager/AirframeDataPanel", "ManageAirShipTool/FleetEditor", "ManageAirShipTool/AIEditor", "ManagePlacesTool",
                 "ManagePlacesTool/WorldMapEditor",
@@ -170,7 +169,7 @@ namespace Host
         // path under Resources (an asset list's, their paths separated by ","), else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
-        // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null),
+        // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null; "field=none" one of the object's),
         // "new=ARGS" for an asset made with those arguments (an image's size);
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
@@ -245,6 +244,9 @@ namespace Host
             ["AIEditor.stateSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.actionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.decisionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
+            ["BackgroundCareerPanel.itemToggles_Combatant"] = "highlightOnTracked=none", // the tool shows a career's items, tracked or not
+            ["BackgroundCareerPanel.itemToggles_Logistician"] = "highlightOnTracked=none",
+            ["BackgroundCareerPanel.itemToggles_Industrialist"] = "highlightOnTracked=none",
             ["ManagePlayerTool"] = "active=false", // the tools' objects are hidden at load, as ContentCreationManager.Start leaves them
             ["ManageAirShipTool"] = "active=false",
             ["ManagePlacesTool"] = "active=false",
@@ -541,6 +543,7 @@ namespace Host
                 {
                     foreach (var f in SerializedFields(type))
                     {
+                        if (target is Object left && Empty.Contains((left, f.Name))) continue;
                         if (Values.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var json)) JsonUtility.FromJsonOverwrite($"{{'{f.Name}':{json}}}", target);
                         var value = f.GetValue(target);
                         var filled = Value(f.FieldType, value, f, type);
@@ -711,6 +714,9 @@ namespace Host
             }
 
             // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
+            // Fields a Set entry leaves empty ("field=none") on the object it fills.
+            static readonly HashSet<(Object, string)> Empty = new HashSet<(Object, string)>();
+
             public static bool Apply(Object o, string set)
             {
                 bool active = true;
@@ -718,6 +724,7 @@ namespace Host
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
+                    if (pair.Length > 1 && pair[1] == "none") { Empty.Add((o, pair[0])); continue; }
                     if (pair[0] == "layer") { go.layer = LayerMask.NameToLayer(pair[1]); continue; }
                     if (pair[0] == "subEmitters")
                     {
