@@ -27,8 +27,16 @@ public class ToolsJobsTests
         return copy;
     }
 
+    static string RunTool(string data, params string[] commands)
+    {
+        var saves = HostRun.Saves();
+        try { return HostRun.RunIn(data, saves, new[] { "UserShipEditorStandAlone", "10" }, commands); }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
     // The player setup tool writes the starting inventory (the slot edited to rations kept in the warehouse; removing with no
-    // slot picked does nothing) and the home nation's starting ship; a new game then starts in that ship.
+    // slot picked does nothing), the starting name, a career's added item and the home nation's starting ship; a new game
+    // then offers that name and starts in that ship.
     [Fact]
     public void PlayerSetupToolWritesWhatANewGameReads()
     {
@@ -36,23 +44,31 @@ public class ToolsJobsTests
         var saves = HostRun.Saves();
         try
         {
-            var tool = HostRun.RunIn(data, saves, new[] { "UserShipEditorStandAlone", "10" },
+            var tool = RunTool(data,
                 "call Button@managePlayerButton OnSubmit null", "frames 1", "call Button@StartingInventoryButton OnSubmit null", "frames 1",
                 "call Toggle@startingInventoryPanel/slotParent set_isOn true", "call StartingInventoryPanel OnEdit", "call StartingInventoryPanel OnClickChangeItem",
                 "call TMP_InputField@startingInventoryPanel/searchInput set_text ration", "call Toggle@startingInventoryPanel/itemNameToggle set_isOn true",
                 "call StartingInventoryPanel SearchItemSlot", "call Toggle@itemSlotParent set_isOn true", "call StartingInventoryPanel ChangeLocationType 1",
                 "call StartingInventoryPanel Save", "call StartingInventoryPanel RemoveItem", "call StartingInventoryPanel Save", "call StartingInventoryPanel Back",
+                "call Button@StartingConfigurationButton OnSubmit null", "frames 1", "call Toggle@playerInfoToggle set_isOn true",
+                "call TMP_InputField@playerInfoPanel/FirstNameText set_text Grace", "call StartingConfigurationPanel Apply", "call StartingConfigurationPanel Back",
+                "call Button@BackgroundCareerButton OnSubmit null", "frames 1", "call BackgroundCareerPanel OnClickCreer Combatant", "call BackgroundCareerPanel AddItem",
+                "call BackgroundCareerPanel Save", "call BackgroundCareerPanel Back",
                 "call Button@HomeNationButton OnSubmit null", "frames 1", "call HomeNationPanel OnSelectNation AK", "call HomeNationPanel OnClickChangeShip",
                 "call Toggle@homeNationPanel/slotParent#1 set_isOn true", "call HomeNationPanel Save", "quit");
             Assert.DoesNotContain("Exception", tool);
             var setup = Path.Combine(data, "StreamingAssets", "ContentCreationData", "ManagePlayer");
             var inventory = File.ReadAllText(Path.Combine(setup, "StartingInventoryData.json"));
             Assert.Matches("\\[\\s*\\{\\s*\"itemId\": \"ration_pack\",\\s*\"locationType\": \"Warehouse\"\\s*\\}\\s*\\]", inventory);
+            Assert.Contains("\"FirstName\": \"Grace\",", File.ReadAllText(Path.Combine(setup, "StartConfigurationData.json")));
+            Assert.Matches("\"itemId\": \"storage0\",\\s*\"locationType\": \"Ship\"\\s*\\}\\s*\\],\\s*\"item_Logistician\"", File.ReadAllText(Path.Combine(setup, "BackgroundCareerData.json")));
             Assert.Contains("\"defaultShipId_AK\": 1,", File.ReadAllText(Path.Combine(setup, "HomeNationData.json")));
 
-            if (Directory.Exists(saves)) Directory.Delete(saves, true);
-            var game = HostRun.RunIn(data, saves, new string[0], HostRun.NewGame.Concat(new[] { "call PlayerAirship GetPlayerShip", "quit" }).ToArray());
+            var names = Array.FindIndex(HostRun.NewGame, c => c.StartsWith("call TMP_InputField@firstNameField"));
+            var game = HostRun.RunIn(data, saves, new string[0], HostRun.NewGame.Take(names).Append("call TMP_InputField@firstNameField get_text")
+                .Concat(HostRun.NewGame.Skip(names)).Concat(new[] { "call PlayerAirship GetPlayerShip", "quit" }).ToArray());
             Assert.DoesNotContain("Exception", game);
+            Assert.Contains("[host] TMP_InputField@firstNameField.get_text returned Grace", game);
             Assert.Contains("[host] PlayerAirship.GetPlayerShip returned Tramp Frigate (Airship)", game);
         }
         finally
@@ -60,6 +76,95 @@ public class ToolsJobsTests
             Directory.Delete(data, true);
             if (Directory.Exists(saves)) Directory.Delete(saves, true);
         }
+    }
+
+    // The airframe editor widens frame 0 by a column (an unknown size is ignored, L taken) and saves its grid where the game
+    // reads it; a new airframe seeded from it keeps its grid under its own row; the ship editor then builds ship 0 on the
+    // widened frame, and a new preset ship made from frame 0 joins the ships' list.
+    [Fact]
+    public void AirframeAndShipEditorsSaveWhatTheShipEditorReads()
+    {
+        var data = CopyOfAssets();
+        try
+        {
+            var output = RunTool(data, "pointer 1500,900",
+                "call Button@manageAirshipButton OnSubmit null", "frames 1", "call Button@ManageAirframeButton OnSubmit null", "frames 2",
+                "call Button@midAirframeEditorButton OnSubmit null", "frames 1",
+                "call Toggle@AirframeDataPanel/frameSlotParent/RectTransform set_isOn true", "call ShipEditorStandAloneManager OnOK", "frames 2",
+                "call Button@AddColumnButton OnSubmit null", "frames 1",
+                "call AirframeDataPanel OnChangeAirframeSize XXL", "call TextMeshProUGUI@airframeSizeText get_text",
+                "call AirframeDataPanel OnChangeAirframeSize L", "call TextMeshProUGUI@airframeSizeText get_text",
+                "call Button@confirmationSaveGridButton OnSubmit null", "frames 2", "call AirframeDataPanel NewAirframeData", "frames 2",
+                "call ManageAirShipTool Back", "frames 1", "call Button@ManageShipsButton OnSubmit null", "frames 2",
+                "call Toggle@ShipEditorStandAloneManager/slotParent/RectTransform set_isOn true", "call ShipEditorStandAloneManager OnOK", "frames 2",
+                "call Airship GetShipWidth", "call ShipEditorStandAloneManager OnOK", "frames 2",
+                "call ShipEditorStandAloneManager OnBack", "frames 1",
+                "call Toggle@ShipEditorStandAloneManager/frameSlotParent/RectTransform set_isOn true", "call ShipEditorStandAloneManager OnOK", "frames 2",
+                "call ShipEditorStandAloneManager OnOK", "frames 2", "list ShipEditorStandAloneManager/slotParent/RectTransform(Clone)/ShipId", "quit");
+            Assert.DoesNotContain("Exception", output);
+            Assert.Matches("airframeSizeText.get_text returned M\\s+.*airframeSizeText.get_text returned L", output);
+            var grids = Path.Combine(data, "StreamingAssets", "ShipsData", "GridLayout");
+            Assert.Equal(5, Newtonsoft.Json.JsonConvert.DeserializeObject<ShipGridData>(File.ReadAllText(Path.Combine(grids, "0.json"))).PartGrid.Length);
+            Assert.Equal(5, Newtonsoft.Json.JsonConvert.DeserializeObject<ShipGridData>(File.ReadAllText(Path.Combine(grids, "1.json"))).PartGrid.Length);
+            Assert.Contains("[host] Airship.GetShipWidth returned 5", output);
+            Assert.Equal(3, Regex.Matches(output, "slotParent/RectTransform\\(Clone\\)/ShipId: ").Count);
+        }
+        finally { Directory.Delete(data, true); }
+    }
+
+    // The fleet editor adds ships to the fleet up to its three, puts the second-hand frigate second under the pirate AI and saves
+    // the fleet, which the list shows again from the fleet table.
+    [Fact]
+    public void FleetEditorSavesTheFleetItLists()
+    {
+        var data = CopyOfAssets();
+        try
+        {
+            var output = RunTool(data,
+                "call Button@manageAirshipButton OnSubmit null", "frames 1", "call Button@ManageFleetButton OnSubmit null", "frames 1",
+                "call FleetEditor Apply", "call Toggle@fleetSlotParent/RectTransform set_isOn true", "call FleetEditor Apply", "frames 1",
+                "call FleetEditor AddShip", "call FleetEditor AddShip", "call FleetEditor AddShip", "frames 1",
+                "call Button@shipSlotParent/RectTransform(Clone)/ShipInfo#1 OnSubmit null", "call Toggle@shipSelectionSlotParent/RectTransform(Clone)#1 set_isOn true",
+                "call FleetEditor Apply", "frames 1",
+                "call Button@shipSlotParent/RectTransform(Clone)/AI#1 OnSubmit null", "call Toggle@AISlotParent/RectTransform(Clone) set_isOn true",
+                "call FleetEditor Apply", "frames 1", "call FleetEditor Apply", "frames 1",
+                "call UnityEngine.UI.Text@fleetSlotParent/RectTransform(Clone)/Escort2 get_text", "quit");
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("Escort2.get_text returned M", output);
+            var fleet = File.ReadAllText(Path.Combine(data, "Databox", "GameDataCenter", "fleet.json"));
+            Assert.Contains("\"Ships\":[{\"$type\":\"Databox.IntListType, Stubs\",\"_value\":[0,1,0]", fleet);
+            Assert.Contains("\"_value\":[\"Pirate\",\"Pirate\",\"Survival\"]", fleet);
+        }
+        finally { Directory.Delete(data, true); }
+    }
+
+    // The AI editor lists the sub states, adds an action to one (the pick written back to the state asset the game's AI loads,
+    // seen when the state is opened again), ignores removing a transition with none picked, and adds then removes a state.
+    [Fact]
+    public void AiEditorEditsTheStatesTheGameLoads()
+    {
+        int states = Directory.GetFiles(Path.Combine(UnityEngine.Application.dataPath, "Resources", "EnemyAIBehavior", "States", "SubStates"), "*.json", SearchOption.AllDirectories).Length;
+        var output = Run("UserShipEditorStandAlone",
+            "call Button@manageAirshipButton OnSubmit null", "frames 1", "call Button@ManageAIButton OnSubmit null", "frames 1",
+            "call AIEditor OnClickSubState", "frames 1",
+            "call Toggle@subStateSelectionSlotParent/RectTransform(Clone) set_isOn true", "call AIEditor Apply", "frames 1",
+            "call AIEditor AddAction", "frames 1", "call Toggle@actionSlotParent/RectTransform(Clone)#1 set_isOn true", "call AIEditor EditAction", "frames 1",
+            "call TextMeshProUGUI@actionSelectionSlotParent/RectTransform(Clone)/BehaviorName#2 get_text",
+            "call Toggle@actionSelectionSlotParent/RectTransform(Clone)#2 set_isOn true", "frames 1",
+            "call AIEditor RemoveTransition", "call AIEditor Apply", "frames 1",
+            "call AIEditor OnClickSubState", "frames 1", "call Toggle@subStateSelectionSlotParent/RectTransform(Clone) set_isOn true", "call AIEditor Apply", "frames 1",
+            "call TextMeshProUGUI@actionSlotParent/RectTransform(Clone)/Name#1 get_text", "list transitionSlotParent/RectTransform(Clone)/DecisionButton/Name",
+            "call AIEditor Back", "call AIEditor OnClickSubState", "frames 1", "call AIEditor OnChangeName Boarding", "call AIEditor CreateNewState", "frames 1",
+            $"call TextMeshProUGUI@subStateSelectionSlotParent/RectTransform(Clone)/BehaviorName#{states} get_text",
+            $"call Toggle@subStateSelectionSlotParent/RectTransform(Clone)#{states} set_isOn true", "call AIEditor RemoveState", "frames 1",
+            "list subStateSelectionSlotParent/RectTransform(Clone)/BehaviorName", "quit");
+        Assert.DoesNotContain("Exception", output);
+        var picked = Regex.Match(output, "BehaviorName#2.get_text returned (\\w+)").Groups[1].Value;
+        Assert.NotEqual("", picked);
+        Assert.Contains("Name#1.get_text returned " + picked, output);
+        Assert.Contains("transitionSlotParent/RectTransform(Clone)/DecisionButton/Name: ", output);
+        Assert.Contains($"BehaviorName#{states}.get_text returned Boarding", output);
+        Assert.Equal(states, Regex.Matches(output, "subStateSelectionSlotParent/RectTransform\\(Clone\\)/BehaviorName: ").Count);
     }
 
     // The terrain tiles the camera sees around the ship are made where the coastline runs and meshed in the background; once the
