@@ -163,6 +163,7 @@ namespace Host
         public static readonly Dictionary<string, string> ResourcePrefabs = new Dictionary<string, string>
         {
             ["Ports/PF_PortAsset_StarterPort"] = "PortIsland",
+            ["Ports/PF_PortAsset_Outpost"] = "PortIsland",
         };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its

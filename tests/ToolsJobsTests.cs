@@ -193,6 +193,21 @@ public class ToolsJobsTests
         Assert.Contains("container/Tree Terrain: Transform, Terrain, TerrainCollider", output);
     }
 
+    // Shift with an arrow loads a port row's prefab in place of the one shown (the same row, then the next); an arrow alone
+    // loads nothing.
+    [Fact]
+    public void PortPreviewLoadsThePortsOfItsTable()
+    {
+        var output = Run("PortPreview", "key LeftShift hold", "key UpArrow", "frames 2", "key RightArrow", "frames 2", "key LeftShift release",
+            "key RightArrow", "frames 2", "list PortPreviewManager/", "quit");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("0 : count : 1", output);
+        Assert.Contains("1 : count : 2", output);
+        Assert.DoesNotContain(": count : 3", output);
+        Assert.Contains("PortPreviewManager/PF_PortAsset_Outpost(Clone): RectTransform, PortIsland", output);
+        Assert.DoesNotContain("PF_PortAsset_StarterPort(Clone)", output);
+    }
+
     [Fact]
     public void RiverTestBedDrawsItsColourMap()
     {
