@@ -45,7 +45,8 @@ namespace Host
                 "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager", "GameMenuEvents", "FiringArcManager",
             },
             ["MAINMENU"] = new[] { "MainMenuController", "ApplicationManager", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
-            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
+            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager",
+                "IslandsSpawner", "CloudStack" }, // the spawner's islands, whose surface clones join the cloud stack,
             ["PORT"] = new[] { "PortController" },
             ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
             ["PVPMenu"] = new[] { "PVPMenuController" },
@@ -154,6 +155,7 @@ namespace Host
             ["PartManager.PrefabStorageParts"] = new[] { "StoragePart" },
             ["PartManager.PrefabProtectionParts"] = new[] { "ProtectionPart" },
             ["PartManager.PrefabRiderBayParts"] = new[] { "RiderBayPart" },
+            ["IslandsSpawner.islandPrefabs"] = new[] { "IslandLocationPoint" },
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
             ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile;+BoxCollider;+Rigidbody" },
         };
@@ -251,6 +253,7 @@ namespace Host
             ["ManagePlayerTool"] = "active=false", // the tools' objects are hidden at load, as ContentCreationManager.Start leaves them
             ["ManageAirShipTool"] = "active=false",
             ["ManagePlacesTool"] = "active=false",
+            ["IslandsSpawner"] = "playerRadius=5;playerOuterRadius=6;islandRadius=1;scale=10", // scale as its comment gives it
             ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
             ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
             ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
@@ -566,7 +569,12 @@ namespace Host
                             filled = slotted;
                         }
                         if (filled is IList { Count: 0 } assets && PrefabLists.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var specs))
-                            foreach (var spec in specs) assets.Add(Prefab(f.FieldType.GetGenericArguments()[0], spec));
+                        {
+                            var element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+                            var made = specs.Select(spec => Prefab(element, spec)).ToArray();
+                            if (f.FieldType.IsArray) { var array = Array.CreateInstance(element, made.Length); Array.Copy(made, array, made.Length); filled = array; }
+                            else foreach (var prefab in made) assets.Add(prefab);
+                        }
                         if (filled is IList { Count: 0 } items && RootLists.Contains(f.DeclaringType.Name + "." + f.Name))
                             foreach (var r in roots.Where(f.FieldType.GetGenericArguments()[0].IsInstanceOfType)) items.Add(r);
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);

@@ -182,6 +182,20 @@ public class ToolsJobsTests
         Assert.DoesNotContain("Grid X:3", after);
     }
 
+    // In travel, the islands spawner places an island from its prefabs where the noise peaks in the player's surroundings.
+    [Fact]
+    public void IslandsSpawnerPlacesIslandsAroundThePlayer()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = HostRun.Run(saves, HostRun.NewGame.Concat(new[] { "frames 300", "list IslandsSpawner/IslandLocationPoint", "quit" }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            Assert.Matches("\\[TRAVEL\\] IslandsSpawner/IslandLocationPoint\\(Clone\\): .*IslandLocationPoint", output);
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
     // The island's height map feeds its terrain, split in tiles of at most 100 samples, and the trees' terrain.
     [Fact]
     public void ProceduralIslandBuildsItsTerrainFromItsHeightMap()
