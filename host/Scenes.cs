@@ -117,6 +117,10 @@ namespace Host
             ["MerchantPlayerOfferSection.filterBG"] = typeof(MerchantPlayerOfferFilter),
             ["MerchantPlayerOfferSection.subFilterTabGrp"] = typeof(MerchantPlayerOfferFilter),
             ["MerchantPlayerOfferSection.defaultSubFilterTab"] = typeof(MerchantPlayerOfferFilter),
+            ["ShipInformationPopup.gridCycleSprites"] = typeof(ShipGridPanel.GridDisplayMode), // "at least as long as gridCycleGridDisplayMode"
+            ["ShipInformationPopup.gridCyclePresetWording"] = typeof(ShipGridPanel.GridDisplayMode),
+            ["BaseTutorialController.tutorialActionText"] = 3, // a row per action of a lesson's step (at most three in the shipped lessons)
+            ["BaseTutorialController.tutorialCheckMarkAnim"] = 3,
             ["HowToPlayPanel.tabGrpList"] = 3, // the pages' tabs (Under)
             ["HowToPlayPanel.tabToggleList"] = 3,
             ["HowToPlayPanel.defaultToggleInTabList"] = 3,
@@ -171,11 +175,13 @@ namespace Host
         // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null),
         // "new=ARGS" for an asset made with those arguments (an image's size);
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
-        // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
-        // them; or a root component of the scenes (TYPE -> "field=value;..."), or one beside a script (SCRIPT+TYPE).
+        // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only, "SCENE:HOLDER TYPE.field" in one
+        // scene only), where the holder's code fixes them; or a root component of the scenes (TYPE -> "field=value;..."), or one
+        // beside a script (SCRIPT+TYPE).
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
+            ["Tutorial_Combat:ShipBattlePanel.cargoStorageText"] = "none", // a tutorial's player has no cargo (the panel's code checks)
             ["Minimap.mapModule"] = "mapMode=Minimap",
             ["TimelineManager.cinematicDummyShip"] = "active=false",
             ["CareerProfileCreation.careerBgToggles"] = "+Animator", // Select/Deselect triggers
@@ -191,6 +197,7 @@ namespace Host
             ["MainMenuController.loadGamePanel"] = "panelMode=Load",
             ["GameOverManager.loadGamePanel"] = "panelMode=Load",
             ["ShipEditorLoadoutManager.shipGridPanel"] = "+UiTransitionComponent", // its transition in as the editor starts
+            ["ShipEditorTutorialManager.shipGridPanel"] = "+UiTransitionComponent",
             ["ShipStatusPanel.previewPartParent"] = "active=false", // holds a part only to read its stats
             ["ShipStatusGrp.previewPartParent"] = "active=false",
             ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page scrolls (GetScrollRects)
@@ -227,6 +234,8 @@ namespace Host
             ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
             ["RebindingButton.button"] = "under=holder", // its button and label sit under it (InitRebindingKey looks there when unset)
             ["RebindingButton.text"] = "under=holder",
+            ["TutorialLessonPanel.selectToggle"] = "under=holder", // each lesson's toggles sit on its entry
+            ["TutorialLessonPanel.completeToggle"] = "under=holder",
             ["FleetEditor.fleetSlotTemplate"] = "+Toggle;ID/+UnityEngine.UI.Text;FleetName/+UnityEngine.UI.Text;FlashShip/+UnityEngine.UI.Text;Escort1/+UnityEngine.UI.Text;Escort2/+UnityEngine.UI.Text;ThreatLv/+UnityEngine.UI.Text;FleetSpeed/+UnityEngine.UI.Text",
             ["FleetEditor.shipSlotTemplate"] = "ShipInfo/+Button;ShipInfo/ShipID/+TextMeshProUGUI;ShipInfo/ShipName/+TextMeshProUGUI;ShipInfo/ShipSize/+TextMeshProUGUI;AI/+Button;AI/AIType/+TextMeshProUGUI",
             ["FleetEditor.shipSelectionSlotTemplate"] = "+Toggle;ShipId/+UnityEngine.UI.Text;FrameName/+UnityEngine.UI.Text;FrameId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text",
@@ -266,6 +275,7 @@ namespace Host
             ["WorldMapModule.zoomSetting"] = "[{key:'World',desiredPixelPerKm:0.01},{key:'Region',desiredPixelPerKm:0.1},{key:'Local',desiredPixelPerKm:1}]",
             ["WorldMapModule.defaultZoomSetting"] = "['World','Region','Local']", // a port's focus opens at level 2
             ["WorldMapModule.minimapZoomSetting"] = "['Local']",
+            ["ShipInformationPopup.gridCycleGridDisplayMode"] = "['Parts','Grid']", // the grid button cycles through both views
         };
 
         // Components a script's object carries in every scene, which its code (or a base class's) takes with GetComponent on its
@@ -418,7 +428,7 @@ namespace Host
 
         static void Build(Scene scene, string[] roots)
         {
-            var loader = new Loader();
+            var loader = new Loader { sceneName = scene.name };
             var objects = new List<GameObject>();
             foreach (var root in roots)
             {
@@ -465,6 +475,7 @@ namespace Host
         {
             public readonly List<Component> roots = new List<Component>();
             public bool prefabs;
+            public string sceneName;
             bool template;
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly List<GameObject> parts = new List<GameObject>();
@@ -606,7 +617,7 @@ namespace Host
             // own. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
             Object Reference(Type type, bool prefab, string key, string name = null, string[] under = null)
             {
-                var set = Set.GetValueOrDefault(key);
+                var set = Set.GetValueOrDefault(sceneName + ":" + key) ?? Set.GetValueOrDefault(key);
                 if (set == "none") return null;
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 var first = set?.Split(';')[0];

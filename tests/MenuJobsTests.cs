@@ -75,6 +75,73 @@ public class MenuJobsTests
         }
     }
 
+    static readonly string[] OpenTutorials = { "call LanguageSelectionMenu OnConfirmSelectLanguage", "frames 400", "key Space", "frames 200", "call MainMenuController OpenTutorials", "frames 30" };
+
+    static string[] Begin(string lesson) => new[]
+    {
+        $"call Toggle@{lesson}/selectToggle set_isOn true", $"call TutorialsPanel OnSelectTutorial TutorialLessonPanel@{lesson}", "call Button@beginButton get_interactable",
+        "call TutorialsPanel OnBeginTutorialClick", "frames 300", "call TextMeshProUGUI@tutorialHeaderText get_text",
+    };
+
+    static string[] Headers(string output) => output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@tutorialHeaderText")).Select(l => l.Split(' ').Last()).ToArray();
+
+    // The combat lesson spawns the player's ship and an enemy, then waits for time to be stopped (another speed doesn't count)
+    // and the enemy's information to be opened; done, it is recorded and the quit button returns to the tutorials list. Left
+    // half-way from the in-game settings, it returns to the list unrecorded.
+    [Fact]
+    public void TheCombatTutorialRunsItsStepsAndIsRecorded()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = Run(saves, OpenTutorials.Concat(Begin("Combat")).Concat(new[]
+            {
+                "call InGameSideSettingsPanel OnClickExitToMainMenu", "call ConfirmationPanel OnClickConfirm", "frames 300", "call Toggle@Combat/completeToggle get_isOn",
+            }).Concat(Begin("Combat")).Concat(new[]
+            {
+                "list Tutorial_Combat] TutorialCombatController/", "call SpeedControlPanel SetX2Speed true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "call SpeedControlPanel SetX0Speed true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "call TutorialCombatController ShowEnemyShipInformation ShipBattlePanel@enemyPanels[0]", "frames 5",
+                "call BaseTutorialController OnQuitToMainMenu", "frames 300", "list scene", "call Toggle@Combat/completeToggle get_isOn", "quit",
+            }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("[Tutorial_Combat] TutorialCombatController/PlayerAirshipTutorial:", output);
+            Assert.Equal(new[] { "tutorial_combat_stoptime", "tutorial_combat_stoptime", "tutorial_combat_stoptime", "tutorial_combat_enemyinfo" }, Headers(output));
+            Assert.Equal(new[] { "False", "True" }, output.Split('\n').Where(l => l.Contains("completeToggle.get_isOn")).Select(l => l.Trim().Split(' ').Last()));
+            Assert.Contains("scene MAINMENU (active)", output);
+        }
+        finally
+        {
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        }
+    }
+
+    // The shipyard lesson sets up the player's airframe in the editor, then waits for the colour tab (the officer tab first
+    // doesn't count) and the officer tab; done, it is recorded and the quit button returns to the tutorials list.
+    [Fact]
+    public void TheShipyardTutorialRunsItsStepsAndIsRecorded()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = Run(saves, OpenTutorials.Concat(Begin("Shipyard")).Concat(new[]
+            {
+                "call Toggle@officerToggle set_isOn true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "call Toggle@colorPaletteToggle set_isOn true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "call Toggle@officerToggle set_isOn false", "call Toggle@officerToggle set_isOn true", "frames 5",
+                "call BaseTutorialController OnQuitToMainMenu", "frames 300", "list scene", "call Toggle@Shipyard/completeToggle get_isOn", "quit",
+            }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            Assert.Equal(new[] { "tutorial_shipyard_color", "tutorial_shipyard_color", "tutorial_shipyard_officer" }, Headers(output));
+            Assert.Contains("[host] Toggle@Shipyard/completeToggle.get_isOn returned True", output);
+            Assert.Contains("scene MAINMENU (active)", output);
+        }
+        finally
+        {
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        }
+    }
+
     // Quitting from the main menu ends the program: its quit button at once, the menu's exit after a confirmation (a cancel
     // keeps the game running); nothing typed after it runs.
     [Fact]
