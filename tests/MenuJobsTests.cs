@@ -15,7 +15,8 @@ public class MenuJobsTests
     static string Returned(string option, int value) => $"[host] OptionGroupList@MAINMENU/{option}.get_CurrentValue returned {value}";
 
     // Each tab's change is applied and kept in PlayerPrefs across a quit and a second start (which, with the language saved,
-    // skips the picker); a change left unapplied prompts on leaving its tab and is undone; reset to defaults restores a tab.
+    // skips the picker); a change left unapplied prompts on leaving its tab and is undone; a key already used by another action
+    // prompts and, confirmed, leaves that action unbound; reset to defaults restores a tab.
     [Fact]
     public void SettingsAreKeptAcrossAQuitAndASecondStart()
     {
@@ -31,20 +32,30 @@ public class MenuJobsTests
                 "call OptionGroupList@MAINMENU/cameraShake NextOption", "call SettingMenuPanel@MAINMENU Apply",
                 "call SettingMenuPanel@MAINMENU SwitchToDisplay true", "frames 30", "call OptionGroupList@MAINMENU/vSyncOption NextOption", "call SettingMenuPanel@MAINMENU Apply",
                 "call SettingMenuPanel@MAINMENU SwitchToContent true", "frames 30", "call OptionGroupList@MAINMENU/languageOption NextOption", "call SettingMenuPanel@MAINMENU Apply",
-                "call SettingMenuPanel@MAINMENU SwitchToKeyBinding true", "frames 30", "call SettingMenuPanel@MAINMENU Back", "frames 30", "quit",
+                "call SettingMenuPanel@MAINMENU SwitchToAudio true", "frames 30", "call OptionGroupBar@MAINMENU/musicBar DecreaseValue",
+                "call AudioSettingPanel@MAINMENU SetMusicVolume 25", "call SettingMenuPanel@MAINMENU Apply",
+                "call SettingMenuPanel@MAINMENU SwitchToKeyBinding true", "frames 30", "call Button@MAINMENU/bindingPanel/OpenMap/button OnSubmit null", "key C",
+                "call ConfirmationPanel IsOpen", "call ConfirmationPanel OnClickConfirm", "call SettingMenuPanel@MAINMENU Apply",
+                "call SettingMenuPanel@MAINMENU Back", "frames 30", "quit",
             }).ToArray());
             Assert.DoesNotContain("Exception", first);
-            Assert.Equal(new[] { "False", "True" }, first.Split('\n').Where(l => l.Contains("ConfirmationPanel.IsOpen")).Select(l => l.Trim().Split(' ').Last()));
+            // No prompt on opening; one for the unapplied tab, one for the key already used by the cargo.
+            Assert.Equal(new[] { "False", "True", "True" }, first.Split('\n').Where(l => l.Contains("ConfirmationPanel.IsOpen")).Select(l => l.Trim().Split(' ').Last()));
 
             var second = Run(saves, ToMenu.Concat(new[]
             {
                 "call MainMenuController OpenSettingMenu", "frames 30",
                 Value("shadowOption"), Value("renderDistanceOption"), Value("cameraShake"), Value("vSyncOption"), Value("languageOption"),
+                "call OptionGroupBar@MAINMENU/musicBar get_CurrentValue", "call SettingMenuPanel@MAINMENU SwitchToKeyBinding true", "frames 30",
+                "call TextMeshProUGUI@MAINMENU/bindingPanel/OpenMap/text get_text", "call TextMeshProUGUI@MAINMENU/bindingPanel/OpenCargo/text get_text",
                 "call SettingMenuPanel@MAINMENU SwitchToGraphic true", "frames 30", "call SettingMenuPanel@MAINMENU ResetToDefault", Value("shadowOption"), "quit",
             }).ToArray());
             Assert.DoesNotContain("Exception", second);
             foreach (var (option, value) in new[] { ("shadowOption", 2), ("renderDistanceOption", 2), ("cameraShake", 1), ("vSyncOption", 2), ("languageOption", 1), ("shadowOption", 1) })
                 Assert.Contains(Returned(option, value), second);
+            Assert.Contains("[host] OptionGroupBar@MAINMENU/musicBar.get_CurrentValue returned 25", second);
+            Assert.Contains("OpenMap/text.get_text returned C [Keyboard]", second);
+            Assert.Contains("OpenCargo/text.get_text returned \n", second);
             Assert.Contains("\"selected-locale\": \"zh-Hans\"", File.ReadAllText(Path.Combine(saves, "PlayerPrefs.json")));
         }
         finally
@@ -143,7 +154,8 @@ public class MenuJobsTests
     }
 
     // Quitting from the main menu ends the program: its quit button at once, the menu's exit after a confirmation (a cancel
-    // keeps the game running); nothing typed after it runs.
+    // keeps the game running); nothing typed after it runs. The first launch kept the offered language, so the second start
+    // goes past the picker by itself.
     [Fact]
     public void QuitEndsTheProgram()
     {
