@@ -222,6 +222,22 @@ public class ToolsJobsTests
         Assert.DoesNotContain("PF_PortAsset_StarterPort(Clone)", output);
     }
 
+    // The effects test bed makes a button per projectile of the table; each press fires one from the bullet pool, which flies on.
+    [Fact]
+    public void VfxTestBedFiresTheTablesProjectiles()
+    {
+        var output = Run("TestVfxComponent", "frames 5", "call UnityEngine.UI.Text@projectilePanel/Button(Clone)/Text get_text",
+            "call Button@projectilePanel/Button(Clone) OnSubmit null", "frames 1", "call Transform@RegularProjectile(Clone)_0 get_position",
+            "frames 10", "call Transform@RegularProjectile(Clone)_0 get_position", "call Button@projectilePanel/Button(Clone) OnSubmit null", "frames 2",
+            "list RegularProjectile(Clone)_1", "quit");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Matches("Text.get_text returned \\w+ - ", output);
+        var z = Regex.Matches(output, @"_0.get_position returned \([-\d.]+, [-\d.]+, ([-\d.]+)\)");
+        Assert.Equal(2, z.Count);
+        Assert.True(float.Parse(z[1].Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > float.Parse(z[0].Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture));
+        Assert.Contains("BulletPoolManager/RegularProjectile(Clone)_1: ", output);
+    }
+
     [Fact]
     public void RiverTestBedDrawsItsColourMap()
     {
