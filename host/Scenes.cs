@@ -127,6 +127,20 @@ namespace Host
             ["SceneBGM.bgmWwiseEvents"] = 2, // travel's calm (0) and hostile (1) tracks
             ["MatchLobbyPanel.playerTeams"] = 2, // the white and black teams (TeamIndex 0 or not)
             ["LobbyTeamPanel.playerFleetPanels"] = (int)PVPGameSettings.MAX_SHIPS, // a slot per player in a team
+            ["PvpNameIndicator.factionSprites"] = 2, // a team's (PVPAirship.TeamIndex)
+            ["PvpNameIndicator.factionColors"] = 2,
+            ["BattleResultPanel.playerNames"] = 2, // a team's (the factions' order)
+            ["BattleResultPanel.winnerGraphics"] = 2,
+            ["BattleResultPanel.fleetBattleStats"] = 2,
+            ["FleetBattleStat.shipRectTransfroms"] = (int)PVPGameSettings.MAX_SHIPS, // a row per ship of the team
+            ["FleetBattleStat.shipIcons"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.shipNameTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.killDeathTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.damageTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.topDamageTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.damageTakeTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["PVPMap.FactionSpawnPoints"] = 2, // the white and black teams' points (PVPAirship.TeamIndex)
+            ["PVPFactionSpawnPoints.Teams"] = (int)PVPGameSettings.MAX_SHIPS, // a point per slot of the team
             ["FiringChainWithDetailPanel.orientationToggles"] = typeof(OrientationTypes), // "ordered like OrientationTypes"
             ["MapGeneratorManager.detailLevels"] = 1, // one detail level at least (CalculateTerrainLOD)
             ["BackgroundCareerPanel.itemToggles_Combatant"] = 4, // a career's items, at most 4 (AddItem)
@@ -154,6 +168,7 @@ namespace Host
             ["PartManager.PrefabProtectionParts"] = new[] { "ProtectionPart" },
             ["PartManager.PrefabRiderBayParts"] = new[] { "RiderBayPart" },
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
+            ["PVPController.map"] = new[] { "" }, // map 0, the settings' default
             ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile;+BoxCollider;+Rigidbody" },
         };
 
@@ -172,7 +187,7 @@ namespace Host
         // "new=ARGS" for an asset made with those arguments (an image's size);
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
-        // them; or a root component of the scenes (TYPE -> "field=value;...", "active=false" for its object kept inactive at load), or one beside a script (SCRIPT+TYPE).
+        // them ("SCENE:HOLDER TYPE.field" in that scene only); or a root component of the scenes (TYPE -> "field=value;...", "active=false" for its object kept inactive at load), or one beside a script (SCRIPT+TYPE).
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -182,6 +197,16 @@ namespace Host
             ["LanguageSelectionMenu.languageTogglePrefab"] = "+Toggle;+TextMeshProUGUI",
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
+            ["PVPAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
+            ["PVP:ShipBattlePanel.cargoStorageText"] = "none", // no cargo in PvP (the count reads the campaign's profile)
+            // The PvP map's spawn points, a point under each slot's object, where PVPController places ships with no map: on a
+            // circle of 200 around the middle, the teams facing each other (GetSpawnPosition, GetSpawnRotation).
+            ["PVPFactionSpawnPoints.Teams[0,0]"] = "position=173.2,0,-100;rotation=0,270,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[0,1]"] = "position=200,0,0;rotation=0,270,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[0,2]"] = "position=173.2,0,100;rotation=0,270,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[1,0]"] = "position=-173.2,0,100;rotation=0,90,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[1,1]"] = "position=-200,0,0;rotation=0,90,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[1,2]"] = "position=-173.2,0,-100;rotation=0,90,0;Point/+Transform",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
             ["PortController.buildingButtonTemplate"] = "+ParentNotifyableUI", // a district's facilities notify through its button
             ["PortIsland.treeGenerator"] = "none", // the plainest port island grows no trees
@@ -431,7 +456,7 @@ namespace Host
 
         static void Build(Scene scene, string[] roots)
         {
-            var loader = new Loader { nested = Nested.Contains(scene.name) };
+            var loader = new Loader { nested = Nested.Contains(scene.name), sceneName = scene.name };
             var asleep = new HashSet<GameObject>();
             var objects = new List<GameObject>();
             foreach (var root in roots)
@@ -479,6 +504,7 @@ namespace Host
         {
             public readonly List<Component> roots = new List<Component>();
             public bool prefabs, nested;
+            public string sceneName;
             bool template;
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly List<GameObject> parts = new List<GameObject>();
@@ -550,18 +576,26 @@ namespace Host
                             var keys = slots is Type { IsAbstract: true, IsSealed: true } k ? k.GetFields().Where(c => c.IsLiteral).Select(c => (string)c.GetValue(null)).ToArray() : null;
                             int n = keys?.Length ?? (slots is Type e ? Enum.GetValues(e).Length : (int)slots);
                             if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
+                            // A numbered slot's key is its index, after the index of the slot that holds it ("1,2").
+                            var outer = slotKey;
                             for (int i = 0; i < n; i++)
                             {
-                                slotKey = keys?[i];
-                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, f.DeclaringType.Name + "." + f.Name, $"{f.Name}[{i}]") : Value(element, null, f, type);
-                                slotKey = null;
+                                slotKey = keys?[i] ?? (outer == null ? "" : outer + ",") + i;
+                                var key = f.DeclaringType.Name + "." + f.Name;
+                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.ContainsKey($"{key}[{slotKey}]") ? $"{key}[{slotKey}]" : key, $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                slotKey = outer;
                                 if (keys != null) element.GetField("key")?.SetValue(v, keys[i]);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
                             }
                             filled = slotted;
                         }
                         if (filled is IList { Count: 0 } assets && PrefabLists.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var specs))
-                            foreach (var spec in specs) assets.Add(Prefab(f.FieldType.GetGenericArguments()[0], spec));
+                        {
+                            var element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+                            if (f.FieldType.IsArray) filled = assets = Array.CreateInstance(element, specs.Length);
+                            for (int i = 0; i < specs.Length; i++)
+                                if (f.FieldType.IsArray) assets[i] = Prefab(element, specs[i]); else assets.Add(Prefab(element, specs[i]));
+                        }
                         if (filled is IList { Count: 0 } items && RootLists.Contains(f.DeclaringType.Name + "." + f.Name))
                             foreach (var r in roots.Where(f.FieldType.GetGenericArguments()[0].IsInstanceOfType)) items.Add(r);
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
@@ -620,7 +654,7 @@ namespace Host
             // own. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
             Object Reference(Type type, bool prefab, string key, string name = null, string[] under = null)
             {
-                var set = Set.GetValueOrDefault(key);
+                var set = Set.GetValueOrDefault(sceneName + ":" + key) ?? Set.GetValueOrDefault(key);
                 if (set == "none") return null;
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 var first = set?.Split(';')[0];
@@ -718,6 +752,12 @@ namespace Host
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
                     if (pair[0] == "layer") { go.layer = LayerMask.NameToLayer(pair[1]); continue; }
+                    if (pair[0] == "position" || pair[0] == "rotation")
+                    {
+                        var v = pair[1].Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                        if (pair[0] == "position") go.transform.localPosition = new Vector3(v[0], v[1], v[2]); else go.transform.localEulerAngles = new Vector3(v[0], v[1], v[2]);
+                        continue;
+                    }
                     if (pair[0] == "subEmitters")
                     {
                         for (int i = 0; i < int.Parse(pair[1]); i++)
