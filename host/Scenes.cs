@@ -45,7 +45,8 @@ namespace Host
                 "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager", "GameMenuEvents", "FiringArcManager",
             },
             ["MAINMENU"] = new[] { "MainMenuController", "ApplicationManager", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
-            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
+            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager",
+                "IslandsSpawner", "CloudStack" }, // the spawner's islands, whose surface clones join the cloud stack,
             ["PORT"] = new[] { "PortController" },
             ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
             ["PVPMenu"] = new[] { "PVPMenuController" },
@@ -55,7 +56,7 @@ namespace Host
             ["Shipyard"] = new[] { "ShipEditorManager" },
             ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager" },
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
-            // The content tools, opened alone in the editor: no SceneController, no PlayerManager.
+            // The content tools, opened alone in the editor: no SceneController, no PlayerManager (the editor's code guards it).
             ["UserShipEditorStandAlone"] = new[]
             {
                 "GameDataCenter", "GameDataCenter/AirframesManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
@@ -63,8 +64,9 @@ namespace Host
                 "GameDataCenter/OfficerVisualDataManager", "GameDataCenter/PortsTravelDataManager", "GameDataCenter/RandomEncounterDataManager",
                 "GameDataCenter/ScriptedEncounterDataManager", "GameDataCenter/ShipDefaultDataManager", "GameDataCenter/ShipPartDataManager",
                 "GameDataCenter/ShipPartLayoutDataManager", "GameDataCenter/ProjectilesDataManager", "GameDataCenter/ParasiteFighterDataManager",
+                "GameDataCenter/OfficerActiveSkillsDataManager", "GameDataCenter/OfficerPassiveSkillsDataManager", "WorldDataCenter", "WorldDataCenter/ItemWorldManager",
                 "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera#MainCamera", "InputSystemManager", "DebugConsoleManager",
-                "LocalizationManager", "IconSpriteManager", "PartManager", "AirshipManager", "AIManager", "ServerTime", "ItemTrackingManager",
+                "LocalizationManager", "IconSpriteManager", "PartManager", "AirshipManager", "AIManager", "ServerTime", "ItemTrackingManager", "OfficersManager", "OfficerSkillManager", "FloatingTextManager",
                 "ContentCreationManager", "ManagePlayerTool", "ManageAirShipTool", "ManageAirShipTool/ShipEditorStandAloneManager",
                 "ShipEditorStandAloneManager/AirframeDataPanel", "ManageAirShipTool/FleetEditor", "ManageAirShipTool/AIEditor", "ManagePlacesTool",
                 "ManagePlacesTool/WorldMapEditor",
@@ -117,6 +119,10 @@ namespace Host
             ["MerchantPlayerOfferSection.filterBG"] = typeof(MerchantPlayerOfferFilter),
             ["MerchantPlayerOfferSection.subFilterTabGrp"] = typeof(MerchantPlayerOfferFilter),
             ["MerchantPlayerOfferSection.defaultSubFilterTab"] = typeof(MerchantPlayerOfferFilter),
+            ["ShipInformationPopup.gridCycleSprites"] = typeof(ShipGridPanel.GridDisplayMode), // "at least as long as gridCycleGridDisplayMode"
+            ["ShipInformationPopup.gridCyclePresetWording"] = typeof(ShipGridPanel.GridDisplayMode),
+            ["BaseTutorialController.tutorialActionText"] = 3, // a row per action of a lesson's step (at most three in the shipped lessons)
+            ["BaseTutorialController.tutorialCheckMarkAnim"] = 3,
             ["HowToPlayPanel.tabGrpList"] = 3, // the pages' tabs (Under)
             ["HowToPlayPanel.tabToggleList"] = 3,
             ["HowToPlayPanel.defaultToggleInTabList"] = 3,
@@ -167,6 +173,7 @@ namespace Host
             ["PartManager.PrefabStorageParts"] = new[] { "StoragePart" },
             ["PartManager.PrefabProtectionParts"] = new[] { "ProtectionPart" },
             ["PartManager.PrefabRiderBayParts"] = new[] { "RiderBayPart" },
+            ["IslandsSpawner.islandPrefabs"] = new[] { "IslandLocationPoint" },
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
             ["PVPController.map"] = new[] { "" }, // map 0, the settings' default
             ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile;+BoxCollider;+Rigidbody" },
@@ -177,20 +184,23 @@ namespace Host
         public static readonly Dictionary<string, string> ResourcePrefabs = new Dictionary<string, string>
         {
             ["Ports/PF_PortAsset_StarterPort"] = "PortIsland",
+            ["Ports/PF_PortAsset_Outpost"] = "PortIsland",
         };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its
         // path under Resources (an asset list's, their paths separated by ","), else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
-        // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null),
+        // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null; "field=none" one of the object's),
         // "new=ARGS" for an asset made with those arguments (an image's size);
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
-        // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
-        // them ("SCENE:HOLDER TYPE.field" in that scene only); or a root component of the scenes (TYPE -> "field=value;...", "active=false" for its object kept inactive at load), or one beside a script (SCRIPT+TYPE).
+        // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only, "SCENE:HOLDER TYPE.field" in one
+        // scene only), where the holder's code fixes them; or a root component of the scenes (TYPE -> "field=value;...", "active=false"
+        // for its object kept inactive at load), or one beside a script (SCRIPT+TYPE).
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
+            ["Tutorial_Combat:ShipBattlePanel.cargoStorageText"] = "none", // a tutorial's player has no cargo (the panel's code checks)
             ["Minimap.mapModule"] = "mapMode=Minimap",
             ["TimelineManager.cinematicDummyShip"] = "active=false",
             ["CareerProfileCreation.careerBgToggles"] = "+Animator", // Select/Deselect triggers
@@ -217,6 +227,7 @@ namespace Host
             ["GameOverManager.loadGamePanel"] = "panelMode=Load",
             ["ShipSlotToggle.airframeSprite"] = "under=holder/Frame", // EnableFrameSprite shows or hides the group it sits in
             ["ShipEditorLoadoutManager.shipGridPanel"] = "+UiTransitionComponent", // its transition in as the editor starts
+            ["ShipEditorTutorialManager.shipGridPanel"] = "+UiTransitionComponent",
             ["ShipStatusPanel.previewPartParent"] = "active=false", // holds a part only to read its stats
             ["ShipStatusGrp.previewPartParent"] = "active=false",
             ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page scrolls (GetScrollRects)
@@ -258,6 +269,8 @@ namespace Host
             ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
             ["RebindingButton.button"] = "under=holder", // its button and label sit under it (InitRebindingKey looks there when unset)
             ["RebindingButton.text"] = "under=holder",
+            ["TutorialLessonPanel.selectToggle"] = "under=holder", // each lesson's toggles sit on its entry
+            ["TutorialLessonPanel.completeToggle"] = "under=holder",
             ["FleetEditor.fleetSlotTemplate"] = "+Toggle;ID/+UnityEngine.UI.Text;FleetName/+UnityEngine.UI.Text;FlashShip/+UnityEngine.UI.Text;Escort1/+UnityEngine.UI.Text;Escort2/+UnityEngine.UI.Text;ThreatLv/+UnityEngine.UI.Text;FleetSpeed/+UnityEngine.UI.Text",
             ["FleetEditor.shipSlotTemplate"] = "ShipInfo/+Button;ShipInfo/ShipID/+TextMeshProUGUI;ShipInfo/ShipName/+TextMeshProUGUI;ShipInfo/ShipSize/+TextMeshProUGUI;AI/+Button;AI/AIType/+TextMeshProUGUI",
             ["FleetEditor.shipSelectionSlotTemplate"] = "+Toggle;ShipId/+UnityEngine.UI.Text;FrameName/+UnityEngine.UI.Text;FrameId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text",
@@ -269,9 +282,13 @@ namespace Host
             ["AIEditor.stateSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.actionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.decisionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
+            ["BackgroundCareerPanel.itemToggles_Combatant"] = "highlightOnTracked=none", // the tool shows a career's items, tracked or not
+            ["BackgroundCareerPanel.itemToggles_Logistician"] = "highlightOnTracked=none",
+            ["BackgroundCareerPanel.itemToggles_Industrialist"] = "highlightOnTracked=none",
             ["ManagePlayerTool"] = "active=false", // the tools' objects are hidden at load, as ContentCreationManager.Start leaves them
             ["ManageAirShipTool"] = "active=false",
             ["ManagePlacesTool"] = "active=false",
+            ["IslandsSpawner"] = "playerRadius=5;playerOuterRadius=6;islandRadius=1;scale=10", // scale as its comment gives it
             ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
             ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
             ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
@@ -300,6 +317,7 @@ namespace Host
             ["WorldMapModule.zoomSetting"] = "[{key:'World',desiredPixelPerKm:0.01},{key:'Region',desiredPixelPerKm:0.1},{key:'Local',desiredPixelPerKm:1}]",
             ["WorldMapModule.defaultZoomSetting"] = "['World','Region','Local']", // a port's focus opens at level 2
             ["WorldMapModule.minimapZoomSetting"] = "['Local']",
+            ["ShipInformationPopup.gridCycleGridDisplayMode"] = "['Parts','Grid']", // the grid button cycles through both views
         };
 
         // Components a script's object carries in every scene, which its code (or a base class's) takes with GetComponent on its
@@ -566,6 +584,7 @@ namespace Host
                 {
                     foreach (var f in SerializedFields(type))
                     {
+                        if (target is Object left && Empty.Contains((left, f.Name))) continue;
                         if (Values.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var json)) JsonUtility.FromJsonOverwrite($"{{'{f.Name}':{json}}}", target);
                         var value = f.GetValue(target);
                         var filled = Value(f.FieldType, value, f, type);
@@ -592,9 +611,9 @@ namespace Host
                         if (filled is IList { Count: 0 } assets && PrefabLists.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var specs))
                         {
                             var element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
-                            if (f.FieldType.IsArray) filled = assets = Array.CreateInstance(element, specs.Length);
-                            for (int i = 0; i < specs.Length; i++)
-                                if (f.FieldType.IsArray) assets[i] = Prefab(element, specs[i]); else assets.Add(Prefab(element, specs[i]));
+                            var made = specs.Select(spec => Prefab(element, spec)).ToArray();
+                            if (f.FieldType.IsArray) { var array = Array.CreateInstance(element, made.Length); Array.Copy(made, array, made.Length); filled = array; }
+                            else foreach (var prefab in made) assets.Add(prefab);
                         }
                         if (filled is IList { Count: 0 } items && RootLists.Contains(f.DeclaringType.Name + "." + f.Name))
                             foreach (var r in roots.Where(f.FieldType.GetGenericArguments()[0].IsInstanceOfType)) items.Add(r);
@@ -663,8 +682,9 @@ namespace Host
                 const BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
                 bool singleton = (type.GetField("Inst", statics)?.FieldType ?? type.GetProperty("Inst", statics)?.PropertyType)?.IsAssignableFrom(type) == true;
                 prefab |= prefabs && (!scene || singleton);
-                // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
-                var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
+                // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to);
+                // a field the Set table gives values has an object of its own (the screenshot camera beside the main one).
+                var root = prefab || set != null ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
                 bool sceneObject = !prefab && scene;
                 if (sceneObject && singleton && Engine.LiveObjects.FirstOrDefault(type.IsInstanceOfType) is Object live) return live;
@@ -744,6 +764,9 @@ namespace Host
             }
 
             // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
+            // Fields a Set entry leaves empty ("field=none") on the object it fills.
+            static readonly HashSet<(Object, string)> Empty = new HashSet<(Object, string)>();
+
             public static bool Apply(Object o, string set)
             {
                 bool active = true;
@@ -751,6 +774,7 @@ namespace Host
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
+                    if (pair.Length > 1 && pair[1] == "none") { Empty.Add((o, pair[0])); continue; }
                     if (pair[0] == "layer") { go.layer = LayerMask.NameToLayer(pair[1]); continue; }
                     if (pair[0] == "position" || pair[0] == "rotation")
                     {
