@@ -78,6 +78,8 @@ namespace Host
             // The port preview: the main camera under a rotation pivot under a position pivot (PortPreviewManager.Start).
             ["PortPreview"] = new[] { "PortPreviewManager", "camPos=", "camPos/camRot/Main Camera=Camera#MainCamera" },
             ["TestRiverGenerator"] = new[] { "TestRiverGenerator" },
+            // The airship rigging test bed: the test ship (its player mode takes the keys) and the camera following it.
+            ["TestAirshipRigging"] = new[] { "TestAirshipRigging", "DebugConsoleManager", "Main Camera=Camera+TestCameraFollow#MainCamera" },
             // The effects test bed: a button per explosion and per projectile of the table, fired from the bullet pool.
             ["TestVfxComponent"] = new[] { "SceneController", "GameDataCenter", "GameDataCenter/ProjectilesDataManager", "VisualEffectManager", "BulletPoolManager", "ProjectilesManager",
                 "TestVfxComponent", "Main Camera=Camera#MainCamera" },
