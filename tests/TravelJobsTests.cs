@@ -1,14 +1,56 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
 
 // The travel jobs from the start, each in a host process of its own, after a new game typed through the career creation.
-public class TravelJobsTests
+public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro>
 {
+    // A new game whose intro ends docked at the start port (the end conversation's TravelController.WarpToSilberblum, typed),
+    // which autosaves; the travel jobs continue that save and leave the port. Made once for the class.
+    public class DockedAfterTheIntro : IDisposable
+    {
+        public readonly string Saves = HostRun.Saves();
+        public readonly string Output;
+
+        public DockedAfterTheIntro()
+        {
+            Output = HostRun.Run(Saves, HostRun.NewGame.Concat(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300",
+                "call TravelController WarpToSilberblum", "frames 900", "call SceneController GetCurrentGameMode", "quit" }).ToArray());
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(Saves)) Directory.Delete(Saves, true);
+        }
+    }
+
+    readonly DockedAfterTheIntro docked;
+
+    public TravelJobsTests(DockedAfterTheIntro docked) => this.docked = docked;
+
     static string Run(params string[] commands)
     {
         var saves = HostRun.Saves();
         try { return HostRun.Run(saves, HostRun.NewGame.Concat(commands).Append("quit").ToArray()); }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
+    // From the docked save: the main menu's Continue loads it in the port, and the port is left for TRAVEL.
+    string Travel(params string[] commands)
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            foreach (var file in Directory.GetFiles(docked.Saves, "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(saves, Path.GetRelativePath(docked.Saves, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            return HostRun.Run(saves, new[] { "frames 600", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 900",
+                "call PortController LeavePort", "frames 900" }.Concat(commands).Append("quit").ToArray());
+        }
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
@@ -26,5 +68,41 @@ public class TravelJobsTests
         Assert.Contains("[host] TravelController.get_CurrentGameMode returned TRAVEL", output);
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned BATTLE", output);
         Assert.Contains("[host] BattleController.get_CurrentEncounterLo returned Pirate Raider (BattleLocationPoint)", output);
+    }
+
+    // The intro's end warps the player to port 100000 and the PORT scene takes over.
+    [Fact]
+    public void TheIntroEndsDockedAtTheStartPort()
+    {
+        Assert.DoesNotContain("Exception", docked.Output);
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned PORT", docked.Output);
+    }
+
+    // Travel on the world map: its key opens it, the second port is picked from its list, and the voyage starts: the ship's
+    // AI sails it there, the cruising drive comes on and burns fuel (the fuel bar's label); a paused voyage holds the ship, a
+    // resumed one goes on, a cancelled one stops it.
+    [Fact]
+    public void AVoyageOnTheWorldMapMovesTheShipBurnsFuelPausesAndIsCancelled()
+    {
+        var output = Travel("call TextMeshProUGUI@TRAVEL/fuelBar/text get_text", "call PortLocationPoint@Outpost get_PlayerDistance", "key M", "frames 60", "call WorldMap get_IsShowingWorldmap",
+            "call Toggle@Outpost_Information set_isOn true", "frames 10", "call WorldMap StartVoyage", "call SpeedControlPanel SetX10Speed true",
+            "frames 700", "call AirshipCruisingProcesser get_DriveIsActivated", "call TextMeshProUGUI@TRAVEL/fuelBar/text get_text",
+            "call PortLocationPoint@Outpost get_PlayerDistance", "call WorldMap PauseVoyage", "frames 300", "call PortLocationPoint@Outpost get_PlayerDistance",
+            "frames 100", "call PortLocationPoint@Outpost get_PlayerDistance", "call WorldMap ResumeVoyage", "frames 100", "call WorldMap CancelVoyage",
+            "frames 300", "call PortLocationPoint@Outpost get_PlayerDistance", "frames 100", "call PortLocationPoint@Outpost get_PlayerDistance");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] TextMeshProUGUI@TRAVEL/fuelBar/text.get_text returned 600", output);
+        Assert.Contains("[host] WorldMap.get_IsShowingWorldmap returned True", output);
+        Assert.Contains("[host] AirshipCruisingProcesser.get_DriveIsActivated returned True", output);
+        var fuel = output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@TRAVEL/fuelBar/text.get_text")).ToArray();
+        Assert.True(int.Parse(fuel[1].Split(' ').Last()) < 600);
+        // The second port lies 2 km east of the start.
+        var distance = output.Split('\n').Where(l => l.StartsWith("[host] PortLocationPoint@Outpost.get_PlayerDistance"))
+            .Select(l => float.Parse(l.Split(' ').Last(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        Assert.True(distance[0] > 1900 && distance[1] < distance[0] - 500);
+        // Held and stopped: at most a few metres of drift while a voyage covers hundreds.
+        Assert.InRange(distance[3] - distance[2], -5, 5);
+        Assert.InRange(distance[5] - distance[4], -5, 5);
+        Assert.True(distance[4] < distance[3] - 50);
     }
 }
