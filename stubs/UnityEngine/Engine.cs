@@ -45,6 +45,8 @@ namespace UnityEngine
                 if (!op.allowSceneActivation) op.progress = 0.9f;
                 else try { op.Finish(); } catch (Exception e) { Debug.LogException(e); }
             }
+            foreach (var co in coroutines.ToArray())
+                if (!co.done && co.waiting is AsyncOperation a && a.isDone && co.lastFrame != Time.frameCount) co.Step();
             FlushStarts();
             while (Time.fixedDeltaTime > 0f && Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
             {
