@@ -208,6 +208,10 @@ namespace Host
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
+            // An encounter's header: the perk icons are copies of their template beside it, the ship icons of theirs beside the count.
+            ["InteractionLocationHeader.perkIconTemp"] = "under=holder/PerkIcons",
+            ["InteractionLocationHeader.shipAmountIcon"] = "under=holder/ShipAmount",
+            ["InteractionLocationHeader.shipAmountText"] = "under=holder/ShipAmount",
             // The ship's wave trails, two levels under it (they reach the AirshipVFX there); a wave prefab each.
             ["AirshipVFX.groupVFXForward"] = "under=holder/Waves",
             ["AirshipVFX.groupVFXBackward"] = "under=holder/Waves",
@@ -615,8 +619,9 @@ namespace Host
                 const BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
                 bool singleton = (type.GetField("Inst", statics)?.FieldType ?? type.GetProperty("Inst", statics)?.PropertyType)?.IsAssignableFrom(type) == true;
                 prefab |= prefabs && (!scene || singleton);
-                // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
-                var root = prefab ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
+                // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to);
+                // a field whose object has values of its own (a Set entry) gets its own object.
+                var root = prefab || !string.IsNullOrEmpty(set) ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
                 bool sceneObject = !prefab && scene;
                 if (sceneObject && singleton && Engine.LiveObjects.FirstOrDefault(type.IsInstanceOfType) is Object live) return live;
