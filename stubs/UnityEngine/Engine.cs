@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop. The host calls Engine.RunFrame()/RunFrames(n): each frame advances Time, finishes
-// pending scene loads, calls Start, FixedUpdate steps (each followed by the physics step), Update, Invoke timers, coroutines, Animators, LateUpdate, end-of-frame
+// pending scene loads (a coroutine waiting on one goes on), calls Start, FixedUpdate steps (each followed by the physics step), Update, Invoke timers, coroutines, Animators, LateUpdate, end-of-frame
 // coroutines, then destroys what was destroyed. The frame loop's thread has Unity's synchronization context: what an await
 // posts back (an async void method's exception too) runs after the coroutines' Update step, an exception logged. Engine.LiveObjects lists the live objects; Engine.QuitRequested is set by Application.Quit;
 // at the end of that frame scripts get OnApplicationQuit, then every object is destroyed (OnDisable, OnDestroy).
