@@ -172,7 +172,7 @@ namespace Host
         // "new=ARGS" for an asset made with those arguments (an image's size);
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
-        // them; or a root component of the scenes (TYPE -> "field=value;..."), or one beside a script (SCRIPT+TYPE).
+        // them; or a root component of the scenes (TYPE -> "field=value;...", "active=false" for its object kept inactive at load), or one beside a script (SCRIPT+TYPE).
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -190,6 +190,7 @@ namespace Host
             ["InGameSideSettingsPanel.loadGamePanel"] = "panelMode=Load",
             ["MainMenuController.loadGamePanel"] = "panelMode=Load",
             ["GameOverManager.loadGamePanel"] = "panelMode=Load",
+            ["ShipSlotToggle.airframeSprite"] = "under=holder/Frame", // EnableFrameSprite shows or hides the group it sits in
             ["ShipEditorLoadoutManager.shipGridPanel"] = "+UiTransitionComponent", // its transition in as the editor starts
             ["ShipStatusPanel.previewPartParent"] = "active=false", // holds a part only to read its stats
             ["ShipStatusGrp.previewPartParent"] = "active=false",
@@ -228,6 +229,11 @@ namespace Host
             ["BackgroundCareerPanel.slotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;LocationType/+TextMeshProUGUI",
             ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;Type/+TextMeshProUGUI",
             ["HomeNationPanel.slotTemplate"] = "+Toggle;Image/+Image;ShipName/+TextMeshProUGUI;ShipAirframe/+TextMeshProUGUI",
+            ["ShipEditorStandAloneManager.slotTemplate"] = "+Toggle;ShipId/+UnityEngine.UI.Text;FrameName/+UnityEngine.UI.Text;FrameId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingFleet/+UnityEngine.UI.Text;IsError/+Toggle",
+            ["ShipEditorStandAloneManager.frameSlotTemplate"] = "+Toggle;FrameId/+UnityEngine.UI.Text;PrefabId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingShip/+UnityEngine.UI.Text",
+            ["AirframeDataPanel.frameSlotTemplate"] = "+Toggle;FrameId/+UnityEngine.UI.Text;PrefabId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingShip/+UnityEngine.UI.Text",
+            ["AirframeDataPanel.prefabIDSlotTemplate"] = "+Toggle;Name/+UnityEngine.UI.Text",
+            ["AirframeDataPanel.prefabIDSlotParent"] = "under=holder/PrefabIDPicker/Scroll View/Viewport", // a pick closes the picker three levels up
             ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
             ["RebindingButton.button"] = "under=holder", // its button and label sit under it (InitRebindingKey looks there when unset)
             ["RebindingButton.text"] = "under=holder",
@@ -242,6 +248,9 @@ namespace Host
             ["AIEditor.stateSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.actionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.decisionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
+            ["ManagePlayerTool"] = "active=false", // the tools' objects are hidden at load, as ContentCreationManager.Start leaves them
+            ["ManageAirShipTool"] = "active=false",
+            ["ManagePlacesTool"] = "active=false",
             ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
             ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
             ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
@@ -360,6 +369,10 @@ namespace Host
             ["TutorialsPanel.tutorialsContainer"] = new[] { "Combat=TutorialLessonPanel;lesson=Tutorials/Lesson_Combat_01", "Shipyard=TutorialLessonPanel;lesson=Tutorials/Lesson_Shipyard_01" },
         };
 
+        // Scenes whose fields' objects lie under the object that holds the field, a tool's whole panel tree under it, so what a
+        // tool hidden at load holds sleeps with it.
+        static readonly HashSet<string> Nested = new HashSet<string> { "UserShipEditorStandAlone" };
+
         // The listeners a scene wires to an event of the object behind a field (HOLDER TYPE.field.event -> "ROOT TYPE.Method" of
         // the scene's roots, the overload that takes the event's arguments).
         public static readonly Dictionary<string, string[]> Listeners = new Dictionary<string, string[]>
@@ -422,7 +435,8 @@ namespace Host
 
         static void Build(Scene scene, string[] roots)
         {
-            var loader = new Loader();
+            var loader = new Loader { nested = Nested.Contains(scene.name) };
+            var asleep = new HashSet<GameObject>();
             var objects = new List<GameObject>();
             foreach (var root in roots)
             {
@@ -451,7 +465,7 @@ namespace Host
                     if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
                     var c = go.GetComponent(types[i]) ?? go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
-                    if (Set.TryGetValue(names[i], out var values)) Loader.Apply(c, values);
+                    if (Set.TryGetValue(names[i], out var values) && !Loader.Apply(c, values)) asleep.Add(go);
                     loader.roots.Add(c);
                     loader.AddParts(go, types[i]);
                 }
@@ -460,7 +474,7 @@ namespace Host
             foreach (var go in objects) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
             foreach (var c in loader.roots) Wire(c, loader.roots);
-            foreach (var go in objects) go.SetActive(true);
+            foreach (var go in objects) go.SetActive(!asleep.Contains(go));
         }
 
         // Unity's loader for the fields no scene filled: empty arrays and lists, new serializable objects, "" strings,
@@ -468,7 +482,7 @@ namespace Host
         class Loader
         {
             public readonly List<Component> roots = new List<Component>();
-            public bool prefabs;
+            public bool prefabs, nested;
             bool template;
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly List<GameObject> parts = new List<GameObject>();
@@ -620,8 +634,8 @@ namespace Host
                 bool singleton = (type.GetField("Inst", statics)?.FieldType ?? type.GetProperty("Inst", statics)?.PropertyType)?.IsAssignableFrom(type) == true;
                 prefab |= prefabs && (!scene || singleton);
                 // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to);
-                // a field whose object has values of its own (a Set entry) gets its own object.
-                var root = prefab || !string.IsNullOrEmpty(set) ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
+                // a field the Set table gives values has an object of its own (the screenshot camera beside the main one).
+                var root = prefab || set != null ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
                 bool sceneObject = !prefab && scene;
                 if (sceneObject && singleton && Engine.LiveObjects.FirstOrDefault(type.IsInstanceOfType) is Object live) return live;
@@ -632,8 +646,8 @@ namespace Host
                 {
                     var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
-                    // Under a template's or prefab's object, or "under=holder", the holder's.
-                    if ((template || prefabs) && owners.LastOrDefault() is Object owner) go.transform.SetParent((owner as GameObject ?? ((Component)owner).gameObject).transform, false);
+                    // Under a template's or prefab's object, the holder's in a nested scene, or "under=holder", the holder's.
+                    if ((template || prefabs || nested && !shared) && owners.LastOrDefault() is Object owner) go.transform.SetParent((owner as GameObject ?? ((Component)owner).gameObject).transform, false);
                     PutUnder(go, set);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddParts(go, type);
