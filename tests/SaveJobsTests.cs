@@ -5,8 +5,9 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// A new game, moved off its start, saved by hand from the in-game side settings (slot "0"), then left for the main menu,
-// which autosaves (slot "a1"): made once, each test starts the host again on a copy of its save folder.
+// A new game, moved off its start while the intro plays (left unskipped, so no encounter comes), saved by hand from the in-game
+// side settings (slot "0"), then left for the main menu, which autosaves (slot "a1"): made once, each test starts the host
+// again on a copy of its save folder.
 public class SavedGame : IDisposable
 {
     public readonly string Saves = HostRun.Saves();
@@ -16,7 +17,7 @@ public class SavedGame : IDisposable
     {
         Output = HostRun.Run(Saves, HostRun.NewGame.Concat(new[]
         {
-            "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TimelineManager AllowSkipSequence", "key Escape", "frames 300",
+            "frames 300", "call MainMenuController BeginNewGame", "frames 300",
             "key W hold", "frames 300", "key W release", "frames 100", "call Airship@Starter Position",
             "call InGameSideSettingsPanel OnClickSaveGame", "call SaveLoadSlot@newSaveSlot OnSlotToggled true", "call SaveLoadPanel@saveGamePanel OnSaveLoadButtonClicked", "frames 2",
             "call InGameSideSettingsPanel OnClickExitToMainMenu", "call ConfirmationPanel OnClickConfirm", "frames 200", "list continueButton", "quit",
@@ -128,7 +129,7 @@ public class SaveJobsTests : IClassFixture<SavedGame>
             },
             HostRun.NewGame.Skip(4).Take(1).Append("call ConfirmationPanel OnClickConfirm").Concat(HostRun.NewGame.Skip(5)).Concat(new[]
             {
-                "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TimelineManager AllowSkipSequence", "key Escape", "frames 300",
+                "frames 300", "call MainMenuController BeginNewGame", "frames 300",
                 "call InGameSideSettingsPanel OnClickExitToMainMenu", "call ConfirmationPanel OnClickConfirm", "frames 200",
                 "call PlayerManager get_AutoSaveSlot",
             }).ToArray());
