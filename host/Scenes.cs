@@ -209,10 +209,6 @@ namespace Host
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
-            // An encounter's header: the perk icons are copies of their template beside it, the ship icons of theirs beside the count.
-            ["InteractionLocationHeader.perkIconTemp"] = "under=holder/PerkIcons",
-            ["InteractionLocationHeader.shipAmountIcon"] = "under=holder/ShipAmount",
-            ["InteractionLocationHeader.shipAmountText"] = "under=holder/ShipAmount",
             // The ship's wave trails, two levels under it (they reach the AirshipVFX there); a wave prefab each.
             ["AirshipVFX.groupVFXForward"] = "under=holder/Waves",
             ["AirshipVFX.groupVFXBackward"] = "under=holder/Waves",
