@@ -25,7 +25,7 @@ namespace Fusion
 
     public enum RpcChannel { Reliable }
 
-    // On one machine an RPC is a plain method call; the attribute only holds its settings.
+    // Who may call the method and on which players its body runs (Rpc.cs sends the call).
     [AttributeUsage(AttributeTargets.Method)]
     public class RpcAttribute : Attribute
     {

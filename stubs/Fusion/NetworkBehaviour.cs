@@ -1,7 +1,11 @@
-// Stand-in for Photon Fusion's SimulationBehaviour and NetworkBehaviour: per-tick and per-frame hooks of a spawned network object, its input, and the [Networked] properties' OnChanged callbacks.
+// Stand-in for Photon Fusion's SimulationBehaviour and NetworkBehaviour: per-tick and per-frame hooks of a spawned network object, its input, the [Networked] properties' OnChanged callbacks, and the values the session carries.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using UnityEngine;
 
 namespace Fusion
@@ -25,7 +29,11 @@ namespace Fusion
             public object Last;
         }
 
+        static readonly Dictionary<Type, PropertyInfo[]> Properties = new Dictionary<Type, PropertyInfo[]>();
+
         List<Watch> _watches;
+        // What was last sent to the session of each value (of each element of a networked array).
+        readonly Dictionary<string, object> _sent = new Dictionary<string, object>();
 
         public bool HasInputAuthority => Object != null && Object.HasInputAuthority;
 
@@ -38,12 +46,67 @@ namespace Fusion
             return Runner != null && Object != null && Runner.TryGetInput(Object.InputAuthority, out input);
         }
 
-        static IEnumerable<PropertyInfo> NetworkedProperties(Type type)
+        static PropertyInfo[] NetworkedProperties(Type type)
         {
-            for (; type != null && type != typeof(NetworkBehaviour); type = type.BaseType)
-                foreach (var p in type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            if (Properties.TryGetValue(type, out var found))
+                return found;
+            var list = new List<PropertyInfo>();
+            for (var t = type; t != null && t != typeof(NetworkBehaviour); t = t.BaseType)
+                foreach (var p in t.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (p.IsDefined(typeof(NetworkedAttribute)))
-                        yield return p;
+                        list.Add(p);
+            return Properties[type] = list.ToArray();
+        }
+
+        // The [Networked] values changed since they were last sent (with all, every value but an array's default elements).
+        internal IEnumerable<SessionValue> ChangedState(uint id, int behaviour, bool all)
+        {
+            foreach (var p in NetworkedProperties(GetType()))
+            {
+                var value = p.GetValue(this);
+                if (value is INetworkCollection collection && collection.Items is Array items)
+                {
+                    var blank = collection.ElementType.IsValueType ? Activator.CreateInstance(collection.ElementType) : null;
+                    if (!(_sent.TryGetValue(p.Name, out var o) && o is object[] last))
+                        _sent[p.Name] = last = Enumerable.Repeat(blank, items.Length).ToArray();
+                    for (int i = 0; i < items.Length; i++)
+                    {
+                        var item = items.GetValue(i);
+                        if (Equals(item, all ? blank : last[i]))
+                            continue;
+                        last[i] = item;
+                        yield return new SessionValue { Id = id, Behaviour = behaviour, Property = p.Name, Element = i, Value = NetworkValues.Write(item) };
+                    }
+                    continue;
+                }
+                var sent = NetworkValues.Write(value is INetworkCollection list ? list.Items : value);
+                if (!all && _sent.TryGetValue(p.Name, out var old) && Equals(old, sent))
+                    continue;
+                _sent[p.Name] = sent;
+                yield return new SessionValue { Id = id, Behaviour = behaviour, Property = p.Name, Value = sent };
+            }
+        }
+
+        // A value another player has state authority over, as it sent it.
+        internal void ApplyState(SessionValue value, NetworkRunner runner)
+        {
+            var p = NetworkedProperties(GetType()).FirstOrDefault(x => x.Name == value.Property);
+            if (p == null)
+                return;
+            if (p.GetValue(this) is INetworkCollection collection)
+            {
+                var items = collection.Items;
+                if (value.Element >= 0)
+                    items[value.Element] = NetworkValues.Read(value.Value, collection.ElementType, runner);
+                else
+                {
+                    items.Clear();
+                    foreach (var item in (IList)NetworkValues.Read(value.Value, typeof(List<>).MakeGenericType(collection.ElementType), runner))
+                        items.Add(item);
+                }
+                return;
+            }
+            WriteProperty(p, NetworkValues.Read(value.Value, p.PropertyType, runner));
         }
 
         // Networked collections declared `{ get; }` get their storage here, sized by [Capacity].
@@ -111,6 +174,49 @@ namespace Fusion
                 setter.Invoke(this, new[] { value });
             else
                 property.DeclaringType.GetField($"<{property.Name}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(this, value);
+        }
+    }
+
+    // A networked value as the session carries it: the JSON of its fields, as Fusion copies a struct's memory; a NetworkObject
+    // by its id.
+    internal static class NetworkValues
+    {
+        class Fields : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type type)
+            {
+                var list = new List<MemberInfo>();
+                for (var t = type; t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
+                    list.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly));
+                return list;
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var p = base.CreateProperty(member, memberSerialization);
+                p.Readable = p.Writable = true;
+                return p;
+            }
+        }
+
+        class Ids : JsonConverter
+        {
+            public override bool CanConvert(Type objectType) => objectType == typeof(NetworkObject);
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => writer.WriteValue(value is NetworkObject o && o != null ? o.Id.Raw : 0);
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) =>
+                reader.Value == null ? null : reading?.FindObject(new NetworkId(Convert.ToUInt32(reader.Value)));
+        }
+
+        static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { ContractResolver = new Fields(), Converters = { new Ids() } };
+        [ThreadStatic] static NetworkRunner reading;
+
+        public static string Write(object value) => JsonConvert.SerializeObject(value, Settings);
+
+        public static object Read(string json, Type type, NetworkRunner runner)
+        {
+            reading = runner;
+            try { return JsonConvert.DeserializeObject(json, type, Settings); }
+            finally { reading = null; }
         }
     }
 

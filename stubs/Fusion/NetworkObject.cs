@@ -8,6 +8,7 @@ namespace Fusion
         internal NetworkRunner Runner;
         internal PlayerRef StateAuthority;
         internal NetworkBehaviour[] Behaviours = new NetworkBehaviour[0];
+        internal string Prefab;
 
         public NetworkId Id { get; internal set; }
         public PlayerRef InputAuthority { get; internal set; }
@@ -15,11 +16,11 @@ namespace Fusion
         public bool HasInputAuthority => Runner != null && InputAuthority.IsValid && InputAuthority == Runner.LocalPlayer;
         public bool HasStateAuthority => Runner != null && StateAuthority.IsValid && StateAuthority == Runner.LocalPlayer;
 
-        // In a shared session the request is granted to the asking player.
+        // In a shared session the request is granted to the asking player, and the others are told.
         public void RequestStateAuthority()
         {
             if (Runner != null)
-                StateAuthority = Runner.LocalPlayer;
+                Runner.RequestStateAuthority(this);
         }
     }
 }

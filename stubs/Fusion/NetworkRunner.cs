@@ -1,9 +1,13 @@
-// Stand-in for Photon Fusion's NetworkRunner: runs a shared session on this machine only (there is no Photon cloud).
-// Sessions live in this process; spawned objects, input, ticks, RPCs (plain calls) and the runner callbacks all work locally.
+// Stand-in for Photon Fusion's NetworkRunner: runs a Shared session between processes on this machine (Session.cs; there is
+// no Photon cloud). Each player simulates what it has state authority over; its spawns, despawns, changed [Networked] values
+// and objects' places (as NetworkTransform and NetworkRigidbody carry them) go to the others each tick, and its RPCs (Rpc.cs)
+// to the players they target. A spawned prefab is found on the other side by its name and components. The session's tick is
+// the latest any player has reached.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace Fusion
@@ -27,9 +31,6 @@ namespace Fusion
 
     public class SessionInfo
     {
-        internal readonly List<NetworkRunner> Runners = new List<NetworkRunner>();
-        internal int NextPlayerId;
-
         public string Name { get; internal set; }
         public bool IsOpen { get; set; } = true;
         public bool IsVisible { get; set; } = true;
@@ -50,18 +51,18 @@ namespace Fusion
     {
         public delegate void OnBeforeSpawned(NetworkRunner runner, NetworkObject obj);
 
-        static readonly Dictionary<string, SessionInfo> Sessions = new Dictionary<string, SessionInfo>();
-
         readonly List<INetworkRunnerCallbacks> _callbacks = new List<INetworkRunnerCallbacks>();
         readonly Dictionary<NetworkId, NetworkObject> _objects = new Dictionary<NetworkId, NetworkObject>();
+        readonly Dictionary<NetworkId, string> _places = new Dictionary<NetworkId, string>();
         uint _lastId;
         object _input;
         bool _running;
+        Session _session;
 
         public bool IsShutdown { get; private set; }
         public PlayerRef LocalPlayer { get; private set; }
         public SessionInfo SessionInfo { get; private set; }
-        public bool IsSharedModeMasterClient => _running && SessionInfo.Runners[0] == this;
+        public bool IsSharedModeMasterClient => _running && _session.IsMaster;
         public Simulation Simulation { get; } = new Simulation();
         public int Tick => Simulation.Tick;
         public float DeltaTime => Time.fixedDeltaTime;
@@ -79,28 +80,24 @@ namespace Fusion
         {
             var result = new StartGameResult();
             var name = args.SessionName ?? Guid.NewGuid().ToString();
-            Sessions.TryGetValue(name, out var session);
-            if (session == null && args.DisableClientSessionCreation)
-                result.ShutdownReason = ShutdownReason.GameNotFound;
-            else if (session != null && !session.IsOpen)
-                result.ShutdownReason = ShutdownReason.GameClosed;
+            _session = Session.Join(name, out var reason);
+            if (_session == null && (args.DisableClientSessionCreation || reason != ShutdownReason.GameNotFound))
+                result.ShutdownReason = reason;
             if (!result.Ok)
             {
                 Shutdown(true, result.ShutdownReason);
                 return Task.FromResult(result);
             }
-            if (session == null)
-                Sessions[name] = session = new SessionInfo { Name = name };
-            SessionInfo = session;
-            LocalPlayer = new PlayerRef(session.NextPlayerId++);
-            session.Runners.Add(this);
+            if (_session == null)
+                _session = Session.Create(name);
+            SessionInfo = new SessionInfo { Name = name };
+            _session.IsOpen = () => SessionInfo.IsOpen;
+            LocalPlayer = new PlayerRef(_session.LocalPlayer);
+            Rpcs.Weave();
             _running = true;
             Call(cb => cb.OnConnectedToServer(this));
-            foreach (var other in session.Runners.Where(r => r != this))
-            {
-                other.Call(cb => cb.OnPlayerJoined(other, LocalPlayer));
-                Call(cb => cb.OnPlayerJoined(this, other.LocalPlayer));
-            }
+            foreach (var other in _session.Players.Where(p => p != _session.LocalPlayer))
+                Call(cb => cb.OnPlayerJoined(this, new PlayerRef(other)));
             Call(cb => cb.OnPlayerJoined(this, LocalPlayer));
             return Task.FromResult(result);
         }
@@ -112,14 +109,28 @@ namespace Fusion
 
         public NetworkObject Spawn(GameObject prefab, Vector3? position = null, Quaternion? rotation = null, PlayerRef? inputAuthority = null, OnBeforeSpawned onBeforeSpawned = null, NetworkObjectPredictionKey? predictionKey = null)
         {
+            // Ids are the session's: the spawning player's in the high byte.
+            var obj = Create(prefab, position, rotation, new NetworkId((uint)(_session.LocalPlayer + 1) << 24 | ++_lastId), inputAuthority ?? PlayerRef.None, LocalPlayer);
+            onBeforeSpawned?.Invoke(this, obj);
+            foreach (var b in obj.Behaviours)
+                b.Spawned();
+            foreach (var b in obj.Behaviours)
+                b.WatchNetworkedState();
+            SendSpawn(obj);
+            return obj;
+        }
+
+        NetworkObject Create(GameObject prefab, Vector3? position, Quaternion? rotation, NetworkId id, PlayerRef inputAuthority, PlayerRef stateAuthority)
+        {
             var go = Instantiate(prefab, position ?? Vector3.zero, rotation ?? Quaternion.identity);
             var obj = go.GetComponent<NetworkObject>();
             if (obj == null)
                 obj = go.AddComponent<NetworkObject>();
+            obj.Prefab = PrefabKey(prefab);
             obj.Runner = this;
-            obj.Id = new NetworkId(++_lastId);
-            obj.InputAuthority = inputAuthority ?? PlayerRef.None;
-            obj.StateAuthority = LocalPlayer;
+            obj.Id = id;
+            obj.InputAuthority = inputAuthority;
+            obj.StateAuthority = stateAuthority;
             obj.Behaviours = go.GetComponentsInChildren<NetworkBehaviour>(true);
             foreach (var b in obj.Behaviours)
             {
@@ -128,18 +139,31 @@ namespace Fusion
                 b.InitNetworkedState();
             }
             _objects[obj.Id] = obj;
-            onBeforeSpawned?.Invoke(this, obj);
-            foreach (var b in obj.Behaviours)
-                b.Spawned();
-            foreach (var b in obj.Behaviours)
-                b.WatchNetworkedState();
             return obj;
+        }
+
+        // A prefab as both sides know it: its name and its root's components.
+        static string PrefabKey(GameObject prefab) =>
+            prefab.name + ":" + string.Join("+", prefab.GetComponents<Component>().Where(c => !(c is Transform) && !(c is NetworkObject)).Select(c => c.GetType().Name));
+
+        static GameObject FindPrefab(string key) =>
+            UnityEngine.Object.live.Values.Reverse().OfType<GameObject>().FirstOrDefault(g => !g.destroyed && !g.scene.IsValid() && PrefabKey(g) == key);
+
+        void SendSpawn(NetworkObject obj)
+        {
+            _places.Remove(obj.Id);
+            _session.Send(new SessionMessage
+            {
+                Type = "spawn", Id = obj.Id.Raw, Prefab = obj.Prefab, InputAuthority = obj.InputAuthority.RawEncoded, StateAuthority = obj.StateAuthority.RawEncoded,
+                Place = Place(obj), Values = obj.Behaviours.SelectMany((b, i) => b.ChangedState(obj.Id.Raw, i, true)).ToList(), Tick = Tick,
+            });
         }
 
         public void Despawn(NetworkObject obj, bool allowPredicted = false)
         {
             if (obj == null || !_objects.Remove(obj.Id))
                 return;
+            _session?.Send(new SessionMessage { Type = "despawn", Id = obj.Id.Raw, Tick = Tick });
             Despawned(obj, true);
         }
 
@@ -156,7 +180,19 @@ namespace Fusion
             return _objects.TryGetValue(id, out var obj) && obj != null ? obj : null;
         }
 
-        // Everyone is on this machine: no round trip.
+        internal void RequestStateAuthority(NetworkObject obj)
+        {
+            obj.StateAuthority = LocalPlayer;
+            _places.Remove(obj.Id);
+            _session.Send(new SessionMessage { Type = "authority", Id = obj.Id.Raw, StateAuthority = LocalPlayer.RawEncoded, Tick = Tick });
+        }
+
+        internal void SendRpc(NetworkBehaviour behaviour, string method, List<string> args, PlayerRef target)
+        {
+            _session?.Send(new SessionMessage { Type = "rpc", Id = behaviour.Object.Id.Raw, Behaviour = Array.IndexOf(behaviour.Object.Behaviours, behaviour), Method = method, Args = args, Target = target.RawEncoded, Tick = Tick });
+        }
+
+        // Players on this machine: no round trip to speak of.
         public double GetPlayerRtt(PlayerRef player) => 0;
 
         public void SetActiveScene(SceneRef scene)
@@ -170,17 +206,11 @@ namespace Fusion
                 return;
             IsShutdown = true;
             _running = false;
+            _session?.Close();
             foreach (var obj in _objects.Values.ToList())
                 if (obj != null)
                     Despawned(obj, false);
             _objects.Clear();
-            if (SessionInfo != null && SessionInfo.Runners.Remove(this))
-            {
-                if (SessionInfo.Runners.Count == 0)
-                    Sessions.Remove(SessionInfo.Name);
-                foreach (var other in SessionInfo.Runners)
-                    other.Call(cb => cb.OnPlayerLeft(other, LocalPlayer));
-            }
             Call(cb => cb.OnShutdown(this, shutdownReason));
             if (destroyGameObject)
                 Destroy(gameObject);
@@ -215,9 +245,118 @@ namespace Fusion
             return _objects.Values.SelectMany(o => o.Behaviours).Where(b => b != null).ToList();
         }
 
-        // One simulation tick per fixed step: collect input, then FixedUpdateNetwork on every spawned behaviour.
+        // What the others sent since the last tick, in the order they sent it.
+        void Receive()
+        {
+            while (_running && _session.Received.TryDequeue(out var m))
+            {
+                Simulation.Tick = Math.Max(Simulation.Tick, m.Tick);
+                var obj = m.Id != 0 ? FindObject(new NetworkId(m.Id)) : null;
+                try
+                {
+                    switch (m.Type)
+                    {
+                        case "joined":
+                            Call(cb => cb.OnPlayerJoined(this, new PlayerRef(m.Player)));
+                            // The new player gets what this one has state authority over.
+                            foreach (var own in _objects.Values.Where(o => o != null && o.HasStateAuthority).ToList())
+                                SendSpawn(own);
+                            break;
+                        case "left":
+                            Call(cb => cb.OnPlayerLeft(this, new PlayerRef(m.Player)));
+                            break;
+                        case "closed":
+                            Call(cb => cb.OnDisconnectedFromServer(this));
+                            Shutdown(true, ShutdownReason.GameClosed);
+                            break;
+                        case "spawn":
+                            if (obj != null || FindPrefab(m.Prefab) is not GameObject prefab)
+                                break;
+                            var place = JsonConvert.DeserializeObject<float[]>(m.Place);
+                            obj = Create(prefab, new Vector3(place[0], place[1], place[2]), new Quaternion(place[3], place[4], place[5], place[6]), new NetworkId(m.Id), PlayerRef.FromEncoded(m.InputAuthority), PlayerRef.FromEncoded(m.StateAuthority));
+                            foreach (var v in m.Values)
+                                obj.Behaviours[v.Behaviour].ApplyState(v, this);
+                            foreach (var b in obj.Behaviours)
+                                b.Spawned();
+                            foreach (var b in obj.Behaviours)
+                                b.WatchNetworkedState();
+                            break;
+                        case "despawn":
+                            if (obj != null && _objects.Remove(obj.Id))
+                                Despawned(obj, true);
+                            break;
+                        case "authority":
+                            if (obj != null)
+                                obj.StateAuthority = PlayerRef.FromEncoded(m.StateAuthority);
+                            break;
+                        case "state":
+                            foreach (var v in m.Values)
+                            {
+                                var target = FindObject(new NetworkId(v.Id));
+                                if (target == null || target.HasStateAuthority)
+                                    continue;
+                                if (v.Property == null)
+                                    SetPlace(target, JsonConvert.DeserializeObject<float[]>(v.Value));
+                                else
+                                    target.Behaviours[v.Behaviour].ApplyState(v, this);
+                            }
+                            break;
+                        case "rpc":
+                            if (obj != null && obj.Behaviours[m.Behaviour] is NetworkBehaviour behaviour)
+                                Rpcs.Receive(behaviour, m.Method, m.Args, PlayerRef.FromEncoded(m.Target));
+                            break;
+                    }
+                }
+                catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+
+        // Where an object is, and how its body moves.
+        static string Place(NetworkObject obj)
+        {
+            var t = obj.transform;
+            var body = obj.GetComponent<Rigidbody>();
+            Vector3 p = t.position, v = body != null ? body.velocity : Vector3.zero, w = body != null ? body.angularVelocity : Vector3.zero;
+            var r = t.rotation;
+            return JsonConvert.SerializeObject(new[] { p.x, p.y, p.z, r.x, r.y, r.z, r.w, v.x, v.y, v.z, w.x, w.y, w.z });
+        }
+
+        static void SetPlace(NetworkObject obj, float[] place)
+        {
+            obj.transform.position = new Vector3(place[0], place[1], place[2]);
+            obj.transform.rotation = new Quaternion(place[3], place[4], place[5], place[6]);
+            var body = obj.GetComponent<Rigidbody>();
+            if (body != null)
+            {
+                body.velocity = new Vector3(place[7], place[8], place[9]);
+                body.angularVelocity = new Vector3(place[10], place[11], place[12]);
+            }
+        }
+
+        // What changed of the objects this player has state authority over.
+        void SendState()
+        {
+            var values = new List<SessionValue>();
+            foreach (var obj in _objects.Values.Where(o => o != null && o.HasStateAuthority))
+            {
+                for (int i = 0; i < obj.Behaviours.Length; i++)
+                    if (obj.Behaviours[i] != null)
+                        values.AddRange(obj.Behaviours[i].ChangedState(obj.Id.Raw, i, false));
+                var place = Place(obj);
+                if (!_places.TryGetValue(obj.Id, out var last) || last != place)
+                    values.Add(new SessionValue { Id = obj.Id.Raw, Value = _places[obj.Id] = place });
+            }
+            if (values.Count > 0)
+                _session.Send(new SessionMessage { Type = "state", Values = values, Tick = Tick });
+        }
+
+        // One simulation tick per fixed step: what the others sent, input, FixedUpdateNetwork on every spawned behaviour, then
+        // what changed goes to the others.
         void FixedUpdate()
         {
+            if (!_running)
+                return;
+            Receive();
             if (!_running)
                 return;
             Simulation.Tick++;
@@ -233,6 +372,11 @@ namespace Fusion
                     try { b.FixedUpdateNetwork(); }
                     catch (Exception e) { Debug.LogException(e); }
                 }
+            }
+            if (_running)
+            {
+                SendState();
+                _session.Flush();
             }
         }
 

@@ -17,6 +17,7 @@ namespace Fusion
         internal PlayerRef(int playerId) { _raw = playerId + 1; }
 
         internal static PlayerRef None => default;
+        internal static PlayerRef FromEncoded(int raw) => new PlayerRef(raw - 1);
         internal bool IsValid => _raw > 0;
         public int RawEncoded => _raw;
 
@@ -35,6 +36,8 @@ namespace Fusion
         readonly uint _raw;
 
         internal NetworkId(uint raw) { _raw = raw; }
+
+        internal uint Raw => _raw;
 
         public static bool operator ==(NetworkId a, NetworkId b) => a._raw == b._raw;
         public static bool operator !=(NetworkId a, NetworkId b) => a._raw != b._raw;
@@ -65,12 +68,22 @@ namespace Fusion
         public byte Byte1;
     }
 
+    // A networked collection's items, as the session carries them.
+    internal interface INetworkCollection
+    {
+        System.Collections.IList Items { get; }
+        Type ElementType { get; }
+    }
+
     // Fixed-length networked array; copies share the same storage, as views of one buffer do.
-    public struct NetworkArray<T>
+    public struct NetworkArray<T> : INetworkCollection
     {
         readonly T[] _items;
 
         internal NetworkArray(int length) { _items = new T[length]; }
+
+        System.Collections.IList INetworkCollection.Items => _items;
+        Type INetworkCollection.ElementType => typeof(T);
 
         public int Length => _items == null ? 0 : _items.Length;
         public T this[int index] => _items[index];
@@ -78,11 +91,14 @@ namespace Fusion
     }
 
     // Networked list of at most Capacity items; copies share the same storage.
-    public struct NetworkLinkedList<T>
+    public struct NetworkLinkedList<T> : INetworkCollection
     {
         readonly List<T> _items;
 
         internal NetworkLinkedList(int capacity) { _items = new List<T>(capacity); }
+
+        System.Collections.IList INetworkCollection.Items => _items;
+        Type INetworkCollection.ElementType => typeof(T);
 
         public int Count => _items == null ? 0 : _items.Count;
         public T this[int index] => _items[index];
