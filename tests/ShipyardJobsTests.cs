@@ -1,0 +1,86 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// The shipyard jobs from the start, each in a host process of its own: a new game, docked at its first port, where
+// PortController.OpenEditor loads the "Shipyard" overlay on the flagship. The starter grid's cells are 32 units wide around the
+// middle of the screen: cell (x, y) lies under the pointer at (-48 + 32x, -64 + 32y). The merchant tab lists one offer of each
+// part kind, sorted command, engine, power plant, weapon, rider bay, armour, storage, utility.
+public class ShipyardJobsTests
+{
+    static readonly string[] ToPort = { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 600" };
+
+    static string Run(string saves, params string[] commands) =>
+        HostRun.Run(saves, HostRun.NewGame.Concat(ToPort).Concat(commands).Append("quit").ToArray());
+
+    // A CustomButton fires on the left button's release.
+    static string[] Click(string button) => new[] { "pointer 2000,2000", "click left hold", "click left release", $"call CustomButton@{button} OnPointerClick null", "frames 2" };
+
+    // The armour at (0, 0) is taken off to the cargo: the grid is no longer filled, so the checklist refuses the save. A weapon
+    // bought from the merchant (the whole 1,000 of a new game) goes in its place, and a second can't be paid for: it never comes
+    // to hand. The captain is taken out of the command part's slot and seated again, and the shipyard saves (and pays) as it
+    // closes; a manual save keeps the ship in its slot, and the game loaded from it shows the ship with both weapons' ranges.
+    [Fact]
+    public void TheFlagshipIsRefittedAndTheSavedSlotKeepsIt()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = Run(saves, new[]
+                {
+                    "call PortController OpenEditor", "frames 30", "call ShipEditorManager get_IsChangePart",
+                    "pointer -48,-64", "click right", "frames 2", "call ChecklistPanel IsAllChecklistPassed",
+                    "call ShipEditorManager OnSave", "call ShipEditorManager get_IsChangePart",
+                    "call Toggle@merchantTab set_isOn true", "frames 5", "call TradingItemButton@TradingItemButton(Clone)#3 get_RefID",
+                }
+                .Concat(Click("TradingItemButton(Clone)/button#3")).Concat(new[] { "list middleClickRow", "pointer -48,-64", "click", "frames 2",
+                    "call ChecklistPanel IsAllChecklistPassed", "call MerchantTabInShipEditor GetPlayerBudget" })
+                .Concat(Click("TradingItemButton(Clone)/button#3")).Concat(new[] { "list middleClickRow",
+                    "click right hold", "call OfficerSlotButton@officerGroup OnPointerDown null", "click right release", "call OfficerSlotButton@officerGroup get_Officer",
+                    "call Toggle@officerToggle set_isOn true", "frames 2", "call Toggle@PartInventoryButton(Clone)/toggle#0 set_isOn true", "frames 2",
+                    "click left hold", "call OfficerSlotButton@officerGroup OnPointerDown null", "click left release", "call OfficerSlotButton@officerGroup get_Officer",
+                    "call ShipEditorManager OnCloseShipyard", "frames 60",
+                    "call InGameSideSettingsPanel OnClickSaveGame", "call SaveLoadSlot@newSaveSlot OnSlotToggled true", "call SaveLoadPanel@saveGamePanel OnSaveLoadButtonClicked", "frames 10",
+                    "call InGameSideSettingsPanel OnClickExitToMainMenu", "call ConfirmationPanel OnClickConfirm", "frames 200", "call MainMenuController OpenLoadGameMenu",
+                    "call SaveLoadSlot@MAINMENU/slotParent/SaveLoadSlot(Clone)#0 get_SlotDir", "call SaveLoadSlot@MAINMENU/slotParent/SaveLoadSlot(Clone)#0 OnSlotToggled true",
+                    "call SaveLoadPanel@MAINMENU OnSaveLoadButtonClicked", "frames 600", "call PortController OpenEditor", "frames 30", "list rangeCanvas/",
+                }).ToArray());
+
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("scene Shipyard (active)", output);
+            Assert.Contains("[host] ShipEditorManager.get_IsChangePart returned False\n[host] ChecklistPanel.IsAllChecklistPassed returned False\n[host] ShipEditorManager.get_IsChangePart returned True", output);
+            Assert.Contains("TradingItemButton(Clone)#3.get_RefID returned weapon1", output);
+            Assert.Contains("[Shipyard] middleClickRow: RectTransform\n[host] ChecklistPanel.IsAllChecklistPassed returned True\n[host] MerchantTabInShipEditor.GetPlayerBudget returned 0", output);
+            Assert.Contains("[Shipyard] middleClickRow (inactive)", output);
+            Assert.Contains("officerGroup.get_Officer returned null\n[host] OfficerSlotButton@officerGroup.get_Officer returned OfficersData", output);
+            Assert.Contains("[host] SaveLoadSlot@MAINMENU/slotParent/SaveLoadSlot(Clone)#0.get_SlotDir returned 0", output);
+            Assert.Contains("[Shipyard] rangeCanvas/2: ", output.Substring(output.LastIndexOf("get_SlotDir")));
+            var parts = File.ReadAllText(Path.Combine(saves, "AKA", "0", "ShipPart"));
+            Assert.Matches(@"""PosX"":\s*0,\s*""PosY"":\s*0,\s*""Type"":\s*\d+,\s*""PartID"":\s*""weapon1""", parts);
+            Assert.Matches(@"""currency1"":\s*\[\s*\{[^}]*""_value"":\s*0,", File.ReadAllText(Path.Combine(saves, "AKA", "0", "Inventory")));
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
+    // The test drive loads DriveSimulator over the shipyard; the ship flies forward while W is held, and BackToShipyard unloads
+    // the simulator and gives the shipyard back.
+    [Fact]
+    public void ATestDriveFliesTheShipAndComesBackToTheShipyard()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = Run(saves, "call PortController OpenEditor", "frames 30", "call ShipEditorManager TestDrive", "frames 300", "list zzzz",
+                "call Airship@PlayerManager Position", "key W hold", "frames 200", "key W release", "call Airship@PlayerManager Position",
+                "call DriveSimulatorManager BackToShipyard", "frames 200", "list zzzz");
+
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("scene Shipyard\nscene DriveSimulator (active)", output);
+            var z = System.Text.RegularExpressions.Regex.Matches(output, @"Airship@PlayerManager\.Position returned \([-\d.]+, [-\d.]+, ([-\d.]+)\)")
+                .Select(m => float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            Assert.True(z[1] > z[0] + 5, string.Join(", ", z));
+            Assert.EndsWith("scene Shipyard (active)", output.TrimEnd());
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+}
