@@ -164,7 +164,8 @@ namespace Host
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
         // under the holder's (its code reaches its parent), "none" for a field the scene leaves empty (its code checks for null),
-        // "new=ARGS" for an asset made with those arguments (an image's size); a leading "TYPE;" gives an abstract
+        // "new=ARGS" for an asset made with those arguments (an image's size), "row=NAME" for a template kept in the scene in a row of
+        // that name under the holder (below); a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
         // them; or a root component of the scenes (TYPE -> "field=value;...").
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
@@ -179,6 +180,16 @@ namespace Host
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
             ["PortController.buildingButtonTemplate"] = "+ParentNotifyableUI", // a district's facilities notify through its button
             ["PortIsland.treeGenerator"] = "none", // the plainest port island grows no trees
+            ["ShipsRosterPanel.officerTemplate"] = "+OfficerSlotButton", // a command part's officer slot
+            ["QuestPanel.questDemandItemTemplate"] = "row=DemandRow;active=false", // cloned into its own row, which is cleared for each quest
+            ["QuestPanel.questRewarditemTemplate"] = "row=RewardRow;active=false",
+            ["QuestPanel.uiTransition"] = "visibleWhenStart=true", // shown with its facility panel; a delivery plays it out and in to the next quest
+            ["QuestLogPanel.MSQToggle"] = "m_IsOn=true", // the journal's filters start on: every kind of quest item shows
+            ["QuestLogPanel.OQToggle"] = "m_IsOn=true",
+            ["QuestLogPanel.SAQToggle"] = "m_IsOn=true",
+            ["QuestLogPanel.HTQPToggle"] = "m_IsOn=true",
+            ["QuestLogPanel.LOQToggle"] = "m_IsOn=true",
+            ["QuestLogPanel.GQToggle"] = "m_IsOn=true",
             ["SaveLoadPanel.newSaveSlot"] = "+SaveLoadSlot;isNewSaveFileSlot=true", // the slot a new save goes to
             ["InGameSideSettingsPanel.saveGamePanel"] = "panelMode=Save",
             ["InGameSideSettingsPanel.loadGamePanel"] = "panelMode=Load",
@@ -192,6 +203,7 @@ namespace Host
             ["MapMarkerTypeSetting.prefab[LocationButton_Port]"] = "+LocationPointButton",
             ["MapMarkerTypeSetting.prefab[LocationButton_Battle]"] = "+LocationPointButton",
             ["MapMarkerTypeSetting.prefab[Pin]"] = "+Animator",
+            ["MapMarkerTypeSetting.prefab[QuestGuide]"] = "+QuestGuideLocation", // a quest's guide circle
             ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText0.5km]"] = "Text/+TextMeshProUGUI",
             ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText1km]"] = "Text/+TextMeshProUGUI",
             ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText2.5km]"] = "Text/+TextMeshProUGUI",
@@ -517,6 +529,10 @@ namespace Host
             Object Reference(Type type, bool prefab, string set = null, string name = null, string[] under = null)
             {
                 if (set == "none") return null;
+                // "row=NAME": a template the scene keeps hidden in a row under the holder, where the code clones it ("*" names
+                // what the code keeps when it clears the row).
+                var row = set?.Split(';').FirstOrDefault(p => p.StartsWith("row="))?.Substring(4);
+                if (row != null) prefab = false;
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 var first = set?.Split(';')[0];
                 if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.Contains('+')) { type = FindType(first); set = set.Substring(first.Length); }
@@ -533,9 +549,10 @@ namespace Host
                 if (type.IsAbstract || type == typeof(Object) || type == typeof(Component)) return null;
                 if (sceneObject)
                 {
-                    var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
+                    var go = new GameObject(row != null ? "*" + name : shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
                     if (set != null && set.Split(';').Contains("under=holder") && owners.LastOrDefault() is Component holder) go.transform.SetParent(holder.transform, false);
+                    if (row != null && owners.LastOrDefault() is Component rowHolder) go.transform.SetParent(new GameObject(row, typeof(RectTransform)) { transform = { parent = rowHolder.transform } }.transform, false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddBeside(go, type);
                     bool active = Apply(o, set);
@@ -586,7 +603,7 @@ namespace Host
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
-                    if (pair[0] == "under" || pair[0] == "new") continue;
+                    if (pair[0] == "under" || pair[0] == "new" || pair[0] == "row") continue;
                     if (pair[0].StartsWith("+")) { Animate(o = go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
                     if (pair[0].Contains("/+"))
                     {
