@@ -158,6 +158,7 @@ namespace Host
             type = Nullable.GetUnderlyingType(type) ?? type;
             if (type == typeof(string)) return word;
             if (type.IsEnum) return Enum.Parse(type, word, true);
+            if (type == typeof(Color)) { var c = word.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray(); return new Color(c[0], c[1], c[2], c.Length > 3 ? c[3] : 1f); }
             if (typeof(Object).IsAssignableFrom(type)) { var at = word.Split('@'); return Live(Scenes.FindType(at[0]) ?? type, at.Length > 1 ? at[1] : null); }
             return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
         }

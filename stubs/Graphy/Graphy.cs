@@ -29,7 +29,13 @@ namespace Tayx.Graphy.CustomizationScene
 
         protected virtual void Start() { }
 
-        public void Setup(Color inputColor) { color = inputColor; }
+        // A colour set on the picker (as a pick does) is reported to the callback when it changes.
+        public void Setup(Color inputColor)
+        {
+            if (color == inputColor) return;
+            color = inputColor;
+            onValueChange?.Invoke(color);
+        }
 
         public void SetOnValueChangeCallback(Action<Color> onValueChange) { this.onValueChange = onValueChange; }
     }
