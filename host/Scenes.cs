@@ -111,6 +111,7 @@ namespace Host
             ["OfficerCareerTab.skillTrays"] = 10, // levels 1 to 10, level i in slot i - 1
             ["QuestLogPanel.QuestLogTabs"] = 5, // "11 entries with 5 tabs gives (11-1)/5 = 2"
             ["SaveLoadPanel.detailShipSlot"] = (int)Airship.AirshipType.LENGTH, // the flagship and two escorts
+            ["ShipTransferPanel.locations"] = 10, // maxSlotPerPage
             ["SaveLoadSlot.badgeImageLibrary"] = Enum.GetValues(typeof(StarterShipBlueprintVisualize.Nation)).Length * 3, // a badge per nation and career (3 careers)
             ["TradingItemButton.shipColorBG"] = typeof(AirframeClass),
             ["MerchantPlayerOfferSection.locationFilterTab"] = typeof(MerchantPlayerOfferFilter),
@@ -121,6 +122,7 @@ namespace Host
             ["HowToPlayPanel.tabToggleList"] = 3,
             ["HowToPlayPanel.defaultToggleInTabList"] = 3,
             ["ShipBattlePanel.commandImageIcons"] = 8, // escort commands' icons 0 to 6, 7 the default
+            ["TravelShipSlot.commandImageIcons"] = 8, // the same icons on an escort's travel slot
             ["WorldmapQuestLogGroup.tabs"] = 6, // "at most six tracked quests are shown"
             ["PortEncounterDetailPanel.portFacilityIcons"] = 6, // "the inspector needs at least six entries"
             ["ShipControllerCanvas.modes"] = 5, // speed colour modes 1 to 5
@@ -196,6 +198,7 @@ namespace Host
             ["QuestLogPanel.HTQPToggle"] = "m_IsOn=true",
             ["QuestLogPanel.LOQToggle"] = "m_IsOn=true",
             ["QuestLogPanel.GQToggle"] = "m_IsOn=true",
+            ["MerchantPanel.tradingItemButtonTemplate"] = "isDetailActive=true", // the store's offers list their names and prices
             ["SaveLoadPanel.newSaveSlot"] = "+SaveLoadSlot;isNewSaveFileSlot=true", // the slot a new save goes to
             ["InGameSideSettingsPanel.saveGamePanel"] = "panelMode=Save",
             ["InGameSideSettingsPanel.loadGamePanel"] = "panelMode=Load",

@@ -1,0 +1,75 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// The port jobs from the start, each in a host process of its own: a new game, the intro begun, and the intro's warp to the
+// starter port (TravelController.WarpToSilberblum, which the intro's end calls), then the port's own buttons and panels.
+public class PortJobsTests
+{
+    static readonly string[] ToPort =
+    {
+        "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 900",
+    };
+
+    static string Run(params string[] commands)
+    {
+        var saves = HostRun.Saves();
+        try { return HostRun.Run(saves, HostRun.NewGame.Concat(ToPort).Concat(commands).Append("quit").ToArray()); }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
+    // A district's button opens its panel, a facility's button in it runs the facility's connection.
+    static string[] Open(string district, string facility) =>
+        new[] { $"call Button@{district}Button/button OnSubmit null", "frames 30", $"call Button@{facility}Button/button OnSubmit null", "frames 60" };
+
+    // A left click on a CustomButton: the mouse button released this frame, then the click.
+    static string[] Click(string button) =>
+        new[] { "click left", "frames 1", $"call CustomButton@{button} OnPointerClick null", "frames 10" };
+
+    const string Offer = "TradingItemButton(Clone)";
+    const string Money = "call TextMeshProUGUI@currentMissionText get_text";
+
+    static string[] Steps(params object[] steps) => steps.SelectMany(s => s as string[] ?? new[] { (string)s }).ToArray();
+
+    // The districts of the starter port and each facility's panel, opened by their buttons.
+    [Fact]
+    public void EachFacilityOpensFromItsDistrict()
+    {
+        var output = Run(Steps(
+            Open("CommunityPlaza", "TradingHouse"), "call PersistencePanel GetFirstPopup", "call MerchantPanel ClosePopup", "frames 30",
+            Open("CommunityPlaza", "HarbourMaster"), "call PersistencePanel GetFirstPopup", "call FacilityQuestPanel ClosePopup", "frames 30",
+            Open("Manufactories", "Workshop"), "call PersistencePanel GetFirstPopup", "call ProductionFacilityPanel ClosePopup", "frames 30",
+            Open("Warehouse", "WarehouseStorage"), "call PersistencePanel GetFirstPopup", "call WarehouseStoragePanel ClosePopup", "frames 30",
+            Open("Dock", "Hangar"), "call PersistencePanel GetFirstPopup", "call ShipsRosterPanel ClosePopup", "frames 30",
+            Open("Dock", "SupplyDepot"), "call SupplyStationPanel get_IsPopupShowing"));
+        Assert.DoesNotContain("Exception", output);
+        foreach (var panel in new[] { "merchantPanel (MerchantPanel)", "facilityQuestPanel (FacilityQuestPanel)", "factoryPanel (ProductionFacilityPanel)",
+                     "warehouseStoragePanel (WarehouseStoragePanel)", "shipsRosterPanel (ShipsRosterPanel)" })
+            Assert.Contains("[host] PersistencePanel.GetFirstPopup returned " + panel, output);
+        Assert.Contains("[host] SupplyStationPanel.get_IsPopupShowing returned True", output);
+    }
+
+    // Two ration packs bought and one sold: the money and the stocks change when the trade closes; the frigate then costs
+    // more than is left and is refused.
+    [Fact]
+    public void BuyingTwoItemsAndSellingOneChangesMoneyAndStock()
+    {
+        var output = Run(Steps(
+            Open("CommunityPlaza", "TradingHouse"),
+            $"call TextMeshProUGUI@{Offer}/itemNameText#0 get_text", $"call TextMeshProUGUI@{Offer}/itemNameText#2 get_text",
+            Click($"{Offer}/button#2"), Click($"{Offer}/button#2"),
+            $"call TradingItemButton@{Offer}#4 get_RefID", Click($"{Offer}/button#4"), Click($"{Offer}/button#0"),
+            "call MerchantPanel ClosePopup", "frames 30", Money,
+            Open("CommunityPlaza", "TradingHouse"),
+            $"call TextMeshProUGUI@{Offer}/stackableCountText#0 get_text", $"call TextMeshProUGUI@{Offer}/stackableCountText#2 get_text",
+            $"call TextMeshProUGUI@{Offer}/stackableCountText#4 get_text"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/itemNameText#0.get_text returned Tramp Frigate", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/itemNameText#2.get_text returned Ration Pack", output);
+        Assert.Contains($"[host] TradingItemButton@{Offer}#4.get_RefID returned ration_pack", output);
+        Assert.Contains("[host] TextMeshProUGUI@currentMissionText.get_text returned 976", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#0.get_text returned 1", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#2.get_text returned 8", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#4.get_text returned 2", output);
+    }
+}
