@@ -18,9 +18,11 @@ public class PortJobsTests
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
-    // A district's button opens its panel, a facility's button in it runs the facility's connection.
+    // A district's button (its click wired to OnClickActionButton) opens its panel, a facility's button in it runs the
+    // facility's connection.
+    static string[] District(string district) => new[] { $"call ActionButton@{district}Button OnClickActionButton", "frames 30" };
     static string[] Open(string district, string facility) =>
-        new[] { $"call Button@{district}Button/button OnSubmit null", "frames 30", $"call Button@{facility}Button/button OnSubmit null", "frames 60" };
+        District(district).Concat(new[] { $"call Button@{facility}Button/button OnSubmit null", "frames 60" }).ToArray();
 
     // A left click on a CustomButton: the mouse button released this frame, then the click.
     static string[] Click(string button) =>
@@ -71,5 +73,47 @@ public class PortJobsTests
         Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#0.get_text returned 1", output);
         Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#2.get_text returned 8", output);
         Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#4.get_text returned 2", output);
+    }
+
+    // The warehouse's next level takes 300 and two supply crates: with one crate the upgrade is refused, with two more
+    // bought it is made and takes its cost.
+    [Fact]
+    public void AnUpgradeIsRefusedThenMade()
+    {
+        const string Level = "call TextMeshProUGUI@WarehouseStorageButton/levelText get_text";
+        var output = Run(Steps(
+            District("Warehouse"), Level,
+            "call Button@WarehouseStorageButton/upgradeButton OnSubmit null", "frames 10", Level, Money,
+            Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#1"), Click($"{Offer}/button#1"), "call MerchantPanel ClosePopup", "frames 30", Money,
+            District("Warehouse"),
+            "call Button@WarehouseStorageButton/upgradeButton OnSubmit null", "frames 10", Level, Money));
+        Assert.DoesNotContain("Exception", output);
+        var levels = output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@WarehouseStorageButton/levelText")).ToArray();
+        Assert.Equal(new[] { "(1/2)", "(1/2)", "(2/2)" }, levels.Select(l => l.Substring(l.IndexOf('('))).ToArray());
+        Assert.Equal(new[] { "1,000", "900", "600" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
+    }
+
+    // A supply crate moves from the ship's hold to the warehouse and back, then to the warehouse again, where it is
+    // discarded (the panel's dump mode shows a discard button on each stack it holds).
+    [Fact]
+    public void ItemsMoveBetweenShipAndWarehouseAndAreDiscarded()
+    {
+        const string Slot = "PersistenceScene/partGrpParent/InventoryItemToggle(Clone)";
+        const string Hold = "call InventoryItemToggle@" + Slot + "#0 get_ItemId";
+        const string Discard = "InventoryItemToggle(Clone)/dumpButton";
+        var output = Run(Steps(
+            Open("Warehouse", "WarehouseStorage"), Hold,
+            Click($"{Slot}/normalButton#0"), Hold, $"call InventoryItemToggle@{Slot}#25 get_ItemId",
+            Click($"{Slot}/normalButton#25"), Hold,
+            Click($"{Slot}/normalButton#0"), Hold,
+            "call Toggle@dumpToggle set_isOn true", "frames 5", $"list {Discard}:",
+            $"call Button@{Discard} OnSubmit null", "frames 10", "# discarded", $"list {Discard}:"));
+        Assert.DoesNotContain("Exception", output);
+        var ids = output.Split('\n').Where(l => l.StartsWith("[host] InventoryItemToggle@")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "supply_crate", "ration_pack", "supply_crate", "supply_crate", "ration_pack" }, ids);
+        var discard = $"[PersistenceScene] partGrpParent/{Discard}: RectTransform, Button";
+        var lists = output.Split("scene PersistenceScene");
+        Assert.Contains(discard, lists[1]);
+        Assert.DoesNotContain(discard, lists[2]);
     }
 }
