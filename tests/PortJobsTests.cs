@@ -116,4 +116,40 @@ public class PortJobsTests
         Assert.Contains(discard, lists[1]);
         Assert.DoesNotContain(discard, lists[2]);
     }
+
+    // The workshop is built, its one recipe ordered: the order waits while the warehouse holds no supply crate, starts once
+    // one is moved there, and after an hour's rest (game time passing) its four ration packs are in the warehouse.
+    [Fact]
+    public void ACraftOrderDeliversAfterGameTimePasses()
+    {
+        const string Status = "call TextMeshProUGUI@CurrentProductionRow/statusText get_text";
+        const string Slot = "PersistenceScene/partGrpParent/InventoryItemToggle(Clone)";
+        var output = Run(Steps(
+            District("Manufactories"), "call Button@WorkshopButton/upgradeButton OnSubmit null", "frames 10",
+            "call Button@WorkshopButton/button OnSubmit null", "frames 60", "call Button@placeOrderButton OnSubmit null", "frames 30", Status,
+            "call ProductionFacilityPanel ClosePopup", "frames 30",
+            Open("Warehouse", "WarehouseStorage"), Click($"{Slot}/normalButton#0"), "call WarehouseStoragePanel ClosePopup", "frames 30",
+            Open("Manufactories", "Workshop"), Status, "call ProductionFacilityPanel ClosePopup", "frames 30",
+            Open("Dock", "SupplyDepot"), "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600",
+            Open("Warehouse", "WarehouseStorage"), $"call InventoryItemToggle@{Slot}#25 get_ItemId", $"call TextMeshProUGUI@{Slot}/stackableCountText#25 get_text"));
+        Assert.DoesNotContain("Exception", output);
+        var status = output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@CurrentProductionRow/statusText")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "production_status_onhold", "production_status_inprogress" }, status);
+        Assert.Contains($"[host] InventoryItemToggle@{Slot}#25.get_ItemId returned ration_pack", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Slot}/stackableCountText#25.get_text returned 4", output);
+    }
+
+    // The supply station refuses a refill while the fleet is full; an hour's rest is paid for (the crew's pay) and passes the
+    // clock an hour on.
+    [Fact]
+    public void ARefillOfAFullFleetIsRefusedAndARestIsPaidFor()
+    {
+        var output = Run(Steps(
+            Open("Dock", "SupplyDepot"), "call Button@refillAllButton OnSubmit null", "call Button@payButton OnSubmit null", "frames 5", Money,
+            "call Button@plusHourButton OnSubmit null", "frames 5", "call TextMeshProUGUI@PORT/restCostTxt get_text",
+            "call Button@nightRestButton OnSubmit null", "frames 600", Money));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Equal(new[] { "1,000", "940" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
+        Assert.Contains("[host] TextMeshProUGUI@PORT/restCostTxt.get_text returned 60", output);
+    }
 }
