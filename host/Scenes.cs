@@ -45,7 +45,8 @@ namespace Host
                 "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager", "GameMenuEvents", "FiringArcManager",
             },
             ["MAINMENU"] = new[] { "MainMenuController", "ApplicationManager", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
-            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
+            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager",
+                "IslandsSpawner", "CloudStack" }, // the spawner's islands, whose surface clones join the cloud stack,
             ["PORT"] = new[] { "PortController" },
             ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
             ["PVPMenu"] = new[] { "PVPMenuController" },
@@ -55,7 +56,7 @@ namespace Host
             ["Shipyard"] = new[] { "ShipEditorManager" },
             ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager" },
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
-            // The content tools, opened alone in the editor: no SceneController, no PlayerManager.
+            // The content tools, opened alone in the editor: no SceneController, no PlayerManager (the editor's code guards it).
             ["UserShipEditorStandAlone"] = new[]
             {
                 "GameDataCenter", "GameDataCenter/AirframesManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
@@ -63,8 +64,9 @@ namespace Host
                 "GameDataCenter/OfficerVisualDataManager", "GameDataCenter/PortsTravelDataManager", "GameDataCenter/RandomEncounterDataManager",
                 "GameDataCenter/ScriptedEncounterDataManager", "GameDataCenter/ShipDefaultDataManager", "GameDataCenter/ShipPartDataManager",
                 "GameDataCenter/ShipPartLayoutDataManager", "GameDataCenter/ProjectilesDataManager", "GameDataCenter/ParasiteFighterDataManager",
+                "GameDataCenter/OfficerActiveSkillsDataManager", "GameDataCenter/OfficerPassiveSkillsDataManager", "WorldDataCenter", "WorldDataCenter/ItemWorldManager",
                 "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera#MainCamera", "InputSystemManager", "DebugConsoleManager",
-                "LocalizationManager", "IconSpriteManager", "PartManager", "AirshipManager", "AIManager", "ServerTime", "ItemTrackingManager",
+                "LocalizationManager", "IconSpriteManager", "PartManager", "AirshipManager", "AIManager", "ServerTime", "ItemTrackingManager", "OfficersManager", "OfficerSkillManager", "FloatingTextManager",
                 "ContentCreationManager", "ManagePlayerTool", "ManageAirShipTool", "ManageAirShipTool/ShipEditorStandAloneManager",
                 "ShipEditorStandAloneManager/AirframeDataPanel", "ManageAirShipTool/FleetEditor", "ManageAirShipTool/AIEditor", "ManagePlacesTool",
                 "ManagePlacesTool/WorldMapEditor",
@@ -76,6 +78,9 @@ namespace Host
             // The port preview: the main camera under a rotation pivot under a position pivot (PortPreviewManager.Start).
             ["PortPreview"] = new[] { "PortPreviewManager", "camPos=", "camPos/camRot/Main Camera=Camera#MainCamera" },
             ["TestRiverGenerator"] = new[] { "TestRiverGenerator" },
+            // The effects test bed: a button per explosion and per projectile of the table, fired from the bullet pool.
+            ["TestVfxComponent"] = new[] { "SceneController", "GameDataCenter", "GameDataCenter/ProjectilesDataManager", "VisualEffectManager", "BulletPoolManager", "ProjectilesManager",
+                "TestVfxComponent", "Main Camera=Camera#MainCamera" },
             // The camera test bed: the rig (AbstractCamera.Init takes the camera's parent as its pivot) and the test ship.
             ["TestBedCamera"] = new[] { "TestBedCamera+Animator", "TestBedCamera/Pivot/Main Camera=Camera#MainCamera" },
             ["worldGenTest"] = new[] { "MapGeneratorManager+RasterGeometries", "PlayerShip=TestMove+Rigidbody", "CameraManager", "Main Camera=Camera#MainCamera" },
@@ -118,6 +123,10 @@ namespace Host
             ["MerchantPlayerOfferSection.filterBG"] = typeof(MerchantPlayerOfferFilter),
             ["MerchantPlayerOfferSection.subFilterTabGrp"] = typeof(MerchantPlayerOfferFilter),
             ["MerchantPlayerOfferSection.defaultSubFilterTab"] = typeof(MerchantPlayerOfferFilter),
+            ["ShipInformationPopup.gridCycleSprites"] = typeof(ShipGridPanel.GridDisplayMode), // "at least as long as gridCycleGridDisplayMode"
+            ["ShipInformationPopup.gridCyclePresetWording"] = typeof(ShipGridPanel.GridDisplayMode),
+            ["BaseTutorialController.tutorialActionText"] = 3, // a row per action of a lesson's step (at most three in the shipped lessons)
+            ["BaseTutorialController.tutorialCheckMarkAnim"] = 3,
             ["HowToPlayPanel.tabGrpList"] = 3, // the pages' tabs (Under)
             ["HowToPlayPanel.tabToggleList"] = 3,
             ["HowToPlayPanel.defaultToggleInTabList"] = 3,
@@ -129,6 +138,20 @@ namespace Host
             ["SceneBGM.bgmWwiseEvents"] = 2, // travel's calm (0) and hostile (1) tracks
             ["MatchLobbyPanel.playerTeams"] = 2, // the white and black teams (TeamIndex 0 or not)
             ["LobbyTeamPanel.playerFleetPanels"] = (int)PVPGameSettings.MAX_SHIPS, // a slot per player in a team
+            ["PvpNameIndicator.factionSprites"] = 2, // a team's (PVPAirship.TeamIndex)
+            ["PvpNameIndicator.factionColors"] = 2,
+            ["BattleResultPanel.playerNames"] = 2, // a team's (the factions' order)
+            ["BattleResultPanel.winnerGraphics"] = 2,
+            ["BattleResultPanel.fleetBattleStats"] = 2,
+            ["FleetBattleStat.shipRectTransfroms"] = (int)PVPGameSettings.MAX_SHIPS, // a row per ship of the team
+            ["FleetBattleStat.shipIcons"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.shipNameTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.killDeathTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.damageTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.topDamageTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.damageTakeTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["PVPMap.FactionSpawnPoints"] = 2, // the white and black teams' points (PVPAirship.TeamIndex)
+            ["PVPFactionSpawnPoints.Teams"] = (int)PVPGameSettings.MAX_SHIPS, // a point per slot of the team
             ["FiringChainWithDetailPanel.orientationToggles"] = typeof(OrientationTypes), // "ordered like OrientationTypes"
             ["MapGeneratorManager.detailLevels"] = 1, // one detail level at least (CalculateTerrainLOD)
             ["BackgroundCareerPanel.itemToggles_Combatant"] = 4, // a career's items, at most 4 (AddItem)
@@ -155,7 +178,9 @@ namespace Host
             ["PartManager.PrefabStorageParts"] = new[] { "StoragePart" },
             ["PartManager.PrefabProtectionParts"] = new[] { "ProtectionPart" },
             ["PartManager.PrefabRiderBayParts"] = new[] { "RiderBayPart" },
+            ["IslandsSpawner.islandPrefabs"] = new[] { "IslandLocationPoint" },
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
+            ["PVPController.map"] = new[] { "" }, // map 0, the settings' default
             ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile;+BoxCollider;+Rigidbody" },
         };
 
@@ -164,27 +189,40 @@ namespace Host
         public static readonly Dictionary<string, string> ResourcePrefabs = new Dictionary<string, string>
         {
             ["Ports/PF_PortAsset_StarterPort"] = "PortIsland",
+            ["Ports/PF_PortAsset_Outpost"] = "PortIsland",
         };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its
         // path under Resources (an asset list's, their paths separated by ","), else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
-        // under the holder's (its code reaches its parent), "none" for a field the scene leaves empty (its code checks for null),
+        // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null; "field=none" one of the object's),
         // "new=ARGS" for an asset made with those arguments (an image's size), "row=NAME" for a template kept in the scene in a row of
-        // that name under the holder (below), "own" for an object of its own where the scene has a root of the type;
+        // that name under the holder (below);
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
-        // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only), where the holder's code fixes
-        // them; or a root component of the scenes (TYPE -> "field=value;..."), or one beside a script (SCRIPT+TYPE).
+        // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only, "SCENE:HOLDER TYPE.field" in one
+        // scene only), where the holder's code fixes them; or a root component of the scenes (TYPE -> "field=value;...", "active=false"
+        // for its object kept inactive at load), or one beside a script (SCRIPT+TYPE).
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
+            ["Tutorial_Combat:ShipBattlePanel.cargoStorageText"] = "none", // a tutorial's player has no cargo (the panel's code checks)
             ["Minimap.mapModule"] = "mapMode=Minimap",
             ["TimelineManager.cinematicDummyShip"] = "active=false",
             ["CareerProfileCreation.careerBgToggles"] = "+Animator", // Select/Deselect triggers
             ["LanguageSelectionMenu.languageTogglePrefab"] = "+Toggle;+TextMeshProUGUI",
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
+            ["PVPAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
+            ["PVP:ShipBattlePanel.cargoStorageText"] = "none", // no cargo in PvP (the count reads the campaign's profile)
+            // The PvP map's spawn points, a point under each slot's object, where PVPController places ships with no map: on a
+            // circle of 200 around the middle, the teams facing each other (GetSpawnPosition, GetSpawnRotation).
+            ["PVPFactionSpawnPoints.Teams[0,0]"] = "position=173.2,0,-100;rotation=0,270,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[0,1]"] = "position=200,0,0;rotation=0,270,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[0,2]"] = "position=173.2,0,100;rotation=0,270,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[1,0]"] = "position=-173.2,0,100;rotation=0,90,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[1,1]"] = "position=-200,0,0;rotation=0,90,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[1,2]"] = "position=-173.2,0,-100;rotation=0,90,0;Point/+Transform",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
             ["PortController.buildingButtonTemplate"] = "+ParentNotifyableUI", // a district's facilities notify through its button
             ["PortIsland.treeGenerator"] = "none", // the plainest port island grows no trees
@@ -204,7 +242,11 @@ namespace Host
             ["InGameSideSettingsPanel.loadGamePanel"] = "panelMode=Load",
             ["MainMenuController.loadGamePanel"] = "panelMode=Load",
             ["GameOverManager.loadGamePanel"] = "panelMode=Load",
+            ["ShipSlotToggle.airframeSprite"] = "under=holder/Frame", // EnableFrameSprite shows or hides the group it sits in
             ["ShipEditorLoadoutManager.shipGridPanel"] = "+UiTransitionComponent", // its transition in as the editor starts
+            ["ShipEditorManager.shipGridPanel"] = "+UiTransitionComponent",
+            ["DriveSimulatorManager.volCloudTransform"] = "+MeshRenderer", // the test drive's cloud layer, drawn in the transparent queue
+            ["ShipEditorTutorialManager.shipGridPanel"] = "+UiTransitionComponent",
             ["ShipStatusPanel.previewPartParent"] = "active=false", // holds a part only to read its stats
             ["ShipStatusGrp.previewPartParent"] = "active=false",
             ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page scrolls (GetScrollRects)
@@ -222,8 +264,12 @@ namespace Host
             ["IndicatorLocationIcon.quickInteractionAction"] = "m_Asset=InputActionAsset;m_ActionId=GeneralControl/QuickInteraction",
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
-            ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture;own", // the autosave's screenshot reads its target (a camera of its own)
-            ["IconSpriteManager"] = "emblemSprites=IconSprites/Emblems", // the emblems a player profile picks from
+            ["IconSpriteManager"] = "emblemSprites=IconSprites/Emblems;gridIconSprites=IconSprites/PartGridIcons", // the emblems a player profile picks from; a part size's icon, five sizes a row (GetGridIconByPartSize)
+            ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
+            // The ship's wave trails, two levels under it (they reach the AirshipVFX there); a wave prefab each.
+            ["AirshipVFX.groupVFXForward"] = "under=holder/Waves",
+            ["AirshipVFX.groupVFXBackward"] = "under=holder/Waves",
+            ["ShipWaveParticleGroup.divergentWavePrefab"] = "+ParticleSystemRenderer;+DivergentWaveController",
             ["OptionGroupBar.slider"] = "m_MaxValue=100", // a setting's 0..100 (SetMinMaxValue's range; the audio defaults 100, 30, 60)
             ["Airship+Rigidbody"] = "drag=0.5;useGravity=false", // an airship's body floats; its drag as the airframe's (top speed is propulsion / drag)
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
@@ -236,9 +282,16 @@ namespace Host
             ["BackgroundCareerPanel.slotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;LocationType/+TextMeshProUGUI",
             ["BackgroundCareerPanel.itemSlotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI;Type/+TextMeshProUGUI",
             ["HomeNationPanel.slotTemplate"] = "+Toggle;Image/+Image;ShipName/+TextMeshProUGUI;ShipAirframe/+TextMeshProUGUI",
+            ["ShipEditorStandAloneManager.slotTemplate"] = "+Toggle;ShipId/+UnityEngine.UI.Text;FrameName/+UnityEngine.UI.Text;FrameId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingFleet/+UnityEngine.UI.Text;IsError/+Toggle",
+            ["ShipEditorStandAloneManager.frameSlotTemplate"] = "+Toggle;FrameId/+UnityEngine.UI.Text;PrefabId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingShip/+UnityEngine.UI.Text",
+            ["AirframeDataPanel.frameSlotTemplate"] = "+Toggle;FrameId/+UnityEngine.UI.Text;PrefabId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text;UsingShip/+UnityEngine.UI.Text",
+            ["AirframeDataPanel.prefabIDSlotTemplate"] = "+Toggle;Name/+UnityEngine.UI.Text",
+            ["AirframeDataPanel.prefabIDSlotParent"] = "under=holder/PrefabIDPicker/Scroll View/Viewport", // a pick closes the picker three levels up
             ["ShipEditorStandAloneManager.indexText"] = "under=holder", // Start shows its parent
             ["RebindingButton.button"] = "under=holder", // its button and label sit under it (InitRebindingKey looks there when unset)
             ["RebindingButton.text"] = "under=holder",
+            ["TutorialLessonPanel.selectToggle"] = "under=holder", // each lesson's toggles sit on its entry
+            ["TutorialLessonPanel.completeToggle"] = "under=holder",
             ["FleetEditor.fleetSlotTemplate"] = "+Toggle;ID/+UnityEngine.UI.Text;FleetName/+UnityEngine.UI.Text;FlashShip/+UnityEngine.UI.Text;Escort1/+UnityEngine.UI.Text;Escort2/+UnityEngine.UI.Text;ThreatLv/+UnityEngine.UI.Text;FleetSpeed/+UnityEngine.UI.Text",
             ["FleetEditor.shipSlotTemplate"] = "ShipInfo/+Button;ShipInfo/ShipID/+TextMeshProUGUI;ShipInfo/ShipName/+TextMeshProUGUI;ShipInfo/ShipSize/+TextMeshProUGUI;AI/+Button;AI/AIType/+TextMeshProUGUI",
             ["FleetEditor.shipSelectionSlotTemplate"] = "+Toggle;ShipId/+UnityEngine.UI.Text;FrameName/+UnityEngine.UI.Text;FrameId/+UnityEngine.UI.Text;Name/+UnityEngine.UI.Text",
@@ -250,12 +303,20 @@ namespace Host
             ["AIEditor.stateSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.actionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.decisionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
+            ["BackgroundCareerPanel.itemToggles_Combatant"] = "highlightOnTracked=none", // the tool shows a career's items, tracked or not
+            ["BackgroundCareerPanel.itemToggles_Logistician"] = "highlightOnTracked=none",
+            ["BackgroundCareerPanel.itemToggles_Industrialist"] = "highlightOnTracked=none",
+            ["ManagePlayerTool"] = "active=false", // the tools' objects are hidden at load, as ContentCreationManager.Start leaves them
+            ["ManageAirShipTool"] = "active=false",
+            ["ManagePlacesTool"] = "active=false",
+            ["IslandsSpawner"] = "playerRadius=5;playerOuterRadius=6;islandRadius=1;scale=10", // scale as its comment gives it
             ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
             ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
             ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
             ["ProceduralIsland.moistureMapGenerator"] = "resolution=128",
             ["PortPreviewManager.portData"] = "fileName=Databox/GameDataCenter/ports_travel.json;selectedApplicationPath=1", // the ports table (SetupPort)
             ["TestRiverGenerator.colorMapTexture"] = "new=256,256", // a colour map of its resolution (FlattenColorArray, DrawTexture)
+            ["TestVfxComponent.buttonTemplate"] = "Text/+UnityEngine.UI.Text",
             ["TestBedCamera.testShipObject"] = "+PlayerShipMovementController;Ship/+Rigidbody", // the ship's model its first child
             ["PersistencePanel.enemyOfficerTabsPanel"] = "speakerSide=Enemy", // the enemy officers' trays speak for the enemy side
             ["FiringArcManager.firingArcTemplate"] = "+FiringArcComponent;+MeshRenderer", // the arc drawn around each ship
@@ -278,6 +339,7 @@ namespace Host
             ["WorldMapModule.zoomSetting"] = "[{key:'World',desiredPixelPerKm:0.01},{key:'Region',desiredPixelPerKm:0.1},{key:'Local',desiredPixelPerKm:1}]",
             ["WorldMapModule.defaultZoomSetting"] = "['World','Region','Local']", // a port's focus opens at level 2
             ["WorldMapModule.minimapZoomSetting"] = "['Local']",
+            ["ShipInformationPopup.gridCycleGridDisplayMode"] = "['Parts','Grid']", // the grid button cycles through both views
         };
 
         // Components a script's object carries in every scene, which its code (or a base class's) takes with GetComponent on its
@@ -288,7 +350,7 @@ namespace Host
             ["AbstractCamera"] = new[] { "Animator" },
             ["AbstractLocationPoint"] = new[] { "BoxCollider", "MoveAbleObject" },
             ["AbstractSettingPanel"] = new[] { "UiTransitionComponent" },
-            ["Airship"] = new[] { "AirshipAnimation", "ShipSinking", "AirshipMaterialVariation", "ShipDecay", "AirshipBoardingVFX" },
+            ["Airship"] = new[] { "AirshipAnimation", "ShipSinking", "AirshipMaterialVariation", "ShipDecay", "AirshipBoardingVFX", "AirshipVFX" },
             ["AirshipAnimation"] = new[] { "Animator" },
             ["BarElement"] = new[] { "Canvas" },
             ["BaseAirship"] = new[] { "Rigidbody", "BoxCollider" },
@@ -334,12 +396,6 @@ namespace Host
             ["WarningExtraPanel"] = new[] { "UiTransitionComponent" },
             ["WarningPanel"] = new[] { "UiTransitionComponent" },
             ["WarningPreBattlePanel"] = new[] { "UiTransitionComponent" },
-            ["AudioSettingPanel"] = new[] { "UiTransitionComponent" },
-            ["DisplayManager"] = new[] { "UiTransitionComponent" },
-            ["GamePlaySettingPanel"] = new[] { "UiTransitionComponent" },
-            ["ContentSettingPanel"] = new[] { "UiTransitionComponent" },
-            ["KeyBindingPanel"] = new[] { "UiTransitionComponent" },
-            ["GraphicSettingPanel"] = new[] { "UiTransitionComponent" },
         };
 
         // Fields the scene fills with the object another field holds, or its component of the field's type (TYPE.field ->
@@ -373,6 +429,10 @@ namespace Host
             },
             ["TutorialsPanel.tutorialsContainer"] = new[] { "Combat=TutorialLessonPanel;lesson=Tutorials/Lesson_Combat_01", "Shipyard=TutorialLessonPanel;lesson=Tutorials/Lesson_Shipyard_01" },
         };
+
+        // Scenes whose fields' objects lie under the object that holds the field, a tool's whole panel tree under it, so what a
+        // tool hidden at load holds sleeps with it.
+        static readonly HashSet<string> Nested = new HashSet<string> { "UserShipEditorStandAlone" };
 
         // The listeners a scene wires to an event of the object behind a field (HOLDER TYPE.field.event -> "ROOT TYPE.Method" of
         // the scene's roots, the overload that takes the event's arguments).
@@ -436,7 +496,8 @@ namespace Host
 
         static void Build(Scene scene, string[] roots)
         {
-            var loader = new Loader();
+            var loader = new Loader { nested = Nested.Contains(scene.name), sceneName = scene.name };
+            var asleep = new HashSet<GameObject>();
             var objects = new List<GameObject>();
             foreach (var root in roots)
             {
@@ -465,7 +526,7 @@ namespace Host
                     if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
                     var c = go.GetComponent(types[i]) ?? go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
-                    if (Set.TryGetValue(names[i], out var values)) Loader.Apply(c, values);
+                    if (Set.TryGetValue(names[i], out var values) && !Loader.Apply(c, values)) asleep.Add(go);
                     loader.roots.Add(c);
                     loader.AddParts(go, types[i]);
                 }
@@ -474,7 +535,7 @@ namespace Host
             foreach (var go in objects) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
             foreach (var c in loader.roots) Wire(c, loader.roots);
-            foreach (var go in objects) go.SetActive(true);
+            foreach (var go in objects) go.SetActive(!asleep.Contains(go));
         }
 
         // Unity's loader for the fields no scene filled: empty arrays and lists, new serializable objects, "" strings,
@@ -482,7 +543,8 @@ namespace Host
         class Loader
         {
             public readonly List<Component> roots = new List<Component>();
-            public bool prefabs;
+            public bool prefabs, nested;
+            public string sceneName;
             bool template;
             readonly Dictionary<(Type, bool), Object> placeholders = new Dictionary<(Type, bool), Object>();
             readonly List<GameObject> parts = new List<GameObject>();
@@ -544,6 +606,7 @@ namespace Host
                 {
                     foreach (var f in SerializedFields(type))
                     {
+                        if (target is Object left && Empty.Contains((left, f.Name))) continue;
                         if (Values.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var json)) JsonUtility.FromJsonOverwrite($"{{'{f.Name}':{json}}}", target);
                         var value = f.GetValue(target);
                         var filled = Value(f.FieldType, value, f, type);
@@ -554,18 +617,26 @@ namespace Host
                             var keys = slots is Type { IsAbstract: true, IsSealed: true } k ? k.GetFields().Where(c => c.IsLiteral).Select(c => (string)c.GetValue(null)).ToArray() : null;
                             int n = keys?.Length ?? (slots is Type e ? Enum.GetValues(e).Length : (int)slots);
                             if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
+                            // A numbered slot's key is its index, after the index of the slot that holds it ("1,2").
+                            var outer = slotKey;
                             for (int i = 0; i < n; i++)
                             {
-                                slotKey = keys?[i];
-                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, f.DeclaringType.Name + "." + f.Name, $"{f.Name}[{i}]") : Value(element, null, f, type);
-                                slotKey = null;
+                                slotKey = keys?[i] ?? (outer == null ? "" : outer + ",") + i;
+                                var key = f.DeclaringType.Name + "." + f.Name;
+                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.ContainsKey($"{key}[{slotKey}]") ? $"{key}[{slotKey}]" : key, $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                slotKey = outer;
                                 if (keys != null) element.GetField("key")?.SetValue(v, keys[i]);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
                             }
                             filled = slotted;
                         }
                         if (filled is IList { Count: 0 } assets && PrefabLists.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var specs))
-                            foreach (var spec in specs) assets.Add(Prefab(f.FieldType.GetGenericArguments()[0], spec));
+                        {
+                            var element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+                            var made = specs.Select(spec => Prefab(element, spec)).ToArray();
+                            if (f.FieldType.IsArray) { var array = Array.CreateInstance(element, made.Length); Array.Copy(made, array, made.Length); filled = array; }
+                            else foreach (var prefab in made) assets.Add(prefab);
+                        }
                         if (filled is IList { Count: 0 } items && RootLists.Contains(f.DeclaringType.Name + "." + f.Name))
                             foreach (var r in roots.Where(f.FieldType.GetGenericArguments()[0].IsInstanceOfType)) items.Add(r);
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
@@ -624,7 +695,7 @@ namespace Host
             // own. An abstract engine type gets its usual concrete one. Art, sound and data are blank assets.
             Object Reference(Type type, bool prefab, string key, string name = null, string[] under = null)
             {
-                var set = Set.GetValueOrDefault(key);
+                var set = Set.GetValueOrDefault(sceneName + ":" + key) ?? Set.GetValueOrDefault(key);
                 if (set == "none") return null;
                 // "row=NAME": a template the scene keeps hidden in a row under the holder, where the code clones it ("*" names
                 // what the code keeps when it clears the row).
@@ -637,8 +708,9 @@ namespace Host
                 const BindingFlags statics = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
                 bool singleton = (type.GetField("Inst", statics)?.FieldType ?? type.GetProperty("Inst", statics)?.PropertyType)?.IsAssignableFrom(type) == true;
                 prefab |= prefabs && (!scene || singleton);
-                // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to).
-                var root = prefab || set?.Split(';').Contains("own") == true ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
+                // The scene's root of the type, else the object being filled that holds this one (a panel its child points back to);
+                // a field the Set table gives values has an object of its own (the screenshot camera beside the main one).
+                var root = prefab || set != null ? null : roots.FirstOrDefault(type.IsInstanceOfType) ?? owners.LastOrDefault(type.IsInstanceOfType);
                 if (root != null) return root;
                 bool sceneObject = !prefab && scene;
                 if (sceneObject && singleton && Engine.LiveObjects.FirstOrDefault(type.IsInstanceOfType) is Object live) return live;
@@ -649,9 +721,9 @@ namespace Host
                 {
                     var go = new GameObject(row != null ? "*" + name : shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
-                    // Under a template's or prefab's object, or "under=holder", the holder's.
-                    if ((template || prefabs || set != null && set.Split(';').Contains("under=holder")) && owners.LastOrDefault() is Object owner)
-                        go.transform.SetParent((owner as GameObject ?? ((Component)owner).gameObject).transform, false);
+                    // Under a template's or prefab's object, the holder's in a nested scene, or "under=holder", the holder's.
+                    if ((template || prefabs || nested && !shared) && owners.LastOrDefault() is Object owner) go.transform.SetParent((owner as GameObject ?? ((Component)owner).gameObject).transform, false);
+                    PutUnder(go, set);
                     if (row != null && owners.LastOrDefault() is Component rowHolder) go.transform.SetParent(new GameObject(row, typeof(RectTransform)) { transform = { parent = rowHolder.transform } }.transform, false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddParts(go, type);
@@ -683,6 +755,7 @@ namespace Host
                 if (o is Databox.DataboxObject database && database.fileName != "") database.LoadDatabase();
                 if ((o as GameObject ?? (o as Component)?.gameObject) is GameObject held)
                 {
+                    PutUnder(held, set);
                     AddParts(held, type);
                     bool was = template;
                     template = true;
@@ -691,6 +764,14 @@ namespace Host
                 }
                 else if (o is ScriptableObject && type.Assembly == Game) Fill(o);
                 return o;
+            }
+
+            // "under=holder": the object goes under the holder's object ("under=holder/PATH": under its child at PATH).
+            void PutUnder(GameObject go, string set)
+            {
+                var under = set?.Split(';').FirstOrDefault(p => p == "under=holder" || p.StartsWith("under=holder/"));
+                if (under != null && (owners.LastOrDefault() as GameObject ?? (owners.LastOrDefault() as Component)?.gameObject) is GameObject holder)
+                    go.transform.SetParent(under.Length > 12 ? Child(holder, under.Substring(13)).transform : holder.transform, false);
             }
 
             // A control as the editor's UI menu makes it (one that a [RequireComponent] brings too): its target graphic (a
@@ -710,6 +791,9 @@ namespace Host
             }
 
             // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
+            // Fields a Set entry leaves empty ("field=none") on the object it fills.
+            static readonly HashSet<(Object, string)> Empty = new HashSet<(Object, string)>();
+
             public static bool Apply(Object o, string set)
             {
                 bool active = true;
@@ -717,7 +801,14 @@ namespace Host
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
+                    if (pair.Length > 1 && pair[1] == "none") { Empty.Add((o, pair[0])); continue; }
                     if (pair[0] == "layer") { go.layer = LayerMask.NameToLayer(pair[1]); continue; }
+                    if (pair[0] == "position" || pair[0] == "rotation")
+                    {
+                        var v = pair[1].Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                        if (pair[0] == "position") go.transform.localPosition = new Vector3(v[0], v[1], v[2]); else go.transform.localEulerAngles = new Vector3(v[0], v[1], v[2]);
+                        continue;
+                    }
                     if (pair[0] == "subEmitters")
                     {
                         for (int i = 0; i < int.Parse(pair[1]); i++)
@@ -725,7 +816,7 @@ namespace Host
                                 ParticleSystemSubEmitterType.Birth, ParticleSystemSubEmitterProperties.InheritNothing);
                         continue;
                     }
-                    if (pair[0] == "under" || pair[0] == "new" || pair[0] == "row" || pair[0] == "own") continue;
+                    if (pair[0] == "under" || pair[0] == "new" || pair[0] == "row") continue;
                     if (pair[0].StartsWith("+")) { Animate(o = go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
                     if (pair[0].Contains("/+"))
                     {

@@ -15,7 +15,8 @@ public class MenuJobsTests
     static string Returned(string option, int value) => $"[host] OptionGroupList@MAINMENU/{option}.get_CurrentValue returned {value}";
 
     // Each tab's change is applied and kept in PlayerPrefs across a quit and a second start (which, with the language saved,
-    // skips the picker); a change left unapplied prompts on leaving its tab and is undone; reset to defaults restores a tab.
+    // skips the picker); a change left unapplied prompts on leaving its tab and is undone; a key already used by another action
+    // prompts and, confirmed, leaves that action unbound; reset to defaults restores a tab.
     [Fact]
     public void SettingsAreKeptAcrossAQuitAndASecondStart()
     {
@@ -31,20 +32,30 @@ public class MenuJobsTests
                 "call OptionGroupList@MAINMENU/cameraShake NextOption", "call SettingMenuPanel@MAINMENU Apply",
                 "call SettingMenuPanel@MAINMENU SwitchToDisplay true", "frames 30", "call OptionGroupList@MAINMENU/vSyncOption NextOption", "call SettingMenuPanel@MAINMENU Apply",
                 "call SettingMenuPanel@MAINMENU SwitchToContent true", "frames 30", "call OptionGroupList@MAINMENU/languageOption NextOption", "call SettingMenuPanel@MAINMENU Apply",
-                "call SettingMenuPanel@MAINMENU SwitchToKeyBinding true", "frames 30", "call SettingMenuPanel@MAINMENU Back", "frames 30", "quit",
+                "call SettingMenuPanel@MAINMENU SwitchToAudio true", "frames 30", "call OptionGroupBar@MAINMENU/musicBar DecreaseValue",
+                "call AudioSettingPanel@MAINMENU SetMusicVolume 25", "call SettingMenuPanel@MAINMENU Apply",
+                "call SettingMenuPanel@MAINMENU SwitchToKeyBinding true", "frames 30", "call Button@MAINMENU/bindingPanel/OpenMap/button OnSubmit null", "key C",
+                "call ConfirmationPanel IsOpen", "call ConfirmationPanel OnClickConfirm", "call SettingMenuPanel@MAINMENU Apply",
+                "call SettingMenuPanel@MAINMENU Back", "frames 30", "quit",
             }).ToArray());
             Assert.DoesNotContain("Exception", first);
-            Assert.Equal(new[] { "False", "True" }, first.Split('\n').Where(l => l.Contains("ConfirmationPanel.IsOpen")).Select(l => l.Trim().Split(' ').Last()));
+            // No prompt on opening; one for the unapplied tab, one for the key already used by the cargo.
+            Assert.Equal(new[] { "False", "True", "True" }, first.Split('\n').Where(l => l.Contains("ConfirmationPanel.IsOpen")).Select(l => l.Trim().Split(' ').Last()));
 
             var second = Run(saves, ToMenu.Concat(new[]
             {
                 "call MainMenuController OpenSettingMenu", "frames 30",
                 Value("shadowOption"), Value("renderDistanceOption"), Value("cameraShake"), Value("vSyncOption"), Value("languageOption"),
+                "call OptionGroupBar@MAINMENU/musicBar get_CurrentValue", "call SettingMenuPanel@MAINMENU SwitchToKeyBinding true", "frames 30",
+                "call TextMeshProUGUI@MAINMENU/bindingPanel/OpenMap/text get_text", "call TextMeshProUGUI@MAINMENU/bindingPanel/OpenCargo/text get_text",
                 "call SettingMenuPanel@MAINMENU SwitchToGraphic true", "frames 30", "call SettingMenuPanel@MAINMENU ResetToDefault", Value("shadowOption"), "quit",
             }).ToArray());
             Assert.DoesNotContain("Exception", second);
             foreach (var (option, value) in new[] { ("shadowOption", 2), ("renderDistanceOption", 2), ("cameraShake", 1), ("vSyncOption", 2), ("languageOption", 1), ("shadowOption", 1) })
                 Assert.Contains(Returned(option, value), second);
+            Assert.Contains("[host] OptionGroupBar@MAINMENU/musicBar.get_CurrentValue returned 25", second);
+            Assert.Contains("OpenMap/text.get_text returned C [Keyboard]", second);
+            Assert.Contains("OpenCargo/text.get_text returned \n", second);
             Assert.Contains("\"selected-locale\": \"zh-Hans\"", File.ReadAllText(Path.Combine(saves, "PlayerPrefs.json")));
         }
         finally
@@ -75,8 +86,76 @@ public class MenuJobsTests
         }
     }
 
+    static readonly string[] OpenTutorials = { "call LanguageSelectionMenu OnConfirmSelectLanguage", "frames 400", "key Space", "frames 200", "call MainMenuController OpenTutorials", "frames 30" };
+
+    static string[] Begin(string lesson) => new[]
+    {
+        $"call Toggle@{lesson}/selectToggle set_isOn true", $"call TutorialsPanel OnSelectTutorial TutorialLessonPanel@{lesson}", "call Button@beginButton get_interactable",
+        "call TutorialsPanel OnBeginTutorialClick", "frames 300", "call TextMeshProUGUI@tutorialHeaderText get_text",
+    };
+
+    static string[] Headers(string output) => output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@tutorialHeaderText")).Select(l => l.Split(' ').Last()).ToArray();
+
+    // The combat lesson spawns the player's ship and an enemy, then waits for time to be stopped (another speed doesn't count)
+    // and the enemy's information to be opened; done, it is recorded and the quit button returns to the tutorials list. Left
+    // half-way from the in-game settings, it returns to the list unrecorded.
+    [Fact]
+    public void TheCombatTutorialRunsItsStepsAndIsRecorded()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = Run(saves, OpenTutorials.Concat(Begin("Combat")).Concat(new[]
+            {
+                "call InGameSideSettingsPanel OnClickExitToMainMenu", "call ConfirmationPanel OnClickConfirm", "frames 300", "call Toggle@Combat/completeToggle get_isOn",
+            }).Concat(Begin("Combat")).Concat(new[]
+            {
+                "list Tutorial_Combat] TutorialCombatController/", "call SpeedControlPanel SetX2Speed true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "call SpeedControlPanel SetX0Speed true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "call TutorialCombatController ShowEnemyShipInformation ShipBattlePanel@enemyPanels[0]", "frames 5",
+                "call BaseTutorialController OnQuitToMainMenu", "frames 300", "list scene", "call Toggle@Combat/completeToggle get_isOn", "quit",
+            }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("[Tutorial_Combat] TutorialCombatController/PlayerAirshipTutorial:", output);
+            Assert.Equal(new[] { "tutorial_combat_stoptime", "tutorial_combat_stoptime", "tutorial_combat_stoptime", "tutorial_combat_enemyinfo" }, Headers(output));
+            Assert.Equal(new[] { "False", "True" }, output.Split('\n').Where(l => l.Contains("completeToggle.get_isOn")).Select(l => l.Trim().Split(' ').Last()));
+            Assert.Contains("scene MAINMENU (active)", output);
+        }
+        finally
+        {
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        }
+    }
+
+    // The shipyard lesson sets up the player's airframe in the editor, then waits for the colour tab (the officer tab first
+    // doesn't count) and the officer tab; done, it is recorded and the quit button returns to the tutorials list.
+    [Fact]
+    public void TheShipyardTutorialRunsItsStepsAndIsRecorded()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = Run(saves, OpenTutorials.Concat(Begin("Shipyard")).Concat(new[]
+            {
+                "call Toggle@officerToggle set_isOn true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "call Toggle@colorPaletteToggle set_isOn true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "call Toggle@officerToggle set_isOn false", "call Toggle@officerToggle set_isOn true", "frames 5",
+                "call BaseTutorialController OnQuitToMainMenu", "frames 300", "list scene", "call Toggle@Shipyard/completeToggle get_isOn", "quit",
+            }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            Assert.Equal(new[] { "tutorial_shipyard_color", "tutorial_shipyard_color", "tutorial_shipyard_officer" }, Headers(output));
+            Assert.Contains("[host] Toggle@Shipyard/completeToggle.get_isOn returned True", output);
+            Assert.Contains("scene MAINMENU (active)", output);
+        }
+        finally
+        {
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        }
+    }
+
     // Quitting from the main menu ends the program: its quit button at once, the menu's exit after a confirmation (a cancel
-    // keeps the game running); nothing typed after it runs.
+    // keeps the game running); nothing typed after it runs. The first launch kept the offered language, so the second start
+    // goes past the picker by itself.
     [Fact]
     public void QuitEndsTheProgram()
     {
