@@ -28,7 +28,9 @@ public class PortJobsTests
     static string[] Click(string button) =>
         new[] { "click left", "frames 1", $"call CustomButton@{button} OnPointerClick null", "frames 10" };
 
+    // The store's offers in the order it lists them (airframes, then by rank and name), then the player's hold.
     const string Offer = "TradingItemButton(Clone)";
+    const int Frigate = 0, Crate = 9, Ration = 10, HoldRation = 12;
     const string Money = "call TextMeshProUGUI@currentMissionText get_text";
 
     static string[] Steps(params object[] steps) => steps.SelectMany(s => s as string[] ?? new[] { (string)s }).ToArray();
@@ -58,21 +60,21 @@ public class PortJobsTests
     {
         var output = Run(Steps(
             Open("CommunityPlaza", "TradingHouse"),
-            $"call TextMeshProUGUI@{Offer}/itemNameText#0 get_text", $"call TextMeshProUGUI@{Offer}/itemNameText#2 get_text",
-            Click($"{Offer}/button#2"), Click($"{Offer}/button#2"),
-            $"call TradingItemButton@{Offer}#4 get_RefID", Click($"{Offer}/button#4"), Click($"{Offer}/button#0"),
+            $"call TextMeshProUGUI@{Offer}/itemNameText#{Frigate} get_text", $"call TextMeshProUGUI@{Offer}/itemNameText#{Ration} get_text",
+            Click($"{Offer}/button#{Ration}"), Click($"{Offer}/button#{Ration}"),
+            $"call TradingItemButton@{Offer}#{HoldRation} get_RefID", Click($"{Offer}/button#{HoldRation}"), Click($"{Offer}/button#{Frigate}"),
             "call MerchantPanel ClosePopup", "frames 30", Money,
             Open("CommunityPlaza", "TradingHouse"),
-            $"call TextMeshProUGUI@{Offer}/stackableCountText#0 get_text", $"call TextMeshProUGUI@{Offer}/stackableCountText#2 get_text",
-            $"call TextMeshProUGUI@{Offer}/stackableCountText#4 get_text"));
+            $"call TextMeshProUGUI@{Offer}/stackableCountText#{Frigate} get_text", $"call TextMeshProUGUI@{Offer}/stackableCountText#{Ration} get_text",
+            $"call TextMeshProUGUI@{Offer}/stackableCountText#{HoldRation} get_text"));
         Assert.DoesNotContain("Exception", output);
-        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/itemNameText#0.get_text returned Tramp Frigate", output);
-        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/itemNameText#2.get_text returned Ration Pack", output);
-        Assert.Contains($"[host] TradingItemButton@{Offer}#4.get_RefID returned ration_pack", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/itemNameText#{Frigate}.get_text returned Tramp Frigate", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/itemNameText#{Ration}.get_text returned Ration Pack", output);
+        Assert.Contains($"[host] TradingItemButton@{Offer}#{HoldRation}.get_RefID returned ration_pack", output);
         Assert.Contains("[host] TextMeshProUGUI@currentMissionText.get_text returned 976", output);
-        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#0.get_text returned 1", output);
-        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#2.get_text returned 8", output);
-        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#4.get_text returned 2", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#{Frigate}.get_text returned 1", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#{Ration}.get_text returned 8", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#{HoldRation}.get_text returned 2", output);
     }
 
     // The warehouse's next level takes 300 and two supply crates: with one crate the upgrade is refused, with two more
@@ -84,7 +86,7 @@ public class PortJobsTests
         var output = Run(Steps(
             District("Warehouse"), Level,
             "call Button@WarehouseStorageButton/upgradeButton OnSubmit null", "frames 10", Level, Money,
-            Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#1"), Click($"{Offer}/button#1"), "call MerchantPanel ClosePopup", "frames 30", Money,
+            Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#{Crate}"), Click($"{Offer}/button#{Crate}"), "call MerchantPanel ClosePopup", "frames 30", Money,
             District("Warehouse"),
             "call Button@WarehouseStorageButton/upgradeButton OnSubmit null", "frames 10", Level, Money));
         Assert.DoesNotContain("Exception", output);

@@ -105,7 +105,7 @@ public class ToolsJobsTests
             Assert.Matches("airframeSizeText.get_text returned M\\s+.*airframeSizeText.get_text returned L", output);
             var grids = Path.Combine(data, "StreamingAssets", "ShipsData", "GridLayout");
             Assert.Equal(5, Newtonsoft.Json.JsonConvert.DeserializeObject<ShipGridData>(File.ReadAllText(Path.Combine(grids, "0.json"))).PartGrid.Length);
-            Assert.Equal(5, Newtonsoft.Json.JsonConvert.DeserializeObject<ShipGridData>(File.ReadAllText(Path.Combine(grids, "1.json"))).PartGrid.Length);
+            Assert.Equal(5, Newtonsoft.Json.JsonConvert.DeserializeObject<ShipGridData>(File.ReadAllText(Path.Combine(grids, "2.json"))).PartGrid.Length);
             Assert.Contains("[host] Airship.GetShipWidth returned 5", output);
             Assert.Equal(3, Regex.Matches(output, "slotParent/RectTransform\\(Clone\\)/ShipId: ").Count);
         }
