@@ -1,8 +1,9 @@
 // Stand-in for Photon Fusion's NetworkRunner: runs a Shared session between processes on this machine (Session.cs; there is
 // no Photon cloud). Each player simulates what it has state authority over; its spawns, despawns, changed [Networked] values
 // and objects' places (as NetworkTransform and NetworkRigidbody carry them) go to the others each tick, and its RPCs (Rpc.cs)
-// to the players they target. A spawned prefab is found on the other side by its name and components. The session's tick is
-// the latest any player has reached.
+// to the players they target. A spawned prefab is found on the other side by its name and components. Ticks run on the
+// clock, as the players' do in a session (a process ahead of it waits), and the session's tick is the latest any player has
+// reached.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,6 +56,8 @@ namespace Fusion
         readonly Dictionary<NetworkId, NetworkObject> _objects = new Dictionary<NetworkId, NetworkObject>();
         readonly Dictionary<NetworkId, string> _places = new Dictionary<NetworkId, string>();
         uint _lastId;
+        readonly System.Diagnostics.Stopwatch _clock = new System.Diagnostics.Stopwatch();
+        int _ticks;
         object _input;
         bool _running;
         Session _session;
@@ -94,6 +97,7 @@ namespace Fusion
             _session.IsOpen = () => SessionInfo.IsOpen;
             LocalPlayer = new PlayerRef(_session.LocalPlayer);
             Rpcs.Weave();
+            _clock.Start();
             _running = true;
             Call(cb => cb.OnConnectedToServer(this));
             foreach (var other in _session.Players.Where(p => p != _session.LocalPlayer))
@@ -270,8 +274,13 @@ namespace Fusion
                             Shutdown(true, ShutdownReason.GameClosed);
                             break;
                         case "spawn":
-                            if (obj != null || FindPrefab(m.Prefab) is not GameObject prefab)
+                            if (obj != null)
                                 break;
+                            if (!(FindPrefab(m.Prefab) is GameObject prefab))
+                            {
+                                Debug.LogWarning($"No prefab {m.Prefab} to spawn {m.Id} of player {m.From}");
+                                break;
+                            }
                             var place = JsonConvert.DeserializeObject<float[]>(m.Place);
                             obj = Create(prefab, new Vector3(place[0], place[1], place[2]), new Quaternion(place[3], place[4], place[5], place[6]), new NetworkId(m.Id), PlayerRef.FromEncoded(m.InputAuthority), PlayerRef.FromEncoded(m.StateAuthority));
                             foreach (var v in m.Values)
@@ -359,6 +368,9 @@ namespace Fusion
             Receive();
             if (!_running)
                 return;
+            var ahead = ++_ticks * Time.fixedDeltaTime - _clock.Elapsed.TotalSeconds;
+            if (ahead > 0)
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
             Simulation.Tick++;
             var input = new NetworkInput();
             Call(cb => cb.OnInput(this, input));
