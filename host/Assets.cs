@@ -1,6 +1,8 @@
 // The assets that no scene gives here, one default per asset type: assets/Defaults/<type name>.json, read as Unity reads a
 // serialized asset (public and [SerializeField] fields; the objects it holds, such as clips, are written in place, "name"
-// names an object). Default(type) gives a fresh instance, or null where there is no file for the type.
+// names an object). Default(type) gives a fresh instance, or null where there is no file for the type. A default that assets
+// refer to (the input action asset, which tutorial steps' action references name) lies in assets/Resources under its type
+// name instead: Default gives the one object that the Resources stand-in gives them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,7 +20,7 @@ public static class Assets
     public static Object Default(Type type)
     {
         var file = Path.Combine(Application.dataPath, "Defaults", type.Name + ".json");
-        if (!File.Exists(file)) return null;
+        if (!File.Exists(file)) return Resources.Load(type.Name, type);
         var asset = (Object)JsonConvert.DeserializeObject(File.ReadAllText(file), type, settings);
         // A loaded ScriptableObject wakes once its fields are read.
         if (asset is ScriptableObject) typeof(ScriptableObject).GetMethod("Wake", Fields).Invoke(asset, null);
