@@ -158,6 +158,7 @@ namespace Host
             type = Nullable.GetUnderlyingType(type) ?? type;
             if (type == typeof(string)) return word;
             if (type.IsEnum) return Enum.Parse(type, word, true);
+            if (type == typeof(Color) && ColorUtility.TryParseHtmlString(word, out var color)) return color;
             if (typeof(Object).IsAssignableFrom(type)) { var at = word.Split('@'); return Live(Scenes.FindType(at[0]) ?? type, at.Length > 1 ? at[1] : null); }
             return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
         }

@@ -1,4 +1,5 @@
-// Stand-in for the Graphy overlay: the manager and the customization scene's colour picker hold their state and draw nothing.
+// Stand-in for the Graphy overlay: the manager and the customization scene's colour picker hold their state and draw nothing;
+// the picker reports each colour it is set to (Color or Setup) to its change callback, as the control does.
 using System;
 using UnityEngine;
 
@@ -29,7 +30,7 @@ namespace Tayx.Graphy.CustomizationScene
 
         protected virtual void Start() { }
 
-        public void Setup(Color inputColor) { color = inputColor; }
+        public void Setup(Color inputColor) { color = inputColor; onValueChange?.Invoke(color); }
 
         public void SetOnValueChangeCallback(Action<Color> onValueChange) { this.onValueChange = onValueChange; }
     }
