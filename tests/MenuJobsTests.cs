@@ -96,9 +96,11 @@ public class MenuJobsTests
 
     static string[] Headers(string output) => output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@tutorialHeaderText")).Select(l => l.Split(' ').Last()).ToArray();
 
-    // The combat lesson spawns the player's ship and an enemy, then waits for time to be stopped (another speed doesn't count)
-    // and the enemy's information to be opened; done, it is recorded and the quit button returns to the tutorials list. Left
-    // half-way from the in-game settings, it returns to the list unrecorded.
+    // The combat lesson spawns the player's ship and an enemy, then teaches steering: each step lets through only the input
+    // actions it lists (turning is ignored while going forward is taught), aiming then firing (the trigger opens once a gun
+    // has held its target, and a shell must hit the enemy), then waits for time to be stopped (another speed doesn't count)
+    // and the enemy's information to be opened; done, it is recorded and the quit button returns to the tutorials list.
+    // Left half-way from the in-game settings, it returns to the list unrecorded.
     [Fact]
     public void TheCombatTutorialRunsItsStepsAndIsRecorded()
     {
@@ -110,14 +112,23 @@ public class MenuJobsTests
                 "call InGameSideSettingsPanel OnClickExitToMainMenu", "call ConfirmationPanel OnClickConfirm", "frames 300", "call Toggle@Combat/completeToggle get_isOn",
             }).Concat(Begin("Combat")).Concat(new[]
             {
-                "list Tutorial_Combat] TutorialCombatController/", "call SpeedControlPanel SetX2Speed true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "list Tutorial_Combat] TutorialCombatController/", "key E hold", "frames 30", "key E release", "call Transform@PlayerAirshipTutorial get_rotation",
+                "key W hold", "frames 200", "key W release", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "key E hold", "frames 150", "key E release", "call Transform@PlayerAirshipTutorial get_rotation", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "key Space hold", "frames 5", "key Space release", "frames 90", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "key Space hold", "frames 60", "key Space release", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "call SpeedControlPanel SetX2Speed true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
                 "call SpeedControlPanel SetX0Speed true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
                 "call TutorialCombatController ShowEnemyShipInformation ShipBattlePanel@enemyPanels[0]", "frames 5",
                 "call BaseTutorialController OnQuitToMainMenu", "frames 300", "list scene", "call Toggle@Combat/completeToggle get_isOn", "quit",
             }).ToArray());
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("[Tutorial_Combat] TutorialCombatController/PlayerAirshipTutorial:", output);
-            Assert.Equal(new[] { "tutorial_combat_stoptime", "tutorial_combat_stoptime", "tutorial_combat_stoptime", "tutorial_combat_enemyinfo" }, Headers(output));
+            Assert.Equal(new[] { "tutorial_combat_forward", "tutorial_combat_forward", "tutorial_combat_turn", "tutorial_combat_fire", "tutorial_combat_fire",
+                "tutorial_combat_stoptime", "tutorial_combat_stoptime", "tutorial_combat_enemyinfo" }, Headers(output));
+            var rotations = output.Split('\n').Where(l => l.Contains("PlayerAirshipTutorial.get_rotation")).ToArray();
+            Assert.EndsWith("returned (0.00000, 0.00000, 0.00000, 1.00000)", rotations[0].Trim());
+            Assert.DoesNotContain("returned (0.00000, 0.00000, 0.00000, 1.00000)", rotations[1]);
             Assert.Equal(new[] { "False", "True" }, output.Split('\n').Where(l => l.Contains("completeToggle.get_isOn")).Select(l => l.Trim().Split(' ').Last()));
             Assert.Contains("scene MAINMENU (active)", output);
         }
@@ -127,23 +138,38 @@ public class MenuJobsTests
         }
     }
 
-    // The shipyard lesson sets up the player's airframe in the editor, then waits for the colour tab (the officer tab first
-    // doesn't count) and the officer tab; done, it is recorded and the quit button returns to the tutorials list.
+    // The inventory's Nth part (the lesson's cargo lists each part it gives), placed on each cell under the mouse; placing
+    // one picks up the next of its kind by itself. The starter grid's cells are 32 units wide around the middle of the screen.
+    static string[] Place(int part, params (int x, int y)[] cells) =>
+        new[] { $"call Toggle@PartInventoryButton(Clone)/toggle#{part} set_isOn true", "frames 2" }
+            .Concat(cells.SelectMany(c => new[] { $"pointer {-48 + 32 * c.x},{-64 + 32 * c.y}", "click", "frames 2" })).ToArray();
+
+    // The shipyard lesson sets up the player's airframe in the editor with the parts to fill its grid in the cargo, then waits
+    // for them to be installed, for a colour to be changed with the colour tab (closing the tab unchanged, or opening the
+    // officer tab, doesn't count), for the officer tab and for the finished button, which takes the completed ship; done,
+    // it is recorded and the quit button returns to the tutorials list.
     [Fact]
     public void TheShipyardTutorialRunsItsStepsAndIsRecorded()
     {
         var saves = HostRun.Saves();
         try
         {
-            var output = Run(saves, OpenTutorials.Concat(Begin("Shipyard")).Concat(new[]
+            var exterior = new[] { (0, 0), (0, 1), (0, 3), (0, 4), (3, 0), (3, 1), (3, 3), (3, 4), (1, 4), (2, 4) };
+            var output = Run(saves, OpenTutorials.Concat(Begin("Shipyard"))
+                .Concat(Place(15, (2, 1))).Concat(Place(14, exterior)).Concat(Place(4, (0, 2), (3, 2))).Concat(Place(2, (1, 1))).Concat(Place(1, (1, 0)))
+                .Concat(new[] { "call TextMeshProUGUI@tutorialHeaderText get_text" }).Concat(Place(0, (1, 2))).Concat(new[]
             {
+                "pointer 1500,900", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
                 "call Toggle@officerToggle set_isOn true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
-                "call Toggle@colorPaletteToggle set_isOn true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
-                "call Toggle@officerToggle set_isOn false", "call Toggle@officerToggle set_isOn true", "frames 5",
+                "call Toggle@colorPaletteToggle set_isOn true", "call Toggle@colorPaletteToggle set_isOn false", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
+                "call Toggle@colorPaletteToggle set_isOn true", "call ShipyardColorPicker set_Color blue", "call Toggle@colorPaletteToggle set_isOn false", "frames 5",
+                "call TextMeshProUGUI@tutorialHeaderText get_text", "call Toggle@officerToggle set_isOn false", "call Toggle@officerToggle set_isOn true", "frames 5",
+                "call TextMeshProUGUI@tutorialHeaderText get_text", "call Button@finishedButton OnSubmit null", "frames 5",
                 "call BaseTutorialController OnQuitToMainMenu", "frames 300", "list scene", "call Toggle@Shipyard/completeToggle get_isOn", "quit",
             }).ToArray());
             Assert.DoesNotContain("Exception", output);
-            Assert.Equal(new[] { "tutorial_shipyard_color", "tutorial_shipyard_color", "tutorial_shipyard_officer" }, Headers(output));
+            Assert.Equal(new[] { "tutorial_shipyard_parts", "tutorial_shipyard_parts", "tutorial_shipyard_color", "tutorial_shipyard_color", "tutorial_shipyard_color",
+                "tutorial_shipyard_officer", "tutorial_shipyard_finish" }, Headers(output));
             Assert.Contains("[host] Toggle@Shipyard/completeToggle.get_isOn returned True", output);
             Assert.Contains("scene MAINMENU (active)", output);
         }
