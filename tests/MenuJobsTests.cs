@@ -162,7 +162,7 @@ public class MenuJobsTests
                 "pointer 1500,900", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
                 "call Toggle@officerToggle set_isOn true", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
                 "call Toggle@colorPaletteToggle set_isOn true", "call Toggle@colorPaletteToggle set_isOn false", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
-                "call Toggle@colorPaletteToggle set_isOn true", "call ShipyardColorPicker set_Color blue", "call Toggle@colorPaletteToggle set_isOn false", "frames 5",
+                "call Toggle@colorPaletteToggle set_isOn true", "call ShipyardColorPicker set_Color 0,0,1", "call Toggle@colorPaletteToggle set_isOn false", "frames 5",
                 "call TextMeshProUGUI@tutorialHeaderText get_text", "call Toggle@officerToggle set_isOn false", "call Toggle@officerToggle set_isOn true", "frames 5",
                 "call TextMeshProUGUI@tutorialHeaderText get_text", "call Button@finishedButton OnSubmit null", "frames 5",
                 "call BaseTutorialController OnQuitToMainMenu", "frames 300", "list scene", "call Toggle@Shipyard/completeToggle get_isOn", "quit",

@@ -1,5 +1,4 @@
-// Stand-in for the Graphy overlay: the manager and the customization scene's colour picker hold their state and draw nothing;
-// the picker reports each colour it is set to (Color or Setup) to its change callback, as the control does.
+// Stand-in for the Graphy overlay: the manager and the customization scene's colour picker hold their state and draw nothing.
 using System;
 using UnityEngine;
 
@@ -30,7 +29,13 @@ namespace Tayx.Graphy.CustomizationScene
 
         protected virtual void Start() { }
 
-        public void Setup(Color inputColor) { color = inputColor; onValueChange?.Invoke(color); }
+        // A colour set on the picker (as a pick does) is reported to the callback when it changes.
+        public void Setup(Color inputColor)
+        {
+            if (color == inputColor) return;
+            color = inputColor;
+            onValueChange?.Invoke(color);
+        }
 
         public void SetOnValueChangeCallback(Action<Color> onValueChange) { this.onValueChange = onValueChange; }
     }
