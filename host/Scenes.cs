@@ -56,7 +56,8 @@ namespace Host
             ["Shipyard"] = new[] { "ShipEditorManager" },
             ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager" },
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
-            // The content tools, opened alone in the editor: no SceneController, no PlayerManager (the editor's code guards it).
+            // The content tools, opened alone in the editor: no SceneController; of the persistence scene, what the tools' shared UI
+            // reads: the player's data (the places tool's entries and panels, the part inventory) and the persistent canvas (popups, part panel).
             ["UserShipEditorStandAlone"] = new[]
             {
                 "GameDataCenter", "GameDataCenter/AirframesManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
@@ -64,9 +65,14 @@ namespace Host
                 "GameDataCenter/OfficerVisualDataManager", "GameDataCenter/PortsTravelDataManager", "GameDataCenter/RandomEncounterDataManager",
                 "GameDataCenter/ScriptedEncounterDataManager", "GameDataCenter/ShipDefaultDataManager", "GameDataCenter/ShipPartDataManager",
                 "GameDataCenter/ShipPartLayoutDataManager", "GameDataCenter/ProjectilesDataManager", "GameDataCenter/ParasiteFighterDataManager",
-                "GameDataCenter/OfficerActiveSkillsDataManager", "GameDataCenter/OfficerPassiveSkillsDataManager", "WorldDataCenter", "WorldDataCenter/ItemWorldManager",
-                "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera#MainCamera", "InputSystemManager", "DebugConsoleManager",
+                "GameDataCenter/OfficerActiveSkillsDataManager", "GameDataCenter/OfficerPassiveSkillsDataManager", "GameDataCenter/AchievementDatabase",
+                "GameDataCenter/StoryLineManager", "GameDataCenter/OfficerSaveDefaultDataManager", "GameDataCenter/NarrativeDataManager",
+                "WorldDataCenter", "WorldDataCenter/ItemWorldManager", "WorldDataCenter/OfficerWorldManager", "WorldDataCenter/MerchantWorldManager",
+                "WorldDataCenter/IndustryWorldManager", "IndustryProductionManager", "PlayerDataCenter", "RecordDataCenter", "RecordDataCenter/TransactionRecordManager",
+                "AccountDataCenter", "PlayerManager+PlayerAirship", "SoundManager", "CameraManager",
+                "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera+CameraPostProcessAutoFocus+Volume+connectSuntoFullVolumeCloudsURP#MainCamera", "InputSystemManager", "DebugConsoleManager",
                 "LocalizationManager", "IconSpriteManager", "PartManager", "AirshipManager", "AIManager", "ServerTime", "ItemTrackingManager", "OfficersManager", "OfficerSkillManager", "FloatingTextManager",
+                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "TimeOfDay", "PersistencePanel",
                 "ContentCreationManager", "ManagePlayerTool", "ManageAirShipTool", "ManageAirShipTool/ShipEditorStandAloneManager",
                 "ShipEditorStandAloneManager/AirframeDataPanel", "ManageAirShipTool/FleetEditor", "ManageAirShipTool/AIEditor", "ManagePlacesTool",
                 "ManagePlacesTool/WorldMapEditor",
@@ -157,6 +163,7 @@ namespace Host
             ["BackgroundCareerPanel.itemToggles_Combatant"] = 4, // a career's items, at most 4 (AddItem)
             ["BackgroundCareerPanel.itemToggles_Logistician"] = 4,
             ["BackgroundCareerPanel.itemToggles_Industrialist"] = 4,
+            ["WorldMapEditor.locationData"] = 55, // the data panel's rows, 0 to 54 (ShowPortData, ShowScriptedEncounterData...)
             ["BattleUiController.enemyPanels"] = (int)Airship.AirshipType.LENGTH, // a panel per enemy fleet ship
             ["BattleUiController.allyPanels"] = (int)Airship.AirshipType.LENGTH - 1, // a panel per escort
             ["TeamIndicatorPrefab.allySpr"] = (int)Airship.AirshipType.LENGTH, // a sprite per fleet index
@@ -207,6 +214,7 @@ namespace Host
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
             ["Tutorial_Combat:ShipBattlePanel.cargoStorageText"] = "none", // a tutorial's player has no cargo (the panel's code checks)
             ["Minimap.mapModule"] = "mapMode=Minimap",
+            ["WorldMapEditor.mapModule"] = "mapMode=VoyagePlanner", // the world map's (Same)
             ["TimelineManager.cinematicDummyShip"] = "active=false",
             ["CareerProfileCreation.careerBgToggles"] = "+Animator", // Select/Deselect triggers
             ["LanguageSelectionMenu.languageTogglePrefab"] = "+Toggle;+TextMeshProUGUI",
@@ -290,6 +298,8 @@ namespace Host
             ["AIEditor.stateSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.actionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.decisionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
+            ["WorldMapEditor.itemSlotTemplate"] = "+Toggle;Image/+Image;ItemName/+TextMeshProUGUI;ItemShotName/+TextMeshProUGUI",
+            ["WorldMapEditor.conversationSlotTemplate"] = "+Toggle;ConversationId/+TextMeshProUGUI",
             ["BackgroundCareerPanel.itemToggles_Combatant"] = "highlightOnTracked=none", // the tool shows a career's items, tracked or not
             ["BackgroundCareerPanel.itemToggles_Logistician"] = "highlightOnTracked=none",
             ["BackgroundCareerPanel.itemToggles_Industrialist"] = "highlightOnTracked=none",
@@ -399,6 +409,7 @@ namespace Host
             ["InventoryPanelV2.warehouseStoragePanel"] = "PersistencePanel.warehouseStoragePanel",
             ["WarehouseLocationPanel.warehouseStoragePanel"] = "PersistencePanel.warehouseStoragePanel",
             ["PVPMenuCanvas.pvpLobbyPanel"] = "PVPMenuController.matchLobbyPanel",
+            ["BaseMap.mapModule"] = "WorldMapEditor.mapModule", // the places tool's map is the one its editor marks
         };
 
         // Objects a scene holds under a script's object or the object behind a field (TYPE or HOLDER TYPE.field), which the code

@@ -110,10 +110,9 @@ public abstract class BaseEncounterData
     }
 
     /// <summary>
-    /// Setting Encounterid changes only this field; lookups keep using encounterIdString, so they
-    /// still address the original row.
+    /// Setting Encounterid moves this object to that row: later Sets and lookups address it.
     /// </summary>
-    public int Encounterid { get { return encounterid; } set { encounterid = value; } }
+    public int Encounterid { get { return encounterid; } set { encounterid = value; encounterIdString = value.ToString(); } }
     public EncounterConditions ENCOUNTERCONDITIONS { get { return GameDataCenter.Inst.GetEncounterConditions( refName, encounterIdString, this.TableName(), BaseEncounterData.encounterConditionsValueName ); } }
     /// <summary>
     /// Returns the cached list itself, so a caller that changes it alters the cache without writing

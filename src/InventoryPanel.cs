@@ -313,9 +313,9 @@ public class InventoryPanel : MonoBehaviour
             // SetItemsData leaves them in. Values set through SetShipSlot are kept.
             if (flagshipOrSelectionShipTotalSlot == 0 && PlayerManager.Inst != null) 
             {
-                // Only for the active ship or an escort. The flagship count always comes from the
-                // active ship, even when an escort is the one selected.
-                if (selectingShipId == PlayerManager.Inst.Profile.ActiveShip || selectingShipId == PlayerManager.Inst.Profile.FirstEscortShipIndex || selectingShipId == PlayerManager.Inst.Profile.SecondEscortShipIndex)
+                // Only for the active ship or an escort (no ship selected is not an empty escort slot). The
+                // flagship count always comes from the active ship, even when an escort is the one selected.
+                if (selectingShipId != -1 && (selectingShipId == PlayerManager.Inst.Profile.ActiveShip || selectingShipId == PlayerManager.Inst.Profile.FirstEscortShipIndex || selectingShipId == PlayerManager.Inst.Profile.SecondEscortShipIndex))
                 {
                     flagshipOrSelectionShipTotalSlot = PlayerManager.Inst.Airship.GetPlayerShip().PerformanceSystem.GetTotalCargoSpace();
 

@@ -318,6 +318,7 @@ public class WorldMapEditor : MonoBehaviour
     {
         // Point objects must exist before WorldMap places them, so the managers are initialised
         // first.
+        worldMap.Init();
         portManager.InitPortLocationForEditor();
         encounterManager.InitEncounterLocationsInEditor();
         worldMap.ProcessPortLocationInEditor(portManager.PortLocationPoints);

@@ -27,6 +27,14 @@ public class ToolsJobsTests
         return copy;
     }
 
+    // The player's data the places tool and the part inventory read, made as the game's start and a new game make it (the
+    // defaults come from the player tool's panels, which wake when the tool is first opened).
+    static readonly string[] PlayerData =
+    {
+        "call Button@managePlayerButton OnSubmit null", "frames 1", "call Button@backButton OnSubmit null", "frames 1",
+        "call PlayerManager Init", "call PlayerManager CreateAllPlayerDefaultData",
+    };
+
     static string RunTool(string data, params string[] commands)
     {
         var saves = HostRun.Saves();
@@ -87,7 +95,7 @@ public class ToolsJobsTests
         var data = CopyOfAssets();
         try
         {
-            var output = RunTool(data, "pointer 1500,900",
+            var output = RunTool(data, new[] { "pointer 1500,900" }.Concat(PlayerData).Concat(new[] {
                 "call Button@manageAirshipButton OnSubmit null", "frames 1", "call Button@ManageAirframeButton OnSubmit null", "frames 2",
                 "call Button@midAirframeEditorButton OnSubmit null", "frames 1",
                 "call Toggle@AirframeDataPanel/frameSlotParent/RectTransform set_isOn true", "call ShipEditorStandAloneManager OnOK", "frames 2",
@@ -100,7 +108,7 @@ public class ToolsJobsTests
                 "call Airship GetShipWidth", "call ShipEditorStandAloneManager OnOK", "frames 2",
                 "call ShipEditorStandAloneManager OnBack", "frames 1",
                 "call Toggle@ShipEditorStandAloneManager/frameSlotParent/RectTransform set_isOn true", "call ShipEditorStandAloneManager OnOK", "frames 2",
-                "call ShipEditorStandAloneManager OnOK", "frames 2", "list ShipEditorStandAloneManager/slotParent/RectTransform(Clone)/ShipId", "quit");
+                "call ShipEditorStandAloneManager OnOK", "frames 2", "list ShipEditorStandAloneManager/slotParent/RectTransform(Clone)/ShipId", "quit" }).ToArray());
             Assert.DoesNotContain("Exception", output);
             Assert.Matches("airframeSizeText.get_text returned M\\s+.*airframeSizeText.get_text returned L", output);
             var grids = Path.Combine(data, "StreamingAssets", "ShipsData", "GridLayout");
@@ -108,6 +116,36 @@ public class ToolsJobsTests
             Assert.Equal(5, Newtonsoft.Json.JsonConvert.DeserializeObject<ShipGridData>(File.ReadAllText(Path.Combine(grids, "1.json"))).PartGrid.Length);
             Assert.Contains("[host] Airship.GetShipWidth returned 5", output);
             Assert.Equal(3, Regex.Matches(output, "slotParent/RectTransform\\(Clone\\)/ShipId: ").Count);
+        }
+        finally { Directory.Delete(data, true); }
+    }
+
+    // The ship editor makes a preset ship on frame 0 and places parts from its inventory: an engine is refused where it would
+    // reach past the engine cells and taken beside them, then the bridge; hovering the bridge shows it in the part panel. The
+    // saved layout builds the ship again when it is opened.
+    [Fact]
+    public void ShipEditorSavesThePartsPlacedOnAPresetShip()
+    {
+        var data = CopyOfAssets();
+        try
+        {
+            var output = RunTool(data, new[] { "pointer 1500,900" }.Concat(PlayerData).Concat(new[] {
+                "call Button@manageAirshipButton OnSubmit null", "frames 1", "call Button@ManageShipsButton OnSubmit null", "frames 2",
+                "call ManageAirShipTool Back", "frames 1", "call Button@ManageShipsButton OnSubmit null", "frames 2",
+                "call ShipEditorStandAloneManager OnBack", "frames 1",
+                "call Toggle@ShipEditorStandAloneManager/frameSlotParent/RectTransform set_isOn true", "call ShipEditorStandAloneManager OnOK", "frames 2",
+                "call Toggle@PartInventoryButton(Clone)/toggle#1 set_isOn true", "frames 2", "pointer 16,-64", "click", "frames 2",
+                "pointer -16,-64", "click", "frames 2",
+                "call Toggle@PartInventoryButton(Clone)/toggle#0 set_isOn true", "frames 2", "pointer -16,0", "click", "frames 2", "click right", "frames 2",
+                "pointer 16,32", "frames 60", "call TextMeshProUGUI@partHoverDetailPanel/partNameText get_text", "pointer 1500,900", "frames 2",
+                "call ShipEditorStandAloneManager OnOK", "frames 2",
+                "call Toggle@ShipEditorStandAloneManager/slotParent/RectTransform(Clone)#2 set_isOn true", "call ShipEditorStandAloneManager OnOK", "frames 2",
+                "list /CommandPart", "quit" }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("partNameText.get_text returned Basic Bridge", output);
+            var layout = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(data, "Databox", "GameDataCenter", "shippart_layout.json")))["2"];
+            Assert.Equal(new[] { "engine1 1,0", "command1 1,2" }, layout.Children<Newtonsoft.Json.Linq.JProperty>().SelectMany(e => e.Value["part"]).Select(p => $"{p["PartID"]} {p["PosX"]},{p["PosY"]}"));
+            Assert.Contains("Airship(Clone)/CommandPart(Clone): ", output);
         }
         finally { Directory.Delete(data, true); }
     }
@@ -165,6 +203,41 @@ public class ToolsJobsTests
         Assert.Contains("transitionSlotParent/RectTransform(Clone)/DecisionButton/Name: ", output);
         Assert.Contains($"BehaviorName#{states}.get_text returned Boarding", output);
         Assert.Equal(states, Regex.Matches(output, "subStateSelectionSlotParent/RectTransform\\(Clone\\)/BehaviorName: ").Count);
+    }
+
+    // The places tool adds a port where the picked place is and moves it east (an unknown port icon is refused), then adds a random encounter
+    // and moves it; a new game then places the new port (named by its localization key) where it was moved.
+    [Fact]
+    public void PlacesToolAddsAndMovesPlacesANewGameReads()
+    {
+        var data = CopyOfAssets();
+        var saves = HostRun.Saves();
+        try
+        {
+            var tool = RunTool(data, PlayerData.Concat(new[] {
+                "call Button@managePlacesButton OnSubmit null", "frames 3", "call TextMeshProUGUI@WorldMapEditor/LocationName get_text",
+                "call WorldMapEditor OnClickCreateLocationPoint", "call WorldMapEditor CreateNewLocationPoint Port", "frames 1",
+                "call WorldMapEditor OnChangeTileX 567", "call WorldMapEditor OnChangePortIcon Castle", "call WorldMapEditor Save", "frames 1",
+                "call WorldMapEditor OnClickCreateLocationPoint", "call WorldMapEditor CreateNewLocationPoint RandomEncounter", "frames 1",
+                "call WorldMapEditor OnChangeTileY 580", "call WorldMapEditor Save", "frames 1", "quit" }).ToArray());
+            Assert.DoesNotContain("Exception", tool);
+            Assert.Contains("LocationName.get_text returned Harbour ( 0 )", tool);
+            var port = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(data, "Databox", "GameDataCenter", "ports_travel.json")))["PortsTravelData"]["2"];
+            Assert.Equal(new[] { 60f, -18, 567, 574, 39, 14 }, port["Location"][0]["_lsfloat"].ToObject<float[]>());
+            Assert.NotEqual("Castle", (string)port["PortIcon"]?[0]["_value"]);
+            var encounter = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(data, "Databox", "GameDataCenter", "random_encounter.json")))["RandomEncounterData"]["1"];
+            Assert.Equal(new[] { 60f, -18, 527, 580, 39, 14 }, encounter["Location"][0]["_lsfloat"].ToObject<float[]>());
+
+            var game = HostRun.RunIn(data, saves, new string[0], HostRun.NewGame.Concat(new[] { "frames 300",
+                "call PortLocationPoint@SettlementShortNameID_2 get_WorldCoords", "quit" }).ToArray());
+            Assert.DoesNotContain("Exception", game);
+            Assert.Contains("get_WorldCoords returned [60,-18][567,574][39,14]", game);
+        }
+        finally
+        {
+            Directory.Delete(data, true);
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        }
     }
 
     // The terrain tiles the camera sees around the ship are made where the coastline runs and meshed in the background; once the

@@ -826,7 +826,7 @@ namespace ShipEditor
         protected override void SetupInventoryItemData(Dictionary<int, string> mDic)
         {
             inventoryPanel.SetItemsData(mDic, 0);
-            inventoryPanel.GenerateInventoryItems();
+            inventoryPanel.GenerateInventoryItems(false);
         }
 
         protected override void SetupInventoryPartDelegate()
