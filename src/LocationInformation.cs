@@ -647,8 +647,7 @@ public class LocationInformation : MonoBehaviour
                 }
             }
 
-            // The editor's scene holds no player, so it has visited no port.
-            List<int> visited = PlayerManager.Inst != null ? PlayerManager.Inst.Profile.SaveVisitedWarehousePortIDList : new List<int>();
+            List<int> visited = PlayerManager.Inst.Profile.SaveVisitedWarehousePortIDList;
             ClearPortFacilityIcons();
             if (visited.Contains(portLocation.BaseId))
             {
