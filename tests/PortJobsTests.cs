@@ -154,4 +154,33 @@ public class PortJobsTests
         Assert.Equal(new[] { "1,000", "940" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
         Assert.Contains("[host] TextMeshProUGUI@PORT/restCostTxt.get_text returned 60", output);
     }
+
+    // The harbour master's line: the first quest is accepted and hands over a contract, which the journal lists; the second
+    // wants two ration packs and the contract, so with one pack it cannot be delivered; with another bought it is
+    // delivered, pays 300 and recruits a gunner, and the journal no longer lists the contract.
+    [Fact]
+    public void AQuestIsAcceptedDeliveredAndRewardedAndShowsInTheQuestLog()
+    {
+        const string Quest = "call TextMeshProUGUI@PORT/questNameText get_text";
+        const string Deliver = "Button@PORT/deliveryButton";
+        const string Log = "call QuestLogTab@QuestLogTabs[0] get_isActiveAndEnabled";
+        var output = Run(Steps(
+            Open("CommunityPlaza", "HarbourMaster"), Quest, $"call {Deliver} OnSubmit null", "frames 400", Quest, $"call {Deliver} get_interactable",
+            "call FacilityQuestPanel ClosePopup", "frames 30",
+            "call PersistencePanel OpenQuestLog", "frames 30", Log, "call QuestLogManager ContainedItemID harbour_contract", "call QuestLogPanel ClosePopup", "frames 30",
+            Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#{Ration}"), "call MerchantPanel ClosePopup", "frames 30", Money,
+            Open("CommunityPlaza", "HarbourMaster"), $"call {Deliver} get_interactable", $"call {Deliver} OnSubmit null", "frames 400", Money,
+            "call FacilityQuestPanel ClosePopup", "frames 30",
+            "call PersistencePanel OpenQuestLog", "frames 30", Log, "call QuestLogManager ContainedItemID harbour_contract",
+            "call QuestLogPanel ClosePopup", "frames 30", "call PersistencePanel OpenOfficerCareer", "frames 60", "list \"Portrait \""));
+        Assert.DoesNotContain("Exception", output);
+        var quests = output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@PORT/questNameText")).Select(l => l.Substring(l.IndexOf("returned") + 9)).ToArray();
+        Assert.Equal(new[] { "Work at the harbour", "Rations for the crews" }, quests);
+        var delivery = output.Split('\n').Where(l => l.StartsWith($"[host] {Deliver}.get_interactable")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "False", "True" }, delivery);
+        var log = output.Split('\n').Where(l => l.StartsWith("[host] QuestLog")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "True", "True", "False", "False" }, log);
+        Assert.Equal(new[] { "980", "1,280" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
+        Assert.Contains("[PersistenceScene] Portrait 1: RectTransform, OfficerLabelTemplate", output);
+    }
 }
