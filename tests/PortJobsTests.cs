@@ -183,4 +183,35 @@ public class PortJobsTests
         Assert.Equal(new[] { "980", "1,280" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
         Assert.Contains("[PersistenceScene] Portrait 1: RectTransform, OfficerLabelTemplate", output);
     }
+
+    // The storyline panel lists the first act; the tracking panel, opened from a ration pack's magnifier in the store,
+    // shows where it trades: this port buys it 20% under its median price.
+    [Fact]
+    public void TheStorylineAndTrackingPanelsShowTheirData()
+    {
+        var output = Run(Steps(
+            "call PersistencePanel OpenStoryline", "frames 60", "call TextMeshProUGUI@StoryLineGroup(Clone)/actName get_text", "call StoryLinePanel ClosePopup", "frames 30",
+            Open("CommunityPlaza", "TradingHouse"), $"call TradingItemButton@{Offer}#{Ration} OnPointerEnter null", "frames 2",
+            $"call Button@{Offer}/magnifyButton OnSubmit null", "frames 30", "call ItemTrackingPanel get_IsShowingPopup",
+            "call TextMeshProUGUI@priceTxt get_text", "call TextMeshProUGUI@percentTxt#3 get_text"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] TextMeshProUGUI@StoryLineGroup(Clone)/actName.get_text returned Act One", output);
+        Assert.Contains("[host] ItemTrackingPanel.get_IsShowingPopup returned True", output);
+        Assert.Contains("[host] TextMeshProUGUI@priceTxt.get_text returned 20", output);
+        Assert.Contains("[host] TextMeshProUGUI@percentTxt#3.get_text returned -20%", output);
+    }
+
+    // The player profile panel picks the second emblem and a red colour; closing it keeps them, and the top bar's emblem
+    // shows them.
+    [Fact]
+    public void ThePlayerProfileChangesEmblemAndColour()
+    {
+        var output = Run(Steps(
+            "call PersistencePanel OpenPlayerProfilePanel", "frames 60", "call Toggle@EmblemSlotToggle(Clone)/toggle#1 set_isOn true",
+            "call PlayerProfilePanel OpenColorPicker", "call G_CUIColorPicker set_Color 1,0,0,1", "call PlayerProfilePanel ClosePopup", "frames 30",
+            "call Image@emblemIcon get_sprite", "call Image@emblemIcon get_color"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] Image@emblemIcon.get_sprite returned T_IconSprite_CompanyEmblem_2 (UnityEngine.Sprite)", output);
+        Assert.Contains("[host] Image@emblemIcon.get_color returned RGBA(1.000, 0.000, 0.000, 1.000)", output);
+    }
 }
