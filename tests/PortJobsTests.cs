@@ -214,4 +214,22 @@ public class PortJobsTests
         Assert.Contains("[host] Image@emblemIcon.get_sprite returned T_IconSprite_CompanyEmblem_2 (UnityEngine.Sprite)", output);
         Assert.Contains("[host] Image@emblemIcon.get_color returned RGBA(1.000, 0.000, 0.000, 1.000)", output);
     }
+
+    // A save made in port from the side settings; the settings button pressed again while its save panel is open closes both
+    // (the side settings close their save panel themselves); back to the main menu, Continue loads the save into the port.
+    [Fact]
+    public void ASaveMadeInPortLoadsBackIntoPort()
+    {
+        var output = Run(Steps(
+            "call PersistencePanel OpenSettingPanel", "frames 30", "call InGameSideSettingsPanel OnClickSaveGame", "frames 30",
+            "call SaveLoadSlot@newSaveSlot OnSlotToggled true", "call SaveLoadPanel@saveGamePanel OnSaveLoadButtonClicked", "frames 60",
+            "call PersistencePanel OpenSettingPanel", "frames 30",
+            "call InGameSideSettingsPanel OnClickExitToMainMenu", "frames 5", "call ConfirmationPanel OnClickConfirm", "frames 600",
+            "call SceneController GetCurrentGameMode", "call MainMenuController ContinueGame", "frames 1500",
+            "call SceneController GetCurrentGameMode", "list DockButton:"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned MAINMENU", output);
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned PORT", output);
+        Assert.Contains("[PORT] facilitiesBuildingContainer/DockButton: RectTransform, ActionButton, ParentNotifyableUI", output);
+    }
 }
