@@ -94,6 +94,17 @@ namespace Host
             // The camera test bed: the rig (AbstractCamera.Init takes the camera's parent as its pivot) and the test ship.
             ["TestBedCamera"] = new[] { "TestBedCamera+Animator", "TestBedCamera/Pivot/Main Camera=Camera#MainCamera" },
             ["worldGenTest"] = new[] { "MapGeneratorManager+RasterGeometries", "PlayerShip=TestMove+Rigidbody", "CameraManager", "Main Camera=Camera#MainCamera" },
+            // The other test beds, each its script with what it reads: a body pushed by the arrow keys, an object following the
+            // mouse in front of the camera, a bar set to random values by Space, damage groups added by Enter, a body landing on
+            // a floor, a projectile flying into a target, an island built from its maps.
+            ["TestPhysic"] = new[] { "TestPhysic" },
+            ["TestParticleMovement"] = new[] { "TestParticleMovement" },
+            ["TestMouseFollow"] = new[] { "TestMouseFollow", "Main Camera=Camera#MainCamera" },
+            ["TestUiBar"] = new[] { "TestUiBar" },
+            ["TestModuleGroup"] = new[] { "TestModuleGroup" },
+            ["TestParticleImpact"] = new[] { "TestParticleImpact+BoxCollider+Rigidbody", "Floor=BoxCollider" },
+            ["TestProjectilesMove"] = new[] { "TestProjectilesMove+SphereCollider+Rigidbody", "Target=BoxCollider" },
+            ["TestIslandLocationPoint"] = new[] { "TestIslandLocationPoint" },
         };
 
         // Arrays and lists the code indexes by an enum, one slot per value (TYPE.field -> the enum), or by a fixed count of its
@@ -213,7 +224,7 @@ namespace Host
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only, "SCENE:HOLDER TYPE.field" in one
         // scene only), where the holder's code fixes them; or a root component of the scenes (TYPE -> "field=value;...", "active=false"
-        // for its object kept inactive at load), or one beside a script (SCRIPT+TYPE).
+        // for its object kept inactive at load; "SCENE:TYPE" in one scene only), or one beside a script (SCRIPT+TYPE).
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
@@ -333,6 +344,14 @@ namespace Host
             ["TestRiverGenerator.colorMapTexture"] = "new=256,256", // a colour map of its resolution (FlattenColorArray, DrawTexture)
             ["TestVfxComponent.buttonTemplate"] = "Text/+UnityEngine.UI.Text",
             ["TestBedCamera.testShipObject"] = "+PlayerShipMovementController;Ship/+Rigidbody", // the ship's model its first child
+            ["TestProjectilesMove"] = "position=0,0,-10", // ten units before its target, which it flies at
+            ["TestProjectilesMove:Rigidbody"] = "useGravity=false",
+            ["TestProjectilesMove.muzzlePrefab"] = "+ParticleSystem", // an effect lives for its particle system's duration
+            ["TestProjectilesMove.hitPrefab"] = "+ParticleSystem",
+            ["TestIslandLocationPoint.heightMapGenerator"] = "resolution=128",
+            ["TestIslandLocationPoint.moistureMapGenerator"] = "resolution=128",
+            ["TestIslandLocationPoint.terrainGenerator"] = "under=holder/Top", // TerrainGenerator.Generate takes the island as its parent's parent
+            ["TestIslandLocationPoint.bottomTerrainGenerator"] = "under=holder/Bottom",
             ["PersistencePanel.enemyOfficerTabsPanel"] = "speakerSide=Enemy", // the enemy officers' trays speak for the enemy side
             ["FiringArcManager.firingArcTemplate"] = "+FiringArcComponent;+MeshRenderer", // the arc drawn around each ship
             ["BoardingActionUI.boardingGaugePrefab"] = "+CanvasGroup", // the gauge over two ships in boarding range
@@ -355,6 +374,8 @@ namespace Host
             ["WorldMapModule.defaultZoomSetting"] = "['World','Region','Local']", // a port's focus opens at level 2
             ["WorldMapModule.minimapZoomSetting"] = "['Local']",
             ["ShipInformationPopup.gridCycleGridDisplayMode"] = "['Parts','Grid']", // the grid button cycles through both views
+            ["TestPhysic.force"] = "10", // the push whose displacement it predicts
+            ["TestProjectilesMove.speed"] = "20",
         };
 
         // Components a script's object carries in every scene, which its code (or a base class's) takes with GetComponent on its
@@ -451,12 +472,16 @@ namespace Host
         static readonly HashSet<string> Nested = new HashSet<string> { "UserShipEditorStandAlone" };
 
         // The listeners a scene wires to an event of the object behind a field (HOLDER TYPE.field.event -> "ROOT TYPE.Method" of
-        // the scene's roots, the overload that takes the event's arguments).
+        // the scene's roots, or "field.Method" of the object behind another of the holder's fields, the overload that takes the
+        // event's arguments).
         public static readonly Dictionary<string, string[]> Listeners = new Dictionary<string, string[]>
         {
             ["ProceduralIsland.heightMapGenerator.resolutionUpdated"] = new[] { "TerrainGenerator.SetResolution", "TreeGeneratorFromMoistureMap.SetResolution" },
             ["ProceduralIsland.heightMapGenerator.textureGenerated"] = new[] { "TerrainGenerator.GenerateTerrain", "TreeGeneratorFromMoistureMap.SetHeightMap" },
             ["ProceduralIsland.moistureMapGenerator.textureGenerated"] = new[] { "TerrainGenerator.SetMoistureMap", "TreeGeneratorFromMoistureMap.SetMoistureMap" },
+            ["TestIslandLocationPoint.heightMapGenerator.resolutionUpdated"] = new[] { "terrainGenerator.SetResolution", "bottomTerrainGenerator.SetResolution" },
+            ["TestIslandLocationPoint.heightMapGenerator.textureGenerated"] = new[] { "terrainGenerator.GenerateTerrain", "bottomTerrainGenerator.GenerateTerrain" },
+            ["TestIslandLocationPoint.moistureMapGenerator.textureGenerated"] = new[] { "terrainGenerator.SetMoistureMap", "bottomTerrainGenerator.SetMoistureMap" },
         };
 
         static void Wire(Component holder, List<Component> roots)
@@ -472,7 +497,7 @@ namespace Host
                 var add = unityEvent.GetType().GetMethod("AddListener");
                 foreach (var target in entry.Value.Select(t => t.Split('.')))
                 {
-                    var receiver = roots.FirstOrDefault(r => r.GetType().Name == target[0]);
+                    var receiver = holder.GetType().GetField(target[0], all)?.GetValue(holder) ?? roots.FirstOrDefault(r => r.GetType().Name == target[0]);
                     var method = receiver?.GetType().GetMethods().FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(args));
                     if (method != null) add.Invoke(unityEvent, new object[] { Delegate.CreateDelegate(add.GetParameters()[0].ParameterType, receiver, method) });
                 }
@@ -542,7 +567,7 @@ namespace Host
                     if (types[i] == null || !typeof(Component).IsAssignableFrom(types[i])) continue;
                     var c = go.GetComponent(types[i]) ?? go.AddComponent(types[i]);
                     if (disabled[i]) ((Behaviour)c).enabled = false;
-                    if (Set.TryGetValue(names[i], out var values) && !Loader.Apply(c, values)) asleep.Add(go);
+                    if ((Set.TryGetValue(scene.name + ":" + names[i], out var values) || Set.TryGetValue(names[i], out values)) && !Loader.Apply(c, values)) asleep.Add(go);
                     loader.roots.Add(c);
                     loader.AddParts(go, types[i]);
                 }

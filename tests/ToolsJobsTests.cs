@@ -326,6 +326,56 @@ public class ToolsJobsTests
         Assert.Matches(@"get_eulerAngles returned \(0.00, (2|3)\d\d\.\d\d, 0.00\)", output);
     }
 
+    // The movement test beds: the arrow keys' axis pushes a body to the right; an object follows the mouse in front of the camera.
+    [Fact]
+    public void MovementTestBedsFollowTheKeysAndTheMouse()
+    {
+        var keys = Run("TestParticleMovement", "frames 3", "key D hold", "frames 30", "key D release", "call Transform@/TestParticleMovement get_position", "quit");
+        var mouse = Run("TestMouseFollow", "frames 3", "pointer 1600,540", "frames 60", "call Transform@/TestMouseFollow get_position", "quit");
+        Assert.DoesNotContain("Exception", keys + mouse);
+        Assert.Matches(@"TestParticleMovement.get_position returned \(0\.[1-9]\d, ", keys);
+        var at = Regex.Match(mouse, @"TestMouseFollow.get_position returned \(([-\d.]+), [-\d.]+, ([-\d.]+)\)");
+        Assert.True(float.Parse(at.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 1, mouse);
+        Assert.Equal("5.00", at.Groups[2].Value);
+    }
+
+    // The physics test beds: the displacement predicted for a 10 N push on the ball over three seconds of fixed steps with drag;
+    // a body resting on a floor is told of the collision; a projectile flies into its target, leaves its hit effect and is gone.
+    [Fact]
+    public void PhysicsTestBedsPredictAndCollide()
+    {
+        var predict = Run("TestPhysic", "frames 1", "quit");
+        var impact = Run("TestParticleImpact", "frames 3", "quit");
+        var projectile = Run("TestProjectilesMove", "frames 45", "list", "quit");
+        Assert.DoesNotContain("Exception", predict + impact + projectile);
+        Assert.Contains("Predict displacement : 23.117", predict);
+        Assert.Matches(@"Floor\s+TestParticleImpact", impact);
+        Assert.DoesNotContain("] TestProjectilesMove:", projectile);
+        Assert.Equal(2, Regex.Matches(projectile, @"\] GameObject\(Clone\): RectTransform, ParticleSystem").Count);
+    }
+
+    // The bar test bed shows the random value Space sets once the bar has caught up; the damage group test bed spawns a group's
+    // smoke on Enter and keeps one when the same tile is damaged again (the groups merge).
+    [Fact]
+    public void BarAndDamageGroupTestBedsShowTheirValues()
+    {
+        var bar = Run("TestUiBar", "frames 3", "key Space", "frames 120", "call TextMeshProUGUI@bar/text get_text", "quit");
+        var groups = Run("TestModuleGroup", "frames 3", "key Enter", "frames 3", "list smokeParticle(Clone)", "key Enter", "frames 3", "list smokeParticle(Clone)", "quit");
+        Assert.DoesNotContain("Exception", bar + groups);
+        Assert.InRange(int.Parse(Regex.Match(bar, @"text.get_text returned (\d+)").Groups[1].Value), 0, 999);
+        Assert.Equal(2, Regex.Matches(groups, @"TestModuleGroup/smokeParticle\(Clone\): ").Count);
+    }
+
+    // The island test bed builds its top and bottom terrain from its height map.
+    [Fact]
+    public void IslandTestBedBuildsItsTerrains()
+    {
+        var output = Run("TestIslandLocationPoint", "frames 30", "list Generated", "quit");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("TestIslandLocationPoint/Top/terrainGenerator/Generated TopTerrain (0, 0)/TopTerrain Mesh (1,1)", output);
+        Assert.Contains("TestIslandLocationPoint/Bottom/bottomTerrainGenerator/Generated TopTerrain (0, 0)/TopTerrain Mesh (1,1)", output);
+    }
+
     [Fact]
     public void RiverTestBedDrawsItsColourMap()
     {
