@@ -105,4 +105,47 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.InRange(distance[5] - distance[4], -5, 5);
         Assert.True(distance[4] < distance[3] - 50);
     }
+
+    // The ship is steered by keys: W holds full speed ahead (the ship sails away from the start port it lay at), E turns it.
+    [Fact]
+    public void TheShipIsSteeredByKeys()
+    {
+        var output = Travel("call PortLocationPoint@Harbour get_PlayerDistance", "key W hold", "frames 600", "key W release",
+            "call ShipControllerCanvas@Clone GetTargetDirection", "call PortLocationPoint@Harbour get_PlayerDistance", "key E hold", "frames 120",
+            "key E release", "call ShipControllerCanvas@Clone GetTargetDirection");
+        Assert.DoesNotContain("Exception", output);
+        var distance = output.Split('\n').Where(l => l.StartsWith("[host] PortLocationPoint@Harbour.get_PlayerDistance"))
+            .Select(l => float.Parse(l.Split(' ').Last(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        Assert.True(distance[1] > distance[0] + 50);
+        var heading = output.Split('\n').Where(l => l.StartsWith("[host] ShipControllerCanvas@Clone.GetTargetDirection")).ToArray();
+        Assert.EndsWith("returned (0.00, 0.00, 1.00)", heading[0]);
+        Assert.NotEqual(heading[0], heading[1]);
+    }
+
+    // The clock runs (the era's time), ten times faster at the x10 speed, holds while paused by its key (P) and goes on when
+    // unpaused; the sun follows the time of day. Every third game minute a random encounter beat brings one more of the
+    // random encounters around the start port onto the map, beside the one the travel mode places at its start and the
+    // scripted patrol east of the port.
+    [Fact]
+    public void TheClockRunsSpeedsUpAndPausesAndGameMinutesBringEncounters()
+    {
+        var output = Travel("list \"locationContainer/\"", "call ServerTime GetEraDateTime", "call Transform@sunlight get_localEulerAngles", "frames 600",
+            "call ServerTime GetEraDateTime", "call SpeedControlPanel SetX10Speed true", "frames 600", "call ServerTime GetEraDateTime",
+            "call Transform@sunlight get_localEulerAngles", "key P", "frames 300", "call ServerTime GetEraDateTime", "key P", "frames 300",
+            "call ServerTime GetEraDateTime", "list \"locationContainer/\"");
+        Assert.DoesNotContain("Exception", output);
+        var times = output.Split('\n').Where(l => l.StartsWith("[host] ServerTime.GetEraDateTime")).Select(l => DateTime.Parse(l.Substring(l.IndexOf("returned ") + 9),
+            System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        Assert.Equal(TimeSpan.FromSeconds(30), times[1] - times[0]);
+        Assert.Equal(TimeSpan.FromMinutes(5), times[2] - times[1]);
+        Assert.Equal(times[2], times[3]);
+        Assert.True(times[4] > times[3]);
+        var sun = output.Split('\n').Where(l => l.StartsWith("[host] Transform@sunlight.get_localEulerAngles")).ToArray();
+        Assert.NotEqual(sun[0], sun[1]);
+        var lists = output.Split("scene PersistenceScene");
+        int Random(string list) => list.Split('\n').Count(l => l.StartsWith("[TRAVEL] locationContainer/") && l.EndsWith("BattleLocationPoint") && !l.Contains("Border Patrol"));
+        Assert.Contains("[TRAVEL] locationContainer/Border Patrol: Transform, BoxCollider, MoveAbleObject, BattleLocationPoint", lists[1]);
+        Assert.Equal(1, Random(lists[1]));
+        Assert.Equal(2, Random(lists[2]));
+    }
 }
