@@ -154,4 +154,82 @@ public class PortJobsTests
         Assert.Equal(new[] { "1,000", "940" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
         Assert.Contains("[host] TextMeshProUGUI@PORT/restCostTxt.get_text returned 60", output);
     }
+
+    // The harbour master's line: the first quest is accepted and hands over a contract, which the journal lists; the second
+    // wants two ration packs and the contract, so with one pack it cannot be delivered; with another bought it is
+    // delivered, pays 300 and recruits a gunner, and the journal no longer lists the contract.
+    [Fact]
+    public void AQuestIsAcceptedDeliveredAndRewardedAndShowsInTheQuestLog()
+    {
+        const string Quest = "call TextMeshProUGUI@PORT/questNameText get_text";
+        const string Deliver = "Button@PORT/deliveryButton";
+        const string Log = "call QuestLogTab@QuestLogTabs[0] get_isActiveAndEnabled";
+        var output = Run(Steps(
+            Open("CommunityPlaza", "HarbourMaster"), Quest, $"call {Deliver} OnSubmit null", "frames 400", Quest, $"call {Deliver} get_interactable",
+            "call FacilityQuestPanel ClosePopup", "frames 30",
+            "call PersistencePanel OpenQuestLog", "frames 30", Log, "call QuestLogManager ContainedItemID harbour_contract", "call QuestLogPanel ClosePopup", "frames 30",
+            Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#{Ration}"), "call MerchantPanel ClosePopup", "frames 30", Money,
+            Open("CommunityPlaza", "HarbourMaster"), $"call {Deliver} get_interactable", $"call {Deliver} OnSubmit null", "frames 400", Money,
+            "call FacilityQuestPanel ClosePopup", "frames 30",
+            "call PersistencePanel OpenQuestLog", "frames 30", Log, "call QuestLogManager ContainedItemID harbour_contract",
+            "call QuestLogPanel ClosePopup", "frames 30", "call PersistencePanel OpenOfficerCareer", "frames 60", "list \"Portrait \""));
+        Assert.DoesNotContain("Exception", output);
+        var quests = output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@PORT/questNameText")).Select(l => l.Substring(l.IndexOf("returned") + 9)).ToArray();
+        Assert.Equal(new[] { "Work at the harbour", "Rations for the crews" }, quests);
+        var delivery = output.Split('\n').Where(l => l.StartsWith($"[host] {Deliver}.get_interactable")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "False", "True" }, delivery);
+        var log = output.Split('\n').Where(l => l.StartsWith("[host] QuestLog")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "True", "True", "False", "False" }, log);
+        Assert.Equal(new[] { "980", "1,280" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
+        Assert.Contains("[PersistenceScene] Portrait 1: RectTransform, OfficerLabelTemplate", output);
+    }
+
+    // The storyline panel lists the first act; the tracking panel, opened from a ration pack's magnifier in the store,
+    // shows where it trades: this port buys it 20% under its median price.
+    [Fact]
+    public void TheStorylineAndTrackingPanelsShowTheirData()
+    {
+        var output = Run(Steps(
+            "call PersistencePanel OpenStoryline", "frames 60", "call TextMeshProUGUI@StoryLineGroup(Clone)/actName get_text", "call StoryLinePanel ClosePopup", "frames 30",
+            Open("CommunityPlaza", "TradingHouse"), $"call TradingItemButton@{Offer}#{Ration} OnPointerEnter null", "frames 2",
+            $"call Button@{Offer}/magnifyButton OnSubmit null", "frames 30", "call ItemTrackingPanel get_IsShowingPopup",
+            "call TextMeshProUGUI@priceTxt get_text", "call TextMeshProUGUI@percentTxt#3 get_text"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] TextMeshProUGUI@StoryLineGroup(Clone)/actName.get_text returned Act One", output);
+        Assert.Contains("[host] ItemTrackingPanel.get_IsShowingPopup returned True", output);
+        Assert.Contains("[host] TextMeshProUGUI@priceTxt.get_text returned 20", output);
+        Assert.Contains("[host] TextMeshProUGUI@percentTxt#3.get_text returned -20%", output);
+    }
+
+    // The player profile panel picks the second emblem and a red colour; closing it keeps them, and the top bar's emblem
+    // shows them.
+    [Fact]
+    public void ThePlayerProfileChangesEmblemAndColour()
+    {
+        var output = Run(Steps(
+            "call PersistencePanel OpenPlayerProfilePanel", "frames 60", "call Toggle@EmblemSlotToggle(Clone)/toggle#1 set_isOn true",
+            "call PlayerProfilePanel OpenColorPicker", "call G_CUIColorPicker set_Color 1,0,0,1", "call PlayerProfilePanel ClosePopup", "frames 30",
+            "call Image@emblemIcon get_sprite", "call Image@emblemIcon get_color"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] Image@emblemIcon.get_sprite returned T_IconSprite_CompanyEmblem_2 (UnityEngine.Sprite)", output);
+        Assert.Contains("[host] Image@emblemIcon.get_color returned RGBA(1.000, 0.000, 0.000, 1.000)", output);
+    }
+
+    // A save made in port from the side settings; the settings button pressed again while its save panel is open closes both
+    // (the side settings close their save panel themselves); back to the main menu, Continue loads the save into the port.
+    [Fact]
+    public void ASaveMadeInPortLoadsBackIntoPort()
+    {
+        var output = Run(Steps(
+            "call PersistencePanel OpenSettingPanel", "frames 30", "call InGameSideSettingsPanel OnClickSaveGame", "frames 30",
+            "call SaveLoadSlot@newSaveSlot OnSlotToggled true", "call SaveLoadPanel@saveGamePanel OnSaveLoadButtonClicked", "frames 60",
+            "call PersistencePanel OpenSettingPanel", "frames 30",
+            "call InGameSideSettingsPanel OnClickExitToMainMenu", "frames 5", "call ConfirmationPanel OnClickConfirm", "frames 600",
+            "call SceneController GetCurrentGameMode", "call MainMenuController ContinueGame", "frames 1500",
+            "call SceneController GetCurrentGameMode", "list DockButton:"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned MAINMENU", output);
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned PORT", output);
+        Assert.Contains("[PORT] facilitiesBuildingContainer/DockButton: RectTransform, ActionButton, ParentNotifyableUI", output);
+    }
 }
