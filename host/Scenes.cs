@@ -280,6 +280,8 @@ namespace Host
             ["ContentSettingPanel"] = new[] { "UiTransitionComponent" },
             ["KeyBindingPanel"] = new[] { "UiTransitionComponent" },
             ["GraphicSettingPanel"] = new[] { "UiTransitionComponent" },
+            ["WarningPreBattlePanel"] = new[] { "UiTransitionComponent" },
+            ["WarningBattleSummaryPanel"] = new[] { "UiTransitionComponent" },
         };
 
         // Fields the scene fills with the object another field holds, or its component of the field's type (TYPE.field ->
