@@ -256,7 +256,6 @@ namespace Host
             ["PlayerAirship"] = "BattleState=EnemyAIBehavior/AirshipStates/BattleState",
             ["OfficersManager"] = "activeSkillActions=" + string.Join(",", new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction", "SternRakeAction", "OutmaneuverAction",
                 "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction" }.Select(n => "EnemyAIBehavior/Actions/" + n)),
-            // The ships' AI states in battle and the officers' talents, which the skills name.
         };
 
         // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
