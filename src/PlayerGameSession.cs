@@ -305,7 +305,7 @@ public class PlayerGameSession : BasePlayerSaveObject
 
     public override void CreateDefault()
     {
-        currentGameMode = (int)AbstractGameModeController.GameMode.NONE;
+        currentGameMode = (int)AbstractGameModeController.GameMode.TRAVEL;
         lastLocationId = -1;
 
         // A new session gets every ship slot at 200000000 for each stat, and the fleet resources

@@ -119,6 +119,7 @@ public class TravelController : AbstractGameModeController
         isInitialized = true;
     }
 
+    public void ScratchProbe() => global::ScratchProbe.Report(); // SCRATCH
     public override void UpdateController()
     {
         base.UpdateController();
