@@ -954,7 +954,6 @@ public class Airship : BaseAirship
 
     public void CalculateDamageToPart(Vector2Int index, GenericPart p, int damage, Airship firing)
     {
-        Debug.Log("PROBE damage " + name + " part " + p.GetType().Name + " " + damage + " god=" + godMode); // SCRATCH
         if (godMode)
         {
             return;

@@ -201,7 +201,7 @@ public class DebugConsoleManager : MonoBehaviour
                     string message = LocalizationManager.Inst.GetLocalizedValue("window_gamecrash_header");
                     Win32MessageBox.ShowMessage(LocalizationManager.Inst.GetLocalizedValue("window_gamecrash_description") + "\n\n" + logString + "\n\n" + stackTrace, message, Win32MessageBox.Flags.MB_OK);
                     // Quit runs after the message box returns, once the user has dismissed it.
-                    if (System.Environment.GetEnvironmentVariable("SCRATCH_NOQUIT") == null) Application.Quit(); // SCRATCH
+                    Application.Quit();
                 }
                 break;
         }

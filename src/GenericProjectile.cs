@@ -549,7 +549,6 @@ public abstract class GenericProjectile : TargetAbleObject, IProjectile
 	/// </summary>
 	public virtual void Explode(AirshipVFX.ImpactType impactType)
 	{
-		Debug.Log("PROBE explode " + name + " at " + transform.position + " by " + new System.Diagnostics.StackTrace(1, false).GetFrame(0).GetMethod().Name); // SCRATCH
 		this.isExploded = true;
 		if (collideBox != null)
 		{

@@ -484,7 +484,6 @@ public class InputSystemManager : MonoBehaviour
 
     void OnForward(InputValue value)
     {
-        Debug.Log("PROBE OnForward " + value.Get<float>() + " console=" + DebugConsoleManager.Inst.IsActive); // SCRATCH
         if (DebugConsoleManager.Inst.IsActive) return;
         // Only non-zero values are blocked under a modifier. The zero sent on release always
         // passes, so forward thrust cannot be left stuck on.

@@ -119,7 +119,6 @@ public class TravelController : AbstractGameModeController
         isInitialized = true;
     }
 
-    public void ScratchProbe() => global::ScratchProbe.Report(); // SCRATCH
     public override void UpdateController()
     {
         base.UpdateController();
