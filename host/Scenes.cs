@@ -274,6 +274,7 @@ namespace Host
             ["PlayerAirship"] = "BattleState=EnemyAIBehavior/AirshipStates/BattleState",
             ["OfficersManager"] = "activeSkillActions=" + string.Join(",", new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction", "SternRakeAction", "OutmaneuverAction",
                 "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction" }.Select(n => "EnemyAIBehavior/Actions/" + n)),
+            ["SpeechBubbleComponent.messageText"] = "+TextTypingComponent",
         };
 
         // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
@@ -357,6 +358,7 @@ namespace Host
             ["InventoryPanelV2.warehouseStoragePanel"] = "PersistencePanel.warehouseStoragePanel",
             ["WarehouseLocationPanel.warehouseStoragePanel"] = "PersistencePanel.warehouseStoragePanel",
             ["PVPMenuCanvas.pvpLobbyPanel"] = "PVPMenuController.matchLobbyPanel",
+            ["SpeechBubbleComponent.textTyping"] = "SpeechBubbleComponent.messageText", // the message types itself out
         };
 
         // Objects a scene holds under a script's object or the object behind a field (TYPE or HOLDER TYPE.field), which the code
