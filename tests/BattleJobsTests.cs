@@ -1,0 +1,52 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// The battle jobs from the start, each in a host process of its own, after a new game typed through the career creation
+// and the intro, whose raider engages the player by itself.
+public class BattleJobsTests
+{
+    static readonly string[] Intro = { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TimelineManager AllowSkipSequence", "key Escape", "frames 300" };
+
+    static string Run(params string[] commands)
+    {
+        var saves = HostRun.Saves();
+        try { return HostRun.Run(saves, HostRun.NewGame.Concat(Intro).Concat(commands).Append("quit").ToArray()); }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
+    // The intro's hostile raider closes in and the battle starts by the game's own code; the captain's Full Assault, picked
+    // with the officer keys, cuts the gun's reload by half a second and takes the helm; both ships move and fire.
+    [Fact]
+    public void TheIntrosRaiderStartsABattleWhereBothShipsMoveAndFire()
+    {
+        var samples = Enumerable.Range(0, 6).SelectMany(i => new[] { "frames 150", "call WeaponPart@Raider get_FiringState", "call WeaponPart@Starter get_FiringState" });
+        var output = Run(new[] { "frames 120", "call SceneController GetCurrentGameMode", "call GameManager GetCurrentGameState",
+            "call Airship@Raider Position", "call WeaponPart@Starter get_FinalCooldownBetweenVolley",
+            "action OfficersControl/OfficerSkillSelection1", "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill",
+            "call WeaponPart@Starter get_FinalCooldownBetweenVolley", "action ShipControl/Fire 1 hold" }.Concat(samples).Append("call Airship@Raider Position").ToArray());
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned BATTLE", output);
+        Assert.Contains("[host] GameManager.GetCurrentGameState returned GamePlay", output);
+        Assert.Contains("[host] WeaponPart@Starter.get_FinalCooldownBetweenVolley returned 2", output);
+        Assert.Contains("[host] WeaponPart@Starter.get_FinalCooldownBetweenVolley returned 1.5", output);
+        var positions = output.Split('\n').Where(l => l.StartsWith("[host] Airship@Raider.Position returned")).ToArray();
+        Assert.Equal(2, positions.Length);
+        Assert.NotEqual(positions[0], positions[1]);
+        foreach (var ship in new[] { "Raider", "Starter" })
+            Assert.Contains(output.Split('\n'), l => l.StartsWith($"[host] WeaponPart@{ship}.get_FiringState returned") && !l.Contains("Idle"));
+    }
+
+    // Holding fire, the player's frigate is shot down: the defeat summary, then the game-over panel, whose "load auto save"
+    // loads the autosave taken as the battle began, and the battle is on again.
+    [Fact]
+    public void ALossShowsGameOverAndReloadsTheAutosave()
+    {
+        var output = Run("frames 7200", "call TextMeshProUGUI@defeatText get_text", "call Button@loadAutoSave OnSubmit null", "frames 1200",
+            "call SceneController GetCurrentGameMode", "call GameManager GetCurrentGameState");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] TextMeshProUGUI@defeatText.get_text returned battle_summary_defeat", output);
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned BATTLE", output);
+        Assert.Contains("[host] GameManager.GetCurrentGameState returned GamePlay", output);
+    }
+}
