@@ -42,10 +42,13 @@ namespace Host
                 "NarrativeManager", "TimelineManager", "QuestManager", "QuestLogManager", "DLCManager", "AirshipStoreManager", "ObjectivePanel",
                 "AchievementsManager", "ItemTrackingManager", "IndustryProductionManager", "OfficersManager", "IconSpriteManager", "PartManager",
                 "AirshipManager", "OfficerSkillManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
-                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager", "GameMenuEvents", "FiringArcManager",
+                "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager",
+                "GameMenuEvents", "FiringArcManager",
+                "WorldOriginManager", // the floating origin of travel and battle alike, there before the player's ship registers with it
             },
             ["MAINMENU"] = new[] { "MainMenuController", "ApplicationManager", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
-            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "WorldOriginManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager" },
+            ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager",
+                "IslandsSpawner", "CloudStack" }, // the spawner's islands, whose surface clones join the cloud stack,
             ["PORT"] = new[] { "PortController" },
             ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
             ["PVPMenu"] = new[] { "PVPMenuController" },
@@ -55,7 +58,7 @@ namespace Host
             ["Shipyard"] = new[] { "ShipEditorManager" },
             ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager" },
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
-            // The content tools, opened alone in the editor: no SceneController, no PlayerManager.
+            // The content tools, opened alone in the editor: no SceneController, no PlayerManager (the editor's code guards it).
             ["UserShipEditorStandAlone"] = new[]
             {
                 "GameDataCenter", "GameDataCenter/AirframesManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
@@ -63,8 +66,9 @@ namespace Host
                 "GameDataCenter/OfficerVisualDataManager", "GameDataCenter/PortsTravelDataManager", "GameDataCenter/RandomEncounterDataManager",
                 "GameDataCenter/ScriptedEncounterDataManager", "GameDataCenter/ShipDefaultDataManager", "GameDataCenter/ShipPartDataManager",
                 "GameDataCenter/ShipPartLayoutDataManager", "GameDataCenter/ProjectilesDataManager", "GameDataCenter/ParasiteFighterDataManager",
+                "GameDataCenter/OfficerActiveSkillsDataManager", "GameDataCenter/OfficerPassiveSkillsDataManager", "WorldDataCenter", "WorldDataCenter/ItemWorldManager",
                 "SoundManager", "CameraManager", "CameraManager/CombinedCamaraRig/Pivot/MasterCamera=Camera#MainCamera", "InputSystemManager", "DebugConsoleManager",
-                "LocalizationManager", "IconSpriteManager", "PartManager", "AirshipManager", "AIManager", "ServerTime", "ItemTrackingManager",
+                "LocalizationManager", "IconSpriteManager", "PartManager", "AirshipManager", "AIManager", "ServerTime", "ItemTrackingManager", "OfficersManager", "OfficerSkillManager", "FloatingTextManager",
                 "ContentCreationManager", "ManagePlayerTool", "ManageAirShipTool", "ManageAirShipTool/ShipEditorStandAloneManager",
                 "ShipEditorStandAloneManager/AirframeDataPanel", "ManageAirShipTool/FleetEditor", "ManageAirShipTool/AIEditor", "ManagePlacesTool",
                 "ManagePlacesTool/WorldMapEditor",
@@ -76,6 +80,11 @@ namespace Host
             // The port preview: the main camera under a rotation pivot under a position pivot (PortPreviewManager.Start).
             ["PortPreview"] = new[] { "PortPreviewManager", "camPos=", "camPos/camRot/Main Camera=Camera#MainCamera" },
             ["TestRiverGenerator"] = new[] { "TestRiverGenerator" },
+            // The airship rigging test bed: the test ship (its player mode takes the keys) and the camera following it.
+            ["TestAirshipRigging"] = new[] { "TestAirshipRigging", "DebugConsoleManager", "Main Camera=Camera+TestCameraFollow#MainCamera" },
+            // The effects test bed: a button per explosion and per projectile of the table, fired from the bullet pool.
+            ["TestVfxComponent"] = new[] { "SceneController", "GameDataCenter", "GameDataCenter/ProjectilesDataManager", "VisualEffectManager", "BulletPoolManager", "ProjectilesManager",
+                "TestVfxComponent", "Main Camera=Camera#MainCamera" },
             // The camera test bed: the rig (AbstractCamera.Init takes the camera's parent as its pivot) and the test ship.
             ["TestBedCamera"] = new[] { "TestBedCamera+Animator", "TestBedCamera/Pivot/Main Camera=Camera#MainCamera" },
             ["worldGenTest"] = new[] { "MapGeneratorManager+RasterGeometries", "PlayerShip=TestMove+Rigidbody", "CameraManager", "Main Camera=Camera#MainCamera" },
@@ -131,6 +140,20 @@ namespace Host
             ["SceneBGM.bgmWwiseEvents"] = 2, // travel's calm (0) and hostile (1) tracks
             ["MatchLobbyPanel.playerTeams"] = 2, // the white and black teams (TeamIndex 0 or not)
             ["LobbyTeamPanel.playerFleetPanels"] = (int)PVPGameSettings.MAX_SHIPS, // a slot per player in a team
+            ["PvpNameIndicator.factionSprites"] = 2, // a team's (PVPAirship.TeamIndex)
+            ["PvpNameIndicator.factionColors"] = 2,
+            ["BattleResultPanel.playerNames"] = 2, // a team's (the factions' order)
+            ["BattleResultPanel.winnerGraphics"] = 2,
+            ["BattleResultPanel.fleetBattleStats"] = 2,
+            ["FleetBattleStat.shipRectTransfroms"] = (int)PVPGameSettings.MAX_SHIPS, // a row per ship of the team
+            ["FleetBattleStat.shipIcons"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.shipNameTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.killDeathTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.damageTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.topDamageTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["FleetBattleStat.damageTakeTexts"] = (int)PVPGameSettings.MAX_SHIPS,
+            ["PVPMap.FactionSpawnPoints"] = 2, // the white and black teams' points (PVPAirship.TeamIndex)
+            ["PVPFactionSpawnPoints.Teams"] = (int)PVPGameSettings.MAX_SHIPS, // a point per slot of the team
             ["FiringChainWithDetailPanel.orientationToggles"] = typeof(OrientationTypes), // "ordered like OrientationTypes"
             ["MapGeneratorManager.detailLevels"] = 1, // one detail level at least (CalculateTerrainLOD)
             ["BackgroundCareerPanel.itemToggles_Combatant"] = 4, // a career's items, at most 4 (AddItem)
@@ -157,8 +180,10 @@ namespace Host
             ["PartManager.PrefabStorageParts"] = new[] { "StoragePart" },
             ["PartManager.PrefabProtectionParts"] = new[] { "ProtectionPart" },
             ["PartManager.PrefabRiderBayParts"] = new[] { "RiderBayPart" },
+            ["IslandsSpawner.islandPrefabs"] = new[] { "IslandLocationPoint" },
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
-            ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile" },
+            ["PVPController.map"] = new[] { "" }, // map 0, the settings' default
+            ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile;+BoxCollider;+Rigidbody" },
         };
 
         // Prefab files under Resources (their path -> the root's components, "A+B"), where the code takes a component from the
@@ -166,13 +191,14 @@ namespace Host
         public static readonly Dictionary<string, string> ResourcePrefabs = new Dictionary<string, string>
         {
             ["Ports/PF_PortAsset_StarterPort"] = "PortIsland",
+            ["Ports/PF_PortAsset_Outpost"] = "PortIsland",
         };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its
         // path under Resources (an asset list's, their paths separated by ","), else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
-        // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null),
+        // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null; "field=none" one of the object's),
         // "new=ARGS" for an asset made with those arguments (an image's size);
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only, "SCENE:HOLDER TYPE.field" in one
@@ -188,6 +214,16 @@ namespace Host
             ["LanguageSelectionMenu.languageTogglePrefab"] = "+Toggle;+TextMeshProUGUI",
             ["PlayerAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
+            ["PVPAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
+            ["PVP:ShipBattlePanel.cargoStorageText"] = "none", // no cargo in PvP (the count reads the campaign's profile)
+            // The PvP map's spawn points, a point under each slot's object, where PVPController places ships with no map: on a
+            // circle of 200 around the middle, the teams facing each other (GetSpawnPosition, GetSpawnRotation).
+            ["PVPFactionSpawnPoints.Teams[0,0]"] = "position=173.2,0,-100;rotation=0,270,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[0,1]"] = "position=200,0,0;rotation=0,270,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[0,2]"] = "position=173.2,0,100;rotation=0,270,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[1,0]"] = "position=-173.2,0,100;rotation=0,90,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[1,1]"] = "position=-200,0,0;rotation=0,90,0;Point/+Transform",
+            ["PVPFactionSpawnPoints.Teams[1,2]"] = "position=-173.2,0,-100;rotation=0,90,0;Point/+Transform",
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
             ["PortController.buildingButtonTemplate"] = "+ParentNotifyableUI", // a district's facilities notify through its button
             ["PortIsland.treeGenerator"] = "none", // the plainest port island grows no trees
@@ -198,14 +234,17 @@ namespace Host
             ["GameOverManager.loadGamePanel"] = "panelMode=Load",
             ["ShipSlotToggle.airframeSprite"] = "under=holder/Frame", // EnableFrameSprite shows or hides the group it sits in
             ["ShipEditorLoadoutManager.shipGridPanel"] = "+UiTransitionComponent", // its transition in as the editor starts
+            ["ShipEditorManager.shipGridPanel"] = "+UiTransitionComponent",
+            ["DriveSimulatorManager.volCloudTransform"] = "+MeshRenderer", // the test drive's cloud layer, drawn in the transparent queue
             ["ShipEditorTutorialManager.shipGridPanel"] = "+UiTransitionComponent",
             ["ShipStatusPanel.previewPartParent"] = "active=false", // holds a part only to read its stats
             ["ShipStatusGrp.previewPartParent"] = "active=false",
             ["KeyBindingPanel.bindingUiTransitions"] = "+ScrollRect", // each page scrolls (GetScrollRects)
-            // The map markers' prefabs, by their key (MapMarkerTypeKeys): the location buttons, the pin's animator, the range labels' text.
+            // The map markers' prefabs, by their key (MapMarkerTypeKeys): the location buttons, the pin's animator, a quest's guide, the range labels' text.
             ["MapMarkerTypeSetting.prefab[LocationButton_Port]"] = "+LocationPointButton",
             ["MapMarkerTypeSetting.prefab[LocationButton_Battle]"] = "+LocationPointButton",
             ["MapMarkerTypeSetting.prefab[Pin]"] = "+Animator",
+            ["MapMarkerTypeSetting.prefab[QuestGuide]"] = "+QuestGuideLocation",
             ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText0.5km]"] = "Text/+TextMeshProUGUI",
             ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText1km]"] = "Text/+TextMeshProUGUI",
             ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText2.5km]"] = "Text/+TextMeshProUGUI",
@@ -215,7 +254,9 @@ namespace Host
             ["IndicatorLocationIcon.quickInteractionAction"] = "m_Asset=InputActionAsset;m_ActionId=GeneralControl/QuickInteraction",
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
+            ["UiBar.text"] = "under=holder", // a bar's value label
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
+            ["IconSpriteManager"] = "gridIconSprites=IconSprites/PartGridIcons", // a part size's icon, five sizes a row (GetGridIconByPartSize)
             // The ship's wave trails, two levels under it (they reach the AirshipVFX there); a wave prefab each.
             ["AirshipVFX.groupVFXForward"] = "under=holder/Waves",
             ["AirshipVFX.groupVFXBackward"] = "under=holder/Waves",
@@ -253,15 +294,20 @@ namespace Host
             ["AIEditor.stateSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.actionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
             ["AIEditor.decisionSelectionSlotTemplate"] = "+Toggle;BehaviorName/+TextMeshProUGUI",
+            ["BackgroundCareerPanel.itemToggles_Combatant"] = "highlightOnTracked=none", // the tool shows a career's items, tracked or not
+            ["BackgroundCareerPanel.itemToggles_Logistician"] = "highlightOnTracked=none",
+            ["BackgroundCareerPanel.itemToggles_Industrialist"] = "highlightOnTracked=none",
             ["ManagePlayerTool"] = "active=false", // the tools' objects are hidden at load, as ContentCreationManager.Start leaves them
             ["ManageAirShipTool"] = "active=false",
             ["ManagePlacesTool"] = "active=false",
+            ["IslandsSpawner"] = "playerRadius=5;playerOuterRadius=6;islandRadius=1;scale=10", // scale as its comment gives it
             ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
             ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
             ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
             ["ProceduralIsland.moistureMapGenerator"] = "resolution=128",
             ["PortPreviewManager.portData"] = "fileName=Databox/GameDataCenter/ports_travel.json;selectedApplicationPath=1", // the ports table (SetupPort)
             ["TestRiverGenerator.colorMapTexture"] = "new=256,256", // a colour map of its resolution (FlattenColorArray, DrawTexture)
+            ["TestVfxComponent.buttonTemplate"] = "Text/+UnityEngine.UI.Text",
             ["TestBedCamera.testShipObject"] = "+PlayerShipMovementController;Ship/+Rigidbody", // the ship's model its first child
             ["PersistencePanel.enemyOfficerTabsPanel"] = "speakerSide=Enemy", // the enemy officers' trays speak for the enemy side
             ["FiringArcManager.firingArcTemplate"] = "+FiringArcComponent;+MeshRenderer", // the arc drawn around each ship
@@ -553,6 +599,7 @@ namespace Host
                 {
                     foreach (var f in SerializedFields(type))
                     {
+                        if (target is Object left && Empty.Contains((left, f.Name))) continue;
                         if (Values.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var json)) JsonUtility.FromJsonOverwrite($"{{'{f.Name}':{json}}}", target);
                         var value = f.GetValue(target);
                         var filled = Value(f.FieldType, value, f, type);
@@ -563,18 +610,26 @@ namespace Host
                             var keys = slots is Type { IsAbstract: true, IsSealed: true } k ? k.GetFields().Where(c => c.IsLiteral).Select(c => (string)c.GetValue(null)).ToArray() : null;
                             int n = keys?.Length ?? (slots is Type e ? Enum.GetValues(e).Length : (int)slots);
                             if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
+                            // A numbered slot's key is its index, after the index of the slot that holds it ("1,2").
+                            var outer = slotKey;
                             for (int i = 0; i < n; i++)
                             {
-                                slotKey = keys?[i];
-                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, f.DeclaringType.Name + "." + f.Name, $"{f.Name}[{i}]") : Value(element, null, f, type);
-                                slotKey = null;
+                                slotKey = keys?[i] ?? (outer == null ? "" : outer + ",") + i;
+                                var key = f.DeclaringType.Name + "." + f.Name;
+                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.ContainsKey($"{key}[{slotKey}]") ? $"{key}[{slotKey}]" : key, $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                slotKey = outer;
                                 if (keys != null) element.GetField("key")?.SetValue(v, keys[i]);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
                             }
                             filled = slotted;
                         }
                         if (filled is IList { Count: 0 } assets && PrefabLists.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var specs))
-                            foreach (var spec in specs) assets.Add(Prefab(f.FieldType.GetGenericArguments()[0], spec));
+                        {
+                            var element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+                            var made = specs.Select(spec => Prefab(element, spec)).ToArray();
+                            if (f.FieldType.IsArray) { var array = Array.CreateInstance(element, made.Length); Array.Copy(made, array, made.Length); filled = array; }
+                            else foreach (var prefab in made) assets.Add(prefab);
+                        }
                         if (filled is IList { Count: 0 } items && RootLists.Contains(f.DeclaringType.Name + "." + f.Name))
                             foreach (var r in roots.Where(f.FieldType.GetGenericArguments()[0].IsInstanceOfType)) items.Add(r);
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
@@ -724,6 +779,9 @@ namespace Host
             }
 
             // The values "field=value;...", "+TYPE" components and "active=false" of a Set entry; false if the object stays inactive.
+            // Fields a Set entry leaves empty ("field=none") on the object it fills.
+            static readonly HashSet<(Object, string)> Empty = new HashSet<(Object, string)>();
+
             public static bool Apply(Object o, string set)
             {
                 bool active = true;
@@ -731,7 +789,14 @@ namespace Host
                 foreach (var pair in (set ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('=')))
                 {
                     if (pair[0] == "active") { active = bool.Parse(pair[1]); continue; }
+                    if (pair.Length > 1 && pair[1] == "none") { Empty.Add((o, pair[0])); continue; }
                     if (pair[0] == "layer") { go.layer = LayerMask.NameToLayer(pair[1]); continue; }
+                    if (pair[0] == "position" || pair[0] == "rotation")
+                    {
+                        var v = pair[1].Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                        if (pair[0] == "position") go.transform.localPosition = new Vector3(v[0], v[1], v[2]); else go.transform.localEulerAngles = new Vector3(v[0], v[1], v[2]);
+                        continue;
+                    }
                     if (pair[0] == "subEmitters")
                     {
                         for (int i = 0; i < int.Parse(pair[1]); i++)
