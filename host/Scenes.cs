@@ -183,7 +183,7 @@ namespace Host
             ["IslandsSpawner.islandPrefabs"] = new[] { "IslandLocationPoint" },
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
             ["PVPController.map"] = new[] { "" }, // map 0, the settings' default
-            ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile;+BoxCollider;+Rigidbody" },
+            ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile" },
         };
 
         // Prefab files under Resources (their path -> the root's components, "A+B"), where the code takes a component from the

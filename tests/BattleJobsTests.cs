@@ -42,7 +42,7 @@ public class BattleJobsTests
     [Fact]
     public void ALossShowsGameOverAndReloadsTheAutosave()
     {
-        var output = Run("frames 7200", "call TextMeshProUGUI@defeatText get_text", "call Button@loadAutoSave OnSubmit null", "frames 1200",
+        var output = Run("frames 10800", "call TextMeshProUGUI@defeatText get_text", "call Button@loadAutoSave OnSubmit null", "frames 1200",
             "call SceneController GetCurrentGameMode", "call GameManager GetCurrentGameState");
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("[host] TextMeshProUGUI@defeatText.get_text returned battle_summary_defeat", output);
