@@ -120,6 +120,7 @@ namespace Host
             ["OfficerCareerTab.skillTrays"] = 10, // levels 1 to 10, level i in slot i - 1
             ["QuestLogPanel.QuestLogTabs"] = 5, // "11 entries with 5 tabs gives (11-1)/5 = 2"
             ["SaveLoadPanel.detailShipSlot"] = (int)Airship.AirshipType.LENGTH, // the flagship and two escorts
+            ["ShipTransferPanel.locations"] = 10, // maxSlotPerPage
             ["SaveLoadSlot.badgeImageLibrary"] = Enum.GetValues(typeof(StarterShipBlueprintVisualize.Nation)).Length * 3, // a badge per nation and career (3 careers)
             ["TradingItemButton.shipColorBG"] = typeof(AirframeClass),
             ["MerchantPlayerOfferSection.locationFilterTab"] = typeof(MerchantPlayerOfferFilter),
@@ -134,6 +135,7 @@ namespace Host
             ["HowToPlayPanel.tabToggleList"] = 3,
             ["HowToPlayPanel.defaultToggleInTabList"] = 3,
             ["ShipBattlePanel.commandImageIcons"] = 8, // escort commands' icons 0 to 6, 7 the default
+            ["TravelShipSlot.commandImageIcons"] = 8, // the same icons on an escort's travel slot
             ["WorldmapQuestLogGroup.tabs"] = 6, // "at most six tracked quests are shown"
             ["PortEncounterDetailPanel.portFacilityIcons"] = 6, // "the inspector needs at least six entries"
             ["ShipControllerCanvas.modes"] = 5, // speed colour modes 1 to 5
@@ -199,7 +201,8 @@ namespace Host
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
         // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null; "field=none" one of the object's),
-        // "new=ARGS" for an asset made with those arguments (an image's size);
+        // "new=ARGS" for an asset made with those arguments (an image's size), "row=NAME" for a template kept in the scene in a row of
+        // that name under the holder (below);
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only, "SCENE:HOLDER TYPE.field" in one
         // scene only), where the holder's code fixes them; or a root component of the scenes (TYPE -> "field=value;...", "active=false"
@@ -227,6 +230,17 @@ namespace Host
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
             ["PortController.buildingButtonTemplate"] = "+ParentNotifyableUI", // a district's facilities notify through its button
             ["PortIsland.treeGenerator"] = "none", // the plainest port island grows no trees
+            ["ShipsRosterPanel.officerTemplate"] = "+OfficerSlotButton", // a command part's officer slot
+            ["QuestPanel.questDemandItemTemplate"] = "row=DemandRow;active=false", // cloned into its own row, which is cleared for each quest
+            ["QuestPanel.questRewarditemTemplate"] = "row=RewardRow;active=false",
+            ["QuestPanel.uiTransition"] = "visibleWhenStart=true", // shown with its facility panel; a delivery plays it out and in to the next quest
+            ["QuestLogPanel.MSQToggle"] = "m_IsOn=true", // the journal's filters start on: every kind of quest item shows
+            ["QuestLogPanel.OQToggle"] = "m_IsOn=true",
+            ["QuestLogPanel.SAQToggle"] = "m_IsOn=true",
+            ["QuestLogPanel.HTQPToggle"] = "m_IsOn=true",
+            ["QuestLogPanel.LOQToggle"] = "m_IsOn=true",
+            ["QuestLogPanel.GQToggle"] = "m_IsOn=true",
+            ["MerchantPanel.tradingItemButtonTemplate"] = "isDetailActive=true", // the store's offers list their names and prices
             ["SaveLoadPanel.newSaveSlot"] = "+SaveLoadSlot;isNewSaveFileSlot=true", // the slot a new save goes to
             ["InGameSideSettingsPanel.saveGamePanel"] = "panelMode=Save",
             ["InGameSideSettingsPanel.loadGamePanel"] = "panelMode=Load",
@@ -244,7 +258,7 @@ namespace Host
             ["MapMarkerTypeSetting.prefab[LocationButton_Port]"] = "+LocationPointButton",
             ["MapMarkerTypeSetting.prefab[LocationButton_Battle]"] = "+LocationPointButton",
             ["MapMarkerTypeSetting.prefab[Pin]"] = "+Animator",
-            ["MapMarkerTypeSetting.prefab[QuestGuide]"] = "+QuestGuideLocation",
+            ["MapMarkerTypeSetting.prefab[QuestGuide]"] = "+QuestGuideLocation", // a quest's guide circle
             ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText0.5km]"] = "Text/+TextMeshProUGUI",
             ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText1km]"] = "Text/+TextMeshProUGUI",
             ["MapMarkerTypeSetting.prefab[MinimapPlayerRangeText2.5km]"] = "Text/+TextMeshProUGUI",
@@ -254,9 +268,9 @@ namespace Host
             ["IndicatorLocationIcon.quickInteractionAction"] = "m_Asset=InputActionAsset;m_ActionId=GeneralControl/QuickInteraction",
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
+            ["IconSpriteManager"] = "emblemSprites=IconSprites/Emblems;gridIconSprites=IconSprites/PartGridIcons", // the emblems a player profile picks from; a part size's icon, five sizes a row (GetGridIconByPartSize)
             ["UiBar.text"] = "under=holder", // a bar's value label
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
-            ["IconSpriteManager"] = "gridIconSprites=IconSprites/PartGridIcons", // a part size's icon, five sizes a row (GetGridIconByPartSize)
             // The ship's wave trails, two levels under it (they reach the AirshipVFX there); a wave prefab each.
             ["AirshipVFX.groupVFXForward"] = "under=holder/Waves",
             ["AirshipVFX.groupVFXBackward"] = "under=holder/Waves",
@@ -690,6 +704,10 @@ namespace Host
             {
                 var set = Set.GetValueOrDefault(sceneName + ":" + key) ?? Set.GetValueOrDefault(key);
                 if (set == "none") return null;
+                // "row=NAME": a template the scene keeps hidden in a row under the holder, where the code clones it ("*" names
+                // what the code keeps when it clears the row).
+                var row = set?.Split(';').FirstOrDefault(p => p.StartsWith("row="))?.Substring(4);
+                if (row != null) prefab = false;
                 if (Concrete.TryGetValue(type, out var concrete)) type = concrete;
                 var first = set?.Split(';')[0];
                 if (!string.IsNullOrEmpty(first) && !first.Contains('=') && !first.Contains('+')) { type = FindType(first); set = set.Substring(first.Length); }
@@ -708,11 +726,12 @@ namespace Host
                 if (type.IsAbstract || type == typeof(Object) || type == typeof(Component)) return null;
                 if (sceneObject)
                 {
-                    var go = new GameObject(shared || name == null ? type.Name : name, typeof(RectTransform));
+                    var go = new GameObject(row != null ? "*" + name : shared || name == null ? type.Name : name, typeof(RectTransform));
                     go.SetActive(false);
                     // Under a template's or prefab's object, the holder's in a nested scene, or "under=holder", the holder's.
                     if ((template || prefabs || nested && !shared) && owners.LastOrDefault() is Object owner) go.transform.SetParent((owner as GameObject ?? ((Component)owner).gameObject).transform, false);
                     PutUnder(go, set);
+                    if (row != null && owners.LastOrDefault() is Component rowHolder) go.transform.SetParent(new GameObject(row, typeof(RectTransform)) { transform = { parent = rowHolder.transform } }.transform, false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
                     AddParts(go, type);
                     bool active = Apply(o, set);
@@ -804,7 +823,7 @@ namespace Host
                                 ParticleSystemSubEmitterType.Birth, ParticleSystemSubEmitterProperties.InheritNothing);
                         continue;
                     }
-                    if (pair[0] == "under" || pair[0] == "new") continue;
+                    if (pair[0] == "under" || pair[0] == "new" || pair[0] == "row") continue;
                     if (pair[0].StartsWith("+")) { Animate(o = go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
                     if (pair[0].Contains("/+"))
                     {

@@ -1,0 +1,157 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// The port jobs from the start, each in a host process of its own: a new game, the intro begun, and the intro's warp to the
+// starter port (TravelController.WarpToSilberblum, which the intro's end calls), then the port's own buttons and panels.
+public class PortJobsTests
+{
+    static readonly string[] ToPort =
+    {
+        "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 900",
+    };
+
+    static string Run(params string[] commands)
+    {
+        var saves = HostRun.Saves();
+        try { return HostRun.Run(saves, HostRun.NewGame.Concat(ToPort).Concat(commands).Append("quit").ToArray()); }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
+    // A district's button (its click wired to OnClickActionButton) opens its panel, a facility's button in it runs the
+    // facility's connection.
+    static string[] District(string district) => new[] { $"call ActionButton@{district}Button OnClickActionButton", "frames 30" };
+    static string[] Open(string district, string facility) =>
+        District(district).Concat(new[] { $"call Button@{facility}Button/button OnSubmit null", "frames 60" }).ToArray();
+
+    // A left click on a CustomButton: the mouse button released this frame, then the click.
+    static string[] Click(string button) =>
+        new[] { "click left", "frames 1", $"call CustomButton@{button} OnPointerClick null", "frames 10" };
+
+    // The store's offers in the order it lists them (airframes, then by rank and name), then the player's hold.
+    const string Offer = "TradingItemButton(Clone)";
+    const int Frigate = 0, Crate = 9, Ration = 10, HoldRation = 12;
+    const string Money = "call TextMeshProUGUI@currentMissionText get_text";
+
+    static string[] Steps(params object[] steps) => steps.SelectMany(s => s as string[] ?? new[] { (string)s }).ToArray();
+
+    // The districts of the starter port and each facility's panel, opened by their buttons.
+    [Fact]
+    public void EachFacilityOpensFromItsDistrict()
+    {
+        var output = Run(Steps(
+            Open("CommunityPlaza", "TradingHouse"), "call PersistencePanel GetFirstPopup", "call MerchantPanel ClosePopup", "frames 30",
+            Open("CommunityPlaza", "HarbourMaster"), "call PersistencePanel GetFirstPopup", "call FacilityQuestPanel ClosePopup", "frames 30",
+            Open("Manufactories", "Workshop"), "call PersistencePanel GetFirstPopup", "call ProductionFacilityPanel ClosePopup", "frames 30",
+            Open("Warehouse", "WarehouseStorage"), "call PersistencePanel GetFirstPopup", "call WarehouseStoragePanel ClosePopup", "frames 30",
+            Open("Dock", "Hangar"), "call PersistencePanel GetFirstPopup", "call ShipsRosterPanel ClosePopup", "frames 30",
+            Open("Dock", "SupplyDepot"), "call SupplyStationPanel get_IsPopupShowing"));
+        Assert.DoesNotContain("Exception", output);
+        foreach (var panel in new[] { "merchantPanel (MerchantPanel)", "facilityQuestPanel (FacilityQuestPanel)", "factoryPanel (ProductionFacilityPanel)",
+                     "warehouseStoragePanel (WarehouseStoragePanel)", "shipsRosterPanel (ShipsRosterPanel)" })
+            Assert.Contains("[host] PersistencePanel.GetFirstPopup returned " + panel, output);
+        Assert.Contains("[host] SupplyStationPanel.get_IsPopupShowing returned True", output);
+    }
+
+    // Two ration packs bought and one sold: the money and the stocks change when the trade closes; the frigate then costs
+    // more than is left and is refused.
+    [Fact]
+    public void BuyingTwoItemsAndSellingOneChangesMoneyAndStock()
+    {
+        var output = Run(Steps(
+            Open("CommunityPlaza", "TradingHouse"),
+            $"call TextMeshProUGUI@{Offer}/itemNameText#{Frigate} get_text", $"call TextMeshProUGUI@{Offer}/itemNameText#{Ration} get_text",
+            Click($"{Offer}/button#{Ration}"), Click($"{Offer}/button#{Ration}"),
+            $"call TradingItemButton@{Offer}#{HoldRation} get_RefID", Click($"{Offer}/button#{HoldRation}"), Click($"{Offer}/button#{Frigate}"),
+            "call MerchantPanel ClosePopup", "frames 30", Money,
+            Open("CommunityPlaza", "TradingHouse"),
+            $"call TextMeshProUGUI@{Offer}/stackableCountText#{Frigate} get_text", $"call TextMeshProUGUI@{Offer}/stackableCountText#{Ration} get_text",
+            $"call TextMeshProUGUI@{Offer}/stackableCountText#{HoldRation} get_text"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/itemNameText#{Frigate}.get_text returned Tramp Frigate", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/itemNameText#{Ration}.get_text returned Ration Pack", output);
+        Assert.Contains($"[host] TradingItemButton@{Offer}#{HoldRation}.get_RefID returned ration_pack", output);
+        Assert.Contains("[host] TextMeshProUGUI@currentMissionText.get_text returned 976", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#{Frigate}.get_text returned 1", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#{Ration}.get_text returned 8", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#{HoldRation}.get_text returned 2", output);
+    }
+
+    // The warehouse's next level takes 300 and two supply crates: with one crate the upgrade is refused, with two more
+    // bought it is made and takes its cost.
+    [Fact]
+    public void AnUpgradeIsRefusedThenMade()
+    {
+        const string Level = "call TextMeshProUGUI@WarehouseStorageButton/levelText get_text";
+        var output = Run(Steps(
+            District("Warehouse"), Level,
+            "call Button@WarehouseStorageButton/upgradeButton OnSubmit null", "frames 10", Level, Money,
+            Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#{Crate}"), Click($"{Offer}/button#{Crate}"), "call MerchantPanel ClosePopup", "frames 30", Money,
+            District("Warehouse"),
+            "call Button@WarehouseStorageButton/upgradeButton OnSubmit null", "frames 10", Level, Money));
+        Assert.DoesNotContain("Exception", output);
+        var levels = output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@WarehouseStorageButton/levelText")).ToArray();
+        Assert.Equal(new[] { "(1/2)", "(1/2)", "(2/2)" }, levels.Select(l => l.Substring(l.IndexOf('('))).ToArray());
+        Assert.Equal(new[] { "1,000", "900", "600" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
+    }
+
+    // A supply crate moves from the ship's hold to the warehouse and back, then to the warehouse again, where it is
+    // discarded (the panel's dump mode shows a discard button on each stack it holds).
+    [Fact]
+    public void ItemsMoveBetweenShipAndWarehouseAndAreDiscarded()
+    {
+        const string Slot = "PersistenceScene/partGrpParent/InventoryItemToggle(Clone)";
+        const string Hold = "call InventoryItemToggle@" + Slot + "#0 get_ItemId";
+        const string Discard = "InventoryItemToggle(Clone)/dumpButton";
+        var output = Run(Steps(
+            Open("Warehouse", "WarehouseStorage"), Hold,
+            Click($"{Slot}/normalButton#0"), Hold, $"call InventoryItemToggle@{Slot}#25 get_ItemId",
+            Click($"{Slot}/normalButton#25"), Hold,
+            Click($"{Slot}/normalButton#0"), Hold,
+            "call Toggle@dumpToggle set_isOn true", "frames 5", $"list {Discard}:",
+            $"call Button@{Discard} OnSubmit null", "frames 10", "# discarded", $"list {Discard}:"));
+        Assert.DoesNotContain("Exception", output);
+        var ids = output.Split('\n').Where(l => l.StartsWith("[host] InventoryItemToggle@")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "supply_crate", "ration_pack", "supply_crate", "supply_crate", "ration_pack" }, ids);
+        var discard = $"[PersistenceScene] partGrpParent/{Discard}: RectTransform, Button";
+        var lists = output.Split("scene PersistenceScene");
+        Assert.Contains(discard, lists[1]);
+        Assert.DoesNotContain(discard, lists[2]);
+    }
+
+    // The workshop is built, its one recipe ordered: the order waits while the warehouse holds no supply crate, starts once
+    // one is moved there, and after an hour's rest (game time passing) its four ration packs are in the warehouse.
+    [Fact]
+    public void ACraftOrderDeliversAfterGameTimePasses()
+    {
+        const string Status = "call TextMeshProUGUI@CurrentProductionRow/statusText get_text";
+        const string Slot = "PersistenceScene/partGrpParent/InventoryItemToggle(Clone)";
+        var output = Run(Steps(
+            District("Manufactories"), "call Button@WorkshopButton/upgradeButton OnSubmit null", "frames 10",
+            "call Button@WorkshopButton/button OnSubmit null", "frames 60", "call Button@placeOrderButton OnSubmit null", "frames 30", Status,
+            "call ProductionFacilityPanel ClosePopup", "frames 30",
+            Open("Warehouse", "WarehouseStorage"), Click($"{Slot}/normalButton#0"), "call WarehouseStoragePanel ClosePopup", "frames 30",
+            Open("Manufactories", "Workshop"), Status, "call ProductionFacilityPanel ClosePopup", "frames 30",
+            Open("Dock", "SupplyDepot"), "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600",
+            Open("Warehouse", "WarehouseStorage"), $"call InventoryItemToggle@{Slot}#25 get_ItemId", $"call TextMeshProUGUI@{Slot}/stackableCountText#25 get_text"));
+        Assert.DoesNotContain("Exception", output);
+        var status = output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@CurrentProductionRow/statusText")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "production_status_onhold", "production_status_inprogress" }, status);
+        Assert.Contains($"[host] InventoryItemToggle@{Slot}#25.get_ItemId returned ration_pack", output);
+        Assert.Contains($"[host] TextMeshProUGUI@{Slot}/stackableCountText#25.get_text returned 4", output);
+    }
+
+    // The supply station refuses a refill while the fleet is full; an hour's rest is paid for (the crew's pay) and passes the
+    // clock an hour on.
+    [Fact]
+    public void ARefillOfAFullFleetIsRefusedAndARestIsPaidFor()
+    {
+        var output = Run(Steps(
+            Open("Dock", "SupplyDepot"), "call Button@refillAllButton OnSubmit null", "call Button@payButton OnSubmit null", "frames 5", Money,
+            "call Button@plusHourButton OnSubmit null", "frames 5", "call TextMeshProUGUI@PORT/restCostTxt get_text",
+            "call Button@nightRestButton OnSubmit null", "frames 600", Money));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Equal(new[] { "1,000", "940" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
+        Assert.Contains("[host] TextMeshProUGUI@PORT/restCostTxt.get_text returned 60", output);
+    }
+}
