@@ -203,7 +203,7 @@ namespace Host
             ["IslandsSpawner.islandPrefabs"] = new[] { "IslandLocationPoint" },
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
             ["PVPController.map"] = new[] { "" }, // map 0, the settings' default
-            ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile;+BoxCollider;+Rigidbody" },
+            ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile" },
         };
 
         // Prefab files under Resources (their path -> the root's components, "A+B"), where the code takes a component from the
@@ -363,6 +363,7 @@ namespace Host
             ["PlayerAirship"] = "BattleState=EnemyAIBehavior/AirshipStates/BattleState",
             ["OfficersManager"] = "activeSkillActions=" + string.Join(",", new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction", "SternRakeAction", "OutmaneuverAction",
                 "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction" }.Select(n => "EnemyAIBehavior/Actions/" + n)),
+            ["SpeechBubbleComponent.messageText"] = "+TextTypingComponent",
         };
 
         // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
@@ -449,6 +450,7 @@ namespace Host
             ["WarehouseLocationPanel.warehouseStoragePanel"] = "PersistencePanel.warehouseStoragePanel",
             ["PVPMenuCanvas.pvpLobbyPanel"] = "PVPMenuController.matchLobbyPanel",
             ["BaseMap.mapModule"] = "WorldMapEditor.mapModule", // the places tool's map is the one its editor marks
+            ["SpeechBubbleComponent.textTyping"] = "SpeechBubbleComponent.messageText", // the message types itself out
         };
 
         // Objects a scene holds under a script's object or the object behind a field (TYPE or HOLDER TYPE.field), which the code
