@@ -119,7 +119,7 @@ namespace Host
             var type = Scenes.FindType(at[0]) ?? throw new ArgumentException($"no type {at[0]} in the build");
             var methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
                 .Where(m => m.Name == methodName && !m.IsGenericMethodDefinition && args.Length <= m.GetParameters().Length && args.Length >= m.GetParameters().Count(p => !p.IsOptional))
-                .OrderBy(m => m.GetParameters().Length).ToArray();
+                .OrderBy(m => m.GetParameters().Length).ThenBy(m => m.GetParameters().Any(p => typeof(Object).IsAssignableFrom(p.ParameterType))).ToArray();
             if (methods.Length == 0) throw new ArgumentException($"no public method {typeName}.{methodName} taking {args.Length} arguments");
             MethodInfo method = null;
             object[] values = null;

@@ -30,7 +30,7 @@ public class PortJobsTests
 
     // The store's offers in the order it lists them (airframes, then by rank and name), then the player's hold.
     const string Offer = "TradingItemButton(Clone)";
-    const int Frigate = 0, Crate = 9, Ration = 10, HoldRation = 12;
+    const int Frigate = 0, Crate = 9, Ration = 10, HoldCrate = 11, HoldRation = 12;
     const string Money = "call TextMeshProUGUI@currentMissionText get_text";
 
     static string[] Steps(params object[] steps) => steps.SelectMany(s => s as string[] ?? new[] { (string)s }).ToArray();
@@ -231,5 +231,40 @@ public class PortJobsTests
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned MAINMENU", output);
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned PORT", output);
         Assert.Contains("[PORT] facilitiesBuildingContainer/DockButton: RectTransform, ActionButton, ParentNotifyableUI", output);
+    }
+
+    // The flagship is renamed; the second-hand frigate is bought (with the hold's crate and ration sold to pay for it) and
+    // joins as an escort; taken out of the fleet, it is sent to the outpost (opened by the harbour master's contract),
+    // arrives there during an hour's rest, is sent back, and while on its way here it is sold.
+    [Fact]
+    public void AShipIsRenamedAndASecondOneBoughtMovedAndSold()
+    {
+        const string Send = "call Button@PersistenceScene/sendShipButton#1 OnSubmit null";
+        const string Destination = "call TextMeshProUGUI@destinationText get_text";
+        var output = Run(Steps(
+            "call PersistencePanel OpenShipRoster", "frames 60", "call ShipsRosterPanel OnClickRename",
+            "call TMP_InputField@shipNameInputField set_text \"Sea Hawk\"", "call TMP_InputField@shipNameInputField OnSubmit null", "frames 10",
+            "call TextMeshProUGUI@shipNameText get_text", "call ShipsRosterPanel ClosePopup", "frames 30",
+            Open("CommunityPlaza", "HarbourMaster"), "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30",
+            Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#{HoldCrate}"), $"call TradingItemButton@{Offer}#{HoldRation} get_RefID",
+            Click($"{Offer}/button#{HoldRation}"), Click($"{Offer}/button#{Frigate}"), "call MerchantPanel ClosePopup", "frames 60", Money,
+            "call PersistencePanel OpenShipRoster", "frames 60", "call ShipsRosterPanel OnSwitchCurrentSelectedShip 1", "frames 10",
+            "call \"Toggle@Title Undo/toggle\" set_isOn false", "call \"Toggle@Title Undo/toggle\" set_isOn true", "call Button@changeAirshipButton OnSubmit null", "frames 10",
+            "call ShipsRosterPanel OnSwitchCurrentSelectedShip 0", "frames 10",
+            "call \"Toggle@Title 1/toggle\" set_isOn false", "call \"Toggle@Title 1/toggle\" set_isOn true", "frames 10",
+            "call Button@sendAirshipButton OnSubmit null", "frames 30", Destination, Send, "frames 30",
+            "call ShipTransferPanel ClosePopup", "call ShipsRosterPanel ClosePopup", "frames 30",
+            Open("Dock", "SupplyDepot"), "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600",
+            "call SupplyStationPanel ClosePopup", "frames 30",
+            "call PersistencePanel OpenShipRoster", "frames 60", "call \"Toggle@Title 1/toggle\" set_isOn false", "call \"Toggle@Title 1/toggle\" set_isOn true", "frames 10",
+            "call Button@sendAirshipButton OnSubmit null", "frames 30", Destination, Send, "frames 30", "call ShipsRosterPanel ClosePopup", "frames 30",
+            Open("CommunityPlaza", "TradingHouse"), "call MerchantPlayerOfferSection OnFilterToggle Hangar", "call MerchantPlayerOfferSection OnSubFilterToggle Hangar_All",
+            $"call TradingItemButton@{Offer}#{HoldCrate} get_RefID", Click($"{Offer}/button#{HoldCrate}"), "call MerchantPanel ClosePopup", "frames 60", Money));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] TextMeshProUGUI@shipNameText.get_text returned Sea Hawk", output);
+        Assert.Contains($"[host] TradingItemButton@{Offer}#{HoldRation}.get_RefID returned ration_pack", output);
+        Assert.Equal(new[] { "Outpost", "Harbour" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@destinationText")).Select(l => l.Split(' ').Last()).ToArray());
+        Assert.Contains($"[host] TradingItemButton@{Offer}#{HoldCrate}.get_RefID returned Tship_1", output);
+        Assert.Equal(new[] { "76", "702" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
     }
 }
