@@ -18,8 +18,9 @@ public class ShipyardJobsTests
 
     // The armour at (0, 0) is taken off to the cargo: the grid is no longer filled, so the checklist refuses the save. A weapon
     // bought from the merchant (the whole 1,000 of a new game) goes in its place, and a second can't be paid for: it never comes
-    // to hand. The captain is taken out of the command part's slot and seated again, and the shipyard saves (and pays) as it
-    // closes; a manual save keeps the ship in its slot, and the game loaded from it shows the ship with both weapons' ranges.
+    // to hand. The captain is taken out of the command part's slot and seated again, the first colour turns blue, and the
+    // shipyard saves (and pays) as it closes; a manual save keeps the ship in its slot, and the game loaded from it shows the
+    // ship with both weapons' ranges and its blue.
     [Fact]
     public void TheFlagshipIsRefittedAndTheSavedSlotKeepsIt()
     {
@@ -39,11 +40,12 @@ public class ShipyardJobsTests
                     "click right hold", "call OfficerSlotButton@officerGroup OnPointerDown null", "click right release", "call OfficerSlotButton@officerGroup get_Officer",
                     "call Toggle@officerToggle set_isOn true", "frames 2", "call Toggle@PartInventoryButton(Clone)/toggle#0 set_isOn true", "frames 2",
                     "click left hold", "call OfficerSlotButton@officerGroup OnPointerDown null", "click left release", "call OfficerSlotButton@officerGroup get_Officer",
+                    "call Toggle@colorPaletteToggle set_isOn true", "frames 2", "call ShipyardColorPicker OnSelectColor1 true", "call ShipyardColorPicker Setup 0,0,1",
                     "call ShipEditorManager OnCloseShipyard", "frames 60",
                     "call InGameSideSettingsPanel OnClickSaveGame", "call SaveLoadSlot@newSaveSlot OnSlotToggled true", "call SaveLoadPanel@saveGamePanel OnSaveLoadButtonClicked", "frames 10",
                     "call InGameSideSettingsPanel OnClickExitToMainMenu", "call ConfirmationPanel OnClickConfirm", "frames 200", "call MainMenuController OpenLoadGameMenu",
                     "call SaveLoadSlot@MAINMENU/slotParent/SaveLoadSlot(Clone)#0 get_SlotDir", "call SaveLoadSlot@MAINMENU/slotParent/SaveLoadSlot(Clone)#0 OnSlotToggled true",
-                    "call SaveLoadPanel@MAINMENU OnSaveLoadButtonClicked", "frames 600", "call PortController OpenEditor", "frames 30", "list rangeCanvas/",
+                    "call SaveLoadPanel@MAINMENU OnSaveLoadButtonClicked", "frames 600", "call PortController OpenEditor", "frames 30", "list rangeCanvas/", "call ShipyardColorPicker get_Color1",
                 }).ToArray());
 
             Assert.DoesNotContain("Exception", output);
@@ -55,8 +57,10 @@ public class ShipyardJobsTests
             Assert.Contains("officerGroup.get_Officer returned null\n[host] OfficerSlotButton@officerGroup.get_Officer returned OfficersData", output);
             Assert.Contains("[host] SaveLoadSlot@MAINMENU/slotParent/SaveLoadSlot(Clone)#0.get_SlotDir returned 0", output);
             Assert.Contains("[Shipyard] rangeCanvas/2: ", output.Substring(output.LastIndexOf("get_SlotDir")));
+            Assert.Contains("[host] ShipyardColorPicker.get_Color1 returned RGBA(0.000, 0.000, 1.000, 1.000)", output);
             var parts = File.ReadAllText(Path.Combine(saves, "AKA", "0", "ShipPart"));
             Assert.Matches(@"""PosX"":\s*0,\s*""PosY"":\s*0,\s*""Type"":\s*\d+,\s*""PartID"":\s*""weapon1""", parts);
+            Assert.Matches(@"""ShipColor1"":\s*\{\s*""r"":\s*0\.0,\s*""g"":\s*0\.0,\s*""b"":\s*1\.0", File.ReadAllText(Path.Combine(saves, "AKA", "0", "Ships")));
             Assert.Matches(@"""currency1"":\s*\[\s*\{[^}]*""_value"":\s*0,", File.ReadAllText(Path.Combine(saves, "AKA", "0", "Inventory")));
         }
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
