@@ -8,10 +8,12 @@ public class BattleJobsTests
 {
     static readonly string[] Intro = { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TimelineManager AllowSkipSequence", "key Escape", "frames 300" };
 
-    static string Run(params string[] commands)
+    static string Run(params string[] commands) => Run(commands, true);
+
+    static string Run(string[] commands, bool intro)
     {
         var saves = HostRun.Saves();
-        try { return HostRun.Run(saves, HostRun.NewGame.Concat(Intro).Concat(commands).Append("quit").ToArray()); }
+        try { return HostRun.Run(saves, HostRun.NewGame.Concat(intro ? Intro : new string[0]).Concat(commands).Append("quit").ToArray()); }
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
@@ -35,6 +37,18 @@ public class BattleJobsTests
         Assert.NotEqual(positions[0], positions[1]);
         foreach (var ship in new[] { "Raider", "Starter" })
             Assert.Contains(output.Split('\n'), l => l.StartsWith($"[host] WeaponPart@{ship}.get_FiringState returned") && !l.Contains("Idle"));
+    }
+
+    // The raider's AI type (Pirate, fleet row 0) waits through the opening talk; once the battle is on, its StartBattle
+    // decision moves it to Attacking, whose action casts the captain's offensive skill: Full Assault cuts its gun's reload.
+    [Fact]
+    public void TheEnemyAIChangesStateWhenTheBattleBegins()
+    {
+        var output = Run(Intro.Take(Intro.Length - 1).Concat(new[] { "frames 160", "call GameManager GetCurrentGameState", "call WeaponPart@Raider get_FinalCooldownBetweenVolley",
+            "frames 140", "call GameManager GetCurrentGameState", "call WeaponPart@Raider get_FinalCooldownBetweenVolley" }).ToArray(), false);
+        Assert.DoesNotContain("Exception", output);
+        var lines = output.Split('\n').Where(l => l.StartsWith("[host] GameManager") || l.StartsWith("[host] WeaponPart@Raider")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "Conversation", "2", "GamePlay", "1.5" }, lines);
     }
 
     // Holding fire, the player's frigate is shot down: the defeat summary, then the game-over panel, whose "load auto save"
