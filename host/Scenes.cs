@@ -289,6 +289,9 @@ namespace Host
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["IconSpriteManager"] = "emblemSprites=IconSprites/Emblems;gridIconSprites=IconSprites/PartGridIcons", // the emblems a player profile picks from; a part size's icon, five sizes a row (GetGridIconByPartSize)
             ["UiBar.text"] = "under=holder", // a bar's value label
+            ["InteractionLocationHeader.perkIconTemp"] = "under=holder/perkIcons", // the fleet's status icons are its parent's children (SetUpPerkIcon hides the rest)
+            ["InteractionLocationHeader.shipAmountIcon"] = "under=holder/shipAmount", // the fleet's ship icons and count share a group (SetUpShipAmount)
+            ["InteractionLocationHeader.shipAmountText"] = "under=holder/shipAmount",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
             // The ship's wave trails, two levels under it (they reach the AirshipVFX there); a wave prefab each.
             ["AirshipVFX.groupVFXForward"] = "under=holder/Waves",
