@@ -160,6 +160,10 @@ namespace Host
             if (type.IsEnum) return Enum.Parse(type, word, true);
             if (type == typeof(Color)) { var c = word.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray(); return new Color(c[0], c[1], c[2], c.Length > 3 ? c[3] : 1f); }
             if (typeof(Object).IsAssignableFrom(type)) { var at = word.Split('@'); return Live(Scenes.FindType(at[0]) ?? type, at.Length > 1 ? at[1] : null); }
+            // A pointer event as the event system sends it: the mouse's position and button, over the object the word names.
+            if (type == typeof(PointerEventData)) return new PointerEventData(EventSystem.current) { position = Mouse.current.position.ReadValue(),
+                button = Mouse.current.rightButton.isPressed ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left,
+                pointerCurrentRaycast = new RaycastResult { gameObject = (Convert(word, typeof(Component)) as Component)?.gameObject } };
             return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
         }
 

@@ -106,6 +106,63 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.True(distance[4] < distance[3] - 50);
     }
 
+    // The world map opens by the minimap's button (PersistencePanel's) and closes by it; its key (M) is in InputJobsTests.
+    [Fact]
+    public void TheWorldMapOpensAndClosesByTheMinimapsButton()
+    {
+        var output = Travel("call PersistencePanel ClickMinimap_ButtonComponentOnClick", "frames 10", "call WorldMap get_IsShowingWorldmap",
+            "call PersistencePanel ClickMinimap_ButtonComponentOnClick", "frames 60", "call WorldMap get_IsShowingWorldmap");
+        Assert.DoesNotContain("Exception", output);
+        var shown = output.Split('\n').Where(l => l.StartsWith("[host] WorldMap.get_IsShowingWorldmap")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "True", "False" }, shown);
+    }
+
+    // A click on the map's area picks the point under the pointer (shortened to 25 km off the start's landmass, south of
+    // the ship); a click landing elsewhere (the confirmation panel over a point north) is ignored and the first point stays
+    // the destination: the voyage sails south.
+    [Fact]
+    public void APointOnTheMapIsADestinationAndAClickOffTheMapIsIgnored()
+    {
+        var output = Travel("key M", "frames 60", "pointer 0,0", "call WorldMap OnPointerClick MouseOverCheckerUI@mapRaycastArea#1", "pointer 0,20",
+            "call WorldMap OnPointerClick WorldMapConfirmationPanel", "call WorldMap StartVoyage", "call SpeedControlPanel SetX10Speed true", "frames 600",
+            "call \"Transform@PlayerManager/Starter Frigate\" get_position");
+        Assert.DoesNotContain("Exception", output);
+        var position = output.Split('\n').Single(l => l.StartsWith("[host] Transform@PlayerManager/Starter Frigate.get_position"));
+        Assert.True(float.Parse(position.Split(", ").Last().TrimEnd(')'), System.Globalization.CultureInfo.InvariantCulture) < -500);
+    }
+
+    // The cruising drive on a voyage: it primes first (off, no fuel spent), comes on and burns its first fuel, burns more
+    // as game minutes pass, and once the voyage is cancelled the drive is off and minutes burn none.
+    [Fact]
+    public void TheCruisingDrivePrimesComesOnAndBurnsFuelOnlyWhileItRuns()
+    {
+        var output = Travel("key M", "frames 60", "call Toggle@Outpost_Information set_isOn true", "frames 10", "call WorldMap StartVoyage",
+            "call SpeedControlPanel SetX10Speed true", "frames 50", "call AirshipCruisingProcesser get_IsCruisingProcessStarted", "call AirshipCruisingProcesser get_DriveIsActivated",
+            "call TextMeshProUGUI@TRAVEL/fuelBar/text get_text", "frames 100", "call AirshipCruisingProcesser get_DriveIsActivated", "call TextMeshProUGUI@TRAVEL/fuelBar/text get_text",
+            "frames 600", "call TextMeshProUGUI@TRAVEL/fuelBar/text get_text", "call WorldMap CancelVoyage", "call SpeedControlPanel SetX10Speed true", "frames 600",
+            "call AirshipCruisingProcesser get_DriveIsActivated", "call TextMeshProUGUI@TRAVEL/fuelBar/text get_text");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] AirshipCruisingProcesser.get_IsCruisingProcessStarted returned True", output);
+        var on = output.Split('\n').Where(l => l.StartsWith("[host] AirshipCruisingProcesser.get_DriveIsActivated")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "False", "True", "False" }, on);
+        var fuel = output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@TRAVEL/fuelBar/text.get_text")).Select(l => int.Parse(l.Split(' ').Last())).ToArray();
+        Assert.Equal(600, fuel[0]);
+        Assert.True(fuel[1] < fuel[0] && fuel[2] < fuel[1]);
+        Assert.Equal(fuel[2], fuel[3]);
+    }
+
+    // Sailing into a port's range (a voyage to the second port) and the quick interaction key (F) dock there: PORT loads
+    // with the second port's island.
+    [Fact]
+    public void SailingIntoThePortsRangeDocks()
+    {
+        var output = Travel("key M", "frames 60", "call Toggle@Outpost_Information set_isOn true", "frames 10", "call WorldMap StartVoyage",
+            "call SpeedControlPanel SetX10Speed true", "frames 1800", "key F", "frames 900", "call SceneController GetCurrentGameMode", "list PF_PortAsset_");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned PORT", output);
+        Assert.Contains("[PORT] PortController/PF_PortAsset_Outpost(Clone)", output);
+    }
+
     // The ship is steered by keys: W holds full speed ahead (the ship sails away from the start port it lay at), E turns it.
     [Fact]
     public void TheShipIsSteeredByKeys()
