@@ -135,6 +135,10 @@ namespace Host
             ["ItemTrackingLocationSorting.buyLocations"] = 3,
             ["OfficerListPanel.OfficerLabels"] = 6, // "the first officer on a page is page * 6"
             ["OfficerCareerTab.skillTrays"] = 10, // levels 1 to 10, level i in slot i - 1
+            ["OfficerCareerSkillTray.activeSkillIcons"] = 5, // "at least five icons of each kind"
+            ["OfficerCareerSkillTray.passiveSkillIcons"] = 5,
+            ["OfficerCareerSkillTray.activeLinePoses"] = 5, // a line's anchor per icon slot
+            ["OfficerCareerSkillTray.passiveLinePoses"] = 5,
             ["QuestLogPanel.QuestLogTabs"] = 5, // "11 entries with 5 tabs gives (11-1)/5 = 2"
             ["SaveLoadPanel.detailShipSlot"] = (int)Airship.AirshipType.LENGTH, // the flagship and two escorts
             ["ShipTransferPanel.locations"] = 10, // maxSlotPerPage

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 // The port jobs from the start, each in a host process of its own: a new game, the intro begun, and the intro's warp to the
@@ -182,6 +183,33 @@ public class PortJobsTests
         Assert.Equal(new[] { "True", "True", "False", "False" }, log);
         Assert.Equal(new[] { "980", "1,280" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
         Assert.Contains("[PersistenceScene] Portrait 1: RectTransform, OfficerLabelTemplate", output);
+    }
+
+    // The captain, back from five won battles (the experience they give, set in the autosave made on docking), needs two
+    // ration packs for level 2: with the hold's one the promote button is refused; with another bought she is promoted.
+    [Fact]
+    public void AnOfficerIsRefusedPromotionThenPromoted()
+    {
+        string[] Career = { "call PersistencePanel OpenOfficerCareer", "frames 60", "call OfficerDetailPanel SwitchCareerTab true", "frames 10",
+            "call TextMeshProUGUI@lvTxt get_text", "call Button@promoteBtn get_interactable" };
+        var saves = HostRun.Saves();
+        try
+        {
+            HostRun.Run(saves, HostRun.NewGame.Concat(ToPort).Append("quit").ToArray());
+            var path = Path.Combine(saves, "AKA", "a1", "OfficerWorld");
+            var officers = JObject.Parse(File.ReadAllText(path));
+            officers["Officers"]["0"]["CurrentEXP"][0]["_value"] = 5;
+            File.WriteAllText(path, officers.ToString());
+            var output = HostRun.Run(saves, Steps(
+                "frames 300", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 1500", Career, "call OfficerRosterPanel ClosePopup", "frames 30",
+                Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#{Ration}"), "call MerchantPanel ClosePopup", "frames 30", Career,
+                "call Button@promoteBtn OnSubmit null", "frames 10", "call Button@rightBtn OnSubmit null", "frames 60",
+                "call Button@middleBtn OnSubmit null", "frames 60", "call TextMeshProUGUI@lvTxt get_text", "quit"));
+            Assert.DoesNotContain("Exception", output);
+            Assert.Equal(new[] { "False", "True" }, output.Split('\n').Where(l => l.StartsWith("[host] Button@promoteBtn")).Select(l => l.Split(' ').Last()).ToArray());
+            Assert.Equal(new[] { "1", "1", "2" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@lvTxt")).Select(l => l.Split(' ').Last()).ToArray());
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
     // The storyline panel lists the first act; the tracking panel, opened from a ration pack's magnifier in the store,
