@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -35,6 +36,23 @@ public class PortJobsTests
     const string Money = "call TextMeshProUGUI@currentMissionText get_text";
 
     static string[] Steps(params object[] steps) => steps.SelectMany(s => s as string[] ?? new[] { (string)s }).ToArray();
+
+    // A new game docked and left; a file of the autosave taken on docking changed as a voyage or won battles change it; then
+    // a second start continues it into the port.
+    static string Resume(string file, Action<JObject> change, params object[] steps)
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            HostRun.Run(saves, HostRun.NewGame.Concat(ToPort).Append("quit").ToArray());
+            var path = Path.Combine(saves, "AKA", "a1", file);
+            var save = JObject.Parse(File.ReadAllText(path));
+            change(save);
+            File.WriteAllText(path, save.ToString());
+            return HostRun.Run(saves, Steps("frames 300", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 1500").Concat(Steps(steps)).Append("quit").ToArray());
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
 
     // The districts of the starter port and each facility's panel, opened by their buttons.
     [Fact]
@@ -142,17 +160,19 @@ public class PortJobsTests
         Assert.Contains($"[host] TextMeshProUGUI@{Slot}/stackableCountText#25.get_text returned 4", output);
     }
 
-    // The supply station refuses a refill while the fleet is full; an hour's rest is paid for (the crew's pay) and passes the
-    // clock an hour on.
+    // After a voyage that burnt 200 of the fleet's 600 fuel the supply station's refill is paid for; the fleet is then full
+    // and a refill is refused; an hour's rest is paid for (the crew's pay) and passes the clock an hour on.
     [Fact]
-    public void ARefillOfAFullFleetIsRefusedAndARestIsPaidFor()
+    public void ARefillIsPaidForThenRefusedForAFullFleetAndARestIsPaidFor()
     {
-        var output = Run(Steps(
-            Open("Dock", "SupplyDepot"), "call Button@refillAllButton OnSubmit null", "call Button@payButton OnSubmit null", "frames 5", Money,
+        string[] Refill = { "call Button@refillAllButton OnSubmit null", "frames 1", "call Button@payButton OnSubmit null", "frames 5", Money };
+        var output = Resume("ShipDetails", save => save["ShipDetails"]["0"]["ShipDetail"][0]["Fuel"] = 400,
+            Open("Dock", "SupplyDepot"), "call TextMeshProUGUI@totalCostTxt get_text", Refill, "call Button@refillAllButton get_interactable", Refill,
             "call Button@plusHourButton OnSubmit null", "frames 5", "call TextMeshProUGUI@PORT/restCostTxt get_text",
-            "call Button@nightRestButton OnSubmit null", "frames 600", Money));
+            "call Button@nightRestButton OnSubmit null", "frames 600", Money);
         Assert.DoesNotContain("Exception", output);
-        Assert.Equal(new[] { "1,000", "940" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
+        Assert.Equal(new[] { "960", "960", "900" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
+        Assert.Contains("[host] Button@refillAllButton.get_interactable returned False", output);
         Assert.Contains("[host] TextMeshProUGUI@PORT/restCostTxt.get_text returned 60", output);
     }
 
@@ -185,31 +205,21 @@ public class PortJobsTests
         Assert.Contains("[PersistenceScene] Portrait 1: RectTransform, OfficerLabelTemplate", output);
     }
 
-    // The captain, back from five won battles (the experience they give, set in the autosave made on docking), needs two
-    // ration packs for level 2: with the hold's one the promote button is refused; with another bought she is promoted.
+    // The captain, back from five won battles (the experience they give), needs two ration packs for level 2: with the
+    // hold's one the promote button is refused; with another bought she is promoted.
     [Fact]
     public void AnOfficerIsRefusedPromotionThenPromoted()
     {
         string[] Career = { "call PersistencePanel OpenOfficerCareer", "frames 60", "call OfficerDetailPanel SwitchCareerTab true", "frames 10",
             "call TextMeshProUGUI@lvTxt get_text", "call Button@promoteBtn get_interactable" };
-        var saves = HostRun.Saves();
-        try
-        {
-            HostRun.Run(saves, HostRun.NewGame.Concat(ToPort).Append("quit").ToArray());
-            var path = Path.Combine(saves, "AKA", "a1", "OfficerWorld");
-            var officers = JObject.Parse(File.ReadAllText(path));
-            officers["Officers"]["0"]["CurrentEXP"][0]["_value"] = 5;
-            File.WriteAllText(path, officers.ToString());
-            var output = HostRun.Run(saves, Steps(
-                "frames 300", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 1500", Career, "call OfficerRosterPanel ClosePopup", "frames 30",
-                Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#{Ration}"), "call MerchantPanel ClosePopup", "frames 30", Career,
-                "call Button@promoteBtn OnSubmit null", "frames 10", "call Button@rightBtn OnSubmit null", "frames 60",
-                "call Button@middleBtn OnSubmit null", "frames 60", "call TextMeshProUGUI@lvTxt get_text", "quit"));
-            Assert.DoesNotContain("Exception", output);
-            Assert.Equal(new[] { "False", "True" }, output.Split('\n').Where(l => l.StartsWith("[host] Button@promoteBtn")).Select(l => l.Split(' ').Last()).ToArray());
-            Assert.Equal(new[] { "1", "1", "2" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@lvTxt")).Select(l => l.Split(' ').Last()).ToArray());
-        }
-        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+        var output = Resume("OfficerWorld", save => save["Officers"]["0"]["CurrentEXP"][0]["_value"] = 5,
+            Career, "call OfficerRosterPanel ClosePopup", "frames 30",
+            Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#{Ration}"), "call MerchantPanel ClosePopup", "frames 30", Career,
+            "call Button@promoteBtn OnSubmit null", "frames 10", "call Button@rightBtn OnSubmit null", "frames 60",
+            "call Button@middleBtn OnSubmit null", "frames 60", "call TextMeshProUGUI@lvTxt get_text");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Equal(new[] { "False", "True" }, output.Split('\n').Where(l => l.StartsWith("[host] Button@promoteBtn")).Select(l => l.Split(' ').Last()).ToArray());
+        Assert.Equal(new[] { "1", "1", "2" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@lvTxt")).Select(l => l.Split(' ').Last()).ToArray());
     }
 
     // The storyline panel lists the first act; the tracking panel, opened from a ration pack's magnifier in the store,
