@@ -272,8 +272,8 @@ public class PortJobsTests
     }
 
     // The flagship is renamed; the second-hand frigate is bought (with the hold's crate and ration sold to pay for it) and
-    // joins as an escort; taken out of the fleet, it is sent to the outpost (opened by the harbour master's contract),
-    // arrives there during an hour's rest, is sent back, and while on its way here it is sold.
+    // joins as an escort, and while in the fleet it cannot be sent away; taken out of the fleet, it is sent to the outpost
+    // (opened by the harbour master's contract), arrives there during an hour's rest, is sent back, and on its way here is sold.
     [Fact]
     public void AShipIsRenamedAndASecondOneBoughtMovedAndSold()
     {
@@ -287,6 +287,7 @@ public class PortJobsTests
             Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#{HoldCrate}"), $"call TradingItemButton@{Offer}#{HoldRation} get_RefID",
             Click($"{Offer}/button#{HoldRation}"), Click($"{Offer}/button#{Frigate}"), "call MerchantPanel ClosePopup", "frames 60", Money,
             "call PersistencePanel OpenShipRoster", "frames 60", "call ShipsRosterPanel OnSwitchCurrentSelectedShip 1", "frames 10",
+            "call \"Toggle@Title 1/toggle\" set_isOn false", "call \"Toggle@Title 1/toggle\" set_isOn true", "call Button@sendAirshipButton get_interactable",
             "call \"Toggle@Title Undo/toggle\" set_isOn false", "call \"Toggle@Title Undo/toggle\" set_isOn true", "call Button@changeAirshipButton OnSubmit null", "frames 10",
             "call ShipsRosterPanel OnSwitchCurrentSelectedShip 0", "frames 10",
             "call \"Toggle@Title 1/toggle\" set_isOn false", "call \"Toggle@Title 1/toggle\" set_isOn true", "frames 10",
@@ -300,6 +301,7 @@ public class PortJobsTests
             $"call TradingItemButton@{Offer}#{HoldCrate} get_RefID", Click($"{Offer}/button#{HoldCrate}"), "call MerchantPanel ClosePopup", "frames 60", Money));
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("[host] TextMeshProUGUI@shipNameText.get_text returned Sea Hawk", output);
+        Assert.Contains("[host] Button@sendAirshipButton.get_interactable returned False", output);
         Assert.Contains($"[host] TradingItemButton@{Offer}#{HoldRation}.get_RefID returned ration_pack", output);
         Assert.Equal(new[] { "Outpost", "Harbour" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@destinationText")).Select(l => l.Split(' ').Last()).ToArray());
         Assert.Contains($"[host] TradingItemButton@{Offer}#{HoldCrate}.get_RefID returned Tship_1", output);
