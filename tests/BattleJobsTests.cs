@@ -51,6 +51,32 @@ public class BattleJobsTests
         Assert.Equal(new[] { "Conversation", "2", "GamePlay", "1.5" }, lines);
     }
 
+    // After the intro's warp to the starter port, the second-hand frigate bought there joins as an escort (the quest's pay, the
+    // hold's crate and ration sold to afford it); out of the port, the smuggler north of it (scripted encounter 63) is robbed
+    // from its header's action button. The escort holds by its flagship until commanded to board: it closes in, its boarding
+    // meter fills, the crews fight, and the boarding ends with the escort's crew lost.
+    [Fact]
+    public void AnEscortCommandedToBoardRunsABoardingToItsEnd()
+    {
+        static string[] Click(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
+        var output = Run(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 900",
+            "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@HarbourMasterButton/button OnSubmit null", "frames 60",
+            "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30",
+            "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" }
+            .Concat(Click(11)).Concat(Click(12)).Concat(Click(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60",
+            "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
+            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 600", "call SceneController GetCurrentGameMode", "call Airship@Tramp Position",
+            "call ShipBattlePanel@allyPanels[0] OnClickCommandToggle true", "call ShipBattlePanel@allyPanels[0] ClickCommandButton 0", "frames 1200",
+            "call Airship@Tramp Position", "frames 2700", "call BoardingGaugeObj IsDisplaying", "call TextMeshProUGUI@BoardingGauge get_text", "frames 600",
+            "call BoardingGaugeObj IsDisplaying", "call Airship@Tramp IsShipDown", "call Airship@Smuggler IsShipDown" }).ToArray(), false);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned BATTLE", output);
+        var escort = output.Split('\n').Where(l => l.StartsWith("[host] Airship@Tramp.Position")).ToArray();
+        Assert.NotEqual(escort[0], escort[1]);
+        Assert.Equal(new[] { "True", "combat_floating_boarding", "False", "True", "False" },
+            output.Split('\n').Where(l => l.StartsWith("[host] BoardingGaugeObj") || l.StartsWith("[host] TextMeshProUGUI@BoardingGauge") || l.Contains("IsShipDown")).Select(l => l.Split(' ').Last()).ToArray());
+    }
+
     // Holding fire, the player's frigate is shot down: the defeat summary, then the game-over panel, whose "load auto save"
     // loads the autosave taken as the battle began, and the battle is on again.
     [Fact]
