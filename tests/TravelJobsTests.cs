@@ -37,7 +37,10 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
     }
 
     // From the docked save: the main menu's Continue loads it in the port, and the port is left for TRAVEL.
-    string Travel(params string[] commands)
+    string Travel(params string[] commands) => Docked(new[] { "call PortController LeavePort", "frames 900" }.Concat(commands).ToArray());
+
+    // From the docked save, in the port.
+    string Docked(params string[] commands)
     {
         var saves = HostRun.Saves();
         try
@@ -48,8 +51,8 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
                 File.Copy(file, copy);
             }
-            return HostRun.Run(saves, new[] { "frames 600", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 900",
-                "call PortController LeavePort", "frames 900" }.Concat(commands).Append("quit").ToArray());
+            return HostRun.Run(saves, new[] { "frames 600", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 900" }
+                .Concat(commands).Append("quit").ToArray());
         }
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
@@ -204,5 +207,21 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.Contains("[TRAVEL] locationContainer/Border Patrol: Transform, BoxCollider, MoveAbleObject, BattleLocationPoint", lists[1]);
         Assert.Equal(1, Random(lists[1]));
         Assert.Equal(2, Random(lists[2]));
+    }
+
+    // A scripted encounter keeps to its hours (the convoy west of the harbour, 06:00 to 18:00): at 05:45 the travel scene has
+    // none; an hour's rest at the supply depot runs the clock into its hours, and sailing out of the port brings it onto the
+    // map (the travel scene's locations, the world map's markers).
+    [Fact]
+    public void TheClockBringsAScriptedEncounterOntoTheMapInItsHours()
+    {
+        var output = Docked("call ActionButton@DockButton OnClickActionButton", "frames 30", "call Button@SupplyDepotButton/button OnSubmit null", "frames 60",
+            "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup",
+            "frames 30", "list \"locationContainer/Morning\"", "call PortController LeavePort", "frames 900", "list Morning");
+        Assert.DoesNotContain("Exception", output);
+        var lists = output.Split("scene PersistenceScene");
+        Assert.DoesNotContain("[TRAVEL] locationContainer/Morning Convoy", lists[1]);
+        Assert.Contains("[TRAVEL] locationContainer/Morning Convoy: Transform, BoxCollider, MoveAbleObject, BattleLocationPoint", lists[2]);
+        Assert.Contains("[PersistenceScene] mapMarkerContainer/Morning Convoy_61", lists[2]);
     }
 }
