@@ -183,7 +183,14 @@ namespace Host
             ["BattleUiController.allyPanels"] = (int)Airship.AirshipType.LENGTH - 1, // a panel per escort
             ["TeamIndicatorPrefab.allySpr"] = (int)Airship.AirshipType.LENGTH, // a sprite per fleet index
             ["TeamIndicatorPrefab.enemySpr"] = (int)Airship.AirshipType.LENGTH,
+            ["InGameBattleResultPanel.playerShipBattleResultRows"] = (int)Airship.AirshipType.LENGTH, // a row per fleet ship
+            ["InGameBattleResultPanel.enemyShipBattleResultRows"] = (int)Airship.AirshipType.LENGTH,
+            ["SpoilOfWarPanel.playerShipPageNavObjects"] = 2, // the previous and next page buttons
+            ["SpoilOfWarPanel.enemyShipPageNavObjects"] = 2,
         };
+
+        // Fields that hold a prefab the code instantiates, though not named as one (TYPE.field).
+        public static readonly HashSet<string> Prefabs = new HashSet<string> { "NarrativeManager.SpeechBubble" };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
         public static readonly HashSet<string> RootLists = new HashSet<string> { "CameraManager.cameraObjects" };
@@ -212,6 +219,7 @@ namespace Host
         {
             ["Ports/PF_PortAsset_StarterPort"] = "PortIsland",
             ["Ports/PF_PortAsset_Outpost"] = "PortIsland",
+            ["Harvestable/PF_Shipwreck"] = "Shipwreck", // the harvest site's wreck (harvest row 0)
         };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its
@@ -364,6 +372,7 @@ namespace Host
             ["OfficersManager"] = "activeSkillActions=" + string.Join(",", new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction", "SternRakeAction", "OutmaneuverAction",
                 "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction" }.Select(n => "EnemyAIBehavior/Actions/" + n)),
             ["SpeechBubbleComponent.messageText"] = "+TextTypingComponent",
+            ["NarrativeManager.SpeechBubble"] = "+SpeechBubble", // the bubble pinned over a speaking ship in a conversation
         };
 
         // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
@@ -925,7 +934,7 @@ namespace Host
             }
 
             static bool IsTemplate(FieldInfo f) =>
-                f.Name.Contains("prefab", StringComparison.OrdinalIgnoreCase) || f.Name.Contains("template", StringComparison.OrdinalIgnoreCase);
+                f.Name.Contains("prefab", StringComparison.OrdinalIgnoreCase) || f.Name.Contains("template", StringComparison.OrdinalIgnoreCase) || Prefabs.Contains(f.DeclaringType.Name + "." + f.Name);
 
             static readonly Dictionary<Type, Type> Concrete = new Dictionary<Type, Type>
             {
