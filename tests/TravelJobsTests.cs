@@ -125,7 +125,7 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
     // The clock runs (the era's time), ten times faster at the x10 speed, holds while paused by its key (P) and goes on when
     // unpaused; the sun follows the time of day. Every third game minute a random encounter beat brings one more of the
     // random encounters around the start port onto the map, beside the one the travel mode places at its start and the
-    // scripted patrol east of the port.
+    // scripted patrol and courier east of the port.
     [Fact]
     public void TheClockRunsSpeedsUpAndPausesAndGameMinutesBringEncounters()
     {
@@ -143,7 +143,7 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         var sun = output.Split('\n').Where(l => l.StartsWith("[host] Transform@sunlight.get_localEulerAngles")).ToArray();
         Assert.NotEqual(sun[0], sun[1]);
         var lists = output.Split("scene PersistenceScene");
-        int Random(string list) => list.Split('\n').Count(l => l.StartsWith("[TRAVEL] locationContainer/") && l.EndsWith("BattleLocationPoint") && !l.Contains("Border Patrol"));
+        int Random(string list) => list.Split('\n').Count(l => l.StartsWith("[TRAVEL] locationContainer/") && l.EndsWith("BattleLocationPoint") && !l.Contains("Border Patrol") && !l.Contains("Courier"));
         Assert.Contains("[TRAVEL] locationContainer/Border Patrol: Transform, BoxCollider, MoveAbleObject, BattleLocationPoint", lists[1]);
         Assert.Equal(1, Random(lists[1]));
         Assert.Equal(2, Random(lists[2]));
