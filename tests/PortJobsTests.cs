@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 // The port jobs from the start, each in a host process of its own: a new game, the intro begun, and the intro's warp to the
@@ -34,6 +36,23 @@ public class PortJobsTests
     const string Money = "call TextMeshProUGUI@currentMissionText get_text";
 
     static string[] Steps(params object[] steps) => steps.SelectMany(s => s as string[] ?? new[] { (string)s }).ToArray();
+
+    // A new game docked and left; a file of the autosave taken on docking changed as a voyage or won battles change it; then
+    // a second start continues it into the port.
+    static string Resume(string file, Action<JObject> change, params object[] steps)
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            HostRun.Run(saves, HostRun.NewGame.Concat(ToPort).Append("quit").ToArray());
+            var path = Path.Combine(saves, "AKA", "a1", file);
+            var save = JObject.Parse(File.ReadAllText(path));
+            change(save);
+            File.WriteAllText(path, save.ToString());
+            return HostRun.Run(saves, Steps("frames 300", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 1500").Concat(Steps(steps)).Append("quit").ToArray());
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
 
     // The districts of the starter port and each facility's panel, opened by their buttons.
     [Fact]
@@ -141,17 +160,19 @@ public class PortJobsTests
         Assert.Contains($"[host] TextMeshProUGUI@{Slot}/stackableCountText#25.get_text returned 4", output);
     }
 
-    // The supply station refuses a refill while the fleet is full; an hour's rest is paid for (the crew's pay) and passes the
-    // clock an hour on.
+    // After a voyage that burnt 200 of the fleet's 600 fuel the supply station's refill is paid for; the fleet is then full
+    // and a refill is refused; an hour's rest is paid for (the crew's pay) and passes the clock an hour on.
     [Fact]
-    public void ARefillOfAFullFleetIsRefusedAndARestIsPaidFor()
+    public void ARefillIsPaidForThenRefusedForAFullFleetAndARestIsPaidFor()
     {
-        var output = Run(Steps(
-            Open("Dock", "SupplyDepot"), "call Button@refillAllButton OnSubmit null", "call Button@payButton OnSubmit null", "frames 5", Money,
+        string[] Refill = { "call Button@refillAllButton OnSubmit null", "frames 1", "call Button@payButton OnSubmit null", "frames 5", Money };
+        var output = Resume("ShipDetails", save => save["ShipDetails"]["0"]["ShipDetail"][0]["Fuel"] = 400,
+            Open("Dock", "SupplyDepot"), "call TextMeshProUGUI@totalCostTxt get_text", Refill, "call Button@refillAllButton get_interactable", Refill,
             "call Button@plusHourButton OnSubmit null", "frames 5", "call TextMeshProUGUI@PORT/restCostTxt get_text",
-            "call Button@nightRestButton OnSubmit null", "frames 600", Money));
+            "call Button@nightRestButton OnSubmit null", "frames 600", Money);
         Assert.DoesNotContain("Exception", output);
-        Assert.Equal(new[] { "1,000", "940" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
+        Assert.Equal(new[] { "960", "960", "900" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
+        Assert.Contains("[host] Button@refillAllButton.get_interactable returned False", output);
         Assert.Contains("[host] TextMeshProUGUI@PORT/restCostTxt.get_text returned 60", output);
     }
 
@@ -182,6 +203,23 @@ public class PortJobsTests
         Assert.Equal(new[] { "True", "True", "False", "False" }, log);
         Assert.Equal(new[] { "980", "1,280" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
         Assert.Contains("[PersistenceScene] Portrait 1: RectTransform, OfficerLabelTemplate", output);
+    }
+
+    // The captain, back from five won battles (the experience they give), needs two ration packs for level 2: with the
+    // hold's one the promote button is refused; with another bought she is promoted.
+    [Fact]
+    public void AnOfficerIsRefusedPromotionThenPromoted()
+    {
+        string[] Career = { "call PersistencePanel OpenOfficerCareer", "frames 60", "call OfficerDetailPanel SwitchCareerTab true", "frames 10",
+            "call TextMeshProUGUI@lvTxt get_text", "call Button@promoteBtn get_interactable" };
+        var output = Resume("OfficerWorld", save => save["Officers"]["0"]["CurrentEXP"][0]["_value"] = 5,
+            Career, "call OfficerRosterPanel ClosePopup", "frames 30",
+            Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#{Ration}"), "call MerchantPanel ClosePopup", "frames 30", Career,
+            "call Button@promoteBtn OnSubmit null", "frames 10", "call Button@rightBtn OnSubmit null", "frames 60",
+            "call Button@middleBtn OnSubmit null", "frames 60", "call TextMeshProUGUI@lvTxt get_text");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Equal(new[] { "False", "True" }, output.Split('\n').Where(l => l.StartsWith("[host] Button@promoteBtn")).Select(l => l.Split(' ').Last()).ToArray());
+        Assert.Equal(new[] { "1", "1", "2" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@lvTxt")).Select(l => l.Split(' ').Last()).ToArray());
     }
 
     // The storyline panel lists the first act; the tracking panel, opened from a ration pack's magnifier in the store,
@@ -234,8 +272,8 @@ public class PortJobsTests
     }
 
     // The flagship is renamed; the second-hand frigate is bought (with the hold's crate and ration sold to pay for it) and
-    // joins as an escort; taken out of the fleet, it is sent to the outpost (opened by the harbour master's contract),
-    // arrives there during an hour's rest, is sent back, and while on its way here it is sold.
+    // joins as an escort, and while in the fleet it cannot be sent away; taken out of the fleet, it is sent to the outpost
+    // (opened by the harbour master's contract), arrives there during an hour's rest, is sent back, and on its way here is sold.
     [Fact]
     public void AShipIsRenamedAndASecondOneBoughtMovedAndSold()
     {
@@ -249,6 +287,7 @@ public class PortJobsTests
             Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#{HoldCrate}"), $"call TradingItemButton@{Offer}#{HoldRation} get_RefID",
             Click($"{Offer}/button#{HoldRation}"), Click($"{Offer}/button#{Frigate}"), "call MerchantPanel ClosePopup", "frames 60", Money,
             "call PersistencePanel OpenShipRoster", "frames 60", "call ShipsRosterPanel OnSwitchCurrentSelectedShip 1", "frames 10",
+            "call \"Toggle@Title 1/toggle\" set_isOn false", "call \"Toggle@Title 1/toggle\" set_isOn true", "call Button@sendAirshipButton get_interactable",
             "call \"Toggle@Title Undo/toggle\" set_isOn false", "call \"Toggle@Title Undo/toggle\" set_isOn true", "call Button@changeAirshipButton OnSubmit null", "frames 10",
             "call ShipsRosterPanel OnSwitchCurrentSelectedShip 0", "frames 10",
             "call \"Toggle@Title 1/toggle\" set_isOn false", "call \"Toggle@Title 1/toggle\" set_isOn true", "frames 10",
@@ -262,6 +301,7 @@ public class PortJobsTests
             $"call TradingItemButton@{Offer}#{HoldCrate} get_RefID", Click($"{Offer}/button#{HoldCrate}"), "call MerchantPanel ClosePopup", "frames 60", Money));
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("[host] TextMeshProUGUI@shipNameText.get_text returned Sea Hawk", output);
+        Assert.Contains("[host] Button@sendAirshipButton.get_interactable returned False", output);
         Assert.Contains($"[host] TradingItemButton@{Offer}#{HoldRation}.get_RefID returned ration_pack", output);
         Assert.Equal(new[] { "Outpost", "Harbour" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@destinationText")).Select(l => l.Split(' ').Last()).ToArray());
         Assert.Contains($"[host] TradingItemButton@{Offer}#{HoldCrate}.get_RefID returned Tship_1", output);
