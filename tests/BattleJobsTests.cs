@@ -52,7 +52,7 @@ public class BattleJobsTests
     }
 
     // After the intro's warp to the starter port, the second-hand frigate bought there joins as an escort (the quest's pay, the
-    // hold's crate and ration sold to afford it); out of the port, the smuggler north of it (scripted encounter 63) is robbed
+    // hold's crate and ration sold to afford it); out of the port, the smuggler north of it (scripted encounter 64) is robbed
     // from its header's action button. The escort holds by its flagship until commanded to board: it closes in, its boarding
     // meter fills, the crews fight, and the boarding ends with the escort's crew lost.
     [Fact]
