@@ -391,6 +391,7 @@ namespace Host
             ["WorldMapModule.defaultZoomSetting"] = "['World','Region','Local']", // a port's focus opens at level 2
             ["WorldMapModule.minimapZoomSetting"] = "['Local']",
             ["ShipInformationPopup.gridCycleGridDisplayMode"] = "['Parts','Grid']", // the grid button cycles through both views
+            ["AirshipBoardingVFX.BoardingVFXStruct"] = "[{key:'Boarding',AksoundEvent:'',VFXquantity:1}]", // one effect the boarding pool plays
             ["TestPhysic.force"] = "10", // the push whose displacement it predicts
             ["TestProjectilesMove.speed"] = "20",
         };
@@ -667,6 +668,9 @@ namespace Host
                     {
                         if (target is Object left && Empty.Contains((left, f.Name))) continue;
                         if (Values.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var json)) JsonUtility.FromJsonOverwrite($"{{'{f.Name}':{json}}}", target);
+                        // A struct given there has its references filled too (an array holds copies, put back).
+                        if (json != null && f.GetValue(target) is Array given && given.GetType().GetElementType() is Type { IsValueType: true } held)
+                            for (int i = 0; i < given.Length; i++) given.SetValue(Value(held, given.GetValue(i), f, type), i);
                         var value = f.GetValue(target);
                         var filled = Value(f.FieldType, value, f, type);
                         if (filled is IList { Count: 0 } slotted && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
