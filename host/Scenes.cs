@@ -191,6 +191,8 @@ namespace Host
             ["InGameBattleResultPanel.enemyShipBattleResultRows"] = (int)Airship.AirshipType.LENGTH,
             ["SpoilOfWarPanel.playerShipPageNavObjects"] = 2, // the previous and next page buttons
             ["SpoilOfWarPanel.enemyShipPageNavObjects"] = 2,
+            ["SurrenderChangePanel.playerCargoPageNavObjects"] = 2, // the previous and next page buttons
+            ["SurrenderChangePanel.lootPageNavObjects"] = 2,
         };
 
         // Fields that hold a prefab the code instantiates, though not named as one (TYPE.field).
@@ -377,7 +379,7 @@ namespace Host
                 + "surrenderedState=EnemyAIBehavior/AirshipStates/SurrenderedState;idleState=EnemyAIBehavior/AirshipStates/IdleState",
             ["PlayerAirship"] = "BattleState=EnemyAIBehavior/AirshipStates/BattleState",
             ["OfficersManager"] = "activeSkillActions=" + string.Join(",", new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction", "SternRakeAction", "OutmaneuverAction",
-                "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction" }.Select(n => "EnemyAIBehavior/Actions/" + n)),
+                "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction", "SurrenderAction" }.Select(n => "EnemyAIBehavior/Actions/" + n)),
             ["SpeechBubbleComponent.messageText"] = "+TextTypingComponent",
             ["NarrativeManager.SpeechBubble"] = "+SpeechBubble", // the bubble pinned over a speaking ship in a conversation
         };

@@ -77,6 +77,28 @@ public class BattleJobsTests
             output.Split('\n').Where(l => l.StartsWith("[host] BoardingGaugeObj") || l.StartsWith("[host] TextMeshProUGUI@BoardingGauge") || l.Contains("IsShipDown")).Select(l => l.Split(' ').Last()).ToArray());
     }
 
+    // The smuggler north of the starter port allows a surrender: the captain's Strike Colours (the tray's third skill, shown
+    // only where the encounter allows it) yields the battle, and the charge (5,000) is more than the money (1,000) and the hold
+    // are worth, so paying is refused; with the hold handed over too, the whole balance is paid and the fleet is back in TRAVEL.
+    [Fact]
+    public void ASurrenderIsRefusedForTooLittleMoney()
+    {
+        const string Pay = "call Button@payAndLeaveButton get_interactable";
+        var output = Run(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 900",
+            "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
+            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 600",
+            "action OfficersControl/OfficerSkillSelection1", "action OfficersControl/OfficerSkillSelection3", "action OfficersControl/ActivateSkill", "frames 600",
+            "call TextMeshProUGUI@playerStateText get_text", "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 120", Pay,
+            "call TextMeshProUGUI@lootValueText get_text", "call TextMeshProUGUI@currentEagleValueText get_text", "call SurrenderChangePanel ClickTransferAll", "frames 10", Pay,
+            "call SurrenderChangePanel ClickPayAndLeave", "frames 300", "call SceneController GetCurrentGameMode" }, false);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("BattleConclusionSequence : PlayerSurrender", output);
+        Assert.Contains("[host] TextMeshProUGUI@lootValueText.get_text returned 0/5,000", output);
+        Assert.Contains("[host] TextMeshProUGUI@currentEagleValueText.get_text returned 1,000", output);
+        Assert.Equal(new[] { "False", "True" }, output.Split('\n').Where(l => l.StartsWith("[host] Button@payAndLeaveButton")).Select(l => l.Split(' ').Last()).ToArray());
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned TRAVEL", output);
+    }
+
     // Holding fire, the player's frigate is shot down: the defeat summary, then the game-over panel, whose "load auto save"
     // loads the autosave taken as the battle began, and the battle is on again.
     [Fact]
