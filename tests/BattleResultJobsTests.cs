@@ -8,7 +8,8 @@ public class BattleResultJobsTests
     static readonly string[] Intro = { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TimelineManager AllowSkipSequence", "key Escape", "frames 300" };
 
     // The intro's raider, fought with the captain's Full Assault at the helm and the guns held on, goes down and is captured
-    // whole: the summary names the player the winner, the capture panel adds the raider to the fleet, the spoils of war close
+    // whole (the frigate kept afloat as the debug console's GodMode 1 keeps it, since which ship's bridge is shot out first
+    // rests on the random draws): the summary names the player the winner, the capture panel adds the raider to the fleet, the spoils of war close
     // back to travel and the intro's end docks at the port, which autosaves; the next start continues from that save with the
     // raider as the first escort.
     [Fact]
@@ -19,7 +20,7 @@ public class BattleResultJobsTests
         {
             var output = HostRun.Run(saves, HostRun.NewGame.Concat(Intro).Concat(new[] { "frames 120",
                 "action OfficersControl/OfficerSkillSelection1", "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill",
-                "action ShipControl/Fire 1 hold", "frames 4800", "call TextMeshProUGUI@playerStateText get_text",
+                "action ShipControl/Fire 1 hold", "call Airship@Starter SetGodMode true", "frames 5400", "call TextMeshProUGUI@playerStateText get_text",
                 "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@ShipCaptureRow(Clone)/actionButtonActionText get_text",
                 "call Button@BATTLE/nextButton#1 OnSubmit null", "frames 60", "call SpoilOfWarPanel ClosePanel", "frames 600",
                 "call SceneController GetCurrentGameMode", "frames 900", "call SceneController GetCurrentGameMode", "quit" }).ToArray());
