@@ -49,7 +49,8 @@ public class HarvestableLocationPoint : EncounterLocationPoint
 		{
 			moveSpeed = 2.7f;
 		}
-		if (PlayerManager.Inst != null)
+		// The places tool's scene has the player's data but no player ship.
+		if (PlayerManager.Inst != null && PlayerManager.Inst.Airship.GetPlayerShip() != null)
 		{
 			Airship playerShip = PlayerManager.Inst.Airship.GetPlayerShip();
 			// Heads toward where the player ship was at init time, flattened to the horizontal
