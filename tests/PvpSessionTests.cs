@@ -5,11 +5,6 @@ using Xunit;
 [Collection("Game")]
 public class PvpSessionTests
 {
-    static readonly string[] PvpMenu =
-    {
-        "call LanguageSelectionMenu OnConfirmSelectLanguage", "frames 600", "key Space", "frames 300", "call MainMenuController OnlineGame", "frames 300",
-    };
-
     // A slot of the lobby (team 0's are 0 to 2, team 1's 3 to 5) with a saved loadout's ship.
     static string[] Slot(int slot, string loadout) => new[]
     {
@@ -19,45 +14,92 @@ public class PvpSessionTests
 
     static readonly string[] Ready = { "frames 30", "call Toggle@readyButton set_isOn true", "call MatchLobbyPanel OnSetReady true", "frames 30" };
 
-    // The first player creates the match, the second joins it by its room code; each takes a slot in a team of its own.
-    static void Lobby(HostPair pair, string loadout)
+    // Each player designs a loadout; the first creates the match, the second joins it by its room code; each takes a slot
+    // in a team of its own with the ship designed.
+    static void Lobby(HostPair pair)
     {
-        pair.A.Type(PvpMenu);
+        pair.A.Type(PvpTests.Designed);
         pair.A.Type("call PVPMenuController OnOpenCreateMatch", "frames 60", "call CreateMatchPanel OnCreateMatch", "frames 120", "call TMP_Text@roomCodeText get_text");
-        pair.B.Type(PvpMenu);
+        pair.B.Type(PvpTests.Designed);
         pair.A.Wait();
         pair.B.Wait();
         var code = Regex.Match(pair.A.Output, @"roomCodeText\.get_text returned (\w+)").Groups[1].Value;
         pair.B.Type($"call TMP_InputField@matchCodeText set_text {code}", "call PVPMenuController OnJoinGameButton", "frames 60");
         pair.B.Wait();
-        pair.A.Type(Slot(0, loadout));
+        pair.A.Type(Slot(0, "Title 3"));
         pair.A.Wait();
-        pair.B.Type(Slot(3, loadout));
+        pair.B.Type(Slot(3, "Title 3"));
         pair.B.Wait();
     }
 
+    // Runs frames in both until the query's answer in each (or only in the second, who holds the other ship), since this
+    // began, holds the text: each waits on the other's progress, and how fast each one's frames run depends on the machine.
+    static void Until(HostPair pair, string query, string text, bool inFirst = true)
+    {
+        int a = pair.A.Output.Length, b = pair.B.Output.Length;
+        for (int i = 0; i < 60 && !((!inFirst || pair.A.Output.Substring(a).Contains(text)) && pair.B.Output.Substring(b).Contains(text)); i++)
+        {
+            pair.A.Type("frames 100", query);
+            pair.B.Type("frames 100", query);
+            pair.A.Wait();
+            pair.B.Wait();
+        }
+    }
+
+    static readonly string[] Places = { "call Airship@Player0_ Position", "call Airship@Player1_ Position" };
+
     [Fact]
-    public void TwoPlayersInOneLobbyReadyUpAndTheMatchLoads()
+    public void TwoPlayersWithDesignedShipsFightTheMatchToItsResultAndPlayAgain()
     {
         using var pair = new HostPair();
-        Lobby(pair, "Title 0");
+        Lobby(pair);
         pair.A.Type("frames 30", "call LobbyTeamPanel@playerTeams[1] IsTeamHasShip", "call Toggle@readyButton get_interactable");
         pair.A.Type(Ready);
         pair.A.Wait();
         pair.B.Type(Ready);
         pair.B.Wait();
-        pair.A.Type("frames 900");
-        pair.B.Type("frames 900");
+        Until(pair, "call SceneController GetCurrentGameMode", "returned PVP\n");
+        Until(pair, "call PVPBattleManager GetCurrentGameState", "returned GamePlay");
+
+        // The ships start heading the same way, each with the other off its bow: each turns towards the other and sails; the
+        // second, whose enemy is astern, fires as its guns come to bear, then the first fires too.
+        pair.A.Type(Places);
+        pair.A.Type("action ShipControl/TurnDirection -1 hold", "frames 100", "action ShipControl/TurnDirection -1 release", "key W hold");
+        pair.B.Type(Places);
+        pair.B.Type("key E hold", "frames 300", "key E release", "key W hold", "key Space hold");
         pair.A.Wait();
         pair.B.Wait();
-        var a = pair.A.Quit();
-        var b = pair.B.Quit();
+        Until(pair, "call WeaponPart@Player1_ GetFiringState", "returned Reloading", false);
+        pair.A.Type("key Space hold", "frames 30", "call WeaponPart@Player0_ GetFiringState");
+        Until(pair, "call PVPBattleManager GetCurrentGameState", "returned GameResult");
+        pair.A.Type(Places);
+        pair.B.Type(Places);
+        Until(pair, "call TextMeshProUGUI@playAgainText get_text", "returned battle_summary_playagain (0/2)");
+        pair.A.Type("list winnerGraphics", "call PVPController PlayAgain", "frames 30");
+        pair.A.Wait();
+        pair.B.Type("frames 30", "call PVPController PlayAgain");
+        Until(pair, "call SceneController GetCurrentGameMode", "returned PVPMenu\n");
+        pair.A.Type("list matchLobbyPanel");
+        pair.B.Type("list matchLobbyPanel");
+        var a = pair.A.Quit().Replace("\r", "");
+        var b = pair.B.Quit().Replace("\r", "");
 
         Assert.Contains("playerTeams[1].IsTeamHasShip returned True", a);
         Assert.Contains("readyButton.get_interactable returned True", a);
-        Assert.Contains("SceneController.GetCurrentGameMode returned PVP\n", a.Replace("\r", ""));
-        Assert.Contains("SceneController.GetCurrentGameMode returned PVP\n", b.Replace("\r", ""));
-        Assert.DoesNotContain("Exception", a);
-        Assert.DoesNotContain("Exception", b);
+        Assert.Matches(@"WeaponPart@Player0_\.GetFiringState returned (Firing|Reloading)", a);
+        Assert.Matches(@"WeaponPart@Player1_\.GetFiringState returned (Firing|Reloading)", b);
+        Assert.Single(Regex.Matches(a, @"winnerGraphics\[\d\] \(inactive\)"));
+        foreach (var output in new[] { a, b })
+        {
+            // Both ships moved, as each process sees them.
+            foreach (var ship in new[] { "Player0_", "Player1_" })
+            {
+                var places = Regex.Matches(output, $@"Airship@{ship}\.Position returned (.*)");
+                Assert.Equal(2, places.Count);
+                Assert.NotEqual(places[0].Groups[1].Value, places[1].Groups[1].Value);
+            }
+            Assert.Contains("[PVPMenu] matchLobbyPanel: ", output);
+            Assert.DoesNotContain("Exception", output);
+        }
     }
 }

@@ -23,18 +23,24 @@ public class PvpTests : System.IDisposable
         new[] { $"call Toggle@PartInventoryButton(Clone)/toggle#{part} set_isOn true", "frames 2" }
             .Concat(cells.SelectMany(c => new[] { $"pointer {-48 + 32 * c.x},{-64 + 32 * c.y}", "click", "frames 2" })).ToArray();
 
+    // The inside of the grid (engine, bridge, power plant, storage), then its outside (two cannons, armour around).
+    static readonly string[] Inside = Place(1, (1, 0)).Concat(Place(0, (1, 2))).Concat(Place(2, (1, 1))).Concat(Place(6, (2, 1))).ToArray();
+    static readonly string[] Outside = Place(3, (0, 2), (3, 2))
+        .Concat(Place(5, (0, 0), (0, 1), (0, 3), (0, 4), (3, 0), (3, 1), (3, 3), (3, 4), (1, 4), (2, 4))).ToArray();
+    static readonly string[] Save = { "call ShipEditorLoadoutManager OnCloseShipyard", "frames 300" };
+
+    // A new vessel designed on the whole grid and saved: the PvP menu's fourth loadout, "Title 3".
+    internal static readonly string[] Designed = NewVessel.Concat(Inside).Concat(Outside).Concat(Save).ToArray();
+
     [Fact]
     public void LoadoutDesignedOnTheStarterGridIsSavedOnlyWhenFilled()
     {
         var saves = HostRun.Saves();
         try
         {
-            var exterior = new[] { (0, 0), (0, 1), (0, 3), (0, 4), (3, 0), (3, 1), (3, 3), (3, 4), (1, 4), (2, 4) };
-            var output = HostRun.Run(saves, NewVessel
-                .Concat(Place(1, (1, 0))).Concat(Place(0, (1, 2))).Concat(Place(2, (1, 1))).Concat(Place(6, (2, 1)))
+            var output = HostRun.Run(saves, NewVessel.Concat(Inside)
                 .Concat(new[] { "call ShipEditorLoadoutManager OnCloseShipyard", "frames 5", "list ShipyardLoadout (active)" })
-                .Concat(Place(3, (0, 2), (3, 2))).Concat(Place(5, exterior))
-                .Concat(new[] { "call ShipEditorLoadoutManager OnCloseShipyard", "frames 300", "list shipSlotGroup/Title 3" }).ToArray());
+                .Concat(Outside).Concat(Save).Concat(new[] { "list shipSlotGroup/Title 3" }).ToArray());
 
             Assert.Contains("scene ShipyardLoadout (active)", output);
             Assert.Contains("shipSlotGroup/Title 3: ", output);

@@ -158,7 +158,7 @@ namespace Fusion
             _places.Remove(obj.Id);
             _session.Send(new SessionMessage
             {
-                Type = "spawn", Id = obj.Id.Raw, Prefab = obj.Prefab, InputAuthority = obj.InputAuthority.RawEncoded, StateAuthority = obj.StateAuthority.RawEncoded,
+                Type = "spawn", Id = obj.Id.Raw, Prefab = obj.Prefab, Scene = obj.gameObject.scene.name, InputAuthority = obj.InputAuthority.RawEncoded, StateAuthority = obj.StateAuthority.RawEncoded,
                 Place = Place(obj), Values = obj.Behaviours.SelectMany((b, i) => b.ChangedState(obj.Id.Raw, i, true)).ToList(), Tick = Tick,
             });
         }
@@ -249,10 +249,12 @@ namespace Fusion
             return _objects.Values.SelectMany(o => o.Behaviours).Where(b => b != null).ToList();
         }
 
-        // What the others sent since the last tick, in the order they sent it.
+        // What the others sent since the last tick, in the order they sent it. An object spawned in a scene this player has not
+        // made active yet waits for it, with what was sent after it, as the instance is made in the active scene.
         void Receive()
         {
-            while (_running && _session.Received.TryDequeue(out var m))
+            while (_running && _session.Received.TryPeek(out var m) && (m.Type != "spawn" || m.Scene == null || m.Scene == UnityEngine.SceneManagement.SceneManager.GetActiveScene().name)
+                && _session.Received.TryDequeue(out m))
             {
                 Simulation.Tick = Math.Max(Simulation.Tick, m.Tick);
                 var obj = m.Id != 0 ? FindObject(new NetworkId(m.Id)) : null;

@@ -26,6 +26,7 @@ namespace Fusion
         public string Reason;
         public uint Id;
         public string Prefab;
+        public string Scene;
         public int InputAuthority;
         public int StateAuthority;
         public string Place;
