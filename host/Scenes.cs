@@ -135,6 +135,10 @@ namespace Host
             ["ItemTrackingLocationSorting.buyLocations"] = 3,
             ["OfficerListPanel.OfficerLabels"] = 6, // "the first officer on a page is page * 6"
             ["OfficerCareerTab.skillTrays"] = 10, // levels 1 to 10, level i in slot i - 1
+            ["OfficerCareerSkillTray.activeSkillIcons"] = 5, // "at least five icons of each kind"
+            ["OfficerCareerSkillTray.passiveSkillIcons"] = 5,
+            ["OfficerCareerSkillTray.activeLinePoses"] = 5, // a line's anchor per icon slot
+            ["OfficerCareerSkillTray.passiveLinePoses"] = 5,
             ["QuestLogPanel.QuestLogTabs"] = 5, // "11 entries with 5 tabs gives (11-1)/5 = 2"
             ["SaveLoadPanel.detailShipSlot"] = (int)Airship.AirshipType.LENGTH, // the flagship and two escorts
             ["ShipTransferPanel.locations"] = 10, // maxSlotPerPage
@@ -183,7 +187,16 @@ namespace Host
             ["BattleUiController.allyPanels"] = (int)Airship.AirshipType.LENGTH - 1, // a panel per escort
             ["TeamIndicatorPrefab.allySpr"] = (int)Airship.AirshipType.LENGTH, // a sprite per fleet index
             ["TeamIndicatorPrefab.enemySpr"] = (int)Airship.AirshipType.LENGTH,
+            ["InGameBattleResultPanel.playerShipBattleResultRows"] = (int)Airship.AirshipType.LENGTH, // a row per fleet ship
+            ["InGameBattleResultPanel.enemyShipBattleResultRows"] = (int)Airship.AirshipType.LENGTH,
+            ["SpoilOfWarPanel.playerShipPageNavObjects"] = 2, // the previous and next page buttons
+            ["SpoilOfWarPanel.enemyShipPageNavObjects"] = 2,
+            ["SurrenderChangePanel.playerCargoPageNavObjects"] = 2, // the previous and next page buttons
+            ["SurrenderChangePanel.lootPageNavObjects"] = 2,
         };
+
+        // Fields that hold a prefab the code instantiates, though not named as one (TYPE.field).
+        public static readonly HashSet<string> Prefabs = new HashSet<string> { "NarrativeManager.SpeechBubble" };
 
         // Lists the scene fills with its own roots of the element type, where the code finds one of each there (TYPE.field).
         public static readonly HashSet<string> RootLists = new HashSet<string> { "CameraManager.cameraObjects" };
@@ -212,6 +225,7 @@ namespace Host
         {
             ["Ports/PF_PortAsset_StarterPort"] = "PortIsland",
             ["Ports/PF_PortAsset_Outpost"] = "PortIsland",
+            ["Harvestable/PF_Shipwreck"] = "Shipwreck", // the harvest site's wreck (harvest row 0)
         };
 
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its
@@ -289,6 +303,9 @@ namespace Host
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
             ["IconSpriteManager"] = "emblemSprites=IconSprites/Emblems;gridIconSprites=IconSprites/PartGridIcons", // the emblems a player profile picks from; a part size's icon, five sizes a row (GetGridIconByPartSize)
             ["UiBar.text"] = "under=holder", // a bar's value label
+            ["InteractionLocationHeader.perkIconTemp"] = "under=holder/perkIcons", // the fleet's status icons are its parent's children (SetUpPerkIcon hides the rest)
+            ["InteractionLocationHeader.shipAmountIcon"] = "under=holder/shipAmount", // the fleet's ship icons and count share a group (SetUpShipAmount)
+            ["InteractionLocationHeader.shipAmountText"] = "under=holder/shipAmount",
             ["CameraManager.ssCamera"] = "targetTexture=ScreenshotTexture", // the autosave's screenshot reads its target
             // The ship's wave trails, two levels under it (they reach the AirshipVFX there); a wave prefab each.
             ["AirshipVFX.groupVFXForward"] = "under=holder/Waves",
@@ -362,8 +379,9 @@ namespace Host
                 + "surrenderedState=EnemyAIBehavior/AirshipStates/SurrenderedState;idleState=EnemyAIBehavior/AirshipStates/IdleState",
             ["PlayerAirship"] = "BattleState=EnemyAIBehavior/AirshipStates/BattleState",
             ["OfficersManager"] = "activeSkillActions=" + string.Join(",", new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction", "SternRakeAction", "OutmaneuverAction",
-                "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction" }.Select(n => "EnemyAIBehavior/Actions/" + n)),
+                "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction", "SurrenderAction" }.Select(n => "EnemyAIBehavior/Actions/" + n)),
             ["SpeechBubbleComponent.messageText"] = "+TextTypingComponent",
+            ["NarrativeManager.SpeechBubble"] = "+SpeechBubble", // the bubble pinned over a speaking ship in a conversation
         };
 
         // Design data a scene holds in a script's field (TYPE.field -> its value as JSON, as Unity serializes it; references
@@ -375,6 +393,7 @@ namespace Host
             ["WorldMapModule.defaultZoomSetting"] = "['World','Region','Local']", // a port's focus opens at level 2
             ["WorldMapModule.minimapZoomSetting"] = "['Local']",
             ["ShipInformationPopup.gridCycleGridDisplayMode"] = "['Parts','Grid']", // the grid button cycles through both views
+            ["AirshipBoardingVFX.BoardingVFXStruct"] = "[{key:'Boarding',AksoundEvent:'',VFXquantity:1}]", // one effect the boarding pool plays
             ["TestPhysic.force"] = "10", // the push whose displacement it predicts
             ["TestProjectilesMove.speed"] = "20",
         };
@@ -651,6 +670,9 @@ namespace Host
                     {
                         if (target is Object left && Empty.Contains((left, f.Name))) continue;
                         if (Values.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var json)) JsonUtility.FromJsonOverwrite($"{{'{f.Name}':{json}}}", target);
+                        // A struct given there has its references filled too (an array holds copies, put back).
+                        if (json != null && f.GetValue(target) is Array given && given.GetType().GetElementType() is Type { IsValueType: true } held)
+                            for (int i = 0; i < given.Length; i++) given.SetValue(Value(held, given.GetValue(i), f, type), i);
                         var value = f.GetValue(target);
                         var filled = Value(f.FieldType, value, f, type);
                         if (filled is IList { Count: 0 } slotted && Slots.TryGetValue(f.DeclaringType.Name + "." + f.Name, out var slots))
@@ -925,7 +947,7 @@ namespace Host
             }
 
             static bool IsTemplate(FieldInfo f) =>
-                f.Name.Contains("prefab", StringComparison.OrdinalIgnoreCase) || f.Name.Contains("template", StringComparison.OrdinalIgnoreCase);
+                f.Name.Contains("prefab", StringComparison.OrdinalIgnoreCase) || f.Name.Contains("template", StringComparison.OrdinalIgnoreCase) || Prefabs.Contains(f.DeclaringType.Name + "." + f.Name);
 
             static readonly Dictionary<Type, Type> Concrete = new Dictionary<Type, Type>
             {

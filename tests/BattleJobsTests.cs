@@ -8,10 +8,12 @@ public class BattleJobsTests
 {
     static readonly string[] Intro = { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TimelineManager AllowSkipSequence", "key Escape", "frames 300" };
 
-    static string Run(params string[] commands)
+    static string Run(params string[] commands) => Run(commands, true);
+
+    static string Run(string[] commands, bool intro)
     {
         var saves = HostRun.Saves();
-        try { return HostRun.Run(saves, HostRun.NewGame.Concat(Intro).Concat(commands).Append("quit").ToArray()); }
+        try { return HostRun.Run(saves, HostRun.NewGame.Concat(intro ? Intro : new string[0]).Concat(commands).Append("quit").ToArray()); }
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
@@ -35,6 +37,66 @@ public class BattleJobsTests
         Assert.NotEqual(positions[0], positions[1]);
         foreach (var ship in new[] { "Raider", "Starter" })
             Assert.Contains(output.Split('\n'), l => l.StartsWith($"[host] WeaponPart@{ship}.get_FiringState returned") && !l.Contains("Idle"));
+    }
+
+    // The raider's AI type (Pirate, fleet row 0) waits through the opening talk; once the battle is on, its StartBattle
+    // decision moves it to Attacking, whose action casts the captain's offensive skill: Full Assault cuts its gun's reload.
+    [Fact]
+    public void TheEnemyAIChangesStateWhenTheBattleBegins()
+    {
+        var output = Run(Intro.Take(Intro.Length - 1).Concat(new[] { "frames 160", "call GameManager GetCurrentGameState", "call WeaponPart@Raider get_FinalCooldownBetweenVolley",
+            "frames 140", "call GameManager GetCurrentGameState", "call WeaponPart@Raider get_FinalCooldownBetweenVolley" }).ToArray(), false);
+        Assert.DoesNotContain("Exception", output);
+        var lines = output.Split('\n').Where(l => l.StartsWith("[host] GameManager") || l.StartsWith("[host] WeaponPart@Raider")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "Conversation", "2", "GamePlay", "1.5" }, lines);
+    }
+
+    // After the intro's warp to the starter port, the second-hand frigate bought there joins as an escort (the quest's pay, the
+    // hold's crate and ration sold to afford it); out of the port, the smuggler north of it (scripted encounter 64) is robbed
+    // from its header's action button. The escort holds by its flagship until commanded to board: it closes in, its boarding
+    // meter fills, the crews fight, and the boarding ends with the escort's crew lost.
+    [Fact]
+    public void AnEscortCommandedToBoardRunsABoardingToItsEnd()
+    {
+        static string[] Click(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
+        var output = Run(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 900",
+            "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@HarbourMasterButton/button OnSubmit null", "frames 60",
+            "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30",
+            "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" }
+            .Concat(Click(11)).Concat(Click(12)).Concat(Click(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60",
+            "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
+            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 600", "call SceneController GetCurrentGameMode", "call Airship@Tramp Position",
+            "call ShipBattlePanel@allyPanels[0] OnClickCommandToggle true", "call ShipBattlePanel@allyPanels[0] ClickCommandButton 0", "frames 1200",
+            "call Airship@Tramp Position", "frames 2700", "call BoardingGaugeObj IsDisplaying", "call TextMeshProUGUI@BoardingGauge get_text", "frames 1800",
+            "call BoardingGaugeObj IsDisplaying", "call Airship@Tramp IsShipDown", "call Airship@Smuggler IsShipDown" }).ToArray(), false);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned BATTLE", output);
+        var escort = output.Split('\n').Where(l => l.StartsWith("[host] Airship@Tramp.Position")).ToArray();
+        Assert.NotEqual(escort[0], escort[1]);
+        Assert.Equal(new[] { "True", "combat_floating_boarding", "False", "True", "False" },
+            output.Split('\n').Where(l => l.StartsWith("[host] BoardingGaugeObj") || l.StartsWith("[host] TextMeshProUGUI@BoardingGauge") || l.Contains("IsShipDown")).Select(l => l.Split(' ').Last()).ToArray());
+    }
+
+    // The smuggler north of the starter port allows a surrender: the captain's Strike Colours (the tray's third skill, shown
+    // only where the encounter allows it) yields the battle, and the charge (5,000) is more than the money (1,000) and the hold
+    // are worth, so paying is refused; with the hold handed over too, the whole balance is paid and the fleet is back in TRAVEL.
+    [Fact]
+    public void ASurrenderIsRefusedForTooLittleMoney()
+    {
+        const string Pay = "call Button@payAndLeaveButton get_interactable";
+        var output = Run(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 900",
+            "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
+            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 600",
+            "action OfficersControl/OfficerSkillSelection1", "action OfficersControl/OfficerSkillSelection3", "action OfficersControl/ActivateSkill", "frames 600",
+            "call TextMeshProUGUI@playerStateText get_text", "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 120", Pay,
+            "call TextMeshProUGUI@lootValueText get_text", "call TextMeshProUGUI@currentEagleValueText get_text", "call SurrenderChangePanel ClickTransferAll", "frames 10", Pay,
+            "call SurrenderChangePanel ClickPayAndLeave", "frames 300", "call SceneController GetCurrentGameMode" }, false);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("BattleConclusionSequence : PlayerSurrender", output);
+        Assert.Contains("[host] TextMeshProUGUI@lootValueText.get_text returned 0/5,000", output);
+        Assert.Contains("[host] TextMeshProUGUI@currentEagleValueText.get_text returned 1,000", output);
+        Assert.Equal(new[] { "False", "True" }, output.Split('\n').Where(l => l.StartsWith("[host] Button@payAndLeaveButton")).Select(l => l.Split(' ').Last()).ToArray());
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned TRAVEL", output);
     }
 
     // Holding fire, the player's frigate is shot down: the defeat summary, then the game-over panel, whose "load auto save"

@@ -37,7 +37,10 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
     }
 
     // From the docked save: the main menu's Continue loads it in the port, and the port is left for TRAVEL.
-    string Travel(params string[] commands)
+    string Travel(params string[] commands) => Docked(new[] { "call PortController LeavePort", "frames 900" }.Concat(commands).ToArray());
+
+    // From the docked save, in the port.
+    string Docked(params string[] commands)
     {
         var saves = HostRun.Saves();
         try
@@ -48,8 +51,8 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
                 File.Copy(file, copy);
             }
-            return HostRun.Run(saves, new[] { "frames 600", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 900",
-                "call PortController LeavePort", "frames 900" }.Concat(commands).Append("quit").ToArray());
+            return HostRun.Run(saves, new[] { "frames 600", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 900" }
+                .Concat(commands).Append("quit").ToArray());
         }
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
@@ -106,6 +109,63 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.True(distance[4] < distance[3] - 50);
     }
 
+    // The world map opens by the minimap's button (PersistencePanel's) and closes by it; its key (M) is in InputJobsTests.
+    [Fact]
+    public void TheWorldMapOpensAndClosesByTheMinimapsButton()
+    {
+        var output = Travel("call PersistencePanel ClickMinimap_ButtonComponentOnClick", "frames 10", "call WorldMap get_IsShowingWorldmap",
+            "call PersistencePanel ClickMinimap_ButtonComponentOnClick", "frames 60", "call WorldMap get_IsShowingWorldmap");
+        Assert.DoesNotContain("Exception", output);
+        var shown = output.Split('\n').Where(l => l.StartsWith("[host] WorldMap.get_IsShowingWorldmap")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "True", "False" }, shown);
+    }
+
+    // A click on the map's area picks the point under the pointer (shortened to 25 km off the start's landmass, south of
+    // the ship); a click landing elsewhere (the confirmation panel over a point north) is ignored and the first point stays
+    // the destination: the voyage sails south.
+    [Fact]
+    public void APointOnTheMapIsADestinationAndAClickOffTheMapIsIgnored()
+    {
+        var output = Travel("key M", "frames 60", "pointer 0,0", "call WorldMap OnPointerClick MouseOverCheckerUI@mapRaycastArea#1", "pointer 0,20",
+            "call WorldMap OnPointerClick WorldMapConfirmationPanel", "call WorldMap StartVoyage", "call SpeedControlPanel SetX10Speed true", "frames 600",
+            "call \"Transform@PlayerManager/Starter Frigate\" get_position");
+        Assert.DoesNotContain("Exception", output);
+        var position = output.Split('\n').Single(l => l.StartsWith("[host] Transform@PlayerManager/Starter Frigate.get_position"));
+        Assert.True(float.Parse(position.Split(", ").Last().TrimEnd(')'), System.Globalization.CultureInfo.InvariantCulture) < -500);
+    }
+
+    // The cruising drive on a voyage: it primes first (off, no fuel spent), comes on and burns its first fuel, burns more
+    // as game minutes pass, and once the voyage is cancelled the drive is off and minutes burn none.
+    [Fact]
+    public void TheCruisingDrivePrimesComesOnAndBurnsFuelOnlyWhileItRuns()
+    {
+        var output = Travel("key M", "frames 60", "call Toggle@Outpost_Information set_isOn true", "frames 10", "call WorldMap StartVoyage",
+            "call SpeedControlPanel SetX10Speed true", "frames 50", "call AirshipCruisingProcesser get_IsCruisingProcessStarted", "call AirshipCruisingProcesser get_DriveIsActivated",
+            "call TextMeshProUGUI@TRAVEL/fuelBar/text get_text", "frames 100", "call AirshipCruisingProcesser get_DriveIsActivated", "call TextMeshProUGUI@TRAVEL/fuelBar/text get_text",
+            "frames 600", "call TextMeshProUGUI@TRAVEL/fuelBar/text get_text", "call WorldMap CancelVoyage", "call SpeedControlPanel SetX10Speed true", "frames 600",
+            "call AirshipCruisingProcesser get_DriveIsActivated", "call TextMeshProUGUI@TRAVEL/fuelBar/text get_text");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] AirshipCruisingProcesser.get_IsCruisingProcessStarted returned True", output);
+        var on = output.Split('\n').Where(l => l.StartsWith("[host] AirshipCruisingProcesser.get_DriveIsActivated")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "False", "True", "False" }, on);
+        var fuel = output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@TRAVEL/fuelBar/text.get_text")).Select(l => int.Parse(l.Split(' ').Last())).ToArray();
+        Assert.Equal(600, fuel[0]);
+        Assert.True(fuel[1] < fuel[0] && fuel[2] < fuel[1]);
+        Assert.Equal(fuel[2], fuel[3]);
+    }
+
+    // Sailing into a port's range (a voyage to the second port) and the quick interaction key (F) dock there: PORT loads
+    // with the second port's island.
+    [Fact]
+    public void SailingIntoThePortsRangeDocks()
+    {
+        var output = Travel("key M", "frames 60", "call Toggle@Outpost_Information set_isOn true", "frames 10", "call WorldMap StartVoyage",
+            "call SpeedControlPanel SetX10Speed true", "frames 1800", "key F", "frames 900", "call SceneController GetCurrentGameMode", "list PF_PortAsset_");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned PORT", output);
+        Assert.Contains("[PORT] PortController/PF_PortAsset_Outpost(Clone)", output);
+    }
+
     // The ship is steered by keys: W holds full speed ahead (the ship sails away from the start port it lay at), E turns it.
     [Fact]
     public void TheShipIsSteeredByKeys()
@@ -125,7 +185,7 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
     // The clock runs (the era's time), ten times faster at the x10 speed, holds while paused by its key (P) and goes on when
     // unpaused; the sun follows the time of day. Every third game minute a random encounter beat brings one more of the
     // random encounters around the start port onto the map, beside the one the travel mode places at its start and the
-    // scripted patrol east of the port.
+    // scripted patrol and courier east of the port.
     [Fact]
     public void TheClockRunsSpeedsUpAndPausesAndGameMinutesBringEncounters()
     {
@@ -143,9 +203,25 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         var sun = output.Split('\n').Where(l => l.StartsWith("[host] Transform@sunlight.get_localEulerAngles")).ToArray();
         Assert.NotEqual(sun[0], sun[1]);
         var lists = output.Split("scene PersistenceScene");
-        int Random(string list) => list.Split('\n').Count(l => l.StartsWith("[TRAVEL] locationContainer/") && l.EndsWith("BattleLocationPoint") && !l.Contains("Border Patrol"));
+        int Random(string list) => list.Split('\n').Count(l => l.StartsWith("[TRAVEL] locationContainer/") && l.EndsWith("BattleLocationPoint") && !l.Contains("Border Patrol") && !l.Contains("Courier") && !l.Contains("Smuggler"));
         Assert.Contains("[TRAVEL] locationContainer/Border Patrol: Transform, BoxCollider, MoveAbleObject, BattleLocationPoint", lists[1]);
         Assert.Equal(1, Random(lists[1]));
         Assert.Equal(2, Random(lists[2]));
+    }
+
+    // A scripted encounter keeps to its hours (the convoy west of the harbour, 06:00 to 18:00): at 05:45 the travel scene has
+    // none; an hour's rest at the supply depot runs the clock into its hours, and sailing out of the port brings it onto the
+    // map (the travel scene's locations, the world map's markers).
+    [Fact]
+    public void TheClockBringsAScriptedEncounterOntoTheMapInItsHours()
+    {
+        var output = Docked("call ActionButton@DockButton OnClickActionButton", "frames 30", "call Button@SupplyDepotButton/button OnSubmit null", "frames 60",
+            "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup",
+            "frames 30", "list \"locationContainer/Morning\"", "call PortController LeavePort", "frames 900", "list Morning");
+        Assert.DoesNotContain("Exception", output);
+        var lists = output.Split("scene PersistenceScene");
+        Assert.DoesNotContain("[TRAVEL] locationContainer/Morning Convoy", lists[1]);
+        Assert.Contains("[TRAVEL] locationContainer/Morning Convoy: Transform, BoxCollider, MoveAbleObject, BattleLocationPoint", lists[2]);
+        Assert.Contains("[PersistenceScene] mapMarkerContainer/Morning Convoy_61", lists[2]);
     }
 }
