@@ -61,12 +61,13 @@ public class PvpSessionTests
         Until(pair, "call SceneController GetCurrentGameMode", "returned PVP\n");
         Until(pair, "call PVPBattleManager GetCurrentGameState", "returned GamePlay");
 
-        // The ships start heading the same way, each with the other off its bow: each turns towards the other and sails; the
-        // second, whose enemy is astern, fires as its guns come to bear, then the first fires too.
+        // The ships start heading the same way, each with the other off its bow: each turns towards the other and sails a little
+        // (holding on, they would sail past each other out of range); the second, whose enemy is astern, fires as its guns come
+        // to bear, then the first fires too.
         pair.A.Type(Places);
-        pair.A.Type("action ShipControl/TurnDirection -1 hold", "frames 100", "action ShipControl/TurnDirection -1 release", "key W hold");
+        pair.A.Type("action ShipControl/TurnDirection -1 hold", "frames 100", "action ShipControl/TurnDirection -1 release", "key W hold", "frames 60", "key W release");
         pair.B.Type(Places);
-        pair.B.Type("key E hold", "frames 300", "key E release", "key W hold", "key Space hold");
+        pair.B.Type("key E hold", "frames 300", "key E release", "key W hold", "frames 60", "key W release", "key Space hold");
         pair.A.Wait();
         pair.B.Wait();
         Until(pair, "call WeaponPart@Player1_ GetFiringState", "returned Reloading", false);
