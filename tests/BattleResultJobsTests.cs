@@ -38,6 +38,37 @@ public class BattleResultJobsTests
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
+    // Docked after the intro's warp and out again, the privateer off the harbour (its fleet row names no capture, so its
+    // ship is never taken) is fought as the raider is: the summary names the player the winner, the spoils of war hold the
+    // loot list's two items, all go to the hold, and back in TRAVEL the autosave keeps them beside the starter cargo.
+    [Fact]
+    public void AWinOverAShipNotCapturedGivesItsLoot()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = HostRun.Run(saves, HostRun.NewGame.Concat(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300",
+                "call TravelController WarpToSilberblum", "frames 900", "call PortController LeavePort", "frames 600",
+                "call BattleLocationPoint@Privateer Interaction BATTLE", "frames 420", "action OfficersControl/OfficerSkillSelection1",
+                "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill", "action ShipControl/Fire 1 hold",
+                "call Airship@Starter SetGodMode true", "frames 5400", "call TextMeshProUGUI@playerStateText get_text",
+                "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@remainingLootText get_text",
+                "call SpoilOfWarPanel ClickTransferAll", "call TextMeshProUGUI@remainingLootText get_text", "call SpoilOfWarPanel ClosePanel",
+                "frames 600", "call SceneController GetCurrentGameMode", "quit" }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("[host] TextMeshProUGUI@playerStateText.get_text returned <style=\"palegold2\">battle_summary_winner</style>", output);
+            Assert.Contains("[host] TextMeshProUGUI@remainingLootText.get_text returned <style=\"darkgray2\">( 2 surrender_item_left )</style>", output);
+            Assert.Contains("[host] TextMeshProUGUI@remainingLootText.get_text returned <style=\"darkgray2\">( 0 surrender_item_left )</style>", output);
+            Assert.Contains("[host] SceneController.GetCurrentGameMode returned TRAVEL", output);
+
+            var items = File.ReadAllText(Path.Combine(new DirectoryInfo(Path.Combine(saves, "AKA")).GetDirectories("a?")
+                .OrderBy(d => d.LastWriteTime).Last().FullName, "ItemWorld"));
+            Assert.Equal(2, items.Split("\"Id\":\"supply_crate\"").Length - 1);
+            Assert.Equal(2, items.Split("\"Id\":\"ration_pack\"").Length - 1);
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
     // Docked after the intro's warp and out again, the courier off the harbour is hailed as its conversation button does: BATTLE
     // shows its lines one click at a time, and the conversation's end takes the player back to TRAVEL.
     [Fact]
