@@ -235,7 +235,8 @@ namespace Host
         // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null; "field=none" one of the object's),
         // "new=ARGS" for an asset made with those arguments (an image's size), "row=NAME" for a template kept in the scene in a row of
         // that name under the holder (below);
-        // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters; a leading "TYPE;" gives an abstract
+        // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters, "mesh=X,Y,Z" a model's renderer with a
+        // mesh of that size around its object (the box the code measures a ship by); a leading "TYPE;" gives an abstract
         // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only, "SCENE:HOLDER TYPE.field" in one
         // scene only), where the holder's code fixes them; or a root component of the scenes (TYPE -> "field=value;...", "active=false"
         // for its object kept inactive at load; "SCENE:TYPE" in one scene only), or one beside a script (SCRIPT+TYPE).
@@ -373,6 +374,7 @@ namespace Host
             ["FiringArcManager.firingArcTemplate"] = "+FiringArcComponent;+MeshRenderer", // the arc drawn around each ship
             ["BoardingActionUI.boardingGaugePrefab"] = "+CanvasGroup", // the gauge over two ships in boarding range
             ["AirshipVFX.impactParticle"] = "subEmitters=2", // a hit's sparks (0) and a ramming's debris (1)
+            ["Airship.shipModel"] = "mesh=8,4,10", // the frigate's hull around its part grid (4 by 5 cells of 2 units)
             ["GameManager"] = "spawnDistance=600", // the enemy's distance at the battle's start, within the guns' range
             // The player's travel AI, the ships' AI states in battle and the officers' talents, which the skills name.
             ["AirshipManager"] = "cruiseState=PlayerAIBehavior/AirshipStates/CruiseState;battleState=EnemyAIBehavior/AirshipStates/BattleState;orbitConversationState=EnemyAIBehavior/AirshipStates/OrbitConversationState;"
@@ -879,6 +881,13 @@ namespace Host
                         for (int i = 0; i < int.Parse(pair[1]); i++)
                             ((ParticleSystem)o).subEmitters.AddSubEmitter(new GameObject("SubEmitter" + i) { transform = { parent = go.transform } }.AddComponent<ParticleSystem>(),
                                 ParticleSystemSubEmitterType.Birth, ParticleSystemSubEmitterProperties.InheritNothing);
+                        continue;
+                    }
+                    if (pair[0] == "mesh")
+                    {
+                        var v = pair[1].Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                        go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = go.name, bounds = new Bounds(Vector3.zero, new Vector3(v[0], v[1], v[2])) };
+                        go.AddComponent<MeshRenderer>();
                         continue;
                     }
                     if (pair[0] == "under" || pair[0] == "new" || pair[0] == "row") continue;

@@ -11,7 +11,7 @@ public class BattleResultJobsTests
     // whole (the frigate kept afloat as the debug console's GodMode 1 keeps it, since which ship's bridge is shot out first
     // rests on the random draws): the summary names the player the winner, the capture panel adds the raider to the fleet, the spoils of war close
     // back to travel and the intro's end docks at the port, which autosaves; the next start continues from that save with the
-    // raider as the first escort.
+    // raider as the first escort. The sinking raider's position stays a number.
     [Fact]
     public void AWinGivesTheResultAndACapturedShipThatTheAutosaveKeeps()
     {
@@ -20,12 +20,13 @@ public class BattleResultJobsTests
         {
             var output = HostRun.Run(saves, HostRun.NewGame.Concat(Intro).Concat(new[] { "frames 120",
                 "action OfficersControl/OfficerSkillSelection1", "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill",
-                "action ShipControl/Fire 1 hold", "call Airship@Starter SetGodMode true", "frames 5400", "call TextMeshProUGUI@playerStateText get_text",
+                "action ShipControl/Fire 1 hold", "call Airship@Starter SetGodMode true", "frames 5400", "call Rigidbody@Raider get_position", "call TextMeshProUGUI@playerStateText get_text",
                 "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@ShipCaptureRow(Clone)/actionButtonActionText get_text",
                 "call Button@BATTLE/nextButton#1 OnSubmit null", "frames 60", "call SpoilOfWarPanel ClosePanel", "frames 600",
                 "call SceneController GetCurrentGameMode", "frames 900", "call SceneController GetCurrentGameMode", "quit" }).ToArray());
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("BattleConclusionSequence : Victory", output);
+            Assert.Matches(@"\[host\] Rigidbody@Raider.get_position returned \(-?\d+\.\d+, -\d+\.\d+, -?\d+\.\d+\)", output); // sinking, not NaN
             Assert.Contains("[host] TextMeshProUGUI@playerStateText.get_text returned <style=\"palegold2\">battle_summary_winner</style>", output);
             Assert.Contains("[host] TextMeshProUGUI@ShipCaptureRow(Clone)/actionButtonActionText.get_text returned <style=palegold2>battle_summary_addtofleet</style>", output);
             Assert.Contains("[host] SceneController.GetCurrentGameMode returned TRAVEL", output);
