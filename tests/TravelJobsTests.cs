@@ -203,7 +203,7 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         var sun = output.Split('\n').Where(l => l.StartsWith("[host] Transform@sunlight.get_localEulerAngles")).ToArray();
         Assert.NotEqual(sun[0], sun[1]);
         var lists = output.Split("scene PersistenceScene");
-        int Random(string list) => list.Split('\n').Count(l => l.StartsWith("[TRAVEL] locationContainer/") && l.EndsWith("BattleLocationPoint") && !l.Contains("Border Patrol") && !l.Contains("Courier") && !l.Contains("Smuggler"));
+        int Random(string list) => list.Split('\n').Count(l => l.StartsWith("[TRAVEL] locationContainer/") && l.EndsWith("BattleLocationPoint") && !l.Contains("Border Patrol") && !l.Contains("Courier") && !l.Contains("Smuggler") && !l.Contains("Privateer"));
         Assert.Contains("[TRAVEL] locationContainer/Border Patrol: Transform, BoxCollider, MoveAbleObject, BattleLocationPoint", lists[1]);
         Assert.Equal(1, Random(lists[1]));
         Assert.Equal(2, Random(lists[2]));
