@@ -50,9 +50,9 @@ public class HarvestableLocationPoint : EncounterLocationPoint
 			moveSpeed = 2.7f;
 		}
 		// The places tool's scene has the player's data but no player ship.
-		if (PlayerManager.Inst != null && PlayerManager.Inst.Airship.GetPlayerShip() != null)
+		Airship playerShip = PlayerManager.Inst != null ? PlayerManager.Inst.Airship.GetPlayerShip() : null;
+		if (playerShip != null)
 		{
-			Airship playerShip = PlayerManager.Inst.Airship.GetPlayerShip();
 			// Heads toward where the player ship was at init time, flattened to the horizontal
 			// plane so the point never climbs or sinks.
 			moveDirection = playerShip.Position() - originScenePos;

@@ -24,19 +24,21 @@ public class BattleJobsTests
     {
         var samples = Enumerable.Range(0, 6).SelectMany(i => new[] { "frames 150", "call WeaponPart@Raider get_FiringState", "call WeaponPart@Starter get_FiringState" });
         var output = Run(new[] { "frames 120", "call SceneController GetCurrentGameMode", "call GameManager GetCurrentGameState",
-            "call Airship@Raider Position", "call WeaponPart@Starter get_FinalCooldownBetweenVolley",
+            "call Airship@Raider Position", "call Airship@Starter Position", "call WeaponPart@Starter get_FinalCooldownBetweenVolley",
             "action OfficersControl/OfficerSkillSelection1", "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill",
-            "call WeaponPart@Starter get_FinalCooldownBetweenVolley", "action ShipControl/Fire 1 hold" }.Concat(samples).Append("call Airship@Raider Position").ToArray());
+            "call WeaponPart@Starter get_FinalCooldownBetweenVolley", "action ShipControl/Fire 1 hold" }.Concat(samples).Append("call Airship@Raider Position").Append("call Airship@Starter Position").ToArray());
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned BATTLE", output);
         Assert.Contains("[host] GameManager.GetCurrentGameState returned GamePlay", output);
         Assert.Contains("[host] WeaponPart@Starter.get_FinalCooldownBetweenVolley returned 2", output);
         Assert.Contains("[host] WeaponPart@Starter.get_FinalCooldownBetweenVolley returned 1.5", output);
-        var positions = output.Split('\n').Where(l => l.StartsWith("[host] Airship@Raider.Position returned")).ToArray();
-        Assert.Equal(2, positions.Length);
-        Assert.NotEqual(positions[0], positions[1]);
         foreach (var ship in new[] { "Raider", "Starter" })
+        {
+            var positions = output.Split('\n').Where(l => l.StartsWith($"[host] Airship@{ship}.Position returned")).ToArray();
+            Assert.Equal(2, positions.Length);
+            Assert.NotEqual(positions[0], positions[1]);
             Assert.Contains(output.Split('\n'), l => l.StartsWith($"[host] WeaponPart@{ship}.get_FiringState returned") && !l.Contains("Idle"));
+        }
     }
 
     // The raider's AI type (Pirate, fleet row 0) waits through the opening talk; once the battle is on, its StartBattle
@@ -104,10 +106,11 @@ public class BattleJobsTests
     [Fact]
     public void ALossShowsGameOverAndReloadsTheAutosave()
     {
-        var output = Run("frames 10800", "call TextMeshProUGUI@defeatText get_text", "call Button@loadAutoSave OnSubmit null", "frames 1200",
+        var output = Run("frames 10800", "call TextMeshProUGUI@defeatText get_text", "call Canvas@gameOverPanel get_enabled", "call Button@loadAutoSave OnSubmit null", "frames 1200",
             "call SceneController GetCurrentGameMode", "call GameManager GetCurrentGameState");
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("[host] TextMeshProUGUI@defeatText.get_text returned battle_summary_defeat", output);
+        Assert.Contains("[host] Canvas@gameOverPanel.get_enabled returned True", output);
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned BATTLE", output);
         Assert.Contains("[host] GameManager.GetCurrentGameState returned GamePlay", output);
     }
