@@ -39,8 +39,8 @@ public class BattleResultJobsTests
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
-    // Docked after the intro's warp and out again, the privateer off the harbour (its fleet row names no capture, so its
-    // ship is never taken) is fought as the raider is: the summary names the player the winner, the spoils of war hold the
+    // Docked after the intro's warp, an hour's rest brings the day, and out again the privateer off the harbour (its fleet row
+    // names no capture, so its ship is never taken) is fought as the raider is: the summary names the player the winner, the spoils of war hold the
     // loot list's two items, all go to the hold, and back in TRAVEL the autosave keeps them beside the starter cargo.
     [Fact]
     public void AWinOverAShipNotCapturedGivesItsLoot()
@@ -49,8 +49,10 @@ public class BattleResultJobsTests
         try
         {
             var output = HostRun.Run(saves, HostRun.NewGame.Concat(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300",
-                "call TravelController WarpToSilberblum", "frames 900", "call PortController LeavePort", "frames 600",
-                "call BattleLocationPoint@Privateer Interaction BATTLE", "frames 420", "action OfficersControl/OfficerSkillSelection1",
+                "call TravelController WarpToSilberblum", "frames 900", "call ActionButton@DockButton OnClickActionButton", "frames 30",
+                "call Button@SupplyDepotButton/button OnSubmit null", "frames 60", "call Button@plusHourButton OnSubmit null", "frames 5",
+                "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup", "frames 30",
+                "call PortController LeavePort", "frames 600", "call BattleLocationPoint@Privateer Interaction BATTLE", "frames 420", "action OfficersControl/OfficerSkillSelection1",
                 "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill", "action ShipControl/Fire 1 hold",
                 "call Airship@Starter SetGodMode true", "frames 5400", "call TextMeshProUGUI@playerStateText get_text",
                 "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@remainingLootText get_text",
