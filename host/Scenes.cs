@@ -356,17 +356,18 @@ namespace Host
             ["IslandsSpawner"] = "playerRadius=5;playerOuterRadius=6;islandRadius=1;scale=10", // scale as its comment gives it
             ["MapGeneratorManager"] = "worldGridSize=1024;resolution=128;groundHeight=400;updateInterval=1", // the sizes its comments give
             ["TerrainGenerator.surfaceScript"] = "none", // the island's surface clones belong to the travel scene's cloud stack
-            ["ProceduralIsland.heightMapGenerator"] = "resolution=128",
+            ["TestRiverGenerator"] = "colorMapTexture=ProceduralGeneration/IslandColorMap", // an island (red above 0) of its resolution, 256 (FlattenColorArray, DrawTexture)
+            ["MapGeneratorManager.heigthMapGenerator"] = "shapeSettings=ProceduralGeneration/HeightShape", // one noise layer, shifted per tile
+            ["ProceduralIsland.heightMapGenerator"] = "resolution=128;shapeSettings=ProceduralGeneration/HeightShape",
             ["ProceduralIsland.moistureMapGenerator"] = "resolution=128",
             ["PortPreviewManager.portData"] = "fileName=Databox/GameDataCenter/ports_travel.json;selectedApplicationPath=1", // the ports table (SetupPort)
-            ["TestRiverGenerator.colorMapTexture"] = "new=256,256", // a colour map of its resolution (FlattenColorArray, DrawTexture)
             ["TestVfxComponent.buttonTemplate"] = "Text/+UnityEngine.UI.Text",
             ["TestBedCamera.testShipObject"] = "+PlayerShipMovementController;Ship/+Rigidbody", // the ship's model its first child
             ["TestProjectilesMove"] = "position=0,0,-10", // ten units before its target, which it flies at
             ["TestProjectilesMove:Rigidbody"] = "useGravity=false",
             ["TestProjectilesMove.muzzlePrefab"] = "+ParticleSystem", // an effect lives for its particle system's duration
             ["TestProjectilesMove.hitPrefab"] = "+ParticleSystem",
-            ["TestIslandLocationPoint.heightMapGenerator"] = "resolution=128",
+            ["TestIslandLocationPoint.heightMapGenerator"] = "resolution=128;shapeSettings=ProceduralGeneration/HeightShape",
             ["TestIslandLocationPoint.moistureMapGenerator"] = "resolution=128",
             ["TestIslandLocationPoint.terrainGenerator"] = "under=holder/Top", // TerrainGenerator.Generate takes the island as its parent's parent
             ["TestIslandLocationPoint.bottomTerrainGenerator"] = "under=holder/Bottom",

@@ -120,6 +120,24 @@ public class ProceduralTests : IDisposable
         Assert.Empty(VectorGeometries.ClippingGrometry(ring, new Coord(50, 50), new Coord(60, 60)));
     }
 
+    // The river test bed's colour map, an island (land where red is above 0), gets rivers drawn from its shore inland.
+    [Fact]
+    public void TheRiverTestBedDrawsRiversOnItsIsland()
+    {
+        var bed = Stage.Add<TestRiverGenerator>();
+        bed.colorMapTexture = Resources.Load<Texture2D>("ProceduralGeneration/IslandColorMap");
+        bed.riverSettings = new RiverSettings();
+        bed.riverSR = new GameObject("riverSR") { transform = { parent = bed.transform } }.AddComponent<SpriteRenderer>();
+        bed.originalSR = new GameObject("originalSR") { transform = { parent = bed.transform } }.AddComponent<SpriteRenderer>();
+        Engine.RunFrames(1);
+
+        int inland = 0;
+        for (int y = 0; y < 256; y++)
+            for (int x = 0; x < 256; x++)
+                if (bed.riverSR.sprite.texture.GetPixel(x, y) == Color.white && bed.colorMapTexture.GetPixel(x, y).r > 0) inland++;
+        Assert.True(inland > 100, inland.ToString());
+    }
+
     [Fact]
     public void MeshDataBuildsTwoTrianglesPerCellWithScaledHeights()
     {

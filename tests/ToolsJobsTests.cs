@@ -269,15 +269,21 @@ public class ToolsJobsTests
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
-    // The island's height map feeds its terrain, split in tiles of at most 100 samples, and the trees' terrain.
+    // The island's height map, its shape settings' noise, feeds its terrain, split in tiles of at most 100 samples, and the
+    // trees' terrain; the heights rise and fall over a tile, and another seed gives other heights.
     [Fact]
     public void ProceduralIslandBuildsItsTerrainFromItsHeightMap()
     {
-        var output = Run("ProceduralIsland", "frames 30", "list ProceduralIsland", "quit");
+        var output = Run("ProceduralIsland", "frames 30", "list ProceduralIsland", "call \"MeshRenderer@TopTerrain Mesh (1,1)\" get_bounds",
+            "call MapGenerator@heightMapGenerator Generate 7", "frames 30", "call \"MeshRenderer@TopTerrain Mesh (1,1)\" get_bounds", "quit");
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("ProceduralIsland/Terrain/TerrainGenerator/Generated TopTerrain (0, 0)/TopTerrain Mesh (1,1) (0, 0) of : Transform, MeshFilter, MeshRenderer", output);
         Assert.DoesNotContain("TopTerrain Mesh (2,", output);
         Assert.Contains("container/Tree Terrain: Transform, Terrain, TerrainCollider", output);
+        var heights = Regex.Matches(output, @"get_bounds returned Center: .*, Extents: \([-\d.]+, ([-\d.]+), ");
+        Assert.Equal(2, heights.Count);
+        Assert.True(float.Parse(heights[0].Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 0, heights[0].Value);
+        Assert.NotEqual(heights[0].Value, heights[1].Value);
     }
 
     // Shift with an arrow loads a port row's prefab in place of the one shown (the same row, then the next); an arrow alone

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.Resources and TextAsset: reads assets/Resources. Text files give TextAssets, JSON (or .asset)
 // files ScriptableObjects of the asked type, or of the class their "m_Script" names (an asset of a subclass); a reference
 // to another asset is its path under Resources, as Load takes it. Art files give a blank placeholder of the asked type if their kind fits
-// (images: Texture/Sprite, .wav/.ogg/.mp3: AudioClip, .prefab: GameObject, .mat: Material; other extensions: any type).
+// (images: Texture/Sprite, .wav/.ogg/.mp3: AudioClip, .prefab: GameObject, .mat: Material; other extensions: any type); a PNG
+// asked for as a texture gives its pixels (a data image, such as a colour map a generator reads).
 // Nothing is returned where no file exists. Resources.CreatePlaceholder(type, name) (also for the host) makes such a blank;
 // a GameObject or component placeholder is an asset like a prefab (its root a RectTransform, which serves UI and 3D alike):
 // in no scene, never awake, Instantiate gives live copies.
@@ -113,7 +114,8 @@ namespace UnityEngine
                 o = so;
             }
             else if (text || ext == ".asset" || kinds.TryGetValue(ext, out var ks) && !ks.Any(k => k.IsAssignableFrom(type))) return null;
-            else o = CreatePlaceholder(type, Path.GetFileNameWithoutExtension(file));
+            // A PNG asked for as a texture gives its pixels (an empty file, missing art, a blank texture).
+            else o = (ext == ".png" && type.IsAssignableFrom(typeof(Texture2D)) ? Networking.Png.Decode(File.ReadAllBytes(file)) : null) ?? CreatePlaceholder(type, Path.GetFileNameWithoutExtension(file));
             if (o == null) return null;
             if (ext == ".prefab") FillPrefab?.Invoke(Path.ChangeExtension(Path.GetRelativePath(Root, file), null).Replace('\\', '/'), o as GameObject ?? ((Component)o).gameObject);
             o.name = Path.GetFileNameWithoutExtension(file);
