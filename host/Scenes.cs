@@ -87,7 +87,7 @@ namespace Host
             ["PortPreview"] = new[] { "PortPreviewManager", "camPos=", "camPos/camRot/Main Camera=Camera#MainCamera" },
             ["TestRiverGenerator"] = new[] { "TestRiverGenerator" },
             // The airship rigging test bed: the test ship (its player mode takes the keys) and the camera following it.
-            ["TestAirshipRigging"] = new[] { "TestAirshipRigging", "DebugConsoleManager", "Main Camera=Camera+TestCameraFollow#MainCamera" },
+            ["TestAirshipRigging"] = new[] { "TestAirshipRigging", "DebugConsoleManager", "LocalizationManager", "Main Camera=Camera+TestCameraFollow#MainCamera" },
             // The effects test bed: a button per explosion and per projectile of the table, fired from the bullet pool.
             ["TestVfxComponent"] = new[] { "SceneController", "GameDataCenter", "GameDataCenter/ProjectilesDataManager", "VisualEffectManager", "BulletPoolManager", "ProjectilesManager",
                 "TestVfxComponent", "Main Camera=Camera#MainCamera" },
@@ -231,7 +231,7 @@ namespace Host
         // Values a scene gives the object behind a field (HOLDER TYPE.field -> "field=value;..." (an asset field's value is its
         // path under Resources (an asset list's, their paths separated by ","), else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
-        // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
+        // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path; likewise), "under=holder" for an object
         // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null; "field=none" one of the object's),
         // "new=ARGS" for an asset made with those arguments (an image's size), "row=NAME" for a template kept in the scene in a row of
         // that name under the holder (below);
@@ -362,9 +362,12 @@ namespace Host
             ["ProceduralIsland.moistureMapGenerator"] = "resolution=128",
             ["PortPreviewManager.portData"] = "fileName=Databox/GameDataCenter/ports_travel.json;selectedApplicationPath=1", // the ports table (SetupPort)
             ["TestVfxComponent.buttonTemplate"] = "Text/+UnityEngine.UI.Text",
-            ["TestBedCamera.testShipObject"] = "+PlayerShipMovementController;Ship/+Rigidbody", // the ship's model its first child
+            // The ship's model its first child, its body as the controller's top speed works it out (drag 1, mass 100), an airship's: no gravity.
+            ["TestBedCamera.testShipObject"] = "+PlayerShipMovementController;Ship/+Rigidbody;mass=100;drag=1;useGravity=false",
             ["TestProjectilesMove"] = "position=0,0,-10", // ten units before its target, which it flies at
             ["TestProjectilesMove:Rigidbody"] = "useGravity=false",
+            ["TestMove+Rigidbody"] = "useGravity=false", // the worldGenTest airship flies level
+            ["TestParticleMovement+Rigidbody"] = "useGravity=false", // pushed on the level by the arrow keys' axes
             ["TestProjectilesMove.muzzlePrefab"] = "+ParticleSystem", // an effect lives for its particle system's duration
             ["TestProjectilesMove.hitPrefab"] = "+ParticleSystem",
             ["TestIslandLocationPoint.heightMapGenerator"] = "resolution=128;shapeSettings=ProceduralGeneration/HeightShape",
@@ -896,7 +899,7 @@ namespace Host
                     if (pair[0].Contains("/+"))
                     {
                         var child = pair[0].Substring(0, pair[0].IndexOf("/+"));
-                        Animate(Child(go, child).AddComponent(FindType(pair[0].Substring(child.Length + 2))));
+                        Animate(o = Child(go, child).AddComponent(FindType(pair[0].Substring(child.Length + 2))));
                         continue;
                     }
                     object at = o;

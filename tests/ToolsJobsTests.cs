@@ -390,18 +390,21 @@ public class ToolsJobsTests
         Assert.Contains("riverSR: RectTransform, SpriteRenderer", output);
     }
 
-    // The camera rig follows the test ship that W, then D, pushes forward and to the right.
+    // The camera rig follows the test ship that W, then D, pushes forward and to the right, level; its top speed is where drag 1
+    // balances the thrust of 2000 on its mass of 100, (2000 / 1 - 0.02 * 2000) / 100 = 19.6 m/s.
     [Fact]
     public void CameraTestBedFollowsTheShip()
     {
         var output = Run("TestBedCamera", "frames 5", "key W hold", "frames 120", "key W release", "call TestBedCamera GetCameraWorldPos",
             "key D hold", "frames 120", "key D release", "call TestBedCamera GetCameraWorldPos", "quit");
         Assert.DoesNotContain("Exception", output);
+        Assert.Contains("Max. Speed: 70.56 Km/H", output);
         var positions = Regex.Matches(output, @"GetCameraWorldPos returned \(([-\d.]+), ([-\d.]+), ([-\d.]+)\)");
         Assert.Equal(2, positions.Count);
         float X(int i) => float.Parse(positions[i].Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
         float Z(int i) => float.Parse(positions[i].Groups[3].Value, System.Globalization.CultureInfo.InvariantCulture);
         Assert.True(Z(0) > 0 && X(0) == 0, positions[0].Value);
         Assert.True(X(1) > 0 && Z(1) > Z(0), positions[1].Value);
+        Assert.All(positions, p => Assert.Equal("0.00", p.Groups[2].Value));
     }
 }
