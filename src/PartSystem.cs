@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// The ship's parts on its grid. A part sits in Parts at its anchor cell; PartList and
 /// ColliderList hold the parts and their colliders in the same order. PartList is null until the
-/// parts are created.
+/// parts are created; ColliderList is empty until then.
 /// </summary>
 public class PartSystem
 {
@@ -17,7 +17,7 @@ public class PartSystem
 
     public GenericPart[,] Parts { get; private set; }
     public List<GenericPart> PartList { get; private set; }
-    public List<BoxCollider> ColliderList { get; private set; }
+    public List<BoxCollider> ColliderList { get; private set; } = new List<BoxCollider>();
 
     public PartSystem(Airship airship)
     {

@@ -317,12 +317,13 @@ public class ToolsJobsTests
         Assert.Contains("BulletPoolManager/RegularProjectile(Clone)_1: ", output);
     }
 
-    // The rigging test ship flies forward on W and turns on A; the camera keeps its distance behind and above it.
+    // The rigging test ship flies forward on W and turns on A; the camera keeps its distance behind and above it; K sinks it.
     [Fact]
     public void RiggingTestBedFliesTheTestShip()
     {
         var output = Run("TestAirshipRigging", "frames 5", "key W hold", "frames 60", "key W release", "call Transform@/TestAirshipRigging get_position",
-            "call \"Transform@/Main Camera\" get_position", "key A hold", "frames 60", "key A release", "call Transform@/TestAirshipRigging get_eulerAngles", "quit");
+            "call \"Transform@/Main Camera\" get_position", "key A hold", "frames 60", "key A release", "call Transform@/TestAirshipRigging get_eulerAngles",
+            "key K", "frames 60", "call Transform@/TestAirshipRigging get_position", "quit");
         Assert.DoesNotContain("Exception", output);
         var ship = Regex.Match(output, @"TestAirshipRigging.get_position returned \(0.00, 0.00, ([\d.]+)\)");
         Assert.True(ship.Success && float.Parse(ship.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 0, output);
@@ -330,6 +331,7 @@ public class ToolsJobsTests
         Assert.True(camera.Success, output);
         Assert.Equal(float.Parse(ship.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) + 163.30f, float.Parse(camera.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), 1);
         Assert.Matches(@"get_eulerAngles returned \(0.00, (2|3)\d\d\.\d\d, 0.00\)", output);
+        Assert.Matches(@"TestAirshipRigging.get_position returned \(-?[\d.]+, -[\d.]+, -?[\d.]+\)", output);
     }
 
     // The movement test beds: the arrow keys' axis pushes a body to the right; an object follows the mouse in front of the camera.
