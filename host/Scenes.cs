@@ -141,6 +141,7 @@ namespace Host
             ["OfficerCareerSkillTray.passiveLinePoses"] = 5,
             ["QuestLogPanel.QuestLogTabs"] = 5, // "11 entries with 5 tabs gives (11-1)/5 = 2"
             ["SaveLoadPanel.detailShipSlot"] = (int)Airship.AirshipType.LENGTH, // the flagship and two escorts
+            ["ProductionFacilityPanel.hideObjects"] = 1, // the order controls, hidden while the facility needs an upgrade
             ["ShipTransferPanel.locations"] = 10, // maxSlotPerPage
             ["SaveLoadSlot.badgeImageLibrary"] = Enum.GetValues(typeof(StarterShipBlueprintVisualize.Nation)).Length * 3, // a badge per nation and career (3 careers)
             ["TradingItemButton.shipColorBG"] = typeof(AirframeClass),
@@ -232,7 +233,7 @@ namespace Host
         // path under Resources (an asset list's, their paths separated by ","), else names a blank asset or is its type's default; an input action reference's is MAP/ACTION of
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path), "under=holder" for an object
-        // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH), "none" for a field the scene leaves empty (its code checks for null; "field=none" one of the object's),
+        // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH; "at=holder/PATH" for that child itself), "none" for a field the scene leaves empty (its code checks for null; "field=none" one of the object's),
         // "new=ARGS" for an asset made with those arguments (an image's size), "row=NAME" for a template kept in the scene in a row of
         // that name under the holder (below);
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters, "mesh=X,Y,Z" a model's renderer with a
@@ -281,6 +282,9 @@ namespace Host
             ["MainMenuController.loadGamePanel"] = "panelMode=Load",
             ["GameOverManager.loadGamePanel"] = "panelMode=Load",
             ["ShipSlotToggle.airframeSprite"] = "under=holder/Frame", // EnableFrameSprite shows or hides the group it sits in
+            ["ProductionFacilityPanel.hideObjects"] = "at=holder/OrderControls", // the group the order buttons sit in
+            ["ProductionFacilityPanel.placeOrderButton"] = "under=holder/OrderControls",
+            ["ProductionFacilityPanel.inactivePlaceOrderButton"] = "under=holder/OrderControls",
             ["ShipEditorLoadoutManager.shipGridPanel"] = "+UiTransitionComponent", // its transition in as the editor starts
             ["ShipEditorManager.shipGridPanel"] = "+UiTransitionComponent",
             ["DriveSimulatorManager.volCloudTransform"] = "+MeshRenderer", // the test drive's cloud layer, drawn in the transparent queue
@@ -764,6 +768,9 @@ namespace Host
             {
                 var set = Set.GetValueOrDefault(sceneName + ":" + key) ?? Set.GetValueOrDefault(key);
                 if (set == "none") return null;
+                // "at=holder/PATH": the holder's child at that path itself, a group that other fields' objects sit in.
+                var at = set?.Split(';').FirstOrDefault(p => p.StartsWith("at=holder/"))?.Substring(10);
+                if (at != null && owners.LastOrDefault() is Component holder) return Child(holder.gameObject, at);
                 // "row=NAME": a template the scene keeps hidden in a row under the holder, where the code clones it ("*" names
                 // what the code keeps when it clears the row).
                 var row = set?.Split(';').FirstOrDefault(p => p.StartsWith("row="))?.Substring(4);

@@ -138,6 +138,17 @@ public class PortJobsTests
         Assert.DoesNotContain(discard, lists[2]);
     }
 
+    // The workshop before it is built needs an upgrade: its order controls are hidden and a press on the order button places
+    // nothing.
+    [Fact]
+    public void AnUnbuiltWorkshopHidesItsOrderButton()
+    {
+        var output = Run(Steps(Open("Manufactories", "Workshop"), "call Button@placeOrderButton get_isActiveAndEnabled",
+            "call Button@placeOrderButton OnSubmit null", "frames 30"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] Button@placeOrderButton.get_isActiveAndEnabled returned False", output);
+    }
+
     // The workshop is built, its one recipe ordered: the order waits while the warehouse holds no supply crate, starts once
     // one is moved there, and after an hour's rest (game time passing) its four ration packs are in the warehouse.
     [Fact]
