@@ -88,7 +88,10 @@ namespace Host
                 case "type":
                     var field = EventSystem.current?.currentSelectedGameObject?.GetComponent<TMPro.TMP_InputField>();
                     if (field == null) { Console.WriteLine("[host] no input field selected"); break; }
-                    field.text += string.Join(" ", words.Skip(1));
+                    // The text goes in over the selection (all of it once the field is activated), the caret at the end.
+                    int from = Math.Min(field.selectionAnchorPosition, field.selectionFocusPosition);
+                    field.text = field.text.Remove(from, Math.Abs(field.selectionFocusPosition - field.selectionAnchorPosition)).Insert(from, string.Join(" ", words.Skip(1)));
+                    field.MoveTextEnd(false);
                     Frames(1);
                     break;
                 case "call":

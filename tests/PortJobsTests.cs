@@ -282,6 +282,27 @@ public class PortJobsTests
         Assert.Contains("[PORT] facilitiesBuildingContainer/DockButton: RectTransform, ActionButton, ParentNotifyableUI", output);
     }
 
+    // The flagship renamed by typing its new name over the old one and Enter: the roster shows it, and a save made from the
+    // side settings holds it.
+    [Fact]
+    public void AShipIsRenamedByTypingItsName()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = HostRun.Run(saves, Steps(HostRun.NewGame, ToPort,
+                "call PersistencePanel OpenShipRoster", "frames 60", "call ShipsRosterPanel OnClickRename", "type Sky Lark", "key Enter", "frames 10",
+                "call TextMeshProUGUI@shipNameText get_text", "call ShipsRosterPanel ClosePopup", "frames 30",
+                "call PersistencePanel OpenSettingPanel", "frames 30", "call InGameSideSettingsPanel OnClickSaveGame", "frames 30",
+                "call SaveLoadSlot@newSaveSlot OnSlotToggled true", "call SaveLoadPanel@saveGamePanel OnSaveLoadButtonClicked", "frames 60", "quit"));
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("[host] TextMeshProUGUI@shipNameText.get_text returned Sky Lark", output);
+            var ships = JObject.Parse(File.ReadAllText(Path.Combine(saves, "AKA", "0", "Ships")));
+            Assert.Equal("Sky Lark", (string)ships["Ships"]["0"]["Ship"][0]["ShipName"]);
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
     // The flagship is renamed; the second-hand frigate is bought (with the hold's crate and ration sold to pay for it) and
     // joins as an escort, and while in the fleet it cannot be sent away; taken out of the fleet, it is sent to the outpost
     // (opened by the harbour master's contract), arrives there during an hour's rest, is sent back, and on its way here is sold.

@@ -1,9 +1,11 @@
 // Stand-in for TextMesh Pro's input field and dropdown: they hold their text, options and value and fire their events when set, focused or submitted.
+// A field activated is the selected object with its text selected (typing replaces it), and Enter ends its edit.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -40,6 +42,8 @@ namespace TMPro
             m_Text = value;
             if (textComponent != null) textComponent.text = value;
             caretPosition = stringPosition = Math.Min(stringPosition, value.Length);
+            selectionAnchorPosition = Math.Min(selectionAnchorPosition, value.Length);
+            selectionFocusPosition = Math.Min(selectionFocusPosition, value.Length);
             if (sendCallback) onValueChanged.Invoke(value);
         }
 
@@ -47,6 +51,14 @@ namespace TMPro
         {
             if (!IsActive() || !IsInteractable() || isFocused) return;
             isFocused = true;
+            selectionAnchorPosition = 0;
+            caretPosition = stringPosition = selectionFocusPosition = m_Text.Length;
+            if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != gameObject) EventSystem.current.SetSelectedGameObject(gameObject);
+        }
+
+        protected virtual void LateUpdate()
+        {
+            if (isFocused && Keyboard.current.enterKey.wasPressedThisFrame) { onSubmit.Invoke(m_Text); DeactivateInputField(); }
         }
 
         public void DeactivateInputField(bool clearSelection = false)
