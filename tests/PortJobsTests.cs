@@ -34,6 +34,7 @@ public class PortJobsTests
     const string Offer = "TradingItemButton(Clone)";
     const int Frigate = 0, Crate = 9, Ration = 10, HoldCrate = 11, HoldRation = 12;
     const string Money = "call TextMeshProUGUI@currentMissionText get_text";
+    const string Speech = "call TextMeshProUGUI@PersistenceScene/messageText get_text"; // the merchant's speech bubble
 
     static string[] Steps(params object[] steps) => steps.SelectMany(s => s as string[] ?? new[] { (string)s }).ToArray();
 
@@ -73,7 +74,7 @@ public class PortJobsTests
     }
 
     // Two ration packs bought and one sold: the money and the stocks change when the trade closes; the frigate then costs
-    // more than is left and is refused.
+    // more than is left and is refused, in the merchant's line for it.
     [Fact]
     public void BuyingTwoItemsAndSellingOneChangesMoneyAndStock()
     {
@@ -82,7 +83,7 @@ public class PortJobsTests
             $"call TextMeshProUGUI@{Offer}/itemNameText#{Frigate} get_text", $"call TextMeshProUGUI@{Offer}/itemNameText#{Ration} get_text",
             Click($"{Offer}/button#{Ration}"), Click($"{Offer}/button#{Ration}"),
             $"call TradingItemButton@{Offer}#{HoldRation} get_RefID", Click($"{Offer}/button#{HoldRation}"), Click($"{Offer}/button#{Frigate}"),
-            "call MerchantPanel ClosePopup", "frames 30", Money,
+            "frames 60", Speech, "call MerchantPanel ClosePopup", "frames 30", Money,
             Open("CommunityPlaza", "TradingHouse"),
             $"call TextMeshProUGUI@{Offer}/stackableCountText#{Frigate} get_text", $"call TextMeshProUGUI@{Offer}/stackableCountText#{Ration} get_text",
             $"call TextMeshProUGUI@{Offer}/stackableCountText#{HoldRation} get_text"));
@@ -90,6 +91,7 @@ public class PortJobsTests
         Assert.Contains($"[host] TextMeshProUGUI@{Offer}/itemNameText#{Frigate}.get_text returned Tramp Frigate", output);
         Assert.Contains($"[host] TextMeshProUGUI@{Offer}/itemNameText#{Ration}.get_text returned Ration Pack", output);
         Assert.Contains($"[host] TradingItemButton@{Offer}#{HoldRation}.get_RefID returned ration_pack", output);
+        Assert.Contains("[host] TextMeshProUGUI@PersistenceScene/messageText.get_text returned merchant_playerfund", output);
         Assert.Contains("[host] TextMeshProUGUI@currentMissionText.get_text returned 976", output);
         Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#{Frigate}.get_text returned 1", output);
         Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#{Ration}.get_text returned 8", output);
