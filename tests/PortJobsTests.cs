@@ -34,6 +34,7 @@ public class PortJobsTests
     const string Offer = "TradingItemButton(Clone)";
     const int Frigate = 0, Crate = 9, Ration = 10, HoldCrate = 11, HoldRation = 12;
     const string Money = "call TextMeshProUGUI@currentMissionText get_text";
+    const string Speech = "call TextMeshProUGUI@PersistenceScene/messageText get_text"; // the merchant's speech bubble
 
     static string[] Steps(params object[] steps) => steps.SelectMany(s => s as string[] ?? new[] { (string)s }).ToArray();
 
@@ -73,7 +74,7 @@ public class PortJobsTests
     }
 
     // Two ration packs bought and one sold: the money and the stocks change when the trade closes; the frigate then costs
-    // more than is left and is refused.
+    // more than is left and is refused, in the merchant's line for it.
     [Fact]
     public void BuyingTwoItemsAndSellingOneChangesMoneyAndStock()
     {
@@ -82,7 +83,7 @@ public class PortJobsTests
             $"call TextMeshProUGUI@{Offer}/itemNameText#{Frigate} get_text", $"call TextMeshProUGUI@{Offer}/itemNameText#{Ration} get_text",
             Click($"{Offer}/button#{Ration}"), Click($"{Offer}/button#{Ration}"),
             $"call TradingItemButton@{Offer}#{HoldRation} get_RefID", Click($"{Offer}/button#{HoldRation}"), Click($"{Offer}/button#{Frigate}"),
-            "call MerchantPanel ClosePopup", "frames 30", Money,
+            "frames 60", Speech, "call MerchantPanel ClosePopup", "frames 30", Money,
             Open("CommunityPlaza", "TradingHouse"),
             $"call TextMeshProUGUI@{Offer}/stackableCountText#{Frigate} get_text", $"call TextMeshProUGUI@{Offer}/stackableCountText#{Ration} get_text",
             $"call TextMeshProUGUI@{Offer}/stackableCountText#{HoldRation} get_text"));
@@ -90,6 +91,7 @@ public class PortJobsTests
         Assert.Contains($"[host] TextMeshProUGUI@{Offer}/itemNameText#{Frigate}.get_text returned Tramp Frigate", output);
         Assert.Contains($"[host] TextMeshProUGUI@{Offer}/itemNameText#{Ration}.get_text returned Ration Pack", output);
         Assert.Contains($"[host] TradingItemButton@{Offer}#{HoldRation}.get_RefID returned ration_pack", output);
+        Assert.Contains("[host] TextMeshProUGUI@PersistenceScene/messageText.get_text returned merchant_playerfund", output);
         Assert.Contains("[host] TextMeshProUGUI@currentMissionText.get_text returned 976", output);
         Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#{Frigate}.get_text returned 1", output);
         Assert.Contains($"[host] TextMeshProUGUI@{Offer}/stackableCountText#{Ration}.get_text returned 8", output);
@@ -136,6 +138,17 @@ public class PortJobsTests
         var lists = output.Split("scene PersistenceScene");
         Assert.Contains(discard, lists[1]);
         Assert.DoesNotContain(discard, lists[2]);
+    }
+
+    // The workshop before it is built needs an upgrade: its order controls are hidden and a press on the order button places
+    // nothing.
+    [Fact]
+    public void AnUnbuiltWorkshopHidesItsOrderButton()
+    {
+        var output = Run(Steps(Open("Manufactories", "Workshop"), "call Button@placeOrderButton get_isActiveAndEnabled",
+            "call Button@placeOrderButton OnSubmit null", "frames 30"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] Button@placeOrderButton.get_isActiveAndEnabled returned False", output);
     }
 
     // The workshop is built, its one recipe ordered: the order waits while the warehouse holds no supply crate, starts once
@@ -269,6 +282,27 @@ public class PortJobsTests
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned MAINMENU", output);
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned PORT", output);
         Assert.Contains("[PORT] facilitiesBuildingContainer/DockButton: RectTransform, ActionButton, ParentNotifyableUI", output);
+    }
+
+    // The flagship renamed by typing its new name over the old one and Enter: the roster shows it, and a save made from the
+    // side settings holds it.
+    [Fact]
+    public void AShipIsRenamedByTypingItsName()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = HostRun.Run(saves, Steps(HostRun.NewGame, ToPort,
+                "call PersistencePanel OpenShipRoster", "frames 60", "call ShipsRosterPanel OnClickRename", "type Sky Lark", "key Enter", "frames 10",
+                "call TextMeshProUGUI@shipNameText get_text", "call ShipsRosterPanel ClosePopup", "frames 30",
+                "call PersistencePanel OpenSettingPanel", "frames 30", "call InGameSideSettingsPanel OnClickSaveGame", "frames 30",
+                "call SaveLoadSlot@newSaveSlot OnSlotToggled true", "call SaveLoadPanel@saveGamePanel OnSaveLoadButtonClicked", "frames 60", "quit"));
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("[host] TextMeshProUGUI@shipNameText.get_text returned Sky Lark", output);
+            var ships = JObject.Parse(File.ReadAllText(Path.Combine(saves, "AKA", "0", "Ships")));
+            Assert.Equal("Sky Lark", (string)ships["Ships"]["0"]["Ship"][0]["ShipName"]);
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
     // The flagship is renamed; the second-hand frigate is bought (with the hold's crate and ration sold to pay for it) and
