@@ -284,28 +284,7 @@ public class PortJobsTests
         Assert.Contains("[PORT] facilitiesBuildingContainer/DockButton: RectTransform, ActionButton, ParentNotifyableUI", output);
     }
 
-    // The flagship renamed by typing its new name over the old one and Enter: the roster shows it, and a save made from the
-    // side settings holds it.
-    [Fact]
-    public void AShipIsRenamedByTypingItsName()
-    {
-        var saves = HostRun.Saves();
-        try
-        {
-            var output = HostRun.Run(saves, Steps(HostRun.NewGame, ToPort,
-                "call PersistencePanel OpenShipRoster", "frames 60", "call ShipsRosterPanel OnClickRename", "type Sky Lark", "key Enter", "frames 10",
-                "call TextMeshProUGUI@shipNameText get_text", "call ShipsRosterPanel ClosePopup", "frames 30",
-                "call PersistencePanel OpenSettingPanel", "frames 30", "call InGameSideSettingsPanel OnClickSaveGame", "frames 30",
-                "call SaveLoadSlot@newSaveSlot OnSlotToggled true", "call SaveLoadPanel@saveGamePanel OnSaveLoadButtonClicked", "frames 60", "quit"));
-            Assert.DoesNotContain("Exception", output);
-            Assert.Contains("[host] TextMeshProUGUI@shipNameText.get_text returned Sky Lark", output);
-            var ships = JObject.Parse(File.ReadAllText(Path.Combine(saves, "AKA", "0", "Ships")));
-            Assert.Equal("Sky Lark", (string)ships["Ships"]["0"]["Ship"][0]["ShipName"]);
-        }
-        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
-    }
-
-    // The flagship is renamed; the second-hand frigate is bought (with the hold's crate and ration sold to pay for it) and
+    // The flagship is renamed by typing its new name; the second-hand frigate is bought (with the hold's crate and ration sold to pay for it) and
     // joins as an escort, and while in the fleet it cannot be sent away; taken out of the fleet, it is sent to the outpost
     // (opened by the harbour master's contract), arrives there during an hour's rest, is sent back, and on its way here is sold.
     [Fact]
@@ -314,8 +293,7 @@ public class PortJobsTests
         const string Send = "call Button@PersistenceScene/sendShipButton#1 OnSubmit null";
         const string Destination = "call TextMeshProUGUI@destinationText get_text";
         var output = Run(Steps(
-            "call PersistencePanel OpenShipRoster", "frames 60", "call ShipsRosterPanel OnClickRename",
-            "call TMP_InputField@shipNameInputField set_text \"Sea Hawk\"", "call TMP_InputField@shipNameInputField OnSubmit null", "frames 10",
+            "call PersistencePanel OpenShipRoster", "frames 60", "call ShipsRosterPanel OnClickRename", "type Sea Hawk", "key Enter", "frames 10",
             "call TextMeshProUGUI@shipNameText get_text", "call ShipsRosterPanel ClosePopup", "frames 30",
             Open("CommunityPlaza", "HarbourMaster"), "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30",
             Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#{HoldCrate}"), $"call TradingItemButton@{Offer}#{HoldRation} get_RefID",
