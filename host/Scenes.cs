@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -109,7 +110,8 @@ namespace Host
 
         // Arrays and lists the code indexes by an enum, one slot per value (TYPE.field -> the enum), or by a fixed count of its
         // own (-> the count), or by the keys of a class of constants (-> the class; each entry's "key" is one): a scene holds an
-        // object in each slot.
+        // object in each slot; or objects the scene holds elsewhere (-> their paths from another of the holder's fields, each
+        // slot the component there or the one its script points at).
         public static readonly Dictionary<string, object> Slots = new Dictionary<string, object>
         {
             ["KeyBindingPanel.bindingUiTransitions"] = typeof(KeyBindingPanel.KeyBindingTab),
@@ -154,7 +156,7 @@ namespace Host
             ["BaseTutorialController.tutorialCheckMarkAnim"] = 3,
             ["HowToPlayPanel.tabGrpList"] = 3, // the pages' tabs (Under)
             ["HowToPlayPanel.tabToggleList"] = 3,
-            ["HowToPlayPanel.defaultToggleInTabList"] = 3,
+            ["HowToPlayPanel.defaultToggleInTabList"] = new[] { "contentGrp/011", "contentGrp/131", "contentGrp/211" }, // each tab's first page's toggle
             ["ShipBattlePanel.commandImageIcons"] = 8, // escort commands' icons 0 to 6, 7 the default
             ["TravelShipSlot.commandImageIcons"] = 8, // the same icons on an escort's travel slot
             ["WorldmapQuestLogGroup.tabs"] = 6, // "at most six tracked quests are shown"
@@ -495,8 +497,8 @@ namespace Host
         static readonly HashSet<string> Nested = new HashSet<string> { "UserShipEditorStandAlone" };
 
         // The listeners a scene wires to an event of the object behind a field (HOLDER TYPE.field.event -> "ROOT TYPE.Method" of
-        // the scene's roots, or "field.Method" of the object behind another of the holder's fields, the overload that takes the
-        // event's arguments).
+        // the scene's roots or of the objects that hold the holder, or "field.Method" of the object behind another of the holder's
+        // fields, the overload that takes the event's arguments, else one that takes the holder: the page toggles' calls).
         public static readonly Dictionary<string, string[]> Listeners = new Dictionary<string, string[]>
         {
             ["ProceduralIsland.heightMapGenerator.resolutionUpdated"] = new[] { "TerrainGenerator.SetResolution", "TreeGeneratorFromMoistureMap.SetResolution" },
@@ -505,9 +507,10 @@ namespace Host
             ["TestIslandLocationPoint.heightMapGenerator.resolutionUpdated"] = new[] { "terrainGenerator.SetResolution", "bottomTerrainGenerator.SetResolution" },
             ["TestIslandLocationPoint.heightMapGenerator.textureGenerated"] = new[] { "terrainGenerator.GenerateTerrain", "bottomTerrainGenerator.GenerateTerrain" },
             ["TestIslandLocationPoint.moistureMapGenerator.textureGenerated"] = new[] { "terrainGenerator.SetMoistureMap", "bottomTerrainGenerator.SetMoistureMap" },
+            ["HowToPlayToggle.toggle.onValueChanged"] = new[] { "HowToPlayPanel.OnHowToPlayToggle" },
         };
 
-        static void Wire(Component holder, List<Component> roots)
+        static void Wire(Component holder, IEnumerable<Object> roots)
         {
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             foreach (var entry in Listeners.Where(e => e.Key.StartsWith(holder.GetType().Name + ".")))
@@ -523,6 +526,8 @@ namespace Host
                     var receiver = holder.GetType().GetField(target[0], all)?.GetValue(holder) ?? roots.FirstOrDefault(r => r.GetType().Name == target[0]);
                     var method = receiver?.GetType().GetMethods().FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(args));
                     if (method != null) add.Invoke(unityEvent, new object[] { Delegate.CreateDelegate(add.GetParameters()[0].ParameterType, receiver, method) });
+                    else if (receiver?.GetType().GetMethod(target[1], new[] { holder.GetType() }) is MethodInfo call)
+                        add.Invoke(unityEvent, new object[] { Expression.Lambda(add.GetParameters()[0].ParameterType, Expression.Call(Expression.Constant(receiver), call, Expression.Constant(holder)), args.Select(Expression.Parameter)).Compile() });
                 }
             }
         }
@@ -598,7 +603,6 @@ namespace Host
             }
             foreach (var go in objects) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
-            foreach (var c in loader.roots) Wire(c, loader.roots);
             foreach (var go in objects) go.SetActive(!asleep.Contains(go));
         }
 
@@ -682,7 +686,8 @@ namespace Host
                             var element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
                             // A static class of string constants: one entry per constant, its "key" that constant.
                             var keys = slots is Type { IsAbstract: true, IsSealed: true } k ? k.GetFields().Where(c => c.IsLiteral).Select(c => (string)c.GetValue(null)).ToArray() : null;
-                            int n = keys?.Length ?? (slots is Type e ? Enum.GetValues(e).Length : (int)slots);
+                            var paths = slots as string[];
+                            int n = keys?.Length ?? paths?.Length ?? (slots is Type e ? Enum.GetValues(e).Length : (int)slots);
                             if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
                             // A numbered slot's key is its index, after the index of the slot that holds it ("1,2").
                             var outer = slotKey;
@@ -690,7 +695,7 @@ namespace Host
                             {
                                 slotKey = keys?[i] ?? (outer == null ? "" : outer + ",") + i;
                                 var key = f.DeclaringType.Name + "." + f.Name;
-                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.ContainsKey($"{key}[{slotKey}]") ? $"{key}[{slotKey}]" : key, $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                var v = paths != null ? At(target, paths[i], element) : typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.ContainsKey($"{key}[{slotKey}]") ? $"{key}[{slotKey}]" : key, $"{f.Name}[{i}]") : Value(element, null, f, type);
                                 slotKey = outer;
                                 if (keys != null) element.GetField("key")?.SetValue(v, keys[i]);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
@@ -708,8 +713,17 @@ namespace Host
                             foreach (var r in roots.Where(f.FieldType.GetGenericArguments()[0].IsInstanceOfType)) items.Add(r);
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
                     }
+                    if (target is Component holder) Wire(holder, roots.Concat(owners));
                 }
                 finally { filling.Remove(type); if (target is Object) owners.RemoveAt(owners.Count - 1); }
+            }
+
+            // The object at a path from a holder's field ("field/CHILD"): its component of a type, or the one its script points at.
+            static Object At(object holder, string path, Type type)
+            {
+                var at = path.Split('/', 2);
+                var go = ((Component)SerializedFields(holder.GetType()).First(f => f.Name == at[0]).GetValue(holder)).transform.Find(at[1]).gameObject;
+                return go.GetComponent(type) ?? go.GetComponents<MonoBehaviour>().SelectMany(c => SerializedFields(c.GetType()).Select(f => f.GetValue(c))).OfType<Object>().First(type.IsInstanceOfType);
             }
 
             static IEnumerable<FieldInfo> SerializedFields(Type type)

@@ -64,7 +64,8 @@ public class MenuJobsTests
         }
     }
 
-    // The how-to-play pages turn one at a time and stop at the first and the last (the hidden page is not among them).
+    // The how-to-play pages turn one at a time and stop at the first and the last (the hidden page is not among them); the
+    // next tab shows its first page, the pages turn on from there, and past the last tab its first page shows again.
     [Fact]
     public void HelpPagesTurnAndStopAtTheFirstAndTheLast()
     {
@@ -72,13 +73,14 @@ public class MenuJobsTests
         try
         {
             string Shown(string output) => output.Split('\n').Where(l => l.StartsWith("[PersistenceScene] contentGrp/") && !l.Contains("(inactive)")).Select(l => l.Split('/')[1].Split(':')[0]).Single();
-            var commands = FirstLaunch.Concat(new[] { "call PersistencePanel OpenHowToPlayPanel", "frames 30", "call HowToPlayPanel OnPrevPage", "list contentGrp/" })
-                .Concat(Enumerable.Repeat("call HowToPlayPanel OnNextPage", 2)).Concat(new[] { "list contentGrp/" })
-                .Concat(Enumerable.Repeat("call HowToPlayPanel OnNextPage", 4)).Concat(new[] { "list contentGrp/", "call HowToPlayPanel ClosePopup", "frames 30", "quit" }).ToArray();
+            string[] Turn(string method, int times) => Enumerable.Repeat("call HowToPlayPanel " + method, times).Append("list contentGrp/").ToArray();
+            var commands = FirstLaunch.Concat(new[] { "call PersistencePanel OpenHowToPlayPanel", "frames 30" }).Concat(Turn("OnPrevPage", 1)).Concat(Turn("OnNextPage", 2))
+                .Concat(Turn("OnNextTab", 1)).Concat(Turn("OnNextTab", 1)).Concat(Turn("OnNextPage", 1)).Concat(Turn("OnNextTab", 1))
+                .Concat(Turn("OnNextPage", 4)).Concat(new[] { "call HowToPlayPanel ClosePopup", "frames 30", "quit" }).ToArray();
             var output = Run(saves, commands);
             Assert.DoesNotContain("Exception", output);
             var lists = output.Split("scene MAINMENU").Skip(1).ToArray();
-            Assert.Equal(new[] { "011", "021", "221" }, lists.Select(Shown));
+            Assert.Equal(new[] { "011", "021", "131", "211", "221", "211", "221" }, lists.Select(Shown));
         }
         finally
         {
