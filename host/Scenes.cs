@@ -285,6 +285,7 @@ namespace Host
             ["ShipSlotToggle.airframeSprite"] = "under=holder/Frame", // EnableFrameSprite shows or hides the group it sits in
             ["ShipEditorLoadoutManager.shipGridPanel"] = "+UiTransitionComponent", // its transition in as the editor starts
             ["ShipEditorManager.shipGridPanel"] = "+UiTransitionComponent",
+            ["InventoryPanel.partGrpParent"] = "m_AllowSwitchOff=true", // a pick that is no part is unticked at once (ShipEditorManager's click delegate)
             ["DriveSimulatorManager.volCloudTransform"] = "+MeshRenderer", // the test drive's cloud layer, drawn in the transparent queue
             ["ShipEditorTutorialManager.shipGridPanel"] = "+UiTransitionComponent",
             ["ShipStatusPanel.previewPartParent"] = "active=false", // holds a part only to read its stats
@@ -462,7 +463,9 @@ namespace Host
         // HOLDER TYPE.field, the holder being the object filled or one being filled that holds it): the settings menu's display
         // tab is its display manager, the key-binding tab opens through its own transition, and every tab's apply button is
         // the menu's one, the only one whose clicks the menu listens to; a panel several scripts hold (the minimap, the
-        // warehouse panel, the PvP lobby, which players join and whose countdown the menu runs).
+        // warehouse panel, the PvP lobby, which players join and whose countdown the menu runs). "TYPE.field.property" sets a
+        // property of the object behind the field once the object filled has all its fields: the inventory template's toggle
+        // is in the inventory's group, and so is each copy.
         public static readonly Dictionary<string, string> Same = new Dictionary<string, string>
         {
             ["SettingMenuPanel.displayManager"] = "SettingMenuPanel.displayPanel",
@@ -474,6 +477,7 @@ namespace Host
             ["PVPMenuCanvas.pvpLobbyPanel"] = "PVPMenuController.matchLobbyPanel",
             ["BaseMap.mapModule"] = "WorldMapEditor.mapModule", // the places tool's map is the one its editor marks
             ["SpeechBubbleComponent.textTyping"] = "SpeechBubbleComponent.messageText", // the message types itself out
+            ["InventoryPanel.partButtonTemplate.toggle.group"] = "InventoryPanel.partGrpParent",
         };
 
         // Objects a scene holds under a script's object or the object behind a field (TYPE or HOLDER TYPE.field), which the code
@@ -714,6 +718,13 @@ namespace Host
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
                     }
                     if (target is Component holder) Wire(holder, roots.Concat(owners));
+                    foreach (var link in Same.Where(e => e.Key.StartsWith(type.Name + ".") && e.Key.Count(c => c == '.') > 1))
+                    {
+                        var names = link.Key.Split('.');
+                        var at = names.Skip(1).SkipLast(1).Aggregate(target, (o, n) => SerializedFields(o.GetType()).First(f => f.Name == n).GetValue(o));
+                        var property = at.GetType().GetProperty(names[^1]);
+                        property.SetValue(at, SameAs(link.Value, property.PropertyType));
+                    }
                 }
                 finally { filling.Remove(type); if (target is Object) owners.RemoveAt(owners.Count - 1); }
             }

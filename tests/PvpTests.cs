@@ -23,10 +23,11 @@ public class PvpTests : System.IDisposable
         new[] { $"call Toggle@PartInventoryButton(Clone)/toggle#{part} set_isOn true", "frames 2" }
             .Concat(cells.SelectMany(c => new[] { $"pointer {-48 + 32 * c.x},{-64 + 32 * c.y}", "click", "frames 2" })).ToArray();
 
-    // The inside of the grid (engine, bridge, power plant, storage), then its outside (two cannons, armour around).
+    // The inside of the grid (engine, bridge, power plant, storage), then its outside (a cannon, armour around, the cannon
+    // picked again for the other side: the inventory's toggles are one group, so a pick turns the last one off).
     static readonly string[] Inside = Place(1, (1, 0)).Concat(Place(0, (1, 2))).Concat(Place(2, (1, 1))).Concat(Place(6, (2, 1))).ToArray();
-    static readonly string[] Outside = Place(3, (0, 2), (3, 2))
-        .Concat(Place(5, (0, 0), (0, 1), (0, 3), (0, 4), (3, 0), (3, 1), (3, 3), (3, 4), (1, 4), (2, 4))).ToArray();
+    static readonly string[] Outside = Place(3, (0, 2))
+        .Concat(Place(5, (0, 0), (0, 1), (0, 3), (0, 4), (3, 0), (3, 1), (3, 3), (3, 4), (1, 4), (2, 4))).Concat(Place(3, (3, 2))).ToArray();
     static readonly string[] Save = { "call ShipEditorLoadoutManager OnCloseShipyard", "frames 300" };
 
     // A new vessel designed on the whole grid and saved: the PvP menu's fourth loadout, "Title 3".
@@ -45,7 +46,7 @@ public class PvpTests : System.IDisposable
             Assert.Contains("scene ShipyardLoadout (active)", output);
             Assert.Contains("shipSlotGroup/Title 3: ", output);
             Assert.DoesNotContain("shipSlotGroup/Title 4", output);
-            Assert.Contains("weapon1", File.ReadAllText(Path.Combine(saves, "AKA", "Loadout")));
+            Assert.Equal(2, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(saves, "AKA", "Loadout")))["3"].ToString().Split("weapon1").Length - 1);
             Assert.DoesNotContain("Exception", output);
         }
         finally { Directory.Delete(saves, true); }
