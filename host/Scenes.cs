@@ -195,6 +195,7 @@ namespace Host
             ["SpoilOfWarPanel.enemyShipPageNavObjects"] = 2,
             ["SurrenderChangePanel.playerCargoPageNavObjects"] = 2, // the previous and next page buttons
             ["SurrenderChangePanel.lootPageNavObjects"] = 2,
+            ["DriveSimulatorManager.spawnPoints"] = 1, // a point per dummy ship (dummyShipIds in Values)
         };
 
         // Fields that hold a prefab the code instantiates, though not named as one (TYPE.field).
@@ -287,6 +288,8 @@ namespace Host
             ["ShipEditorManager.shipGridPanel"] = "+UiTransitionComponent",
             ["InventoryPanel.partGrpParent"] = "m_AllowSwitchOff=true", // a pick that is no part is unticked at once (ShipEditorManager's click delegate)
             ["DriveSimulatorManager.volCloudTransform"] = "+MeshRenderer", // the test drive's cloud layer, drawn in the transparent queue
+            ["DriveSimulatorManager.spawnPoints"] = "position=0,0,300", // the dummy ahead of the ship, in its bow guns' arc
+            ["FloatingTextManager.damageFloatingTextPrefab"] = "format={0};totalLifeDuration=1", // a hit's damage shown over the ship for a second
             ["ShipEditorTutorialManager.shipGridPanel"] = "+UiTransitionComponent",
             ["ShipStatusPanel.previewPartParent"] = "active=false", // holds a part only to read its stats
             ["ShipStatusGrp.previewPartParent"] = "active=false",
@@ -399,6 +402,7 @@ namespace Host
             ["WorldMapModule.minimapZoomSetting"] = "['Local']",
             ["ShipInformationPopup.gridCycleGridDisplayMode"] = "['Parts','Grid']", // the grid button cycles through both views
             ["AirshipBoardingVFX.BoardingVFXStruct"] = "[{key:'Boarding',AksoundEvent:'',VFXquantity:1}]", // one effect the boarding pool plays
+            ["DriveSimulatorManager.dummyShipIds"] = "[0]", // the test drive's target, the starter frigate of ship_default
             ["TestPhysic.force"] = "10", // the push whose displacement it predicts
             ["TestProjectilesMove.speed"] = "20",
         };

@@ -66,8 +66,9 @@ public class ShipyardJobsTests
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
-    // The test drive loads DriveSimulator over the shipyard; the ship flies forward while W is held, and BackToShipyard unloads
-    // the simulator and gives the shipyard back.
+    // The test drive loads DriveSimulator over the shipyard with a dummy target ahead: the guns hit it, and a trial shows the
+    // damage over it (its parts keep their integrity); the ship flies forward while W is held, and BackToShipyard unloads the
+    // simulator and gives the shipyard back.
     [Fact]
     public void ATestDriveFliesTheShipAndComesBackToTheShipyard()
     {
@@ -75,11 +76,14 @@ public class ShipyardJobsTests
         try
         {
             var output = Run(saves, "call PortController OpenEditor", "frames 30", "call ShipEditorManager TestDrive", "frames 300", "list zzzz",
+                "list DummyShip_0:", "key Space hold", "frames 80", "call TextMeshProUGUI@DamageFloatingText(Clone)/text get_text", "key Space release",
                 "call Airship@PlayerManager Position", "key W hold", "frames 200", "key W release", "call Airship@PlayerManager Position",
                 "call DriveSimulatorManager BackToShipyard", "frames 200", "list zzzz");
 
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("scene Shipyard\nscene DriveSimulator (active)", output);
+            Assert.Contains("[DriveSimulator] DummyShip_0: ", output);
+            Assert.Matches(@"DamageFloatingText\(Clone\)/text\.get_text returned [1-9]\d*\n", output);
             var z = System.Text.RegularExpressions.Regex.Matches(output, @"Airship@PlayerManager\.Position returned \([-\d.]+, [-\d.]+, ([-\d.]+)\)")
                 .Select(m => float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             Assert.True(z[1] > z[0] + 5, string.Join(", ", z));
