@@ -5,7 +5,8 @@ using Xunit;
 [Collection("Game")]
 public class PvpSessionTests
 {
-    // A slot of the lobby (team 0's are 0 to 2, team 1's 3 to 5) with a saved loadout's ship.
+    // A slot of the lobby with a saved loadout's ship: the Nth join button shown (team 0's slots are 0 to 2, team 1's 3 to 5;
+    // a taken slot's button is hidden, so once the first player has slot 0, the second's 3 is team 1's second).
     static string[] Slot(int slot, string loadout) => new[]
     {
         $"call Button@joinButton#{slot} OnSubmit null", "frames 10", "call Button@addShipButton#0 OnSubmit null", "frames 60",
