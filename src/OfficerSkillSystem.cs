@@ -423,7 +423,7 @@ public class OfficerSkillSystem
         }
 
         // The parts read their final stats from these bonuses, so they take them again.
-        if (currentAirship?.PartSystem?.PartList != null)
+        if (currentAirship.PartSystem?.PartList != null)
         {
             foreach (var part in currentAirship.PartSystem.PartList)
             {

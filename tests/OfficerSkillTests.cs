@@ -26,7 +26,7 @@ public class OfficerSkillTests : IDisposable
         Skill(gdc, 2, new[] { PerformanceTypes.BoardingDamage }, new[] { ModTypes.Percent }, new[] { 5f });
         var skills = Stage.Add<OfficerPassiveSkillsDataManager>().passiveSkillsDataList;
 
-        var officers = new OfficerSkillSystem(null);
+        var officers = Scene.Airship().OfficerSkillSystem;
         officers.AddPassiveSkill(skills);
         Assert.Equal(15f, officers.BoardingDamagePercent);
         Assert.Equal(2f, officers.BoardingDefendAmount);
@@ -42,7 +42,7 @@ public class OfficerSkillTests : IDisposable
     {
         var gdc = Stage.Center<GameDataCenter>("passive_skill");
         Skill(gdc, 3, new[] { PerformanceTypes.BoardingDamage, PerformanceTypes.BoardingDefense }, new[] { ModTypes.Amount }, new[] { 4f, 9f });
-        var officers = new OfficerSkillSystem(null);
+        var officers = Scene.Airship().OfficerSkillSystem;
         officers.AddPassiveSkill(Stage.Add<OfficerPassiveSkillsDataManager>().passiveSkillsDataList);
         Assert.Equal(4f, officers.BoardingDamageAmount);
         Assert.Equal(0f, officers.BoardingDefendAmount);
