@@ -38,14 +38,14 @@ sealed class HostPair : IDisposable
             process.StandardInput.Flush();
         }
 
-        // Waits until the commands typed so far have run.
+        // Waits until the commands typed so far have run: a query of its own, which no test types, answers last.
         public void Wait()
         {
-            Type("call SceneController GetCurrentGameMode");
+            Type("call Time get_frameCount");
             marks++;
             var until = DateTime.Now.AddMinutes(5);
-            while (Count("SceneController.GetCurrentGameMode returned") < marks && !process.HasExited && DateTime.Now < until) Thread.Sleep(100);
-            Assert.True(Count("SceneController.GetCurrentGameMode returned") >= marks, Output);
+            while (Count("Time.get_frameCount returned") < marks && !process.HasExited && DateTime.Now < until) Thread.Sleep(100);
+            Assert.True(Count("Time.get_frameCount returned") >= marks, Output);
         }
 
         int Count(string text) { var o = Output; int n = 0; for (int i = o.IndexOf(text); i >= 0; i = o.IndexOf(text, i + 1)) n++; return n; }
