@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -109,7 +110,8 @@ namespace Host
 
         // Arrays and lists the code indexes by an enum, one slot per value (TYPE.field -> the enum), or by a fixed count of its
         // own (-> the count), or by the keys of a class of constants (-> the class; each entry's "key" is one): a scene holds an
-        // object in each slot.
+        // object in each slot; or objects the scene holds elsewhere (-> their paths from another of the holder's fields, each
+        // slot the component there or the one its script points at).
         public static readonly Dictionary<string, object> Slots = new Dictionary<string, object>
         {
             ["KeyBindingPanel.bindingUiTransitions"] = typeof(KeyBindingPanel.KeyBindingTab),
@@ -155,7 +157,7 @@ namespace Host
             ["BaseTutorialController.tutorialCheckMarkAnim"] = 3,
             ["HowToPlayPanel.tabGrpList"] = 3, // the pages' tabs (Under)
             ["HowToPlayPanel.tabToggleList"] = 3,
-            ["HowToPlayPanel.defaultToggleInTabList"] = 3,
+            ["HowToPlayPanel.defaultToggleInTabList"] = new[] { "contentGrp/011", "contentGrp/131", "contentGrp/211" }, // each tab's first page's toggle
             ["ShipBattlePanel.commandImageIcons"] = 8, // escort commands' icons 0 to 6, 7 the default
             ["TravelShipSlot.commandImageIcons"] = 8, // the same icons on an escort's travel slot
             ["WorldmapQuestLogGroup.tabs"] = 6, // "at most six tracked quests are shown"
@@ -194,6 +196,7 @@ namespace Host
             ["SpoilOfWarPanel.enemyShipPageNavObjects"] = 2,
             ["SurrenderChangePanel.playerCargoPageNavObjects"] = 2, // the previous and next page buttons
             ["SurrenderChangePanel.lootPageNavObjects"] = 2,
+            ["DriveSimulatorManager.spawnPoints"] = 1, // a point per dummy ship (dummyShipIds in Values)
         };
 
         // Fields that hold a prefab the code instantiates, though not named as one (TYPE.field).
@@ -287,7 +290,10 @@ namespace Host
             ["ProductionFacilityPanel.inactivePlaceOrderButton"] = "under=holder/OrderControls",
             ["ShipEditorLoadoutManager.shipGridPanel"] = "+UiTransitionComponent", // its transition in as the editor starts
             ["ShipEditorManager.shipGridPanel"] = "+UiTransitionComponent",
+            ["InventoryPanel.partGrpParent"] = "m_AllowSwitchOff=true", // a pick that is no part is unticked at once (ShipEditorManager's click delegate)
             ["DriveSimulatorManager.volCloudTransform"] = "+MeshRenderer", // the test drive's cloud layer, drawn in the transparent queue
+            ["DriveSimulatorManager.spawnPoints"] = "position=0,0,300", // the dummy ahead of the ship, in its bow guns' arc
+            ["FloatingTextManager.damageFloatingTextPrefab"] = "format={0};totalLifeDuration=1", // a hit's damage shown over the ship for a second
             ["ShipEditorTutorialManager.shipGridPanel"] = "+UiTransitionComponent",
             ["ShipStatusPanel.previewPartParent"] = "active=false", // holds a part only to read its stats
             ["ShipStatusGrp.previewPartParent"] = "active=false",
@@ -404,6 +410,7 @@ namespace Host
             ["WorldMapModule.minimapZoomSetting"] = "['Local']",
             ["ShipInformationPopup.gridCycleGridDisplayMode"] = "['Parts','Grid']", // the grid button cycles through both views
             ["AirshipBoardingVFX.BoardingVFXStruct"] = "[{key:'Boarding',AksoundEvent:'',VFXquantity:1}]", // one effect the boarding pool plays
+            ["DriveSimulatorManager.dummyShipIds"] = "[0]", // the test drive's target, the starter frigate of ship_default
             ["TestPhysic.force"] = "10", // the push whose displacement it predicts
             ["TestProjectilesMove.speed"] = "20",
         };
@@ -468,7 +475,9 @@ namespace Host
         // HOLDER TYPE.field, the holder being the object filled or one being filled that holds it): the settings menu's display
         // tab is its display manager, the key-binding tab opens through its own transition, and every tab's apply button is
         // the menu's one, the only one whose clicks the menu listens to; a panel several scripts hold (the minimap, the
-        // warehouse panel, the PvP lobby, which players join and whose countdown the menu runs).
+        // warehouse panel, the PvP lobby, which players join and whose countdown the menu runs). "TYPE.field.property" sets a
+        // property of the object behind the field once the object filled has all its fields: the inventory template's toggle
+        // is in the inventory's group, and so is each copy.
         public static readonly Dictionary<string, string> Same = new Dictionary<string, string>
         {
             ["SettingMenuPanel.displayManager"] = "SettingMenuPanel.displayPanel",
@@ -480,6 +489,7 @@ namespace Host
             ["PVPMenuCanvas.pvpLobbyPanel"] = "PVPMenuController.matchLobbyPanel",
             ["BaseMap.mapModule"] = "WorldMapEditor.mapModule", // the places tool's map is the one its editor marks
             ["SpeechBubbleComponent.textTyping"] = "SpeechBubbleComponent.messageText", // the message types itself out
+            ["InventoryPanel.partButtonTemplate.toggle.group"] = "InventoryPanel.partGrpParent",
         };
 
         // Objects a scene holds under a script's object or the object behind a field (TYPE or HOLDER TYPE.field), which the code
@@ -503,8 +513,8 @@ namespace Host
         static readonly HashSet<string> Nested = new HashSet<string> { "UserShipEditorStandAlone" };
 
         // The listeners a scene wires to an event of the object behind a field (HOLDER TYPE.field.event -> "ROOT TYPE.Method" of
-        // the scene's roots, or "field.Method" of the object behind another of the holder's fields, the overload that takes the
-        // event's arguments).
+        // the scene's roots or of the objects that hold the holder, or "field.Method" of the object behind another of the holder's
+        // fields, the overload that takes the event's arguments, else one that takes the holder: the page toggles' calls).
         public static readonly Dictionary<string, string[]> Listeners = new Dictionary<string, string[]>
         {
             ["ProceduralIsland.heightMapGenerator.resolutionUpdated"] = new[] { "TerrainGenerator.SetResolution", "TreeGeneratorFromMoistureMap.SetResolution" },
@@ -513,9 +523,10 @@ namespace Host
             ["TestIslandLocationPoint.heightMapGenerator.resolutionUpdated"] = new[] { "terrainGenerator.SetResolution", "bottomTerrainGenerator.SetResolution" },
             ["TestIslandLocationPoint.heightMapGenerator.textureGenerated"] = new[] { "terrainGenerator.GenerateTerrain", "bottomTerrainGenerator.GenerateTerrain" },
             ["TestIslandLocationPoint.moistureMapGenerator.textureGenerated"] = new[] { "terrainGenerator.SetMoistureMap", "bottomTerrainGenerator.SetMoistureMap" },
+            ["HowToPlayToggle.toggle.onValueChanged"] = new[] { "HowToPlayPanel.OnHowToPlayToggle" },
         };
 
-        static void Wire(Component holder, List<Component> roots)
+        static void Wire(Component holder, IEnumerable<Object> roots)
         {
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             foreach (var entry in Listeners.Where(e => e.Key.StartsWith(holder.GetType().Name + ".")))
@@ -531,6 +542,8 @@ namespace Host
                     var receiver = holder.GetType().GetField(target[0], all)?.GetValue(holder) ?? roots.FirstOrDefault(r => r.GetType().Name == target[0]);
                     var method = receiver?.GetType().GetMethods().FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(args));
                     if (method != null) add.Invoke(unityEvent, new object[] { Delegate.CreateDelegate(add.GetParameters()[0].ParameterType, receiver, method) });
+                    else if (receiver?.GetType().GetMethod(target[1], new[] { holder.GetType() }) is MethodInfo call)
+                        add.Invoke(unityEvent, new object[] { Expression.Lambda(add.GetParameters()[0].ParameterType, Expression.Call(Expression.Constant(receiver), call, Expression.Constant(holder)), args.Select(Expression.Parameter)).Compile() });
                 }
             }
         }
@@ -606,7 +619,6 @@ namespace Host
             }
             foreach (var go in objects) loader.FillObject(go);
             foreach (var c in loader.roots) DataAssets.Fill(c);
-            foreach (var c in loader.roots) Wire(c, loader.roots);
             foreach (var go in objects) go.SetActive(!asleep.Contains(go));
         }
 
@@ -690,7 +702,8 @@ namespace Host
                             var element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
                             // A static class of string constants: one entry per constant, its "key" that constant.
                             var keys = slots is Type { IsAbstract: true, IsSealed: true } k ? k.GetFields().Where(c => c.IsLiteral).Select(c => (string)c.GetValue(null)).ToArray() : null;
-                            int n = keys?.Length ?? (slots is Type e ? Enum.GetValues(e).Length : (int)slots);
+                            var paths = slots as string[];
+                            int n = keys?.Length ?? paths?.Length ?? (slots is Type e ? Enum.GetValues(e).Length : (int)slots);
                             if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
                             // A numbered slot's key is its index, after the index of the slot that holds it ("1,2").
                             var outer = slotKey;
@@ -698,7 +711,7 @@ namespace Host
                             {
                                 slotKey = keys?[i] ?? (outer == null ? "" : outer + ",") + i;
                                 var key = f.DeclaringType.Name + "." + f.Name;
-                                var v = typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.ContainsKey($"{key}[{slotKey}]") ? $"{key}[{slotKey}]" : key, $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                var v = paths != null ? At(target, paths[i], element) : typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.ContainsKey($"{key}[{slotKey}]") ? $"{key}[{slotKey}]" : key, $"{f.Name}[{i}]") : Value(element, null, f, type);
                                 slotKey = outer;
                                 if (keys != null) element.GetField("key")?.SetValue(v, keys[i]);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
@@ -716,8 +729,24 @@ namespace Host
                             foreach (var r in roots.Where(f.FieldType.GetGenericArguments()[0].IsInstanceOfType)) items.Add(r);
                         if (!ReferenceEquals(filled, value) || f.FieldType.IsValueType) f.SetValue(target, filled);
                     }
+                    if (target is Component holder) Wire(holder, roots.Concat(owners));
+                    foreach (var link in Same.Where(e => e.Key.StartsWith(type.Name + ".") && e.Key.Count(c => c == '.') > 1))
+                    {
+                        var names = link.Key.Split('.');
+                        var at = names.Skip(1).SkipLast(1).Aggregate(target, (o, n) => SerializedFields(o.GetType()).First(f => f.Name == n).GetValue(o));
+                        var property = at.GetType().GetProperty(names[^1]);
+                        property.SetValue(at, SameAs(link.Value, property.PropertyType));
+                    }
                 }
                 finally { filling.Remove(type); if (target is Object) owners.RemoveAt(owners.Count - 1); }
+            }
+
+            // The object at a path from a holder's field ("field/CHILD"): its component of a type, or the one its script points at.
+            static Object At(object holder, string path, Type type)
+            {
+                var at = path.Split('/', 2);
+                var go = ((Component)SerializedFields(holder.GetType()).First(f => f.Name == at[0]).GetValue(holder)).transform.Find(at[1]).gameObject;
+                return go.GetComponent(type) ?? go.GetComponents<MonoBehaviour>().SelectMany(c => SerializedFields(c.GetType()).Select(f => f.GetValue(c))).OfType<Object>().First(type.IsInstanceOfType);
             }
 
             static IEnumerable<FieldInfo> SerializedFields(Type type)
