@@ -237,7 +237,7 @@ namespace Host
         // the action asset; "a.b=value" sets b of the object behind a), "active=false" for an object the scene keeps inactive until the holder's code
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path; likewise), "under=holder" for an object
         // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH; "at=holder/PATH" for that child itself), "none" for a field the scene leaves empty (its code checks for null; "field=none" one of the object's),
-        // "new=ARGS" for an asset made with those arguments (an image's size), "row=NAME" for a template kept in the scene in a row of
+        // "row=NAME" for a template kept in the scene in a row of
         // that name under the holder (below);
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters, "mesh=X,Y,Z" a model's renderer with a
         // mesh of that size around its object (the box the code measures a ship by); a leading "TYPE;" gives an abstract
@@ -851,10 +851,8 @@ namespace Host
                     return o;
                 }
                 if (DefaultAsset(type) is Object asset) return placeholders[(type, prefab)] = asset;
-                // "new=ARGS": an asset made with those arguments (an image of that size); a template's object is a RectTransform one.
-                var made = set?.Split(';').FirstOrDefault(p => p.StartsWith("new="));
-                o = made != null ? (Object)Activator.CreateInstance(type, made.Substring(4).Split(',').Select(int.Parse).Cast<object>().ToArray())
-                    : !scene || typeof(Transform).IsAssignableFrom(type) ? Resources.CreatePlaceholder(type, type.Name) : ((RectTransform)Resources.CreatePlaceholder(typeof(RectTransform), type.Name)).gameObject;
+                // A template's object is a RectTransform one.
+                o = !scene || typeof(Transform).IsAssignableFrom(type) ? Resources.CreatePlaceholder(type, type.Name) : ((RectTransform)Resources.CreatePlaceholder(typeof(RectTransform), type.Name)).gameObject;
                 if (o is GameObject g && type != typeof(GameObject)) o = g.AddComponent(type);
                 if (shared) placeholders[(type, prefab)] = o;
                 if (set != null) Apply(o, set);
