@@ -23,7 +23,7 @@ namespace Host
             ["LanguageSelection"] = new[] { "LanguageSelectionMenu" },
             ["PersistenceScene"] = new[]
             {
-                "SceneController", "PersistencePanel+Canvas", "PreGameController", "PlayerManager+PlayerAirship+!PlayerInputController", "HomeNationPanel",
+                "SceneController", "PersistencePanel+Canvas", "PreCutsceneController", "PlayerManager+PlayerAirship+!PlayerInputController", "HomeNationPanel",
                 "GameDataCenter", "PlayerDataCenter", "WorldDataCenter", "RecordDataCenter", "AccountDataCenter",
                 "GameDataCenter/AirframesManager", "GameDataCenter/DLCDataManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
                 "GameDataCenter/HarvestDataManager", "GameDataCenter/LandscapeDataManager", "GameDataCenter/LootListDataManager", "GameDataCenter/MerchantManager",
