@@ -100,7 +100,6 @@ public class MenuJobsTests
     // actions it lists (turning is ignored while going forward is taught), aiming then firing (the trigger opens once a gun
     // has held its target, and a shell must hit the enemy), then waits for time to be stopped (another speed doesn't count)
     // and the enemy's information to be opened; done, it is recorded and the quit button returns to the tutorials list.
-    // Left half-way from the in-game settings, it returns to the list unrecorded.
     [Fact]
     public void TheCombatTutorialRunsItsStepsAndIsRecorded()
     {
@@ -108,9 +107,6 @@ public class MenuJobsTests
         try
         {
             var output = Run(saves, OpenTutorials.Concat(Begin("Combat")).Concat(new[]
-            {
-                "call InGameSideSettingsPanel OnClickExitToMainMenu", "call ConfirmationPanel OnClickConfirm", "frames 300", "call Toggle@Combat/completeToggle get_isOn",
-            }).Concat(Begin("Combat")).Concat(new[]
             {
                 "list Tutorial_Combat] TutorialCombatController/", "key E hold", "frames 30", "key E release", "call Transform@PlayerAirshipTutorial get_rotation",
                 "key W hold", "frames 200", "key W release", "call TextMeshProUGUI@tutorialHeaderText get_text",
@@ -124,13 +120,39 @@ public class MenuJobsTests
             }).ToArray());
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("[Tutorial_Combat] TutorialCombatController/PlayerAirshipTutorial:", output);
-            Assert.Equal(new[] { "tutorial_combat_forward", "tutorial_combat_forward", "tutorial_combat_turn", "tutorial_combat_fire", "tutorial_combat_fire",
+            Assert.Equal(new[] { "tutorial_combat_forward", "tutorial_combat_turn", "tutorial_combat_fire", "tutorial_combat_fire",
                 "tutorial_combat_stoptime", "tutorial_combat_stoptime", "tutorial_combat_enemyinfo" }, Headers(output));
             var rotations = output.Split('\n').Where(l => l.Contains("PlayerAirshipTutorial.get_rotation")).ToArray();
             Assert.EndsWith("returned (0.00000, 0.00000, 0.00000, 1.00000)", rotations[0].Trim());
             Assert.DoesNotContain("returned (0.00000, 0.00000, 0.00000, 1.00000)", rotations[1]);
-            Assert.Equal(new[] { "False", "True" }, output.Split('\n').Where(l => l.Contains("completeToggle.get_isOn")).Select(l => l.Trim().Split(' ').Last()));
+            Assert.Contains("[host] Toggle@Combat/completeToggle.get_isOn returned True", output);
             Assert.Contains("scene MAINMENU (active)", output);
+        }
+        finally
+        {
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        }
+    }
+
+    // Left half-way (at the turn), Escape opens the in-game settings, whose exit, confirmed, returns to the tutorials list
+    // with the lesson unrecorded.
+    [Fact]
+    public void TheCombatTutorialLeftHalfWayByEscapeIsNotRecorded()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = Run(saves, OpenTutorials.Concat(Begin("Combat")).Concat(new[]
+            {
+                "key W hold", "frames 200", "key W release", "call TextMeshProUGUI@tutorialHeaderText get_text", "key Escape", "frames 30",
+                "call PersistencePanel GetFirstPopup", "call InGameSideSettingsPanel OnClickExitToMainMenu", "call ConfirmationPanel OnClickConfirm", "frames 300",
+                "call TutorialsPanel get_isActiveAndEnabled", "call Toggle@Combat/completeToggle get_isOn", "quit",
+            }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("[host] TextMeshProUGUI@tutorialHeaderText.get_text returned tutorial_combat_turn", output);
+            Assert.Contains("[host] PersistencePanel.GetFirstPopup returned inGameSideSettingsPanel (InGameSideSettingsPanel)", output);
+            Assert.Contains("[host] TutorialsPanel.get_isActiveAndEnabled returned True", output);
+            Assert.Contains("[host] Toggle@Combat/completeToggle.get_isOn returned False", output);
         }
         finally
         {

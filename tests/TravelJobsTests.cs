@@ -120,6 +120,16 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.Equal(new[] { "True", "False" }, shown);
     }
 
+    // Escape opens the in-game side settings, and again closes them.
+    [Fact]
+    public void EscapeOpensAndClosesTheSideSettings()
+    {
+        var output = Travel("key Escape", "frames 30", "call PersistencePanel GetFirstPopup", "key Escape", "frames 30", "call PersistencePanel GetFirstPopup");
+        Assert.DoesNotContain("Exception", output);
+        var top = output.Split('\n').Where(l => l.StartsWith("[host] PersistencePanel.GetFirstPopup")).Select(l => l.Split(" returned ").Last().Trim()).ToArray();
+        Assert.Equal(new[] { "inGameSideSettingsPanel (InGameSideSettingsPanel)", "null" }, top);
+    }
+
     // A click on the map's area picks the point under the pointer (shortened to 25 km off the start's landmass, south of
     // the ship); a click landing elsewhere (the confirmation panel over a point north) is ignored and the first point stays
     // the destination: the voyage sails south.
