@@ -46,7 +46,7 @@ public class InputJobsTests
             "key G", "frames 30", "call WorldMap get_IsShowingWorldmap",
             "key Escape", "frames 30", "call InGameSideSettingsPanel OnClickToMainSetting", "call SettingMenuPanel@Persistence SwitchToKeyBinding true",
             "frames 30", "call SettingMenuPanel@Persistence ResetToDefault", "call TextMeshProUGUI@PersistenceScene/bindingPanel/OpenMap/text get_text",
-            "key Escape", "frames 30", "key G", "frames 30", "call WorldMap get_IsShowingWorldmap", "key M", "frames 30", "call WorldMap get_IsShowingWorldmap",
+            "key Escape", "frames 30", "key Escape", "frames 30", "key G", "frames 30", "call WorldMap get_IsShowingWorldmap", "key M", "frames 30", "call WorldMap get_IsShowingWorldmap",
             "quit" }).ToArray());
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("OpenMap/text.get_text returned M [Keyboard]", output);
