@@ -203,6 +203,31 @@ public class MenuJobsTests
         }
     }
 
+    // Left half-way (at the parts), Escape opens the in-game settings, whose exit, confirmed, returns to the tutorials list
+    // with the lesson unrecorded.
+    [Fact]
+    public void TheShipyardTutorialLeftHalfWayByEscapeIsNotRecorded()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = Run(saves, OpenTutorials.Concat(Begin("Shipyard")).Concat(new[]
+            {
+                "key Escape", "frames 30", "call PersistencePanel GetFirstPopup", "call InGameSideSettingsPanel OnClickExitToMainMenu",
+                "call ConfirmationPanel OnClickConfirm", "frames 300", "call TutorialsPanel get_isActiveAndEnabled", "call Toggle@Shipyard/completeToggle get_isOn", "quit",
+            }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("[host] TextMeshProUGUI@tutorialHeaderText.get_text returned tutorial_shipyard_parts", output);
+            Assert.Contains("[host] PersistencePanel.GetFirstPopup returned inGameSideSettingsPanel (InGameSideSettingsPanel)", output);
+            Assert.Contains("[host] TutorialsPanel.get_isActiveAndEnabled returned True", output);
+            Assert.Contains("[host] Toggle@Shipyard/completeToggle.get_isOn returned False", output);
+        }
+        finally
+        {
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        }
+    }
+
     // Quitting from the main menu ends the program: its quit button at once, the menu's exit after a confirmation (a cancel
     // keeps the game running); nothing typed after it runs. The first launch kept the offered language, so the second start
     // goes past the picker by itself.
