@@ -248,6 +248,7 @@ namespace Host
         {
             ["WorldMap.mapModule"] = "mapMode=VoyagePlanner",
             ["Tutorial_Combat:ShipBattlePanel.cargoStorageText"] = "none", // a tutorial's player has no cargo (the panel's code checks)
+            ["Tutorial_Shipyard:ShipEditorTutorialManager.testDriveButton"] = "active=false", // the lesson has no test drive (no port or PvP menu to set one up)
             ["Minimap.mapModule"] = "mapMode=Minimap",
             ["WorldMapEditor.mapModule"] = "mapMode=VoyagePlanner", // the world map's (Same)
             ["TimelineManager.cinematicDummyShip"] = "active=false",

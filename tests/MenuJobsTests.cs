@@ -170,8 +170,8 @@ public class MenuJobsTests
 
     // The shipyard lesson sets up the player's airframe in the editor with the parts to fill its grid in the cargo, then waits
     // for them to be installed, for a colour to be changed with the colour tab (closing the tab unchanged, or opening the
-    // officer tab, doesn't count), for the officer tab and for the finished button, which takes the completed ship; done,
-    // it is recorded and the quit button returns to the tutorials list.
+    // officer tab, doesn't count), for the officer tab and for the finished button, which takes the completed ship (the lesson
+    // shows no test drive button); done, it is recorded and the quit button returns to the tutorials list.
     [Fact]
     public void TheShipyardTutorialRunsItsStepsAndIsRecorded()
     {
@@ -188,10 +188,11 @@ public class MenuJobsTests
                 "call Toggle@colorPaletteToggle set_isOn true", "call Toggle@colorPaletteToggle set_isOn false", "frames 5", "call TextMeshProUGUI@tutorialHeaderText get_text",
                 "call Toggle@colorPaletteToggle set_isOn true", "call ShipyardColorPicker set_Color 0,0,1", "call Toggle@colorPaletteToggle set_isOn false", "frames 5",
                 "call TextMeshProUGUI@tutorialHeaderText get_text", "call Toggle@officerToggle set_isOn false", "call Toggle@officerToggle set_isOn true", "frames 5",
-                "call TextMeshProUGUI@tutorialHeaderText get_text", "call Button@finishedButton OnSubmit null", "frames 5",
+                "call TextMeshProUGUI@tutorialHeaderText get_text", "call Button@testDriveButton get_isActiveAndEnabled", "call Button@finishedButton OnSubmit null", "frames 5",
                 "call BaseTutorialController OnQuitToMainMenu", "frames 300", "list scene", "call Toggle@Shipyard/completeToggle get_isOn", "quit",
             }).ToArray());
             Assert.DoesNotContain("Exception", output);
+            Assert.Contains("[host] Button@testDriveButton.get_isActiveAndEnabled returned False", output);
             Assert.Equal(new[] { "tutorial_shipyard_parts", "tutorial_shipyard_parts", "tutorial_shipyard_color", "tutorial_shipyard_color", "tutorial_shipyard_color",
                 "tutorial_shipyard_officer", "tutorial_shipyard_finish" }, Headers(output));
             Assert.Contains("[host] Toggle@Shipyard/completeToggle.get_isOn returned True", output);
