@@ -275,14 +275,14 @@ public class ToolsJobsTests
     public void ProceduralIslandBuildsItsTerrainFromItsHeightMap()
     {
         var output = Run("ProceduralIsland", "frames 30", "list ProceduralIsland", "call \"MeshRenderer@TopTerrain Mesh (1,1)\" get_bounds",
-            "call MapGenerator@heightMapGenerator Generate 7", "frames 30", "call \"MeshRenderer@TopTerrain Mesh (1,1)\" get_bounds", "quit");
+            "call MapGenerator@heightMapGenerator Generate 7", "frames 10000", "call \"MeshRenderer@TopTerrain Mesh (1,1)\" get_bounds", "quit");
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("ProceduralIsland/Terrain/TerrainGenerator/Generated TopTerrain (0, 0)/TopTerrain Mesh (1,1) (0, 0) of : Transform, MeshFilter, MeshRenderer", output);
         Assert.DoesNotContain("TopTerrain Mesh (2,", output);
         Assert.Contains("container/Tree Terrain: Transform, Terrain, TerrainCollider", output);
         var heights = Regex.Matches(output, @"get_bounds returned Center: .*, Extents: \([-\d.]+, ([-\d.]+), ");
         Assert.Equal(2, heights.Count);
-        Assert.True(float.Parse(heights[0].Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 0, heights[0].Value);
+        Assert.All(heights, h => Assert.True(float.Parse(h.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > 0, h.Value));
         Assert.NotEqual(heights[0].Value, heights[1].Value);
     }
 
