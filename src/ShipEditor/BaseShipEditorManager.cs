@@ -362,8 +362,9 @@ namespace ShipEditor
                 if (selectingPart != null)
                 {
                     OrientationTypes orientation = currentOrientation;
+                    bool isPlaced = IsPartCanPlaceInGrid(x, y, selectingPart, orientation, false);
                     OnPlacePart(x, y, selectingPart, orientation);
-                    if (shipGridPanel.UserGridsData[x, y].Part != null)
+                    if (isPlaced)
                     {
                         SaveActionData(ActionData.ACTIONSTATE.ONDELETEPART, orientation, x, y, null);
                     }
@@ -968,6 +969,7 @@ namespace ShipEditor
             }
             statusPanel.CancelPreview();
             SetMouseSection(MouseSectionType.None);
+            inventoryPanel.CancelSelect();
         }
 
         protected void SetSelectingImage(Sprite sprite, int sizeX = 1, int sizeY = 1, OrientationTypes orientation = OrientationTypes.Bow)
