@@ -16,11 +16,14 @@ public class ShipyardJobsTests
     // A CustomButton fires on the left button's release.
     static string[] Click(string button) => new[] { "pointer 2000,2000", "click left hold", "click left release", $"call CustomButton@{button} OnPointerClick null", "frames 2" };
 
-    // The armour at (0, 0) is taken off to the cargo: the grid is no longer filled, so the checklist refuses the save. A weapon
-    // bought from the merchant (the whole 1,000 of a new game) goes in its place, and a second can't be paid for: it never comes
-    // to hand. The captain is taken out of the command part's slot and seated again, the first colour turns blue, and the
-    // shipyard saves (and pays) as it closes; a manual save keeps the ship in its slot, and the game loaded from it shows the
-    // ship with both weapons' ranges and its blue.
+    // The armour at (0, 0) is taken off to the cargo: the grid is no longer filled, so the checklist refuses the save. Picked
+    // from the cargo it goes back, the last of its kind, so the pick ends and its toggle goes off; taken off again, it lands
+    // on that toggle and is picked by ticking it alone. A weapon bought from the merchant (the whole 1,000 of a new game) is
+    // refused on the power plant at (1, 1), so undo takes off the armour, the last part placed, and leaves the power plant;
+    // bought again it goes in the armour's place, and a second can't be paid for: it never comes to hand. The captain is taken
+    // out of the command part's slot and seated again by ticking the officer tab's first button (the armour's button before)
+    // alone, the first colour turns blue, and the shipyard saves (and pays) as it closes; a manual save keeps the ship in its
+    // slot, and the game loaded from it shows the ship with both weapons' ranges and its blue.
     [Fact]
     public void TheFlagshipIsRefittedAndTheSavedSlotKeepsIt()
     {
@@ -32,8 +35,11 @@ public class ShipyardJobsTests
                     "call PortController OpenEditor", "frames 30", "call ShipEditorManager get_IsChangePart",
                     "pointer -48,-64", "click right", "frames 2", "call ChecklistPanel IsAllChecklistPassed",
                     "call ShipEditorManager OnSave", "call ShipEditorManager get_IsChangePart",
+                    "call Toggle@PartInventoryButton(Clone)/toggle#0 set_isOn true", "click", "click right",
+                    "call Toggle@PartInventoryButton(Clone)/toggle#0 set_isOn true", "click", "frames 2", "call ChecklistPanel IsAllChecklistPassed",
                     "call Toggle@merchantTab set_isOn true", "frames 5", "call TradingItemButton@TradingItemButton(Clone)#3 get_RefID",
                 }
+                .Concat(Click("TradingItemButton(Clone)/button#3")).Concat(new[] { "pointer -16,-32", "click", "call Button@undoButton OnSubmit null", "frames 2" })
                 .Concat(Click("TradingItemButton(Clone)/button#3")).Concat(new[] { "list middleClickRow", "pointer -48,-64", "click", "frames 2",
                     "call ChecklistPanel IsAllChecklistPassed", "call MerchantTabInShipEditor GetPlayerBudget" })
                 .Concat(Click("TradingItemButton(Clone)/button#3")).Concat(new[] { "list middleClickRow",
@@ -50,7 +56,7 @@ public class ShipyardJobsTests
 
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("scene Shipyard (active)", output);
-            Assert.Contains("[host] ShipEditorManager.get_IsChangePart returned False\n[host] ChecklistPanel.IsAllChecklistPassed returned False\n[host] ShipEditorManager.get_IsChangePart returned True", output);
+            Assert.Contains("[host] ShipEditorManager.get_IsChangePart returned False\n[host] ChecklistPanel.IsAllChecklistPassed returned False\n[host] ShipEditorManager.get_IsChangePart returned True\n[host] ChecklistPanel.IsAllChecklistPassed returned True", output);
             Assert.Contains("TradingItemButton(Clone)#3.get_RefID returned weapon1", output);
             Assert.Contains("[Shipyard] middleClickRow: RectTransform\n[host] ChecklistPanel.IsAllChecklistPassed returned True\n[host] MerchantTabInShipEditor.GetPlayerBudget returned 0", output);
             Assert.Contains("[Shipyard] middleClickRow (inactive)", output);
