@@ -57,7 +57,7 @@ namespace Host
             ["Tutorial_Combat"] = new[] { "TutorialCombatController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
             ["Tutorial_Shipyard"] = new[] { "TutorialShipyardController" },
             ["Shipyard"] = new[] { "ShipEditorManager" },
-            ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager" },
+            ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager", "BulletPoolManager", "ProjectilesManager" }, // the pools its test drive fires from (the PvP menu loads no BATTLE)
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
             // The content tools, opened alone in the editor: no SceneController; of the persistence scene, what the tools' shared UI
             // reads: the player's data (the places tool's entries and panels, the part inventory) and the persistent canvas (popups, part panel).
@@ -257,6 +257,7 @@ namespace Host
             ["PlayerAirship.shipLocationIndicatorPrefab"] = "+ShipLocationIndicator",
             ["PVPAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PVP:ShipBattlePanel.cargoStorageText"] = "none", // no cargo in PvP (the count reads the campaign's profile)
+            ["DriveSimulator:ShipBattlePanel.cargoStorageText"] = "none", // nor in a test drive (the PvP loadout's may have no campaign profile)
             // The PvP map's spawn points, a point under each slot's object, where PVPController places ships with no map: on a
             // circle of 200 around the middle, the teams facing each other (GetSpawnPosition, GetSpawnRotation).
             ["PVPFactionSpawnPoints.Teams[0,0]"] = "position=173.2,0,-100;rotation=0,270,0;Point/+Transform",

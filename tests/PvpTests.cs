@@ -33,21 +33,49 @@ public class PvpTests : System.IDisposable
     // A new vessel designed on the whole grid and saved: the PvP menu's fourth loadout, "Title 3".
     internal static readonly string[] Designed = NewVessel.Concat(Inside).Concat(Outside).Concat(Save).ToArray();
 
+    // The test drive from the loadout editor: the dummy target shows, a hit's damage shows over it, and the drive goes back to
+    // the editor.
+    static readonly string[] Drive =
+    {
+        "call Button@testDriveButton OnSubmit null", "frames 300", "list DummyShip_0:", "key Space hold", "frames 80",
+        "call TextMeshProUGUI@DamageFloatingText(Clone)/text get_text", "key Space release", "call DriveSimulatorManager BackToShipyard", "frames 100", "list zzzz",
+    };
+
+    static void AssertDriven(string output)
+    {
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("scene ShipyardLoadout\nscene DriveSimulator (active)", output);
+        Assert.Contains("[DriveSimulator] DummyShip_0: ", output);
+        Assert.Matches(@"DamageFloatingText\(Clone\)/text\.get_text returned [1-9]\d*\nscene PersistenceScene\nscene PVPMenu\nscene ShipyardLoadout \(active\)\n", output);
+    }
+
+    // The design is test driven before it is saved, with no career loaded in the process; then a new game is saved, and a
+    // second start continues it and leaves it for the PvP menu, where the saved design is test driven again.
     [Fact]
-    public void LoadoutDesignedOnTheStarterGridIsSavedOnlyWhenFilled()
+    public void LoadoutDesignedOnTheStarterGridIsSavedOnlyWhenFilledAndTestDriven()
     {
         var saves = HostRun.Saves();
         try
         {
             var output = HostRun.Run(saves, NewVessel.Concat(Inside)
                 .Concat(new[] { "call ShipEditorLoadoutManager OnCloseShipyard", "frames 5", "list ShipyardLoadout (active)" })
-                .Concat(Outside).Concat(Save).Concat(new[] { "list shipSlotGroup/Title 3" }).ToArray());
+                .Concat(Outside).Concat(Drive).Concat(Save).Concat(new[] { "list shipSlotGroup/Title 3", "call PVPMenuController BackToMainMenu", "frames 300" })
+                .Concat(HostRun.NewGame.Skip(4)).Concat(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300",
+                    "call InGameSideSettingsPanel OnClickSaveGame", "call SaveLoadSlot@newSaveSlot OnSlotToggled true", "call SaveLoadPanel@saveGamePanel OnSaveLoadButtonClicked", "frames 10" }).ToArray());
 
-            Assert.Contains("scene ShipyardLoadout (active)", output);
+            AssertDriven(output);
+            Assert.Contains("scene ShipyardLoadout (active)", output.Remove(output.IndexOf("scene DriveSimulator")));
             Assert.Contains("shipSlotGroup/Title 3: ", output);
             Assert.DoesNotContain("shipSlotGroup/Title 4", output);
             Assert.Equal(2, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(saves, "AKA", "Loadout")))["3"].ToString().Split("weapon1").Length - 1);
-            Assert.DoesNotContain("Exception", output);
+
+            output = HostRun.Run(saves, new[] { "frames 300", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 600", "list TRAVEL",
+                "call InGameSideSettingsPanel OnClickExitToMainMenu", "call ConfirmationPanel OnClickConfirm", "frames 200",
+                "call MainMenuController OnlineGame", "frames 300", "call PVPMenuController OnOpenLoadoutManagement", "frames 60",
+                "call \"ShipSlotToggle@Title 3\" Select", "frames 30", "call LoadoutManagement CustomizeCurrentShip", "frames 300" }.Concat(Drive).ToArray());
+
+            Assert.Contains("scene TRAVEL (active)", output);
+            AssertDriven(output);
         }
         finally { Directory.Delete(saves, true); }
     }
