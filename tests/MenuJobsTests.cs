@@ -136,25 +136,27 @@ public class MenuJobsTests
         }
     }
 
-    // Left half-way (at the turn), Escape opens the in-game settings, whose exit, confirmed, returns to the tutorials list
-    // with the lesson unrecorded.
-    [Fact]
-    public void TheCombatTutorialLeftHalfWayByEscapeIsNotRecorded()
+    // Left half-way (the combat lesson at the turn, the shipyard lesson at the parts), Escape opens the in-game settings, whose
+    // exit, confirmed, returns to the tutorials list with the lesson unrecorded.
+    [Theory]
+    [InlineData("Combat", "tutorial_combat_turn", "key W hold", "frames 200", "key W release")]
+    [InlineData("Shipyard", "tutorial_shipyard_parts")]
+    public void ATutorialLeftHalfWayByEscapeIsNotRecorded(string lesson, string header, params string[] steps)
     {
         var saves = HostRun.Saves();
         try
         {
-            var output = Run(saves, OpenTutorials.Concat(Begin("Combat")).Concat(new[]
+            var output = Run(saves, OpenTutorials.Concat(Begin(lesson)).Concat(steps).Concat(new[]
             {
-                "key W hold", "frames 200", "key W release", "call TextMeshProUGUI@tutorialHeaderText get_text", "key Escape", "frames 30",
-                "call PersistencePanel GetFirstPopup", "call InGameSideSettingsPanel OnClickExitToMainMenu", "call ConfirmationPanel OnClickConfirm", "frames 300",
-                "call TutorialsPanel get_isActiveAndEnabled", "call Toggle@Combat/completeToggle get_isOn", "quit",
+                "call TextMeshProUGUI@tutorialHeaderText get_text", "key Escape", "frames 30", "call PersistencePanel GetFirstPopup",
+                "call InGameSideSettingsPanel OnClickExitToMainMenu", "call ConfirmationPanel OnClickConfirm", "frames 300",
+                "call TutorialsPanel get_isActiveAndEnabled", $"call Toggle@{lesson}/completeToggle get_isOn", "quit",
             }).ToArray());
             Assert.DoesNotContain("Exception", output);
-            Assert.Contains("[host] TextMeshProUGUI@tutorialHeaderText.get_text returned tutorial_combat_turn", output);
+            Assert.Contains($"[host] TextMeshProUGUI@tutorialHeaderText.get_text returned {header}", output);
             Assert.Contains("[host] PersistencePanel.GetFirstPopup returned inGameSideSettingsPanel (InGameSideSettingsPanel)", output);
             Assert.Contains("[host] TutorialsPanel.get_isActiveAndEnabled returned True", output);
-            Assert.Contains("[host] Toggle@Combat/completeToggle.get_isOn returned False", output);
+            Assert.Contains($"[host] Toggle@{lesson}/completeToggle.get_isOn returned False", output);
         }
         finally
         {
@@ -197,31 +199,6 @@ public class MenuJobsTests
                 "tutorial_shipyard_officer", "tutorial_shipyard_finish" }, Headers(output));
             Assert.Contains("[host] Toggle@Shipyard/completeToggle.get_isOn returned True", output);
             Assert.Contains("scene MAINMENU (active)", output);
-        }
-        finally
-        {
-            if (Directory.Exists(saves)) Directory.Delete(saves, true);
-        }
-    }
-
-    // Left half-way (at the parts), Escape opens the in-game settings, whose exit, confirmed, returns to the tutorials list
-    // with the lesson unrecorded.
-    [Fact]
-    public void TheShipyardTutorialLeftHalfWayByEscapeIsNotRecorded()
-    {
-        var saves = HostRun.Saves();
-        try
-        {
-            var output = Run(saves, OpenTutorials.Concat(Begin("Shipyard")).Concat(new[]
-            {
-                "key Escape", "frames 30", "call PersistencePanel GetFirstPopup", "call InGameSideSettingsPanel OnClickExitToMainMenu",
-                "call ConfirmationPanel OnClickConfirm", "frames 300", "call TutorialsPanel get_isActiveAndEnabled", "call Toggle@Shipyard/completeToggle get_isOn", "quit",
-            }).ToArray());
-            Assert.DoesNotContain("Exception", output);
-            Assert.Contains("[host] TextMeshProUGUI@tutorialHeaderText.get_text returned tutorial_shipyard_parts", output);
-            Assert.Contains("[host] PersistencePanel.GetFirstPopup returned inGameSideSettingsPanel (InGameSideSettingsPanel)", output);
-            Assert.Contains("[host] TutorialsPanel.get_isActiveAndEnabled returned True", output);
-            Assert.Contains("[host] Toggle@Shipyard/completeToggle.get_isOn returned False", output);
         }
         finally
         {
