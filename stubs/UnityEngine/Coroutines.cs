@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's coroutine types: Coroutine (a stack of running iterators), the yield instructions and AsyncOperation.
+// Stand-in for UnityEngine's coroutine types: Coroutine (a stack of running iterators; one waiting on another goes on when that one ends, in the same frame), the yield instructions and AsyncOperation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -39,6 +39,12 @@ namespace UnityEngine
             }
         }
 
+        void ResumeWaiting()
+        {
+            foreach (var co in Engine.coroutines.ToArray())
+                if (!co.done && co.waiting == this) co.Step();
+        }
+
         internal void Step()
         {
             lastFrame = Time.frameCount;
@@ -54,11 +60,12 @@ namespace UnityEngine
                 if (!moved)
                 {
                     stack.Pop();
-                    if (stack.Count == 0) { Stop(); return; }
+                    if (stack.Count == 0) { Stop(); ResumeWaiting(); return; }
                     continue;
                 }
                 var cur = top.Current;
                 if (cur is IEnumerator nested) { stack.Push(nested); continue; }
+                if (cur is Coroutine c && c.done) continue;
                 if (cur is WaitForSeconds w) resumeAt = Time.time + w.seconds;
                 waiting = cur;
                 return;
