@@ -116,6 +116,18 @@ public class SaveJobsTests : IClassFixture<SavedGame>
         Assert.Single(Regex.Matches(output.Substring(output.LastIndexOf("scene PersistenceScene")), @"\[MAINMENU\] slotParent/SaveLoadSlot\(Clone\):"));
     }
 
+    // The online menu opened and left (its coroutines wait on one another's scene loads), Continue loads the autosave into
+    // TRAVEL with the player's frigate.
+    [Fact]
+    public void ContinueAfterTheOnlineMenuWasLeftLoadsTheCareer()
+    {
+        var output = game.Run(null, "call MainMenuController OnlineGame", "frames 200", "call PVPMenuController OnBackButton", "frames 200",
+            "call MainMenuController ContinueGame", "frames 400", "call PlayerAirship GetPlayerShip", "list zzzz");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] PlayerAirship.GetPlayerShip returned Starter Frigate (Airship)", output);
+        Assert.Contains("scene TRAVEL (active)", output);
+    }
+
     // Autosave turns its slots: with a1 older than the autosave delay, a new game over the saves leaves for the main menu and
     // autosaves into a2, the first rotating slot missing; a1 stays.
     [Fact]
