@@ -157,7 +157,7 @@ namespace Host
             ["BaseTutorialController.tutorialCheckMarkAnim"] = 3,
             ["HowToPlayPanel.tabGrpList"] = 3, // the pages' tabs (Under)
             ["HowToPlayPanel.tabToggleList"] = 3,
-            ["HowToPlayPanel.defaultToggleInTabList"] = new[] { "contentGrp/011", "contentGrp/131", "contentGrp/211" }, // each tab's first page's toggle
+            ["HowToPlayPanel.defaultToggleInTabList"] = new[] { "contentGrp/011", "contentGrp/111", "contentGrp/211" }, // each tab's first page's toggle
             ["ShipBattlePanel.commandImageIcons"] = 8, // escort commands' icons 0 to 6, 7 the default
             ["TravelShipSlot.commandImageIcons"] = 8, // the same icons on an escort's travel slot
             ["WorldmapQuestLogGroup.tabs"] = 6, // "at most six tracked quests are shown"
@@ -504,8 +504,14 @@ namespace Host
             ["HowToPlayPanel.contentGrp"] = new[]
             {
                 "011=HowToPlayPageDetail;subIndex=1;subCountMax=2", "012=HowToPlayPageDetail;subIndex=2;subCountMax=2", "*000=HowToPlayPageDetail",
-                "021=HowToPlayPageDetail;subIndex=1;subCountMax=1", "131=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=1",
-                "211=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=2", "221=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=2",
+                "021=HowToPlayPageDetail;subIndex=1;subCountMax=3", "022=HowToPlayPageDetail;subIndex=2;subCountMax=3", "023=HowToPlayPageDetail;subIndex=3;subCountMax=3",
+                "031=HowToPlayPageDetail;subIndex=1;subCountMax=1",
+                "111=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=1", "121=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=1",
+                "131=HowToPlayPageDetail;subIndex=1;subCountMax=4;howToPlayToggle.tabGrpIndex=1", "132=HowToPlayPageDetail;subIndex=2;subCountMax=4;howToPlayToggle.tabGrpIndex=1",
+                "133=HowToPlayPageDetail;subIndex=3;subCountMax=4;howToPlayToggle.tabGrpIndex=1", "134=HowToPlayPageDetail;subIndex=4;subCountMax=4;howToPlayToggle.tabGrpIndex=1",
+                "211=HowToPlayPageDetail;subIndex=1;subCountMax=1;howToPlayToggle.tabGrpIndex=2", "221=HowToPlayPageDetail;subIndex=1;subCountMax=4;howToPlayToggle.tabGrpIndex=2",
+                "222=HowToPlayPageDetail;subIndex=2;subCountMax=4;howToPlayToggle.tabGrpIndex=2", "223=HowToPlayPageDetail;subIndex=3;subCountMax=4;howToPlayToggle.tabGrpIndex=2",
+                "224=HowToPlayPageDetail;subIndex=4;subCountMax=4;howToPlayToggle.tabGrpIndex=2",
             },
             ["TutorialsPanel.tutorialsContainer"] = new[] { "Combat=TutorialLessonPanel;lesson=Tutorials/Lesson_Combat_01", "Shipyard=TutorialLessonPanel;lesson=Tutorials/Lesson_Shipyard_01" },
         };

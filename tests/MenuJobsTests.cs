@@ -76,11 +76,11 @@ public class MenuJobsTests
             string[] Turn(string method, int times) => Enumerable.Repeat("call HowToPlayPanel " + method, times).Append("list contentGrp/").ToArray();
             var commands = FirstLaunch.Concat(new[] { "call PersistencePanel OpenHowToPlayPanel", "frames 30" }).Concat(Turn("OnPrevPage", 1)).Concat(Turn("OnNextPage", 2))
                 .Concat(Turn("OnNextTab", 1)).Concat(Turn("OnNextTab", 1)).Concat(Turn("OnNextPage", 1)).Concat(Turn("OnNextTab", 1))
-                .Concat(Turn("OnNextPage", 4)).Concat(new[] { "call HowToPlayPanel ClosePopup", "frames 30", "quit" }).ToArray();
+                .Concat(Turn("OnNextPage", 5)).Concat(new[] { "call HowToPlayPanel ClosePopup", "frames 30", "quit" }).ToArray();
             var output = Run(saves, commands);
             Assert.DoesNotContain("Exception", output);
             var lists = output.Split("scene MAINMENU").Skip(1).ToArray();
-            Assert.Equal(new[] { "011", "021", "131", "211", "221", "211", "221" }, lists.Select(Shown));
+            Assert.Equal(new[] { "011", "021", "111", "211", "221", "211", "224" }, lists.Select(Shown));
         }
         finally
         {

@@ -23,7 +23,8 @@ public class ShipyardJobsTests
     // bought again it goes in the armour's place, and a second can't be paid for: it never comes to hand. The captain is taken
     // out of the command part's slot and seated again by ticking the officer tab's first button (the armour's button before)
     // alone, the first colour turns blue, and the shipyard saves (and pays) as it closes; a manual save keeps the ship in its
-    // slot, and the game loaded from it shows the ship with both weapons' ranges and its blue.
+    // slot, and the game loaded from it shows the ship with both weapons' ranges and its blue. The shipyard's help pages are
+    // unlocked on opening it: the help panel opens on the first and turns to the second, whose notification is cleared.
     [Fact]
     public void TheFlagshipIsRefittedAndTheSavedSlotKeepsIt()
     {
@@ -32,7 +33,8 @@ public class ShipyardJobsTests
         {
             var output = Run(saves, new[]
                 {
-                    "call PortController OpenEditor", "frames 30", "call ShipEditorManager get_IsChangePart",
+                    "call PortController OpenEditor", "frames 30", "call PersistencePanel OpenHowToPlayPanel", "call HowToPlayPanel OnNextPage", "list contentGrp/022",
+                    "call HowToPlayPanel ClosePopup", "call ShipEditorManager get_IsChangePart",
                     "pointer -48,-64", "click right", "frames 2", "call ChecklistPanel IsAllChecklistPassed",
                     "call ShipEditorManager OnSave", "call ShipEditorManager get_IsChangePart",
                     "call Toggle@PartInventoryButton(Clone)/toggle#0 set_isOn true", "click", "click right",
@@ -67,6 +69,9 @@ public class ShipyardJobsTests
             var parts = File.ReadAllText(Path.Combine(saves, "AKA", "0", "ShipPart"));
             Assert.Matches(@"""PosX"":\s*0,\s*""PosY"":\s*0,\s*""Type"":\s*\d+,\s*""PartID"":\s*""weapon1""", parts);
             Assert.Matches(@"""ShipColor1"":\s*\{\s*""r"":\s*0\.0,\s*""g"":\s*0\.0,\s*""b"":\s*1\.0", File.ReadAllText(Path.Combine(saves, "AKA", "0", "Ships")));
+            var notes = File.ReadAllText(Path.Combine(saves, "AKA", "0", "Notification"));
+            Assert.Contains("[PersistenceScene] contentGrp/022: ", output);
+            Assert.True(notes.Contains("\"023\"") && !notes.Contains("\"022\""), notes);
             Assert.Matches(@"""currency1"":\s*\[\s*\{[^}]*""_value"":\s*0,", File.ReadAllText(Path.Combine(saves, "AKA", "0", "Inventory")));
         }
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
