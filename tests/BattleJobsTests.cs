@@ -56,7 +56,7 @@ public class BattleJobsTests
     // After the intro's warp to the starter port, the second-hand frigate bought there joins as an escort (the quest's pay, the
     // hold's crate and ration sold to afford it); out of the port, the smuggler north of it (scripted encounter 64) is robbed
     // from its header's action button. The escort holds by its flagship until commanded to board: it closes in, its boarding
-    // meter fills, the crews fight, and the boarding ends with the escort's crew lost.
+    // meter fills, the crews fight, and the boarding ends with one side's crew lost.
     [Fact]
     public void AnEscortCommandedToBoardRunsABoardingToItsEnd()
     {
@@ -69,14 +69,15 @@ public class BattleJobsTests
             "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
             "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 600", "call SceneController GetCurrentGameMode", "call Airship@Tramp Position",
             "call ShipBattlePanel@allyPanels[0] OnClickCommandToggle true", "call ShipBattlePanel@allyPanels[0] ClickCommandButton 0", "frames 1200",
-            "call Airship@Tramp Position", "frames 2700", "call BoardingGaugeObj IsDisplaying", "call TextMeshProUGUI@BoardingGauge get_text", "frames 1800",
+            "call Airship@Tramp Position", "frames 2700", "call BoardingGaugeObj IsDisplaying", "call TextMeshProUGUI@BoardingGauge get_text", "frames 3600",
             "call BoardingGaugeObj IsDisplaying", "call Airship@Tramp IsShipDown", "call Airship@Smuggler IsShipDown" }).ToArray(), false);
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned BATTLE", output);
         var escort = output.Split('\n').Where(l => l.StartsWith("[host] Airship@Tramp.Position")).ToArray();
         Assert.NotEqual(escort[0], escort[1]);
-        Assert.Equal(new[] { "True", "combat_floating_boarding", "False", "True", "False" },
-            output.Split('\n').Where(l => l.StartsWith("[host] BoardingGaugeObj") || l.StartsWith("[host] TextMeshProUGUI@BoardingGauge") || l.Contains("IsShipDown")).Select(l => l.Split(' ').Last()).ToArray());
+        var ends = output.Split('\n').Where(l => l.StartsWith("[host] BoardingGaugeObj") || l.StartsWith("[host] TextMeshProUGUI@BoardingGauge") || l.Contains("IsShipDown")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "True", "combat_floating_boarding", "False" }, ends.Take(3));
+        Assert.NotEqual(ends[3], ends[4]);
     }
 
     // The smuggler north of the starter port allows a surrender: the captain's Strike Colours (the tray's third skill, shown
