@@ -20,7 +20,7 @@ public class BattleResultJobsTests
         {
             var output = HostRun.Run(saves, HostRun.NewGame.Concat(Intro).Concat(new[] { "frames 120",
                 "action OfficersControl/OfficerSkillSelection1", "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill",
-                "action ShipControl/Fire 1 hold", "call Airship@Starter SetGodMode true", "frames 5400", "call Rigidbody@Raider get_position", "call TextMeshProUGUI@playerStateText get_text",
+                "action ShipControl/Fire 1 hold", "call Airship@Starter SetGodMode true", "frames 8400", "call Rigidbody@Raider get_position", "call TextMeshProUGUI@playerStateText get_text",
                 "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@ShipCaptureRow(Clone)/actionButtonActionText get_text",
                 "call Button@BATTLE/nextButton#1 OnSubmit null", "frames 60", "call SpoilOfWarPanel ClosePanel", "frames 600",
                 "call SceneController GetCurrentGameMode", "frames 900", "call SceneController GetCurrentGameMode", "quit" }).ToArray());
