@@ -65,7 +65,7 @@ public class BattleJobsTests
             "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@HarbourMasterButton/button OnSubmit null", "frames 60",
             "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30",
             "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" }
-            .Concat(Click(11)).Concat(Click(12)).Concat(Click(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60",
+            .Concat(Click(13)).Concat(Click(14)).Concat(Click(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60",
             "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
             "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 600", "call SceneController GetCurrentGameMode", "call Airship@Tramp Position",
             "call ShipBattlePanel@allyPanels[0] OnClickCommandToggle true", "call ShipBattlePanel@allyPanels[0] ClickCommandButton 0", "frames 1200",

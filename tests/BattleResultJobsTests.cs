@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 // A battle's end from the start, each in a host process of its own, after a new game typed through the career creation.
@@ -105,6 +106,52 @@ public class BattleResultJobsTests
         Assert.Contains("[host] TextMeshProUGUI@remainingLootText.get_text returned <style=\"darkgray2\">( 2 surrender_item_left )</style>", output);
         Assert.Contains("[host] TextMeshProUGUI@remainingLootText.get_text returned <style=\"darkgray2\">( 0 surrender_item_left )</style>", output);
         Assert.Contains("[TRAVEL] locationContainer/Wreck/PF_Shipwreck(Clone)/shipProps (inactive)", output);
+    }
+
+    // Docked after the intro's warp, with the gunner Hans (officer row 2, the harbour master's reward) aboard and the
+    // experience of five won battles in the autosave, the next start continues in port: the navigator and the engineer the
+    // trading house offers (1 and 2) are hired and take the flagship's free posts, so the roster's four officer slots are filled.
+    [Fact]
+    public void HiredOfficersTakeTheirPosts()
+    {
+        static string[] Click(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
+        string[] store = { "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" };
+        var saves = HostRun.Saves();
+        try
+        {
+            HostRun.Run(saves, HostRun.NewGame.Concat(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300",
+                "call TravelController WarpToSilberblum", "frames 900", "quit" }).ToArray());
+            var a1 = Path.Combine(saves, "AKA", "a1");
+            Edit(Path.Combine(a1, "OfficerWorld"), world =>
+            {
+                var hans = world["Officers"]["0"].DeepClone();
+                hans["BaseID"][0]["_value"] = 2;
+                hans["CurrentEXP"][0]["_value"] = 5;
+                world["Officers"]["1"] = hans;
+                world["Caches"]["OfficerSaveData"]["lastUuid"][0]["_value"] = 2;
+            });
+            Edit(Path.Combine(a1, "Officers"), owners =>
+            {
+                var owner = owners["Officers"]["0"].DeepClone();
+                owner["OfficerOwner"][0]["UUID"] = "1";
+                owners["Officers"]["1"] = owner;
+            });
+
+            var output = HostRun.Run(saves, new[] { "frames 300", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 1500" }
+                .Concat(store).Concat(Click(1)).Concat(Click(2)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 30",
+                "call PersistencePanel OpenShipRoster", "frames 60" })
+                .Concat(Enumerable.Range(0, 4).Select(i => $"call \"Image@1 Slot {i}/officerIcon\" get_enabled")).Append("quit").ToArray());
+            Assert.DoesNotContain("Exception", output);
+            Assert.Equal(new[] { "True", "True", "True", "True" }, output.Split('\n').Where(l => l.StartsWith("[host] Image@1 Slot")).Select(l => l.Split(' ').Last()).ToArray());
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
+    static void Edit(string path, System.Action<JObject> change)
+    {
+        var save = JObject.Parse(File.ReadAllText(path));
+        change(save);
+        File.WriteAllText(path, save.ToString());
     }
 
     static string Run(params string[] commands)

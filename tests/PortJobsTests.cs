@@ -32,7 +32,7 @@ public class PortJobsTests
 
     // The store's offers in the order it lists them (airframes, then by rank and name), then the player's hold.
     const string Offer = "TradingItemButton(Clone)";
-    const int Frigate = 0, Crate = 9, Ration = 10, HoldCrate = 11, HoldRation = 12;
+    const int Frigate = 0, Crate = 11, Ration = 12, HoldCrate = 13, HoldRation = 14; // the officers for hire (1, 2) follow the frigate
     const string Money = "call TextMeshProUGUI@currentMissionText get_text";
     const string Speech = "call TextMeshProUGUI@PersistenceScene/messageText get_text"; // the merchant's speech bubble
 
@@ -191,7 +191,8 @@ public class PortJobsTests
 
     // The harbour master's line: the first quest is accepted and hands over a contract, which the journal lists; the second
     // wants two ration packs and the contract, so with one pack it cannot be delivered; with another bought it is
-    // delivered, pays 300 and recruits a gunner, and the journal no longer lists the contract.
+    // delivered, pays 300 and recruits a gunner, who takes the gunner's post on the flagship's bridge (the roster's second
+    // officer slot), and the journal no longer lists the contract.
     [Fact]
     public void AQuestIsAcceptedDeliveredAndRewardedAndShowsInTheQuestLog()
     {
@@ -206,7 +207,8 @@ public class PortJobsTests
             Open("CommunityPlaza", "HarbourMaster"), $"call {Deliver} get_interactable", $"call {Deliver} OnSubmit null", "frames 400", Money,
             "call FacilityQuestPanel ClosePopup", "frames 30",
             "call PersistencePanel OpenQuestLog", "frames 30", Log, "call QuestLogManager ContainedItemID harbour_contract",
-            "call QuestLogPanel ClosePopup", "frames 30", "call PersistencePanel OpenOfficerCareer", "frames 60", "list \"Portrait \""));
+            "call QuestLogPanel ClosePopup", "frames 30", "call PersistencePanel OpenOfficerCareer", "frames 60", "list \"Portrait \"",
+            "call OfficerRosterPanel ClosePopup", "frames 30", "call PersistencePanel OpenShipRoster", "frames 60", "call \"Image@1 Slot 1/officerIcon\" get_enabled"));
         Assert.DoesNotContain("Exception", output);
         var quests = output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@PORT/questNameText")).Select(l => l.Substring(l.IndexOf("returned") + 9)).ToArray();
         Assert.Equal(new[] { "Work at the harbour", "Rations for the crews" }, quests);
@@ -216,6 +218,7 @@ public class PortJobsTests
         Assert.Equal(new[] { "True", "True", "False", "False" }, log);
         Assert.Equal(new[] { "980", "1,280" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
         Assert.Contains("[PersistenceScene] Portrait 1: RectTransform, OfficerLabelTemplate", output);
+        Assert.Contains("[host] Image@1 Slot 1/officerIcon.get_enabled returned True", output);
     }
 
     // The captain, back from five won battles (the experience they give), needs two ration packs for level 2: with the
