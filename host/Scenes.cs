@@ -397,7 +397,9 @@ namespace Host
                 + "surrenderedState=EnemyAIBehavior/AirshipStates/SurrenderedState;idleState=EnemyAIBehavior/AirshipStates/IdleState",
             ["PlayerAirship"] = "BattleState=EnemyAIBehavior/AirshipStates/BattleState",
             ["OfficersManager"] = "activeSkillActions=" + string.Join(",", new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction", "SternRakeAction", "OutmaneuverAction",
-                "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction", "SurrenderAction" }.Select(n => "EnemyAIBehavior/Actions/" + n)),
+                "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction", "SurrenderAction",
+                "FullEvasionAction", "FocusFireAction", "FireAtWillAction", "TargetGunsAction", "HoldFireAction", "TargetDriveAction", "HeedlessBarrageAction", "GunsOverloadAction", "ShieldTuningAction",
+                "PartsSynthesisAction", "DriveOverclockAction", "ManaChannelingAction", "MixedPropellantAction", "EnchantHullAction", "PatchUpAction", "FuelOverloadAction", "UnpackingAction" }.Select(n => "EnemyAIBehavior/Actions/" + n)),
             ["SpeechBubbleComponent.messageText"] = "+TextTypingComponent",
             ["NarrativeManager.SpeechBubble"] = "+SpeechBubble", // the bubble pinned over a speaking ship in a conversation
         };

@@ -259,6 +259,8 @@ public class OfficerPromoteLabel : MonoBehaviour
         {
             officerSaveData = PlayerManager.Inst.Officers.CalculateOfficerPoint(officerSaveData, false, true, false);
             OfficerWorldManager.Inst.Set(officerSaveData);
+            // The officer aboard the flagship takes the new level's skills at once, as a level won in battle does.
+            PlayerManager.Inst.Airship.GetPlayerShip().OfficerSkillSystem.Officers.Find(o => o.UUID == officerSaveData.UUID)?.InitOfficerSkill(officerSaveData.CurrentLevel);
 
             promotedOfficer = true;
             string formattedString = string.Format(LocalizationManager.Inst.GetLocalizedValue(officerLevelMsg), 

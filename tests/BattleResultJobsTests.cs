@@ -110,10 +110,18 @@ public class BattleResultJobsTests
 
     // Docked after the intro's warp, with the gunner Hans (officer row 2, the harbour master's reward) aboard and the
     // experience of five won battles in the autosave, the next start continues in port: the navigator and the engineer the
-    // trading house offers (1 and 2) are hired and take the flagship's free posts, so the roster's four officer slots are filled.
+    // trading house offers (1 and 2) are hired and take the flagship's free posts, so the roster's four officer slots are filled;
+    // Hans is promoted to level 2 (his career tab's promote button, a supply crate from the hold). Out of the port the
+    // privateer is fought (see AWinOverAShipNotCapturedGivesItsLoot): each officer's tray shows their skills, Hans's with
+    // his level 2 skill (Heedless Barrage) and the navigator's without his (Full Evasion); one skill of each officer is cast by
+    // the officer keys (the engineer's Patch Up, past the keys, by a click): each shows as the officer's active skill and
+    // starts their cooldown, and Fire at Will fires the guns with the fire key up.
     [Fact]
-    public void HiredOfficersTakeTheirPosts()
+    public void HiredOfficersTakeTheirPostsAndEachCastsASkill()
     {
+        // The officer keys: the Nth officer's tray, its Mth skill, cast.
+        static string[] Skill(int officer, int skill) => new[] { $"action OfficersControl/OfficerSkillSelection{officer + 1}", $"action OfficersControl/OfficerSkillSelection{skill}", "action OfficersControl/ActivateSkill" };
+        string[] casts = { "Full Assault", "Fire at Will", "Focus Fire", "Patch Up" };
         static string[] Click(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
         string[] store = { "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" };
         var saves = HostRun.Saves();
@@ -140,9 +148,36 @@ public class BattleResultJobsTests
             var output = HostRun.Run(saves, new[] { "frames 300", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 1500" }
                 .Concat(store).Concat(Click(1)).Concat(Click(2)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 30",
                 "call PersistencePanel OpenShipRoster", "frames 60" })
-                .Concat(Enumerable.Range(0, 4).Select(i => $"call \"Image@1 Slot {i}/officerIcon\" get_enabled")).Append("quit").ToArray());
+                .Concat(Enumerable.Range(0, 4).Select(i => $"call \"Image@1 Slot {i}/officerIcon\" get_enabled")).Concat(new[] { "call ShipsRosterPanel ClosePopup", "frames 30",
+                "call PersistencePanel OpenOfficerCareer", "frames 60", "call \"OfficerLabelTemplate@Portrait 1\" SetToggleOn true", "frames 10",
+                "call OfficerDetailPanel SwitchCareerTab true", "frames 10", "call Button@promoteBtn OnSubmit null", "frames 10", "call Button@rightBtn OnSubmit null", "frames 60",
+                "call Button@middleBtn OnSubmit null", "frames 60", "call TextMeshProUGUI@lvTxt get_text", "call OfficerRosterPanel ClosePopup", "frames 30",
+                "call ActionButton@DockButton OnClickActionButton", "frames 30", "call Button@SupplyDepotButton/button OnSubmit null", "frames 60",
+                "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup", "frames 30",
+                "call PortController LeavePort", "frames 600", "call BattleLocationPoint@Privateer Interaction BATTLE", "frames 420", "list \"skillTrayGroup/Officer Skill \"",
+                "call WeaponPart@Starter get_FiringState" })
+                .Concat(Skill(0, 2)).Concat(Skill(1, 2)).Concat(Skill(2, 1)).Concat(new[] { "action OfficersControl/OfficerSkillSelection4", "click left",
+                "call \"OfficerSkillButton@Officer Skill Patch Up\" OnPointerClick null", "call Airship@Starter SetGodMode true", "frames 120", "call WeaponPart@Starter get_FiringState" })
+                .Concat(Enumerable.Range(0, 4).SelectMany(i => new[] { $"call \"TextMeshProUGUI@Officer {i}/activatedSkillObject/skilltext\" get_text",
+                    $"call \"Image@Officer {i}/skillTrayGroup/Officer Skill {casts[i]}/cooldownImage\" get_fillAmount" })).Append("quit").ToArray());
             Assert.DoesNotContain("Exception", output);
             Assert.Equal(new[] { "True", "True", "True", "True" }, output.Split('\n').Where(l => l.StartsWith("[host] Image@1 Slot")).Select(l => l.Split(' ').Last()).ToArray());
+            Assert.Contains("[host] TextMeshProUGUI@lvTxt.get_text returned 2", output);
+            var trays = output.Split('\n').Where(l => l.Contains("/skillTrayGroup/Officer Skill ") && l.EndsWith("OfficerSkillButton"))
+                .Select(l => l.Substring(l.IndexOf("officerTabsGroup/") + 17).Replace("/skillTrayGroup/Officer Skill ", ": ").Replace(" (inactive): RectTransform, OfficerSkillButton", ""));
+            Assert.Equal(new[] { "Officer 0: Yield the Helm", "Officer 0: Full Assault", "Officer 0: Retreat",
+                "Officer 1: On My Mark", "Officer 1: Fire at Will", "Officer 1: Target Guns", "Officer 1: Hold Fire", "Officer 1: Target Drive", "Officer 1: Heedless Barrage",
+                "Officer 2: Focus Fire", "Officer 3: Guns Overload", "Officer 3: Shield Tuning", "Officer 3: Parts Synthesis", "Officer 3: Drive Overclock",
+                "Officer 3: Mana Channeling", "Officer 3: Mixed Propellant", "Officer 3: Enchant Hull", "Officer 3: Patch Up", "Officer 3: Fuel Overload" }, trays);
+            var guns = output.Split('\n').Where(l => l.StartsWith("[host] WeaponPart@Starter")).Select(l => l.Split(' ').Last()).ToArray();
+            Assert.Equal("Idle", guns[0]);
+            Assert.NotEqual("Idle", guns[1]);
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.Contains($"[host] TextMeshProUGUI@Officer {i}/activatedSkillObject/skilltext.get_text returned {casts[i]}", output);
+                var fill = float.Parse(output.Split('\n').Single(l => l.StartsWith($"[host] Image@Officer {i}/")).Split(' ').Last());
+                Assert.InRange(fill, 0.5f, 0.99f); // the cooldown counts down from 1
+            }
         }
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
