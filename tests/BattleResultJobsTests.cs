@@ -110,18 +110,21 @@ public class BattleResultJobsTests
 
     // Docked after the intro's warp, with the gunner Hans (officer row 2, the harbour master's reward) aboard and the
     // experience of five won battles in the autosave, the next start continues in port: the navigator and the engineer the
-    // trading house offers (1 and 2) are hired and take the flagship's free posts, so the roster's four officer slots are filled;
+    // trading house offers (1 and 2) are hired and take the flagship's free posts, so the roster's four officer slots are filled,
+    // and the navigator's trait (Haggler, 10% off at a supply store) takes the ration pack from 20 to 18;
     // Hans is promoted to level 2 (his career tab's promote button, a supply crate from the hold). Out of the port the
     // privateer is fought (see AWinOverAShipNotCapturedGivesItsLoot): each officer's tray shows their skills, Hans's with
     // his level 2 skill (Heedless Barrage) and the navigator's without his (Full Evasion); one skill of each officer is cast by
     // the officer keys (the engineer's Patch Up, past the keys, by a click): each shows as the officer's active skill and
-    // starts their cooldown, and Fire at Will fires the guns with the fire key up.
+    // starts their cooldown, and Fire at Will fires the guns with the fire key up. The battle won, the engineer's trait
+    // (Salvager) adds an engine to the loot list's two items.
     [Fact]
-    public void HiredOfficersTakeTheirPostsAndEachCastsASkill()
+    public void HiredOfficersTakeTheirPostsCastTheirSkillsAndBringTheirTraits()
     {
         // The officer keys: the Nth officer's tray, its Mth skill, cast.
         static string[] Skill(int officer, int skill) => new[] { $"action OfficersControl/OfficerSkillSelection{officer + 1}", $"action OfficersControl/OfficerSkillSelection{skill}", "action OfficersControl/ActivateSkill" };
         string[] casts = { "Full Assault", "Fire at Will", "Focus Fire", "Patch Up" };
+        const string Ration = "call TradingItemButton@TradingItemButton(Clone)#12 get_Price";
         static string[] Click(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
         string[] store = { "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" };
         var saves = HostRun.Saves();
@@ -146,7 +149,8 @@ public class BattleResultJobsTests
             });
 
             var output = HostRun.Run(saves, new[] { "frames 300", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 1500" }
-                .Concat(store).Concat(Click(1)).Concat(Click(2)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 30",
+                .Concat(store).Append(Ration).Concat(Click(1)).Concat(Click(2)).Append("call MerchantPanel ClosePopup").Append("frames 30")
+                .Concat(store).Concat(new[] { Ration, "call MerchantPanel ClosePopup", "frames 30",
                 "call PersistencePanel OpenShipRoster", "frames 60" })
                 .Concat(Enumerable.Range(0, 4).Select(i => $"call \"Image@1 Slot {i}/officerIcon\" get_enabled")).Concat(new[] { "call ShipsRosterPanel ClosePopup", "frames 30",
                 "call PersistencePanel OpenOfficerCareer", "frames 60", "call \"OfficerLabelTemplate@Portrait 1\" SetToggleOn true", "frames 10",
@@ -159,8 +163,10 @@ public class BattleResultJobsTests
                 .Concat(Skill(0, 2)).Concat(Skill(1, 2)).Concat(Skill(2, 1)).Concat(new[] { "action OfficersControl/OfficerSkillSelection4", "click left",
                 "call \"OfficerSkillButton@Officer Skill Patch Up\" OnPointerClick null", "call Airship@Starter SetGodMode true", "frames 120", "call WeaponPart@Starter get_FiringState" })
                 .Concat(Enumerable.Range(0, 4).SelectMany(i => new[] { $"call \"TextMeshProUGUI@Officer {i}/activatedSkillObject/skilltext\" get_text",
-                    $"call \"Image@Officer {i}/skillTrayGroup/Officer Skill {casts[i]}/cooldownImage\" get_fillAmount" })).Append("quit").ToArray());
+                    $"call \"Image@Officer {i}/skillTrayGroup/Officer Skill {casts[i]}/cooldownImage\" get_fillAmount" })).Concat(new[] { "frames 5300",
+                "call TextMeshProUGUI@playerStateText get_text", "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@remainingLootText get_text", "quit" }).ToArray());
             Assert.DoesNotContain("Exception", output);
+            Assert.Equal(new[] { "20", "18" }, output.Split('\n').Where(l => l.StartsWith("[host] TradingItemButton@")).Select(l => l.Split(' ').Last()).ToArray());
             Assert.Equal(new[] { "True", "True", "True", "True" }, output.Split('\n').Where(l => l.StartsWith("[host] Image@1 Slot")).Select(l => l.Split(' ').Last()).ToArray());
             Assert.Contains("[host] TextMeshProUGUI@lvTxt.get_text returned 2", output);
             var trays = output.Split('\n').Where(l => l.Contains("/skillTrayGroup/Officer Skill ") && l.EndsWith("OfficerSkillButton"))
@@ -178,6 +184,8 @@ public class BattleResultJobsTests
                 var fill = float.Parse(output.Split('\n').Single(l => l.StartsWith($"[host] Image@Officer {i}/")).Split(' ').Last());
                 Assert.InRange(fill, 0.5f, 0.99f); // the cooldown counts down from 1
             }
+            Assert.Contains("[host] TextMeshProUGUI@playerStateText.get_text returned <style=\"palegold2\">battle_summary_winner</style>", output);
+            Assert.Contains("[host] TextMeshProUGUI@remainingLootText.get_text returned <style=\"darkgray2\">( 3 surrender_item_left )</style>", output);
         }
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
