@@ -221,6 +221,10 @@ namespace Host
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
             ["PVPController.map"] = new[] { "" }, // map 0, the settings' default
             ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile" },
+            ["ProjectilesManager.PrefabMissileProjectiles"] = new[] { "HomingProjectile" },
+            ["ProjectilesManager.PrefabLanceProjectiles"] = new[] { "LanceBeamProjectile" },
+            ["ProjectilesManager.PrefabBeamProjectiles"] = new[] { "BeamProjectile" },
+            ["ProjectilesManager.PrefabMineProjectiles"] = new[] { "MineProjectile" },
         };
 
         // Prefab files under Resources (their path -> the root's components, "A+B"), where the code takes a component from the
@@ -270,6 +274,7 @@ namespace Host
             ["OfficerSkillTray.notifyUI"] = "ClearAbleNotifyUI", // the officer's level-up badge
             ["PortController.buildingButtonTemplate"] = "+ParentNotifyableUI", // a district's facilities notify through its button
             ["PortIsland.treeGenerator"] = "none", // the plainest port island grows no trees
+            ["BeamProjectile.refWeaponPart"] = "none", // the beam's weapon sets it as it fires (its code checks)
             ["ShipsRosterPanel.officerTemplate"] = "+OfficerSlotButton", // a command part's officer slot
             ["QuestPanel.questDemandItemTemplate"] = "row=DemandRow;active=false", // cloned into its own row, which is cleared for each quest
             ["QuestPanel.questRewarditemTemplate"] = "row=RewardRow;active=false",

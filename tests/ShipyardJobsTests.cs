@@ -74,17 +74,25 @@ public class ShipyardJobsTests
 
     // The test drive loads DriveSimulator over the shipyard with a dummy target ahead: the guns hit it, and a trial shows the
     // damage over it (its parts keep their integrity); the ship flies forward while W is held, and BackToShipyard unloads the
-    // simulator and gives the shipyard back.
+    // simulator and gives the shipyard back. First a weapon of each other kind (the merchant tab's offers after the cannon:
+    // beam, lance, mine, missile) is bought and fitted in place of the bow's armour: the drive fires each of them, and the
+    // mine laid tracks the dummy and goes off by it (its hit box gone, its body stopped short of the dummy).
     [Fact]
     public void ATestDriveFliesTheShipAndComesBackToTheShipyard()
     {
         var saves = HostRun.Saves();
         try
         {
-            var output = Run(saves, "call PortController OpenEditor", "frames 30", "call ShipEditorManager TestDrive", "frames 300", "list zzzz",
+            var cells = new[] { "-48,64", "-16,64", "48,64", "48,32" };
+            var output = Run(saves, new[] { "call PortController OpenEditor", "frames 30" }
+                .Concat(cells.SelectMany(c => new[] { $"pointer {c}", "click right", "frames 2" })).Concat(new[] { "call Toggle@merchantTab set_isOn true", "frames 5" })
+                .Concat(cells.SelectMany((c, i) => new[] { $"call TradingItemButton@TradingItemButton(Clone)#{4 + i} get_RefID" }
+                    .Concat(Click($"TradingItemButton(Clone)/button#{4 + i}")).Concat(new[] { $"pointer {c}", "click", "frames 2" })))
+                .Concat(new[] { "call MerchantTabInShipEditor GetPlayerBudget", "call ShipEditorManager TestDrive", "frames 300", "list zzzz",
                 "list DummyShip_0:", "key Space hold", "frames 80", "call TextMeshProUGUI@DamageFloatingText(Clone)/text get_text", "key Space release",
                 "call Airship@PlayerManager Position", "key W hold", "frames 200", "key W release", "call Airship@PlayerManager Position",
-                "call DriveSimulatorManager BackToShipyard", "frames 200", "list zzzz");
+                "list Projectile(Clone)_0", "call Rigidbody@MineProjectile(Clone)_0 get_position",
+                "call DriveSimulatorManager BackToShipyard", "frames 200", "list zzzz" }).ToArray());
 
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("scene Shipyard\nscene DriveSimulator (active)", output);
@@ -93,6 +101,16 @@ public class ShipyardJobsTests
             var z = System.Text.RegularExpressions.Regex.Matches(output, @"Airship@PlayerManager\.Position returned \([-\d.]+, [-\d.]+, ([-\d.]+)\)")
                 .Select(m => float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             Assert.True(z[1] > z[0] + 5, string.Join(", ", z));
+            Assert.Contains("#4.get_RefID returned beam1", output);
+            Assert.Contains("#5.get_RefID returned lance1", output);
+            Assert.Contains("#6.get_RefID returned mine1", output);
+            Assert.Contains("#7.get_RefID returned missile1", output);
+            Assert.Contains("[host] MerchantTabInShipEditor.GetPlayerBudget returned 200", output);
+            foreach (var kind in new[] { "Homing", "LanceBeam", "Mine" })
+                Assert.Contains($"BulletPoolManager/{kind}Projectile(Clone)_0/ColliderContainer{kind}Projectile(Clone)_0 (inactive)", output);
+            Assert.Contains("[BATTLE] BulletPoolManager/BeamProjectile(Clone)_0: ", output);
+            var mine = float.Parse(System.Text.RegularExpressions.Regex.Match(output, @"MineProjectile\(Clone\)_0\.get_position returned \([-\d.]+, [-\d.]+, ([-\d.]+)\)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+            Assert.InRange(mine, 250, 300);
             Assert.EndsWith("scene Shipyard (active)", output.TrimEnd());
         }
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
