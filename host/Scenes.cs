@@ -225,6 +225,7 @@ namespace Host
             ["ProjectilesManager.PrefabLanceProjectiles"] = new[] { "LanceBeamProjectile" },
             ["ProjectilesManager.PrefabBeamProjectiles"] = new[] { "BeamProjectile" },
             ["ProjectilesManager.PrefabMineProjectiles"] = new[] { "MineProjectile" },
+            ["GameManager.balloonPrefabs"] = new[] { "", "", "", "", "" }, // a loot balloon per ItemRarities value
         };
 
         // Prefab files under Resources (their path -> the root's components, "A+B"), where the code takes a component from the

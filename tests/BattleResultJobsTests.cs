@@ -41,7 +41,8 @@ public class BattleResultJobsTests
 
     // Docked after the intro's warp, an hour's rest brings the day, and out again the privateer off the harbour (its fleet row
     // names no capture, so its ship is never taken) is fought as the raider is: the summary names the player the winner, the spoils of war hold the
-    // loot list's two items, all go to the hold, and back in TRAVEL the autosave keeps them beside the starter cargo.
+    // loot list's two items, all go to the hold, and back in TRAVEL the autosave keeps them beside the starter cargo. Its fleet row
+    // marks it capsized, so as it goes down its loot floats up, a balloon per item.
     [Fact]
     public void AWinOverAShipNotCapturedGivesItsLoot()
     {
@@ -54,7 +55,7 @@ public class BattleResultJobsTests
                 "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup", "frames 30",
                 "call PortController LeavePort", "frames 600", "call BattleLocationPoint@Privateer Interaction BATTLE", "frames 420", "action OfficersControl/OfficerSkillSelection1",
                 "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill", "action ShipControl/Fire 1 hold",
-                "call Airship@Starter SetGodMode true", "frames 5400", "call TextMeshProUGUI@playerStateText get_text",
+                "call Airship@Starter SetGodMode true", "frames 5400", "list BalloonLoot(Clone):", "call TextMeshProUGUI@playerStateText get_text",
                 "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@remainingLootText get_text",
                 "call SpoilOfWarPanel ClickTransferAll", "call TextMeshProUGUI@remainingLootText get_text", "call SpoilOfWarPanel ClosePanel",
                 "frames 600", "call SceneController GetCurrentGameMode", "quit" }).ToArray());
@@ -63,6 +64,7 @@ public class BattleResultJobsTests
             Assert.Contains("[host] TextMeshProUGUI@remainingLootText.get_text returned <style=\"darkgray2\">( 2 surrender_item_left )</style>", output);
             Assert.Contains("[host] TextMeshProUGUI@remainingLootText.get_text returned <style=\"darkgray2\">( 0 surrender_item_left )</style>", output);
             Assert.Contains("[host] SceneController.GetCurrentGameMode returned TRAVEL", output);
+            Assert.Equal(2, output.Split("[BATTLE] BalloonLoot(Clone): ").Length - 1);
 
             var items = File.ReadAllText(Path.Combine(new DirectoryInfo(Path.Combine(saves, "AKA")).GetDirectories("a?")
                 .OrderBy(d => d.LastWriteTime).Last().FullName, "ItemWorld"));
