@@ -42,7 +42,9 @@ public class BattleResultJobsTests
     // Docked after the intro's warp, an hour's rest brings the day, and out again the privateer off the harbour (its fleet row
     // names no capture, so its ship is never taken) is fought as the raider is: the summary names the player the winner, the spoils of war hold the
     // loot list's two items, all go to the hold, and back in TRAVEL the autosave keeps them beside the starter cargo. Its fleet row
-    // marks it capsized, so as it goes down its loot floats up, a balloon per item.
+    // marks it capsized, so as it goes down its loot floats up, a balloon per item. The blockade runner beside it is fought
+    // next: its AI type strikes its colours (the captain's Strike Colours) once its bridge is half shot away, so the battle ends
+    // as a victory by surrender, its ship afloat, with the summary and its spoils (left, so the hold keeps what it had).
     [Fact]
     public void AWinOverAShipNotCapturedGivesItsLoot()
     {
@@ -58,9 +60,15 @@ public class BattleResultJobsTests
                 "call Airship@Starter SetGodMode true", "frames 5400", "list BalloonLoot(Clone):", "call TextMeshProUGUI@playerStateText get_text",
                 "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@remainingLootText get_text",
                 "call SpoilOfWarPanel ClickTransferAll", "call TextMeshProUGUI@remainingLootText get_text", "call SpoilOfWarPanel ClosePanel",
-                "frames 600", "call SceneController GetCurrentGameMode", "quit" }).ToArray());
+                "frames 600", "call SceneController GetCurrentGameMode", "action ShipControl/Fire 1 release",
+                "call \"BattleLocationPoint@Blockade Runner\" Interaction BATTLE", "frames 420", "call Airship@Starter SetGodMode true", "action ShipControl/Fire 1 hold",
+                "frames 900", "call \"BattleLocationPoint@Blockade Runner\" get_BattleState", "call \"Airship@Blockade Runner_0\" IsShipDestroyed",
+                "call TextMeshProUGUI@playerStateText get_text", "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@remainingLootText get_text",
+                "call SpoilOfWarPanel ClosePanel", "frames 600", "call SceneController GetCurrentGameMode", "quit" }).ToArray());
             Assert.DoesNotContain("Exception", output);
-            Assert.Contains("[host] TextMeshProUGUI@playerStateText.get_text returned <style=\"palegold2\">battle_summary_winner</style>", output);
+            Assert.Equal(2, output.Split("[host] TextMeshProUGUI@playerStateText.get_text returned <style=\"palegold2\">battle_summary_winner</style>").Length - 1);
+            Assert.Contains("[host] BattleLocationPoint@Blockade Runner.get_BattleState returned VictoryAsSurrender\n[host] Airship@Blockade Runner_0.IsShipDestroyed returned False", output);
+            Assert.Equal(2, output.Split("[host] SceneController.GetCurrentGameMode returned TRAVEL").Length - 1);
             Assert.Contains("[host] TextMeshProUGUI@remainingLootText.get_text returned <style=\"darkgray2\">( 2 surrender_item_left )</style>", output);
             Assert.Contains("[host] TextMeshProUGUI@remainingLootText.get_text returned <style=\"darkgray2\">( 0 surrender_item_left )</style>", output);
             Assert.Contains("[host] SceneController.GetCurrentGameMode returned TRAVEL", output);
