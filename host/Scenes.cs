@@ -221,6 +221,7 @@ namespace Host
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
             ["PVPController.map"] = new[] { "" }, // map 0, the settings' default
             ["ProjectilesManager.PrefabBulletProjectiles"] = new[] { "RegularProjectile" },
+            ["ProjectilesManager.PrefabParasiteFighters"] = new[] { "ParasiteFighter" }, // fighter row 0's prefab (PrefabID)
         };
 
         // Prefab files under Resources (their path -> the root's components, "A+B"), where the code takes a component from the
@@ -326,6 +327,7 @@ namespace Host
             ["ShipWaveParticleGroup.divergentWavePrefab"] = "+ParticleSystemRenderer;+DivergentWaveController",
             ["OptionGroupBar.slider"] = "m_MaxValue=100", // a setting's 0..100 (SetMinMaxValue's range; the audio defaults 100, 30, 60)
             ["Airship+Rigidbody"] = "drag=0.5;useGravity=false", // an airship's body floats; its drag as the airframe's (top speed is propulsion / drag)
+            ["ParasiteFighter+Rigidbody"] = "drag=1;useGravity=false", // a fighter flies level; its top speed is propulsion / drag
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
             ["ManagePlayerTool.startingConfigurationPanel"] = "+StartingConfigurationPanel", // each panel's Inst is used once its object is shown
             ["ManagePlayerTool.startingInventoryPanel"] = "+StartingInventoryPanel",
@@ -394,7 +396,8 @@ namespace Host
             ["GameManager"] = "spawnDistance=600", // the enemy's distance at the battle's start, within the guns' range
             // The player's travel AI, the ships' AI states in battle and the officers' talents, which the skills name.
             ["AirshipManager"] = "cruiseState=PlayerAIBehavior/AirshipStates/CruiseState;battleState=EnemyAIBehavior/AirshipStates/BattleState;orbitConversationState=EnemyAIBehavior/AirshipStates/OrbitConversationState;"
-                + "surrenderedState=EnemyAIBehavior/AirshipStates/SurrenderedState;idleState=EnemyAIBehavior/AirshipStates/IdleState",
+                + "surrenderedState=EnemyAIBehavior/AirshipStates/SurrenderedState;idleState=EnemyAIBehavior/AirshipStates/IdleState"
+                + ";parasiteDefaultState=ParasiteAIBehavior/ParasiteDefaultState", // the fighters' AI, which their bay's launch sets
             ["PlayerAirship"] = "BattleState=EnemyAIBehavior/AirshipStates/BattleState",
             ["OfficersManager"] = "activeSkillActions=" + string.Join(",", new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction", "SternRakeAction", "OutmaneuverAction",
                 "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction", "SurrenderAction" }.Select(n => "EnemyAIBehavior/Actions/" + n)),
@@ -428,7 +431,7 @@ namespace Host
             ["Airship"] = new[] { "AirshipAnimation", "ShipSinking", "AirshipMaterialVariation", "ShipDecay", "AirshipBoardingVFX", "AirshipVFX" },
             ["AirshipAnimation"] = new[] { "Animator" },
             ["BarElement"] = new[] { "Canvas" },
-            ["BaseAirship"] = new[] { "Rigidbody", "BoxCollider" },
+            ["BaseAirship"] = new[] { "Rigidbody", "CapsuleCollider" }, // its body, whose radius and height a returning fighter lands by
             ["BoardingGaugeObj"] = new[] { "CanvasGroup" },
             ["BoidSpawner"] = new[] { "Flock" },
             ["BulkTransactionPopup"] = new[] { "UiTransitionComponent" },

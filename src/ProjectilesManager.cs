@@ -62,8 +62,9 @@ public class ProjectilesManager : MonoBehaviour
         cacheParasiteInertiaTensor = new Dictionary<string, float>();
 
         AIRSHIP_LAYER_MASK = LayerMask.GetMask("AirshipBody");
-        // Fighters box-cast their firing arc against the ships' master colliders.
-        BOX_HIT_LAYER_MASK = AIRSHIP_LAYER_MASK;
+        // Fighters box-cast their firing arc against the ships' master colliders, on the layer the
+        // weapons cast for.
+        BOX_HIT_LAYER_MASK = LayerMask.GetMask("Shuttle");
         // Explosions hit both sides plus harvest objects; the per-side masks below cover only one
         // side and the harvest layer.
         EXPLOSION_HIT_LAYER_MASK = LayerMask.GetMask("WhiteAirShip", "BlackAirShip", "BlackProjectile", "WhiteProjectile", "HarvestObject");

@@ -74,21 +74,30 @@ public class ShipyardJobsTests
 
     // The test drive loads DriveSimulator over the shipyard with a dummy target ahead: the guns hit it, and a trial shows the
     // damage over it (its parts keep their integrity); the ship flies forward while W is held, and BackToShipyard unloads the
-    // simulator and gives the shipyard back.
+    // simulator and gives the shipyard back. A rider bay bought from the merchant in the armour's place at (0, 0) launches its
+    // fighters at the dummy before a gun fires: they fire their three rounds, a hit's damage shows, and they come back aboard.
     [Fact]
     public void ATestDriveFliesTheShipAndComesBackToTheShipyard()
     {
         var saves = HostRun.Saves();
         try
         {
-            var output = Run(saves, "call PortController OpenEditor", "frames 30", "call ShipEditorManager TestDrive", "frames 300", "list zzzz",
-                "list DummyShip_0:", "key Space hold", "frames 80", "call TextMeshProUGUI@DamageFloatingText(Clone)/text get_text", "key Space release",
+            const string Fighter = "ParasiteFighter@ParasiteFighter(Clone)#0";
+            var output = Run(saves, new[] { "call PortController OpenEditor", "frames 30", "pointer -48,-64", "click right", "call Toggle@merchantTab set_isOn true", "frames 5" }
+                .Concat(Click("TradingItemButton(Clone)/button#4")).Concat(new[] { "pointer -48,-64", "click", "frames 2",
+                "call ShipEditorManager TestDrive", "frames 300", "list zzzz", "list DummyShip_0:" })
+                .Concat(Enumerable.Range(0, 8).SelectMany(i => new[] { "frames 25", "list DamageFloatingText(Clone)/text" })).Append($"call {Fighter} get_CurrentAmmo")
+                .Concat(Enumerable.Range(0, 16).SelectMany(i => new[] { "frames 25", $"call {Fighter} get_IsReturned" })).Concat(new[] {
+                "key Space hold", "frames 80", "call TextMeshProUGUI@DamageFloatingText(Clone)/text get_text", "key Space release",
                 "call Airship@PlayerManager Position", "key W hold", "frames 200", "key W release", "call Airship@PlayerManager Position",
-                "call DriveSimulatorManager BackToShipyard", "frames 200", "list zzzz");
+                "call DriveSimulatorManager BackToShipyard", "frames 200", "list zzzz" }).ToArray());
 
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("scene Shipyard\nscene DriveSimulator (active)", output);
             Assert.Contains("[DriveSimulator] DummyShip_0: ", output);
+            Assert.Contains($"[host] {Fighter}.get_CurrentAmmo returned 0", output);
+            Assert.Contains($"[host] {Fighter}.get_IsReturned returned True", output);
+            Assert.Contains("[PersistenceScene] parentTransform/DamageFloatingText(Clone)/text: ", output);
             Assert.Matches(@"DamageFloatingText\(Clone\)/text\.get_text returned [1-9]\d*\n", output);
             var z = System.Text.RegularExpressions.Regex.Matches(output, @"Airship@PlayerManager\.Position returned \([-\d.]+, [-\d.]+, ([-\d.]+)\)")
                 .Select(m => float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
