@@ -101,6 +101,29 @@ public class BattleJobsTests
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned TRAVEL", output);
     }
 
+    // A rider bay bought at the shipyard in the armour's place goes into the smuggler's battle: the battle panel shows its toggle,
+    // on as the ship's saved deployment is, and the fighters are out; the toggle off calls them back aboard, on again launches them.
+    [Fact]
+    public void ARiderBaysFightersLaunchAndReturnByTheBattlePanelsToggle()
+    {
+        static string[] Fighters(int frames) => new[] { $"frames {frames}", "list BulletPoolManager/ParasiteFighter(Clone):" };
+        var output = Run(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 600",
+            "call PortController OpenEditor", "frames 30", "pointer -48,-64", "click right", "call Toggle@merchantTab set_isOn true", "frames 5",
+            "pointer 2000,2000", "click left hold", "click left release", "call CustomButton@TradingItemButton(Clone)/button#4 OnPointerClick null", "frames 2",
+            "pointer -48,-64", "click", "frames 2", "call ShipEditorManager OnCloseShipyard", "frames 60",
+            "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
+            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null" }
+            .Concat(Fighters(600)).Concat(new[] { "call Toggle@riderbayToggle#0 get_isActiveAndEnabled", "call Toggle@riderbayToggle#0 get_isOn", "call Toggle@riderbayToggle#0 set_isOn false", "call ShipBattlePanel@playerPanel TogglePlayerRiderBay false" })
+            .Concat(Fighters(1200)).Concat(new[] { "call Toggle@riderbayToggle#0 set_isOn true", "call ShipBattlePanel@playerPanel TogglePlayerRiderBay true" })
+            .Concat(Fighters(200)).ToArray(), false);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] Toggle@riderbayToggle#0.get_isActiveAndEnabled returned True\n[host] Toggle@riderbayToggle#0.get_isOn returned True", output);
+        var counts = output.Split("scene PersistenceScene").Skip(1).Select(l => l.Split('\n').Count(f => f.StartsWith("[BATTLE] BulletPoolManager/ParasiteFighter(Clone): "))).ToArray();
+        Assert.Equal(2, counts[0]);
+        Assert.Equal(0, counts[1]);
+        Assert.True(counts[2] > 0, string.Join(", ", counts));
+    }
+
     // Holding fire, the player's frigate is shot down: the defeat summary, then the game-over panel, whose "load auto save"
     // loads the autosave taken as the battle began, and the battle is on again.
     [Fact]

@@ -40,7 +40,7 @@ public class BattleResultJobsTests
     }
 
     // Docked after the intro's warp, an hour's rest brings the day, and out again the privateer off the harbour (its fleet row
-    // names no capture, so its ship is never taken) is fought as the raider is: the summary names the player the winner, the spoils of war hold the
+    // names no capture, so its ship is never taken; its frigate carries a rider bay, which launches its fighters) is fought as the raider is: the summary names the player the winner, the spoils of war hold the
     // loot list's two items, all go to the hold, and back in TRAVEL the autosave keeps them beside the starter cargo.
     [Fact]
     public void AWinOverAShipNotCapturedGivesItsLoot()
@@ -52,13 +52,14 @@ public class BattleResultJobsTests
                 "call TravelController WarpToSilberblum", "frames 900", "call ActionButton@DockButton OnClickActionButton", "frames 30",
                 "call Button@SupplyDepotButton/button OnSubmit null", "frames 60", "call Button@plusHourButton OnSubmit null", "frames 5",
                 "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup", "frames 30",
-                "call PortController LeavePort", "frames 600", "call BattleLocationPoint@Privateer Interaction BATTLE", "frames 420", "action OfficersControl/OfficerSkillSelection1",
+                "call PortController LeavePort", "frames 600", "call BattleLocationPoint@Privateer Interaction BATTLE", "frames 420", "list ParasiteFighter(Clone):", "action OfficersControl/OfficerSkillSelection1",
                 "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill", "action ShipControl/Fire 1 hold",
                 "call Airship@Starter SetGodMode true", "frames 5400", "call TextMeshProUGUI@playerStateText get_text",
                 "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@remainingLootText get_text",
                 "call SpoilOfWarPanel ClickTransferAll", "call TextMeshProUGUI@remainingLootText get_text", "call SpoilOfWarPanel ClosePanel",
                 "frames 600", "call SceneController GetCurrentGameMode", "quit" }).ToArray());
             Assert.DoesNotContain("Exception", output);
+            Assert.Contains("[BATTLE] BulletPoolManager/ParasiteFighter(Clone): ", output);
             Assert.Contains("[host] TextMeshProUGUI@playerStateText.get_text returned <style=\"palegold2\">battle_summary_winner</style>", output);
             Assert.Contains("[host] TextMeshProUGUI@remainingLootText.get_text returned <style=\"darkgray2\">( 2 surrender_item_left )</style>", output);
             Assert.Contains("[host] TextMeshProUGUI@remainingLootText.get_text returned <style=\"darkgray2\">( 0 surrender_item_left )</style>", output);

@@ -139,11 +139,11 @@ public class ToolsJobsTests
                 "call Toggle@PartInventoryButton(Clone)/toggle#0 set_isOn true", "frames 2", "pointer -16,0", "click", "frames 2", "click right", "frames 2",
                 "pointer 16,32", "frames 60", "call TextMeshProUGUI@partHoverDetailPanel/partNameText get_text", "pointer 1500,900", "frames 2",
                 "call ShipEditorStandAloneManager OnOK", "frames 2",
-                "call Toggle@ShipEditorStandAloneManager/slotParent/RectTransform(Clone)#2 set_isOn true", "call ShipEditorStandAloneManager OnOK", "frames 2",
+                "call Toggle@ShipEditorStandAloneManager/slotParent/RectTransform(Clone)#3 set_isOn true", "call ShipEditorStandAloneManager OnOK", "frames 2",
                 "list /CommandPart", "quit" }).ToArray());
             Assert.DoesNotContain("Exception", output);
             Assert.Contains("partNameText.get_text returned Basic Bridge", output);
-            var layout = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(data, "Databox", "GameDataCenter", "shippart_layout.json")))["2"];
+            var layout = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(data, "Databox", "GameDataCenter", "shippart_layout.json")))["3"];
             Assert.Equal(new[] { "engine1 1,0", "command1 1,2" }, layout.Children<Newtonsoft.Json.Linq.JProperty>().SelectMany(e => e.Value["part"]).Select(p => $"{p["PartID"]} {p["PosX"]},{p["PosY"]}"));
             Assert.Contains("Airship(Clone)/CommandPart(Clone): ", output);
         }
