@@ -45,19 +45,20 @@ namespace Host
                 "AirshipManager", "OfficerSkillManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
                 "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager",
                 "GameMenuEvents", "FiringArcManager",
+                "ProjectilesManager", // the pools' projectiles and fighters, and the part panel's fighter turn rate in port and shipyard alike
                 "WorldOriginManager", // the floating origin of travel and battle alike, there before the player's ship registers with it
             },
             ["MAINMENU"] = new[] { "MainMenuController", "ApplicationManager", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
             ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager",
                 "IslandsSpawner", "CloudStack" }, // the spawner's islands, whose surface clones join the cloud stack,
             ["PORT"] = new[] { "PortController" },
-            ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
+            ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "OfficerSkillManager" },
             ["PVPMenu"] = new[] { "PVPMenuController" },
-            ["PVP"] = new[] { "PVPController", "PVPBattleManager", "AIManager", "NetworkBulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
-            ["Tutorial_Combat"] = new[] { "TutorialCombatController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
+            ["PVP"] = new[] { "PVPController", "PVPBattleManager", "AIManager", "NetworkBulletPoolManager", "OfficerSkillManager" },
+            ["Tutorial_Combat"] = new[] { "TutorialCombatController", "GameManager", "AIManager", "BulletPoolManager", "OfficerSkillManager" },
             ["Tutorial_Shipyard"] = new[] { "TutorialShipyardController" },
             ["Shipyard"] = new[] { "ShipEditorManager" },
-            ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager", "BulletPoolManager", "ProjectilesManager" }, // the pools its test drive fires from (the PvP menu loads no BATTLE)
+            ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager", "BulletPoolManager" }, // the pool its test drive fires from (the PvP menu loads no BATTLE)
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
             // The content tools, opened alone in the editor: no SceneController; of the persistence scene, what the tools' shared UI
             // reads: the player's data (the places tool's entries and panels, the part inventory) and the persistent canvas (popups, part panel).

@@ -65,7 +65,7 @@ public class BattleJobsTests
             "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@HarbourMasterButton/button OnSubmit null", "frames 60",
             "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30",
             "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" }
-            .Concat(Click(11)).Concat(Click(12)).Concat(Click(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60",
+            .Concat(Click(12)).Concat(Click(13)).Concat(Click(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60",
             "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
             "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 600", "call SceneController GetCurrentGameMode", "call Airship@Tramp Position",
             "call ShipBattlePanel@allyPanels[0] OnClickCommandToggle true", "call ShipBattlePanel@allyPanels[0] ClickCommandButton 0", "frames 1200",
@@ -101,8 +101,9 @@ public class BattleJobsTests
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned TRAVEL", output);
     }
 
-    // A rider bay bought at the shipyard in the armour's place goes into the smuggler's battle: the battle panel shows its toggle,
-    // on as the ship's saved deployment is, and the fighters are out; the toggle off calls them back aboard, on again launches them.
+    // A rider bay bought at the shipyard in the armour's place goes into the smuggler's battle: the battle panel shows its toggle
+    // (the player's panel hides it for a ship with none) and the fighters are out, as the ship's saved deployment is; the
+    // toggle's listener off calls them back aboard, on again launches them.
     [Fact]
     public void ARiderBaysFightersLaunchAndReturnByTheBattlePanelsToggle()
     {
@@ -113,15 +114,36 @@ public class BattleJobsTests
             "pointer -48,-64", "click", "frames 2", "call ShipEditorManager OnCloseShipyard", "frames 60",
             "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
             "call Button@locationInteractionPanel/ActionButton/button OnSubmit null" }
-            .Concat(Fighters(600)).Concat(new[] { "call Toggle@riderbayToggle#0 get_isActiveAndEnabled", "call Toggle@riderbayToggle#0 get_isOn", "call Toggle@riderbayToggle#0 set_isOn false", "call ShipBattlePanel@playerPanel TogglePlayerRiderBay false" })
-            .Concat(Fighters(1200)).Concat(new[] { "call Toggle@riderbayToggle#0 set_isOn true", "call ShipBattlePanel@playerPanel TogglePlayerRiderBay true" })
+            .Concat(Fighters(600)).Concat(new[] { "list riderbayToggle:", "call ShipBattlePanel@playerPanel TogglePlayerRiderBay false" })
+            .Concat(Fighters(1200)).Append("call ShipBattlePanel@playerPanel TogglePlayerRiderBay true")
             .Concat(Fighters(200)).ToArray(), false);
         Assert.DoesNotContain("Exception", output);
-        Assert.Contains("[host] Toggle@riderbayToggle#0.get_isActiveAndEnabled returned True\n[host] Toggle@riderbayToggle#0.get_isOn returned True", output);
-        var counts = output.Split("scene PersistenceScene").Skip(1).Select(l => l.Split('\n').Count(f => f.StartsWith("[BATTLE] BulletPoolManager/ParasiteFighter(Clone): "))).ToArray();
+        Assert.Equal(6, output.Split('\n').Count(l => l.StartsWith("[BATTLE] riderbayToggle: ")));
+        var counts = output.Split("scene PersistenceScene").Skip(1).Where((l, i) => i != 1).Select(l => l.Split('\n').Count(f => f.StartsWith("[BATTLE] BulletPoolManager/ParasiteFighter(Clone): "))).ToArray();
         Assert.Equal(2, counts[0]);
         Assert.Equal(0, counts[1]);
         Assert.True(counts[2] > 0, string.Join(", ", counts));
+    }
+
+    // The shield armour bought at the shipyard in the armour's place goes into the smuggler's battle: the battle panel shows the
+    // shield toggle (the player's panel hides it for a ship with no shield), and the smuggler's first hits lower the shield
+    // while the hull holds.
+    [Fact]
+    public void AShieldPartTakesTheEnemysHitsBeforeTheHull()
+    {
+        var output = Run(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 600",
+            "call PortController OpenEditor", "frames 30", "pointer -48,-64", "click right", "call Toggle@merchantTab set_isOn true", "frames 5",
+            "pointer 2000,2000", "click left hold", "click left release", "call CustomButton@TradingItemButton(Clone)/button#6 OnPointerClick null", "frames 2",
+            "pointer -48,-64", "click", "frames 2", "call ShipEditorManager OnCloseShipyard", "frames 60",
+            "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
+            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 200", "list usingShieldToggle:" }
+            .Concat(Enumerable.Range(0, 10).SelectMany(i => new[] { "frames 20", "call TextMeshProUGUI@shieldBar/text get_text", "call TextMeshProUGUI@integrityBar/text get_text" })).ToArray(), false);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Equal(6, output.Split('\n').Count(l => l.StartsWith("[BATTLE] usingShieldToggle: ")));
+        int[] Values(string bar) => output.Split('\n').Where(l => l.StartsWith($"[host] TextMeshProUGUI@{bar}/text.get_text returned ")).Select(l => int.Parse(l.Split(' ').Last())).ToArray();
+        int[] shield = Values("shieldBar"), hull = Values("integrityBar");
+        int hit = Enumerable.Range(1, shield.Length - 1).First(i => shield[i] < shield[i - 1]);
+        Assert.All(hull.Take(hit + 1), h => Assert.Equal(hull[0], h));
     }
 
     // Holding fire, the player's frigate is shot down: the defeat summary, then the game-over panel, whose "load auto save"

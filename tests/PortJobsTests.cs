@@ -32,7 +32,7 @@ public class PortJobsTests
 
     // The store's offers in the order it lists them (airframes, then by rank and name), then the player's hold.
     const string Offer = "TradingItemButton(Clone)";
-    const int Frigate = 0, Crate = 9, Ration = 10, HoldCrate = 11, HoldRation = 12;
+    const int Frigate = 0, Crate = 10, Ration = 11, HoldCrate = 12, HoldRation = 13;
     const string Money = "call TextMeshProUGUI@currentMissionText get_text";
     const string Speech = "call TextMeshProUGUI@PersistenceScene/messageText get_text"; // the merchant's speech bubble
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -15,11 +16,11 @@ public class PvpSessionTests
 
     static readonly string[] Ready = { "frames 30", "call Toggle@readyButton set_isOn true", "call MatchLobbyPanel OnSetReady true", "frames 30" };
 
-    // Each player designs a loadout; the first creates the match, the second joins it by its room code; each takes a slot
-    // in a team of its own with the ship designed.
+    // Each player designs a loadout (the first's with a rider bay); the first creates the match, the second joins it by its
+    // room code; each takes a slot in a team of its own with the ship designed.
     static void Lobby(HostPair pair)
     {
-        pair.A.Type(PvpTests.Designed);
+        pair.A.Type(PvpTests.Carrier);
         pair.A.Type("call PVPMenuController OnOpenCreateMatch", "frames 60", "call CreateMatchPanel OnCreateMatch", "frames 120", "call TMP_Text@roomCodeText get_text");
         pair.B.Type(PvpTests.Designed);
         pair.A.Wait();
@@ -61,6 +62,10 @@ public class PvpSessionTests
         pair.B.Wait();
         Until(pair, "call SceneController GetCurrentGameMode", "returned PVP\n");
         Until(pair, "call PVPBattleManager GetCurrentGameState", "returned GamePlay");
+        pair.A.Type("frames 100", "list ParasiteFighter(Clone):");
+        pair.B.Type("frames 100", "list ParasiteFighter(Clone):");
+        pair.A.Wait();
+        pair.B.Wait();
 
         // The ships start heading the same way, each with the other off its bow: each turns towards the other and sails a little
         // (holding on, they would sail past each other out of range); the second, whose enemy is astern, fires as its guns come
@@ -101,6 +106,8 @@ public class PvpSessionTests
                 Assert.NotEqual(places[0].Groups[1].Value, places[1].Groups[1].Value);
             }
             Assert.Contains("[PVPMenu] matchLobbyPanel: ", output);
+            // The first player's rider bay launched its two fighters, seen in the second's process too (whose design has none).
+            Assert.Equal(2, output.Split('\n').Count(l => l.StartsWith("[PVP] NetworkBulletPoolManager/ParasiteFighter(Clone): ")));
             Assert.DoesNotContain("Exception", output);
         }
     }

@@ -33,6 +33,10 @@ public class PvpTests : System.IDisposable
     // A new vessel designed on the whole grid and saved: the PvP menu's fourth loadout, "Title 3".
     internal static readonly string[] Designed = NewVessel.Concat(Inside).Concat(Outside).Concat(Save).ToArray();
 
+    // The same with the rider bay in the armour's place at (0, 0).
+    internal static readonly string[] Carrier = NewVessel.Concat(Inside).Concat(Place(3, (0, 2))).Concat(Place(4, (0, 0)))
+        .Concat(Place(5, (0, 1), (0, 3), (0, 4), (3, 0), (3, 1), (3, 3), (3, 4), (1, 4), (2, 4))).Concat(Place(3, (3, 2))).Concat(Save).ToArray();
+
     // The test drive from the loadout editor: the dummy target shows, a hit's damage shows over it, and the drive goes back to
     // the editor.
     static readonly string[] Drive =

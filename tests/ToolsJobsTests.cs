@@ -115,7 +115,7 @@ public class ToolsJobsTests
             Assert.Equal(5, Newtonsoft.Json.JsonConvert.DeserializeObject<ShipGridData>(File.ReadAllText(Path.Combine(grids, "0.json"))).PartGrid.Length);
             Assert.Equal(5, Newtonsoft.Json.JsonConvert.DeserializeObject<ShipGridData>(File.ReadAllText(Path.Combine(grids, "2.json"))).PartGrid.Length);
             Assert.Contains("[host] Airship.GetShipWidth returned 5", output);
-            Assert.Equal(3, Regex.Matches(output, "slotParent/RectTransform\\(Clone\\)/ShipId: ").Count);
+            Assert.Equal(4, Regex.Matches(output, "slotParent/RectTransform\\(Clone\\)/ShipId: ").Count);
         }
         finally { Directory.Delete(data, true); }
     }
