@@ -45,19 +45,20 @@ namespace Host
                 "AirshipManager", "OfficerSkillManager", "GameOverManager", "KillFeedManager", "FloatingTextManager", "ShipControllerCanvas",
                 "GlobalUiVisibilityManager", "GlobalTooltipPanel", "DebugCanvas", "VisualEffectManager", "AINavManager",
                 "GameMenuEvents", "FiringArcManager",
+                "ProjectilesManager", // the pools' projectiles and fighters, and the part panel's fighter turn rate in port and shipyard alike
                 "WorldOriginManager", // the floating origin of travel and battle alike, there before the player's ship registers with it
             },
             ["MAINMENU"] = new[] { "MainMenuController", "ApplicationManager", "CareerProfileCreation", "CareerProfileCreation/BackgroundCareerPanel", "CareerProfileCreation/StartingConfigurationPanel", "CareerProfileCreation/StartingInventoryPanel" },
             ["TRAVEL"] = new[] { "TravelController", "EncounterManager", "PortManager", "LocationPointsManager", "LandscapeManager", "ObjectPoolManager",
                 "IslandsSpawner", "CloudStack" }, // the spawner's islands, whose surface clones join the cloud stack,
             ["PORT"] = new[] { "PortController" },
-            ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
+            ["BATTLE"] = new[] { "BattleController", "GameManager", "AIManager", "BulletPoolManager", "OfficerSkillManager" },
             ["PVPMenu"] = new[] { "PVPMenuController" },
-            ["PVP"] = new[] { "PVPController", "PVPBattleManager", "AIManager", "NetworkBulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
-            ["Tutorial_Combat"] = new[] { "TutorialCombatController", "GameManager", "AIManager", "BulletPoolManager", "ProjectilesManager", "OfficerSkillManager" },
+            ["PVP"] = new[] { "PVPController", "PVPBattleManager", "AIManager", "NetworkBulletPoolManager", "OfficerSkillManager" },
+            ["Tutorial_Combat"] = new[] { "TutorialCombatController", "GameManager", "AIManager", "BulletPoolManager", "OfficerSkillManager" },
             ["Tutorial_Shipyard"] = new[] { "TutorialShipyardController" },
             ["Shipyard"] = new[] { "ShipEditorManager" },
-            ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager", "BulletPoolManager", "ProjectilesManager" }, // the pools its test drive fires from (the PvP menu loads no BATTLE)
+            ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager", "BulletPoolManager" }, // the pool its test drive fires from (the PvP menu loads no BATTLE)
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
             // The content tools, opened alone in the editor: no SceneController; of the persistence scene, what the tools' shared UI
             // reads: the player's data (the places tool's entries and panels, the part inventory) and the persistent canvas (popups, part panel).
@@ -226,6 +227,7 @@ namespace Host
             ["ProjectilesManager.PrefabBeamProjectiles"] = new[] { "BeamProjectile" },
             ["ProjectilesManager.PrefabMineProjectiles"] = new[] { "MineProjectile" },
             ["GameManager.balloonPrefabs"] = new[] { "", "", "", "", "" }, // a loot balloon per ItemRarities value
+            ["ProjectilesManager.PrefabParasiteFighters"] = new[] { "ParasiteFighter" }, // fighter row 0's prefab (PrefabID)
         };
 
         // Prefab files under Resources (their path -> the root's components, "A+B"), where the code takes a component from the
@@ -332,6 +334,7 @@ namespace Host
             ["ShipWaveParticleGroup.divergentWavePrefab"] = "+ParticleSystemRenderer;+DivergentWaveController",
             ["OptionGroupBar.slider"] = "m_MaxValue=100", // a setting's 0..100 (SetMinMaxValue's range; the audio defaults 100, 30, 60)
             ["Airship+Rigidbody"] = "drag=0.5;useGravity=false", // an airship's body floats; its drag as the airframe's (top speed is propulsion / drag)
+            ["ParasiteFighter+Rigidbody"] = "drag=1;useGravity=false", // a fighter flies level; its top speed is propulsion / drag
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
             ["ManagePlayerTool.startingConfigurationPanel"] = "+StartingConfigurationPanel", // each panel's Inst is used once its object is shown
             ["ManagePlayerTool.startingInventoryPanel"] = "+StartingInventoryPanel",
@@ -400,7 +403,8 @@ namespace Host
             ["GameManager"] = "spawnDistance=600", // the enemy's distance at the battle's start, within the guns' range
             // The player's travel AI, the ships' AI states in battle and the officers' talents, which the skills name.
             ["AirshipManager"] = "cruiseState=PlayerAIBehavior/AirshipStates/CruiseState;battleState=EnemyAIBehavior/AirshipStates/BattleState;orbitConversationState=EnemyAIBehavior/AirshipStates/OrbitConversationState;"
-                + "surrenderedState=EnemyAIBehavior/AirshipStates/SurrenderedState;idleState=EnemyAIBehavior/AirshipStates/IdleState",
+                + "surrenderedState=EnemyAIBehavior/AirshipStates/SurrenderedState;idleState=EnemyAIBehavior/AirshipStates/IdleState"
+                + ";parasiteDefaultState=ParasiteAIBehavior/ParasiteDefaultState", // the fighters' AI, which their bay's launch sets
             ["PlayerAirship"] = "BattleState=EnemyAIBehavior/AirshipStates/BattleState",
             ["OfficersManager"] = "activeSkillActions=" + string.Join(",", new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction", "SternRakeAction", "OutmaneuverAction",
                 "YieldTheHelmAction", "DefaultNoCaptainAction", "DefaultNoNavigatorThreeAction", "DefaultNoGunnerAction", "OnMyMarkAction", "BoardingAction", "RegroupAction", "EscortEvasionAction", "SurrenderAction",
@@ -436,7 +440,7 @@ namespace Host
             ["Airship"] = new[] { "AirshipAnimation", "ShipSinking", "AirshipMaterialVariation", "ShipDecay", "AirshipBoardingVFX", "AirshipVFX" },
             ["AirshipAnimation"] = new[] { "Animator" },
             ["BarElement"] = new[] { "Canvas" },
-            ["BaseAirship"] = new[] { "Rigidbody", "BoxCollider" },
+            ["BaseAirship"] = new[] { "Rigidbody", "CapsuleCollider" }, // its body, whose radius and height a returning fighter lands by
             ["BoardingGaugeObj"] = new[] { "CanvasGroup" },
             ["BoidSpawner"] = new[] { "Flock" },
             ["BulkTransactionPopup"] = new[] { "UiTransitionComponent" },

@@ -41,7 +41,7 @@ public class BattleResultJobsTests
     }
 
     // Docked after the intro's warp, an hour's rest brings the day, and out again the privateer off the harbour (its fleet row
-    // names no capture, so its ship is never taken) is fought as the raider is: the summary names the player the winner, the spoils of war hold the
+    // names no capture, so its ship is never taken; its frigate carries a rider bay, which launches its fighters) is fought as the raider is: the summary names the player the winner, the spoils of war hold the
     // loot list's two items, all go to the hold, and back in TRAVEL the autosave keeps them beside the starter cargo. Its fleet row
     // marks it capsized, so as it goes down its loot floats up, a balloon per item. The blockade runner beside it is fought
     // next: its AI type strikes its colours (the captain's Strike Colours) once its bridge is half shot away, so the battle ends
@@ -56,7 +56,7 @@ public class BattleResultJobsTests
                 "call TravelController WarpToSilberblum", "frames 900", "call ActionButton@DockButton OnClickActionButton", "frames 30",
                 "call Button@SupplyDepotButton/button OnSubmit null", "frames 60", "call Button@plusHourButton OnSubmit null", "frames 5",
                 "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup", "frames 30",
-                "call PortController LeavePort", "frames 600", "call BattleLocationPoint@Privateer Interaction BATTLE", "frames 420", "action OfficersControl/OfficerSkillSelection1",
+                "call PortController LeavePort", "frames 600", "call BattleLocationPoint@Privateer Interaction BATTLE", "frames 420", "list ParasiteFighter(Clone):", "action OfficersControl/OfficerSkillSelection1",
                 "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill", "action ShipControl/Fire 1 hold",
                 "call Airship@Starter SetGodMode true", "frames 5400", "list BalloonLoot(Clone):", "call TextMeshProUGUI@playerStateText get_text",
                 "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@remainingLootText get_text",
@@ -70,6 +70,7 @@ public class BattleResultJobsTests
             Assert.Equal(2, output.Split("[host] TextMeshProUGUI@playerStateText.get_text returned <style=\"palegold2\">battle_summary_winner</style>").Length - 1);
             Assert.Contains("[host] BattleLocationPoint@Blockade Runner.get_BattleState returned VictoryAsSurrender\n[host] Airship@Blockade Runner_0.IsShipDestroyed returned False", output);
             Assert.Equal(2, output.Split("[host] SceneController.GetCurrentGameMode returned TRAVEL").Length - 1);
+            Assert.Contains("[BATTLE] BulletPoolManager/ParasiteFighter(Clone): ", output);
             Assert.Contains("[host] TextMeshProUGUI@remainingLootText.get_text returned <style=\"darkgray2\">( 2 surrender_item_left )</style>", output);
             Assert.Contains("[host] TextMeshProUGUI@remainingLootText.get_text returned <style=\"darkgray2\">( 0 surrender_item_left )</style>", output);
             Assert.Contains("[host] SceneController.GetCurrentGameMode returned TRAVEL", output);

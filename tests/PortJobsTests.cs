@@ -32,7 +32,7 @@ public class PortJobsTests
 
     // The store's offers in the order it lists them (airframes, then by rank and name), then the player's hold.
     const string Offer = "TradingItemButton(Clone)";
-    const int Frigate = 0, Crate = 11, Ration = 12, HoldCrate = 13, HoldRation = 14; // the officers for hire (1, 2) follow the frigate
+    const int Frigate = 0, Crate = 12, Ration = 13, HoldCrate = 14, HoldRation = 15; // the officers for hire (1, 2) follow the frigate
     const string Money = "call TextMeshProUGUI@currentMissionText get_text";
     const string Speech = "call TextMeshProUGUI@PersistenceScene/messageText get_text"; // the merchant's speech bubble
 
