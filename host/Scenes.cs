@@ -392,8 +392,8 @@ namespace Host
             ["AirshipVFX.impactParticle"] = "subEmitters=2", // a hit's sparks (0) and a ramming's debris (1)
             ["Airship.shipModel"] = "mesh=8,4,10", // the frigate's hull around its part grid (4 by 5 cells of 2 units)
             ["GameManager"] = "spawnDistance=600", // the enemy's distance at the battle's start, within the guns' range
-            // The player's travel AI, the ships' AI states in battle and the officers' talents, which the skills name.
-            ["AirshipManager"] = "cruiseState=PlayerAIBehavior/AirshipStates/CruiseState;battleState=EnemyAIBehavior/AirshipStates/BattleState;orbitConversationState=EnemyAIBehavior/AirshipStates/OrbitConversationState;"
+            // The travel AI of the player, its escorts and an encounter's patrol, the ships' AI states in battle and the officers' talents, which the skills name.
+            ["AirshipManager"] = "cruiseState=PlayerAIBehavior/AirshipStates/CruiseState;escortCruiseState=PlayerAIBehavior/AirshipStates/EscortCruiseState;directPatrolState=PlayerAIBehavior/AirshipStates/DirectPatrolState;battleState=EnemyAIBehavior/AirshipStates/BattleState;orbitConversationState=EnemyAIBehavior/AirshipStates/OrbitConversationState;"
                 + "surrenderedState=EnemyAIBehavior/AirshipStates/SurrenderedState;idleState=EnemyAIBehavior/AirshipStates/IdleState",
             ["PlayerAirship"] = "BattleState=EnemyAIBehavior/AirshipStates/BattleState",
             ["OfficersManager"] = "activeSkillActions=" + string.Join(",", new[] { "EngageAction", "DisengageAction", "FullAssaultAction", "EvasiveAssaultAction", "RetreatAction", "SternRakeAction", "OutmaneuverAction",

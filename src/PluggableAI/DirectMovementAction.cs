@@ -27,7 +27,7 @@ namespace PluggableAI
 
             if (airship.NavData.IsBackToNormalRoutine)
             {
-                if (flagShip != null)
+                if (flagShip != null && flagShip != airship)
                 {
                     var flagMaxSpeed = flagShip.MovementSystem.GetCurrentAcceleration();
                     var flagPortStarboard = flagShip.MovementSystem.GetCurrentPortStarboard();
