@@ -55,8 +55,9 @@ public class BattleJobsTests
 
     // After the intro's warp to the starter port, the second-hand frigate bought there joins as an escort (the quest's pay, the
     // hold's crate and ration sold to afford it); out of the port, the smuggler north of it (scripted encounter 64) is robbed
-    // from its header's action button. The escort holds by its flagship until commanded to board: it closes in, its boarding
-    // meter fills, the crews fight, and the boarding ends with the escort's crew lost.
+    // from its header's action button. The escort, kept afloat (the debug console's GodMode, which the random hits would
+    // otherwise decide), holds by its flagship until commanded to board: it closes in, its boarding meter fills, the crews
+    // fight, and the boarding ends with the smuggler's crew lost.
     [Fact]
     public void AnEscortCommandedToBoardRunsABoardingToItsEnd()
     {
@@ -67,7 +68,7 @@ public class BattleJobsTests
             "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" }
             .Concat(Click(11)).Concat(Click(12)).Concat(Click(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60",
             "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
-            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 600", "call SceneController GetCurrentGameMode", "call Airship@Tramp Position",
+            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 150", "call Airship@Tramp SetGodMode true", "frames 450", "call SceneController GetCurrentGameMode", "call Airship@Tramp Position",
             "call ShipBattlePanel@allyPanels[0] OnClickCommandToggle true", "call ShipBattlePanel@allyPanels[0] ClickCommandButton 0", "frames 1200",
             "call Airship@Tramp Position", "frames 2700", "call BoardingGaugeObj IsDisplaying", "call TextMeshProUGUI@BoardingGauge get_text", "frames 1800",
             "call BoardingGaugeObj IsDisplaying", "call Airship@Tramp IsShipDown", "call Airship@Smuggler IsShipDown" }).ToArray(), false);
@@ -75,7 +76,7 @@ public class BattleJobsTests
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned BATTLE", output);
         var escort = output.Split('\n').Where(l => l.StartsWith("[host] Airship@Tramp.Position")).ToArray();
         Assert.NotEqual(escort[0], escort[1]);
-        Assert.Equal(new[] { "True", "combat_floating_boarding", "False", "True", "False" },
+        Assert.Equal(new[] { "True", "combat_floating_boarding", "False", "False", "True" },
             output.Split('\n').Where(l => l.StartsWith("[host] BoardingGaugeObj") || l.StartsWith("[host] TextMeshProUGUI@BoardingGauge") || l.Contains("IsShipDown")).Select(l => l.Split(' ').Last()).ToArray());
     }
 
