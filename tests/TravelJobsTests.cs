@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 // The travel jobs from the start, each in a host process of its own, after a new game typed through the career creation.
@@ -217,6 +218,72 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.Contains("[TRAVEL] locationContainer/Border Patrol: Transform, BoxCollider, MoveAbleObject, BattleLocationPoint", lists[1]);
         Assert.Equal(1, Random(lists[1]));
         Assert.Equal(2, Random(lists[2]));
+    }
+
+    // With the second-hand frigate bought at the trading house as an escort (the harbour master's pay, the hold's crate and
+    // ration sold), out of the port: held W sails the flagship ahead and the escort with it, and so does a voyage to the
+    // outpost; each time the escort ends within twice its formation distance (15) of the flagship, past which the code counts
+    // it left behind. The scripted patrol east of the port, shown, sails its way meanwhile.
+    [Fact]
+    public void TheEscortFollowsItsFlagshipByHandAndOnAVoyageAndAShownEncounterSails()
+    {
+        static string[] Click(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
+        var ships = new[] { "call \"Airship@Starter Frigate\" Position", "call \"Airship@Tramp Frigate\" Position", "call \"Airship@Border Patrol_0\" Position" };
+        var output = Docked(new[] { "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@HarbourMasterButton/button OnSubmit null", "frames 60",
+            "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30",
+            "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" }
+            .Concat(Click(11)).Concat(Click(12)).Concat(Click(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60", "call PortController LeavePort", "frames 900" })
+            .Concat(ships).Concat(new[] { "key W hold", "frames 600", "key W release" }).Concat(ships).Concat(new[] { "call PortLocationPoint@Outpost get_PlayerDistance",
+            "key M", "frames 60", "call Toggle@Outpost_Information set_isOn true", "frames 10", "call WorldMap StartVoyage", "call SpeedControlPanel SetX10Speed true", "frames 700",
+            "call PortLocationPoint@Outpost get_PlayerDistance" }).Concat(ships.Take(2)).ToArray());
+        Assert.DoesNotContain("Exception", output);
+        Vector3[] At(string ship) => output.Split('\n').Where(l => l.StartsWith($"[host] Airship@{ship}.Position returned")).Select(l => l.Substring(l.IndexOf('(') + 1).TrimEnd(')', '\r').Split(", ")
+            .Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).Select(v => new Vector3(v[0], v[1], v[2])).ToArray();
+        var (flagship, escort, patrol) = (At("Starter Frigate"), At("Tramp Frigate"), At("Border Patrol_0"));
+        Assert.True(flagship[1].z > flagship[0].z + 30);
+        Assert.True(Vector3.Distance(escort[1], escort[0]) > 30);
+        Assert.InRange(Vector3.Distance(escort[1], flagship[1]), 0, 30);
+        var outpost = output.Split('\n').Where(l => l.StartsWith("[host] PortLocationPoint@Outpost.get_PlayerDistance"))
+            .Select(l => float.Parse(l.Split(' ').Last(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        Assert.True(outpost[1] < outpost[0] - 500);
+        Assert.InRange(Vector3.Distance(escort[2], flagship[2]), 0, 30);
+        Assert.True(Vector3.Distance(patrol[1], patrol[0]) > 20);
+    }
+
+    // After an hour's rest at the supply depot (a hostile random encounter waits 40 game minutes from the travel scene's
+    // start) and out of the port, sailing north by hand at the x10 speed enters the area of the hostile random encounter
+    // (random_encounter row 2, a pair of corsairs, fleet row 3) and of the random spectacle (random_spectacle row 0, a
+    // drifting hulk); the beats bring both onto the map. The hulk is a spectacle, with no interaction range. The corsairs,
+    // met within their pursuit range, chase: the danger arrow shows. On a voyage to them (the world map's list) the pair
+    // sails at the player, the second ship by the first, and when they close in the battle begins with both (two enemy panels).
+    [Fact]
+    public void AHostilePairChasesThePlayerIntoBattleAndASpectacleAppearsInItsArea()
+    {
+        const string First = "call Airship@Corsair_0 Position", Second = "call Airship@Corsair_1 Position", X10 = "call SpeedControlPanel SetX10Speed true";
+        var output = Docked("call ActionButton@DockButton OnClickActionButton", "frames 30", "call Button@SupplyDepotButton/button OnSubmit null", "frames 60",
+            "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup",
+            "frames 30", "call PortController LeavePort", "frames 900", X10, "key W hold", "frames 1350", "key W release",
+            "call BattleLocationPoint@Corsair get_PlayerDistance", "list Corsair_Arrow/meshRenderer", "list \"locationContainer/Drifting Hulk:\"",
+            "call \"EncounterRandomArea@Drifting Hulk_Random_Object_0\" get_IsPlayerShipEnter", "call \"HarvestableLocationPoint@Drifting Hulk\" get_EncounterType",
+            "call \"HarvestableLocationPoint@Drifting Hulk\" get_InteractRange", "key M", "frames 60", "call Toggle@Corsair_Information set_isOn true", "frames 10",
+            "call WorldMap StartVoyage", X10, "frames 1000", First, Second, "frames 400", First, Second, X10, "frames 200", X10, "frames 200", X10, "frames 200",
+            "call SceneController GetCurrentGameMode", "call BattleController get_CurrentEncounterLo", "list enemyPanels");
+        Assert.DoesNotContain("Exception", output);
+        var distance = output.Split('\n').Single(l => l.StartsWith("[host] BattleLocationPoint@Corsair.get_PlayerDistance")).Split(' ').Last();
+        Assert.InRange(float.Parse(distance, System.Globalization.CultureInfo.InvariantCulture), 0, 6000);
+        Assert.Contains("[PersistenceScene] PlayerManager/ShipControllerCanvas(Clone)/playerEndangerArrowGrp/Corsair_Arrow/meshRenderer: RectTransform, MeshRenderer", output);
+        Assert.Contains("[TRAVEL] locationContainer/Drifting Hulk: Transform, BoxCollider, MoveAbleObject, HarvestableLocationPoint", output);
+        Assert.Contains("[host] EncounterRandomArea@Drifting Hulk_Random_Object_0.get_IsPlayerShipEnter returned True", output);
+        Assert.Contains("[host] HarvestableLocationPoint@Drifting Hulk.get_EncounterType returned SPECTACLES", output);
+        Assert.Contains("[host] HarvestableLocationPoint@Drifting Hulk.get_InteractRange returned 0", output);
+        Vector3[] At(string ship) => output.Split('\n').Where(l => l.StartsWith($"[host] Airship@{ship}.Position returned")).Select(l => l.Substring(l.IndexOf('(') + 1).TrimEnd(')', '\r').Split(", ")
+            .Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).Select(v => new Vector3(v[0], v[1], v[2])).ToArray();
+        var (first, second) = (At("Corsair_0"), At("Corsair_1"));
+        Assert.NotEqual(first[0], first[1]);
+        Assert.All(new[] { 0, 1 }, i => Assert.InRange(Vector3.Distance(first[i], second[i]), 1, 100));
+        Assert.Contains("[host] SceneController.GetCurrentGameMode returned BATTLE", output);
+        Assert.Contains("[host] BattleController.get_CurrentEncounterLo returned Corsair (BattleLocationPoint)", output);
+        Assert.Contains("[BATTLE] enemyPanels[1]: RectTransform, ShipBattlePanel", output);
     }
 
     // A scripted encounter keeps to its hours (the convoy west of the harbour, 06:00 to 18:00): at 05:45 the travel scene has
