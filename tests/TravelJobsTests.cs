@@ -37,6 +37,11 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
+    // A ship's positions as the host printed them (call Airship@SHIP Position).
+    static Vector3[] At(string output, string ship) => output.Split('\n').Where(l => l.StartsWith($"[host] Airship@{ship}.Position returned"))
+        .Select(l => l.Substring(l.IndexOf('(') + 1).TrimEnd(')').Split(", ").Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray())
+        .Select(v => new Vector3(v[0], v[1], v[2])).ToArray();
+
     // From the docked save: the main menu's Continue loads it in the port, and the port is left for TRAVEL.
     string Travel(params string[] commands) => Docked(new[] { "call PortController LeavePort", "frames 900" }.Concat(commands).ToArray());
 
@@ -237,9 +242,7 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
             "key M", "frames 60", "call Toggle@Outpost_Information set_isOn true", "frames 10", "call WorldMap StartVoyage", "call SpeedControlPanel SetX10Speed true", "frames 700",
             "call PortLocationPoint@Outpost get_PlayerDistance" }).Concat(ships.Take(2)).ToArray());
         Assert.DoesNotContain("Exception", output);
-        Vector3[] At(string ship) => output.Split('\n').Where(l => l.StartsWith($"[host] Airship@{ship}.Position returned")).Select(l => l.Substring(l.IndexOf('(') + 1).TrimEnd(')', '\r').Split(", ")
-            .Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).Select(v => new Vector3(v[0], v[1], v[2])).ToArray();
-        var (flagship, escort, patrol) = (At("Starter Frigate"), At("Tramp Frigate"), At("Border Patrol_0"));
+        var (flagship, escort, patrol) = (At(output, "Starter Frigate"), At(output, "Tramp Frigate"), At(output, "Border Patrol_0"));
         Assert.True(flagship[1].z > flagship[0].z + 30);
         Assert.True(Vector3.Distance(escort[1], escort[0]) > 30);
         Assert.InRange(Vector3.Distance(escort[1], flagship[1]), 0, 30);
@@ -276,9 +279,7 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.Contains("[host] EncounterRandomArea@Drifting Hulk_Random_Object_0.get_IsPlayerShipEnter returned True", output);
         Assert.Contains("[host] HarvestableLocationPoint@Drifting Hulk.get_EncounterType returned SPECTACLES", output);
         Assert.Contains("[host] HarvestableLocationPoint@Drifting Hulk.get_InteractRange returned 0", output);
-        Vector3[] At(string ship) => output.Split('\n').Where(l => l.StartsWith($"[host] Airship@{ship}.Position returned")).Select(l => l.Substring(l.IndexOf('(') + 1).TrimEnd(')', '\r').Split(", ")
-            .Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).Select(v => new Vector3(v[0], v[1], v[2])).ToArray();
-        var (first, second) = (At("Corsair_0"), At("Corsair_1"));
+        var (first, second) = (At(output, "Corsair_0"), At(output, "Corsair_1"));
         Assert.NotEqual(first[0], first[1]);
         Assert.All(new[] { 0, 1 }, i => Assert.InRange(Vector3.Distance(first[i], second[i]), 1, 100));
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned BATTLE", output);
