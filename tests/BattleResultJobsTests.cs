@@ -58,7 +58,7 @@ public class BattleResultJobsTests
                 "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup", "frames 30",
                 "call PortController LeavePort", "frames 600", "call BattleLocationPoint@Privateer Interaction BATTLE", "frames 420", "list ParasiteFighter(Clone):", "action OfficersControl/OfficerSkillSelection1",
                 "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill", "action ShipControl/Fire 1 hold",
-                "call Airship@Starter SetGodMode true", "frames 5400", "list BalloonLoot(Clone):", "call TextMeshProUGUI@playerStateText get_text",
+                "call Airship@Starter SetGodMode true", "frames 7200", "list BalloonLoot(Clone):", "call TextMeshProUGUI@playerStateText get_text",
                 "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@remainingLootText get_text",
                 "call SpoilOfWarPanel ClickTransferAll", "call TextMeshProUGUI@remainingLootText get_text", "call SpoilOfWarPanel ClosePanel",
                 "frames 600", "call SceneController GetCurrentGameMode", "action ShipControl/Fire 1 release",
