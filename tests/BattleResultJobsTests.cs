@@ -135,7 +135,7 @@ public class BattleResultJobsTests
         // The officer keys: the Nth officer's tray, its Mth skill, cast.
         static string[] Skill(int officer, int skill) => new[] { $"action OfficersControl/OfficerSkillSelection{officer + 1}", $"action OfficersControl/OfficerSkillSelection{skill}", "action OfficersControl/ActivateSkill" };
         string[] casts = { "Full Assault", "Fire at Will", "Focus Fire", "Patch Up" };
-        const string Ration = "call TradingItemButton@TradingItemButton(Clone)#12 get_Price";
+        const string Ration = "call TradingItemButton@TradingItemButton(Clone)#13 get_Price";
         static string[] Click(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
         string[] store = { "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" };
         var saves = HostRun.Saves();
@@ -174,7 +174,7 @@ public class BattleResultJobsTests
                 .Concat(Skill(0, 2)).Concat(Skill(1, 2)).Concat(Skill(2, 1)).Concat(new[] { "action OfficersControl/OfficerSkillSelection4", "click left",
                 "call \"OfficerSkillButton@Officer Skill Patch Up\" OnPointerClick null", "call Airship@Starter SetGodMode true", "frames 120", "call WeaponPart@Starter get_FiringState" })
                 .Concat(Enumerable.Range(0, 4).SelectMany(i => new[] { $"call \"TextMeshProUGUI@Officer {i}/activatedSkillObject/skilltext\" get_text",
-                    $"call \"Image@Officer {i}/skillTrayGroup/Officer Skill {casts[i]}/cooldownImage\" get_fillAmount" })).Concat(new[] { "frames 5300",
+                    $"call \"Image@Officer {i}/skillTrayGroup/Officer Skill {casts[i]}/cooldownImage\" get_fillAmount" })).Concat(new[] { "frames 6700",
                 "call TextMeshProUGUI@playerStateText get_text", "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@remainingLootText get_text", "quit" }).ToArray());
             Assert.DoesNotContain("Exception", output);
             Assert.Equal(new[] { "20", "18" }, output.Split('\n').Where(l => l.StartsWith("[host] TradingItemButton@")).Select(l => l.Split(' ').Last()).ToArray());
