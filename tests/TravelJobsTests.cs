@@ -237,7 +237,7 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         var output = Docked(new[] { "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@HarbourMasterButton/button OnSubmit null", "frames 60",
             "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30",
             "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" }
-            .Concat(Click(11)).Concat(Click(12)).Concat(Click(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60", "call PortController LeavePort", "frames 900" })
+            .Concat(Click(14)).Concat(Click(15)).Concat(Click(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60", "call PortController LeavePort", "frames 900" })
             .Concat(ships).Concat(new[] { "key W hold", "frames 600", "key W release" }).Concat(ships).Concat(new[] { "call PortLocationPoint@Outpost get_PlayerDistance",
             "key M", "frames 60", "call Toggle@Outpost_Information set_isOn true", "frames 10", "call WorldMap StartVoyage", "call SpeedControlPanel SetX10Speed true", "frames 700",
             "call PortLocationPoint@Outpost get_PlayerDistance" }).Concat(ships.Take(2)).ToArray());
