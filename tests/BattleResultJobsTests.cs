@@ -44,7 +44,8 @@ public class BattleResultJobsTests
     // names no capture, so its ship is never taken; its frigate carries a rider bay, which launches its fighters) is fought as the raider is: the summary names the player the winner, the spoils of war hold the
     // loot list's two items, all go to the hold, and back in TRAVEL the autosave keeps them beside the starter cargo. Its fleet row
     // marks it capsized, so as it goes down its loot floats up, a balloon per item. The blockade runner beside it is fought
-    // next: its AI type strikes its colours (the captain's Strike Colours) once its bridge is half shot away, so the battle ends
+    // next, Full Assault at the helm as well (the guns of a ship lying still meet only the armour the runner's crew mends): its
+    // AI type strikes its colours (the captain's Strike Colours) once its bridge is half shot away, so the battle ends
     // as a victory by surrender, its ship afloat, with the summary and its spoils (left, so the hold keeps what it had).
     [Fact]
     public void AWinOverAShipNotCapturedGivesItsLoot()
@@ -62,7 +63,8 @@ public class BattleResultJobsTests
                 "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@remainingLootText get_text",
                 "call SpoilOfWarPanel ClickTransferAll", "call TextMeshProUGUI@remainingLootText get_text", "call SpoilOfWarPanel ClosePanel",
                 "frames 600", "call SceneController GetCurrentGameMode", "action ShipControl/Fire 1 release",
-                "call \"BattleLocationPoint@Blockade Runner\" Interaction BATTLE", "frames 420", "call Airship@Starter SetGodMode true", "action ShipControl/Fire 1 hold",
+                "call \"BattleLocationPoint@Blockade Runner\" Interaction BATTLE", "frames 420", "action OfficersControl/OfficerSkillSelection1",
+                "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill", "call Airship@Starter SetGodMode true", "action ShipControl/Fire 1 hold",
                 "frames 900", "call \"BattleLocationPoint@Blockade Runner\" get_BattleState", "call \"Airship@Blockade Runner_0\" IsShipDestroyed",
                 "call TextMeshProUGUI@playerStateText get_text", "call Button@BATTLE/nextButton#0 OnSubmit null", "frames 60", "call TextMeshProUGUI@remainingLootText get_text",
                 "call SpoilOfWarPanel ClosePanel", "frames 600", "call SceneController GetCurrentGameMode", "quit" }).ToArray());
