@@ -111,7 +111,7 @@ public class BattleJobsTests
         static string[] Fighters(int frames) => new[] { $"frames {frames}", "list BulletPoolManager/ParasiteFighter(Clone):" };
         var output = Run(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 600",
             "call PortController OpenEditor", "frames 30", "pointer -48,-64", "click right", "call Toggle@merchantTab set_isOn true", "frames 5",
-            "pointer 2000,2000", "click left hold", "click left release", "call CustomButton@TradingItemButton(Clone)/button#4 OnPointerClick null", "frames 2",
+            "call PagingRow@Shipyard/pagingRow#1 ChangeToTargetPage 1", "frames 2", "pointer 2000,2000", "click left hold", "click left release", "call CustomButton@TradingItemButton(Clone)/button#0 OnPointerClick null", "frames 2",
             "pointer -48,-64", "click", "frames 2", "call ShipEditorManager OnCloseShipyard", "frames 60",
             "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
             "call Button@locationInteractionPanel/ActionButton/button OnSubmit null" }
@@ -134,7 +134,7 @@ public class BattleJobsTests
     {
         var output = Run(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 600",
             "call PortController OpenEditor", "frames 30", "pointer -48,-64", "click right", "call Toggle@merchantTab set_isOn true", "frames 5",
-            "pointer 2000,2000", "click left hold", "click left release", "call CustomButton@TradingItemButton(Clone)/button#6 OnPointerClick null", "frames 2",
+            "call PagingRow@Shipyard/pagingRow#1 ChangeToTargetPage 1", "frames 2", "pointer 2000,2000", "click left hold", "click left release", "call CustomButton@TradingItemButton(Clone)/button#2 OnPointerClick null", "frames 2",
             "pointer -48,-64", "click", "frames 2", "call ShipEditorManager OnCloseShipyard", "frames 60",
             "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
             "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 200", "list usingShieldToggle:" }
