@@ -269,7 +269,7 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
             "call BattleLocationPoint@Corsair get_PlayerDistance", "list Corsair_Arrow/meshRenderer", "list \"locationContainer/Drifting Hulk:\"",
             "call \"EncounterRandomArea@Drifting Hulk_Random_Object_0\" get_IsPlayerShipEnter", "call \"HarvestableLocationPoint@Drifting Hulk\" get_EncounterType",
             "call \"HarvestableLocationPoint@Drifting Hulk\" get_InteractRange", "key M", "frames 60", "call Toggle@Corsair_Information set_isOn true", "frames 10",
-            "call WorldMap StartVoyage", X10, "frames 1000", First, Second, "frames 400", First, Second, X10, "frames 200", X10, "frames 200", X10, "frames 200",
+            "call WorldMap StartVoyage", X10, "frames 1000", First, Second, "frames 400", First, Second, X10, "frames 200", X10, "frames 200", X10, "frames 400",
             "call SceneController GetCurrentGameMode", "call BattleController get_CurrentEncounterLo", "list enemyPanels");
         Assert.DoesNotContain("Exception", output);
         var distance = output.Split('\n').Single(l => l.StartsWith("[host] BattleLocationPoint@Corsair.get_PlayerDistance")).Split(' ').Last();
