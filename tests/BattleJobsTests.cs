@@ -102,6 +102,15 @@ public class BattleJobsTests
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned TRAVEL", output);
     }
 
+    // After the intro's warp, the shipyard merchant's Nth offer of its second page is bought and fitted in the armour's place
+    // at (0, 0), the shipyard closes (and pays), and out of the port the smuggler is robbed into BATTLE.
+    static string[] ToTheSmugglersBattleWith(int offer) => new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 600",
+            "call PortController OpenEditor", "frames 30", "pointer -48,-64", "click right", "call Toggle@merchantTab set_isOn true", "frames 5",
+            "call PagingRow@Shipyard/pagingRow#1 ChangeToTargetPage 1", "frames 2", "pointer 2000,2000", "click left hold", "click left release", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 2",
+            "pointer -48,-64", "click", "frames 2", "call ShipEditorManager OnCloseShipyard", "frames 60",
+            "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
+            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null" };
+
     // A rider bay bought at the shipyard in the armour's place goes into the smuggler's battle: the battle panel shows its toggle
     // (the player's panel hides it for a ship with none) and the fighters are out, as the ship's saved deployment is; the
     // toggle's listener off calls them back aboard, on again launches them.
@@ -109,12 +118,7 @@ public class BattleJobsTests
     public void ARiderBaysFightersLaunchAndReturnByTheBattlePanelsToggle()
     {
         static string[] Fighters(int frames) => new[] { $"frames {frames}", "list BulletPoolManager/ParasiteFighter(Clone):" };
-        var output = Run(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 600",
-            "call PortController OpenEditor", "frames 30", "pointer -48,-64", "click right", "call Toggle@merchantTab set_isOn true", "frames 5",
-            "call PagingRow@Shipyard/pagingRow#1 ChangeToTargetPage 1", "frames 2", "pointer 2000,2000", "click left hold", "click left release", "call CustomButton@TradingItemButton(Clone)/button#0 OnPointerClick null", "frames 2",
-            "pointer -48,-64", "click", "frames 2", "call ShipEditorManager OnCloseShipyard", "frames 60",
-            "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
-            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null" }
+        var output = Run(ToTheSmugglersBattleWith(0)
             .Concat(Fighters(600)).Concat(new[] { "list riderbayToggle:", "call ShipBattlePanel@playerPanel TogglePlayerRiderBay false" })
             .Concat(Fighters(1200)).Append("call ShipBattlePanel@playerPanel TogglePlayerRiderBay true")
             .Concat(Fighters(200)).ToArray(), false);
@@ -132,12 +136,7 @@ public class BattleJobsTests
     [Fact]
     public void AShieldPartTakesTheEnemysHitsBeforeTheHull()
     {
-        var output = Run(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 600",
-            "call PortController OpenEditor", "frames 30", "pointer -48,-64", "click right", "call Toggle@merchantTab set_isOn true", "frames 5",
-            "call PagingRow@Shipyard/pagingRow#1 ChangeToTargetPage 1", "frames 2", "pointer 2000,2000", "click left hold", "click left release", "call CustomButton@TradingItemButton(Clone)/button#2 OnPointerClick null", "frames 2",
-            "pointer -48,-64", "click", "frames 2", "call ShipEditorManager OnCloseShipyard", "frames 60",
-            "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
-            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 200", "list usingShieldToggle:" }
+        var output = Run(ToTheSmugglersBattleWith(2).Concat(new[] { "frames 200", "list usingShieldToggle:" })
             .Concat(Enumerable.Range(0, 10).SelectMany(i => new[] { "frames 20", "call TextMeshProUGUI@shieldBar/text get_text", "call TextMeshProUGUI@integrityBar/text get_text" })).ToArray(), false);
         Assert.DoesNotContain("Exception", output);
         Assert.Equal(6, output.Split('\n').Count(l => l.StartsWith("[BATTLE] usingShieldToggle: ")));

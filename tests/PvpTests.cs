@@ -26,8 +26,9 @@ public class PvpTests : System.IDisposable
     // The inside of the grid (engine, bridge, power plant, storage), then its outside (a cannon, armour around, the cannon
     // picked again for the other side: the inventory's toggles are one group, so a pick turns the last one off).
     static readonly string[] Inside = Place(1, (1, 0)).Concat(Place(0, (1, 2))).Concat(Place(2, (1, 1))).Concat(Place(6, (2, 1))).ToArray();
+    static readonly (int x, int y)[] Armour = { (0, 1), (0, 3), (0, 4), (3, 0), (3, 1), (3, 3), (3, 4), (1, 4), (2, 4) }; // and (0, 0)
     static readonly string[] Outside = Place(3, (0, 2))
-        .Concat(Place(5, (0, 0), (0, 1), (0, 3), (0, 4), (3, 0), (3, 1), (3, 3), (3, 4), (1, 4), (2, 4))).Concat(Place(3, (3, 2))).ToArray();
+        .Concat(Place(5, Armour.Prepend((0, 0)).ToArray())).Concat(Place(3, (3, 2))).ToArray();
     static readonly string[] Save = { "call ShipEditorLoadoutManager OnCloseShipyard", "frames 300" };
 
     // A new vessel designed on the whole grid and saved: the PvP menu's fourth loadout, "Title 3".
@@ -35,7 +36,7 @@ public class PvpTests : System.IDisposable
 
     // The same with the rider bay in the armour's place at (0, 0).
     internal static readonly string[] Carrier = NewVessel.Concat(Inside).Concat(Place(3, (0, 2))).Concat(Place(4, (0, 0)))
-        .Concat(Place(5, (0, 1), (0, 3), (0, 4), (3, 0), (3, 1), (3, 3), (3, 4), (1, 4), (2, 4))).Concat(Place(3, (3, 2))).Concat(Save).ToArray();
+        .Concat(Place(5, Armour)).Concat(Place(3, (3, 2))).Concat(Save).ToArray();
 
     // The test drive from the loadout editor: the dummy target shows, a hit's damage shows over it, and the drive goes back to
     // the editor.
