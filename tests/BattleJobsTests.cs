@@ -55,20 +55,23 @@ public class BattleJobsTests
 
     // After the intro's warp to the starter port, the second-hand frigate bought there joins as an escort (the quest's pay, the
     // hold's crate and ration sold to afford it); out of the port, the smuggler north of it (scripted encounter 64) is robbed
-    // from its header's action button. The escort, kept afloat (the debug console's GodMode, which the random hits would
-    // otherwise decide), holds by its flagship until commanded to board: it closes in, its boarding meter fills, the crews
-    // fight, and the boarding ends with the smuggler's crew lost.
-    [Fact]
-    public void AnEscortCommandedToBoardRunsABoardingToItsEnd()
-    {
-        static string[] Click(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
-        var output = Run(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 900",
+    // from its header's action button.
+    static string[] Click(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
+    static readonly string[] ToTheSmugglersBattleWithTheEscort = new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 900",
             "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@HarbourMasterButton/button OnSubmit null", "frames 60",
             "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30",
             "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" }
             .Concat(Click(14)).Concat(Click(15)).Concat(Click(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60",
             "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
-            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 150", "call Airship@Tramp SetGodMode true", "frames 450", "call SceneController GetCurrentGameMode", "call Airship@Tramp Position",
+            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null" }).ToArray();
+
+    // The escort, kept afloat (the debug console's GodMode, which the random hits would otherwise decide), holds by its
+    // flagship until commanded to board: it closes in, its boarding meter fills, the crews fight, and the boarding ends with
+    // the smuggler's crew lost.
+    [Fact]
+    public void AnEscortCommandedToBoardRunsABoardingToItsEnd()
+    {
+        var output = Run(ToTheSmugglersBattleWithTheEscort.Concat(new[] { "frames 150", "call Airship@Tramp SetGodMode true", "frames 450", "call SceneController GetCurrentGameMode", "call Airship@Tramp Position",
             "call ShipBattlePanel@allyPanels[0] OnClickCommandToggle true", "call ShipBattlePanel@allyPanels[0] ClickCommandButton 0", "frames 1200",
             "call Airship@Tramp Position", "frames 2700", "call BoardingGaugeObj IsDisplaying", "call TextMeshProUGUI@BoardingGauge get_text", "frames 3600",
             "call BoardingGaugeObj IsDisplaying", "call Airship@Tramp IsShipDown", "call Airship@Smuggler IsShipDown" }).ToArray(), false);
@@ -78,6 +81,25 @@ public class BattleJobsTests
         Assert.NotEqual(escort[0], escort[1]);
         Assert.Equal(new[] { "True", "combat_floating_boarding", "False", "False", "True" },
             output.Split('\n').Where(l => l.StartsWith("[host] BoardingGaugeObj") || l.StartsWith("[host] TextMeshProUGUI@BoardingGauge") || l.Contains("IsShipDown")).Select(l => l.Split(' ').Last()).ToArray());
+    }
+
+    // The frigate bought at the trading house carries a mine layer beside its gun. In the smuggler's battle, the escort's
+    // panel's mine toggle off (from the opening talk), no mine is laid while the gun fires; the mine toggle on and the
+    // direct-fire toggle off, a mine is laid and the gun falls silent.
+    [Fact]
+    public void AnEscortsMineToggleLaysMinesAndItsDirectFireToggleFiresItsGun()
+    {
+        const string Gun = "call \"WeaponPart@Tramp Frigate/WeaponPart\" get_FiringState", Mines = "list MineProjectile(Clone)_0:", Panel = "call ShipBattlePanel@allyPanels[0] ";
+        var output = Run(ToTheSmugglersBattleWithTheEscort.Concat(new[] { "frames 60", "call Airship@Tramp SetGodMode true", Panel + "TogglePlayerMine false" })
+            .Concat(Enumerable.Range(0, 4).SelectMany(i => new[] { "frames 60", Gun })).Concat(new[] { Mines, Panel + "TogglePlayerMine true",
+            Panel + "TogglePlayerDirectWeapon false", "frames 150", Gun, Mines }).ToArray(), false);
+        Assert.DoesNotContain("Exception", output);
+        var lists = output.Split("scene PersistenceScene");
+        Assert.DoesNotContain("[BATTLE] BulletPoolManager/MineProjectile(Clone)_0: ", lists[1]);
+        Assert.Contains("[BATTLE] BulletPoolManager/MineProjectile(Clone)_0: ", lists[2]);
+        var gun = output.Split('\n').Where(l => l.StartsWith("[host] WeaponPart@Tramp Frigate/WeaponPart")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Contains(gun.Take(4), s => s != "Idle");
+        Assert.Equal("Idle", gun[4]);
     }
 
     // The smuggler north of the starter port allows a surrender: the captain's Strike Colours (the tray's third skill, shown
