@@ -158,6 +158,8 @@ public class OfficerSkillSystem
         }
 
         currentSkills.Add(skill);
+        // The talent's activation reads the one-shot amounts, so they are taken first.
+        RecalculateBonuses();
         BaseTalentAction action = OfficersManager.Inst.GetActiveSkillAction(skill.Scriptableobjectname);
         State state = currentAirship.StateController.GetCurrentState();
         if (action != null && state != null)
@@ -165,7 +167,6 @@ public class OfficerSkillSystem
             state.AddAction(action, currentAirship);
         }
 
-        RecalculateBonuses();
         return true;
     }
 
