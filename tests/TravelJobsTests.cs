@@ -287,6 +287,28 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.Contains("[BATTLE] enemyPanels[1]: RectTransform, ShipBattlePanel", output);
     }
 
+    // The corsairs, met as above, chase; the player turns off (E) and sails away at the x10 speed. Past their pursuit range
+    // (6000) the chase ends: the danger arrow goes and the pair turns back to its patrol, so the gap opens faster than it did
+    // while they chased.
+    [Fact]
+    public void SailingAwayFromTheHostilePairEndsTheChase()
+    {
+        const string Distance = "call BattleLocationPoint@Corsair get_PlayerDistance", Arrow = "list Corsair_Arrow/meshRenderer";
+        var output = Docked("call ActionButton@DockButton OnClickActionButton", "frames 30", "call Button@SupplyDepotButton/button OnSubmit null", "frames 60",
+            "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup",
+            "frames 30", "call PortController LeavePort", "frames 900", "call SpeedControlPanel SetX10Speed true", "key W hold", "frames 600", "key E hold",
+            "frames 5", "key E release", "frames 400", Distance, "frames 100", Distance, Arrow, "frames 700", Distance, Arrow, "frames 100", Distance);
+        Assert.DoesNotContain("Exception", output);
+        var d = output.Split('\n').Where(l => l.StartsWith("[host] BattleLocationPoint@Corsair.get_PlayerDistance"))
+            .Select(l => float.Parse(l.Split(' ').Last(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        var arrow = output.Split('\n').Where(l => l.Contains("playerEndangerArrowGrp/Corsair_Arrow/meshRenderer")).ToArray();
+        Assert.True(d[0] < d[1] && d[1] < 6000);
+        Assert.DoesNotContain("(inactive)", arrow[0]);
+        Assert.True(d[2] > 6000);
+        Assert.Contains("(inactive)", arrow[1]);
+        Assert.True(d[3] - d[2] > 1.5f * (d[1] - d[0]));
+    }
+
     // A scripted encounter keeps to its hours (the convoy west of the harbour, 06:00 to 18:00): at 05:45 the travel scene has
     // none; an hour's rest at the supply depot runs the clock into its hours, and sailing out of the port brings it onto the
     // map (the travel scene's locations, the world map's markers).
