@@ -225,7 +225,7 @@ public class ToolsJobsTests
             var port = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(data, "Databox", "GameDataCenter", "ports_travel.json")))["PortsTravelData"]["2"];
             Assert.Equal(new[] { 60f, -18, 567, 574, 39, 14 }, port["Location"][0]["_lsfloat"].ToObject<float[]>());
             Assert.NotEqual("Castle", (string)port["PortIcon"]?[0]["_value"]);
-            var encounter = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(data, "Databox", "GameDataCenter", "random_encounter.json")))["RandomEncounterData"]["3"];
+            var encounter = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(data, "Databox", "GameDataCenter", "random_encounter.json")))["RandomEncounterData"]["4"];
             Assert.Equal(new[] { 60f, -18, 527, 580, 39, 14 }, encounter["Location"][0]["_lsfloat"].ToObject<float[]>());
 
             var game = HostRun.RunIn(data, saves, new string[0], HostRun.NewGame.Concat(new[] { "frames 300",

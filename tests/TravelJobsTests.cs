@@ -255,10 +255,12 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
 
     // After an hour's rest at the supply depot (a hostile random encounter waits 40 game minutes from the travel scene's
     // start) and out of the port, sailing north by hand at the x10 speed enters the area of the hostile random encounter
-    // (random_encounter row 2, a pair of corsairs, fleet row 4) and of the random spectacle (random_spectacle row 0, a
-    // drifting hulk); the beats bring both onto the map. The hulk is a spectacle, with no interaction range. The corsairs,
-    // met within their pursuit range, chase: the danger arrow shows. On a voyage to them (the world map's list) the pair
-    // sails at the player, the second ship by the first, and when they close in the battle begins with both (two enemy panels).
+    // (random_encounter row 2, a pair of corsairs, fleet row 4), of a spectacle among the random encounters (row 3, a derelict
+    // balloon) and of the random spectacle (random_spectacle row 0, a drifting hulk); the beats bring them onto the map. The
+    // corsairs, met within their pursuit range, chase: the danger arrow shows. The balloon has a world map marker; its entry
+    // in the map's list opens its detail panel, the spectacle's (the harvest panel, no description). On a voyage to the
+    // corsairs (the map's list) the hulk comes; both spectacles have no interaction range. The pair sails at the player, the
+    // second ship by the first, and when they close in the battle begins with both (two enemy panels).
     [Fact]
     public void AHostilePairChasesThePlayerIntoBattleAndASpectacleAppearsInItsArea()
     {
@@ -266,11 +268,13 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         var output = Docked("call ActionButton@DockButton OnClickActionButton", "frames 30", "call Button@SupplyDepotButton/button OnSubmit null", "frames 60",
             "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup",
             "frames 30", "call PortController LeavePort", "frames 900", X10, "key W hold", "frames 1350", "key W release",
-            "call BattleLocationPoint@Corsair get_PlayerDistance", "list Corsair_Arrow/meshRenderer", "list \"locationContainer/Drifting Hulk:\"",
+            "call BattleLocationPoint@Corsair get_PlayerDistance", "list Corsair_Arrow/meshRenderer", "key M", "frames 60",
+            "call \"Toggle@Derelict Balloon_Information\" set_isOn true", "frames 10", "list \"mapMarkerContainer/Derelict Balloon\"", "list harvestDetailPanel",
+            "list descriptionPanel", "call \"HarvestableLocationPoint@Derelict Balloon\" get_EncounterType", "call \"HarvestableLocationPoint@Derelict Balloon\" get_InteractRange",
+            "call Toggle@Corsair_Information set_isOn true", "frames 10", "call WorldMap StartVoyage", X10, "frames 1000", "list \"locationContainer/Drifting Hulk:\"",
             "call \"EncounterRandomArea@Drifting Hulk_Random_Object_0\" get_IsPlayerShipEnter", "call \"HarvestableLocationPoint@Drifting Hulk\" get_EncounterType",
-            "call \"HarvestableLocationPoint@Drifting Hulk\" get_InteractRange", "key M", "frames 60", "call Toggle@Corsair_Information set_isOn true", "frames 10",
-            "call WorldMap StartVoyage", X10, "frames 1000", First, Second, "frames 400", First, Second, X10, "frames 200", X10, "frames 200", X10, "frames 400",
-            "call SceneController GetCurrentGameMode", "call BattleController get_CurrentEncounterLo", "list enemyPanels");
+            "call \"HarvestableLocationPoint@Drifting Hulk\" get_InteractRange", First, Second, "frames 400", First, Second, X10, "frames 200", X10, "frames 200",
+            X10, "frames 200", X10, "frames 200", X10, "frames 200", "call SceneController GetCurrentGameMode", "call BattleController get_CurrentEncounterLo", "list enemyPanels");
         Assert.DoesNotContain("Exception", output);
         var distance = output.Split('\n').Single(l => l.StartsWith("[host] BattleLocationPoint@Corsair.get_PlayerDistance")).Split(' ').Last();
         Assert.InRange(float.Parse(distance, System.Globalization.CultureInfo.InvariantCulture), 0, 6000);
@@ -279,6 +283,11 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.Contains("[host] EncounterRandomArea@Drifting Hulk_Random_Object_0.get_IsPlayerShipEnter returned True", output);
         Assert.Contains("[host] HarvestableLocationPoint@Drifting Hulk.get_EncounterType returned SPECTACLES", output);
         Assert.Contains("[host] HarvestableLocationPoint@Drifting Hulk.get_InteractRange returned 0", output);
+        Assert.Contains("[PersistenceScene] mapMarkerContainer/Derelict Balloon_3 (inactive): RectTransform, Button, LocationPointButton", output);
+        Assert.Contains("[PersistenceScene] harvestDetailPanel: RectTransform, HarvestEncounterDetailPanel", output);
+        Assert.Contains("[PersistenceScene] descriptionPanel (inactive): RectTransform", output);
+        Assert.Contains("[host] HarvestableLocationPoint@Derelict Balloon.get_EncounterType returned SPECTACLES", output);
+        Assert.Contains("[host] HarvestableLocationPoint@Derelict Balloon.get_InteractRange returned 0", output);
         var (first, second) = (At(output, "Corsair_0"), At(output, "Corsair_1"));
         Assert.NotEqual(first[0], first[1]);
         Assert.All(new[] { 0, 1 }, i => Assert.InRange(Vector3.Distance(first[i], second[i]), 1, 100));
