@@ -296,17 +296,18 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.Contains("[BATTLE] enemyPanels[1]: RectTransform, ShipBattlePanel", output);
     }
 
-    // The corsairs, met as above, chase; the player turns off (E) and sails away at the x10 speed. Past their pursuit range
-    // (6000) the chase ends: the danger arrow goes and the pair turns back to its patrol, so the gap opens faster than it did
-    // while they chased.
+    // The corsairs, met as above, chase; the player turns off (to port, away from them) and sails away at the x10 speed. Past
+    // their pursuit range (6000) the chase ends: the danger arrow goes and the pair turns back to its patrol, so the gap opens
+    // faster than it did while they chased.
     [Fact]
     public void SailingAwayFromTheHostilePairEndsTheChase()
     {
         const string Distance = "call BattleLocationPoint@Corsair get_PlayerDistance", Arrow = "list Corsair_Arrow/meshRenderer";
         var output = Docked("call ActionButton@DockButton OnClickActionButton", "frames 30", "call Button@SupplyDepotButton/button OnSubmit null", "frames 60",
             "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup",
-            "frames 30", "call PortController LeavePort", "frames 900", "call SpeedControlPanel SetX10Speed true", "key W hold", "frames 600", "key E hold",
-            "frames 5", "key E release", "frames 400", Distance, "frames 100", Distance, Arrow, "frames 700", Distance, Arrow, "frames 100", Distance);
+            "frames 30", "call PortController LeavePort", "frames 900", "call SpeedControlPanel SetX10Speed true", "key W hold", "frames 1400",
+            "action ShipControl/TurnDirection -1 hold", "frames 5", "action ShipControl/TurnDirection -1 release", "frames 200", Distance, "frames 100", Distance, Arrow,
+            "frames 900", Distance, Arrow, "frames 100", Distance);
         Assert.DoesNotContain("Exception", output);
         var d = output.Split('\n').Where(l => l.StartsWith("[host] BattleLocationPoint@Corsair.get_PlayerDistance"))
             .Select(l => float.Parse(l.Split(' ').Last(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
