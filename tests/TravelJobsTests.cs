@@ -298,7 +298,9 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
 
     // The corsairs, met as above, chase; the player turns off (to port, away from them) and sails away at the x10 speed. Past
     // their pursuit range (6000) the chase ends: the danger arrow goes and the pair turns back to its patrol, so the gap opens
-    // faster than it did while they chased.
+    // faster than it did while they chased. The player turns round, sails back into their range and stops (the throttle
+    // drawn back): they chase again, until they are past their pursuit distance (2500) from where they lay; there the chase
+    // ends although the player is within their range: the arrow goes and the pair turns back.
     [Fact]
     public void SailingAwayFromTheHostilePairEndsTheChase()
     {
@@ -307,7 +309,9 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
             "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup",
             "frames 30", "call PortController LeavePort", "frames 900", "call SpeedControlPanel SetX10Speed true", "key W hold", "frames 1400",
             "action ShipControl/TurnDirection -1 hold", "frames 5", "action ShipControl/TurnDirection -1 release", "frames 200", Distance, "frames 100", Distance, Arrow,
-            "frames 900", Distance, Arrow, "frames 100", Distance);
+            "frames 900", Distance, Arrow, "frames 100", Distance, "action ShipControl/TurnDirection -1 hold", "frames 20", "action ShipControl/TurnDirection -1 release",
+            "frames 1150", "key W release", "action ShipControl/Forward -1 hold", "frames 100", "action ShipControl/Forward release", Distance, Arrow, "frames 3000",
+            Distance, Arrow, "frames 100", Distance);
         Assert.DoesNotContain("Exception", output);
         var d = output.Split('\n').Where(l => l.StartsWith("[host] BattleLocationPoint@Corsair.get_PlayerDistance"))
             .Select(l => float.Parse(l.Split(' ').Last(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
@@ -317,6 +321,11 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.True(d[2] > 6000);
         Assert.Contains("(inactive)", arrow[1]);
         Assert.True(d[3] - d[2] > 1.5f * (d[1] - d[0]));
+        Assert.True(d[4] < 6000);
+        Assert.DoesNotContain("(inactive)", arrow[2]);
+        Assert.True(d[5] < d[4] - 1500);
+        Assert.Contains("(inactive)", arrow[3]);
+        Assert.True(d[6] > d[5] + 50);
     }
 
     // A scripted encounter keeps to its hours (the convoy west of the harbour, 06:00 to 18:00): at 05:45 the travel scene has
