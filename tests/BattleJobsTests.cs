@@ -56,13 +56,8 @@ public class BattleJobsTests
     // After the intro's warp to the starter port, the second-hand frigate bought there joins as an escort (the quest's pay, the
     // hold's crate and ration sold to afford it); out of the port, the smuggler north of it (scripted encounter 64) is robbed
     // from its header's action button.
-    static string[] Click(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
-    static readonly string[] ToTheSmugglersBattleWithTheEscort = new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 900",
-            "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@HarbourMasterButton/button OnSubmit null", "frames 60",
-            "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30",
-            "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" }
-            .Concat(Click(14)).Concat(Click(15)).Concat(Click(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60",
-            "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
+    static readonly string[] ToTheSmugglersBattleWithTheEscort = new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 900" }
+            .Concat(HostRun.BuyTheSecondHandFrigate).Concat(new[] { "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
             "call Button@locationInteractionPanel/ActionButton/button OnSubmit null" }).ToArray();
 
     // The escort, kept afloat (the debug console's GodMode, which the random hits would otherwise decide), holds by its

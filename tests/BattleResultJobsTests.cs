@@ -54,9 +54,7 @@ public class BattleResultJobsTests
         try
         {
             var output = HostRun.Run(saves, HostRun.NewGame.Concat(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300",
-                "call TravelController WarpToSilberblum", "frames 900", "call ActionButton@DockButton OnClickActionButton", "frames 30",
-                "call Button@SupplyDepotButton/button OnSubmit null", "frames 60", "call Button@plusHourButton OnSubmit null", "frames 5",
-                "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup", "frames 30",
+                "call TravelController WarpToSilberblum", "frames 900" }).Concat(HostRun.AnHoursRest).Concat(new[] {
                 "call PortController LeavePort", "frames 600", "call BattleLocationPoint@Privateer Interaction BATTLE", "frames 420", "list ParasiteFighter(Clone):", "action OfficersControl/OfficerSkillSelection1",
                 "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill", "action ShipControl/Fire 1 hold",
                 "call Airship@Starter SetGodMode true", "frames 7200", "list BalloonLoot(Clone):", "call TextMeshProUGUI@playerStateText get_text",
@@ -138,7 +136,6 @@ public class BattleResultJobsTests
         static string[] Skill(int officer, int skill) => new[] { $"action OfficersControl/OfficerSkillSelection{officer + 1}", $"action OfficersControl/OfficerSkillSelection{skill}", "action OfficersControl/ActivateSkill" };
         string[] casts = { "Full Assault", "Fire at Will", "Focus Fire", "Patch Up" };
         const string Ration = "call TradingItemButton@TradingItemButton(Clone)#13 get_Price";
-        static string[] Click(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
         string[] store = { "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" };
         var saves = HostRun.Saves();
         try
@@ -162,16 +159,14 @@ public class BattleResultJobsTests
             });
 
             var output = HostRun.Run(saves, new[] { "frames 300", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 1500" }
-                .Concat(store).Append(Ration).Concat(Click(1)).Concat(Click(2)).Append("call MerchantPanel ClosePopup").Append("frames 30")
+                .Concat(store).Append(Ration).Concat(HostRun.ClickOffer(1)).Concat(HostRun.ClickOffer(2)).Append("call MerchantPanel ClosePopup").Append("frames 30")
                 .Concat(store).Concat(new[] { Ration, "call MerchantPanel ClosePopup", "frames 30",
                 "call PersistencePanel OpenShipRoster", "frames 60" })
                 .Concat(Enumerable.Range(0, 4).Select(i => $"call \"Image@1 Slot {i}/officerIcon\" get_enabled")).Concat(new[] { "call ShipsRosterPanel ClosePopup", "frames 30",
                 "call PersistencePanel OpenOfficerCareer", "frames 60", "call \"OfficerLabelTemplate@Portrait 1\" SetToggleOn true", "frames 10",
                 "call OfficerDetailPanel SwitchCareerTab true", "frames 10", "call Button@promoteBtn OnSubmit null", "frames 10", "call Button@rightBtn OnSubmit null", "frames 60",
-                "call Button@middleBtn OnSubmit null", "frames 60", "call TextMeshProUGUI@lvTxt get_text", "call OfficerRosterPanel ClosePopup", "frames 30",
-                "call ActionButton@DockButton OnClickActionButton", "frames 30", "call Button@SupplyDepotButton/button OnSubmit null", "frames 60",
-                "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup", "frames 30",
-                "call PortController LeavePort", "frames 600", "call BattleLocationPoint@Privateer Interaction BATTLE", "frames 420", "list \"skillTrayGroup/Officer Skill \"",
+                "call Button@middleBtn OnSubmit null", "frames 60", "call TextMeshProUGUI@lvTxt get_text", "call OfficerRosterPanel ClosePopup", "frames 30" })
+                .Concat(HostRun.AnHoursRest).Concat(new[] { "call PortController LeavePort", "frames 600", "call BattleLocationPoint@Privateer Interaction BATTLE", "frames 420", "list \"skillTrayGroup/Officer Skill \"",
                 "call WeaponPart@Starter get_FiringState" })
                 .Concat(Skill(0, 2)).Concat(Skill(1, 2)).Concat(Skill(2, 1)).Concat(new[] { "action OfficersControl/OfficerSkillSelection4", "click left",
                 "call \"OfficerSkillButton@Officer Skill Patch Up\" OnPointerClick null", "call Airship@Starter SetGodMode true", "frames 120", "call WeaponPart@Starter get_FiringState" })

@@ -2,6 +2,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -18,6 +19,20 @@ static class HostRun
         "call TMP_InputField@firstNameField set_text Ann", "call TMP_InputField@lastNameField set_text Smith", "call TMP_InputField@aliasField set_text Ace",
         "call CareerProfileCreation OnEditName", "call CareerProfileCreation Next",
     };
+
+    // In port: an hour's rest at the supply depot runs the clock on.
+    public static readonly string[] AnHoursRest = { "call ActionButton@DockButton OnClickActionButton", "frames 30", "call Button@SupplyDepotButton/button OnSubmit null",
+        "frames 60", "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup", "frames 30" };
+
+    // The store's Nth offer clicked: bought, or sold from the hold.
+    public static string[] ClickOffer(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
+
+    // In the starter port after the intro: the harbour master's delivery pays, the hold's crate and ration (offers 14 and 15) are
+    // sold and the trading house's second-hand frigate (offer 0) is bought; it joins the fleet as an escort.
+    public static readonly string[] BuyTheSecondHandFrigate = new[] { "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30",
+        "call Button@HarbourMasterButton/button OnSubmit null", "frames 60", "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup",
+        "frames 30", "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" }
+        .Concat(ClickOffer(14)).Concat(ClickOffer(15)).Concat(ClickOffer(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60" }).ToArray();
 
     // A fresh save folder for one run, under the temporary folder; the caller deletes it.
     public static string Saves() => Path.Combine(Path.GetTempPath(), "host-start-" + Guid.NewGuid().ToString("N"));

@@ -42,6 +42,10 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         .Select(l => l.Substring(l.IndexOf('(') + 1).TrimEnd(')').Split(", ").Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray())
         .Select(v => new Vector3(v[0], v[1], v[2])).ToArray();
 
+    // The numbers a call returned, in order, as the host printed them (call HOLDER GETTER).
+    static float[] Returned(string output, string call) => output.Split('\n').Where(l => l.StartsWith($"[host] {call} returned "))
+        .Select(l => float.Parse(l.Split(' ').Last(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+
     // From the docked save: the main menu's Continue loads it in the port, and the port is left for TRAVEL.
     string Travel(params string[] commands) => Docked(new[] { "call PortController LeavePort", "frames 900" }.Concat(commands).ToArray());
 
@@ -232,12 +236,8 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
     [Fact]
     public void TheEscortFollowsItsFlagshipByHandAndOnAVoyageAndAShownEncounterSails()
     {
-        static string[] Click(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
         var ships = new[] { "call \"Airship@Starter Frigate\" Position", "call \"Airship@Tramp Frigate\" Position", "call \"Airship@Border Patrol_0\" Position" };
-        var output = Docked(new[] { "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@HarbourMasterButton/button OnSubmit null", "frames 60",
-            "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30",
-            "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" }
-            .Concat(Click(14)).Concat(Click(15)).Concat(Click(0)).Concat(new[] { "call MerchantPanel ClosePopup", "frames 60", "call PortController LeavePort", "frames 900" })
+        var output = Docked(HostRun.BuyTheSecondHandFrigate.Concat(new[] { "call PortController LeavePort", "frames 900" })
             .Concat(ships).Concat(new[] { "key W hold", "frames 600", "key W release" }).Concat(ships).Concat(new[] { "call PortLocationPoint@Outpost get_PlayerDistance",
             "key M", "frames 60", "call Toggle@Outpost_Information set_isOn true", "frames 10", "call WorldMap StartVoyage", "call SpeedControlPanel SetX10Speed true", "frames 700",
             "call PortLocationPoint@Outpost get_PlayerDistance" }).Concat(ships.Take(2)).ToArray());
@@ -246,8 +246,7 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.True(flagship[1].z > flagship[0].z + 30);
         Assert.True(Vector3.Distance(escort[1], escort[0]) > 30);
         Assert.InRange(Vector3.Distance(escort[1], flagship[1]), 0, 30);
-        var outpost = output.Split('\n').Where(l => l.StartsWith("[host] PortLocationPoint@Outpost.get_PlayerDistance"))
-            .Select(l => float.Parse(l.Split(' ').Last(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        var outpost = Returned(output, "PortLocationPoint@Outpost.get_PlayerDistance");
         Assert.True(outpost[1] < outpost[0] - 500);
         Assert.InRange(Vector3.Distance(escort[2], flagship[2]), 0, 30);
         Assert.True(Vector3.Distance(patrol[1], patrol[0]) > 20);
@@ -265,19 +264,16 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
     public void AHostilePairChasesThePlayerIntoBattleAndASpectacleAppearsInItsArea()
     {
         const string First = "call Airship@Corsair_0 Position", Second = "call Airship@Corsair_1 Position", X10 = "call SpeedControlPanel SetX10Speed true";
-        var output = Docked("call ActionButton@DockButton OnClickActionButton", "frames 30", "call Button@SupplyDepotButton/button OnSubmit null", "frames 60",
-            "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup",
-            "frames 30", "call PortController LeavePort", "frames 900", X10, "key W hold", "frames 1350", "key W release",
+        var output = Docked(HostRun.AnHoursRest.Concat(new[] { "call PortController LeavePort", "frames 900", X10, "key W hold", "frames 1350", "key W release",
             "call BattleLocationPoint@Corsair get_PlayerDistance", "list Corsair_Arrow/meshRenderer", "key M", "frames 60",
             "call \"Toggle@Derelict Balloon_Information\" set_isOn true", "frames 10", "list \"mapMarkerContainer/Derelict Balloon\"", "list harvestDetailPanel",
             "list descriptionPanel", "call \"HarvestableLocationPoint@Derelict Balloon\" get_EncounterType", "call \"HarvestableLocationPoint@Derelict Balloon\" get_InteractRange",
             "call Toggle@Corsair_Information set_isOn true", "frames 10", "call WorldMap StartVoyage", X10, "frames 1000", "list \"locationContainer/Drifting Hulk:\"",
             "call \"EncounterRandomArea@Drifting Hulk_Random_Object_0\" get_IsPlayerShipEnter", "call \"HarvestableLocationPoint@Drifting Hulk\" get_EncounterType",
             "call \"HarvestableLocationPoint@Drifting Hulk\" get_InteractRange", First, Second, "frames 400", First, Second, X10, "frames 200", X10, "frames 200",
-            X10, "frames 200", X10, "frames 200", X10, "frames 200", "call SceneController GetCurrentGameMode", "call BattleController get_CurrentEncounterLo", "list enemyPanels");
+            X10, "frames 200", X10, "frames 200", X10, "frames 200", "call SceneController GetCurrentGameMode", "call BattleController get_CurrentEncounterLo", "list enemyPanels" }).ToArray());
         Assert.DoesNotContain("Exception", output);
-        var distance = output.Split('\n').Single(l => l.StartsWith("[host] BattleLocationPoint@Corsair.get_PlayerDistance")).Split(' ').Last();
-        Assert.InRange(float.Parse(distance, System.Globalization.CultureInfo.InvariantCulture), 0, 6000);
+        Assert.InRange(Assert.Single(Returned(output, "BattleLocationPoint@Corsair.get_PlayerDistance")), 0, 6000);
         Assert.Contains("[PersistenceScene] PlayerManager/ShipControllerCanvas(Clone)/playerEndangerArrowGrp/Corsair_Arrow/meshRenderer: RectTransform, MeshRenderer", output);
         Assert.Contains("[TRAVEL] locationContainer/Drifting Hulk: Transform, BoxCollider, MoveAbleObject, HarvestableLocationPoint", output);
         Assert.Contains("[host] EncounterRandomArea@Drifting Hulk_Random_Object_0.get_IsPlayerShipEnter returned True", output);
@@ -305,16 +301,13 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
     public void SailingAwayFromTheHostilePairEndsTheChase()
     {
         const string Distance = "call BattleLocationPoint@Corsair get_PlayerDistance", Arrow = "list Corsair_Arrow/meshRenderer";
-        var output = Docked("call ActionButton@DockButton OnClickActionButton", "frames 30", "call Button@SupplyDepotButton/button OnSubmit null", "frames 60",
-            "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup",
-            "frames 30", "call PortController LeavePort", "frames 900", "call SpeedControlPanel SetX10Speed true", "key W hold", "frames 1400",
+        var output = Docked(HostRun.AnHoursRest.Concat(new[] { "call PortController LeavePort", "frames 900", "call SpeedControlPanel SetX10Speed true", "key W hold", "frames 1400",
             "action ShipControl/TurnDirection -1 hold", "frames 5", "action ShipControl/TurnDirection -1 release", "frames 200", Distance, "frames 100", Distance, Arrow,
             "frames 900", Distance, Arrow, "frames 100", Distance, "action ShipControl/TurnDirection -1 hold", "frames 20", "action ShipControl/TurnDirection -1 release",
             "frames 1150", "key W release", "action ShipControl/Forward -1 hold", "frames 100", "action ShipControl/Forward release", Distance, Arrow, "frames 3000",
-            Distance, Arrow, "frames 100", Distance);
+            Distance, Arrow, "frames 100", Distance }).ToArray());
         Assert.DoesNotContain("Exception", output);
-        var d = output.Split('\n').Where(l => l.StartsWith("[host] BattleLocationPoint@Corsair.get_PlayerDistance"))
-            .Select(l => float.Parse(l.Split(' ').Last(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        var d = Returned(output, "BattleLocationPoint@Corsair.get_PlayerDistance");
         var arrow = output.Split('\n').Where(l => l.Contains("playerEndangerArrowGrp/Corsair_Arrow/meshRenderer")).ToArray();
         Assert.True(d[0] < d[1] && d[1] < 6000);
         Assert.DoesNotContain("(inactive)", arrow[0]);
@@ -334,9 +327,7 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
     [Fact]
     public void TheClockBringsAScriptedEncounterOntoTheMapInItsHours()
     {
-        var output = Docked("call ActionButton@DockButton OnClickActionButton", "frames 30", "call Button@SupplyDepotButton/button OnSubmit null", "frames 60",
-            "call Button@plusHourButton OnSubmit null", "frames 5", "call Button@nightRestButton OnSubmit null", "frames 600", "call SupplyStationPanel ClosePopup",
-            "frames 30", "list \"locationContainer/Morning\"", "call PortController LeavePort", "frames 900", "list Morning");
+        var output = Docked(HostRun.AnHoursRest.Concat(new[] { "list \"locationContainer/Morning\"", "call PortController LeavePort", "frames 900", "list Morning" }).ToArray());
         Assert.DoesNotContain("Exception", output);
         var lists = output.Split("scene PersistenceScene");
         Assert.DoesNotContain("[TRAVEL] locationContainer/Morning Convoy", lists[1]);
