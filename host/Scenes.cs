@@ -142,6 +142,8 @@ namespace Host
             ["OfficerCareerSkillTray.passiveSkillIcons"] = 5,
             ["OfficerCareerSkillTray.activeLinePoses"] = 5, // a line's anchor per icon slot
             ["OfficerCareerSkillTray.passiveLinePoses"] = 5,
+            ["OfficerHoverDetailPanel.activeSkillIcons"] = 5, // "five icon slots per kind"
+            ["OfficerHoverDetailPanel.passiveSkillIcons"] = 5,
             ["QuestLogPanel.QuestLogTabs"] = 5, // "11 entries with 5 tabs gives (11-1)/5 = 2"
             ["SaveLoadPanel.detailShipSlot"] = (int)Airship.AirshipType.LENGTH, // the flagship and two escorts
             ["ProductionFacilityPanel.hideObjects"] = 1, // the order controls, hidden while the facility needs an upgrade
@@ -163,6 +165,9 @@ namespace Host
             ["TravelShipSlot.commandImageIcons"] = 8, // the same icons on an escort's travel slot
             ["WorldmapQuestLogGroup.tabs"] = 6, // "at most six tracked quests are shown"
             ["PortEncounterDetailPanel.portFacilityIcons"] = 6, // "the inspector needs at least six entries"
+            ["FleetEncounterDetailPanel.shipIcons"] = (int)Airship.AirshipType.LENGTH, // a slot per fleet ship
+            ["FleetEncounterDetailPanel.lootItemIcons"] = 4, // a row of the loot list's display items
+            ["HarvestEncounterDetailPanel.lootItemIcons"] = 4,
             ["ShipControllerCanvas.modes"] = 5, // speed colour modes 1 to 5
             ["SceneBGM.bgmWwiseEvents"] = 2, // travel's calm (0) and hostile (1) tracks
             ["MatchLobbyPanel.playerTeams"] = 2, // the white and black teams (TeamIndex 0 or not)
@@ -218,6 +223,7 @@ namespace Host
             ["PartManager.PrefabStorageParts"] = new[] { "StoragePart" },
             ["PartManager.PrefabProtectionParts"] = new[] { "ProtectionPart" },
             ["PartManager.PrefabRiderBayParts"] = new[] { "RiderBayPart" },
+            ["PartManager.PrefabUtilityParts"] = new[] { "BaseExplosionPart" }, // a utility part adds no stats of its own kind
             ["IslandsSpawner.islandPrefabs"] = new[] { "IslandLocationPoint" },
             ["PartManager.PrefabWeaponParts"] = new[] { "WeaponPart", "HomingMissileWeaponPart", "LanceBeamWeaponPart", "BeamWeaponPart", "MineWeaponPart" },
             ["PVPController.map"] = new[] { "" }, // map 0, the settings' default
@@ -279,6 +285,8 @@ namespace Host
             ["PortIsland.treeGenerator"] = "none", // the plainest port island grows no trees
             ["BeamProjectile.refWeaponPart"] = "none", // the beam's weapon sets it as it fires (its code checks)
             ["ShipsRosterPanel.officerTemplate"] = "+OfficerSlotButton", // a command part's officer slot
+            ["OfficerHoverDetailPanel.activeSkillIcons"] = "under=holder", // the skill icons sit in the officer's hover panel
+            ["OfficerHoverDetailPanel.passiveSkillIcons"] = "under=holder",
             ["QuestPanel.questDemandItemTemplate"] = "row=DemandRow;active=false", // cloned into its own row, which is cleared for each quest
             ["QuestPanel.questRewarditemTemplate"] = "row=RewardRow;active=false",
             ["QuestPanel.uiTransition"] = "visibleWhenStart=true", // shown with its facility panel; a delivery plays it out and in to the next quest
@@ -336,6 +344,11 @@ namespace Host
             ["Airship+Rigidbody"] = "drag=0.5;useGravity=false", // an airship's body floats; its drag as the airframe's (top speed is propulsion / drag)
             ["ParasiteFighter+Rigidbody"] = "drag=1;useGravity=false", // a fighter flies level; its top speed is propulsion / drag
             ["PlayerInput"] = "m_DefaultActionMap=UI", // the map InputSystemManager leaves on (UI, its E_UIKEY actions, the console's toggle)
+            // The cameras' free controls, each as its input reaches it: zoom and orbit (in port and PvP, else over the ship-control
+            // canvas), the focus's height and the focus stepped through the ships the battle adds.
+            ["TravelCamera"] = "allowDolly=true;allowOrbit=true;allowPedestral=true;allowTargetSwitch=true",
+            ["PortCamera"] = "allowDolly=true;allowOrbit=true;allowPedestral=true;allowTargetSwitch=true",
+            ["BattleCamera"] = "allowDolly=true;allowOrbit=true;allowPedestral=true;allowTargetSwitch=true",
             ["ManagePlayerTool.startingConfigurationPanel"] = "+StartingConfigurationPanel", // each panel's Inst is used once its object is shown
             ["ManagePlayerTool.startingInventoryPanel"] = "+StartingInventoryPanel",
             ["ManagePlayerTool.homeNationPanel"] = "+HomeNationPanel",

@@ -52,7 +52,7 @@ public class TradingItemHoverPanel : MonoBehaviour
 
                 // An officer not owned by the player, or with a negative uuid, is shown as a fresh
                 // level 1 officer with no experience.
-                GameData.Officers.OfficerSaveData officerSaveData = new GameData.Officers.OfficerSaveData();
+                GameData.Officers.OfficerSaveData officerSaveData = null;
                 if (PlayerManager.Inst != null && uuid >= 0)
                 {
                     officerSaveData = PlayerManager.Inst.Officers.GetOfficerSaveByUUID(uuid.ToString());

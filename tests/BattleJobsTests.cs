@@ -119,6 +119,25 @@ public class BattleJobsTests
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned TRAVEL", output);
     }
 
+    // The camera's keys: in the starter port the zoom key moves the camera along its zoom offset; out of the port, in the
+    // smuggler's battle the camera follows the player's ship until the switch key moves its focus to the enemy.
+    [Fact]
+    public void TheCameraZoomsInPortAndSwitchesItsFocusToTheEnemyInBattle()
+    {
+        const string Camera = "call Transform@MasterCamera get_localPosition", Rig = "call RectTransform@CameraManager/CombinedCamaraRig get_position";
+        var output = Run(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 900",
+            Camera, "action CameraControl/Dolly -1", "frames 10", Camera, "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
+            "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 600", Rig, "action CameraControl/SwitchTarget 1", "frames 60", Rig, "call Airship@Smuggler Position" }, false);
+        Assert.DoesNotContain("Exception", output);
+        var zoom = output.Split('\n').Where(l => l.StartsWith("[host] Transform@MasterCamera.get_localPosition")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal("-17.99)", zoom[0]);
+        Assert.NotEqual(zoom[0], zoom[1]);
+        var at = output.Split('\n').Where(l => l.StartsWith("[host] RectTransform@CameraManager") || l.StartsWith("[host] Airship@Smuggler"))
+            .Select(l => l.Substring(l.IndexOf('(') + 1).TrimEnd(')').Split(", ").Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray())
+            .Select(v => new UnityEngine.Vector3(v[0], 0, v[2])).ToArray();
+        Assert.True(UnityEngine.Vector3.Distance(at[0], at[2]) > 100 && UnityEngine.Vector3.Distance(at[1], at[2]) < 10, string.Join(", ", at));
+    }
+
     // After the intro's warp, the shipyard merchant's Nth offer of its second page is bought and fitted in the armour's place
     // at (0, 0), the shipyard closes (and pays), and out of the port the smuggler is robbed into BATTLE.
     static string[] ToTheSmugglersBattleWith(int offer) => new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 600",

@@ -221,6 +221,27 @@ public class PortJobsTests
         Assert.Contains("[host] Image@1 Slot 1/officerIcon.get_enabled returned True", output);
     }
 
+    // The officer hover panel shows an officer's skills and traits in its icons (an icon hovered shows its skill's name): the
+    // engineer for hire at the trading house (offer 2, a fresh level 1) Guns Overload and Salvager; the navigator (offer 1)
+    // is hired, and the harbour master's second quest recruits Hans; in the roster the captain shows Full Assault, Hans
+    // Fire at Will, the navigator Focus Fire and Haggler.
+    [Fact]
+    public void HoveringAnOfficerShowsTheirSkillsAndTraits()
+    {
+        const string Deliver = "call Button@PORT/deliveryButton OnSubmit null";
+        static string[] Skill(string icon) => new[] { $"call SkillLevelIcon@officerHoverDetailPanel/{icon} OnPointerEnter null", "call TextMeshProUGUI@PersistenceScene/skillNameText get_text" };
+        var output = Run(Steps(
+            Open("CommunityPlaza", "HarbourMaster"), Deliver, "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30",
+            Open("CommunityPlaza", "TradingHouse"), $"call TradingItemButton@{Offer}#2 OnPointerEnter null", Skill("activeSkillIcons[0]"), Skill("passiveSkillIcons[0]"),
+            Click($"{Offer}/button#{Ration}"), Click($"{Offer}/button#1"), "call MerchantPanel ClosePopup", "frames 30",
+            Open("CommunityPlaza", "HarbourMaster"), Deliver, "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30", "call PersistencePanel OpenShipRoster", "frames 60",
+            "call \"OfficerSlotButton@1 Slot 0\" OnPointerEnter null", Skill("activeSkillIcons[0]"), "call \"OfficerSlotButton@1 Slot 1\" OnPointerEnter null", Skill("activeSkillIcons[0]"),
+            "call \"OfficerSlotButton@1 Slot 2\" OnPointerEnter null", Skill("activeSkillIcons[0]"), Skill("passiveSkillIcons[0]")));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Equal(new[] { "Guns Overload", "Salvager", "Full Assault", "Fire at Will", "Focus Fire", "Haggler" },
+            output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@PersistenceScene/skillNameText")).Select(l => l.Substring(l.IndexOf("returned") + 9)).ToArray());
+    }
+
     // The captain, back from five won battles (the experience they give), needs two ration packs for level 2: with the
     // hold's one the promote button is refused; with another bought she is promoted.
     [Fact]

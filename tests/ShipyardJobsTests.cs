@@ -77,6 +77,29 @@ public class ShipyardJobsTests
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
+    // The utility part bought from the merchant (the fifth offer of its tab's second page) in the armour's place at (0, 0): the
+    // ship's stats take its weight, and the shipyard saves (and pays) it with the ship as it closes; a manual save keeps it.
+    [Fact]
+    public void AUtilityPartIsBoughtFittedAndSavedWithTheShip()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            const string Weight = "call TextMeshProUGUI@Shipyard/weightText get_text";
+            var output = Run(saves, new[] { "call PortController OpenEditor", "frames 30", "pointer -48,-64", "click right", "frames 2", Weight,
+                "call Toggle@merchantTab set_isOn true", "frames 5", "call PagingRow@Shipyard/pagingRow#1 ChangeToTargetPage 1", "frames 2",
+                "call TradingItemButton@TradingItemButton(Clone)#4 get_RefID" }
+                .Concat(Click("TradingItemButton(Clone)/button#4")).Concat(new[] { "pointer -48,-64", "click", "frames 2", Weight, "call ShipEditorManager OnCloseShipyard", "frames 60",
+                "call InGameSideSettingsPanel OnClickSaveGame", "call SaveLoadSlot@newSaveSlot OnSlotToggled true", "call SaveLoadPanel@saveGamePanel OnSaveLoadButtonClicked", "frames 10" }).ToArray());
+
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("#4.get_RefID returned utility1", output);
+            Assert.Equal(new[] { "1,300", "1,320" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@Shipyard/weightText")).Select(l => l.Split(' ')[^2]).ToArray());
+            Assert.Matches(@"""PosX"":\s*0,\s*""PosY"":\s*0,\s*""Type"":\s*\d+,\s*""PartID"":\s*""utility1""", File.ReadAllText(Path.Combine(saves, "AKA", "0", "ShipPart")));
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
     // The test drive loads DriveSimulator over the shipyard with a dummy target ahead: the guns hit it, and a trial shows the
     // damage over it (its parts keep their integrity); the ship flies forward while W is held, and BackToShipyard unloads the
     // simulator and gives the shipyard back. First a weapon of each other kind (the merchant tab's offers after the cannon:

@@ -292,6 +292,19 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.Contains("[BATTLE] enemyPanels[1]: RectTransform, ShipBattlePanel", output);
     }
 
+    // On the world map an encounter's detail shows its fleet and its loot: the smuggler's (scripted encounter 64) its one ship,
+    // the starter frigate, and the loot list's supply crate and ration pack; the wreck's (a harvest) its harvest loot list's two.
+    [Fact]
+    public void AnEncountersDetailShowsItsShipsAndLoot()
+    {
+        var output = Travel("key M", "frames 60", "call Toggle@Smuggler_Information set_isOn true", "frames 10", "call ShipSlotToggle@PersistenceScene/shipIcons[0] get_ShipData",
+            "list shipIcons[1]", "list Item_", "call Toggle@Wreck_Information set_isOn true", "frames 10", "list Item_");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] ShipSlotToggle@PersistenceScene/shipIcons[0].get_ShipData returned {\"OriginId\":\"default_0\",\"FrameId\":0,\"ShipName\":\"Starter Frigate\"", output);
+        Assert.Contains("[PersistenceScene] shipIcons[1] (inactive): RectTransform, ShipSlotToggle", output);
+        Assert.All(new[] { "supply_crate", "ration_pack" }, item => Assert.Equal(3, output.Split('\n').Count(l => l == $"[PersistenceScene] Item_{item}: RectTransform, InventoryItemToggle")));
+    }
+
     // The corsairs, met as above, chase; the player turns off (to port, away from them) and sails away at the x10 speed. Past
     // their pursuit range (6000) the chase ends: the danger arrow goes and the pair turns back to its patrol, so the gap opens
     // faster than it did while they chased. The player turns round, sails back into their range and stops (the throttle
