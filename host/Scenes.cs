@@ -322,7 +322,7 @@ namespace Host
             ["IndicatorLocationIcon.quickInteractionAction"] = "m_Asset=InputActionAsset;m_ActionId=GeneralControl/QuickInteraction",
             ["LocationInformation.shipAmount"] = "Ship1/+Image;Ship2/+Image;Ship3/+Image;Ship4/+Image;Ship5/+Image", // one icon each for one to five ships
             ["ShipControllerCanvas.playerEndangerArrowTemplate"] = "+PlayerEndangerArrow",
-            ["IconSpriteManager"] = "emblemSprites=IconSprites/Emblems;gridIconSprites=IconSprites/PartGridIcons", // the emblems a player profile picks from; a part size's icon, five sizes a row (GetGridIconByPartSize)
+            ["IconSpriteManager"] = "emblemSprites=IconSprites/Emblems;gridIconSprites=IconSprites/PartGridIcons;mapIconSprites=IconSprites/MapIcons", // the emblems a player profile picks from; a part size's icon, five sizes a row (GetGridIconByPartSize); a port's map icon and the quest guides' (a quest marker's button)
             ["UiBar.text"] = "under=holder", // a bar's value label
             ["InteractionLocationHeader.perkIconTemp"] = "under=holder/perkIcons", // the fleet's status icons are its parent's children (SetUpPerkIcon hides the rest)
             ["InteractionLocationHeader.shipAmountIcon"] = "under=holder/shipAmount", // the fleet's ship icons and count share a group (SetUpShipAmount)
@@ -475,7 +475,7 @@ namespace Host
             ["TestParticleMovement"] = new[] { "Rigidbody" },
             ["TestPhysic"] = new[] { "Rigidbody" },
             ["TextTypingComponent"] = new[] { "TextMeshProUGUI" },
-            ["TravelFleetPanel"] = new[] { "Canvas" },
+            ["TravelFleetPanel"] = new[] { "Canvas", "ToggleGroup" }, // and the group its ship slots' toggles are in (Same)
             ["VictoryAndKeyItemPanel"] = new[] { "UiTransitionComponent" },
             ["WarehouseBulkTransferPopup"] = new[] { "UiTransitionComponent" },
             ["WarehouseLocationPanel"] = new[] { "UiTransitionComponent" },
@@ -504,6 +504,7 @@ namespace Host
             ["BaseMap.mapModule"] = "WorldMapEditor.mapModule", // the places tool's map is the one its editor marks
             ["SpeechBubbleComponent.textTyping"] = "SpeechBubbleComponent.messageText", // the message types itself out
             ["InventoryPanel.partButtonTemplate.toggle.group"] = "InventoryPanel.partGrpParent",
+            ["TravelShipSlot.toggle.group"] = "TravelFleetPanel", // the fleet panel's ship slots, one on at a time
         };
 
         // Objects a scene holds under a script's object or the object behind a field (TYPE or HOLDER TYPE.field), which the code
@@ -801,12 +802,13 @@ namespace Host
             }
 
             // The object a holder's field holds (HOLDER.field, the holder being filled), filled first if it is not yet, or its
-            // component of the type asked for.
+            // component of the type asked for ("HOLDER": the holder's own object's component).
             Object SameAs(string spec, Type type)
             {
                 var at = spec.Split('.');
                 var holderType = FindType(at[0]);
                 if (!(owners.LastOrDefault(holderType.IsInstanceOfType) is Object holder)) return null;
+                if (at.Length == 1) return ((Component)holder).gameObject.GetComponent(type);
                 var f = SerializedFields(holderType).First(f => f.Name == at[1]);
                 if (!(f.GetValue(holder) is Object o) || o == null) f.SetValue(holder, o = (Object)Value(f.FieldType, null, f, holderType));
                 return type.IsInstanceOfType(o) ? o : ((Component)o).GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);

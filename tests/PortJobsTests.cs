@@ -221,6 +221,52 @@ public class PortJobsTests
         Assert.Contains("[host] Image@1 Slot 1/officerIcon.get_enabled returned True", output);
     }
 
+    // The fleet's crates: a fuel crate and an ammunition crate bought at the armoury (its offers past the four weapons, by name)
+    // show their buttons in TRAVEL; with the tanks below capacity (400 of 600 fuel, 100 of 200 ammunition) a press on each opens
+    // its crate: the tank fills up to its capacity (a crate holds more) and the crate leaves the hold, its button with it.
+    [Fact]
+    public void CratesBoughtInPortFillTheTanksInTravel()
+    {
+        const int AmmoCrate = 4, FuelCrate = 6;
+        string[] Tanks = { "call Button@TRAVEL/playerFuelButton get_isActiveAndEnabled", "call Button@TRAVEL/playerAmmoButton get_isActiveAndEnabled",
+            "call TextMeshProUGUI@TRAVEL/fuelBar/text get_text", "call TextMeshProUGUI@TRAVEL/ammoBar/text get_text" };
+        var output = Resume("ShipDetails", save => { save["ShipDetails"]["0"]["ShipDetail"][0]["Fuel"] = 400; save["ShipDetails"]["0"]["ShipDetail"][0]["Ammo"] = 100; },
+            Open("Shipyard", "Armoury"), Click($"{Offer}/button#{AmmoCrate}"), Click($"{Offer}/button#{FuelCrate}"), "call MerchantPanel ClosePopup", "frames 30",
+            "call PortController LeavePort", "frames 900", Tanks, "call Button@TRAVEL/playerFuelButton OnSubmit null", "call Button@TRAVEL/playerAmmoButton OnSubmit null",
+            "frames 300", Tanks);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Equal(new[] { "True", "True", "400", "100", "False", "False", "600", "200" },
+            output.Split('\n').Where(l => l.StartsWith("[host] Button@TRAVEL/player") || l.StartsWith("[host] TextMeshProUGUI@TRAVEL/")).Select(l => l.Split(' ').Last()).ToArray());
+    }
+
+    // The harbour master's first quest guides to the harbour (port 0): once it is taken, the harbour's button on the world map
+    // is the quest's marker.
+    [Fact]
+    public void TheFirstQuestMarksTheHarbourOnTheWorldMap()
+    {
+        const string Marker = "call LocationPointButton@Harbour_0 get_IsQuestMarker";
+        var output = Run(Steps(Marker, Open("CommunityPlaza", "HarbourMaster"), "call Button@PORT/deliveryButton OnSubmit null", "frames 400", Marker));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Equal(new[] { "False", "True" }, output.Split('\n').Where(l => l.StartsWith("[host] LocationPointButton@Harbour_0")).Select(l => l.Split(' ').Last()).ToArray());
+    }
+
+    // The harbour master's contract guides: once the first quest hands it over, the objective panel shows its objective; the
+    // storyline's first act lists the task it and the second quest's reference tick, ticked once the quest line is done.
+    [Fact]
+    public void TheQuestLinesContractShowsItsObjectiveAndTicksTheStorylinesTask()
+    {
+        string[] Deliver = Steps(Open("CommunityPlaza", "HarbourMaster"), "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30");
+        string[] Storyline = { "call PersistencePanel OpenStoryline", "frames 60", "call TextMeshProUGUI@StoryLineTab(Clone)/detailTab get_text",
+            "call Image@StoryLineTab(Clone)/checkIcon get_isActiveAndEnabled", "call StoryLinePanel ClosePopup", "frames 30" };
+        var output = Run(Steps(Deliver, "call ObjectivePanel get_IsShowing", "call TextMeshProUGUI@objectiveText get_text", Storyline,
+            Open("CommunityPlaza", "TradingHouse"), Click($"{Offer}/button#{Ration}"), "call MerchantPanel ClosePopup", "frames 30", Deliver, Storyline));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] ObjectivePanel.get_IsShowing returned True", output);
+        Assert.Contains("[host] TextMeshProUGUI@objectiveText.get_text returned Bring two ration packs to the harbour master.", output);
+        Assert.Contains("[host] TextMeshProUGUI@StoryLineTab(Clone)/detailTab.get_text returned Supply the harbour's crews", output);
+        Assert.Equal(new[] { "False", "True" }, output.Split('\n').Where(l => l.StartsWith("[host] Image@StoryLineTab(Clone)/checkIcon")).Select(l => l.Split(' ').Last()).ToArray());
+    }
+
     // The captain, back from five won battles (the experience they give), needs two ration packs for level 2: with the
     // hold's one the promote button is refused; with another bought she is promoted.
     [Fact]

@@ -252,6 +252,38 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.True(Vector3.Distance(patrol[1], patrol[0]) > 20);
     }
 
+    // The fleet panel's ship slots are one of a kind: with the second-hand frigate as an escort, out of the port, the flagship's
+    // slot, the escort's, the flagship's and the escort's again each bind the panel to that ship.
+    [Fact]
+    public void TheFleetPanelsShipSlotsEachBindTheirShip()
+    {
+        string[] Pick(int slot) => new[] { $"call \"TravelShipSlot@TRAVEL/shipFleetSlotToggles[{slot}]\" Select", "frames 5", "call ShipBattlePanel@TRAVEL/currentShipPanel get_BindedAirship" };
+        var output = Docked(HostRun.BuyTheSecondHandFrigate.Concat(new[] { "call PortController LeavePort", "frames 900" }).Concat(Pick(0)).Concat(Pick(1)).Concat(Pick(0))
+            .Concat(Pick(1)).ToArray());
+        Assert.DoesNotContain("Exception", output);
+        Assert.Equal(new[] { "Starter", "Tramp", "Starter", "Tramp" }, output.Split('\n').Where(l => l.StartsWith("[host] ShipBattlePanel@TRAVEL/currentShipPanel"))
+            .Select(l => l.Split("returned ")[1].Split(' ')[0]).ToArray());
+    }
+
+    // A ration pack tracked from the harbour's trading house lists the harbour alone, which sells it at its median price and
+    // buys it 20% under; once the outpost is visited (a voyage there, docked), its trading house's ration pack, still tracked,
+    // lists both ports: the outpost sells it 25% over and buys it 10% under, the harbour's prices after.
+    [Fact]
+    public void ATrackedItemListsThePricesOfEachVisitedPort()
+    {
+        string[] Track(int offer) => new[] { "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null",
+            "frames 60", $"call TradingItemButton@TradingItemButton(Clone)#{offer} OnPointerEnter null", "frames 2", "call Button@TradingItemButton(Clone)/magnifyButton OnSubmit null",
+            "frames 30", "call TextMeshProUGUI@percentTxt#0 get_text", "call TextMeshProUGUI@percentTxt#1 get_text", "call TextMeshProUGUI@percentTxt#3 get_text",
+            "call TextMeshProUGUI@percentTxt#4 get_text" };
+        var output = Docked(Track(13).Concat(new[] { "call Toggle@trackItemToggle set_isOn true", "call ItemTrackingPanel ClosePopup", "frames 30", "call MerchantPanel ClosePopup",
+            "frames 30", "call PortController LeavePort", "frames 900", "key M", "frames 60", "call Toggle@Outpost_Information set_isOn true", "frames 10", "call WorldMap StartVoyage",
+            "call SpeedControlPanel SetX10Speed true", "frames 1800", "key F", "frames 900" }).Concat(Track(1)).Append("call Toggle@trackItemToggle get_isOn").ToArray());
+        Assert.DoesNotContain("Exception", output);
+        var percent = output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@percentTxt")).Select(l => l.Split("returned")[1].Trim()).ToArray();
+        Assert.Equal(new[] { "-", "", "-20%", "", "-", "+25%", "-10%", "-20%" }, percent);
+        Assert.Contains("[host] Toggle@trackItemToggle.get_isOn returned True", output);
+    }
+
     // After an hour's rest at the supply depot (a hostile random encounter waits 40 game minutes from the travel scene's
     // start) and out of the port, sailing north by hand at the x10 speed enters the area of the hostile random encounter
     // (random_encounter row 2, a pair of corsairs, fleet row 4), of a spectacle among the random encounters (row 3, a derelict
