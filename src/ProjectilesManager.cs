@@ -61,9 +61,9 @@ public class ProjectilesManager : MonoBehaviour
         Inst = this;
         cacheParasiteInertiaTensor = new Dictionary<string, float>();
 
-        AIRSHIP_LAYER_MASK = LayerMask.GetMask("AirshipBody");
-        // Fighters box-cast their firing arc against the ships' master colliders, on the layer the
-        // weapons cast for.
+        // Blasts and fighters' box casts find the ships' master colliders on the layer the weapons
+        // cast for.
+        AIRSHIP_LAYER_MASK = LayerMask.GetMask("Shuttle");
         BOX_HIT_LAYER_MASK = LayerMask.GetMask("Shuttle");
         // Explosions hit both sides plus harvest objects; the per-side masks below cover only one
         // side and the harvest layer.

@@ -60,13 +60,13 @@ public class BattleJobsTests
             .Concat(HostRun.BuyTheSecondHandFrigate).Concat(new[] { "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
             "call Button@locationInteractionPanel/ActionButton/button OnSubmit null" }).ToArray();
 
-    // The escort, kept afloat (the debug console's GodMode, which the random hits would otherwise decide), holds by its
-    // flagship until commanded to board: it closes in, its boarding meter fills, the crews fight, and the boarding ends with
-    // the smuggler's crew lost.
+    // The escort, kept afloat (the debug console's GodMode, which the random hits would otherwise decide) and its mines off
+    // (whose blasts would sink the smuggler first), holds by its flagship until commanded to board: it closes in, its
+    // boarding meter fills, the crews fight, and the boarding ends with the smuggler's crew lost.
     [Fact]
     public void AnEscortCommandedToBoardRunsABoardingToItsEnd()
     {
-        var output = Run(ToTheSmugglersBattleWithTheEscort.Concat(new[] { "frames 150", "call Airship@Tramp SetGodMode true", "frames 450", "call SceneController GetCurrentGameMode", "call Airship@Tramp Position",
+        var output = Run(ToTheSmugglersBattleWithTheEscort.Concat(new[] { "frames 60", "call Airship@Tramp SetGodMode true", "call ShipBattlePanel@allyPanels[0] TogglePlayerMine false", "frames 540", "call SceneController GetCurrentGameMode", "call Airship@Tramp Position",
             "call ShipBattlePanel@allyPanels[0] OnClickCommandToggle true", "call ShipBattlePanel@allyPanels[0] ClickCommandButton 0", "frames 1200",
             "call Airship@Tramp Position", "frames 2700", "call BoardingGaugeObj IsDisplaying", "call TextMeshProUGUI@BoardingGauge get_text", "frames 3600",
             "call BoardingGaugeObj IsDisplaying", "call Airship@Tramp IsShipDown", "call Airship@Smuggler IsShipDown" }).ToArray(), false);
@@ -80,14 +80,16 @@ public class BattleJobsTests
 
     // The frigate bought at the trading house carries a mine layer beside its gun. In the smuggler's battle, the escort's
     // panel's mine toggle off (from the opening talk), no mine is laid while the gun fires; the mine toggle on and the
-    // direct-fire toggle off, a mine is laid and the gun falls silent.
+    // direct-fire toggle off, a mine is laid, the gun falls silent, and the mines' blasts lower the smuggler's integrity (its
+    // 16 parts', which its crew soon repairs).
     [Fact]
     public void AnEscortsMineToggleLaysMinesAndItsDirectFireToggleFiresItsGun()
     {
         const string Gun = "call \"WeaponPart@Tramp Frigate/WeaponPart\" get_FiringState", Mines = "list MineProjectile(Clone)_0:", Panel = "call ShipBattlePanel@allyPanels[0] ";
+        var hull = Enumerable.Range(0, 16).Select(n => $"call GenericPart@Smuggler_0#{n} get_CurrentIntegrity").ToArray();
         var output = Run(ToTheSmugglersBattleWithTheEscort.Concat(new[] { "frames 60", "call Airship@Tramp SetGodMode true", Panel + "TogglePlayerMine false" })
-            .Concat(Enumerable.Range(0, 4).SelectMany(i => new[] { "frames 60", Gun })).Concat(new[] { Mines, Panel + "TogglePlayerMine true",
-            Panel + "TogglePlayerDirectWeapon false", "frames 150", Gun, Mines }).ToArray(), false);
+            .Concat(Enumerable.Range(0, 4).SelectMany(i => new[] { "frames 60", Gun })).Concat(hull).Concat(new[] { Mines, Panel + "TogglePlayerMine true",
+            Panel + "TogglePlayerDirectWeapon false" }).Concat(Enumerable.Range(0, 6).SelectMany(i => hull.Prepend("frames 25"))).Concat(new[] { Gun, Mines }).ToArray(), false);
         Assert.DoesNotContain("Exception", output);
         var lists = output.Split("scene PersistenceScene");
         Assert.DoesNotContain("[BATTLE] BulletPoolManager/MineProjectile(Clone)_0: ", lists[1]);
@@ -95,6 +97,8 @@ public class BattleJobsTests
         var gun = output.Split('\n').Where(l => l.StartsWith("[host] WeaponPart@Tramp Frigate/WeaponPart")).Select(l => l.Split(' ').Last()).ToArray();
         Assert.Contains(gun.Take(4), s => s != "Idle");
         Assert.Equal("Idle", gun[4]);
+        var integrity = output.Split('\n').Where(l => l.StartsWith("[host] GenericPart@Smuggler_0")).Select(l => int.Parse(l.Split(' ').Last())).Chunk(16).Select(c => c.Sum()).ToArray();
+        Assert.True(integrity.Skip(1).Min() < integrity[0], string.Join(", ", integrity));
     }
 
     // The smuggler north of the starter port allows a surrender: the captain's Strike Colours (the tray's third skill, shown
