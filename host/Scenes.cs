@@ -57,7 +57,7 @@ namespace Host
             ["PVP"] = new[] { "PVPController", "PVPBattleManager", "AIManager", "NetworkBulletPoolManager", "OfficerSkillManager" },
             ["Tutorial_Combat"] = new[] { "TutorialCombatController", "GameManager", "AIManager", "BulletPoolManager", "OfficerSkillManager" },
             ["Tutorial_Shipyard"] = new[] { "TutorialShipyardController" },
-            ["Shipyard"] = new[] { "ShipEditorManager" },
+            ["Shipyard"] = new[] { "ShipEditorManager", "BulletPoolManager" }, // the pool its test drive fires from where no BATTLE is loaded (a continued career)
             ["ShipyardLoadout"] = new[] { "ShipEditorLoadoutManager", "BulletPoolManager" }, // the pool its test drive fires from (the PvP menu loads no BATTLE)
             ["DriveSimulator"] = new[] { "DriveSimulatorManager" },
             // The content tools, opened alone in the editor: no SceneController; of the persistence scene, what the tools' shared UI

@@ -121,6 +121,33 @@ public class ShipyardJobsTests
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
+    // A career continued from its harbour autosave has no BATTLE loaded (whose pool the intro leaves in the session that made
+    // it): the test drive fires from the shipyard's own pool and hits the dummy; back in the shipyard and out of it, with the
+    // second-hand frigate bought as an escort, the smuggler's battle fires from the battle's pool.
+    [Fact]
+    public void ATestDriveFiresAfterAContinuedCareerAndTheBattleAfterItFiresToo()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            Run(saves);
+            const string Gun = "call \"WeaponPart@Tramp Frigate/WeaponPart\" get_FiringState";
+            var output = HostRun.Run(saves, new[] { "frames 300", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 1500",
+                "call PortController OpenEditor", "frames 30", "call ShipEditorManager TestDrive", "frames 300", "key Space hold", "frames 80",
+                "call TextMeshProUGUI@DamageFloatingText(Clone)/text get_text", "key Space release", "call DriveSimulatorManager BackToShipyard", "frames 200", "list zzzz",
+                "call ShipEditorManager OnCloseShipyard", "frames 60" }.Concat(HostRun.BuyTheSecondHandFrigate).Concat(new[] { "call PortController LeavePort", "frames 900",
+                "call Button@Smuggler/button OnSubmit null", "frames 30", "call Button@locationInteractionPanel/ActionButton/button OnSubmit null" })
+                .Concat(Enumerable.Range(0, 5).SelectMany(i => new[] { "frames 60", Gun })).Concat(new[] { "list RegularProjectile(Clone)_0:", "quit" }).ToArray());
+
+            Assert.DoesNotContain("Exception", output);
+            Assert.Matches(@"DamageFloatingText\(Clone\)/text\.get_text returned [1-9]\d*\n", output);
+            Assert.Contains("scene PORT\nscene Shipyard (active)", output);
+            Assert.Contains(output.Split('\n'), l => l.StartsWith("[host] WeaponPart@Tramp Frigate/WeaponPart.get_FiringState returned") && !l.Contains("Idle"));
+            Assert.Contains("[BATTLE] BulletPoolManager/RegularProjectile(Clone)_0: ", output);
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
     // A rider bay bought from the merchant (the first offer of its tab's second page) in the armour's place at (0, 0) launches its fighters at the test drive's dummy
     // before a gun fires: they fire their three rounds, a hit's damage shows, and they come back aboard.
     [Fact]
