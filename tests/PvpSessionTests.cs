@@ -77,10 +77,10 @@ public class PvpSessionTests
         pair.A.Wait();
         pair.B.Wait();
         Until(pair, "call WeaponPart@Player1_ GetFiringState", "returned Reloading", false);
-        pair.A.Type("key Space hold", "frames 30", "call WeaponPart@Player0_ GetFiringState");
-        Until(pair, "call PVPBattleManager GetCurrentGameState", "returned GameResult");
         pair.A.Type(Places);
         pair.B.Type(Places);
+        pair.A.Type("key Space hold", "frames 30", "call WeaponPart@Player0_ GetFiringState");
+        Until(pair, "call PVPBattleManager GetCurrentGameState", "returned GameResult");
         Until(pair, "call TextMeshProUGUI@playAgainText get_text", "returned battle_summary_playagain (0/2)");
         pair.A.Type("list winnerGraphics", "call PVPController PlayAgain", "frames 30");
         pair.A.Wait();
@@ -98,7 +98,7 @@ public class PvpSessionTests
         Assert.Single(Regex.Matches(a, @"winnerGraphics\[\d\] \(inactive\)"));
         foreach (var output in new[] { a, b })
         {
-            // Both ships moved, as each process sees them.
+            // Both ships moved, as each process sees them (read while both float: once one is sunk, it may be gone).
             foreach (var ship in new[] { "Player0_", "Player1_" })
             {
                 var places = Regex.Matches(output, $@"Airship@{ship}\.Position returned (.*)");

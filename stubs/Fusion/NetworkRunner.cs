@@ -344,7 +344,8 @@ namespace Fusion
             }
         }
 
-        // What changed of the objects this player has state authority over.
+        // What changed of the objects this player has state authority over, sent each tick even with nothing changed: its tick
+        // keeps the others' up with this one's (a player that heard nothing would stamp its spawns with a tick long past).
         void SendState()
         {
             var values = new List<SessionValue>();
@@ -357,8 +358,7 @@ namespace Fusion
                 if (!_places.TryGetValue(obj.Id, out var last) || last != place)
                     values.Add(new SessionValue { Id = obj.Id.Raw, Value = _places[obj.Id] = place });
             }
-            if (values.Count > 0)
-                _session.Send(new SessionMessage { Type = "state", Values = values, Tick = Tick });
+            _session.Send(new SessionMessage { Type = "state", Values = values, Tick = Tick });
         }
 
         // One simulation tick per fixed step: what the others sent, input, FixedUpdateNetwork on every spawned behaviour, then
