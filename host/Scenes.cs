@@ -160,6 +160,10 @@ namespace Host
             ["HowToPlayPanel.tabToggleList"] = 3,
             ["HowToPlayPanel.defaultToggleInTabList"] = new[] { "contentGrp/011", "contentGrp/111", "contentGrp/211" }, // each tab's first page's toggle
             ["ShipBattlePanel.commandImageIcons"] = 8, // escort commands' icons 0 to 6, 7 the default
+            ["ShipBattlePanel.playerPresetToggles"] = 5, // the firing-chain presets I to V (the preset keys' 0 to 4)
+            ["FiringChainWithDetailPanel.presetToggles"] = 5, // "presetIndex must be 0 to 4"
+            ["FiringChainGroup.firingChainToggles"] = 16, // a toggle per side and chain kind (their values in Set)
+            ["FiringChainWithDetailPanel.firingChainWithDetailToggles"] = 4, // a toggle per chain kind of the shown side
             ["TravelShipSlot.commandImageIcons"] = 8, // the same icons on an escort's travel slot
             ["WorldmapQuestLogGroup.tabs"] = 6, // "at most six tracked quests are shown"
             ["PortEncounterDetailPanel.portFacilityIcons"] = 6, // "the inspector needs at least six entries"
@@ -245,10 +249,10 @@ namespace Host
         // shows it, "+TYPE" for a component beside it (the values after it are its own), "CHILD/+TYPE" for one on a child (CHILD a path; likewise), "under=holder" for an object
         // under the holder's (its code reaches its parent; "under=holder/PATH" under the holder's child at PATH; "at=holder/PATH" for that child itself), "none" for a field the scene leaves empty (its code checks for null; "field=none" one of the object's),
         // "row=NAME" for a template kept in the scene in a row of
-        // that name under the holder (below);
+        // that name under the holder (below); "group=PATH" for a toggle of the toggle group on the holder's child at PATH, under it;
         // "layer=NAME" its object's layer, "subEmitters=N" a particle system's sub-emitters, "mesh=X,Y,Z" a model's renderer with a
         // mesh of that size around its object (the box the code measures a ship by); a leading "TYPE;" gives an abstract
-        // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only, "SCENE:HOLDER TYPE.field" in one
+        // field its concrete type; "HOLDER TYPE.field[KEY]" is the field in one keyed slot only ("[N]" in that slot of every outer slot too), "SCENE:HOLDER TYPE.field" in one
         // scene only), where the holder's code fixes them; or a root component of the scenes (TYPE -> "field=value;...", "active=false"
         // for its object kept inactive at load; "SCENE:TYPE" in one scene only), or one beside a script (SCRIPT+TYPE).
         public static readonly Dictionary<string, string> Set = new Dictionary<string, string>
@@ -266,6 +270,37 @@ namespace Host
             ["PVPAirship.shipIndicatorPrefab"] = "+ShipIndicatorController",
             ["PVP:ShipBattlePanel.cargoStorageText"] = "none", // no cargo in PvP (the count reads the campaign's profile)
             ["DriveSimulator:ShipBattlePanel.cargoStorageText"] = "none", // nor in a test drive (the PvP loadout's may have no campaign profile)
+            // The player's ship panels: the flagship's in battle (given no ship id, so no mine or direct-fire toggle, whose listeners
+            // read it), the escorts' and the travel fleet panel's; an enemy's has none of the player's toggles.
+            ["BattleUiController.playerPanel"] = "isPlayerShip=true;isFlagShip=true;mineToggle=none;directWeaponToggle=none",
+            ["BattleUiController.allyPanels"] = "isPlayerShip=true",
+            ["TravelFleetPanel.currentShipPanel"] = "isPlayerShip=true",
+            ["BattleUiController.enemyPanels"] = "riderbayToggle=none;mineToggle=none;repairToggle=none;usingShieldToggle=none",
+            ["ShipBattlePanel.riderbayToggle"] = "under=holder", // a panel's toggles sit on it
+            ["ShipBattlePanel.mineToggle"] = "under=holder",
+            ["ShipBattlePanel.directWeaponToggle"] = "under=holder",
+            ["ShipBattlePanel.repairToggle"] = "under=holder",
+            ["ShipBattlePanel.usingShieldToggle"] = "under=holder",
+            // The firing chains: a player's panel's group (in battle mode) and the shipyard's, beside its toggle per chain kind of the
+            // side shown; a group's toggle per side and chain kind.
+            ["ShipBattlePanel.playerFiringChain"] = "under=holder",
+            ["ShipBattlePanel.playerPresetToggles"] = "group=Presets", // one preset on at a time, preset I at load
+            ["ShipBattlePanel.playerPresetToggles[0]"] = "group=Presets;m_IsOn=true",
+            ["FiringChainWithDetailPanel.presetToggles"] = "group=Presets",
+            ["FiringChainWithDetailPanel.presetToggles[0]"] = "group=Presets;m_IsOn=true",
+            ["FiringChainWithDetailPanel.firingChainGroup"] = "mode=ShipEditor;under=holder",
+            ["FiringChainWithDetailToggle.toggle"] = "under=holder",
+            ["FiringChainToggle.toggle"] = "under=holder",
+            ["FiringChainWithDetailPanel.firingChainWithDetailToggles[0]"] = "firingChainType=DirectFire", ["FiringChainWithDetailPanel.firingChainWithDetailToggles[1]"] = "firingChainType=Missile",
+            ["FiringChainWithDetailPanel.firingChainWithDetailToggles[2]"] = "firingChainType=Torpedo", ["FiringChainWithDetailPanel.firingChainWithDetailToggles[3]"] = "firingChainType=Mine",
+            ["FiringChainGroup.firingChainToggles[0]"] = "under=holder;orientationType=Bow;firingChainType=DirectFire", ["FiringChainGroup.firingChainToggles[1]"] = "under=holder;orientationType=Bow;firingChainType=Missile",
+            ["FiringChainGroup.firingChainToggles[2]"] = "under=holder;orientationType=Bow;firingChainType=Torpedo", ["FiringChainGroup.firingChainToggles[3]"] = "under=holder;orientationType=Bow;firingChainType=Mine",
+            ["FiringChainGroup.firingChainToggles[4]"] = "under=holder;orientationType=Starboard;firingChainType=DirectFire", ["FiringChainGroup.firingChainToggles[5]"] = "under=holder;orientationType=Starboard;firingChainType=Missile",
+            ["FiringChainGroup.firingChainToggles[6]"] = "under=holder;orientationType=Starboard;firingChainType=Torpedo", ["FiringChainGroup.firingChainToggles[7]"] = "under=holder;orientationType=Starboard;firingChainType=Mine",
+            ["FiringChainGroup.firingChainToggles[8]"] = "under=holder;orientationType=Stern;firingChainType=DirectFire", ["FiringChainGroup.firingChainToggles[9]"] = "under=holder;orientationType=Stern;firingChainType=Missile",
+            ["FiringChainGroup.firingChainToggles[10]"] = "under=holder;orientationType=Stern;firingChainType=Torpedo", ["FiringChainGroup.firingChainToggles[11]"] = "under=holder;orientationType=Stern;firingChainType=Mine",
+            ["FiringChainGroup.firingChainToggles[12]"] = "under=holder;orientationType=Port;firingChainType=DirectFire", ["FiringChainGroup.firingChainToggles[13]"] = "under=holder;orientationType=Port;firingChainType=Missile",
+            ["FiringChainGroup.firingChainToggles[14]"] = "under=holder;orientationType=Port;firingChainType=Torpedo", ["FiringChainGroup.firingChainToggles[15]"] = "under=holder;orientationType=Port;firingChainType=Mine",
             // The PvP map's spawn points, a point under each slot's object, where PVPController places ships with no map: on a
             // circle of 200 around the middle, the teams facing each other (GetSpawnPosition, GetSpawnRotation).
             ["PVPFactionSpawnPoints.Teams[0,0]"] = "position=173.2,0,-100;rotation=0,270,0;Point/+Transform",
@@ -534,7 +569,8 @@ namespace Host
 
         // The listeners a scene wires to an event of the object behind a field (HOLDER TYPE.field.event -> "ROOT TYPE.Method" of
         // the scene's roots or of the objects that hold the holder, or "field.Method" of the object behind another of the holder's
-        // fields, the overload that takes the event's arguments, else one that takes the holder: the page toggles' calls).
+        // fields, the overload that takes the event's arguments, else one that takes the holder (the page toggles' calls) or none; a
+        // toggle array's: the method that takes the index of the toggle turned on).
         public static readonly Dictionary<string, string[]> Listeners = new Dictionary<string, string[]>
         {
             ["ProceduralIsland.heightMapGenerator.resolutionUpdated"] = new[] { "TerrainGenerator.SetResolution", "TreeGeneratorFromMoistureMap.SetResolution" },
@@ -544,6 +580,9 @@ namespace Host
             ["TestIslandLocationPoint.heightMapGenerator.textureGenerated"] = new[] { "terrainGenerator.GenerateTerrain", "bottomTerrainGenerator.GenerateTerrain" },
             ["TestIslandLocationPoint.moistureMapGenerator.textureGenerated"] = new[] { "terrainGenerator.SetMoistureMap", "bottomTerrainGenerator.SetMoistureMap" },
             ["HowToPlayToggle.toggle.onValueChanged"] = new[] { "HowToPlayPanel.OnHowToPlayToggle" },
+            ["FiringChainToggle.toggle.onValueChanged"] = new[] { "FiringChainToggle.OnToggleChangeValue" }, // the toggle's own chain kind
+            ["FiringChainWithDetailToggle.toggle.onValueChanged"] = new[] { "FiringChainWithDetailToggle.OnToggleChangeValue" },
+            ["ShipBattlePanel.playerPresetToggles.onValueChanged"] = new[] { "ShipBattlePanel.OnChangePreset" },
         };
 
         static void Wire(Component holder, IEnumerable<Object> roots)
@@ -553,6 +592,16 @@ namespace Host
             {
                 var path = entry.Key.Split('.');
                 var source = holder.GetType().GetField(path[1], all)?.GetValue(holder);
+                // A toggle array's slots: the one turned on calls the method with its index.
+                if (source is UnityEngine.UI.Toggle[] toggles)
+                {
+                    foreach (var target in entry.Value.Select(t => t.Split('.')))
+                    {
+                        var call = (Action<int>)Delegate.CreateDelegate(typeof(Action<int>), roots.First(r => r.GetType().Name == target[0]), target[1]);
+                        for (int i = 0; i < toggles.Length; i++) { int index = i; toggles[i].onValueChanged.AddListener(on => { if (on) call(index); }); }
+                    }
+                    continue;
+                }
                 var unityEvent = source?.GetType().GetField(path[2], all)?.GetValue(source);
                 if (unityEvent == null) continue;
                 var args = unityEvent.GetType().BaseType.GetGenericArguments();
@@ -562,8 +611,8 @@ namespace Host
                     var receiver = holder.GetType().GetField(target[0], all)?.GetValue(holder) ?? roots.FirstOrDefault(r => r.GetType().Name == target[0]);
                     var method = receiver?.GetType().GetMethods().FirstOrDefault(m => m.Name == target[1] && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(args));
                     if (method != null) add.Invoke(unityEvent, new object[] { Delegate.CreateDelegate(add.GetParameters()[0].ParameterType, receiver, method) });
-                    else if (receiver?.GetType().GetMethod(target[1], new[] { holder.GetType() }) is MethodInfo call)
-                        add.Invoke(unityEvent, new object[] { Expression.Lambda(add.GetParameters()[0].ParameterType, Expression.Call(Expression.Constant(receiver), call, Expression.Constant(holder)), args.Select(Expression.Parameter)).Compile() });
+                    else if ((receiver?.GetType().GetMethod(target[1], new[] { holder.GetType() }) ?? receiver?.GetType().GetMethod(target[1], Type.EmptyTypes)) is MethodInfo call)
+                        add.Invoke(unityEvent, new object[] { Expression.Lambda(add.GetParameters()[0].ParameterType, Expression.Call(Expression.Constant(receiver), call, call.GetParameters().Select(p => Expression.Constant(holder))), args.Select(Expression.Parameter)).Compile() });
                 }
             }
         }
@@ -731,7 +780,7 @@ namespace Host
                             {
                                 slotKey = keys?[i] ?? (outer == null ? "" : outer + ",") + i;
                                 var key = f.DeclaringType.Name + "." + f.Name;
-                                var v = paths != null ? At(target, paths[i], element) : typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.ContainsKey($"{key}[{slotKey}]") ? $"{key}[{slotKey}]" : key, $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                var v = paths != null ? At(target, paths[i], element) : typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.ContainsKey($"{key}[{slotKey}]") ? $"{key}[{slotKey}]" : Set.ContainsKey($"{key}[{i}]") ? $"{key}[{i}]" : key, $"{f.Name}[{i}]") : Value(element, null, f, type);
                                 slotKey = outer;
                                 if (keys != null) element.GetField("key")?.SetValue(v, keys[i]);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);
@@ -853,6 +902,13 @@ namespace Host
                     PutUnder(go, set);
                     if (row != null && owners.LastOrDefault() is Component rowHolder) go.transform.SetParent(new GameObject(row, typeof(RectTransform)) { transform = { parent = rowHolder.transform } }.transform, false);
                     o = type == typeof(GameObject) ? go : go.AddComponent(type);
+                    // "group=PATH": a toggle under the holder's child at PATH, in the toggle group there.
+                    if (set?.Split(';').FirstOrDefault(p => p.StartsWith("group="))?.Substring(6) is string group && owners.LastOrDefault() is Component groupHolder)
+                    {
+                        var groupAt = Child(groupHolder.gameObject, group);
+                        go.transform.SetParent(groupAt.transform, false);
+                        ((UnityEngine.UI.Toggle)o).group = groupAt.GetComponent<UnityEngine.UI.ToggleGroup>() ?? groupAt.AddComponent<UnityEngine.UI.ToggleGroup>();
+                    }
                     AddParts(go, type);
                     bool active = Apply(o, set);
                     Animate(o);
@@ -948,7 +1004,7 @@ namespace Host
                         go.AddComponent<MeshRenderer>();
                         continue;
                     }
-                    if (pair[0] == "under" || pair[0] == "new" || pair[0] == "row") continue;
+                    if (pair[0] == "under" || pair[0] == "new" || pair[0] == "row" || pair[0] == "group") continue;
                     if (pair[0].StartsWith("+")) { Animate(o = go.AddComponent(FindType(pair[0].Substring(1)))); Dress(go); continue; }
                     if (pair[0].Contains("/+"))
                     {

@@ -53,6 +53,27 @@ public class BattleJobsTests
         Assert.Equal(new[] { "Conversation", "2", "GamePlay", "1.5" }, lines);
     }
 
+    // The flagship's panel holds the five presets and its firing chain's toggles. In the intro's battle, with the gun firing
+    // (Full Assault at the helm, Fire held), preset II's key and the bow's direct-fire toggle off hold the bow gun (once its
+    // reload is over); preset I's key brings back its chain, which fires it; preset II's key holds it again, as it was left,
+    // and the toggle on fires it.
+    [Fact]
+    public void ThePresetKeysSwitchTheFlagshipsFiringChain()
+    {
+        const string Chain = "call Toggle@playerPanel/playerFiringChain/firingChainToggles[0]/toggle set_isOn ";
+        var gun = Enumerable.Range(0, 6).SelectMany(i => new[] { "frames 25", "call WeaponPart@Starter get_FiringState" }).ToArray();
+        var output = Run(new[] { "frames 120", "action OfficersControl/OfficerSkillSelection1", "action OfficersControl/OfficerSkillSelection2", "action OfficersControl/ActivateSkill",
+            "call Airship@Starter SetGodMode true", "action ShipControl/Fire 1 hold", "frames 600" }.Concat(gun).Append("action WeaponsControl/SetPresetTwo").Append(Chain + "false")
+            .Append("frames 100").Concat(gun).Append("action WeaponsControl/SetPresetOne").Concat(gun).Append("key Digit2").Append("call Toggle@playerPanel/Presets/playerPresetToggles[1] get_isOn")
+            .Append("frames 100").Concat(gun).Append(Chain + "true").Concat(gun).ToArray());
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] Toggle@playerPanel/Presets/playerPresetToggles[1].get_isOn returned True", output);
+        var states = output.Split('\n').Where(l => l.StartsWith("[host] WeaponPart@Starter")).Select(l => l.Split(' ').Last()).Chunk(6).ToArray();
+        Assert.Equal(5, states.Length);
+        foreach (var i in new[] { 0, 2, 4 }) Assert.Contains(states[i], s => s != "Idle");
+        foreach (var i in new[] { 1, 3 }) Assert.All(states[i], s => Assert.Equal("Idle", s));
+    }
+
     // After the intro's warp to the starter port, the second-hand frigate bought there joins as an escort (the quest's pay, the
     // hold's crate and ration sold to afford it); out of the port, the smuggler north of it (scripted encounter 64) is robbed
     // from its header's action button.
@@ -128,35 +149,37 @@ public class BattleJobsTests
             "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",
             "call Button@locationInteractionPanel/ActionButton/button OnSubmit null" };
 
-    // A rider bay bought at the shipyard in the armour's place goes into the smuggler's battle: the battle panel shows its toggle
-    // (the player's panel hides it for a ship with none) and the fighters are out, as the ship's saved deployment is; the
+    // A rider bay bought at the shipyard in the armour's place goes into the smuggler's battle: the flagship's panel shows its
+    // toggle (and hides the shield's, for a ship with no shield) and the fighters are out, as the ship's saved deployment is; the
     // toggle's listener off calls them back aboard, on again launches them.
     [Fact]
     public void ARiderBaysFightersLaunchAndReturnByTheBattlePanelsToggle()
     {
         static string[] Fighters(int frames) => new[] { $"frames {frames}", "list BulletPoolManager/ParasiteFighter(Clone):" };
         var output = Run(ToTheSmugglersBattleWith(0)
-            .Concat(Fighters(600)).Concat(new[] { "list riderbayToggle:", "call ShipBattlePanel@playerPanel TogglePlayerRiderBay false" })
+            .Concat(Fighters(600)).Concat(new[] { "list playerPanel/riderbayToggle", "call ShipBattlePanel@playerPanel TogglePlayerRiderBay false" })
             .Concat(Fighters(1200)).Append("call ShipBattlePanel@playerPanel TogglePlayerRiderBay true")
-            .Concat(Fighters(200)).ToArray(), false);
+            .Concat(Fighters(200)).Append("list playerPanel/usingShieldToggle").ToArray(), false);
         Assert.DoesNotContain("Exception", output);
-        Assert.Equal(6, output.Split('\n').Count(l => l.StartsWith("[BATTLE] riderbayToggle: ")));
+        Assert.Contains("[BATTLE] playerPanel/riderbayToggle: ", output);
+        Assert.Contains("[BATTLE] playerPanel/usingShieldToggle (inactive): ", output);
         var counts = output.Split("scene PersistenceScene").Skip(1).Where((l, i) => i != 1).Select(l => l.Split('\n').Count(f => f.StartsWith("[BATTLE] BulletPoolManager/ParasiteFighter(Clone): "))).ToArray();
         Assert.Equal(2, counts[0]);
         Assert.Equal(0, counts[1]);
         Assert.True(counts[2] > 0, string.Join(", ", counts));
     }
 
-    // The shield armour bought at the shipyard in the armour's place goes into the smuggler's battle: the battle panel shows the
-    // shield toggle (the player's panel hides it for a ship with no shield), and the smuggler's first hits lower the shield
+    // The shield armour bought at the shipyard in the armour's place goes into the smuggler's battle: the flagship's panel shows
+    // the shield toggle (and hides the rider bay's, for a ship with none), and the smuggler's first hits lower the shield
     // while the hull holds.
     [Fact]
     public void AShieldPartTakesTheEnemysHitsBeforeTheHull()
     {
-        var output = Run(ToTheSmugglersBattleWith(2).Concat(new[] { "frames 200", "list usingShieldToggle:" })
+        var output = Run(ToTheSmugglersBattleWith(2).Concat(new[] { "frames 200", "list playerPanel/usingShieldToggle", "list playerPanel/riderbayToggle" })
             .Concat(Enumerable.Range(0, 10).SelectMany(i => new[] { "frames 20", "call TextMeshProUGUI@shieldBar/text get_text", "call TextMeshProUGUI@integrityBar/text get_text" })).ToArray(), false);
         Assert.DoesNotContain("Exception", output);
-        Assert.Equal(6, output.Split('\n').Count(l => l.StartsWith("[BATTLE] usingShieldToggle: ")));
+        Assert.Contains("[BATTLE] playerPanel/usingShieldToggle: ", output);
+        Assert.Contains("[BATTLE] playerPanel/riderbayToggle (inactive): ", output);
         int[] Values(string bar) => output.Split('\n').Where(l => l.StartsWith($"[host] TextMeshProUGUI@{bar}/text.get_text returned ")).Select(l => int.Parse(l.Split(' ').Last())).ToArray();
         int[] shield = Values("shieldBar"), hull = Values("integrityBar");
         int hit = Enumerable.Range(1, shield.Length - 1).First(i => shield[i] < shield[i - 1]);

@@ -69,11 +69,11 @@ public class PvpSessionTests
 
         // The ships start heading the same way, each with the other off its bow: each turns towards the other and sails a little
         // (holding on, they would sail past each other out of range); the second, whose enemy is astern, fires as its guns come
-        // to bear, then the first fires too.
+        // to bear (with its preset II, picked by its key), then the first fires too.
         pair.A.Type(Places);
         pair.A.Type("action ShipControl/TurnDirection -1 hold", "frames 100", "action ShipControl/TurnDirection -1 release", "key W hold", "frames 60", "key W release");
         pair.B.Type(Places);
-        pair.B.Type("key E hold", "frames 300", "key E release", "key W hold", "frames 60", "key W release", "key Space hold");
+        pair.B.Type("key E hold", "frames 300", "key E release", "key W hold", "frames 60", "key W release", "key Digit2", "call Toggle@playerPanel/Presets/playerPresetToggles[1] get_isOn", "key Space hold");
         pair.A.Wait();
         pair.B.Wait();
         Until(pair, "call WeaponPart@Player1_ GetFiringState", "returned Reloading", false);
@@ -95,6 +95,7 @@ public class PvpSessionTests
         Assert.Contains("readyButton.get_interactable returned True", a);
         Assert.Matches(@"WeaponPart@Player0_\.GetFiringState returned (Firing|Reloading)", a);
         Assert.Matches(@"WeaponPart@Player1_\.GetFiringState returned (Firing|Reloading)", b);
+        Assert.Contains("playerPresetToggles[1].get_isOn returned True", b);
         Assert.Single(Regex.Matches(a, @"winnerGraphics\[\d\] \(inactive\)"));
         foreach (var output in new[] { a, b })
         {

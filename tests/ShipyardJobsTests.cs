@@ -77,6 +77,28 @@ public class ShipyardJobsTests
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
+    // The firing-chain panel shows the chain kinds of the flagship's weapons on the side shown (the bow's gun: direct fire, no
+    // mine). Preset II picked, its bow direct fire is turned off; preset I picked again has it on, and the save keeps both:
+    // preset I fires everything, preset II all but the bow's direct fire.
+    [Fact]
+    public void AFiringChainPresetIsSetInTheShipyardAndSaved()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            const string DirectFire = "call Toggle@firingChainWithDetailToggles[0]/toggle ", Preset = "call Toggle@firingChainWithDetailPanel/Presets/presetToggles";
+            var output = Run(saves, "call PortController OpenEditor", "frames 30", DirectFire + "get_enabled", "call Toggle@firingChainWithDetailToggles[3]/toggle get_enabled",
+                $"{Preset}[1] set_isOn true", "frames 5", DirectFire + "set_isOn false", "frames 5", $"{Preset}[0] set_isOn true", "frames 5", DirectFire + "get_isOn",
+                "call ShipEditorManager OnCloseShipyard", "frames 60", "call InGameSideSettingsPanel OnClickSaveGame", "call SaveLoadSlot@newSaveSlot OnSlotToggled true",
+                "call SaveLoadPanel@saveGamePanel OnSaveLoadButtonClicked", "frames 10");
+
+            Assert.DoesNotContain("Exception", output);
+            Assert.Equal(new[] { "True", "False", "True" }, output.Split('\n').Where(l => l.StartsWith("[host] Toggle@firingChainWithDetailToggles")).Select(l => l.Split(' ').Last()).ToArray());
+            Assert.Contains(@"""Presets"":[[-1,-1,-1,-1],[-2,-1,-1,-1],[-1,-1,-1,-1]", File.ReadAllText(Path.Combine(saves, "AKA", "0", "ShipDetails")));
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
     // The test drive loads DriveSimulator over the shipyard with a dummy target ahead: the guns hit it, and a trial shows the
     // damage over it (its parts keep their integrity); the ship flies forward while W is held, and BackToShipyard unloads the
     // simulator and gives the shipyard back. First a weapon of each other kind (the merchant tab's offers after the cannon:
