@@ -290,6 +290,7 @@ namespace Host
             // The firing chains: a player's panel's group (in battle mode) and the shipyard's, beside its toggle per chain kind of the
             // side shown; a group's toggle per side and chain kind.
             ["ShipBattlePanel.playerFiringChain"] = "under=holder",
+            ["TRAVEL:ShipBattlePanel.playerFiringChain"] = "under=holder;active=false", // the fleet panel's, hidden in travel (its code skips a hidden group)
             ["ShipBattlePanel.playerPresetToggles"] = "group=Presets", // one preset on at a time, preset I at load
             ["ShipBattlePanel.playerPresetToggles[0]"] = "group=Presets;m_IsOn=true",
             ["FiringChainWithDetailPanel.presetToggles"] = "group=Presets",
