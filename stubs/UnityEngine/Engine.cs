@@ -24,6 +24,13 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Animator> animators = new List<Animator>();
         static MonoBehaviour[] snapshot;
+        // The scripts not yet started, and those of each loop message's method, in the order they were added (a copy of each list
+        // at the start of a pass, so that what a call adds waits for the next).
+        static readonly List<MonoBehaviour> unstarted = new List<MonoBehaviour>();
+        static readonly Dictionary<string, List<MonoBehaviour>> receivers = new[] { "FixedUpdate", "Update", "LateUpdate" }.ToDictionary(m => m, m => new List<MonoBehaviour>());
+        static readonly Dictionary<string, MonoBehaviour[]> receiverSnapshots = new Dictionary<string, MonoBehaviour[]>();
+        // A destroyed script leaves these lists at the next copy.
+        static bool removedAny;
         static readonly List<Object> destroyQueue = new List<Object>();
         static readonly List<(Object obj, float at)> delayed = new List<(Object, float)>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
@@ -88,20 +95,39 @@ namespace UnityEngine
         static MonoBehaviour[] Snapshot()
         {
             if (snapshot == null)
+            {
+                Compact();
                 snapshot = behaviours.ToArray();
+            }
             return snapshot;
+        }
+
+        static void Compact()
+        {
+            if (!removedAny) return;
+            removedAny = false;
+            behaviours.RemoveAll(b => b.destroyed);
+            unstarted.RemoveAll(b => b.destroyed);
+            foreach (var r in receivers.Values) r.RemoveAll(b => b.destroyed);
         }
 
         static void FlushStarts()
         {
-            foreach (var mb in Snapshot())
+            Compact();
+            foreach (var mb in unstarted.ToArray())
                 if (!mb.started && mb.awoken && mb.isActiveAndEnabled) { mb.started = true; Send(mb, "Start"); }
+            unstarted.RemoveAll(mb => mb.started);
         }
 
         static void Call(string msg)
         {
-            foreach (var mb in Snapshot())
-                if (mb.started && mb.isActiveAndEnabled && FindMethod(mb.GetType(), msg, 0) != null) Send(mb, msg);
+            if (!receiverSnapshots.TryGetValue(msg, out var called))
+            {
+                Compact();
+                receiverSnapshots[msg] = called = receivers[msg].ToArray();
+            }
+            foreach (var mb in called)
+                if (mb.started && mb.isActiveAndEnabled) Send(mb, msg);
         }
 
         static void StepCoroutines(Phase phase)
@@ -135,7 +161,14 @@ namespace UnityEngine
 
         internal static void Added(Component c, bool wake = true)
         {
-            if (c is MonoBehaviour mb) { behaviours.Add(mb); snapshot = null; }
+            if (c is MonoBehaviour mb)
+            {
+                behaviours.Add(mb);
+                snapshot = null;
+                unstarted.Add(mb);
+                foreach (var r in receivers)
+                    if (FindMethod(mb.GetType(), r.Key, 0) != null) { r.Value.Add(mb); receiverSnapshots.Remove(r.Key); }
+            }
             if (c is Animator a) animators.Add(a);
             Physics.Added(c);
             if (wake && suspended == 0 && c.go.activeInHierarchy) Wake(c);
@@ -147,8 +180,9 @@ namespace UnityEngine
             Physics.Removed(c);
             if (c is MonoBehaviour mb)
             {
-                behaviours.RemoveAll(b => ReferenceEquals(b, mb));
+                removedAny = true;
                 snapshot = null;
+                receiverSnapshots.Clear();
                 mb.StopAllCoroutines();
                 invokes.RemoveAll(i => ReferenceEquals(i.owner, mb));
             }
