@@ -270,11 +270,12 @@ public class ToolsJobsTests
     }
 
     // The island's height map, its shape settings' noise, feeds its terrain, split in tiles of at most 100 samples, and the
-    // trees' terrain; the heights rise and fall over a tile, and another seed gives other heights.
+    // trees' terrain (built on the thread pool, read 300 frames in); the heights rise and fall over a tile, and another seed
+    // gives other heights.
     [Fact]
     public void ProceduralIslandBuildsItsTerrainFromItsHeightMap()
     {
-        var output = Run("ProceduralIsland", "frames 30", "list ProceduralIsland", "call \"MeshRenderer@TopTerrain Mesh (1,1)\" get_bounds",
+        var output = Run("ProceduralIsland", "frames 300", "list ProceduralIsland", "call \"MeshRenderer@TopTerrain Mesh (1,1)\" get_bounds",
             "call MapGenerator@heightMapGenerator Generate 7", "frames 10000", "call \"MeshRenderer@TopTerrain Mesh (1,1)\" get_bounds", "quit");
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("ProceduralIsland/Terrain/TerrainGenerator/Generated TopTerrain (0, 0)/TopTerrain Mesh (1,1) (0, 0) of : Transform, MeshFilter, MeshRenderer", output);
