@@ -24,7 +24,7 @@ namespace Host
             ["LanguageSelection"] = new[] { "LanguageSelectionMenu" },
             ["PersistenceScene"] = new[]
             {
-                "SceneController", "PersistencePanel+Canvas", "PreCutsceneController", "PlayerManager+PlayerAirship+!PlayerInputController", "HomeNationPanel",
+                "SceneController", "PersistencePanel+Canvas", "PreCutsceneController", "PlayerManager+PlayerAirship+PlayerAnimation+TweenPositionAnimation+!PlayerInputController", "HomeNationPanel",
                 "GameDataCenter", "PlayerDataCenter", "WorldDataCenter", "RecordDataCenter", "AccountDataCenter",
                 "GameDataCenter/AirframesManager", "GameDataCenter/DLCDataManager", "GameDataCenter/FleetDataManager", "GameDataCenter/GameItemManager",
                 "GameDataCenter/HarvestDataManager", "GameDataCenter/LandscapeDataManager", "GameDataCenter/LootListDataManager", "GameDataCenter/MerchantManager",
@@ -474,6 +474,7 @@ namespace Host
             ["ShipInformationPopup.gridCycleGridDisplayMode"] = "['Parts','Grid']", // the grid button cycles through both views
             ["AirshipBoardingVFX.BoardingVFXStruct"] = "[{key:'Boarding',AksoundEvent:'',VFXquantity:1}]", // one effect the boarding pool plays
             ["DriveSimulatorManager.dummyShipIds"] = "[0]", // the test drive's target, the starter frigate of ship_default
+            ["TweenPositionAnimation.curve"] = "{m_Keys:[{time:0,value:1}]}", // the fleet's move to the dock and back, whole at once: no timeline runs its timer
             ["TestPhysic.force"] = "10", // the push whose displacement it predicts
             ["TestProjectilesMove.speed"] = "20",
         };

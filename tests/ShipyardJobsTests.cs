@@ -168,7 +168,9 @@ public class ShipyardJobsTests
 
     // A career continued from its harbour autosave has no BATTLE loaded (whose pool the intro leaves in the session that made
     // it): the test drive fires from the shipyard's own pool and hits the dummy; back in the shipyard and out of it, with the
-    // second-hand frigate bought as an escort, the smuggler's battle fires from the battle's pool.
+    // second-hand frigate bought as an escort, the smuggler's battle fires from the battle's pool: the escort's gun, and once
+    // the opening talk is over, the flagship's on the fire key (the flagship, set at the dock after the drive, rises with the
+    // fleet as it leaves port).
     [Fact]
     public void ATestDriveFiresAfterAContinuedCareerAndTheBattleAfterItFiresToo()
     {
@@ -176,18 +178,20 @@ public class ShipyardJobsTests
         try
         {
             Run(saves);
-            const string Gun = "call \"WeaponPart@Tramp Frigate/WeaponPart\" get_FiringState";
+            const string Gun = "call \"WeaponPart@Tramp Frigate/WeaponPart\" get_FiringState", FlagshipGun = "call \"WeaponPart@Starter Frigate/WeaponPart\" get_FiringState";
             var output = HostRun.Run(saves, new[] { "frames 300", "key Space", "frames 300", "call MainMenuController ContinueGame", "frames 1500",
                 "call PortController OpenEditor", "frames 30", "call ShipEditorManager TestDrive", "frames 300", "key Space hold", "frames 80",
                 "call TextMeshProUGUI@DamageFloatingText(Clone)/text get_text", "key Space release", "call DriveSimulatorManager BackToShipyard", "frames 200", "list zzzz",
                 "call ShipEditorManager OnCloseShipyard", "frames 60" }.Concat(HostRun.BuyTheSecondHandFrigate).Concat(new[] { "call PortController LeavePort", "frames 900",
                 "call Button@Smuggler/button OnSubmit null", "frames 30", "call Button@locationInteractionPanel/ActionButton/button OnSubmit null" })
-                .Concat(Enumerable.Range(0, 5).SelectMany(i => new[] { "frames 60", Gun })).Concat(new[] { "list RegularProjectile(Clone)_0:", "quit" }).ToArray());
+                .Concat(Enumerable.Range(0, 5).SelectMany(i => new[] { "frames 60", Gun })).Concat(new[] { "action ShipControl/Fire 1 hold", "frames 30", FlagshipGun, "frames 30", FlagshipGun,
+                "list RegularProjectile(Clone)_0:", "quit" }).ToArray());
 
             Assert.DoesNotContain("Exception", output);
             Assert.Matches(@"DamageFloatingText\(Clone\)/text\.get_text returned [1-9]\d*\n", output);
             Assert.Contains("scene PORT\nscene Shipyard (active)", output);
-            Assert.Contains(output.Split('\n'), l => l.StartsWith("[host] WeaponPart@Tramp Frigate/WeaponPart.get_FiringState returned") && !l.Contains("Idle"));
+            foreach (var ship in new[] { "Tramp", "Starter" })
+                Assert.Contains(output.Split('\n'), l => l.StartsWith($"[host] WeaponPart@{ship} Frigate/WeaponPart.get_FiringState returned") && !l.Contains("Idle"));
             Assert.Contains("[BATTLE] BulletPoolManager/RegularProjectile(Clone)_0: ", output);
         }
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }

@@ -138,6 +138,8 @@ namespace PluggableAI
                 else
                 {
                     Vector3 dir = WorldOriginManager.GetScenePosFromWorldCoords(fighter.StateController.GetDestinationPos().GetValueOrDefault()) - fighter.transform.position;
+                    // A destination keeps no height; it lies level with the fighter, as in MoveToDestinationPos.
+                    dir.y = 0;
                     // Closing speed toward the destination, measured relative to the target's
                     // velocity.
                     float flightOffsetCircle = Vector3.Dot(fighter.Rigid.velocity - target.ShipRigidbody.velocity, dir.normalized);
@@ -412,6 +414,7 @@ namespace PluggableAI
                 {
 
                     Vector3 posDif = WorldOriginManager.GetScenePosFromWorldCoords(fighter.StateController.GetDestinationPos().GetValueOrDefault()) - fighter.transform.position;
+                    posDif.y = 0;
                     // A node counts as reached within 75 percent of the node spacing, and progress
                     // then moves on to the next node, wrapping to 0.
                     float radSize = fighter.StateController.NodeDistance * 0.75f;
@@ -429,6 +432,7 @@ namespace PluggableAI
                 {
                     //Checks if the destination is actually in the target node frontcone
                     Vector3 destDiff = WorldOriginManager.GetScenePosFromWorldCoords(fighter.StateController.GetDestinationPos().GetValueOrDefault());
+                    destDiff.y = fighter.transform.position.y;
                     Vector3 backNodeDiff = nodes[backNodeIndex].position;
 
                     float angleDest = Vector3.Angle(destDiff - fighter.transform.position, fighter.transform.forward);
