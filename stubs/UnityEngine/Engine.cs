@@ -31,6 +31,10 @@ namespace UnityEngine
         static readonly Dictionary<string, MonoBehaviour[]> receiverSnapshots = new Dictionary<string, MonoBehaviour[]>();
         // A destroyed script leaves these lists at the next copy.
         static bool removedAny;
+        // Bumped by whatever may let a script start (one added or woken, an activation, a parent or an enabled flag changed):
+        // the scripts not yet started are looked through again only after that.
+        internal static int changes;
+        static int changesSeen = -1;
         static readonly List<Object> destroyQueue = new List<Object>();
         static readonly List<(Object obj, float at)> delayed = new List<(Object, float)>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
@@ -114,6 +118,8 @@ namespace UnityEngine
         static void FlushStarts()
         {
             Compact();
+            if (changesSeen == changes) return;
+            changesSeen = changes;
             foreach (var mb in unstarted.ToArray())
                 if (!mb.started && mb.awoken && mb.isActiveAndEnabled) { mb.started = true; Send(mb, "Start"); }
             unstarted.RemoveAll(mb => mb.started);
@@ -161,6 +167,7 @@ namespace UnityEngine
 
         internal static void Added(Component c, bool wake = true)
         {
+            changes++;
             if (c is MonoBehaviour mb)
             {
                 behaviours.Add(mb);
@@ -190,12 +197,13 @@ namespace UnityEngine
 
         static void Wake(Component c)
         {
-            if (!c.awoken) { c.awoken = true; Send(c, "Awake"); }
+            if (!c.awoken) { c.awoken = true; changes++; Send(c, "Awake"); }
             if (c is Behaviour b && b.enabled && c.go.activeInHierarchy && !c.destroyed) Send(c, "OnEnable");
         }
 
         internal static void ActivationChanged(GameObject g, bool on)
         {
+            changes++;
             if (on && suspended > 0) return;
             Walk(g, g, on);
         }

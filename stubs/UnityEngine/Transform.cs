@@ -94,6 +94,7 @@ namespace UnityEngine
             parentTr?.children.Remove(this);
             parentTr = p;
             p?.children.Add(this);
+            Engine.changes++;
         }
 
         internal virtual void TakeOver(Transform old)
@@ -103,6 +104,7 @@ namespace UnityEngine
             if (parentTr != null) parentTr.children[parentTr.children.IndexOf(old)] = this;
             foreach (var c in old.children) { c.parentTr = this; children.Add(c); }
             old.children.Clear();
+            Engine.changes++;
         }
 
         public Transform Find(string n)
