@@ -40,7 +40,7 @@ namespace UnityEngine
         public bool CompareTag(string t) => tag == t;
 
         internal void MoveToScene(Scene s) { ownScene = s; }
-        internal void SetActiveRaw(bool value) { active = value; Engine.changes++; }
+        internal void SetActiveRaw(bool value) { active = value; }
 
         public void SetActive(bool value)
         {

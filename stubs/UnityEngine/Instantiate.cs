@@ -65,7 +65,7 @@ namespace UnityEngine
             {
                 if (c is Transform) continue;
                 var n = dst.AddComponentSilently(c.GetType());
-                if (c is Behaviour b) { ((Behaviour)n).isEnabled = b.enabled; Engine.changes++; }
+                if (c is Behaviour b) ((Behaviour)n).isEnabled = b.enabled;
                 map[c] = n;
                 pairs.Add((c, n));
             }

@@ -104,7 +104,6 @@ namespace UnityEngine
             if (parentTr != null) parentTr.children[parentTr.children.IndexOf(old)] = this;
             foreach (var c in old.children) { c.parentTr = this; children.Add(c); }
             old.children.Clear();
-            Engine.changes++;
         }
 
         public Transform Find(string n)
