@@ -112,7 +112,8 @@ namespace Host
         // Arrays and lists the code indexes by an enum, one slot per value (TYPE.field -> the enum), or by a fixed count of its
         // own (-> the count), or by the keys of a class of constants (-> the class; each entry's "key" is one): a scene holds an
         // object in each slot; or objects the scene holds elsewhere (-> their paths from another of the holder's fields, each
-        // slot the component there or the one its script points at).
+        // slot the component there or the one its script points at); or the game objects of another of the holder's arrays, slot
+        // for slot (-> its name).
         public static readonly Dictionary<string, object> Slots = new Dictionary<string, object>
         {
             ["KeyBindingPanel.bindingUiTransitions"] = typeof(KeyBindingPanel.KeyBindingTab),
@@ -144,6 +145,8 @@ namespace Host
             ["OfficerCareerSkillTray.passiveLinePoses"] = 5,
             ["OfficerHoverDetailPanel.activeSkillIcons"] = 5, // "five icon slots per kind"
             ["OfficerHoverDetailPanel.passiveSkillIcons"] = 5,
+            ["OfficerHoverDetailPanel.activeSkillGrp"] = "activeSkillIcons", // a kind's icons, shown and hidden together
+            ["OfficerHoverDetailPanel.passiveSkillGrp"] = "passiveSkillIcons",
             ["QuestLogPanel.QuestLogTabs"] = 5, // "11 entries with 5 tabs gives (11-1)/5 = 2"
             ["SaveLoadPanel.detailShipSlot"] = (int)Airship.AirshipType.LENGTH, // the flagship and two escorts
             ["ProductionFacilityPanel.hideObjects"] = 1, // the order controls, hidden while the facility needs an upgrade
@@ -788,7 +791,8 @@ namespace Host
                             // A static class of string constants: one entry per constant, its "key" that constant.
                             var keys = slots is Type { IsAbstract: true, IsSealed: true } k ? k.GetFields().Where(c => c.IsLiteral).Select(c => (string)c.GetValue(null)).ToArray() : null;
                             var paths = slots as string[];
-                            int n = keys?.Length ?? paths?.Length ?? (slots is Type e ? Enum.GetValues(e).Length : (int)slots);
+                            var others = slots is string other ? (IList)SerializedFields(type).First(s => s.Name == other).GetValue(target) : null;
+                            int n = keys?.Length ?? paths?.Length ?? others?.Count ?? (slots is Type e ? Enum.GetValues(e).Length : (int)slots);
                             if (f.FieldType.IsArray) slotted = Array.CreateInstance(element, n);
                             // A numbered slot's key is its index, after the index of the slot that holds it ("1,2").
                             var outer = slotKey;
@@ -796,7 +800,7 @@ namespace Host
                             {
                                 slotKey = keys?[i] ?? (outer == null ? "" : outer + ",") + i;
                                 var key = f.DeclaringType.Name + "." + f.Name;
-                                var v = paths != null ? At(target, paths[i], element) : typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.ContainsKey($"{key}[{slotKey}]") ? $"{key}[{slotKey}]" : Set.ContainsKey($"{key}[{i}]") ? $"{key}[{i}]" : key, $"{f.Name}[{i}]") : Value(element, null, f, type);
+                                var v = others != null ? ((Component)others[i]).gameObject : paths != null ? At(target, paths[i], element) : typeof(Object).IsAssignableFrom(element) ? Reference(element, false, Set.ContainsKey($"{key}[{slotKey}]") ? $"{key}[{slotKey}]" : Set.ContainsKey($"{key}[{i}]") ? $"{key}[{i}]" : key, $"{f.Name}[{i}]") : Value(element, null, f, type);
                                 slotKey = outer;
                                 if (keys != null) element.GetField("key")?.SetValue(v, keys[i]);
                                 if (f.FieldType.IsArray) slotted[i] = v; else slotted.Add(v);

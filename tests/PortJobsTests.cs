@@ -224,22 +224,25 @@ public class PortJobsTests
     // The officer hover panel shows an officer's skills and traits in its icons (an icon hovered shows its skill's name): the
     // engineer for hire at the trading house (offer 2, a fresh level 1) Guns Overload and Salvager; the navigator (offer 1)
     // is hired, and the harbour master's second quest recruits Hans; in the roster the captain shows Full Assault, Hans
-    // Fire at Will, the navigator Focus Fire and Haggler.
+    // Fire at Will, the navigator after him Focus Fire and Haggler, and Hans hovered again no trait.
     [Fact]
     public void HoveringAnOfficerShowsTheirSkillsAndTraits()
     {
         const string Deliver = "call Button@PORT/deliveryButton OnSubmit null";
         static string[] Skill(string icon) => new[] { $"call SkillLevelIcon@officerHoverDetailPanel/{icon} OnPointerEnter null", "call TextMeshProUGUI@PersistenceScene/skillNameText get_text" };
+        const string Trait = "officerHoverDetailPanel/passiveSkillIcons[0]";
         var output = Run(Steps(
             Open("CommunityPlaza", "HarbourMaster"), Deliver, "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30",
             Open("CommunityPlaza", "TradingHouse"), $"call TradingItemButton@{Offer}#2 OnPointerEnter null", Skill("activeSkillIcons[0]"), Skill("passiveSkillIcons[0]"),
             Click($"{Offer}/button#{Ration}"), Click($"{Offer}/button#1"), "call MerchantPanel ClosePopup", "frames 30",
             Open("CommunityPlaza", "HarbourMaster"), Deliver, "frames 400", "call FacilityQuestPanel ClosePopup", "frames 30", "call PersistencePanel OpenShipRoster", "frames 60",
             "call \"OfficerSlotButton@1 Slot 0\" OnPointerEnter null", Skill("activeSkillIcons[0]"), "call \"OfficerSlotButton@1 Slot 1\" OnPointerEnter null", Skill("activeSkillIcons[0]"),
-            "call \"OfficerSlotButton@1 Slot 2\" OnPointerEnter null", Skill("activeSkillIcons[0]"), Skill("passiveSkillIcons[0]")));
+            "call \"OfficerSlotButton@1 Slot 2\" OnPointerEnter null", Skill("activeSkillIcons[0]"), Skill("passiveSkillIcons[0]"), $"list {Trait}",
+            "call \"OfficerSlotButton@1 Slot 1\" OnPointerEnter null", $"list {Trait}"));
         Assert.DoesNotContain("Exception", output);
         Assert.Equal(new[] { "Guns Overload", "Salvager", "Full Assault", "Fire at Will", "Focus Fire", "Haggler" },
             output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@PersistenceScene/skillNameText")).Select(l => l.Substring(l.IndexOf("returned") + 9)).ToArray());
+        Assert.Equal(new[] { false, true }, output.Split('\n').Where(l => l.StartsWith("[PersistenceScene] " + Trait)).Select(l => l.Contains("(inactive)")));
     }
 
     // The fleet's crates: a fuel crate and an ammunition crate bought at the armoury (its offers past the four weapons, by name)
