@@ -282,11 +282,13 @@ namespace Host
             ["BattleUiController.allyPanels"] = "isPlayerShip=true",
             ["TravelFleetPanel.currentShipPanel"] = "isPlayerShip=true",
             ["BattleUiController.enemyPanels"] = "riderbayToggle=none;mineToggle=none;repairToggle=none;usingShieldToggle=none",
-            ["ShipBattlePanel.riderbayToggle"] = "under=holder", // a panel's toggles sit on it
+            ["ShipBattlePanel.riderbayToggle"] = "under=holder;m_IsOn=true", // a panel's toggles sit on it (the rider bay's on, as the editor makes one)
             ["ShipBattlePanel.mineToggle"] = "under=holder",
             ["ShipBattlePanel.directWeaponToggle"] = "under=holder",
             ["ShipBattlePanel.repairToggle"] = "under=holder",
             ["ShipBattlePanel.usingShieldToggle"] = "under=holder",
+            ["ShipBattlePanel.commandListToggle"] = "under=holder",
+            ["TravelShipSlot.commandListToggle"] = "under=holder", // an escort's travel slot's too
             // The firing chains: a player's panel's group (in battle mode) and the shipyard's, beside its toggle per chain kind of the
             // side shown; a group's toggle per side and chain kind.
             ["ShipBattlePanel.playerFiringChain"] = "under=holder",
@@ -599,6 +601,13 @@ namespace Host
             ["FiringChainToggle.toggle.onValueChanged"] = new[] { "FiringChainToggle.OnToggleChangeValue" }, // the toggle's own chain kind
             ["FiringChainWithDetailToggle.toggle.onValueChanged"] = new[] { "FiringChainWithDetailToggle.OnToggleChangeValue" },
             ["ShipBattlePanel.playerPresetToggles.onValueChanged"] = new[] { "ShipBattlePanel.OnChangePreset" },
+            ["ShipBattlePanel.riderbayToggle.onValueChanged"] = new[] { "ShipBattlePanel.TogglePlayerRiderBay" },
+            ["ShipBattlePanel.mineToggle.onValueChanged"] = new[] { "ShipBattlePanel.TogglePlayerMine" },
+            ["ShipBattlePanel.directWeaponToggle.onValueChanged"] = new[] { "ShipBattlePanel.TogglePlayerDirectWeapon" },
+            ["ShipBattlePanel.repairToggle.onValueChanged"] = new[] { "ShipBattlePanel.TogglePlayerRepair" },
+            ["ShipBattlePanel.usingShieldToggle.onValueChanged"] = new[] { "ShipBattlePanel.ToggleShipUsingShield" }, // it reads the toggle
+            ["ShipBattlePanel.commandListToggle.onValueChanged"] = new[] { "ShipBattlePanel.OnClickCommandToggle" },
+            ["TravelShipSlot.commandListToggle.onValueChanged"] = new[] { "TravelShipSlot.OnClickCommandToggle" },
         };
 
         static void Wire(Component holder, IEnumerable<Object> roots)

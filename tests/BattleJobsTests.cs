@@ -87,8 +87,8 @@ public class BattleJobsTests
     [Fact]
     public void AnEscortCommandedToBoardRunsABoardingToItsEnd()
     {
-        var output = Run(ToTheSmugglersBattleWithTheEscort.Concat(new[] { "frames 60", "call Airship@Tramp SetGodMode true", "call ShipBattlePanel@allyPanels[0] TogglePlayerMine false", "frames 540", "call SceneController GetCurrentGameMode", "call Airship@Tramp Position",
-            "call ShipBattlePanel@allyPanels[0] OnClickCommandToggle true", "call ShipBattlePanel@allyPanels[0] ClickCommandButton 0", "frames 1200",
+        var output = Run(ToTheSmugglersBattleWithTheEscort.Concat(new[] { "frames 60", "call Airship@Tramp SetGodMode true", "call Toggle@allyPanels[0]/mineToggle set_isOn false", "frames 540", "call SceneController GetCurrentGameMode", "call Airship@Tramp Position",
+            "call Toggle@allyPanels[0]/commandListToggle set_isOn true", "call ShipBattlePanel@allyPanels[0] ClickCommandButton 0", "frames 1200",
             "call Airship@Tramp Position", "frames 2700", "call BoardingGaugeObj IsDisplaying", "call TextMeshProUGUI@BoardingGauge get_text", "frames 3600",
             "call BoardingGaugeObj IsDisplaying", "call Airship@Tramp IsShipDown", "call Airship@Smuggler IsShipDown" }).ToArray(), false);
         Assert.DoesNotContain("Exception", output);
@@ -106,11 +106,11 @@ public class BattleJobsTests
     [Fact]
     public void AnEscortsMineToggleLaysMinesAndItsDirectFireToggleFiresItsGun()
     {
-        const string Gun = "call \"WeaponPart@Tramp Frigate/WeaponPart\" get_FiringState", Mines = "list MineProjectile(Clone)_0:", Panel = "call ShipBattlePanel@allyPanels[0] ";
+        const string Gun = "call \"WeaponPart@Tramp Frigate/WeaponPart\" get_FiringState", Mines = "list MineProjectile(Clone)_0:", Panel = "call Toggle@allyPanels[0]/";
         var hull = Enumerable.Range(0, 16).Select(n => $"call GenericPart@Smuggler_0#{n} get_CurrentIntegrity").ToArray();
-        var output = Run(ToTheSmugglersBattleWithTheEscort.Concat(new[] { "frames 60", "call Airship@Tramp SetGodMode true", Panel + "TogglePlayerMine false" })
-            .Concat(Enumerable.Range(0, 4).SelectMany(i => new[] { "frames 60", Gun })).Concat(hull).Concat(new[] { Mines, Panel + "TogglePlayerMine true",
-            Panel + "TogglePlayerDirectWeapon false" }).Concat(Enumerable.Range(0, 6).SelectMany(i => hull.Prepend("frames 25"))).Concat(new[] { Gun, Mines }).ToArray(), false);
+        var output = Run(ToTheSmugglersBattleWithTheEscort.Concat(new[] { "frames 60", "call Airship@Tramp SetGodMode true", Panel + "mineToggle set_isOn false" })
+            .Concat(Enumerable.Range(0, 4).SelectMany(i => new[] { "frames 60", Gun })).Concat(hull).Concat(new[] { Mines, Panel + "mineToggle set_isOn true",
+            Panel + "directWeaponToggle set_isOn false" }).Concat(Enumerable.Range(0, 6).SelectMany(i => hull.Prepend("frames 25"))).Concat(new[] { Gun, Mines }).ToArray(), false);
         Assert.DoesNotContain("Exception", output);
         var lists = output.Split("scene PersistenceScene");
         Assert.DoesNotContain("[BATTLE] BulletPoolManager/MineProjectile(Clone)_0: ", lists[1]);
@@ -174,14 +174,14 @@ public class BattleJobsTests
 
     // A rider bay bought at the shipyard in the armour's place goes into the smuggler's battle: the flagship's panel shows its
     // toggle (and hides the shield's, for a ship with no shield) and the fighters are out, as the ship's saved deployment is; the
-    // toggle's listener off calls them back aboard, on again launches them.
+    // toggle off calls them back aboard, on again launches them.
     [Fact]
     public void ARiderBaysFightersLaunchAndReturnByTheBattlePanelsToggle()
     {
         static string[] Fighters(int frames) => new[] { $"frames {frames}", "list BulletPoolManager/ParasiteFighter(Clone):" };
         var output = Run(ToTheSmugglersBattleWith(0)
-            .Concat(Fighters(600)).Concat(new[] { "list playerPanel/riderbayToggle", "call ShipBattlePanel@playerPanel TogglePlayerRiderBay false" })
-            .Concat(Fighters(1200)).Append("call ShipBattlePanel@playerPanel TogglePlayerRiderBay true")
+            .Concat(Fighters(600)).Concat(new[] { "list playerPanel/riderbayToggle", "call Toggle@playerPanel/riderbayToggle set_isOn false" })
+            .Concat(Fighters(1200)).Append("call Toggle@playerPanel/riderbayToggle set_isOn true")
             .Concat(Fighters(200)).Append("list playerPanel/usingShieldToggle").ToArray(), false);
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("[BATTLE] playerPanel/riderbayToggle: ", output);
