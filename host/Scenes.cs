@@ -291,6 +291,7 @@ namespace Host
             // side shown; a group's toggle per side and chain kind.
             ["ShipBattlePanel.playerFiringChain"] = "under=holder",
             ["TRAVEL:ShipBattlePanel.playerFiringChain"] = "under=holder;active=false", // the fleet panel's, hidden in travel (its code skips a hidden group)
+            ["PORT:ShipBattlePanel.playerFiringChain"] = "under=holder;active=false", // and in port (bound again as the shipyard closes)
             ["ShipBattlePanel.playerPresetToggles"] = "group=Presets", // one preset on at a time, preset I at load
             ["ShipBattlePanel.playerPresetToggles[0]"] = "group=Presets;m_IsOn=true",
             ["FiringChainWithDetailPanel.presetToggles"] = "group=Presets",

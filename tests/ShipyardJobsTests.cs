@@ -166,6 +166,32 @@ public class ShipyardJobsTests
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
+    // The mine layer and the missile rack bought from the merchant (offers 6 and 7) in place of the bow's armour: the shipyard
+    // closes into PORT, whose fleet panel binds the rebuilt ship, and out of the port the smuggler's battle is robbed: the
+    // flagship sails on W and lays mines and fires missiles on the fire key.
+    [Fact]
+    public void TheNewWeaponKindsFittedCloseIntoPortAndFireInTheNextBattle()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var cells = new[] { "-48,64", "-16,64" };
+            var output = Run(saves, new[] { "call PortController OpenEditor", "frames 30" }.Concat(cells.SelectMany(c => new[] { $"pointer {c}", "click right", "frames 2" }))
+                .Concat(new[] { "call Toggle@merchantTab set_isOn true", "frames 5" })
+                .Concat(cells.SelectMany((c, i) => Click($"TradingItemButton(Clone)/button#{6 + i}").Concat(new[] { $"pointer {c}", "click", "frames 2" })))
+                .Concat(new[] { "call ShipEditorManager OnCloseShipyard", "frames 60", "list zzzz", "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null",
+                "frames 30", "call Button@locationInteractionPanel/ActionButton/button OnSubmit null", "frames 300", "key W hold", "action ShipControl/Fire 1 hold", "frames 300",
+                "list Projectile(Clone)_0:", "call Airship@Starter Position" }).ToArray());
+
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("scene PORT (active)", output);
+            foreach (var kind in new[] { "Mine", "Homing" })
+                Assert.Contains($"[BATTLE] BulletPoolManager/{kind}Projectile(Clone)_0: ", output);
+            Assert.Matches(@"Airship@Starter\.Position returned \(0\.00, 0\.00, [1-9]", output);
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
     // A career continued from its harbour autosave has no BATTLE loaded (whose pool the intro leaves in the session that made
     // it): the test drive fires from the shipyard's own pool and hits the dummy; back in the shipyard and out of it, with the
     // second-hand frigate bought as an escort, the smuggler's battle fires from the battle's pool: the escort's gun, and once
