@@ -74,8 +74,8 @@ public class BattleJobsTests
         foreach (var i in new[] { 1, 3 }) Assert.All(states[i], s => Assert.Equal("Idle", s));
     }
 
-    // After the intro's warp to the starter port, the second-hand frigate bought there joins as an escort (the quest's pay, the
-    // hold's crate and ration sold to afford it); out of the port, the smuggler north of it (scripted encounter 64) is robbed
+    // After the intro's warp to the starter port, the second-hand frigate bought there joins as an escort (after the harbour
+    // master's delivery and the hold's crate and ration sold); out of the port, the smuggler north of it (scripted encounter 64) is robbed
     // from its header's action button.
     static readonly string[] ToTheSmugglersBattleWithTheEscort = new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300", "call TravelController WarpToSilberblum", "frames 900" }
             .Concat(HostRun.BuyTheSecondHandFrigate).Concat(new[] { "call PortController LeavePort", "frames 900", "call Button@Smuggler/button OnSubmit null", "frames 30",

@@ -27,8 +27,8 @@ static class HostRun
     // The store's Nth offer clicked: bought, or sold from the hold.
     public static string[] ClickOffer(int offer) => new[] { "click left", "frames 1", $"call CustomButton@TradingItemButton(Clone)/button#{offer} OnPointerClick null", "frames 10" };
 
-    // In the starter port after the intro: the harbour master's delivery pays, the hold's crate and ration (offers 14 and 15) are
-    // sold and the trading house's second-hand frigate (offer 0) is bought; it joins the fleet as an escort.
+    // In the starter port after the intro: the harbour master's delivery is made, the hold's crate and ration (offers 14 and 15)
+    // are sold and the trading house's second-hand frigate (offer 0) is bought; it joins the fleet as an escort.
     public static readonly string[] BuyTheSecondHandFrigate = new[] { "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30",
         "call Button@HarbourMasterButton/button OnSubmit null", "frames 60", "call Button@PORT/deliveryButton OnSubmit null", "frames 400", "call FacilityQuestPanel ClosePopup",
         "frames 30", "call ActionButton@CommunityPlazaButton OnClickActionButton", "frames 30", "call Button@TradingHouseButton/button OnSubmit null", "frames 60" }

@@ -357,7 +357,7 @@ public class PortJobsTests
         Assert.Contains("[PORT] facilitiesBuildingContainer/DockButton: RectTransform, ActionButton, ParentNotifyableUI", output);
     }
 
-    // The flagship is renamed by typing its new name; the second-hand frigate is bought (with the hold's crate and ration sold to pay for it) and
+    // The flagship is renamed by typing its new name; the second-hand frigate is bought (after the hold's crate and ration are sold) and
     // joins as an escort, and while in the fleet it cannot be sent away; taken out of the fleet, it is sent to the outpost
     // (opened by the harbour master's contract), arrives there during an hour's rest, is sent back, and on its way here is sold.
     [Fact]

@@ -229,8 +229,8 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.Equal(2, Random(lists[2]));
     }
 
-    // With the second-hand frigate bought at the trading house as an escort (the harbour master's pay, the hold's crate and
-    // ration sold), out of the port: held W sails the flagship ahead and the escort with it, and so does a voyage to the
+    // With the second-hand frigate bought at the trading house as an escort (after the harbour master's delivery, the hold's
+    // crate and ration sold), out of the port: held W sails the flagship ahead and the escort with it, and so does a voyage to the
     // outpost; each time the escort ends within twice its formation distance (15) of the flagship, past which the code counts
     // it left behind. The scripted patrol east of the port, shown, sails its way meanwhile.
     [Fact]
