@@ -62,10 +62,19 @@ public class PvpSessionTests
         pair.B.Wait();
         Until(pair, "call SceneController GetCurrentGameMode", "returned PVP\n");
         Until(pair, "call PVPBattleManager GetCurrentGameState", "returned GamePlay");
-        pair.A.Type("frames 100", "list ParasiteFighter(Clone):");
-        pair.B.Type("frames 100", "list ParasiteFighter(Clone):");
-        pair.A.Wait();
-        pair.B.Wait();
+        // The first player's rider bay launches its two fighters, which the second's process (whose design has none) sees over
+        // the session: each lists them until it sees both, since each one's frames run at its own pace.
+        var fighters = new int[2];
+        for (int i = 0; i < 20 && fighters.Min() < 2; i++)
+        {
+            int a0 = pair.A.Output.Length, b0 = pair.B.Output.Length;
+            pair.A.Type("frames 50", "list ParasiteFighter(Clone):");
+            pair.B.Type("frames 50", "list ParasiteFighter(Clone):");
+            pair.A.Wait();
+            pair.B.Wait();
+            fighters = new[] { pair.A.Output.Substring(a0), pair.B.Output.Substring(b0) }
+                .Select(o => o.Split('\n').Count(l => l.StartsWith("[PVP] NetworkBulletPoolManager/ParasiteFighter(Clone): "))).ToArray();
+        }
 
         // The ships start heading the same way, each with the other off its bow: each turns towards the other and sails a little
         // (holding on, they would sail past each other out of range); the second, whose enemy is astern, fires as its guns come
@@ -97,6 +106,7 @@ public class PvpSessionTests
         Assert.Matches(@"WeaponPart@Player1_\.GetFiringState returned (Firing|Reloading)", b);
         Assert.Contains("playerPresetToggles[1].get_isOn returned True", b);
         Assert.Single(Regex.Matches(a, @"winnerGraphics\[\d\] \(inactive\)"));
+        Assert.Equal(new[] { 2, 2 }, fighters);
         foreach (var output in new[] { a, b })
         {
             // Both ships moved, as each process sees them (read while both float: once one is sunk, it may be gone).
@@ -107,8 +117,6 @@ public class PvpSessionTests
                 Assert.NotEqual(places[0].Groups[1].Value, places[1].Groups[1].Value);
             }
             Assert.Contains("[PVPMenu] matchLobbyPanel: ", output);
-            // The first player's rider bay launched its two fighters, seen in the second's process too (whose design has none).
-            Assert.Equal(2, output.Split('\n').Count(l => l.StartsWith("[PVP] NetworkBulletPoolManager/ParasiteFighter(Clone): ")));
             Assert.DoesNotContain("Exception", output);
         }
     }
