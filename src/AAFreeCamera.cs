@@ -204,8 +204,9 @@ public class AAFreeCamera : AbstractCamera
         Vector3 startPos = transform.position;
         // Drops destroyed or removed targets at the current index before reading a position. Each
         // removal resets the index to 0 and the type to RegularTransform, so the loop re-checks
-        // slot 0 until a live target is found or the list empties. Only RegularTransform mode is
-        // checked, because HeatRig mode reads slot 0 directly.
+        // slot 0 until a live target is found or the list empties. HeatRig mode reads slot 0
+        // directly, so a null slot 0 first falls back to RegularTransform at index 0.
+        if (currentFocusTargetType == EFocusTargetType.HeatRig && focusTargetList[0] == null) ResetToDefaultFocusTarget();
         while (currentFocusTargetType == EFocusTargetType.RegularTransform && focusTargetList[currentFocusTargetIndex] == null)
         {
             focusTargetList.RemoveAt(currentFocusTargetIndex);
