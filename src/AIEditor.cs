@@ -200,6 +200,7 @@ public class AIEditor : MonoBehaviour
 
         // -1 means no slot is picked yet; the rebuilt toggles no longer match any earlier pick.
         selectingAITypeState = -1;
+        selectedState = null;
 
         for (int i = 0; i < AITypeState.Count; ++i)
         {
@@ -316,6 +317,7 @@ public class AIEditor : MonoBehaviour
         subStateSelectionSlotTemplate.gameObject.SetActive(false);
 
         selectingSubState = -1;
+        selectedState = null;
 
         for (int i = 0; i < SubState.Count; ++i)
         {
@@ -551,6 +553,9 @@ public class AIEditor : MonoBehaviour
     public void EditAction()
     {
         // With no action picked, selectingAction is -1.
+        if (selectingAction < 0 || selectingAction >= actionList.Count)
+            return;
+
         GenerateActionSelectionSlot(selectingAction);
 
         ChangeState(State.ActionSelection_Editor);
@@ -675,8 +680,10 @@ public class AIEditor : MonoBehaviour
         switch (currentState)
         {
             case State.AiTypeStateSelection:
-                // selectedState is set only by toggling a slot, so Apply assumes a slot was picked
-                // on this screen.
+                // selectedState is set only by toggling a slot, so Apply does nothing until a slot
+                // is picked on this screen.
+                if (selectedState == null)
+                    break;
                 stateName = selectedState.name;
                 actionList.Clear();
                 foreach (var action in selectedState.actionList)
@@ -699,6 +706,8 @@ public class AIEditor : MonoBehaviour
                 ChangeState(State.BehaviorEditor);
                 break;
             case State.SubStateSelection:
+                if (selectedState == null)
+                    break;
                 stateName = selectedState.name;
                 actionList.Clear();
                 foreach (var action in selectedState.actionList)
