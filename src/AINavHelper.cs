@@ -201,7 +201,7 @@ public class AINavHelper
                     return false;
                 }
 
-                if (target.transform.parent.TryGetComponent(out Airship airship))
+                if (target.transform.parent && target.transform.parent.TryGetComponent(out Airship airship))
                 {
                     // This call is made for its side effect of flagging the side as too close, and
                     // its result is ignored. In battle its distance of 60 is replaced by the
@@ -242,7 +242,7 @@ public class AINavHelper
                     return false;
                 }
 
-                if (target.transform.parent.TryGetComponent(out Airship airshipM))
+                if (target.transform.parent && target.transform.parent.TryGetComponent(out Airship airshipM))
                 {
                     CheckTooCloseToAirship(origin, target, type, true, 60);
                     if (origin.navData.IsInBattle)
