@@ -331,7 +331,7 @@ public class AINavigationSensors
 			// overwrite the first hitCount slots.
 			for (int i = 0; i < airShip.navData.frontHits.Length; i++)
 			{
-				if (airShip.navData.frontHits[i].transform == null) return;
+				if (airShip.navData.frontHits[i].transform == null) break;
 				pos[1] = airShip.navData.frontHits[i].point;
 				if (AINavHelper.IsTargetAnObstacle(airShip.NavData.GetFrontMaxDis(), airShip, airShip.navData.frontHits[i].transform.gameObject, isPlayer, AvoidingOrientationType.Bow, pos, out var projectileData))
 				{
@@ -400,7 +400,7 @@ public class AINavigationSensors
 			pos[0] = startPos;
 			for (int i = 0; i < airShip.navData.frontPortHits.Length; i++)
 			{
-				if (airShip.navData.frontPortHits[i].transform == null) return;
+				if (airShip.navData.frontPortHits[i].transform == null) break;
 				pos[1] = airShip.navData.frontPortHits[i].point;
 				if (AINavHelper.IsTargetAnObstacle(airShip.NavData.GetSideMaxDis(), airShip, airShip.navData.frontPortHits[i].transform.gameObject, isPlayer, AvoidingOrientationType.Bow_Port, pos, out var projectileData))
 				{
@@ -459,7 +459,7 @@ public class AINavigationSensors
 			pos[0] = startPos;
 			for (int i = 0; i < airShip.navData.frontStarboardHits.Length; i++)
 			{
-				if (airShip.navData.frontStarboardHits[i].transform == null) return;
+				if (airShip.navData.frontStarboardHits[i].transform == null) break;
 				pos[1] = airShip.navData.frontStarboardHits[i].point;
 				if (AINavHelper.IsTargetAnObstacle(airShip.NavData.GetSideMaxDis(), airShip, airShip.navData.frontStarboardHits[i].transform.gameObject, isPlayer, AvoidingOrientationType.Bow_Starboard, pos, out var projectileData))
 				{
@@ -513,7 +513,7 @@ public class AINavigationSensors
 			pos[0] = startPos;
 			for (int i = 0; i < airShip.navData.backPortHits.Length; i++)
 			{
-				if (airShip.navData.backPortHits[i].transform == null) return;
+				if (airShip.navData.backPortHits[i].transform == null) break;
 				pos[1] = airShip.navData.backPortHits[i].point;
 				if (AINavHelper.IsTargetAnObstacle(airShip.NavData.GetSideMaxDis(), airShip, airShip.navData.backPortHits[i].transform.gameObject, isPlayer, AvoidingOrientationType.Stern_Port, pos, out var projectileData))
 				{
@@ -565,7 +565,7 @@ public class AINavigationSensors
 			pos[0] = startPos;
 			for (int i = 0; i < airShip.navData.backStarboardHits.Length; i++)
 			{
-				if (airShip.navData.backStarboardHits[i].transform == null) return;
+				if (airShip.navData.backStarboardHits[i].transform == null) break;
 				pos[1] = airShip.navData.backStarboardHits[i].point;
 				if (AINavHelper.IsTargetAnObstacle(airShip.NavData.GetSideMaxDis(), airShip, airShip.navData.backStarboardHits[i].transform.gameObject, isPlayer, AvoidingOrientationType.Stern_Starboard, pos, out var projectileData))
 				{
@@ -625,7 +625,7 @@ public class AINavigationSensors
 			for (int i = 0; i < airShip.navData.backHits.Length; i++)
 			{
 
-				if (airShip.navData.backHits[i].transform == null) return;
+				if (airShip.navData.backHits[i].transform == null) break;
 				pos[1] = airShip.navData.backHits[i].point;
 				if (AINavHelper.IsTargetAnObstacle(airShip.NavData.GetFrontMaxDis() / 2, airShip, airShip.navData.backHits[i].transform.gameObject, isPlayer, AvoidingOrientationType.Stern, pos, out var projectileData))
 				{
@@ -685,7 +685,7 @@ public class AINavigationSensors
 			pos[0] = startPos;
 			for (int i = 0; i < airShip.navData.portHits.Length; i++)
 			{
-				if (airShip.navData.portHits[i].transform == null) return;
+				if (airShip.navData.portHits[i].transform == null) break;
 				pos[1] = airShip.navData.portHits[i].point;
 				if (AINavHelper.IsTargetAnObstacle(airShip.NavData.GetSideMaxDis(), airShip, airShip.navData.portHits[i].transform.gameObject, isPlayer, AvoidingOrientationType.Port, pos, out var projectileData))
 				{
@@ -734,7 +734,7 @@ public class AINavigationSensors
 			pos[0] = startPos;
 			for (int i = 0; i < airShip.navData.starboardHits.Length; i++)
 			{
-				if (airShip.navData.starboardHits[i].transform == null) return;
+				if (airShip.navData.starboardHits[i].transform == null) break;
 				pos[1] = airShip.navData.starboardHits[i].point;
 				if (AINavHelper.IsTargetAnObstacle(airShip.NavData.GetSideMaxDis(), airShip, airShip.navData.starboardHits[i].transform.gameObject, isPlayer, AvoidingOrientationType.Starboard, pos, out var projectileData))
 				{
@@ -912,7 +912,7 @@ public class AINavigationSensors
 				}
 				else
 				{
-					endPosition = offsetStart + (-offsetRayDirection * rayMaxDistance);
+					endPosition = offsetStart + (offsetRayDirection * rayMaxDistance);
 				}
 
 				// The entry's angle is signed: positive for right, negative for left. The index
@@ -951,9 +951,9 @@ public class AINavigationSensors
 			return AvoidingOrientationType.Bow;
 		if (angle > 90 && angle < 170)
 			return AvoidingOrientationType.Starboard;
-		if (angle > -90 && angle > -170)
+		if (angle < -90 && angle > -170)
 			return AvoidingOrientationType.Port;
-		if (angle < 175 && angle > -175)
+		if (angle > 175 || angle < -175)
 			return AvoidingOrientationType.Stern;
 
 		return AvoidingOrientationType.Bow;
