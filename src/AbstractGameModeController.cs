@@ -86,7 +86,10 @@ public abstract class AbstractGameModeController : MonoBehaviour
         }
 
         GlobalUiVisibilityManager.inst.OnGlobalUiVisibilityChanged -= OnGlobalUiVisibilityChanged;
-        sceneController.RemoveGameController(gameObject.scene.name);
+        if (sceneController != null)
+        {
+            sceneController.RemoveGameController(gameObject.scene.name);
+        }
     }
 
     protected virtual void Start()
@@ -99,7 +102,7 @@ public abstract class AbstractGameModeController : MonoBehaviour
         // The canvas state at start is taken as the intended visibility. Scene objects are shown
         // only if this is the active controller.
         uiShouldVisible = SceneCanvas.enabled;
-        if (sceneController.GetCurrentActiveController() != null)
+        if (sceneController != null && sceneController.GetCurrentActiveController() != null)
         {
             SetEnableSceneObjects(this == sceneController.GetCurrentActiveController());
         }
