@@ -201,8 +201,8 @@ public abstract class AbstractNotifyableUI : MonoBehaviour
     }
 
     /// <summary>
-    /// This only toggles rendering of the badge image; isDisplayed and the active state stay
-    /// unchanged.
+    /// This toggles rendering of the badge image; isDisplayed and the badge's active state stay
+    /// unchanged. With isReplaceIcon the original icon shows while the badge is hidden or absent.
     /// </summary>
     public virtual void HideNotify(bool isHide)
     {
@@ -212,7 +212,8 @@ public abstract class AbstractNotifyableUI : MonoBehaviour
 
             if (isReplaceIcon)
             {
-                replaceIcon.enabled = false;
+                replaceIcon.enabled = true;
+                replaceIcon.gameObject.SetActive(isHide || !isDisplayed);
             }
         }
     }
