@@ -7,9 +7,9 @@ public class ActiveSkillsData
 {
     [SerializeField] private int id;
     /// <summary>
-    /// Matches a Roman-numeral tier suffix from 0 to 39. Note that it also matches an empty string.
+    /// Matches a Roman-numeral tier suffix from 1 to 39. The whole word must be the numeral; an empty string does not match.
     /// </summary>
-    private static readonly Regex romanRegex = new Regex(@"\bX{0,3}(IX|IV|V?I{0,3})\b");
+    private static readonly Regex romanRegex = new Regex(@"^(?=[XIV])X{0,3}(IX|IV|V?I{0,3})$");
     private string skillNameLowerCase;
 
     public int ID { get => id; set => id = value; }
@@ -48,8 +48,8 @@ public class ActiveSkillsData
             {
                 string subName = array[array.Length - 1];
                 // Removes a trailing numeral tier, so "Broadside II" becomes "skillbroadside".
-                // Because the regex can match an empty string, any last word with a word boundary
-                // counts, so a name like "Full Broadside" becomes "skillfull".
+                // Only a last word that is wholly a numeral counts, so a name like "Full Broadside"
+                // keeps its last word and becomes "skillfull broadside".
                 if (romanRegex.IsMatch(subName))
                 {
                     name = Name.Replace(" " + subName, "");
