@@ -169,7 +169,7 @@ public class Airship : BaseAirship
         {
             overridePerformance.SetupAirship(this);
         }
-        // Buffer reused by ApplyDamageBorderExplosion to avoid allocating on each blast.
+        // Buffer reused by ApplyDamageBorderExplosion for the overlap query on each blast.
         explodeColliders = new Collider[200];
     }
 
@@ -850,7 +850,10 @@ public class Airship : BaseAirship
     {
         // Only the first explodeColliders.Length hits are filled, 200 as set in Awake. Any extra
         // overlaps are not processed.
-        int size = Physics.OverlapSphereNonAlloc(explosionPos, radius, explodeColliders,ProjectilesManager.EXPLOSION_HIT_LAYER_MASK);
+        int size = Physics.OverlapSphereNonAlloc(explosionPos, radius, this.explodeColliders,ProjectilesManager.EXPLOSION_HIT_LAYER_MASK);
+        // Hits are copied out so a nested blast can refill the shared buffer safely.
+        Collider[] explodeColliders = new Collider[size];
+        System.Array.Copy(this.explodeColliders, explodeColliders, size);
         bool isOK;
         
         for (int col = 0; col < size; col++)
