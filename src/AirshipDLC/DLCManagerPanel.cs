@@ -17,7 +17,7 @@ namespace AirshipDLC
 
         private bool isInit = false;
         private int currentPage = 0;
-        private List<DLCDetailPanel> dlcPanelList;
+        private List<DLCDetailPanel> dlcPanelList = new List<DLCDetailPanel>();
 
         [Header("Paging")]
         [SerializeField] Button nextButton;
@@ -28,7 +28,7 @@ namespace AirshipDLC
 
         private void Start()
         {
-            dlcPanelList = new List<DLCDetailPanel>();
+            if (dlcPanelList == null) dlcPanelList = new List<DLCDetailPanel>();
             nextButton.onClick.AddListener(GoToNextPage);
             prevButton.onClick.AddListener(GoToPrevPage);
         }
