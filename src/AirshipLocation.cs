@@ -101,10 +101,10 @@ public class AirshipLocation
 
             if(PlayerManager.Inst.Profile.DestinationLocationId > -1)
             {
-                GetTravelController();
-                // If the saved id no longer resolves to a location, the saved coordinates are used
-                // instead.
-                var interestPoint = travelController.GetLocationById(PlayerManager.Inst.Profile.DestinationLocationId);
+                bool hasTravelController = GetTravelController();
+                // If no travel controller is available or the saved id no longer resolves to a
+                // location, the saved coordinates are used instead.
+                var interestPoint = hasTravelController ? travelController.GetLocationById(PlayerManager.Inst.Profile.DestinationLocationId) : null;
                 if(interestPoint != null)
                 {
                     GotoInterestPoint(interestPoint);
