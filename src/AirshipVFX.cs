@@ -530,9 +530,8 @@ public partial class AirshipVFX : MonoBehaviour
                 var inverseRot = Quaternion.Inverse(contact.otherCollider.transform.rotation).eulerAngles;
                 
                 // The ramming sub-emitter's rotation is set from the other collider's inverse
-                // rotation minus its current value. Because it reads its own value each time,
-                // repeated hits keep changing the result.
-                subEmitter.rotation = new Vector3( inverseRot.x -subRot.x, inverseRot.y - subRot.y, subRot.z);
+                // rotation, keeping its current z value.
+                subEmitter.rotation = new Vector3( inverseRot.x, inverseRot.y, subRot.z);
                 break;
             }
         }
@@ -570,8 +569,8 @@ public partial class AirshipVFX : MonoBehaviour
     {
 
         var emitParams = new ParticleSystem.EmitParams();
-        // This subtracts localPosition, whereas the damage methods subtract the world position.
-        emitParams.position = contact.thisCollider.transform.InverseTransformDirection(contact.point - contact.thisCollider.transform.localPosition);
+        // Like the damage methods, this subtracts the collider's world position.
+        emitParams.position = contact.thisCollider.transform.InverseTransformDirection(contact.point - contact.thisCollider.transform.position);
         emitParams.applyShapeToPosition = 
             true;
 
