@@ -185,8 +185,8 @@ public class BackgroundCareerPanel : MonoBehaviour
         }
 
         slotTemplate.gameObject.SetActive(false);
-        // Set to -1 so no stale index survives a rebuild; OnEdit, ApplyItem and RemoveItem throw
-        // if called before a slot toggle is turned on.
+        // Set to -1 so no stale index survives a rebuild; OnEdit and RemoveItem do nothing and
+        // ApplyItem throws if called before a slot toggle is turned on.
         selectingSlot = -1;
 
         for (int i = 0; i < CareerItem.Count; i++)
@@ -310,7 +310,9 @@ public class BackgroundCareerPanel : MonoBehaviour
     //아이템 선택
     public void OnEdit()
     {
-        // State is changed first, so the panel is shown even if the index lookup below throws.
+        // Nothing is shown until a slot has been selected.
+        if (selectingSlot < 0)
+            return;
         ChangeState(CareerState.ItemSelection);
 
         switch (this.selectedCareer)
@@ -591,10 +593,12 @@ public class BackgroundCareerPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Uses the slot last selected; with -1 from a fresh rebuild, RemoveAt throws.
+    /// Uses the slot last selected; with -1 from a fresh rebuild, nothing is removed.
     /// </summary>
     public void RemoveItem()
     {
+        if (selectingSlot < 0)
+            return;
 
 
         switch (selectedCareer)
