@@ -328,7 +328,7 @@ public class BarElement : MonoBehaviour
 
         if (newString != refillText.text)
         {
-            refillText.gameObject.SetActive(newString != "");
+            refillText.gameObject.SetActive(newString != "" && style != EBarElementStyle.Simplified);
             refillText.SetText(newString);
         }
         // The text width may change, so the layout is marked for rebuild on every call.
@@ -402,7 +402,7 @@ public class BarElement : MonoBehaviour
         if (style == EBarElementStyle.Regular || style == EBarElementStyle.Curve || style == EBarElementStyle.Simplified) { return; }
 
         previewBarBg.SetActive(true);
-        if (newValue > currentMainValue)
+        if (newValue > maxValue)
         {
             // A larger preview value raises the maximum so the bar can show it. The current refill
             // target is passed again so it stays unchanged.
