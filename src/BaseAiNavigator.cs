@@ -78,9 +78,9 @@ public class BaseAiNavigator
 
     protected static void MoveShipOnConditionsDesFocus(Airship targetShip)
     {
-        // The free direction is scaled by the side max distance to get a target point, and the
-        // ship turns toward that point.
-        TurningShipUsingControlTurningWithTargetPos(targetShip.NavData.currentFreeDir *targetShip.NavData.GetSideMaxDis() ,targetShip);
+        // The free direction holds the scene-space end point of the free ray, and the ship turns
+        // toward that point and accelerates toward it.
+        TurningShipUsingControlTurningWithTargetPos(targetShip.NavData.currentFreeDir ,targetShip);
 
         if (targetShip.navData.NeedForceBackUp)
         {
@@ -88,7 +88,7 @@ public class BaseAiNavigator
         }
         else
         {
-            var accel = PhysicsHelper.CalculateShipAcceleration(targetShip, targetShip.NavData.currentFreeDir * targetShip.NavData.GetSideMaxDis());
+            var accel = PhysicsHelper.CalculateShipAcceleration(targetShip, targetShip.NavData.currentFreeDir);
             if (targetShip.navData.FrontDetected)
             {
                 // A detected front cuts forward thrust to 30% of the computed value so the ship
@@ -185,9 +185,9 @@ public class BaseAiNavigator
 
         var controlTurning = PhysicsHelper.CalculateShipTurning(targetShip,dir, 0);
         
-        // A turning input of 0.2 or less counts as rotation done. A negative input also passes
-        // this test, since the value is not taken as an absolute.
-        if (controlTurning <= 0.2f)
+        // A turning input of 0.2 or less in magnitude counts as rotation done, in either
+        // direction.
+        if (Mathf.Abs(controlTurning) <= 0.2f)
         {
             if (!targetShip.navData.FinishedRotating)
             {
