@@ -214,33 +214,40 @@ public abstract partial class BaseAirship : MonoBehaviour
         }
     }
 
+    // Creates the inactive container that holds the ship's colliders, with its kinematic body and
+    // its link to the navigation data.
+    void CreateColliderContainer()
+    {
+        colliderContainer = new GameObject() {name = "ColliderContainer"};
+        colliderContainer.transform.parent = transform;
+        colliderContainer.transform.localPosition = Vector3.zero;
+        // The container starts inactive, so its colliders take no part in physics until
+        // something switches it on.
+        colliderContainer.gameObject.SetActive(false);
+        
+        Rigidbody rb = colliderContainer.AddComponent<Rigidbody>();
+        rb.isKinematic = true;
+        rb.useGravity = false;
+        // Freezing y and the x and z rotations keeps the container level.
+        rb.constraints = RigidbodyConstraints.FreezePositionY 
+                   | RigidbodyConstraints.FreezeRotationX 
+                   | RigidbodyConstraints.FreezeRotationZ;
+        rb.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
+
+        var airshipColliderContainer =  colliderContainer.AddComponent<AirshipColliderContainer>();
+        airshipColliderContainer.SetAirship(this);
+
+        
+        if(navData)
+            navData.SetColliderContainer(airshipColliderContainer);
+    }
+
     public BoxCollider CreateColliderBlock(int x, int y, int sizeX, int sizeY, OrientationTypes orientation)
     {
 
         if (colliderContainer == null)
         {
-            colliderContainer = new GameObject() {name = "ColliderContainer"};
-            colliderContainer.transform.parent = transform;
-            colliderContainer.transform.localPosition = Vector3.zero;
-            // The container starts inactive, so its colliders take no part in physics until
-            // something switches it on.
-            colliderContainer.gameObject.SetActive(false);
-            
-            Rigidbody rb = colliderContainer.AddComponent<Rigidbody>();
-            rb.isKinematic = true;
-            rb.useGravity = false;
-            // Freezing y and the x and z rotations keeps the container level.
-            rb.constraints = RigidbodyConstraints.FreezePositionY 
-                       | RigidbodyConstraints.FreezeRotationX 
-                       | RigidbodyConstraints.FreezeRotationZ;
-            rb.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
-
-            var airshipColliderContainer =  colliderContainer.AddComponent<AirshipColliderContainer>();
-            airshipColliderContainer.SetAirship(this);
-
-            
-            if(navData)
-                navData.SetColliderContainer(airshipColliderContainer);
+            CreateColliderContainer();
         }
 
 
@@ -297,11 +304,7 @@ public abstract partial class BaseAirship : MonoBehaviour
 
         if (colliderContainer == null)
         {
-            // This path creates neither a Rigidbody nor a link to the navigation data; the block
-            // collider method adds both only when it is the one that creates the container.
-            colliderContainer = new GameObject() { name = "ColliderContainter" };
-            colliderContainer.transform.parent = transform;
-            colliderContainer.gameObject.SetActive(false);
+            CreateColliderContainer();
         }
 
 
