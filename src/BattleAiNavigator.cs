@@ -16,12 +16,11 @@ public class BattleAiNavigator : BaseAiNavigator
         targetShip.navData.IsBackInContact =
             AINavigationSensors.IsStillInContactRayNonAlloc(targetShip, false);
         
-        // The dot product is of the two position vectors normalized from the world origin, not of
-        // forward against the direction to the enemy, so it holds when both ships lie in nearly
-        // the same direction from the origin.
-        targetShip.navData.EnemyInFront = Vector3.Dot(targetShip.transform.position.normalized,targetShip.StateController.GetEngagedTarget().transform.position.normalized) > 0.9f;
+        // The dot product is of forward against the direction to the enemy, so it holds when the
+        // enemy lies nearly straight ahead.
+        targetShip.navData.EnemyInFront = Vector3.Dot(targetShip.transform.forward,(targetShip.StateController.GetEngagedTarget().transform.position - targetShip.transform.position).normalized) > 0.9f;
          // A negative signed angle around the ship's up axis means the enemy is on the right.
-         targetShip.navData.EnemyIsAtRight = AINavHelper.FindAngleDirBetweenTwoPos(targetShip.transform.forward,targetShip.StateController.GetEngagedTarget().transform.position,targetShip.transform.up) < 0;
+         targetShip.navData.EnemyIsAtRight = AINavHelper.FindAngleDirBetweenTwoPos(targetShip.transform.forward,targetShip.StateController.GetEngagedTarget().transform.position - targetShip.transform.position,targetShip.transform.up) < 0;
 
         targetShip.navData.CheckAllSensorsBoolClear();
         targetShip.navData.CheckDictClear();
@@ -198,9 +197,10 @@ public class BattleAiNavigator : BaseAiNavigator
                     GoBackwardOnConditions(targetShip);
                 }
 
-                // The left and right checks can both pass, and the right strafe and turn, applied
-                // last, override the left.
-                if (targetShip.navData.EnemyIsAtRight || targetShip.navData.AnyStarboardBoolDetected())
+                // Only one of the left and right checks applies: a starboard obstacle moves the ship
+                // left, otherwise a port obstacle moves it right, and with neither the enemy's side
+                // decides.
+                if (targetShip.navData.AnyStarboardBoolDetected() || (targetShip.navData.EnemyIsAtRight && !targetShip.navData.AnyPortSideBoolDetected()))
                 {
                     MoveShipToLeft(targetShip);
                     if (targetShip.navData.FrontDetected)
@@ -208,8 +208,7 @@ public class BattleAiNavigator : BaseAiNavigator
                         RotateShip(targetShip, -1);
                     }
                 }
-
-                if (!targetShip.navData.EnemyIsAtRight || targetShip.navData.AnyPortSideBoolDetected())
+                else if (!targetShip.navData.EnemyIsAtRight || targetShip.navData.AnyPortSideBoolDetected())
                 {
                     MoveShipToRight(targetShip);
                     if (targetShip.navData.FrontDetected)
@@ -372,10 +371,10 @@ public class BattleAiNavigator : BaseAiNavigator
         
         if (!targetShip.navData.FreeDirIsNull())
         {
-            // The free direction is scaled by the side max distance into a point used as the new
-            // destination, and rotation toward it restarts.
+            // The free direction holds the scene-space end point of the free ray, which becomes the
+            // new destination, and rotation toward it restarts.
             AINavHelper.SetTargetDesAsNewDestination(targetShip,
-                targetShip.NavData.currentFreeDir * targetShip.NavData.GetSideMaxDis());
+                targetShip.NavData.currentFreeDir);
             targetShip.navData.FinishedRotating = false;
             targetShip.navData.DisableNeedNewFreeDir();
             targetShip.navData.SetFindingFreeDirProjectile(false);
