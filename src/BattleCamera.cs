@@ -115,7 +115,7 @@ public class BattleCamera : AAFreeCamera
 
     private float PlayerRequireDistance()
     {
-        if (FixedByMinDistance)
+        if (FixedByMinDistance || PlayerManager.Inst.Airship.GetPlayerShip() == null)
         {
             return MinDistance;
         }
