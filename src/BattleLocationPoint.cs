@@ -582,7 +582,7 @@ public class BattleLocationPoint : EncounterLocationPoint
             // Every ship, including the first, takes ship 0 as its flagship.
             renderingShip.StateController.SetFlagship(renderingEncounterFleets[0]);
 
-            renderingShip.navData.SetIsFlagShip(false);
+            renderingShip.navData.SetIsFlagShip(i == 0);
         }
 
         if (encounterData.IsCruising)
