@@ -381,16 +381,17 @@ public class BeamProjectile : GenericProjectile
             spawnTime = destroyTime;
             Transform actualColPos = hitInfo.collider.transform;
 			// 원래 충돌 파츠가 아닐 가능성에 대한 체크. 함선이나 블럭에만 해당되는 내용
-			if (actualColPos.parent.CompareTag("WhiteFaction") 
-                || actualColPos.parent.CompareTag("BlackFaction"))
+			if (actualColPos.parent != null && (actualColPos.parent.CompareTag("WhiteFaction") 
+                || actualColPos.parent.CompareTag("BlackFaction")))
 			{
 				bool isBlocked = false;
 				Airship airship = hitInfo.collider.GetComponentInParent<Airship>();
 				
 				if (airship != null)
 				{
-                    // With a blast radius, a hit on a dampening protection part blocks the blast;
-                    // otherwise the blast is applied and direct part damage is skipped.
+                    // With a blast radius, a hit on a dampening protection part takes direct part
+                    // damage instead of the blast; otherwise the blast is applied and direct part
+                    // damage is skipped.
                     if (blastRadius > 0)
                     {
                         if(!airship.IsCollideWithShieldCollider(hitInfo.collider))
@@ -405,6 +406,10 @@ public class BeamProjectile : GenericProjectile
                         {
 							isBlocked = true;
                             ProcessBorderExplosion(hitInfo.point);
+                        }
+                        else
+                        {
+                            isBlocked = false;
                         }
                     }
 
@@ -458,8 +463,9 @@ public class BeamProjectile : GenericProjectile
 					}
 					else if (hitInfo.collider.transform.parent.TryGetComponent(out ParasiteFighterShield shield))
 					{
-						ParasiteFighter parasiteFighter = shield.GetComponent<ParasiteFighter>();
-						bool isBubbleBlocked = parasiteFighter.CheckShieldCollider(hitInfo.collider, hitInfo.point, this);
+						// The fighter is looked up from the shield upward; a shield with no fighter blocks the beam.
+						ParasiteFighter parasiteFighter = shield.GetComponentInParent<ParasiteFighter>();
+						bool isBubbleBlocked = parasiteFighter == null || parasiteFighter.CheckShieldCollider(hitInfo.collider, hitInfo.point, this);
 						if (!isBubbleBlocked)
 						{
 							parasiteFighter.CheckProjectileCoillider(hitInfo.collider, this);
