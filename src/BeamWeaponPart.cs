@@ -40,7 +40,7 @@ public class BeamWeaponPart : WeaponPart
         finalCooldownBetweenVolley += skillSystem.WeaponBeamReloadSpeedAmount;
         // Unlike range, the reload percent scales the base cooldown, not the value after the flat
         // bonus.
-        finalCooldownBetweenVolley += (int)(baseCooldownBetweenVolley * (skillSystem.WeaponBeamReloadSpeedPercent / 100f));
+        finalCooldownBetweenVolley += baseCooldownBetweenVolley * (skillSystem.WeaponBeamReloadSpeedPercent / 100f);
     }
 
     public override void UpdateWeapon(float deltaTime, float reloadDeltaTime)
