@@ -81,18 +81,18 @@ public partial class Boid : MonoBehaviour
             // Squared distance avoids a square root for each neighbour pair.
             float sqrMagnitude = Vector3.SqrMagnitude(diff);
 
-            if (sqrMagnitude < settings.alignmentRadius)
+            if (sqrMagnitude < settings.alignmentRadius * settings.alignmentRadius)
             {
                 alignmentVelocity += targetBoid.velocity;
                 alignmentCount++;
             }
-            if (sqrMagnitude < settings.separationRadius)
+            if (sqrMagnitude < settings.separationRadius * settings.separationRadius)
             {
                 // Closer neighbours push harder: an offset of length 2 adds a vector of length
                 // 0.5. Two boids at the same spot give a division by zero.
                 separationVelocity += diff / sqrMagnitude;
             }
-            if (sqrMagnitude < settings.cohesionRadius)
+            if (sqrMagnitude < settings.cohesionRadius * settings.cohesionRadius)
             {
                 cohesionVelocity += targetPosition;
                 cohesionCount++;
