@@ -44,12 +44,13 @@ public class BoolListType : DataboxType
     }
 
     /// <summary>
-    /// The list is copied so later edits to the caller's list do not leak in. InitValue is left
-    /// unset here.
+    /// The list is copied so later edits to the caller's list do not leak in. InitValue starts as
+    /// a separate copy of the same list.
     /// </summary>
     public BoolListType(List<bool> _ls)
     {
         _lsbool = new List<bool>(_ls);
+        InitValue = new List<bool>(_ls);
     }
 
     public override void DrawEditor()
@@ -107,14 +108,15 @@ public class BoolListType : DataboxType
     public override void Convert(string _value)
     {
         string[] temp = _value.Split(char.Parse(","));
-        Value = new List<bool>();
+        List<bool> parsed = new List<bool>();
         for (int i = 0; i < temp.Length; i++)
         {
             // Lowercasing lets spreadsheet forms such as "TRUE" parse. Surrounding spaces are not
             // trimmed, so " true" throws.
             string temp_lower = temp[i].ToLower();
-            Value.Add(bool.Parse(temp_lower));
+            parsed.Add(bool.Parse(temp_lower));
         }
+        Value = parsed;
 
         // Whatever was imported also becomes the starting list that Reset returns to.
         InitValue = new List<bool>(Value);
