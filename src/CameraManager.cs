@@ -222,6 +222,19 @@ public class CameraManager : MonoBehaviour
         // 设计目的是因为中心点在屏幕内不代表整个包围盒都在屏幕内
         // 传入阈值屏幕扩张以扩张渲染弹窗
         var center = GetWorldToScreenPoint(bounds.center);
+        // A centre behind the camera has mirrored screen coordinates, so all eight corners are
+        // tested.
+        if (center.z < 0)
+        {
+            return IsWorldPointInsideCameraView(min, threshold) ||
+                   IsWorldPointInsideCameraView(new Vector3(max.x, min.y, min.z), threshold) ||
+                   IsWorldPointInsideCameraView(new Vector3(min.x, max.y, min.z), threshold) ||
+                   IsWorldPointInsideCameraView(new Vector3(max.x, max.y, min.z), threshold) ||
+                   IsWorldPointInsideCameraView(new Vector3(min.x, min.y, max.z), threshold) ||
+                   IsWorldPointInsideCameraView(new Vector3(max.x, min.y, max.z), threshold) ||
+                   IsWorldPointInsideCameraView(new Vector3(min.x, max.y, max.z), threshold) ||
+                   IsWorldPointInsideCameraView(max, threshold);
+        }
         if (IsScreenPointInsideCameraView(center, threshold)) { return true; }
         else
         {
