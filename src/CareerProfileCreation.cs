@@ -485,12 +485,11 @@ public class CareerProfileCreation : BaseFullScreenPopup
 
         aliasField.text = filteredString;
     }
-    static readonly Regex searchString = new Regex(@"^[\x20-\x7E\p{IsCJKUnifiedIdeographs}]+$");
+    static readonly Regex searchString = new Regex(@"[^\x20-\x7E\p{IsCJKUnifiedIdeographs}]");
 
     public void MatchingExpress(in string anynoneEnglishtext, out string output)
     {
-        Match m = searchString.Match(anynoneEnglishtext);
-        output = m.Value;
+        output = searchString.Replace(anynoneEnglishtext, string.Empty);
     }
 
     public void SetCreateProfileFinished()
