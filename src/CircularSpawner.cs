@@ -78,9 +78,9 @@ public abstract class CircularSpawner<T> : BaseSpawner<T> where T : MonoBehaviou
     }
     Quaternion GetRandomRotationTowardCenter(Vector3 position)
     {
-        // Asin returns the angle of the point within -π/2 to π/2. The heading is then picked 135°
+        // Atan2 returns the angle of the point within -π to π. The heading is then picked 135°
         // to 225° from it, which is within 45° of the opposite direction.
-        float angle = Mathf.Asin(position.x / spawnRadius);
+        float angle = Mathf.Atan2(position.x, position.z);
         angle = Random.Range(angle + Mathf.PI * 3.0f / 4.0f, angle + Mathf.PI * 5.0f / 4.0f);
         return Quaternion.LookRotation(new Vector3(Mathf.Sin(angle), 0.0f, Mathf.Cos(angle)));
     }
