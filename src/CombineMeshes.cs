@@ -81,7 +81,7 @@ public class CombineMeshes : MonoBehaviour
                     CombineInstance combiner = new CombineInstance();
                     combiner.mesh = meshFilter.sharedMesh;
                     combiner.subMeshIndex = materialIndex;
-                    combiner.transform = meshFilter.transform.localToWorldMatrix;
+                    combiner.transform = transform.worldToLocalMatrix * meshFilter.transform.localToWorldMatrix;
                     combiners.Add(combiner);
                 }
             }
