@@ -68,8 +68,9 @@ public class ConfirmationPanel : BaseFullScreenPopup
 
     public void OnClickConfirm()
     {
-        // Confirm does not clear isOpen, unlike back.
+        // Confirm clears isOpen, like back.
         base.ClosePopup();
+        isOpen = false;
         onConfirm?.Invoke();
         mainUiTransition.PlayTransitionOut();
     }
