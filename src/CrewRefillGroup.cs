@@ -81,6 +81,7 @@ public class CrewRefillGroup : SupplyRefillGroup
             else
             {
                 posOne = null;
+                posOneCurrentCrew = 0;
             }
 
             if (PlayerManager.Inst.Profile.SecondEscortShipIndex != -1)
@@ -93,6 +94,7 @@ public class CrewRefillGroup : SupplyRefillGroup
             else
             {
                 posTwo = null;
+                posTwoCurrentCrew = 0;
             }
 
             // The pin leg shows on posOne only when a posTwo follows it.
@@ -212,11 +214,12 @@ public class CrewRefillGroup : SupplyRefillGroup
                 {
                     if (posOneCurrentCrew + remainCrew <= maxPosOneCrew)
                     {
+                        flagCurrentCrew = maxFlagCrew;
                         posOneCurrentCrew += remainCrew;
                     }
                     else if (posTwo != null)
                     {
-                        var diff_One = Mathf.Abs(maxPosOneCrew - posOneCurrentCrew) - remainCrew;
+                        var diff_One = remainCrew - Mathf.Abs(maxPosOneCrew - posOneCurrentCrew);
                         flagCurrentCrew = maxFlagCrew;
                         posOneCurrentCrew = maxPosOneCrew;
                         posTwoCurrentCrew += diff_One;
@@ -254,7 +257,7 @@ public class CrewRefillGroup : SupplyRefillGroup
             // The flagship slider value is its crew, so diff is the crew being moved.
             var diff = Mathf.Abs((int)flagShipCrewSlider.value - flagCurrentCrew); // remaining crew
             // Handle crew limit
-            if (flagCurrentCrew - diff < minFlagCrew)
+            if ((int)flagShipCrewSlider.value < flagCurrentCrew && flagCurrentCrew - diff < minFlagCrew)
             {
                 diff = Mathf.Abs(flagCurrentCrew - minFlagCrew);
             }
@@ -302,7 +305,7 @@ public class CrewRefillGroup : SupplyRefillGroup
             // own share.
             var diff = Mathf.Abs((int)posOneShipCrewSlider.value - flagCurrentCrew - posOneCurrentCrew);
             // Handle crew limit
-            if (posOneCurrentCrew - diff < minPosOneCrew)
+            if ((int)posOneShipCrewSlider.value - flagCurrentCrew < posOneCurrentCrew && posOneCurrentCrew - diff < minPosOneCrew)
             { 
                 diff = Mathf.Abs(posOneCurrentCrew - minPosOneCrew);
             }
@@ -527,7 +530,7 @@ public class CrewRefillGroup : SupplyRefillGroup
                     else
                     {
                         var diffPosTwo = maxPosTwoCrew - posTwoCurrentCrew;
-                        amount -= Mathf.Clamp(diffPosTwo - finalDiff, 0, finalDiff);
+                        amount -= diffPosTwo;
                         posTwoCurrentCrew = maxPosTwoCrew;
                     }
                 }
@@ -542,7 +545,7 @@ public class CrewRefillGroup : SupplyRefillGroup
                     else
                     {
                         var diffPosOne = maxPosOneCrew - posOneCurrentCrew;
-                        amount -= Mathf.Clamp(diffPosOne - finalDiff, 0, finalDiff);
+                        amount -= diffPosOne;
                         posOneCurrentCrew = maxPosOneCrew;
                     }
                 }
@@ -555,7 +558,7 @@ public class CrewRefillGroup : SupplyRefillGroup
                 else if (amount > 0)
                 {
                     var diffFlag = maxFlagCrew - flagCurrentCrew;
-                    amount -= Mathf.Clamp(diffFlag - finalDiff, 0, finalDiff);
+                    amount -= diffFlag;
                     flagCurrentCrew = maxFlagCrew;
                 }
 
@@ -587,7 +590,7 @@ public class CrewRefillGroup : SupplyRefillGroup
                     else
                     {
                         var diffPosTwo = posTwoCurrentCrew - minPosTwoCrew;
-                        amount -= Mathf.Clamp(diffPosTwo - finalDiff, 0, finalDiff);
+                        amount -= diffPosTwo;
                         posTwoCurrentCrew = minPosTwoCrew;
                     }
                 }
@@ -602,7 +605,7 @@ public class CrewRefillGroup : SupplyRefillGroup
                     else
                     {
                         var diffPosOne = posOneCurrentCrew - minPosOneCrew;
-                        amount -= Mathf.Clamp(diffPosOne - finalDiff, 0, finalDiff);
+                        amount -= diffPosOne;
                         posOneCurrentCrew = minPosOneCrew;
                     }
                 }
@@ -615,8 +618,15 @@ public class CrewRefillGroup : SupplyRefillGroup
                 else if (amount > 0)
                 {
                     var diffFlag = flagCurrentCrew - minFlagCrew;
-                    amount -= Mathf.Clamp(diffFlag - finalDiff, 0, finalDiff);
+                    amount -= diffFlag;
                     flagCurrentCrew = minFlagCrew;
+                }
+
+                // Nothing more can be taken once every ship is at its minimum.
+                if (flagCurrentCrew == minFlagCrew && (posOne == null || posOneCurrentCrew == minPosOneCrew) &&
+                    (posTwo == null || posTwoCurrentCrew == minPosTwoCrew))
+                {
+                    break;
                 }
             } while (amount > 0 && !StopReducingCrewConditions(amount));
         }
@@ -633,7 +643,7 @@ public class CrewRefillGroup : SupplyRefillGroup
             var truCrewAfterSub = flagCurrentCrew + posOneCurrentCrew + posTwoCurrentCrew;
             // The loop stops once the remaining reduction would take the total below the starting
             // crew.
-            return remainingCrew - truCrewAfterSub < minCapAmount;
+            return truCrewAfterSub - remainingCrew < minCapAmount;
     }
 
     private bool StopIncreasingCrewConditions(int remainingCrew)
