@@ -18,7 +18,7 @@ public class DebugCanvas : MonoBehaviour
 
     private void Start()
     {
-        Destroy(this.gameObject);
+        if (inst != this) Destroy(this.gameObject);
 
         ShowDps(false);
     }
