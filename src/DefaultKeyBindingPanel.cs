@@ -77,15 +77,16 @@ public class DefaultKeyBindingPanel : AbstractSettingPanel
             currentTab--;
         }
         // Wraps around: past the last page goes back to General, and before General goes to the
-        // last page, so only as many tabs as bindingUi has pages can be reached.
-        if ((int)currentTab > bindingUi.Length - 1)
+        // last page; with QuickCheat off the last (Debug) page is treated as hidden.
+        int lastIndex = DebugConsoleManager.Inst.QuickCheat ? bindingUi.Length - 1 : bindingUi.Length - 2;
+        if ((int)currentTab > lastIndex)
         {
             currentTab = KeyBindingTab.General;
         }
         else if ((int)currentTab < 0)
         {
 
-            currentTab = (KeyBindingTab)bindingUi.Length - 1;
+            currentTab = (KeyBindingTab)lastIndex;
         }
 
         GameObject nowTab = bindingUi[(int)currentTab];
@@ -114,6 +115,7 @@ public class DefaultKeyBindingPanel : AbstractSettingPanel
     {
 
         GameObject nowTab = bindingUi[index];
+        currentTab = (KeyBindingTab)index;
         if (currentbindingUi != null)
         {
             currentbindingUi.SetActive(false);
