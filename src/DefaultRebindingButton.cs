@@ -464,6 +464,7 @@ public class DefaultRebindingButton : MonoBehaviour
                 int compositeBindingIndex = defaultBindingIndex + i + 2;
                 action.RemoveBindingOverride(compositeBindingIndex);
             }
+            action.RemoveBindingOverride(defaultBindingIndex);
         }
         else
         {
