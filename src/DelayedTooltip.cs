@@ -104,6 +104,8 @@ public class DelayedTooltip : MonoBehaviour
             // above zero, so the show happens here.
             if (currentDelayDisplay == 0.0f)
             {
+                onStartDisplay?.Invoke();
+                onStartDisplay = null;
                 rectTransform.position = Mouse.current.position.ReadValue();
                 rectTransform.anchoredPosition += offset;
                 if (!dontTouchCanvasVisibility)
