@@ -77,6 +77,11 @@ public class DisplayManager : AbstractSettingPanel
         ApplySetting();
 
     }
+    private void OnDestroy()
+    {
+        GameMenuEvents.OnclickApplySetting -= FetchSettingValues;
+    }
+
     protected override void OnOpenPopUp()
     {
         FetchSettingValues();
