@@ -26,8 +26,8 @@ public class DpsDebug : MonoBehaviour
 
     TextMeshProUGUI text;
     /// <summary>
-    /// Before the first Reset startTimeStamp is -1 and pendingVal starts at -1, so the first figure
-    /// is offset by one.
+    /// Before the first Reset startTimeStamp is -1 and pendingVal starts at -1; Reset clears both
+    /// sums.
     /// </summary>
     float startTimeStamp = -1f;
     float accumVal = -1f;
@@ -73,6 +73,7 @@ public class DpsDebug : MonoBehaviour
     public void Reset()
     {
         accumVal = 0;
+        pendingVal = 0;
         startTimeStamp = Time.time;
     }
 
