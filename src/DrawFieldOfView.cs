@@ -111,9 +111,9 @@ public class DrawFieldOfView : MonoBehaviour
 			float uv_start = (l_angle - start_angle) / ( end_angle - start_angle );
 			float uv_end = (r_angle - start_angle) / ( end_angle - start_angle );
 			uv [t_i] 	= new Vector2 (uv_start,0);
-			uv [f_i] 	= new Vector2 (uv_end ,1);
+			uv [f_i] 	= new Vector2 (uv_start ,1);
 			uv [b_i] 	= new Vector2 (uv_end,1);	
-			uv [bf_i	] 	= new Vector2 (uv_start,0);
+			uv [bf_i	] 	= new Vector2 (uv_end,0);
 
 			l_angle += interval;
 			r_angle += interval;
