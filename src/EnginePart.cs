@@ -21,6 +21,8 @@ public class EnginePart : BaseExplosionPart
     private int finalManeuverPropulsion;
     
     private int bonusRepairPerSec;
+    private int baseBonusRepairPerSec;
+    private float baseDrivePrimingTime;
 
     public int BasePropulsion { get { return basePropulsion; } set { basePropulsion = value; } }
     public int BaseTorque { get { return baseTorque; } set { baseTorque = value; } }
@@ -30,10 +32,10 @@ public class EnginePart : BaseExplosionPart
     public int FinalTorque { get { return finalTorque; } set { finalTorque = value; } }
     public int FinalManeuverPropulsion { get { return finalManeuverPropulsion; } set { finalManeuverPropulsion = value; } }
 
-    public int BonusRepairPerSec { get { return bonusRepairPerSec; } set { bonusRepairPerSec = value; } }
+    public int BonusRepairPerSec { get { return bonusRepairPerSec; } set { bonusRepairPerSec = value; baseBonusRepairPerSec = value; } }
 
     public float DriveReadyingTime { get { return driveReadyingTime; } set { driveReadyingTime = value; } }
-    public float DrivePrimingTime { get { return drivePrimingTime; } set { drivePrimingTime = value; } }
+    public float DrivePrimingTime { get { return drivePrimingTime; } set { drivePrimingTime = value; baseDrivePrimingTime = value; } }
     public float AccelerationFactor { get { return accelerationFactor; } set { accelerationFactor = value; } }
     public float MaxCruisingDriveFactor { get { return maxCruisingDriveFactor; } set { maxCruisingDriveFactor = value; } }
 
@@ -62,8 +64,10 @@ public class EnginePart : BaseExplosionPart
         finalManeuverPropulsion = baseManeuverPropulsion;
         finalTorque = baseTorque;
 
-        // Repair and priming time are not reset first, so they accumulate each time this runs. If
+        // Repair and priming time restart from the values last set through their properties. If
         // repair starts at 0 and the flat bonus is 0, the percent bonus adds nothing.
+        bonusRepairPerSec = baseBonusRepairPerSec;
+        drivePrimingTime = baseDrivePrimingTime;
         bonusRepairPerSec += (int)skillSystem.PartActiveDriveRepairPerSecAmount;
         bonusRepairPerSec += (int)(skillSystem.PartActiveDriveRepairPerSecPercent / 100 * bonusRepairPerSec);
 
