@@ -158,7 +158,10 @@ public class FacilityButton : MonoBehaviour
         {
             requirdText.text = "";
             upgradeResourcesGrpObj.SetActive(true);
-            upgradeButton.interactable = true;
+            if (expansionItemList != null)
+                ReloadUpgradeButton();
+            else
+                upgradeButton.interactable = true;
         }
     }
 
