@@ -45,11 +45,12 @@ public class FacilityConnectionListType : DataboxType
     }
 
     /// <summary>
-    /// The list is copied so the caller's list stays separate. InitValue is left unset.
+    /// The list is copied so the caller's list stays separate. InitValue gets its own copy.
     /// </summary>
     public FacilityConnectionListType(List<Facilities.FacilityConnectionTypes> _ls)
     {
         _lsFacilityConnection = new List<Facilities.FacilityConnectionTypes>(_ls);
+        InitValue = new List<Facilities.FacilityConnectionTypes>(_ls);
     }
 
     public override void DrawEditor()
@@ -81,13 +82,14 @@ public class FacilityConnectionListType : DataboxType
     public override void Convert(string _value)
     {
         string[] temp = _value.Split(char.Parse(","));
-        Value = new List<Facilities.FacilityConnectionTypes>();
+        List<Facilities.FacilityConnectionTypes> parsed = new List<Facilities.FacilityConnectionTypes>();
         for (int i = 0; i < temp.Length; i++)
         {
             Facilities.FacilityConnectionTypes _type;
             Enum.TryParse(temp[i], out _type);
-            Value.Add(_type);
+            parsed.Add(_type);
         }
+        Value = parsed;
 
         // The imported entries also become the starting list.
         InitValue = new List<Facilities.FacilityConnectionTypes>(Value);
