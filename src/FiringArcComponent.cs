@@ -169,6 +169,23 @@ public class FiringArcComponent : MonoBehaviour
         lineSizeProperty = Shader.PropertyToID("_LineSize");
     }
 
+    private void OnDestroy()
+    {
+        if (rt)
+        {
+            rt.Release();
+            Destroy(rt);
+        }
+        if (drawMatInst)
+        {
+            Destroy(drawMatInst);
+        }
+        if (displayMatInst)
+        {
+            Destroy(displayMatInst);
+        }
+    }
+
     private void OnValidate()
     {
         if (test && Application.isPlaying)
