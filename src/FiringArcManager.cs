@@ -117,9 +117,12 @@ public class FiringArcManager : MonoBehaviour
         if (airship == null)
             return;
         
-        // Duplicate calls for the same ship take another free slot, since nothing checks for an
-        // existing binding.
-        FiringArcComponent fac = GetUnoccupyFiringArc();
+        // Duplicate calls for the same ship unbind and rebind the slot already bound to it.
+        FiringArcComponent fac = GetFiringArcWithBindedShip(airship);
+        if (fac != null)
+            fac.UnbindShip();
+        else
+            fac = GetUnoccupyFiringArc();
 
         if (fac == null)
             return;
