@@ -29,7 +29,7 @@ public class FiringChainWithDetailPanel : MonoBehaviour
 
     private Airship tmpAirship;
     /// <summary>
-    /// These maxima are never reset, so arcs only grow across refreshes and airships.
+    /// These maxima are reset on each refresh of the arcs and potency.
     /// </summary>
     private int bowMaxArc = 0;
     private int portMaxArc = 0;
@@ -175,6 +175,10 @@ public class FiringChainWithDetailPanel : MonoBehaviour
         missilePotency = 0.0f;
         torpedoPotency = 0.0f;
         minePotency = 0.0f;
+        bowMaxArc = 0;
+        portMaxArc = 0;
+        starboardMaxArc = 0;
+        sternMaxArc = 0;
 
         // Section potencies are cut to int; a side whose value is below 1 gets its arc hidden.
         var potencyBow = (int)tmpAirship.PerformanceSystem.GetFinalPotencyOfSection(OrientationTypes.Bow);
