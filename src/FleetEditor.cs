@@ -312,7 +312,7 @@ public class FleetEditor : MonoBehaviour
 
         for (int i = 0; i < shipInFleet.Count; i++)
         {
-            if (!FleetDataManager.Inst.GetIsObsolete(i))
+            if (shipInFleet[i] != null)
             {
                 RectTransform rt = Instantiate(shipSlotTemplate);
                 rt.SetParent(shipSlotParent, false);
@@ -503,6 +503,7 @@ public class FleetEditor : MonoBehaviour
 
             case State.ShipSelection:
                 // selectingShipSelection is -1 until a toggle is turned on in the ship picker.
+                if (selectingShipSelection == -1) return;
                 shipInFleet[selectingShip].shipID = selectingShipSelection;
                 // Redraws the edit panel so the new ship or behaviour shows before returning to
                 // it.
@@ -512,6 +513,7 @@ public class FleetEditor : MonoBehaviour
 
             case State.AISelection:
                 // selectingAI is "" until a behaviour toggle is turned on.
+                if (string.IsNullOrEmpty(selectingAI)) return;
                 shipInFleet[selectingShip].AIBehavior = selectingAI;
                 AssignFleetData();
                 ChangeState(State.FleetEditor);
@@ -720,6 +722,7 @@ public class FleetEditor : MonoBehaviour
 
         // Saving immediately makes the new fleet exist in local data before any edits are made.
         SaveFleetData();
+        fleetID = FleetDataManager.Inst.GetFleetIDList().ToArray<string>();
         AssignFleetData();
 
         ChangeState(State.FleetEditor);
