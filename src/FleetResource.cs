@@ -92,23 +92,23 @@ public class FleetResource {
 
 	/// <summary>
 	/// fleet[0] is taken as the player's ship for alerts and events, so the list must be non-empty
-	/// and start with it. IsInitialized is set only after both calculations, so
-	/// RecalculateFleetResourceRemain runs here only once a prior initialization has set the flag.
+	/// and start with it. IsInitialized is set before the recalculation, so
+	/// RecalculateFleetResourceRemain rebuilds the pool here on every initialization.
 	/// </summary>
 	public void InitializeFleet(List<Airship> fleet, UnityAction callback = null) {
 		fleetAirship = fleet;
 		playerAirship = fleet[0];
 
 		CalculateTotalFleetResourceCapacity();
+		IsInitialized = true;
 		RecalculateFleetResourceRemain();
 
-		IsInitialized = true;
 		callback?.Invoke();
 	}
 
 	/// <summary>
-	/// Resets and re-sums all capacity totals over the fleet. totalFleetMaterialConsumption is not
-	/// reset, so each call adds the fleet's consumption again. currentFleetCrew is filled from crew
+	/// Resets and re-sums all capacity totals over the fleet, including
+	/// totalFleetMaterialConsumption. currentFleetCrew is filled from crew
 	/// capacity, not the crew aboard; UpdateCurrentFleetCrewAmount sums the actual crew.
 	/// </summary>
 	public void CalculateTotalFleetResourceCapacity() {
@@ -116,6 +116,7 @@ public class FleetResource {
 			return;
 
 		totalFleetMaterialCapacity = 0;
+		totalFleetMaterialConsumption = 0;
 		totalFleetFuelCapacity = 0;
 		totalFleetAmmoCapacity = 0;
 		totalFleetCrewCapacity = 0;
