@@ -42,11 +42,12 @@ public class FloatListType : DataboxType
     }
 
     /// <summary>
-    /// The list is copied, and InitValue is left unset by this constructor.
+    /// The list is copied, and InitValue starts as a separate copy of the same list.
     /// </summary>
     public FloatListType(List<float> _ls)
     {
         _lsfloat = new List<float>(_ls);
+        InitValue = new List<float>(_ls);
     }
 
     public override void DrawEditor()
@@ -113,11 +114,12 @@ public class FloatListType : DataboxType
     public override void Convert(string _value)
     {
         string[] temp = _value.Split(char.Parse(","));
-        Value = new List<float>();
+        List<float> parsed = new List<float>();
         for (int i = 0; i < temp.Length; i++)
         {
-            Value.Add(float.Parse(temp[i]));
+            parsed.Add(float.Parse(temp[i]));
         }
+        Value = parsed;
 
         // The imported entries also become the starting list.
         InitValue = new List<float>(Value);
