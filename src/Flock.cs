@@ -121,7 +121,7 @@ public partial class Flock : MonoBehaviour
         }
 
         float deltaTime = Time.deltaTime;
-        cacheTransform.Translate(deltaTime * moveSpeed * cacheForward);
+        cacheTransform.Translate(deltaTime * moveSpeed * cacheForward, Space.World);
 
         // timer goes from 0 to 1 over 1/changeSpeed seconds. Lerp clamps, so once past 1 the
         // weight stays at the target.
