@@ -6,6 +6,7 @@ public class FlockController : MonoBehaviour
 {
     public BoidSpawner boidSpawner;
     private readonly List<GameObject> obstacles = new List<GameObject>();
+    private bool obstaclesShared;
 
     public enum SpawnMode
     {
@@ -16,8 +17,9 @@ public class FlockController : MonoBehaviour
 
     private void Start()
     {
-        // Copies whatever the list holds at Start. Obstacles added later are not copied.
+        // Copies whatever the list holds at Start. Obstacles added later are passed on as they spawn.
         boidSpawner.obstacles.AddRange(obstacles);
+        obstaclesShared = true;
 
         boidSpawner.Spawn();
     }
@@ -43,7 +45,16 @@ public class FlockController : MonoBehaviour
         {
             GameObject obstacle = ObjectPoolManager.instance.SpawnPooledObject("Obstacles");
             obstacle.transform.position = hitInfo.point;
-            obstacles.Add(obstacle);
+            AddObstacle(obstacle);
+        }
+    }
+
+    private void AddObstacle(GameObject obstacle)
+    {
+        obstacles.Add(obstacle);
+        if (obstaclesShared)
+        {
+            boidSpawner.obstacles.Add(obstacle);
         }
     }
 
@@ -57,26 +68,26 @@ public class FlockController : MonoBehaviour
         {
             GameObject go = ObjectPoolManager.instance.SpawnPooledObject("Obstacles");
             go.transform.position = new Vector3(0.35f * x, 0.0f, -4.8f);
-            obstacles.Add(go);
+            AddObstacle(go);
         }
         for (int x = -25; x <= 25; x++)
         {
             GameObject go = ObjectPoolManager.instance.SpawnPooledObject("Obstacles");
             go.transform.position = new Vector3(0.35f * x, 0.0f, 4.8f);
-            obstacles.Add(go);
+            AddObstacle(go);
         }
 
         for (int z = -15; z <= 15; z++)
         {
             GameObject go = ObjectPoolManager.instance.SpawnPooledObject("Obstacles");
             go.transform.position = new Vector3(-8.7f, 0.0f, 0.35f * z);
-            obstacles.Add(go);
+            AddObstacle(go);
         }
         for (int z = -15; z <= 15; z++)
         {
             GameObject go = ObjectPoolManager.instance.SpawnPooledObject("Obstacles");
             go.transform.position = new Vector3(8.7f, 0.0f, 0.35f * z);
-            obstacles.Add(go);
+            AddObstacle(go);
         }
     }
 }
