@@ -1472,38 +1472,36 @@ public class GameManager : MonoBehaviour {
       // none here.
       for (int i = 0; i < enemyShipBattleRecords.Count; i++) {
         if (enemyShipBattleRecords[i].shipState == BattleResultShipState.Surrendered) {
-          // Integer division: each ship's crew capacity is divided by the fleet total before
-          // multiplying, so with capacities 40 of 100 the share is 0 and only a ship holding the
-          // whole fleet capacity yields its crew.
-          int crewAmount = enemyAirships[i].PerformanceSystem.TotalCrewCapacity /
+          // Each ship's share of the fleet crew follows its share of the fleet crew capacity, so a
+          // ship with 40 of 100 capacity takes 40 percent of the current fleet crew.
+          int crewAmount = (int) ((float) enemyAirships[i].PerformanceSystem.TotalCrewCapacity /
                            enemyFleetResource.TotalFleetCrewCapacity *
-                           enemyFleetResource.CurrentFleetCrew;
+                           enemyFleetResource.CurrentFleetCrew);
           // Base 5 percent of the crew share joins the player; crew has no officer percent bonus
           // here, only the flat JoiningCrew amount added later.
           enemySupplies.crew += Mathf.RoundToInt(crewAmount * suppliesBaseValue / 100);
 
-          // Same integer order as the crew share: storage 50 over capacity 200 gives 0, so fuel is
-          // taken only when one ship holds all the fleet's fuel capacity.
-          int fuel = enemyAirships[i].PerformanceSystem.TotalFuelStorage /
+          // Same proportional share as the crew: storage 50 over capacity 200 takes a quarter of
+          // the fleet's fuel.
+          int fuel = (int) ((float) enemyAirships[i].PerformanceSystem.TotalFuelStorage /
                      enemyFleetResource.CurrentFleetFuelCapacity *
-                     enemyFleetResource.CurrentFleetFuel;
+                     enemyFleetResource.CurrentFleetFuel);
           enemySupplies.fuel += Mathf.RoundToInt(fuel * (suppliesBaseValue + bonusFuelPercent) / 100);
 
           enemySupplies.morale +=
               Mathf.RoundToInt(enemyAirships[i].ResourceSystem.GetCurrentMorale() * suppliesBaseValue / 100);
 
-          // Ammo share uses the same integer order and so is 0 unless this ship's current ammo
-          // storage equals the fleet ammo capacity.
-          int ammo = enemyAirships[i].PerformanceSystem.CurrentAmmoStorage /
+          // Ammo share follows this ship's current ammo storage over the fleet ammo capacity.
+          int ammo = (int) ((float) enemyAirships[i].PerformanceSystem.CurrentAmmoStorage /
                      enemyFleetResource.CurrentFleetAmmoCapacity *
-                     enemyFleetResource.CurrentFleetAmmo;
+                     enemyFleetResource.CurrentFleetAmmo);
           enemySupplies.ammo += Mathf.RoundToInt(ammo * (suppliesBaseValue + bonusAmmoPercent) / 100);
 
-          // Material share follows the same integer order, with the same zero result for any ship
-          // holding less than the whole capacity.
-          int material = enemyAirships[i].PerformanceSystem.TotalMaterialStorage /
+          // Material share follows the same proportion of this ship's storage to the fleet
+          // capacity.
+          int material = (int) ((float) enemyAirships[i].PerformanceSystem.TotalMaterialStorage /
                          enemyFleetResource.CurrentFleetMaterialCapacity *
-                         enemyFleetResource.CurrentFleetMaterial;
+                         enemyFleetResource.CurrentFleetMaterial);
 
           enemySupplies.material += Mathf.RoundToInt(material *
                                                      (suppliesBaseValue + bonusMaterialPercent) / 100);
@@ -1517,18 +1515,18 @@ public class GameManager : MonoBehaviour {
           // Negative percent, so the following Add calls take supplies away for each ally that
           // ended the battle out of reach.
           float missingSupplyBase = -30;
-          // Int storage divided by int capacity truncates first; with base -30, a ship holding all
-          // 300 fuel capacity and 120 current fuel gives 1 * 120 * -30 / 100 = -36.
+          // The ship's share of the fleet's storage capacity; with base -30, a ship holding 100 of
+          // 300 fuel capacity and 120 current fuel gives 100 / 300 * 120 * -30 / 100 = -12.
           var fuelShortage = Mathf.RoundToInt(
-              playerAirships[i].PerformanceSystem.TotalFuelStorage /
+              (float) playerAirships[i].PerformanceSystem.TotalFuelStorage /
               playerFleetResource.CurrentFleetFuelCapacity * playerFleetResource.CurrentFleetFuel *
               missingSupplyBase / 100);
-          var ammoShortage = Mathf.RoundToInt(playerAirships[i].PerformanceSystem.CurrentAmmoStorage /
+          var ammoShortage = Mathf.RoundToInt((float) playerAirships[i].PerformanceSystem.CurrentAmmoStorage /
                                               playerFleetResource.CurrentFleetAmmoCapacity *
                                               playerFleetResource.CurrentFleetAmmo * missingSupplyBase /
                                               100);
           var materialShortage = Mathf.RoundToInt(
-              playerAirships[i].PerformanceSystem.TotalMaterialStorage /
+              (float) playerAirships[i].PerformanceSystem.TotalMaterialStorage /
               playerFleetResource.CurrentFleetMaterialCapacity * playerFleetResource.CurrentFleetMaterial *
               missingSupplyBase / 100);
           playerFleetResource.AddFuel(fuelShortage);
@@ -1561,8 +1559,7 @@ public class GameManager : MonoBehaviour {
 
       for (int i = 0; i < crewSpaceList.Count; i++) {
         // Fills ships in list order: with space [5, 20, 10] and 12 crew, the flagship gets 5, the
-        // first escort gets 7, and the third still gets the remaining 7 because growedCrew is not
-        // reduced in the else branch.
+        // first escort gets 7, and the third gets none because the else branch uses up the rest.
         if (growedCrew >= crewSpaceList[i]) {
           // Index 1 and 2 map to escort pointers 0 and 1; a null pointer or ship there skips the
           // add but still consumes the crew in the branch below.
@@ -1585,6 +1582,7 @@ public class GameManager : MonoBehaviour {
           else if (i == 2 && PlayerManager.Inst.Airship.GetEscortShipsPointer()[1] != null &&
                    PlayerManager.Inst.Airship.GetEscortShipsPointer()[1].GetShip() != null)
             PlayerManager.Inst.Airship.GetEscortShipsPointer()[1].GetShip().ResourceSystem.AddCrew(growedCrew);
+          growedCrew = 0;
         }
       }
     }
