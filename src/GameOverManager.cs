@@ -69,7 +69,7 @@ public class GameOverManager : MonoBehaviour
 	{
         // Only one load may run; a second request stops the first before it finishes.
         if (transitioningToGameplay != null)
-            StopCoroutine(transitioningToGameplay);
+            StopAllCoroutines();
 
         transitioningToGameplay = StartCoroutine(OnClickLoadGame(slot, callback));
     }
@@ -119,8 +119,8 @@ public class GameOverManager : MonoBehaviour
 	}
 
     /// <summary>
-    /// Runs the same teardown as OnClickLoadGame but is not tracked, so a later LoadGame cannot
-    /// stop it.
+    /// Runs the same teardown as OnClickLoadGame but is not tracked; a later LoadGame stops it
+    /// only when a tracked load is also running.
     /// </summary>
     private void LoadAutoSave()
     {
