@@ -103,6 +103,11 @@ public class GamePlaySettingPanel : AbstractSettingPanel
         GameMenuEvents.OnclickApplySetting += FetchSettingValue;
     }
 
+    private void OnDestroy()
+    {
+        GameMenuEvents.OnclickApplySetting -= FetchSettingValue;
+    }
+
     protected override void OnOpenPopUp()
     {
         FetchSettingValue();
