@@ -124,7 +124,7 @@ public abstract class GenericPart : GridItem
         finalDamageResistance = baseDamageResistance + (int)skillSystem.AllPartDamageResistancePercent;
 
         // Extra
-        partDestructionCrewLostBonus += (int)skillSystem.PartDestructionCrewLostAmount;
+        partDestructionCrewLostBonus = (int)skillSystem.PartDestructionCrewLostAmount;
     }
 
     // Default condition modify, can be override for more advance or extra modification
