@@ -31,9 +31,9 @@ public class HomingMissileWeaponPart : WeaponPart
         finalRange += (int)(finalRange * skillSystem.WeaponMissileRangePercent / 100);
 
         finalCooldownBetweenVolley += skillSystem.WeaponMissileReloadSpeedAmount;
-        // The percent part of reload time is cut to an int, so a fraction of a second from the
-        // percent is lost. Example: 3.5 s at +10% adds 0, not 0.35.
-        finalCooldownBetweenVolley += (int)(finalCooldownBetweenVolley * skillSystem.WeaponMissileReloadSpeedPercent / 100);
+        // The percent part of reload time keeps its fraction of a second.
+        // Example: 3.5 s at +10% adds 0.35.
+        finalCooldownBetweenVolley += finalCooldownBetweenVolley * skillSystem.WeaponMissileReloadSpeedPercent / 100;
     }
 
 	/// <summary>
