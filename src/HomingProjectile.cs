@@ -212,14 +212,14 @@ public class HomingProjectile : GenericProjectile
     {
         // 1. 감지 거리 이내인지 체크
         Vector3 shooterToTarget = targetPos - pos;
-        // Range here uses finalRange, while the arc test uses SensorRange halved.
+        // Range here uses finalRange, while the arc test uses SensorArc halved.
         if (shooterToTarget.sqrMagnitude > finalRange * finalRange)
         {
             return -1;
         }
         // 2. 감지 각도 이내인지 체크
         float angle = Vector3.Angle(shooterToTarget, forward);
-        if (angle <= SensorRange * 0.5f)
+        if (angle <= SensorArc * 0.5f)
         {
             return angle;
         }
