@@ -66,6 +66,12 @@ public class IconStatusPanel : MonoBehaviour {
 
     void Update() => UpdateShipStatus();
 
+    private void OnDestroy() {
+        if (playerShip != null) {
+            playerShip.ShipEventSystem.onSupplyCrateAmountUpdated -= UpdatePlayerSupplyCrateAmountText;
+        }
+    }
+
     /// <summary>
     /// Method to update the Status panel
     /// </summary>
