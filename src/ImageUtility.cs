@@ -130,7 +130,7 @@ internal class ImageUtility
                 {
                     for (int ox = -1; ox < 2; ox++)
                     {
-                        if (CheckBoundary(x + ox, y + oy, resolution))
+                        if (CheckBoundary(x + ox, y + oy, resolution + 2))
                         {
                             // Only the red channel is read, so the output is grey.
                             sum += colorMap2D[y + oy, x + ox].r * convMatrix[oy + 1, ox + 1];
@@ -269,7 +269,7 @@ internal class ImageUtility
         Pixel p2 = new Pixel(0,0);
         Pixel p3 = new Pixel(0,0);
         // sort pixel
-        if (pa.x < pc.x && pb.x < pc.x)
+        if (pa.x <= pc.x && pb.x <= pc.x)
         {
             if(pa.x < pb.x)
             {
@@ -284,7 +284,7 @@ internal class ImageUtility
                 p3 = pc;
             }
         }
-        else if (pa.x < pb.x && pc.x < pb.x)
+        else if (pa.x <= pb.x && pc.x <= pb.x)
         {
             if (pa.x < pc.x)
             {
