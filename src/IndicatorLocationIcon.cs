@@ -83,6 +83,15 @@ public class IndicatorLocationIcon : MonoBehaviour
         }
     }
 
+    private void OnEnable()
+    {
+        // A slide cut short by deactivation resumes from where it stopped.
+        if (adjustLayoutCr != null)
+        {
+            adjustLayoutCr = StartCoroutine(AdjustLayoutCoroutine(layoutState));
+        }
+    }
+
     private void Init()
     {
         cacheBlockedStr = "<color=#aaaaaa><sprite name=\"Blocked\" color=#aaaaaa> " + LocalizationManager.Inst.GetLocalizedValue("travel_activity_blocked") + "</color>";
