@@ -345,7 +345,7 @@ public class IndustryProductionManager : MonoBehaviour
         if (PlayerManager.Inst.Inventory.GetCurrency("currency1") < order.inputCost)
             return false;
 
-        List<PlayerData.Inventory.ItemSaveData> portStorage = PlayerManager.Inst.Inventory.GetItemInLocation(new PlayerData.Inventory.ItemLocation(order.location, order.locationId));
+        List<PlayerData.Inventory.ItemSaveData> portStorage = PlayerManager.Inst.Inventory.GetItemInLocation(new PlayerData.Inventory.ItemLocation(order.inputLocation, order.inputLocationId));
         List<int> finalItemUUIDList = new List<int>();
         List<bool> requestInputMaterialsIsCalculateQuality = new List<bool>();
         for (int i = 0; i < order.requestInputMaterialsID.Count; i++) 
