@@ -81,9 +81,11 @@ public class InteractionButton : MonoBehaviour
         }
         else
         {
-            // Disabling twice in a row caches the blocked sprite, so the original background is
-            // then lost.
-            cacheOriginalBgSprite   = bg.sprite;
+            // The original background is cached only once, so disabling twice in a row keeps it.
+            if(cacheOriginalBgSprite == null)
+            {
+                cacheOriginalBgSprite   = bg.sprite;
+            }
             bg.sprite               = blockedBgSprite;
         }
         // The icon is hidden whenever the button is not interactable.
