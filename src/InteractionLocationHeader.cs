@@ -156,12 +156,12 @@ public class InteractionLocationHeader : MonoBehaviour {
 										}
 										// Facilities with no arrival or departure conditions are
 										// always accessible. Otherwise only the arrival condition
-										// at the chosen index is checked.
+										// at the chosen index is checked, and it must exist.
 										if (facility.Arrivalitemconditions.Count == 0 && facility.Departureitemconditions.Count == 0) {
 											canPlayerAccess = true;
 										}
 										else {
-											if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(facility.Arrivalitemconditions[index])) {
+											if (index < facility.Arrivalitemconditions.Count && PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(facility.Arrivalitemconditions[index])) {
 												canPlayerAccess = true;
 											}
 										}
@@ -268,9 +268,12 @@ public class InteractionLocationHeader : MonoBehaviour {
 			EncounterLocationPoint encLocation = (EncounterLocationPoint)locationPoint;
 			if (encLocation.EncounterType.HasFlag(EncounterLocationPoint.EncounterTypes.BATTLE) || encLocation.EncounterType.HasFlag(EncounterLocationPoint.EncounterTypes.TRADE)) {
 				List<string> statusIconinfo = FleetDataManager.Inst.GetStatusIconinfo(encLocation.EncounterData.Fleetid);
-				// With no status icons the method returns early, and slots from a previous
-				// location are left as they were.
+				// With no status icons every slot is hidden and the method returns early.
 				if (statusIconinfo.Count <= 0) {
+					var emptyIcons = perkIconTemp.transform.parent;
+					for (int i = 0; i < emptyIcons.childCount; i++) {
+						emptyIcons.GetChild(i).gameObject.SetActive(false);
+					}
 					return;
 				}
 				var icons = perkIconTemp.transform.parent;
