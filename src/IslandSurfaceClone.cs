@@ -65,7 +65,7 @@ public class IslandSurfaceClone : MonoBehaviour
             }
             else
             {
-                SurfaceFilterGroup[i].sharedMesh = sourceMesh;
+                SurfaceFilterGroup[i].sharedMesh = Instantiate(sourceMesh);
             }
         }
 
