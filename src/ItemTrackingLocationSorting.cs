@@ -167,7 +167,9 @@ public class ItemTrackingLocationSorting : MonoBehaviour
             }
 
             List<string> arrivalAndDepartureConditions = MerchantManager.Inst.GetStoreConditionByID(data.MerchantID);
-            // A facility with no arrival and no departure conditions is always open.
+            data.IsStoreOpened = false;
+            // A facility with no arrival and no departure conditions is always open; otherwise
+            // the arrival condition at the facility index must exist and be met.
             if (data.Arrivalitemconditions.Count == 0 && data.Departureitemconditions.Count == 0)
             {
                 data.IsStoreOpened = true;
@@ -184,14 +186,14 @@ public class ItemTrackingLocationSorting : MonoBehaviour
                         data.IsStoreOpened = true;
                         break;
                     }
-                    else if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(arrivalAndDepartureConditions[i]) && PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(data.Arrivalitemconditions[data.FacilityIndex]))
+                    else if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(arrivalAndDepartureConditions[i]) && data.FacilityIndex < data.Arrivalitemconditions.Count && PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(data.Arrivalitemconditions[data.FacilityIndex]))
                     {
                         data.IsStoreOpened = true;
                         break;
                     }
                 }
             }
-            else if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(data.Arrivalitemconditions[data.FacilityIndex]))
+            else if (data.FacilityIndex < data.Arrivalitemconditions.Count && PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(data.Arrivalitemconditions[data.FacilityIndex]))
             {
                 data.IsStoreOpened = true;
             }
@@ -573,7 +575,7 @@ public class ItemTrackingLocationSorting : MonoBehaviour
                                             break;
                                         }
                                         else if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(arrivalAndDepartureConditions[i])
-                                            && PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(arrivalData.Arrivalitemconditions[getMerchantIdIndex]))
+                                            && getMerchantIdIndex < arrivalData.Arrivalitemconditions.Count && PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(arrivalData.Arrivalitemconditions[getMerchantIdIndex]))
                                         {
                                             storeIndex = i;
                                             isStoreOpened = true;
@@ -581,7 +583,7 @@ public class ItemTrackingLocationSorting : MonoBehaviour
                                         }
                                     }
                                 }
-                                else if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(arrivalData.Arrivalitemconditions[getMerchantIdIndex]))
+                                else if (getMerchantIdIndex < arrivalData.Arrivalitemconditions.Count && PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(arrivalData.Arrivalitemconditions[getMerchantIdIndex]))
                                 {
                                     isStoreOpened = true;
                                 }
