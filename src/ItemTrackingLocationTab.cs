@@ -70,7 +70,7 @@ public class ItemTrackingLocationTab : MonoBehaviour
         {
             isInitialized = false;
         }
-        if (gameObject.activeInHierarchy)
+        if (gameObject.activeSelf)
         {
             gameObject.SetActive(false);
         }
