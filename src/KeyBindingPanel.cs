@@ -58,9 +58,9 @@ public class KeyBindingPanel : AbstractSettingPanel
     {
         startingConfigurationData = StartingConfigurationData.LoadData();
         // Replaces whatever was set in the inspector with every rebinding button under this panel,
-        // including inactive ones not found here.
-        rebindingKeys = GetComponentsInChildren<RebindingButton>();
-        rebindingModifierKeys = GetComponentsInChildren<RebindingModifierButton>();
+        // including inactive ones.
+        rebindingKeys = GetComponentsInChildren<RebindingButton>(true);
+        rebindingModifierKeys = GetComponentsInChildren<RebindingModifierButton>(true);
 
         GetScrollRects();
     }
@@ -210,6 +210,7 @@ public class KeyBindingPanel : AbstractSettingPanel
         targetTrans.PlayTransitionIn();
 
         currentTransition = targetTrans;
+        currentTab = (KeyBindingTab)index;
 
         UpdateButtonText();
     }
