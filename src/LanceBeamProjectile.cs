@@ -191,6 +191,10 @@ public class LanceBeamProjectile : GenericProjectile
             EnableExplosionDamage = true;
             ProcessBorderExplosion(hit.point);
           }
+          else
+          {
+            EnableExplosionDamage = false;
+          }
         }
 
         // Direct damage goes to a part only when no blast was applied and the shield did not
@@ -233,10 +237,10 @@ public class LanceBeamProjectile : GenericProjectile
           }
           else if (hit.collider.transform.parent.TryGetComponent(out ParasiteFighterShield parasiteFighterShield))
           {
-            // Assumes the ParasiteFighter sits on the same object as its shield component.
-            ParasiteFighter parasiteFighterReference = parasiteFighterShield.GetComponent<ParasiteFighter>();
+            // The fighter is looked up from the shield upward; a shield with no fighter blocks the beam.
+            ParasiteFighter parasiteFighterReference = parasiteFighterShield.GetComponentInParent<ParasiteFighter>();
 
-            if (parasiteFighterReference.CheckShieldCollider(hit.collider, hit.point, this) == false)
+            if (parasiteFighterReference != null && parasiteFighterReference.CheckShieldCollider(hit.collider, hit.point, this) == false)
             {
               parasiteFighterReference.CheckProjectileCoillider(hit.collider, this);
             }
