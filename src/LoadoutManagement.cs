@@ -288,14 +288,16 @@ public class LoadoutManagement : BaseFullScreenPopup
 
 		// Page count is zero-based: with 16 per page, 16 ships give maxPage 0 and 17 give 1. An
 		// empty list gives (0 - 1) / 16, which truncates to 0, so one empty page remains.
-		maxPage = (activeShip.Count - 1) / MAX_PAGE_INVENTORY;
+		int shipsPerPage = currentSelectedShip != ShipSelectedMode.Flagship
+			? MAX_PAGE_INVENTORY - 1
+			: MAX_PAGE_INVENTORY;
+		maxPage = (activeShip.Count - 1) / shipsPerPage;
 		pagingRow.ReloadMaxpage(maxPage, false);
 		
 		for (int i = 0; i < MAX_PAGE_INVENTORY; i++)
 		{
 			// Outside flagship mode, slot 0 of every page is taken by the undo entry, so each such
-			// page lists at most 15 ships. The ship index still adds i, so the ship at position
-			// page*16 is skipped on every page.
+			// page lists at most 15 ships. The ship index is offset past the undo entry.
 			if (currentSelectedShip != ShipSelectedMode.Flagship && i == 0)
 			{
 				// Generate undo button
@@ -303,7 +305,7 @@ public class LoadoutManagement : BaseFullScreenPopup
 			}
 			else
 			{
-				int currentShip = i + pagingRow.CurrentPage * MAX_PAGE_INVENTORY;
+				int currentShip = i - (MAX_PAGE_INVENTORY - shipsPerPage) + pagingRow.CurrentPage * shipsPerPage;
 				// The loop returns at the end of the filtered list, so the last page can hold
 				// fewer than MAX_PAGE_INVENTORY entries.
 				if (currentShip > activeShip.Count - 1)
