@@ -99,6 +99,7 @@ public class LocationInformation : MonoBehaviour
     /// object has started.
     /// </summary>
     private void Start(){
+        tmpFirePowerTextColor = firePowerText.color;
         toggle.onValueChanged.AddListener(ChangeTextColorOnToggle);
     }
     /// <summary>
@@ -398,13 +399,13 @@ public class LocationInformation : MonoBehaviour
 
                                         // A facility with no arrival and no departure item
                                         // conditions is always shown. Otherwise it is shown only
-                                        // when the player meets the arrival condition at the
-                                        // chosen index.
+                                        // when the arrival condition at the chosen index exists
+                                        // and the player meets it.
                                         if (facilityData.Arrivalitemconditions.Count == 0 && facilityData.Departureitemconditions.Count == 0)
                                         {
                                             isShowFacility = true;
                                         } 
-                                        else if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(facilityData.Arrivalitemconditions[conditionIndex]))
+                                        else if (conditionIndex < facilityData.Arrivalitemconditions.Count && PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(facilityData.Arrivalitemconditions[conditionIndex]))
                                         {
                                             isShowFacility = true;
                                         }
@@ -533,7 +534,7 @@ public class LocationInformation : MonoBehaviour
                                         {
                                             isShowFacility = true;
                                         }
-                                        else if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(facilityData.Arrivalitemconditions[conditionIndex]))
+                                        else if (conditionIndex < facilityData.Arrivalitemconditions.Count && PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(facilityData.Arrivalitemconditions[conditionIndex]))
                                         {
                                             isShowFacility = true;
                                         }
@@ -647,7 +648,7 @@ public class LocationInformation : MonoBehaviour
                 }
             }
 
-            List<int> visited = PlayerManager.Inst.Profile.SaveVisitedWarehousePortIDList;
+            List<int> visited = PlayerManager.Inst != null ? PlayerManager.Inst.Profile.SaveVisitedWarehousePortIDList : new List<int>();
             ClearPortFacilityIcons();
             if (visited.Contains(portLocation.BaseId))
             {
@@ -680,7 +681,7 @@ public class LocationInformation : MonoBehaviour
                                         } 
                                         else if (PlayerManager.Inst != null)
                                         {
-                                            if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(facilityData.Arrivalitemconditions[conditionIndex]))
+                                            if (conditionIndex < facilityData.Arrivalitemconditions.Count && PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(facilityData.Arrivalitemconditions[conditionIndex]))
                                             {
                                                 isShowFacility = true;
                                             }
@@ -771,7 +772,7 @@ public class LocationInformation : MonoBehaviour
                 shipAmount.GetChild(i).gameObject.SetActive(true);
             }
         }
-        else if (amount > 6)
+        else if (amount > 5)
         {
             shipAmountN.SetActive(true);
             shipAmountText.text = "X" + amount;
