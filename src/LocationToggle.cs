@@ -178,13 +178,13 @@ public class LocationToggle : MonoBehaviour, IPointerEnterHandler, IPointerExitH
                                 }
 
                                 // Facilities with no item conditions always show. Otherwise the
-                                // arrival condition at the chosen index must be met by the
+                                // arrival condition at the chosen index must exist and be met by the
                                 // inventory.
                                 if(facilityData.Arrivalitemconditions.Count == 0 && facilityData.Departureitemconditions.Count == 0)
                                 {
                                     isIconGenerated = true;
                                 }
-                                else
+                                else if (iconIndex < facilityData.Arrivalitemconditions.Count)
                                 {
                                     //check arrived item condition
                                     string checkedItemCondi = facilityData.Arrivalitemconditions[iconIndex];
