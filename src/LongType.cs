@@ -44,8 +44,10 @@ public class LongType : DataboxType
 
     public override void DrawEditor()
     {
-        // long.Parse throws on empty or non-numeric text, such as a field cleared while typing.
-        _long = long.Parse(GUILayout.TextField(_long.ToString()));
+        // Empty or non-numeric text, such as a field cleared while typing, keeps the current value.
+        long _parsed;
+        if (long.TryParse(GUILayout.TextField(_long.ToString()), out _parsed))
+            _long = _parsed;
     }
 
     public override void DrawInitValueEditor()
@@ -53,7 +55,9 @@ public class LongType : DataboxType
         GUI.color = Color.yellow;
         GUILayout.Label("Init Value:");
         GUI.color = Color.white;
-        InitValue = long.Parse(GUILayout.TextField(InitValue.ToString()));
+        long _parsedInit;
+        if (long.TryParse(GUILayout.TextField(InitValue.ToString()), out _parsedInit))
+            InitValue = _parsedInit;
     }
 
     public override void Reset()
