@@ -816,7 +816,7 @@ public class MainMenuController : AbstractGameModeController
         InputSystemManager.Inst.SetInternalGeneralControl(true);
 
         var tutorialController = SceneController.Inst.GetGameController(tutorialGamemode) as AbstractGameModeController;
-        tutorialController.SetTransitionToGameMode(GameMode.TUTORIAL_COMBAT);
+        tutorialController.SetTransitionToGameMode(tutorialGamemode == GameMode.TUTORIAL_SHIPYARD.ToString() ? GameMode.TUTORIAL_SHIPYARD : GameMode.TUTORIAL_COMBAT);
         tutorialController.AfterSceneTransition();
 
         TriggerTransitionOut();
