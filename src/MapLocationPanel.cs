@@ -51,8 +51,8 @@ public class MapLocationPanel : MonoBehaviour
     private int totalButtonCount;
 
     /// <summary>
-    /// Hides the template so only clones show. The reset handler reactivates every named entry,
-    /// which also brings back non-ports hidden by Port mode, and then recounts pages by mode.
+    /// Hides the template so only clones show. The reset handler reactivates every named entry
+    /// that the current mode shows, and then recounts pages by mode.
     /// </summary>
     public void Init()
     {
@@ -67,7 +67,7 @@ public class MapLocationPanel : MonoBehaviour
             {
                 if (pair.Value.gameObject != null && !pair.Value.gameObject.activeInHierarchy)
                 {
-                    pair.Value.gameObject.SetActive(true);
+                    pair.Value.gameObject.SetActive(GetShowOrHideThisButton(pair.Value));
                 }
             }
             this.pagingRow.ResetCurrentPage();
@@ -113,7 +113,7 @@ public class MapLocationPanel : MonoBehaviour
             // Keys are the location id plus the localized name, so searching also matches id
             // digits, and the match ignores case.
             if (pair.Value.gameObject == null || pair.Value == null) { continue; }
-            if (!pair.Key.ToLower().Contains(value.ToLower()))
+            if (!pair.Key.ToLower().Contains(value.ToLower()) || !GetShowOrHideThisButton(pair.Value))
             {
                 pair.Value.gameObject.SetActive(false);
             }
@@ -162,8 +162,7 @@ public class MapLocationPanel : MonoBehaviour
 
         locationInformations.Add(locationPoint.LocationId, newLocation);
 
-        // The same key must be rebuilt exactly in RemoveLocation, so a language change between add
-        // and remove would leave a stale entry behind.
+        // RemoveLocation finds this key by its entry, so a later language change does not matter.
         string name = locationPoint.LocationId.ToString() + LocalizationManager.Inst.GetLocalizedValue(locationPoint.LocationName);
         locationNameDict.Add(name, newLocation);
 
@@ -224,7 +223,8 @@ public class MapLocationPanel : MonoBehaviour
         {
             LocationInformation location = locationInformations[locationId];
             totalButtonCount--;
-            locationNameDict.Remove(locationId.ToString() + LocalizationManager.Inst.GetLocalizedValue(location.RefLocationPoint.LocationName));
+            string nameKey = locationNameDict.FirstOrDefault(pair => pair.Value == location).Key;
+            if (nameKey != null) { locationNameDict.Remove(nameKey); }
             if (location.RefLocationPoint.Type == AbstractLocationPoint.LocationType.PORT)
             {
                 portButtonCount--;
@@ -263,9 +263,8 @@ public class MapLocationPanel : MonoBehaviour
             {
                 if (element.Value.gameObject.activeInHierarchy)
                 {
-                    // The slot range is compared against the page index rather than page × page
-                    // size.
-                    element.Value.UpdateDistance(currentSlot >= pagingRow.CurrentPage && currentSlot < pagingRow.CurrentPage + MAX_PAGE_LOCATION);
+                    // The slot range starts at page × page size.
+                    element.Value.UpdateDistance(currentSlot >= pagingRow.CurrentPage * MAX_PAGE_LOCATION && currentSlot < pagingRow.CurrentPage * MAX_PAGE_LOCATION + MAX_PAGE_LOCATION);
                 }
                 element.Value.transform.SetSiblingIndex(currentSlot);
                 currentSlot++;
