@@ -140,7 +140,7 @@ public class MerchantPanel : BaseFullScreenPopup
         List<int> keyList = currentTradingItemsData.Keys.ToList();
         for (int i = 0; i < keyList.Count; i++)
         {
-            ItemData itemData = GameItemManager.Inst.GetItemData(currentTradingItemsData[keyList[i]].RefID);
+            ItemData itemData = GameItemManager.Inst.GetItemData(currentTradingItemsData[keyList[i]].RefID ?? currentTradingItemsData[keyList[i]].merchantTransaction.RefID);
             // The match is a case-insensitive substring test on the localized short name, so
             // search follows the player's language.
             if (LocalizationManager.Inst.GetLocalizedValue(itemData.ShortName).ToLower().Contains(value.ToLower()))
@@ -176,9 +176,9 @@ public class MerchantPanel : BaseFullScreenPopup
     {
         currentTradingItemsData = GetSortedItemsDataDict(rawMerchantOffer, playerOfferSection.currentFilter, isDebug);
 
-        // Lookup is by key i, not by position. Keys come from the 0-based counter in SetupMerchant
-        // and survive sorting, so key i is the i-th kept raw offer.
-        for (int i = 0; i < currentTradingItemsData.Count; i++)
+        // Walks the keys, not positions. Keys come from the 0-based counter in SetupMerchant and
+        // survive sorting, so hidden offers dropped by the sort leave gaps.
+        foreach (int i in currentTradingItemsData.Keys.ToList())
         {
             // 999 marks unlimited stock (see SetupMerchant), so it is never reduced by staged
             // purchases.
