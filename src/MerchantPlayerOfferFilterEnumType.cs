@@ -3,11 +3,11 @@ using System;
 using Databox;
 
 /// <summary>
-/// Stores one MerchantPlayerOfferFilter choice. It is registered under the same display name as
-/// ItemEnumType.
+/// Stores one MerchantPlayerOfferFilter choice. It is registered under its own display name,
+/// separate from ItemEnumType.
 /// </summary>
 [Serializable]
-[Databox.DataboxType(Name = "Item Enum Type")]
+[Databox.DataboxType(Name = "Merchant Player Offer Filter Enum Type")]
 public class MerchantPlayerOfferFilterEnumType : DataboxType
 {
     [SerializeField]
