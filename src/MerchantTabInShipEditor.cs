@@ -144,12 +144,12 @@ public class MerchantTabInShipEditor : MonoBehaviour
                         // selects the matching item condition and connection ID.
                         int connectionIndex = data.Arrivalconnectiontypes.IndexOf(FacilityConnectionTypes.Merchant);
                         // A facility with no arrival and no departure conditions is always open;
-                        // otherwise only the arrival condition at the merchant index is checked.
+                        // otherwise the arrival condition at the merchant index must exist and be met.
                         if (data.Arrivalitemconditions.Count == 0 && data.Departureitemconditions.Count == 0)
                         {
                             hasItemCondition = true;
                         }
-                        else if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(data.Arrivalitemconditions[connectionIndex]))
+                        else if (connectionIndex < data.Arrivalitemconditions.Count && PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(data.Arrivalitemconditions[connectionIndex]))
                         {
                             hasItemCondition = true;
                         }
