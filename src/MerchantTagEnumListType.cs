@@ -36,6 +36,7 @@ public class MerchantTagEnumListType : DataboxType
     public MerchantTagEnumListType(List<MerchantTag> _merchantTagList)
     {
         merchantTagList = new List<MerchantTag>(_merchantTagList);
+        InitValue = new List<MerchantTag>(_merchantTagList);
     }
     public override void DrawEditor()
     {
