@@ -36,6 +36,7 @@ public class MoveConditionsListType : DataboxType
     public MoveConditionsListType(List<MoveConditions> _moveConditionsList)
     {
         moveConditionsList = new List<MoveConditions>(_moveConditionsList);
+        InitValue = new List<MoveConditions>(_moveConditionsList);
     }
     public override void DrawEditor()
     {
@@ -63,8 +64,8 @@ public class MoveConditionsListType : DataboxType
         for (int i = 0; i < values.Length; i++)
         {
             MoveConditions type;
-            Enum.TryParse(values[i], out type);
-            Value.Add(type);
+            if (Enum.TryParse(values[i], out type))
+                Value.Add(type);
         }
 
         InitValue = new List<MoveConditions>(Value);
