@@ -304,12 +304,18 @@ namespace Narrative {
 			SituationSpeech speech = queue.Peek ();
 
 			bool sucessCheck = false;
+			bool anySpeaker = false;
 			int i = 0;
 			do {
-				sucessCheck = TryOfficerDisplaySpeak (speech.whoSpeaks[i], speech.speechId, speech.speakerIndex == null ? 0 : speech.speakerIndex[i]);
+				int index = speech.speakerIndex == null ? 0 : speech.speakerIndex[i];
+				if (Narrative.NarrativeManager.Inst.GetSpeakerOfficer (speech.whoSpeaks[i], index) != null) {
+					anySpeaker = true;
+				}
+				sucessCheck = TryOfficerDisplaySpeak (speech.whoSpeaks[i], speech.speechId, index);
 				++i;
 			} while (!sucessCheck && i < speech.whoSpeaks.Length);
-			if (sucessCheck) {
+			// A speech with no resolvable speaker can never play, so it is dropped from the queue.
+			if (sucessCheck || !anySpeaker) {
 				queue.Dequeue ();
 			}
 		}
