@@ -55,6 +55,7 @@ namespace Narrative
         private bool enableInput = false;
 
         Coroutine delayConversationisCoroutine;
+        private bool isQueueRunning = false;
 
         private Queue<Dialogues> dialoguesQueue;
         private Dialogues currentQueueDialogues;
@@ -231,6 +232,7 @@ namespace Narrative
 
                 yield return null;
             }
+            isQueueRunning = false;
         }
 
         IEnumerator DisplayDramaticDialogueInQueue()
@@ -354,10 +356,9 @@ namespace Narrative
 
                 // The voice event name is built from the speech's localization id. For example, id
                 // "abc" gives "Play_abc".
-                AkSoundEngine.PostEvent(GetPlayVoiceEvent(dialog.SpeechLocID()), tmpDisplayingSpeechPanel.gameObject);
-
                 if (tmpDisplayingSpeechPanel != null)
                 {
+                    AkSoundEngine.PostEvent(GetPlayVoiceEvent(dialog.SpeechLocID()), tmpDisplayingSpeechPanel.gameObject);
                     // Waits for the bubble to finish, then stops any voice still playing on that
                     // bubble's object so it does not run over the next line.
                     yield return StartCoroutine(MessageSystem.GetInstance().WaitUntilSpeechBubbleIsNotBusy(tmpDisplayingSpeechPanel));
@@ -390,9 +391,10 @@ namespace Narrative
             dialoguesQueue.Enqueue(conversationDialogues);
             // There is a short gap between the Dequeue inside DisplayDialogInQueue and that loop
             // ending. In that gap, currentQueueDialogues is null while the loop is still alive, so
-            // a new runner can start then.
-            if (currentQueueDialogues==null)
+            // the running flag decides whether a new runner starts.
+            if (!isQueueRunning)
             {
+                isQueueRunning = true;
                 StartCoroutine(DisplayDialogInQueue());
             }
         }
@@ -579,7 +581,8 @@ namespace Narrative
                 
                 // The speaker's side is chosen by matching BubbleKey inside a portrait's object
                 // name. GetPortraitSide sets that name to "<BubbleKey>_Portrait" when the portrait
-                // is first activated, so the speaker's portrait must have slid in earlier.
+                // is first activated, so the speaker's portrait must have slid in earlier; a speaker
+                // matching neither portrait gets a new left panel and no highlight change.
                 if (currentRightPortrait != null && currentRightPortrait.name.Contains(currentQueueDialogues.BubbleKey()))
                 {
                     if (currentLeftPortrait != null)
@@ -598,6 +601,10 @@ namespace Narrative
                     if (currentRightPortrait != null)
                         currentRightPortrait.SetHighlight(false);
 
+                    displayingSpeechPanel = Instantiate(SpeechLeftTemplate, SpeechContrainer.transform);
+                }
+                else
+                {
                     displayingSpeechPanel = Instantiate(SpeechLeftTemplate, SpeechContrainer.transform);
                 }
 
@@ -1542,8 +1549,8 @@ namespace Narrative
         {
             int index = (int)whoSpeakType;
             if (index < 10) return MessageSystem.EMessageSpeakerSide.Player;
-            if (index > 15) return MessageSystem.EMessageSpeakerSide.Player;
-            return MessageSystem.EMessageSpeakerSide.Enemy;
+            if (index > 15) return MessageSystem.EMessageSpeakerSide.Enemy;
+            return MessageSystem.EMessageSpeakerSide.Player;
         }
 
         public static string GetDialogueDirectory(DialogSituationTypes situation)
