@@ -68,7 +68,7 @@ public class ObjectPoolManager : MonoBehaviour
         }
 
         //set position to prop object position
-        gameObject.transform.position = new Vector3(position.x, gameObject.transform.parent.position.y, position.z);
+        gameObject.transform.position = new Vector3(position.x, gameObject.transform.parent != null ? gameObject.transform.parent.position.y : position.y, position.z);
         gameObject.transform.rotation = rotation;
         gameObject.SetActive(true);
         return gameObject;
