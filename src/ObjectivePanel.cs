@@ -91,7 +91,14 @@ public class ObjectivePanel : MonoBehaviour
     public void ClearCurrentObjectiveData()
     {
         // The data is cleared only after the hide transition ends. If the panel is not showing,
-        // the callback never runs and the data is kept.
+        // the data is cleared at once.
+        if (!IsShowing)
+        {
+            currentObjectiveItemData = null;
+            currentItemID = "";
+            return;
+        }
+
         HideObjectivePanel(() =>
         {
             currentObjectiveItemData = null;
