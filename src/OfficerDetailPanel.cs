@@ -89,7 +89,7 @@ public class OfficerDetailPanel : MonoBehaviour
         List<OfficerChapterData> chapterByCharacterIDs =  OfficerDataManager.Inst.GetChapterItemsByID(currentOfficerSave.BaseID);
         // The biography toggle and its mask are shown only when this officer has chapters.
         bioToggle.gameObject.SetActive(chapterByCharacterIDs.Count > 0);
-        bioMask.gameObject.SetActive(chapterByCharacterIDs.Count > 0);
+        bioMask.gameObject.SetActive(chapterByCharacterIDs.Count > 0 && currentTab == OfficerTabs.Detail);
     }
 
     //================ Tab functions ========================
