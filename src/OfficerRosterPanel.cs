@@ -101,16 +101,17 @@ public class OfficerRosterPanel : BaseFullScreenPopup
         for (int i = 0; i < officerList.Count; i++)
         {
             OfficersData data = OfficersManager.Inst.GetOfficerData(officerList[i].BaseID);
-            // Officers with no base data are left out of the dictionary, but they stay in
-            // officerList.
+            // Officers with no base data are left out of the dictionary and of the sorted list.
             if (data != null)
             {
                 officersDict.Add(officerList[i], data);
             }
         }
 
-        // Sorts by officer type. The comparison reads officersDict, so an officer dropped above
-        // makes it throw. List.Sort is not stable, so the order within one type can change between
+        officerList = officerList.FindAll(x => officersDict.ContainsKey(x));
+
+        // Sorts by officer type. The comparison reads officersDict, which holds every officer
+        // kept above. List.Sort is not stable, so the order within one type can change between
         // builds.
         officerList.Sort((OfficerSaveData b1, OfficerSaveData b2) => officersDict[b1].OFFICERTYPES.CompareTo(officersDict[b2].OFFICERTYPES));
         // This is -1 when no officer has the selected UUID.
