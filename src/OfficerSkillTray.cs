@@ -488,7 +488,9 @@ public class OfficerSkillTray : BaseStackAbleUI, IPointerEnterHandler, IPointerE
         currentAirship.OfficerSkillSystem.RemovePassiveSkill(currentOfficer.PassiveSkillsList);
         if (trayAnimator.GetBool("IsBattle"))
         {
+            var chosenSkill = currentActiveSkill;
             ActiveDefaultSkill();
+            currentActiveSkill = chosenSkill ?? currentActiveSkill;
         }
     }
 
