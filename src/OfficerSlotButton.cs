@@ -84,8 +84,8 @@ public class OfficerSlotButton : AbstractOfficerHoverAble, IPointerDownHandler
         allowOfficerType = Part.OfficerTypeAllow[index];
         officerBGIcon.sprite = BGIcon;
         emptyText = LocalizationManager.Inst.GetLocalizedValue("officer_type_" + Part.OfficerTypeAllow[index].ToString());
-        // emptyText is already localized and is passed through localization a second time here.
-        text.text = LocalizationManager.Inst.GetLocalizedValue(emptyText);
+        // emptyText is already localized and is shown as is here.
+        text.text = emptyText;
     }
     public void SetIconSprite(Sprite iconSprite)
     {
@@ -97,7 +97,7 @@ public class OfficerSlotButton : AbstractOfficerHoverAble, IPointerDownHandler
     {
         officerData = null;
         officerSave = null;
-        text.text = LocalizationManager.Inst.GetLocalizedValue(emptyText);
+        text.text = emptyText;
         SetIconSprite(null);
         DisactiveHighlightBG();
     }
