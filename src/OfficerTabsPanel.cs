@@ -331,8 +331,9 @@ public partial class OfficerTabsPanel : MonoBehaviour
             return;
 
         // Only when nothing is selected does navigation fall back to the first skill of the first
-        // tray, which must have at least one button.
-        if (isInBattle && EventSystem.current.currentSelectedGameObject == null)
+        // tray, and only if that tray has at least one button.
+        if (isInBattle && EventSystem.current.currentSelectedGameObject == null
+            && officerTrays.Count > 0 && officerTrays[0].GetSkillButton().Count > 0)
         {
             StartCoroutine(SetDefaultSelectSkill(officerTrays[0].GetSkillButton()[0].gameObject));
         }
