@@ -36,6 +36,7 @@ public class OfficerTypesListType : DataboxType
     public OfficerTypesListType(List<OfficerTypes> _officerTypeList)
     {
         officerTypeList = new List<OfficerTypes>(_officerTypeList);
+        InitValue = new List<OfficerTypes>(_officerTypeList);
     }
     public override void DrawEditor()
     {
@@ -63,8 +64,8 @@ public class OfficerTypesListType : DataboxType
         for (int i = 0; i < values.Length; i++)
         {
             OfficerTypes type;
-            Enum.TryParse(values[i], out type);
-            Value.Add(type);
+            if (Enum.TryParse(values[i], out type))
+                Value.Add(type);
         }
 
         InitValue = new List<OfficerTypes>(Value);
