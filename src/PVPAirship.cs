@@ -462,7 +462,7 @@ public class PVPAirship : NetworkBehaviour
             rpcShipPartsData = new List<GameData.ShipParts.PartSaveData>();
             shipPartdataRecorded = new bool[size];
         }
-        if (shipPartdataRecorded == null || index < 0 || index >= shipPartdataRecorded.Length)
+        if (shipPartdataRecorded == null || index < 0 || index >= shipPartdataRecorded.Length || shipPartdataRecorded[index])
         {
             return;
         }
@@ -503,7 +503,7 @@ public class PVPAirship : NetworkBehaviour
     [Rpc(RpcSources.InputAuthority, RpcTargets.Proxies, Channel = RpcChannel.Reliable, InvokeLocal = false, InvokeResim = true, TickAligned = true)]
     public void Rpc_TargetedSendShipData([RpcTarget] PlayerRef player, short index, ulong data, short size)
     {
-        if (rpcShipPartsData == null || shipPartdataRecorded == null || index < 0 || index >= shipPartdataRecorded.Length)
+        if (rpcShipPartsData == null || shipPartdataRecorded == null || index < 0 || index >= shipPartdataRecorded.Length || shipPartdataRecorded[index])
         {
             return;
         }
