@@ -293,6 +293,7 @@ public class PVPBattleManager : MonoBehaviour
             // seeing every enemy added by the loop.
             playerAirship.StateController.SetupEnemyShip(enemyAirships);
         }
+        enemyAirships.Clear();
         foreach (Airship enemyShip in teamShips[enemyFaction].Values)
         {
             if (enemyShip == null)
