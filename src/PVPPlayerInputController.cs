@@ -105,6 +105,8 @@ public class PVPPlayerInputController : NetworkBehaviour, INetworkRunnerCallback
             InputSystemManager.Inst.onStrafing -= OnStrafing;
             InputSystemManager.Inst.onTurnDirection -= OnTurnDirection;
             InputSystemManager.Inst.onQuickFire -= OnQuickFire;
+
+            runner.RemoveCallbacks( this );
         }
     }
 
@@ -326,7 +328,9 @@ public class PVPPlayerInputController : NetworkBehaviour, INetworkRunnerCallback
     public void CancelManualControl() {
         strafingAxis = forwardAxis = turningAxis = 0;
 
-        shipControlCanvas.CancelControl();
+        if( shipControlCanvas != null ) {
+            shipControlCanvas.CancelControl();
+        }
     }
 
     /// <summary>

@@ -78,6 +78,12 @@ namespace Fusion
                     _callbacks.Add(cb);
         }
 
+        public void RemoveCallbacks(params INetworkRunnerCallbacks[] callbacks)
+        {
+            foreach (var cb in callbacks)
+                _callbacks.Remove(cb);
+        }
+
         // Joins the named session, or creates it unless DisableClientSessionCreation is set.
         public Task<StartGameResult> StartGame(StartGameArgs args)
         {
