@@ -143,6 +143,8 @@ public class ParasiteFighter : TargetAbleObject
 
     private readonly float scaleFactor = 1000;
 
+    private float integrityRegenerationRemainder;
+
     protected override void Awake()
     {
         base.Awake();
@@ -282,8 +284,10 @@ public class ParasiteFighter : TargetAbleObject
     {
         if (integrityRegenerationPerSecond > 0)
         {
-            float amount = integrityRegenerationPerSecond * deltaTime;
-            currentIntegrity += (int)amount;
+            float amount = integrityRegenerationPerSecond * deltaTime + integrityRegenerationRemainder;
+            int wholeAmount = (int)amount;
+            integrityRegenerationRemainder = amount - wholeAmount;
+            currentIntegrity += wholeAmount;
             if (currentIntegrity > hitpoint)
                 currentIntegrity = hitpoint;
         }
@@ -561,6 +565,8 @@ public class ParasiteFighter : TargetAbleObject
 
                 if (currentIntegrity <= 0)
                     Eliminated();
+                // One blast damages the craft once, however many colliders it overlaps.
+                return;
             }
         }
     }
@@ -720,10 +726,9 @@ public class ParasiteFighter : TargetAbleObject
 
     protected bool IsShipCollideInFiringArc(Airship enemy)
     {
-        // The box is cast with Quaternion.identity, so it stays aligned to the world axes and does
-        // not rotate with the fighter. Only the first 10 hits are read, because raycastHits holds
-        // 10.
-        int hitCount = Physics.BoxCastNonAlloc(cacheTransform.position, halfExtents, cacheTransform.forward, raycastHits, Quaternion.identity, weaponRange, ProjectilesManager.BOX_HIT_LAYER_MASK);
+        // The box is cast with the fighter's rotation, so it turns with the fighter. Only the
+        // first 10 hits are read, because raycastHits holds 10.
+        int hitCount = Physics.BoxCastNonAlloc(cacheTransform.position, halfExtents, cacheTransform.forward, raycastHits, cacheTransform.rotation, weaponRange, ProjectilesManager.BOX_HIT_LAYER_MASK);
         for (var i = 0; i < hitCount; i++)
         {
             if (raycastHits[i].collider == enemy.MasterCollider)
@@ -921,7 +926,9 @@ public class ParasiteFighter : TargetAbleObject
             childColliderContainer.transform.localScale = Vector3.one;
             childColliderContainer.tag = "Bullet";
             var collider = childColliderContainer.AddComponent<BoxCollider>();
-            collider.size = collideCapsule.bounds.size;
+            var boxSize = Vector3.one * (collideCapsule.radius * 2f);
+            boxSize[collideCapsule.direction] = Mathf.Max(collideCapsule.height, collideCapsule.radius * 2f);
+            collider.size = boxSize;
             collider.center = collideCapsule.center;
             collider.isTrigger = true;
         }
