@@ -80,7 +80,7 @@ public class ParasiteFighterShield : MonoBehaviour
 
         if (currentShieldCapacity >= maxShield)
           currentShieldCapacity = maxShield;
-        else if (maxShield <= 0)
+        else if (currentShieldCapacity <= 0)
         {
           if (currentShieldState != ResourceSystem.ShieldStates.Depleted)
           {
@@ -88,7 +88,7 @@ public class ParasiteFighterShield : MonoBehaviour
             currentShieldReactivationTime = 0;
           }
 
-          maxShield = 0;
+          currentShieldCapacity = 0;
         }
       }
 
