@@ -36,6 +36,7 @@ public class PartAndProjectileTagEnumListType : DataboxType
     public PartAndProjectileTagEnumListType(List<PartAndProjectileTag> _partAndProjectileTagList)
     {
         partAndProjectileTagList = new List<PartAndProjectileTag>(_partAndProjectileTagList);
+        InitValue = new List<PartAndProjectileTag>(_partAndProjectileTagList);
     }
     public override void DrawEditor()
     {
