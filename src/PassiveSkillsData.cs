@@ -5,11 +5,10 @@ using System.Text.RegularExpressions;
 public class PassiveSkillsData
 {
     /// <summary>
-    /// Matches an optional roman numeral from 0 to 39 as a whole word. Every part is optional, so
-    /// it also matches an empty span at a word boundary and IsMatch is true for most words, not
-    /// only numerals.
+    /// Matches a roman numeral from 1 to 39 as the whole string. The lookahead rules out an empty
+    /// match, so IsMatch is true only for numerals.
     /// </summary>
-    private static readonly Regex romanRegex = new Regex(@"\bX{0,3}(IX|IV|V?I{0,3})\b");
+    private static readonly Regex romanRegex = new Regex(@"^(?=[XVI])X{0,3}(IX|IV|V?I{0,3})$");
 
     /// <summary>
     /// Cache for GetSkillNameToLowerCase. It is filled on first use and never cleared, so a later
