@@ -36,6 +36,7 @@ public class PerformanceListType : DataboxType
     public PerformanceListType(List<PerformanceTypes> _performanceTypeList)
     {
         performanceTypeList = new List<PerformanceTypes>(_performanceTypeList);
+        InitValue = new List<PerformanceTypes>(_performanceTypeList);
     }
     public override void DrawEditor()
     {
