@@ -171,6 +171,10 @@ public class PerformanceSystem {
 
     private Airship currentAirship;
 
+    // Storage parts whose storage figures were taken off because they went down destroyed or
+    // rebooting. Only these get them back when they work again.
+    private HashSet<GenericPart> storageTakenOffParts = new HashSet<GenericPart>();
+
     private float currentFirePowerCoverageDis;
 
     private float[] currentSectionPotency;
@@ -636,6 +640,7 @@ public class PerformanceSystem {
         sectionNonEngineHitPoint = new int[4];
         sectionMaxHitPoint = new int[4];
         sectionFirePowers = new List<WeaponFirePower>[4];
+        overAllPotency = 0;
 
         maxWeaponRange = 0;
         maxWeaponReloadTime = 0;
@@ -723,7 +728,7 @@ public class PerformanceSystem {
                     // weapon always sets it.
                     if (sectionClosestRange[(int)weaponPart.OrientationType] > weaponPart.FinalRange
                         || sectionClosestRange[(int)weaponPart.OrientationType] == 0) {
-                        sectionClosestRange[(int)weaponPart.OrientationType] = weaponPart.BaseRange;
+                        sectionClosestRange[(int)weaponPart.OrientationType] = weaponPart.FinalRange;
                     }
 
                     IsNeedUpdatePotencySection = true;
@@ -732,7 +737,7 @@ public class PerformanceSystem {
                     totalPowerPerVolley += weaponPart.BasePowerPerVolley;
 
                     if (weaponPart.FinalRange > maxWeaponRange) {
-                        maxWeaponRange = weaponPart.BaseRange;
+                        maxWeaponRange = weaponPart.FinalRange;
                     }
                     if (weaponPart.FinalCooldownBetweenVolley > maxWeaponReloadTime) {
                         maxWeaponReloadTime = weaponPart.FinalCooldownBetweenVolley;
@@ -740,7 +745,7 @@ public class PerformanceSystem {
 
                     if (weaponPart.IsNullifyable) {
                         if (weaponPart.FinalRange > maxInterceptorRange) {
-                            maxInterceptorRange = weaponPart.BaseRange;
+                            maxInterceptorRange = weaponPart.FinalRange;
                         }
                         if (weaponPart.FinalCooldownBetweenVolley > maxInterceptorReloadTime) {
                             maxInterceptorReloadTime = weaponPart.FinalCooldownBetweenVolley;
@@ -998,6 +1003,7 @@ public class PerformanceSystem {
 
         // Parts that are already down or unpowered are taken off straight away, so live figures
         // start from what actually works.
+        storageTakenOffParts.Clear();
         foreach (GenericPart part in currentAirship.PartSystem.PartList) {
             UpdateShipPerformanceInactivePart(part);
         }
@@ -1020,14 +1026,14 @@ public class PerformanceSystem {
                     currentPropulsion -= partFinalPropulsion / currentAirship.ScaleFactor;
                     if (currentPropulsion < 0) currentPropulsion = 0;
                     int partFinalTurnRate = ((EnginePart)part).FinalTorque;
-                    partFinalTurnRate += (int)(partFinalTurnRate * currentAirship.OfficerSkillSystem.ShipManeuveringThrustPercent/HUNDRED);
+                    partFinalTurnRate += (int)(partFinalTurnRate * currentAirship.OfficerSkillSystem.ShipTorquePercent/HUNDRED);
                     partFinalTurnRate += (int)(partFinalTurnRate * currentTurnRatePercentBonus/HUNDRED);
-                    partFinalTurnRate = (int)(partFinalTurnRate * airframeManeuveringEfficiency/HUNDRED);
+                    partFinalTurnRate = (int)(partFinalTurnRate * airframeTurnEfficiency/HUNDRED);
                     currentTurnRate -= partFinalTurnRate / currentAirship.ScaleFactor;
                     int partFinalManeuverPropulsion = ((EnginePart)part).FinalManeuverPropulsion;
-                    partFinalManeuverPropulsion += (int)(partFinalManeuverPropulsion * currentAirship.OfficerSkillSystem.ShipTorquePercent/HUNDRED);
+                    partFinalManeuverPropulsion += (int)(partFinalManeuverPropulsion * currentAirship.OfficerSkillSystem.ShipManeuveringThrustPercent/HUNDRED);
                     partFinalManeuverPropulsion += (int)(partFinalManeuverPropulsion * currentManeuveringThrustPercentBonus/HUNDRED);
-                    partFinalManeuverPropulsion = (int)(partFinalManeuverPropulsion * airframeTurnEfficiency/HUNDRED);
+                    partFinalManeuverPropulsion = (int)(partFinalManeuverPropulsion * airframeManeuveringEfficiency/HUNDRED);
                     currentManeuverPropulsion -= partFinalManeuverPropulsion / currentAirship.ScaleFactor;
 
                     currentBattleRepairRate -= ((EnginePart)part).BonusRepairPerSec;
@@ -1072,6 +1078,7 @@ public class PerformanceSystem {
                     break;
                 case PartTypes.Storage:
                     if (part.IsDestroyedOrReboot()) {
+                        storageTakenOffParts.Add(part);
                         CurrentAmmoStorage -= ((StoragePart)part).FinalAmmoStorage;
                         currentCargoSpace -= ((StoragePart)part).BaseCargoSpace;
                         currentPowerStorage -= ((StoragePart)part).FinalPowerStorage;
@@ -1188,7 +1195,8 @@ public class PerformanceSystem {
 
     /// <summary>
     /// This is the reverse of UpdateShipPerformanceInactivePart for a part that is working again.
-    /// Storage figures are added back regardless of why the part was down.
+    /// A storage part's storage figures come back only if they were taken off (it was destroyed or
+    /// rebooting); an unpowered store kept them.
     /// </summary>
     public void UpdateShipPerformanceActivePart(GenericPart part) {
         if (!part.IsDestroyedOrReboot() && part.IsPowered) {
@@ -1199,12 +1207,14 @@ public class PerformanceSystem {
                     partFinalPropulsion = (int)(partFinalPropulsion * airframeThrustEfficiency/HUNDRED);
                     currentPropulsion += partFinalPropulsion / currentAirship.ScaleFactor;
                     int partFinalTurnRate = ((EnginePart)part).FinalTorque;
-                    partFinalTurnRate += (int)(partFinalTurnRate * currentAirship.OfficerSkillSystem.ShipManeuveringThrustPercent/HUNDRED);
-                    partFinalTurnRate = (int)(partFinalTurnRate * airframeManeuveringEfficiency/HUNDRED);
+                    partFinalTurnRate += (int)(partFinalTurnRate * currentAirship.OfficerSkillSystem.ShipTorquePercent/HUNDRED);
+                    partFinalTurnRate += (int)(partFinalTurnRate * currentTurnRatePercentBonus/HUNDRED);
+                    partFinalTurnRate = (int)(partFinalTurnRate * airframeTurnEfficiency/HUNDRED);
                     currentTurnRate +=  partFinalTurnRate / currentAirship.ScaleFactor;
                     int partFinalManeuverPropulsion = ((EnginePart)part).FinalManeuverPropulsion;
-                    partFinalManeuverPropulsion += (int)(partFinalManeuverPropulsion * currentAirship.OfficerSkillSystem.ShipTorquePercent/HUNDRED);
-                    partFinalManeuverPropulsion = (int)(partFinalManeuverPropulsion * airframeTurnEfficiency/HUNDRED);
+                    partFinalManeuverPropulsion += (int)(partFinalManeuverPropulsion * currentAirship.OfficerSkillSystem.ShipManeuveringThrustPercent/HUNDRED);
+                    partFinalManeuverPropulsion += (int)(partFinalManeuverPropulsion * currentManeuveringThrustPercentBonus/HUNDRED);
+                    partFinalManeuverPropulsion = (int)(partFinalManeuverPropulsion * airframeManeuveringEfficiency/HUNDRED);
                     currentManeuverPropulsion += partFinalManeuverPropulsion / currentAirship.ScaleFactor;
 
                     currentBattleRepairRate += ((EnginePart)part).BonusRepairPerSec;
@@ -1247,16 +1257,22 @@ public class PerformanceSystem {
                     IsNeedUpdatePotencySection = true;
                     break;
                 case PartTypes.Storage:
-                    CurrentAmmoStorage += ((StoragePart)part).FinalAmmoStorage;
+                    if (storageTakenOffParts.Remove(part)) {
+                        CurrentAmmoStorage += ((StoragePart)part).FinalAmmoStorage;
+                        currentCargoSpace += ((StoragePart)part).BaseCargoSpace;
+                        currentPowerStorage += ((StoragePart)part).FinalPowerStorage;
+                        currentPowerStorage += (int)(((StoragePart)part).FinalPowerStorage * currentAirship.OfficerSkillSystem.ShipEnergyCapacityPercent/HUNDRED);
+                        currentMoraleCapacity += ((StoragePart)part).MaximumMorale;
+                        currentProtectedCrew += ((StoragePart)part).ProtectedCrew;
+                        currentBoardingResist += ((StoragePart)part).BoardingDefense;
+                        currentRepairTeam += ((StoragePart)part).RepairTeam;
+                        CurrentCrewCapacity += ((StoragePart)part).BaseCrewCapacity;
+                        CurrentFuelStorage += ((StoragePart)part).FinalFuelStorage;
+                        CurrentMaterialStorage += ((StoragePart)part).BaseMaterialStorage;
+                    }
                     currentAmmoGeneration += ((StoragePart)part).FinalAmmoGeneration;
                     currentAmmoGeneration += (int)(((StoragePart)part).FinalAmmoGeneration * currentAirship.OfficerSkillSystem.ShipAmmoGenerationPerSecPercent/HUNDRED);
-                    currentCargoSpace += ((StoragePart)part).BaseCargoSpace;
-                    currentPowerStorage += ((StoragePart)part).FinalPowerStorage;
-                    currentPowerStorage += (int)(((StoragePart)part).FinalPowerStorage * currentAirship.OfficerSkillSystem.ShipEnergyCapacityPercent/HUNDRED);
-                    currentMoraleCapacity += ((StoragePart)part).MaximumMorale;
-                    currentProtectedCrew += ((StoragePart)part).ProtectedCrew;
-                    currentBoardingResist += ((StoragePart)part).BoardingDefense;
-                    currentRepairTeam += ((StoragePart)part).RepairTeam;
+                    currentCrewRegeneration += ((StoragePart)part).BaseCrewRecoveryRate;
                     break;
                 case PartTypes.Command:
                     CurrentAmmoStorage += ((CommandPart)part).AmmoStorage;
@@ -1276,10 +1292,10 @@ public class PerformanceSystem {
 
                     if (((CommandPart)part).TurnRatePercent > 0) {
                         currentTurnRate *= (HUNDRED + ((CommandPart)part).TurnRatePercent) / HUNDRED;
-                        currentTurnRatePercentBonus -= ((CommandPart)part).TurnRatePercent;
+                        currentTurnRatePercentBonus += ((CommandPart)part).TurnRatePercent;
                     }
                     if (((CommandPart)part).ManeuveringThrustPercent > 0) {
-                        currentManeuveringThrustPercentBonus -= ((CommandPart)part).ManeuveringThrustPercent;
+                        currentManeuveringThrustPercentBonus += ((CommandPart)part).ManeuveringThrustPercent;
                         currentManeuverPropulsion *= (HUNDRED + ((CommandPart)part).ManeuveringThrustPercent) / HUNDRED;
                     }
 
@@ -1893,6 +1909,7 @@ public class PerformanceSystem {
     private OrientationTypes currentWorstSection;
     public OrientationTypes FindLeastFirePowerPotencySection() {
         float lowestPotency = GetCurrentPotencyOfSection(OrientationTypes.Bow);
+        currentWorstSection = OrientationTypes.Bow;
         foreach (OrientationTypes sectionType in Enum.GetValues(typeof(OrientationTypes))) {
             float potency = GetCurrentPotencyOfSection(sectionType);
             // Only a strictly lower side replaces the current pick.
