@@ -62,7 +62,7 @@ public class PlayerAchievement : BaseAccountManager
         ProgressAchievementData newData = new ProgressAchievementData(data.ApiKey, requireItems, data.TriggerType, false);
 
         SetProgressAchievementData(newData.APIKey, "Achievements", "APIKey", newData);
-        AchievementDatabase.Inst.ProgressDataList.Add(newData.APIKey, newData);
+        AchievementDatabase.Inst.ProgressDataList[newData.APIKey] = newData;
         return newData;
     }
 
@@ -140,11 +140,11 @@ public class PlayerAchievement : BaseAccountManager
 
             ProgressAchievementData onGoingData = GetProgressAchievementData(item.ApiKey, "Achievements", "APIKey");
 
-            // Recounts the item each iteration and overwrites the amount parameter for every later
-            // achievement too.
+            // Recounts the item each iteration, skipping null entries, and overwrites the amount
+            // parameter for every later achievement too.
             if (OverrideAmountFromItemLo)
                 amount = PlayerManager.Inst.Inventory.GetItemInLocation(    new Inventory.ItemLocation(Inventory.LOCATION_TYPES.Treasury, PlayerManager.Inst.Profile.ActiveShip))
-                                                    .FindAll(x => x.Id == itemID)
+                                                    .FindAll(x => x != null && x.Id == itemID)
                                                     .Count;
 
             if (onGoingData != null)
