@@ -1032,6 +1032,11 @@ public class PlayerAirship : MonoBehaviour
                 break;
         }
 
+        if (isSwitchCheck && orginalShip == ShipSelectedMode.Flagship && originalShipIndex < 0)
+        {
+            return;
+        }
+
         if (originalShipIndex >= 0)
         {
         //Set original escort's port id, so that it won't return back to the current port.
