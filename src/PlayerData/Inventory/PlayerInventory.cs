@@ -603,9 +603,8 @@ namespace PlayerData.Inventory
                     string op = condition.Replace(condition_value[0], "").Replace(condition_value[1], "");
 
                     int playerItemValue = 0;
-                    playerItemValue += allSafeBoxItem.FindAll(i => i.Id == condition_value[0]).Count;
-                    // Null entries in the cargo lists are skipped. The treasury list is not
-                    // filtered this way.
+                    // Null entries in the treasury and cargo lists are skipped.
+                    playerItemValue += allSafeBoxItem.FindAll(i => i != null && i.Id == condition_value[0]).Count;
                     playerItemValue += this.tmpCargoitems.FindAll(i => i != null && i.Id == condition_value[0]).Count;
 
                     returnValue &= this.CompareCondition(op, playerItemValue, itemValue);
@@ -650,7 +649,7 @@ namespace PlayerData.Inventory
 
             // Counts matching items in the treasury, the active and escort ships, and the
             // warehouse when in port, then compares the total with at least checkAmount.
-            return allSafeBoxItem.FindAll(i => i.Id == itemID).Count +
+            return allSafeBoxItem.FindAll(i => i != null && i.Id == itemID).Count +
                 this.tmpCargoitems.FindAll(i => i != null && i.Id == itemID).Count >= checkAmount;
         }
 
@@ -690,7 +689,7 @@ namespace PlayerData.Inventory
                 this.tmpCargoitems.AddRange(warehouseItems);
             }
 
-            var allMatch = this.tmpCargoitems.FindAll(i => i.Id == itemID);
+            var allMatch = this.tmpCargoitems.FindAll(i => i != null && i.Id == itemID);
             for (int i = 0; i < itemAmount; i++)
             {
                 // Indexes into the matches directly, so itemAmount must not exceed the number
