@@ -208,11 +208,12 @@ namespace PlayerData.PortFacilities
             {
                 var itemData =
                     GameItemManager.Inst.GetItemData(itemDataDict[slotID]);
-                // Only partly filled stacks are recorded. Add throws if two partial slots hold the
-                // same item id.
+                // Only partly filled stacks are recorded. Room from partial slots holding the
+                // same item id is summed.
                 if (slotItemIDToItemQtysDict[slotID].Count < itemData.StackSize)
                 {
-                    warehouseCalculationForFactory.availbleStackByItemID.Add(itemDataDict[slotID],itemData.StackSize - slotItemIDToItemQtysDict[slotID].Count);
+                    warehouseCalculationForFactory.availbleStackByItemID.TryGetValue(itemDataDict[slotID], out var existingRoom);
+                    warehouseCalculationForFactory.availbleStackByItemID[itemDataDict[slotID]] = existingRoom + itemData.StackSize - slotItemIDToItemQtysDict[slotID].Count;
                 }
             }
             // Replacing the cache entry also resets cacheMatCheckedList for that location.
