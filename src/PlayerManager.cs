@@ -255,9 +255,9 @@ public class PlayerManager : MonoBehaviour
     /// </summary>
     private void MoveAutoSaveSlotToOldestDirectory()
     {
-        // Starting from now means any slot written in the past is older than this. A slot stamped
-        // in the future is never picked, and if all five are, saveSlotName stays empty.
-        System.DateTime earliestTime = System.DateTime.Now;
+        // Starting from the latest possible time means every existing slot is older than this, so
+        // one is always picked, even when slots are stamped in the future.
+        System.DateTime earliestTime = System.DateTime.MaxValue;
 
         string saveSlotName = string.Empty;
 
@@ -374,6 +374,7 @@ public class PlayerManager : MonoBehaviour
                 {
                     // FullName is used without a separator. This relies on outputPath ending with
                     // a separator, which DirectoryInfo keeps in FullName.
+                    File.Delete(currentSavedDirectory.FullName + file.Name);
                     file.MoveTo(currentSavedDirectory.FullName + file.Name);
                 }
             }
