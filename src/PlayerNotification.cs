@@ -138,12 +138,11 @@ public class PlayerNotification : BasePlayerSaveObject
                     List<string> removeTableKey = new List<string>();
                     foreach (string entry in entriesList)
                     {
-                        // Entry names must parse as NotifySubType or Enum.Parse throws. The first
-                        // entry outside subType stops the scan of this whole table, so entries
-                        // after it are left untouched.
+                        // Entry names must parse as NotifySubType or Enum.Parse throws. Entries
+                        // outside subType are skipped, and the scan goes on with the next entry.
                         if (subType.HasFlag((GUINotificationManager.NotifySubType)Enum.Parse(typeof(GUINotificationManager.NotifySubType), entry)) == false)
                         {
-                            break;
+                            continue;
                         }
                         List<string> removeListKey = new List<string>();
                         string[] keyList = GetKeyListFromEntry(tableName, entry);
@@ -174,8 +173,8 @@ public class PlayerNotification : BasePlayerSaveObject
                     if (entriesList.Count == 0)
                     {
                         RemoveTable(tableName);
-                        // Once one table empties, the remaining types are not visited.
-                        break;
+                        // Once a table empties, the remaining types are still visited.
+                        continue;
                         
                     }
                 }
