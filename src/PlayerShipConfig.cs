@@ -21,7 +21,7 @@ public class PlayerShipConfig : MonoBehaviour
     void Update()
     {
         // The ship is expected to be the first child of the object tagged WhiteFaction.
-        GameObject obj = playerContainer != null ? playerContainer.transform.GetChild(0).gameObject : null;
+        GameObject obj = playerContainer != null && playerContainer.transform.childCount > 0 ? playerContainer.transform.GetChild(0).gameObject : null;
         
         if (currentAirship == null && obj != null)
         {
