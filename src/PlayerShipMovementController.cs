@@ -93,11 +93,11 @@ public partial class PlayerShipMovementController : MonoBehaviour
             {
                 if (Input.GetKey(KeyCode.A))
                 {
-                    rb.AddForce(rb.transform.right * -1f * ManoeuvringSpeed, ForceMode.Force);
+                    rb.AddForce(rb.transform.right * -1f * ManoeuvringSpeed * Time.deltaTime, ForceMode.Impulse);
                 }
                 else if (Input.GetKey(KeyCode.D))
                 {
-                    rb.AddForce(rb.transform.right * ManoeuvringSpeed, ForceMode.Force);
+                    rb.AddForce(rb.transform.right * ManoeuvringSpeed * Time.deltaTime, ForceMode.Impulse);
                 }
             }
             if (Input.GetKey(KeyCode.W) || Input.GetKey(KeyCode.S))
@@ -105,12 +105,12 @@ public partial class PlayerShipMovementController : MonoBehaviour
                 if (Input.GetKey(KeyCode.W))
                 {
                     currentAcceleration = 1;
-                    rb.AddForce(rb.transform.forward * ForwardSpeed, ForceMode.Force);
+                    rb.AddForce(rb.transform.forward * ForwardSpeed * Time.deltaTime, ForceMode.Impulse);
                 }
                 else if (Input.GetKey(KeyCode.S))
                 {
                     currentAcceleration = -1;
-                    rb.AddForce(rb.transform.forward * -1f * ManoeuvringSpeed, ForceMode.Force);
+                    rb.AddForce(rb.transform.forward * -1f * ManoeuvringSpeed * Time.deltaTime, ForceMode.Impulse);
                 }
             }
             else
@@ -126,11 +126,11 @@ public partial class PlayerShipMovementController : MonoBehaviour
             {
                 if (Input.GetKey(KeyCode.Q))
                 {
-                    rb.AddTorque(Vector3.up * -1 * MaxTorque);
+                    rb.AddTorque(Vector3.up * -1 * MaxTorque * Time.deltaTime, ForceMode.Impulse);
                 }
                 else if (Input.GetKey(KeyCode.E))
                 {
-                    rb.AddTorque(Vector3.up * 1 * MaxTorque);
+                    rb.AddTorque(Vector3.up * 1 * MaxTorque * Time.deltaTime, ForceMode.Impulse);
                 }
             }
         }
@@ -241,8 +241,8 @@ public partial class PlayerShipMovementController : MonoBehaviour
 
         // This is an estimated braking distance, about a squared speed over twice the reverse
         // acceleration; it is 0 when there is no motion on that axis.
-        float xReverseRange = moveDir.x == 0 ? 0f : Mathf.Abs(maxReverseAcceleration.x * Mathf.Pow((shipVel.x - (1 - Time.fixedDeltaTime * rb.drag)) / maxReverseAcceleration.x, 2f) / 2);
-        float zReverseRange = moveDir.z == 0 ? 0f : Mathf.Abs(maxReverseAcceleration.z * Mathf.Pow((shipVel.z - (1 - Time.fixedDeltaTime * rb.drag)) / maxReverseAcceleration.z, 2f) / 2);
+        float xReverseRange = moveDir.x == 0 ? 0f : Mathf.Abs(maxReverseAcceleration.x * Mathf.Pow((shipVel.x * (1 - Time.fixedDeltaTime * rb.drag)) / maxReverseAcceleration.x, 2f) / 2);
+        float zReverseRange = moveDir.z == 0 ? 0f : Mathf.Abs(maxReverseAcceleration.z * Mathf.Pow((shipVel.z * (1 - Time.fixedDeltaTime * rb.drag)) / maxReverseAcceleration.z, 2f) / 2);
 
         Vector3 result = new Vector3(1, 0, 1);
         Vector3 actualMove = maxAcceleration * Mathf.Pow(Time.fixedDeltaTime, 2);
