@@ -4,7 +4,7 @@ using PluggableAI;
 namespace PluggableAI
 {
     /// <summary>
-    /// True while the engaged target's GameObject is active. This assumes a target has been set.
+    /// True while the engaged target's GameObject is active. Returns false when no target has been set.
     /// </summary>
     [CreateAssetMenu(menuName = "PluggableAI/Decisions/ActiveState")]
     public class ActiveStateDecision : Decision
@@ -16,7 +16,13 @@ namespace PluggableAI
                 return false;
             }
 
-            var target = airship.StateController.GetEngagedTarget().gameObject.activeSelf;
+            var engaged = airship.StateController.GetEngagedTarget();
+            if (engaged == null)
+            {
+                return false;
+            }
+
+            var target = engaged.gameObject.activeSelf;
             if (!target)
                 Debug.Log("Die");
 
