@@ -104,8 +104,8 @@ namespace PluggableAI
 
                 //Lock check
                 Vector3 engageLockVector = new Vector3();
-                if (airship.StateController.FixedEngageSide == OrientationTypes.Starboard) engageLockVector = -airship.transform.right;
-                else if (airship.StateController.FixedEngageSide == OrientationTypes.Port) engageLockVector = airship.transform.right;
+                if (airship.StateController.FixedEngageSide == OrientationTypes.Starboard) engageLockVector = airship.transform.right;
+                else if (airship.StateController.FixedEngageSide == OrientationTypes.Port) engageLockVector = -airship.transform.right;
                 else if (airship.StateController.FixedEngageSide == OrientationTypes.Bow) engageLockVector = airship.transform.forward;
                 else if (airship.StateController.FixedEngageSide == OrientationTypes.Stern) engageLockVector = -airship.transform.forward;
 
@@ -114,7 +114,7 @@ namespace PluggableAI
                 // The angle that can rotate in s
                 float angleInSeconds = speed / (airship.PerformanceSystem.CurrentTurnSpeed * Mathf.Deg2Rad);
 
-                // The margin grows as the locked side points away from the target: at 45 degrees
+                // The margin grows as the locked side turns toward the target: at 45 degrees
                 // it doubles, at 90 it stays the same. A zero angle divides by zero.
                 float angleProtection = angleInSeconds * (90f / lockAngle);
 
@@ -297,7 +297,7 @@ namespace PluggableAI
                         continue;
                     }
 
-                    if (i == airship.StateController.WaypointProgress)
+                    if (i == airship.StateController.WaypointProgress && !isAvoidFireArcNode)
                     {
                         continue;
                     }
@@ -316,9 +316,8 @@ namespace PluggableAI
 
                     if (isAvoidFireArcNode)
                     {
-                        // The angle is measured against the target's position vector from the
-                        // world origin, not its heading.
-                        float targetToNodeAngle = Vector3.Angle(pointPosition - targetPosition, targetPosition);
+                        // The angle is measured against the target's port direction.
+                        float targetToNodeAngle = Vector3.Angle(pointPosition - targetPosition, -en.CacheTransform.right);
 
                         if (targetToNodeAngle <= 22.5f || (targetToNodeAngle >= 67.5f && targetToNodeAngle <= 112.5f) || (targetToNodeAngle >= 157.5f))
                         {
@@ -346,6 +345,11 @@ namespace PluggableAI
                                 continue;
                             }
                         }
+                    }
+
+                    if (i == airship.StateController.WaypointProgress)
+                    {
+                        continue;
                     }
 
                     Vector3 offset = pointPosition - airshipPosition;
