@@ -243,9 +243,8 @@ namespace PluggableAI
             {
                 // if the dot product of the forward direction and the direction to the target is opposite sign, the target is behind the ship, chang turning direction
                 float forwardAndTurning = Vector3.Dot(airship.transform.forward, engagedTarget.transform.position - airship.transform.position) >= 0f ? 1 : -1;
-                // Uses .Value, which requires FixedEngageSide to be non-null whenever approach
-                // mode is active.
-                switch (airship.StateController.FixedEngageSide.Value)
+                // Falls back to the section used above when FixedEngageSide is null.
+                switch (airship.StateController.FixedEngageSide ?? section)
                 {
                     case OrientationTypes.Port:
                         directionBasedOnCross = 1f * forwardAndTurning;
@@ -307,8 +306,8 @@ namespace PluggableAI
         /// </summary>
         private void ControlAirshipMovingInCircle(Airship airship, float targetDistance)
         {
-            // This cast throws if FixedEngageSide is null.
-            section = (OrientationTypes)airship.StateController.FixedEngageSide;
+            // Keeps the section used above when FixedEngageSide is null.
+            section = airship.StateController.FixedEngageSide ?? section;
             
             // Check if the section is not the side, then the force should be a constant parameter in order to keep the ship in the certain side
             if (section == OrientationTypes.Bow || section == OrientationTypes.Stern)
