@@ -16,8 +16,13 @@ namespace PluggableAI
 
         private void SetZeroEnemyPartIntegrity(Airship airship)
         {
-            // This assumes an engaged target exists. A null target is not checked for here.
-            var targetParts = airship.StateController.GetEngagedTarget().PartSystem.PartList;
+            // Does nothing when no engaged target exists.
+            var target = airship.StateController.GetEngagedTarget();
+            if (target == null)
+            {
+                return;
+            }
+            var targetParts = target.PartSystem.PartList;
             foreach(GenericPart part in targetParts)
             {
                 part.IntegrityPercentage = 0;
