@@ -93,7 +93,7 @@ namespace PluggableAI
                 }
                 // The distance is based on the longest-reaching enemy, which then replaces the
                 // engaged target as the reference.
-                if (enemyShip.PerformanceSystem.MaximumDistance > target.PerformanceSystem.MaximumDistance)
+                if (enemyShip.PerformanceSystem.MaximumDistance > detecterdAirship.PerformanceSystem.MaximumDistance)
                 {
                     detecterdAirship = enemyShip;
                 }
@@ -132,15 +132,15 @@ namespace PluggableAI
                 }
                 else
                 {
-                    if (airship.StateController.FixedEngageSide != OrientationTypes.Bow)
-                    {
-                        localVec.z = localVec.z > 0  ? ratio : -ratio;
-                    }
-
                     //Inbound
                     if (nearestEnemyDistance < evasionDistance && localVec.z > -1 && localVec.z < 1)
                     {
                         localVec.z = Mathf.Sign(localEnemyPos.z);
+                    }
+
+                    if (airship.StateController.FixedEngageSide != OrientationTypes.Bow)
+                    {
+                        localVec.z = localVec.z > 0  ? ratio : -ratio;
                     }
                     
                     airship.MovementSystem.ControlAcceleration(localVec.z);
@@ -159,12 +159,12 @@ namespace PluggableAI
 
                 if (!airship.navData.AnyPortSideBoolDetected() && !airship.navData.AnyStarboardBoolDetected())
                 {
-                    localVec.x = localVec.x > 0  ? ratio : -ratio;
                     //Inbound
                     if (nearestEnemyDistance < evasionDistance && localVec.x > -1 && localVec.x < 1)
                     {
                         localVec.x = Mathf.Sign(localEnemyPos.x);
                     }
+                    localVec.x = localVec.x > 0  ? ratio : -ratio;
                     airship.MovementSystem.ControlPortStarboard(localVec.x);
                 }
             }
