@@ -80,6 +80,7 @@ namespace PluggableAI
                         {
                             // An empty shared list makes the next tick try path finding again.
                             WaypointGenerator.SetWaypointList(new List<RoutePoint>());
+                            return;
                         }
                     }
 
@@ -200,6 +201,7 @@ namespace PluggableAI
                 if (dist > accumulateDistance)
                 {
                     dist = accumulateDistance;
+                    point = distances.Length - 1;
                     break;
                 }
                 ++point;
