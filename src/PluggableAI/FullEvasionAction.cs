@@ -91,6 +91,10 @@ namespace PluggableAI
             nearestEnemyDistance = float.MaxValue;
             foreach (var enemy in enemyList)
             {
+                if (enemy.IsShipDown())
+                {
+                    continue;
+                }
                 float dist = Vector3.Distance(enemy.transform.position, airship.transform.position);
                 if (dist < nearestEnemyDistance)
                 {
@@ -137,6 +141,13 @@ namespace PluggableAI
                 }
                 else
                 {
+                    // Inside the keep-away distance a partial input becomes full input away from
+                    // the nearest enemy, before the input is forced to plus or minus ratio.
+                    if (nearestEnemyDistance < disFromEngagedHostile && localDestination.z > -1 && localDestination.z < 1)
+                    {
+                        localDestination.z = Mathf.Sign(diffEnemy.z);
+                    }
+
                     if (airship.StateController.FixedEngageSide == OrientationTypes.Bow)
                     {
                         // Do nothing.
@@ -144,13 +155,6 @@ namespace PluggableAI
                     else
                     {
                         localDestination.z = localDestination.z > 0 ? ratio : -ratio;
-                    }
-
-                    // Inside the keep-away distance a partial input becomes full input away from
-                    // the nearest enemy.
-                    if (nearestEnemyDistance < disFromEngagedHostile && localDestination.z > -1 && localDestination.z < 1)
-                    {
-                        localDestination.z = Mathf.Sign(diffEnemy.z);
                     }
 
                     airship.MovementSystem.ControlAcceleration(localDestination.z);
@@ -166,12 +170,12 @@ namespace PluggableAI
 
                 if (!airship.navData.AnyPortSideBoolDetected() && !airship.navData.AnyStarboardBoolDetected())
                 {
-                    localDestination.x = localDestination.x > 0 ? ratio : -ratio;
-
                     if (nearestEnemyDistance < disFromEngagedHostile && localDestination.x > -1 && localDestination.x < 1)
                     {
                         localDestination.x = Mathf.Sign(diffEnemy.x);
                     }
+
+                    localDestination.x = localDestination.x > 0 ? ratio : -ratio;
 
                     airship.MovementSystem.ControlPortStarboard(localDestination.x);
                 }
@@ -290,6 +294,11 @@ namespace PluggableAI
             {
                 airship.StateController.ActionWaypoints = new CustomTransform[k];
                 airship.StateController.WaypointProgress = 0;
+            }
+
+            if (customTransforms.Count > k)
+            {
+                customTransforms.RemoveRange(k, customTransforms.Count - k);
             }
 
             //used insertion sort becasue wps would not not be so large and the wps would be already sorted most of the time
