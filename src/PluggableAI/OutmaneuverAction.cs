@@ -270,17 +270,18 @@ namespace PluggableAI
                 {
                     CustomTransform node = nodes[i];
 
-                    // The current node is never compared against itself.
-                    if (node == null || i == airship.StateController.WaypointProgress)
+                    // The current node only goes through the fire-arc check; it is never compared
+                    // against itself.
+                    if (node == null || (i == airship.StateController.WaypointProgress && !isAvoidFireArcNode))
                         continue;
 
                     Vector3 nodePosition = node.position;
 
                     if (isAvoidFireArcNode)
                     {
-                        // Angle measured against the target's position vector, so near 0, 90 or
+                        // Angle measured against the target's port direction, so near 0, 90 or
                         // 180 degrees the node is treated as lying in a fire arc.
-                        float nodeAngle = Vector3.Angle(nodePosition - engageTargetPosition, engageTargetPosition);
+                        float nodeAngle = Vector3.Angle(nodePosition - engageTargetPosition, -targetShip.CacheTransform.right);
                         if (nodeAngle <= 22.5f || (nodeAngle >= 67.5f && nodeAngle <= 112.5f) || nodeAngle >= 157.5f)
                         {
                             OrientationTypes tempOrientationSelection = OrientationTypes.Bow;
@@ -298,8 +299,8 @@ namespace PluggableAI
                             //check node in enemy firing arc or not
                             if ((int)airship.PerformanceSystem.GetCurrentPotencyOfSection(tempOrientationSelection) > (int)OrientationPotencyLevel.Neutral)
                             {
-                                // Since the current index was skipped above, this check always
-                                // continues here and progress is not advanced.
+                                // Only the current node advances progress by one (wrapping);
+                                // any other node in such a zone is ignored.
                                 if (airship.StateController.WaypointProgress != i)
                                     continue;
 
@@ -309,6 +310,9 @@ namespace PluggableAI
                             }
                         }
                     }
+
+                    if (i == airship.StateController.WaypointProgress)
+                        continue;
 
                     tempVector3 = nodePosition - selfPosition;
                     tempFloat = tempVector3.sqrMagnitude;
@@ -388,7 +392,7 @@ namespace PluggableAI
                 }
 
                 // A middle candidate always wins over the last-node choice.
-                if (reachableMiddleIndex != -1 && reachableLastIndex != -1)
+                if (reachableMiddleIndex != -1)
                 {
                     reachableLastIndex = reachableMiddleIndex;
                 }
