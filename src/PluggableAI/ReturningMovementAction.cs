@@ -62,7 +62,7 @@ namespace PluggableAI
 
         protected virtual void MoveAndTurn(ParasiteFighter fighter)
         {
-            if (fighter.StateController.GetEngagedTarget() == null)
+            if (fighter.CurrentAirship == null)
             {
                 return;
             }
@@ -116,7 +116,7 @@ namespace PluggableAI
 
         protected virtual void UpdateActionWaypoints(ParasiteFighter fighter)
         {
-            if (fighter.StateController.GetEngagedTarget() == null || fighter.CurrentAirship == null)
+            if (fighter.CurrentAirship == null)
             {
                 return;
             }
