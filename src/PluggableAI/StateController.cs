@@ -373,7 +373,7 @@ namespace PluggableAI
         public void UpdateState(float deltaTime)
         {
                     
-            if(currentAirship!= null && currentAirship.navData!=null && !currentAirship.navData.IsEnvironmentAirship)
+            if(currentAirship!= null && currentAirship.navData!=null && !currentAirship.navData.IsEnvironmentAirship && AINavManager.Inst)
             {
                 // In modes needing AI navigation, ships in battle probe every frame; ships in
                 // normal routine probe only once the counter passes the nav tick.
