@@ -186,7 +186,7 @@ namespace PluggableAI
             int reachableLastIndex = -1;
             int reachableMiddleIndex = -1;
 
-            int parallelArrayCount = nodes.Length;
+            int parallelArrayCount = nodes == null ? 0 : nodes.Length;
 
             Vector3 direction = airship.CacheTransform.forward;
             Vector3 rightDirection = airship.CacheTransform.right;
@@ -218,14 +218,14 @@ namespace PluggableAI
                 {
                     CustomTransform node = nodes[i];
 
-                    if (node == null || i == airship.StateController.WaypointProgress)
+                    if (node == null || (i == airship.StateController.WaypointProgress && !isAvoidFireArcNode))
                         continue;
 
                     Vector3 nodePosition = node.position;
 
                     if (isAvoidFireArcNode)
                     {
-                        float nodeAngle = Vector3.Angle(nodePosition - engageTargetPosition, engageTargetPosition);
+                        float nodeAngle = Vector3.Angle(nodePosition - engageTargetPosition, -targetShip.CacheTransform.right);
                         if (nodeAngle <= 22.5f || (nodeAngle >= 67.5f && nodeAngle <= 112.5f) || nodeAngle >= 157.5f)
                         {
                             OrientationTypes tempOrientationSelection = OrientationTypes.Bow;
@@ -243,7 +243,8 @@ namespace PluggableAI
                             //check node in enemy firing arc or not
                             if ((int)airship.PerformanceSystem.GetCurrentPotencyOfSection(tempOrientationSelection) > (int)OrientationPotencyLevel.Neutral)
                             {
-                                // The current index was skipped earlier, so this always continues.
+                                // Only the current node advances progress by one (wrapping);
+                                // any other node in such a zone is ignored.
                                 if (airship.StateController.WaypointProgress != i)
                                     continue;
 
@@ -253,6 +254,9 @@ namespace PluggableAI
                             }
                         }
                     }
+
+                    if (i == airship.StateController.WaypointProgress)
+                        continue;
 
                     tempVector3 = nodePosition - selfPosition;
                     tempFloat = tempVector3.sqrMagnitude;
@@ -324,7 +328,8 @@ namespace PluggableAI
                     }
                 }
 
-                if (reachableMiddleIndex != -1 && reachableLastIndex != -1)
+                // A middle candidate always wins over the last-node choice.
+                if (reachableMiddleIndex != -1)
                 {
                     reachableLastIndex = reachableMiddleIndex;
                 }
