@@ -47,13 +47,13 @@ namespace PluggableAI
 
         private void FollowWaypoints(Airship airship)
         {
-            // The object is looked up by name every physics tick, and its transform is read before
+            // The object is looked up by name every physics tick, and its transform is read after
             // the null check below.
             destObject = GameObject.Find("DestinationObject");
-            destTransform = new CustomTransform(destObject.transform.position, destObject.transform.rotation);
 
             if (destObject != null && destObject.transform.position != Vector3.zero)
             {
+                destTransform = new CustomTransform(destObject.transform.position, destObject.transform.rotation);
                 ShipPerformances shipPerformances = new ShipPerformances(airship.PerformanceSystem.GetMaxForwardSpeed(), airship.PerformanceSystem.GetMaxSideSpeed(), airship.PerformanceSystem.GetMaxTurn());
                 turningRadius = PathfindingHelper.GetTurningRadius(shipPerformances);
 
@@ -80,6 +80,12 @@ namespace PluggableAI
 
                 // caching the destination object position value to check if it changed and calculate path again
                 prevDestObjectPos = destObject.transform.position;
+
+                if (distances == null)
+                {
+                    StopMoving(airship);
+                    return;
+                }
 
                 // speed is the magnitude of the ship from 0 to 1. Lerp will give a smooth effect when increasing the speed
                 speed = Mathf.Lerp(speed, airship.MovementSystem.GetMagnitude(), Time.deltaTime);
@@ -207,12 +213,13 @@ namespace PluggableAI
             }
 
             // Scans to the first cumulative distance at or above dist. Beyond the total, the
-            // distance is clamped and the scan stops.
+            // distance is clamped to the route end and the scan stops.
             while (distances[point] < dist)
             {
                 if (dist > accumulateDistance)
                 {
                     dist = accumulateDistance;
+                    point = distances.Length - 1;
                     break;
                 }
                 ++point;
