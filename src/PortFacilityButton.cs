@@ -40,7 +40,7 @@ public class PortFacilityButton : MonoBehaviour
         onCloseFacilityPopup = onCloseFacilityPopupIn;
 
         // An unbuilt factory is dimmed with no level shown, but it still opens the factory panel.
-        // Old click listeners are cleared only in this branch.
+        // Old click listeners are cleared in both branches.
         if (type == FacilityConnectionTypes.Factory && currentLevel <= 0)
         {
             levelText.text = "";
@@ -56,10 +56,11 @@ public class PortFacilityButton : MonoBehaviour
             button.interactable = true;
             magnifyIconObj.SetActive(true);
             buttonImg.sprite = activeButtonSprite;
+            button.onClick.RemoveAllListeners();
             if (type == FacilityConnectionTypes.Merchant)
             {
-                // This branch adds listeners without clearing old ones, so calling Setup again
-                // stacks callbacks.
+                // Old listeners were cleared above, so calling Setup again does not
+                // stack callbacks.
                 button.onClick.AddListener(() => OpenMerchantPanel(connectionids, portID));
             }
             else if (type == FacilityConnectionTypes.Factory)
