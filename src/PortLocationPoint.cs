@@ -181,6 +181,7 @@ public class PortLocationPoint : AbstractLocationPoint
 		while (!portController)
 		{
 			yield return null;
+			portController = SceneController.Inst.GetGameController<PortController>();
 		}
 		if (!portController.IsStreamload)
 		{
