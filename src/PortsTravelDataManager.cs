@@ -86,9 +86,9 @@ public class PortsTravelDataManager : MonoBehaviour
             GameDataCenter.Inst.SetString(refName, portid.ToString(), tableName, prefixValueName, _value);
         }
         LocalizationManager.Inst.SetLocalizedValue(_value, value);
-        // This final write replaces the key just stored with the raw text, so the Prefix column
-        // ends up holding the text itself.
-        GameDataCenter.Inst.SetString(refName, portid.ToString(), tableName, prefixValueName, value);
+        // This final write stores the key again, so the Prefix column
+        // ends up holding the key.
+        GameDataCenter.Inst.SetString(refName, portid.ToString(), tableName, prefixValueName, _value);
     }
     public string GetShortNameByID(int portid)
     {
