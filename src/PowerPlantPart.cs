@@ -11,6 +11,7 @@ public class PowerPlantPart : BaseExplosionPart
     int bonusRepairPerSec;
     // This can be affected by skill
     protected int integrityRegeneration;
+    float pendingRegeneration;
 
     public int FinalPowerStorage { get => finalPowerStorage; set => finalPowerStorage = value; }
     public int BasePowerStorage { get => basePowerStorage; set => basePowerStorage = value; }
@@ -79,15 +80,17 @@ public class PowerPlantPart : BaseExplosionPart
     }
 
     /// <summary>
-    /// Scales by Time.deltaTime, so call it once per frame. The heal is truncated each call: 30 per
-    /// second at 60 fps is 0.5 and repairs nothing.
+    /// Scales by Time.deltaTime, so call it once per frame. The fractional part of the heal is
+    /// carried over to later calls.
     /// </summary>
     public void RegenerateIntegrity()
     {
         if (integrityRegeneration > 0)
         {
-            float heal = integrityRegeneration * Time.deltaTime;
-            RepairPart((int)heal);
+            pendingRegeneration += integrityRegeneration * Time.deltaTime;
+            int heal = (int)pendingRegeneration;
+            pendingRegeneration -= heal;
+            RepairPart(heal);
         }
     }
 }
