@@ -146,9 +146,9 @@ public class PreviewLineWithDatail : MonoBehaviour
 
         currentMorale = PlayerManager.Inst.Airship.GetPlayerShip().ResourceSystem.GetCurrentMorale();
 
-        // Each resource is turned into distance as amount / supply per hour * speed, e.g. 50 / 10
-        // * 190 = 950.
-        float distanceMostShipCanTravelFromFuel = (currentFleetFuel / consumeSupplyHour) * cpsSpeedMpsSec;
+        // Each resource is turned into distance as amount / its consumption per hour * speed, e.g.
+        // 50 / 10 * 190 = 950.
+        float distanceMostShipCanTravelFromFuel = (currentFleetFuel / cruisingCost) * cpsSpeedMpsSec;
         float distanceFromOneCrate = (supplyPerCrate / consumeSupplyHour)  * cpsSpeedMpsSec;
         float maxDustanceWithSupplyAll = currentSupplyCrate * supplyPerCrate / (consumeSupplyHour)* cpsSpeedMpsSec;
         float distanceFromMorale = (currentMorale / consumeSupplyHour) * cpsSpeedMpsSec;
