@@ -421,7 +421,7 @@ namespace ProceduralGeneration
 
             do
             {
-                meshSimplificationIncrement = levelOfDetail == 0 ? 1 : levelOfDetail * 2;
+                meshSimplificationIncrement = levelOfDetail <= 0 ? 1 : levelOfDetail * 2;
                 levelOfDetail--; //for lod cant be 0
             }
             while (length % meshSimplificationIncrement != 0);
