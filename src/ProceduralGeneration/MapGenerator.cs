@@ -61,8 +61,8 @@ namespace ProceduralGeneration
 
         private void OnEnable()
         {
-            // arrayLength is set only here, so a later change to resolution reaches the GPU buffer
-            // sizes only after OnEnable runs again.
+            // arrayLength is set here and refreshed before each GPU generation when resolution
+            // has changed.
             arrayLength = resolution * resolution;
             // Each element is one Color, which is 16 bytes.
             bufferSize = sizeof(float) * 4; // struct Color consists of 4 floats, each of size 4 bytes
@@ -372,7 +372,7 @@ namespace ProceduralGeneration
                 // the map and its operation type is ignored.
                 if (maskMaps.Count == 0 && maskMap == null)
                 {
-                    map = generatedMap;
+                    map = (float[,])generatedMap.Clone();
                 }
                 else
                 {
@@ -477,6 +477,16 @@ namespace ProceduralGeneration
 
         protected Color[] GenerateColorMapInternal(int seed)
         {
+            if (arrayLength != resolution * resolution)
+            {
+                arrayLength = resolution * resolution;
+                if (defaultMaskBuffer != null)
+                {
+                    defaultMaskBuffer.Release();
+                    defaultMaskBuffer = null;
+                }
+            }
+
             if (shapeSettings == null || shapeSettings.shapeFilterLayers == null)
             {
                 Color[] soloColors = new Color[arrayLength];
@@ -543,7 +553,7 @@ namespace ProceduralGeneration
                     if (defaultMaskBuffer == null)
                     {
                         // The white mask lets a layer without a mask apply everywhere. It is
-                        // created once, reused by later calls, and released in OnDestroy.
+                        // created once per resolution, reused by later calls, and released in OnDestroy.
                         defaultMaskBuffer = CreateColorBuffer(Color.white);
                     }
                     maskMapBuffer = defaultMaskBuffer;
@@ -590,6 +600,7 @@ namespace ProceduralGeneration
 
             // The last entry is the merged result of all enabled layers. If every layer is
             // disabled and there is no input, the list is empty here.
+            if (colorMapBuffers.Count == 0) return new Color[arrayLength];
             ComputeBuffer finalBuffer = colorMapBuffers[colorMapBuffers.Count - 1];
 
             Color[] finalColors = new Color[arrayLength];
