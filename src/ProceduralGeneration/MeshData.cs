@@ -593,9 +593,9 @@ namespace ProceduralGeneration
         private void SmoothenY(int range)
         {
             var verticesArr = new Vector3?[arrayLength];
-            for (int y = 0; y < height - (meshSimplificationIncrement * 1); y += meshSimplificationIncrement)
+            for (int y = 0; y < height; y += meshSimplificationIncrement)
             {
-                for (int x = 0; x < width - (meshSimplificationIncrement * 1); x += meshSimplificationIncrement)
+                for (int x = 0; x < width; x += meshSimplificationIncrement)
                 {
                     var index = indices[x, y];
                     // Border vertices are never smoothed.
@@ -678,9 +678,10 @@ namespace ProceduralGeneration
             {
                 for (int n = 2; n >= 0; n--)
                 {
-                    // Negative border indices are shifted by borderVertexCount. In this encoding
-                    // that shift is only meaningful for the non-negative corners.
-                    mirBorTri.Add(borderTriangles[i + n] + borderVertexCount);
+                    // Non-negative corners are shifted by vertexCount. Negative border indices are
+                    // shifted by borderVertexCount into the mirrored border half.
+                    var corner = borderTriangles[i + n];
+                    mirBorTri.Add(corner >= 0 ? corner + vertexCount : corner - borderVertexCount);
                 }
             }
             triangles.AddRange(mirTri);
