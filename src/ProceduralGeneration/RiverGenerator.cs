@@ -150,8 +150,8 @@ namespace ProceduralGeneration
             }
 
             // Spacing between mouths in contour order; 200 contour pixels and 5 rivers gives 40.
-            // More rivers than contour pixels makes this zero and the modulo throws.
-            int interval = islandData.contourPixels.Count/ riverMouthCount;
+            // Kept at least one, so more rivers than contour pixels marks every contour pixel.
+            int interval = Mathf.Max(1, islandData.contourPixels.Count/ riverMouthCount);
             // Sorting by x alone means the picked mouths are spread across the island from left to
             // right, not evenly around the shore.
             islandData.contourPixels.Sort(delegate (Pixel p1, Pixel p2) { return p1.x.CompareTo(p2.x); });
@@ -470,11 +470,12 @@ namespace ProceduralGeneration
             Pixel p0 = islandData.contourPixels[r];
 
             // get normal angle of the tangent line of the the contour at the current pixel
-            Pixel p1 = islandData.contourPixels[r - 2];
+            int q = r >= 2 ? r - 2 : Mathf.Min(r + 2, islandData.contourPixels.Count - 1);
+            Pixel p1 = islandData.contourPixels[q];
             Pixel p2 = islandData.contourPixels[r];
             if (p2.x < p1.x)
             {
-                p2 = islandData.contourPixels[r - 2];
+                p2 = islandData.contourPixels[q];
                 p1 = islandData.contourPixels[r];
             }
             int dx = p2.x - p1.x;
@@ -636,8 +637,7 @@ namespace ProceduralGeneration
 
         /// <summary>
         /// Samples 2 times riverEdgeDistance steps; returns null if any sample is more than
-        /// compromiseHeight above the end point. Samples are read from the map before the bounds
-        /// check, so points outside the map are not guarded.
+        /// compromiseHeight above the end point. Samples outside the map are skipped.
         /// </summary>
         public static List<Pixel> GetBezierCurve(Pixel pa, Pixel pb, Pixel pc, Color[,] colorMap2D, RiverSettings riverSettings, int resolution)
         {
@@ -651,7 +651,7 @@ namespace ProceduralGeneration
             {
                 p_x = (int)((1 - t) * (1 - t) * pa.x + 2 * t * (1 - t) * pc.x + t * t * pb.x);
                 p_y = (int)((1 - t) * (1 - t) * pa.y + 2 * t * (1 - t) * pc.y + t * t * pb.y);
-                if(colorMap2D[p_y, p_x].r- colorMap2D[pb.y, pb.x].r >= riverSettings.compromiseHeight)
+                if(ImageUtility.CheckBoundary(p_x, p_y, resolution) && colorMap2D[p_y, p_x].r- colorMap2D[pb.y, pb.x].r >= riverSettings.compromiseHeight)
                 {
                     return null;
                 }
