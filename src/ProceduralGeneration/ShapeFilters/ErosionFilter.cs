@@ -15,7 +15,7 @@ namespace ProceduralGeneration.ShapeFilters
                 throw new System.Exception();
 
             // Interior width once a brush radius is trimmed from each side. The brush offsets
-            // below are flattened with this width.
+            // below are flattened with the full map width.
             int borderedSize = resolution - erosionSettings.erosionBrushRadius * 2;
             int mapSizeWithBorder = resolution;
 
@@ -33,7 +33,7 @@ namespace ProceduralGeneration.ShapeFilters
                     // zero weight. With radius 3 this keeps 29 cells.
                     if (sqrDst < erosionSettings.erosionBrushRadius * erosionSettings.erosionBrushRadius)
                     {
-                        brushIndicesOffsetList.Add(brushY * borderedSize + brushX);
+                        brushIndicesOffsetList.Add(brushY * mapSizeWithBorder + brushX);
                         // Weight falls off linearly from 1 at the centre toward 0 at the rim.
                         float brushWeight = 1 - Mathf.Sqrt(sqrDst) / erosionSettings.erosionBrushRadius;
                         weightSum += brushWeight;
@@ -64,9 +64,9 @@ namespace ProceduralGeneration.ShapeFilters
             {
                 // The start positions are deterministic, not random, and seed is unused. Index i
                 // walks along x while y walks backward, so the droplets fall on a diagonal.
-                int randomX = borderedSize + erosionSettings.erosionBrushRadius * i;
-                int randomY = borderedSize + erosionSettings.erosionBrushRadius * (erosionSettings.numErosionIterations - i - 1);
-                randomIndices[i] = randomY * borderedSize + randomX;
+                int randomX = erosionSettings.erosionBrushRadius + i % borderedSize;
+                int randomY = erosionSettings.erosionBrushRadius + (erosionSettings.numErosionIterations - i - 1) % borderedSize;
+                randomIndices[i] = randomY * mapSizeWithBorder + randomX;
             }
             ComputeBuffer randomIndexBuffer = new ComputeBuffer(randomIndices.Length, sizeof(int));
             randomIndexBuffer.SetData(randomIndices);
