@@ -97,11 +97,16 @@ namespace ProceduralGeneration
         {
             if (!IsEnable) return;
             
-            while (mainThreadCallbackQueue.Count > 0)
+            while (true)
             {
-                // Dequeue runs without the lock that workers take when enqueuing, so a worker
-                // finishing during this loop touches the queue at the same time.
-                mainThreadCallbackQueue.Dequeue().Invoke();
+                // Dequeue runs under the same lock that workers take when enqueuing.
+                System.Action callback;
+                lock (mainThreadCallbackQueue)
+                {
+                    if (mainThreadCallbackQueue.Count == 0) break;
+                    callback = mainThreadCallbackQueue.Dequeue();
+                }
+                callback.Invoke();
             }
 
             // meshFilters is filled tile by tile across frames, so null entries mean tiles that
@@ -276,7 +281,10 @@ namespace ProceduralGeneration
 
             // Drops callbacks from an earlier run so old meshes are not written into the new
             // filters; workers still in flight can enqueue afterwards.
-            mainThreadCallbackQueue.Clear();
+            lock (mainThreadCallbackQueue)
+            {
+                mainThreadCallbackQueue.Clear();
+            }
 
             enabled = true;
             
@@ -303,8 +311,8 @@ namespace ProceduralGeneration
             }
 
             // Ceiling division: a width of 250 gives three tiles (100, 100, 50).
-            int rowCount = Mathf.CeilToInt(width / (float)maxSubMeshSize);
-            int columnCount = Mathf.CeilToInt(height / (float)maxSubMeshSize);
+            int rowCount = Mathf.CeilToInt(height / (float)maxSubMeshSize);
+            int columnCount = Mathf.CeilToInt(width / (float)maxSubMeshSize);
             meshFilters = new MeshFilter[columnCount * rowCount];
             meshRenderers = new MeshRenderer[columnCount * rowCount];
 
@@ -322,9 +330,8 @@ namespace ProceduralGeneration
                 }
             }
             
-            // The loop variable names are swapped relative to the counts: y runs over rowCount,
-            // which comes from width, and x over columnCount, which comes from height. This only
-            // lines up when width equals height.
+            // y runs over rowCount, which comes from height, and x over columnCount, which comes
+            // from width.
             for (int y = 0; y < rowCount; y++)
             {
                 for (int x = 0; x < columnCount; x++)
@@ -368,10 +375,10 @@ namespace ProceduralGeneration
                     waters[i, j] = getWater(xOffset + i, yOffset + j);
                     lakes[i, j] = getLake(xOffset + i, yOffset + j);
                 
-                    // Samples on an edge shared with a neighbour tile get ascending mesh indices,
-                    // starting at 0. All other samples get descending negative indices from -1,
-                    // which mark border vertices.
-                    indices[i, j] = (x > 0 && i == 0) || (x < columnCount - 1 && i == xSize - 1) || (y > 0 && j == 0) || (y < rowCount - 1 && j == ySize - 1) ? vertexIndex++ : borderVertexIndex--;
+                    // Samples on an edge shared with a neighbour tile get descending negative
+                    // indices from -1, which mark border vertices. All other samples get ascending
+                    // mesh indices, starting at 0.
+                    indices[i, j] = (x > 0 && i == 0) || (x < columnCount - 1 && i == xSize - 1) || (y > 0 && j == 0) || (y < rowCount - 1 && j == ySize - 1) ? borderVertexIndex-- : vertexIndex++;
                 }
             }
             
@@ -468,7 +475,7 @@ namespace ProceduralGeneration
             // Cast shadows are turned off on every tile.
             meshRenderer.shadowCastingMode = ShadowCastingMode.Off;
 
-            // The vertex count is the number of shared-edge vertices; -borderVertexIndex - 1
+            // The vertex count is the number of non-border vertices; -borderVertexIndex - 1
             // recovers the count of negative-indexed vertices, e.g. -6 gives 5.
             MeshData meshData = new MeshData(heights, waters, lakes, terrainPart.ToString(), meshSettings, uvRect, indices, vertexIndex, -borderVertexIndex - 1, 1);
             // The vertex data is computed off the main thread. The Mesh itself is built from the
