@@ -25,6 +25,7 @@ namespace ProceduralGeneration
         protected Vector3 terrainSize = Vector3.one;
         protected Color[] colorMap;
         protected int resolution;
+        private Coroutine treesRoutine;
 
         protected TreeGenerator() { }
 
@@ -71,7 +72,8 @@ namespace ProceduralGeneration
             UpdateTerrain();
             SetHeights();
             // Trees are placed over later frames, so Flush here runs before most trees exist.
-            StartCoroutine(GenerateTrees());
+            if (treesRoutine != null) StopCoroutine(treesRoutine);
+            treesRoutine = StartCoroutine(GenerateTrees());
             terrain.Flush();
         }
 
