@@ -198,13 +198,12 @@ public class ProductionFacilityPanel : BaseFullScreenPopup
         currentProductionSection.productionFacilityPanel = this;
 
         searchInput.ResetSearchTextWithoutCallback();
-        // On reset, the full list is rebuilt before the filter is cleared.
-        // GenerateAvailableRecipeList therefore still sees the old filter and redraws the filtered
-        // rows, and the full list only appears on the next rebuild.
+        // On reset, the filter is cleared before the full list is rebuilt, so
+        // GenerateAvailableRecipeList redraws the full list.
         searchInput.SubToOnReset(() =>
         {
-            GenerateAvailableRecipeList();
             filterSpawnedRecipe.Clear();
+            GenerateAvailableRecipeList();
         });
         searchInput.SubToOnValueChanged(OnSearchbarValueChanged);
     }
@@ -212,6 +211,9 @@ public class ProductionFacilityPanel : BaseFullScreenPopup
     public void RestorePopup()
     {
         base.OpenPopup();
+
+        // ClosePopup cleared the manager flag when the warehouse closed this panel.
+        IndustryProductionManager.Inst.isProductPanelOpen = true;
 
         mainUiTransition.PlayTransitionIn(null, false);
         uiLeftTransitionComponent.PlayTransitionIn(null, false);
@@ -223,14 +225,15 @@ public class ProductionFacilityPanel : BaseFullScreenPopup
     public void OpenPopup(string factoryIDIn, int portID, string portNameIn, int facilityIdIn,
         OnCloseFacilityPopup onCloseProductionPopupIn, bool isViewOnlyModeIn, bool isForceCloseOtherPopups = true)
     {
-        IndustryProductionManager.Inst.isProductPanelOpen = true;
-        
         // Reopening while already open runs ClosePopup first, which also invokes the previous
-        // close callback before the new one is stored.
+        // close callback before the new one is stored. The manager flag is set after it, because
+        // ClosePopup clears it.
         if (isPopupOpened)
         {
             ClosePopup();
         }
+
+        IndustryProductionManager.Inst.isProductPanelOpen = true;
 
         if (isForceCloseOtherPopups)
         {
@@ -310,6 +313,7 @@ public class ProductionFacilityPanel : BaseFullScreenPopup
             openWarehouseButton.SetupClickButtonFromFacility(() => { ClosePopup(); });
         }
 
+        firstRecipeRow = null;
         GenerateAvailableRecipeList();
         currentProductionSection.SetupIsNeedUpgrade(isNeedUpgrade);
         
@@ -324,8 +328,11 @@ public class ProductionFacilityPanel : BaseFullScreenPopup
 
         // This relies on GenerateAvailableRecipeList having spawned the row whose original table
         // index is 0. If that row is not on the current page or in the current filter,
-        // firstRecipeRow keeps whatever row it held before.
-        firstRecipeRow.Select();
+        // no row is selected.
+        if (firstRecipeRow != null)
+        {
+            firstRecipeRow.Select();
+        }
 
         for (int i = 0; i < hideObjects.Length; i++)
         {
@@ -347,13 +354,14 @@ public class ProductionFacilityPanel : BaseFullScreenPopup
 
         base.ClosePopup();
         
-        IndustryProductionManager.Inst.isProductPanelOpen = true;
+        IndustryProductionManager.Inst.isProductPanelOpen = false;
         
         mainUiTransition.PlayTransitionOut(null, false);
         uiLeftTransitionComponent.PlayTransitionOut(null, false);
         uiRightTransitionComponent.PlayTransitionOut(null, false);
         isPanelActive = false;
         searchInput.ResetSearchTextWithoutCallback();
+        filterSpawnedRecipe.Clear();
         onCloseProductionPopup?.Invoke();
     }
 
@@ -377,8 +385,8 @@ public class ProductionFacilityPanel : BaseFullScreenPopup
             List<string> filteredRecipeTable = new();
             foreach (var recipe in tableRecipe)
             {
-                // Hidden recipes are excluded from paging here. The search filter in
-                // OnSearchbarValueChanged does not exclude them.
+                // Hidden recipes are excluded from paging here, as they are in the search filter
+                // in OnSearchbarValueChanged.
                 if (RecipeDataManager.Inst.GetIsHiddenByID(recipe)) continue;
                 filteredRecipeTable.Add(recipe);
             }
@@ -387,9 +395,9 @@ public class ProductionFacilityPanel : BaseFullScreenPopup
             {
                 var index = i + (pagingRow.CurrentPage * maxPageAvailableRecipe);
 
-                // This returns instead of breaking. On a partial last page the UpdateRecipeMaxPage
-                // call at the end of the method is skipped.
-                if (index > filteredRecipeTable.Count - 1) return;
+                // This breaks out of the loop, so on a partial last page the UpdateRecipeMaxPage
+                // call at the end of the method still runs.
+                if (index > filteredRecipeTable.Count - 1) break;
                 // Rows are named and tracked by their position in the full, unfiltered table, not
                 // their position on the page. That is how firstRecipeRow always refers to table
                 // entry 0.
@@ -440,8 +448,8 @@ public class ProductionFacilityPanel : BaseFullScreenPopup
     private void OnSearchbarValueChanged(string value)
     {
         // An emptied search box fires the reset event first. The filter loop below then runs with
-        // an empty string, which every name contains, so the filter ends up holding the whole
-        // unfiltered table.
+        // an empty string, which every name contains, so the filter ends up holding every
+        // visible recipe in the table.
         if (filterSpawnedRecipe.Count > 0 && string.IsNullOrEmpty(value))
         {
             // If search result is not zero and seach input is empty -> trigger reset event
@@ -452,6 +460,7 @@ public class ProductionFacilityPanel : BaseFullScreenPopup
         filterSpawnedRecipe.Clear();
         foreach (var recipe in ProductionFacilityDataManager.Inst.GetRecipeTableByID(factoryID))
         {
+            if (RecipeDataManager.Inst.GetIsHiddenByID(recipe)) continue;
             if (LocalizationManager.Inst
                 .GetLocalizedValue(RecipeDataManager.Inst.GetRecipeNameByID(recipe))
                 .ToLower()
