@@ -172,8 +172,8 @@ public partial class ProjectilePreviewManager : MonoBehaviour
         if (Keyboard.current[Key.Space].wasPressedThisFrame)
         {
             cameraFollowProjectile = !cameraFollowProjectile;
-            // Before the first shot focusProj is null, so following a projectile then fails.
-            TestCameraFollow.inst.target = cameraFollowProjectile ? focusProj.transform : focusTarget;
+            // Before the first shot focusProj is null, so the camera keeps the focus target then.
+            TestCameraFollow.inst.target = cameraFollowProjectile && focusProj != null ? focusProj.transform : focusTarget;
         }
 
         if (Keyboard.current[Key.Digit1].wasPressedThisFrame
