@@ -111,7 +111,7 @@ public class ProjectileShield : MonoBehaviour
                 {
                     currentShieldCapacity = maxShieldCapacity;
                 }
-                else if (maxShieldCapacity <= 0)
+                else if (currentShieldCapacity <= 0)
                 {
                     if (currentShieldState != ShieldStates.Depleted)
                     {
@@ -120,7 +120,7 @@ public class ProjectileShield : MonoBehaviour
                         currentShieldReactivationTime = 0f;
                     }
                     
-                    maxShieldCapacity = 0;
+                    currentShieldCapacity = 0;
                 }
             }
 
@@ -133,7 +133,7 @@ public class ProjectileShield : MonoBehaviour
             }
             else
             {
-                float shieldHealthRatio = (float)maxShieldCapacity / (float)currentShieldCapacity;
+                float shieldHealthRatio = (float)currentShieldCapacity / (float)maxShieldCapacity;
 
                 switch (currentShieldState)
                 {
@@ -178,6 +178,7 @@ public class ProjectileShield : MonoBehaviour
                 if (currentShieldReactivationTime >= SHIELD_REACTIVATION_TIME)
                 {
                     shieldColliderContainer.SetActive(true);
+                    currentShieldReactivationTime = 0f;
                 }
             }
         }
