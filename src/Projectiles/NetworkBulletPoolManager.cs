@@ -407,12 +407,17 @@ namespace Projectiles
                     continue;
                 }
 
-                // Assumes every pool slot was filled; a null entry here throws when read.
+                // Pool slots that have not been filled yet are skipped.
                 var networkProjectiles = playerPVPProjectileDict[onlinePlayer];
                 var visibles = playerVisibleProjectileDict[onlinePlayer];
 
                 for (int i = 0; i < networkProjectiles.Length; i++)
                 {
+                    if (networkProjectiles[i] == null)
+                    {
+                        continue;
+                    }
+
                     var projectiles = networkProjectiles[i].Projectiles;
                     var prevStackN = projectiles.Length;
                     var prevStack = playerVisibleProjectileCount[onlinePlayer][i];
