@@ -8,6 +8,7 @@ public class ProtectionPart : GenericPart
     // Shield Stats
     protected int shieldPowerModifier;
     protected int integrityRegeneration;
+    private float healRemainder;
 
     protected bool isShieldActivate;
     protected int baseShieldCapacity;
@@ -90,15 +91,17 @@ public class ProtectionPart : GenericPart
     }
 
     /// <summary>
-    /// Same per-frame truncation as the power plant: the heal must reach at least 1 in a frame to
-    /// repair anything.
+    /// Fractional heal is carried over between frames, so small per-frame amounts still add up to
+    /// whole repair points.
     /// </summary>
     public void RegenerateIntegrity()
     {
         if (integrityRegeneration > 0)
         {
-            float heal = integrityRegeneration * Time.deltaTime;
-            RepairPart((int)heal);
+            float heal = integrityRegeneration * Time.deltaTime + healRemainder;
+            int wholeHeal = (int)heal;
+            healRemainder = heal - wholeHeal;
+            RepairPart(wholeHeal);
         }
     }
 }
