@@ -122,6 +122,7 @@ public class QuestLogManager : MonoBehaviour
     public List<string> InitializeOnGameLoadQuestSave()
     {
         sortedQuestGuideList.Clear();
+        questGuideDict.Clear();
         Dictionary<string, Quest> cashingChosenQuest = new Dictionary<string, Quest>();
         List<string> difLogItemIDs;
 
