@@ -381,8 +381,8 @@ public class QuestPanel : MonoBehaviour
 
     void UpdateCountdown()
     {
-        // Runs every frame while locked. At zero or fewer seconds left the panel reloads, which
-        // clears isCountdown.
+        // Runs every frame while locked. Once the finish time has passed, isCountdown is cleared
+        // and the panel reloads.
         if (!isCountdown) { return; }
 
         TimeSpan remaining = countdownFinishTime.Subtract(ServerTime.Inst.GetEraDateTime());
@@ -404,8 +404,9 @@ public class QuestPanel : MonoBehaviour
         {
             deliveryButtonText.text = string.Format(LocalizationManager.Inst.GetLocalizedValue("quest_panel_avaliableinsecond"), remaining.Seconds);
 
-            if (remaining.Seconds <= 0)
+            if (remaining.Ticks <= 0)
             {
+                isCountdown = false;
                 RefreshQuestPanel();
             }
         }
