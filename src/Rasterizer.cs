@@ -124,7 +124,7 @@ public class Rasterizer {
         for (int i = 0; i < coords.GetLength(1); i++) {
             for (int j = 0; j < coords.GetLength(0); j++) {
                 Vector3Int worldCoord = AlphamapIndices.AlphamapIndexToWorldCoordinate(
-                    new Idx(polyBboxMinIdx.X + j, polyBboxMinIdx.Y + i), this.worldLengthX, this.worldLengthZ, this.resolution);
+                    new Idx(polyBboxMinIdx.X + j + 1, polyBboxMinIdx.Y + i + 1), this.worldLengthX, this.worldLengthZ, this.resolution);
                 Coord c = new Coord(worldCoord.x, worldCoord.z);
                 coords[j, i] = c;
             }
@@ -175,9 +175,9 @@ public class Rasterizer {
                     pos++;
                 }
                 if (doAdd) {
-                    // The minus one cancels the half-cell shift in AlphamapIndexToWorldCoordinate,
-                    // which places index n at the centre of cell n minus one.
-                    polygonIndices.AddIndex(new Idx(i + polyBboxMinIdx.X - 1, j + polyBboxMinIdx.Y - 1));
+                    // The grid was sampled one index up to cancel the half-cell shift in
+                    // AlphamapIndexToWorldCoordinate, which places index n at the centre of cell n minus one.
+                    polygonIndices.AddIndex(new Idx(i + polyBboxMinIdx.X, j + polyBboxMinIdx.Y));
                 }
             }
         }
@@ -266,7 +266,7 @@ public class AlphamapIndices {
         float offsetX = worldLengthX / 2;
         float offsetZ = worldLengthZ / 2;
         // worldLengthX and worldLengthZ are float here, so dx keeps its fraction. The reverse
-        // conversion divides ints and truncates.
+        // conversion keeps the fraction as well.
         float dx = worldLengthX / resolution;
         float dz = worldLengthZ / resolution;
         float x = idx.X * dx - dx / 2 - offsetX;        
@@ -281,10 +281,10 @@ public class AlphamapIndices {
         int worldLengthX, int worldLengthZ, int resolution) {
         int offsetX =  worldLengthX / 2;
         int offsetZ = worldLengthZ / 2;
-        // This is integer division before the assignment to float, so a length that resolution
-        // does not divide is truncated. Example: 100 / 30 gives 3, not 3.33.
-        float dx = worldLengthX / resolution;
-        float dz = worldLengthZ / resolution;
+        // This is float division, so a length that resolution does not divide keeps its
+        // fraction. Example: 100 / 30 gives 3.33.
+        float dx = (float) worldLengthX / resolution;
+        float dz = (float) worldLengthZ / resolution;
 
         float scaledX = worldCoordinatePoint.X + offsetX;        
         float scaledY = worldCoordinatePoint.Y + offsetZ;
@@ -325,8 +325,10 @@ public class AlphamapIndices {
         // -1 marks an unset minimum, so an empty set returns (-1, -1).
         int minX = -1;
         int minY = -1;
+        bool found = false;
         foreach(Idx idx in this.indices) {
-            if(minX == -1) {
+            if(!found) {
+                found = true;
                 minX = idx.X;
                 minY = idx.Y;
             } else {
@@ -345,8 +347,10 @@ public class AlphamapIndices {
         // -1 marks an unset maximum, so an empty set returns (-1, -1).
         int maxX = -1;
         int maxY = -1;
+        bool found = false;
         foreach(Idx idx in this.indices) {
-            if(maxX == -1) {
+            if(!found) {
+                found = true;
                 maxX = idx.X;
                 maxY = idx.Y;
             } else {
