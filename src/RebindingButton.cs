@@ -479,7 +479,7 @@ public class RebindingButton : MonoBehaviour
     /// <summary>
     /// Mirrors CheckDuplicateBinding, but clears the first clashing binding of each action instead
     /// of reporting it. For modifier combos it clears the modifier at j-1 rather than the key.
-    /// ignoreDuplicate is not consulted here.
+    /// Actions in ignoreDuplicate are skipped, as in CheckDuplicateBinding.
     /// </summary>
     private void SetEmptyKeyBind(InputAction action, int bindingIndex, bool allCompositeParts = false)
     {
@@ -495,6 +495,11 @@ public class RebindingButton : MonoBehaviour
         while (i < actionMap.actions.Count)
         {
             InputAction action1 = actionMap.actions[i];
+            if (ignoreDuplicate != null && ignoreDuplicate.Any(reference => reference.action == action1))
+            {
+                i++;
+                continue;
+            }
             var binding = action1.bindings[0];
             bool isMoveWithModifierTarget = binding.GetNameOfComposite() == "ButtonWithOneModifier";
             for (int j = 0; j < action1.bindings.Count; j++)
@@ -548,10 +553,10 @@ public class RebindingButton : MonoBehaviour
 
         bool isEnable = action.enabled;
         action.Disable();
-        // For composites only the part bindings are reset; the header's own override is left
-        // alone.
+        // For composites the part bindings and the binding at defaultBindingIndex are reset.
         if (compositeRebindingButtons != null && compositeRebindingButtons.Length > 0)
         {
+            action.RemoveBindingOverride(defaultBindingIndex);
             for (int i = 0; i < compositeTexts.Length; ++i)
             {
                 int index = defaultBindingIndex + i + 2;
