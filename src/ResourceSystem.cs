@@ -775,8 +775,8 @@ public class ResourceSystem
 
         if (prevState != targetState)
         {
-            prevState = targetState;
             isPositiveMessageCache = prevState < targetState;
+            prevState = targetState;
             return true;
         }
 
@@ -1009,15 +1009,14 @@ public class ResourceSystem
     {
         if (amount > currentMorale && currentFleetResource != null)
         {
-            var temp = currentMorale - amount;
-            var crateSaved = 0;
+            var temp = amount - currentMorale;
             currentMorale = 0;
             if (temp > 0)
             {
-                var crateRequired = amount * currentFleetResource.FleetMoraleCrateAmount;
-                crateSaved -= crateRequired * currentFleetResource.MoraleCrateAddAmount -
-                              amount;
-                if (crateRequired + 1 <= currentFleetResource.FleetMoraleCrateAmount)
+                var crateRequired = Math.Min(temp / currentFleetResource.MoraleCrateAddAmount,
+                    currentFleetResource.FleetMoraleCrateAmount);
+                if (crateRequired * currentFleetResource.MoraleCrateAddAmount < temp &&
+                    crateRequired + 1 <= currentFleetResource.FleetMoraleCrateAmount)
                     crateRequired += 1;
 
                 for (int i = 0; i < crateRequired; i++)
@@ -1025,10 +1024,9 @@ public class ResourceSystem
                     ConsumeFleetMoraleCrate();
                 }
 
-                if (crateSaved > 0)
-                {
-                    currentMorale -= crateSaved;
-                }
+                // Each opened crate has already added its morale through AddMorale, so the cost
+                // left over is taken from that, down to zero.
+                currentMorale = Math.Max(currentMorale - temp, 0);
             }
         }
         else
