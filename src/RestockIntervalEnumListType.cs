@@ -36,6 +36,7 @@ public class RestockIntervalEnumListType : DataboxType
     public RestockIntervalEnumListType(List<RestockInterval> _restockIntervalList)
     {
         restockIntervalList = new List<RestockInterval>(_restockIntervalList);
+        InitValue = new List<RestockInterval>(_restockIntervalList);
     }
     public override void DrawEditor()
     {
