@@ -16,6 +16,7 @@ public class RiderBayPart : BaseExplosionPart
     }
 
     protected List<ParasiteFighter> deployedFighters = new List<ParasiteFighter>();
+    private readonly HashSet<ParasiteFighter> returnSoundPosted = new HashSet<ParasiteFighter>();
     protected int bulletLayer;
     protected string fighterID;
     protected int fighterAmount;
@@ -190,7 +191,7 @@ public class RiderBayPart : BaseExplosionPart
                 }
                 else
                 {
-                    if (returnSound != string.Empty)
+                    if (returnSound != string.Empty && returnSoundPosted.Add(deployedFighters[i]))
                     {
                         AkSoundEngine.PostEvent(returnSound, gameObject);
                     }
@@ -203,6 +204,7 @@ public class RiderBayPart : BaseExplosionPart
                 }
                 else
                 {
+                    returnSoundPosted.Remove(deployedFighters[i]);
                     deployedFighters.RemoveAt(i);
                 }
             }
@@ -322,7 +324,7 @@ public class RiderBayPart : BaseExplosionPart
         float angleDegree = currentAirship.CacheTransform.rotation.eulerAngles.y;
         float angleRadian = -angleDegree * Mathf.Deg2Rad;
         float directionAngle = Mathf.Atan2(direction.z, direction.x);
-        Quaternion rot = Quaternion.Euler(direction);
+        Quaternion rot = Quaternion.LookRotation(direction);
         // The spawn oval reaches SPAWN_OFFSET beyond the deck width on x and beyond the deck
         // length on z, keeping fighters clear of the hull.
         Vector3 squadronFakeOffset = new Vector3(currentAirship.GetShipDeckWidth() + SPAWN_OFFSET, pos.y,
