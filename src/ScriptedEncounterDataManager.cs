@@ -59,7 +59,7 @@ public class ScriptedEncounterDataManager : MonoBehaviour
 
     public void ReLoadEncounterData()
     {
-        // Only this reload calls Reload; the spectacle reload below calls Load.
+        // This reload calls Reload, as does the spectacle reload below.
         GameDataCenter.Inst.Reload(encounterRefName);
         scriptedEncounterDataList = new List<ScriptedEncounterData>();
         var idList = GameDataCenter.Inst.GetEntryList(encounterRefName, tableName);
@@ -72,7 +72,7 @@ public class ScriptedEncounterDataManager : MonoBehaviour
 
     public void ReLoadSpectacleData()
     {
-        GameDataCenter.Inst.Load(spectacleRefName);
+        GameDataCenter.Inst.Reload(spectacleRefName);
         scriptedSpectacleDataList = new List<ScriptedEncounterData>();
         var idList = GameDataCenter.Inst.GetEntryList(spectacleRefName, tableName);
         foreach (var encounterid in idList)
