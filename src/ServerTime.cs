@@ -201,8 +201,6 @@ public class ServerTime : MonoBehaviour
 
         InputSystemManager.Inst.SetGlobalInputControl(false);
 
-        SceneController.Inst.GetCurrentActiveController().SceneCanvasPlayTransitionOut();
-
         AbstractGameModeController currentController = SceneController.Inst.GetCurrentActiveController();
         if (currentController is PortController portController)
         {
