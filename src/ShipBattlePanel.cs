@@ -265,10 +265,10 @@ public class ShipBattlePanel : MonoBehaviour
 
         if (usingShieldToggle != null)
         {
-            // The shield toggle is shown only while the ship has shield capacity. Setting isOn
-            // here goes through the toggle's normal notifying setter.
+            // The shield toggle is shown only while the ship has shield capacity. Its state
+            // mirrors the ship's current shield use without notifying.
             usingShieldToggle.gameObject.SetActive(bindedAirship.PerformanceSystem.CurrentShieldCapacity > 0);
-            usingShieldToggle.isOn = true;
+            usingShieldToggle.SetIsOnWithoutNotify(bindedAirship.ResourceSystem.IsUsingShield);
         }
     }
 
@@ -353,6 +353,7 @@ public class ShipBattlePanel : MonoBehaviour
                     currentSprite = commandImageIcons[2].sprite;
                     break;
                 case 31:
+                case 1317:
                     currentSprite = commandImageIcons[3].sprite;
                     break;
                 case 71:
@@ -901,6 +902,7 @@ public class ShipBattlePanel : MonoBehaviour
         else
         {
             currentFiringChain = PlayerManager.Inst.Airship.GetPresetByShipID(playerShipID, 0);
+            if (currentFiringChain == null) currentFiringChain = bindedAirship.StateController.GetCurrentFiringChain();
 
             for (int i = 0; i < currentFiringChain.Length; i++)
             {
@@ -960,6 +962,7 @@ public class ShipBattlePanel : MonoBehaviour
         else
         {
             currentFiringChain = PlayerManager.Inst.Airship.GetPresetByShipID(playerShipID, 0);
+            if (currentFiringChain == null) currentFiringChain = bindedAirship.StateController.GetCurrentFiringChain();
 
             for (int i = 0; i < currentFiringChain.Length; i++)
             {
