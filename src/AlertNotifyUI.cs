@@ -74,7 +74,8 @@ public class AlertNotifyUI : AbstractNotifyableUI
 
             if (isReplaceIcon)
             {
-                replaceIcon.enabled = false;
+                replaceIcon.enabled = true;
+                replaceIcon.gameObject.SetActive(isHide || !isDisplayed);
             }
         }
     }
