@@ -10,7 +10,7 @@ public class LanceBeamWeaponPart : WeaponPart
         finalRange += (int)skillSystem.WeaponLanceRangeAmount;
         finalRange += (int)(finalRange * skillSystem.WeaponLanceRangePercent / 100.0f);
         finalCooldownBetweenVolley += (int)skillSystem.WeaponLanceReloadSpeedAmount;
-        finalCooldownBetweenVolley += (int)(finalCooldownBetweenVolley * skillSystem.WeaponLanceReloadSpeedPercent / 100.0f);
+        finalCooldownBetweenVolley += finalCooldownBetweenVolley * skillSystem.WeaponLanceReloadSpeedPercent / 100.0f;
     }
 
     /// <summary>
