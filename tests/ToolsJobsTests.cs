@@ -205,6 +205,27 @@ public class ToolsJobsTests
         Assert.Equal(states, Regex.Matches(output, "subStateSelectionSlotParent/RectTransform\\(Clone\\)/BehaviorName: ").Count);
     }
 
+    // With nothing picked, the AI editor's Apply stays on the state list and its Edit opens no action picker, and the career
+    // panel's Remove and Edit leave the career's items as they are and open no item picker.
+    [Fact]
+    public void ToolsIgnoreApplyEditAndRemoveWithNothingPicked()
+    {
+        var output = Run("UserShipEditorStandAlone",
+            "call Button@manageAirshipButton OnSubmit null", "frames 1", "call Button@ManageAIButton OnSubmit null", "frames 1",
+            "call AIEditor OnClickSubState", "frames 1", "call AIEditor Apply", "frames 1", "list AIEditor/subStateSelectionPanel",
+            "call Toggle@subStateSelectionSlotParent/RectTransform(Clone) set_isOn true", "call AIEditor Apply", "frames 1",
+            "call AIEditor AddAction", "frames 1", "call AIEditor EditAction", "frames 1", "list AIEditor/actionSelectionPanel_EditorPanel",
+            "call AIEditor Back", "frames 1", "call AIEditor Back", "frames 1",
+            "call Button@managePlayerButton OnSubmit null", "frames 1", "call Button@BackgroundCareerButton OnSubmit null", "frames 1",
+            "call BackgroundCareerPanel OnClickCreer Combatant", "frames 1", "call BackgroundCareerPanel RemoveItem", "call BackgroundCareerPanel OnEdit", "frames 1",
+            "list backgroundCareerPanel/slotParent/RectTransform(Clone):", "list backgroundCareerPanel/ChangeItemPanel", "quit");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("AIEditor/subStateSelectionPanel: ", output);
+        Assert.Contains("AIEditor/actionSelectionPanel_EditorPanel (inactive): ", output);
+        Assert.Single(Regex.Matches(output, "backgroundCareerPanel/slotParent/RectTransform\\(Clone\\): "));
+        Assert.Contains("backgroundCareerPanel/ChangeItemPanel (inactive): ", output);
+    }
+
     // The places tool adds a port where the picked place is and moves it east (an unknown port icon is refused), then adds a random encounter
     // and moves it; a new game then places the new port (named by its localization key) where it was moved.
     [Fact]
