@@ -38,11 +38,12 @@ public class CostListType : DataboxType
     }
 
     /// <summary>
-    /// The list is copied so the caller's list stays separate. InitValue is left unset.
+    /// The list is copied so the caller's list stays separate. InitValue gets its own copy.
     /// </summary>
     public CostListType(List<CostType> _costTypeList)
     {
         costTypeList = new List<CostType>(_costTypeList);
+        InitValue = new List<CostType>(_costTypeList);
     }
 
 
