@@ -36,6 +36,7 @@ public class ModListType : DataboxType
     public ModListType(List<ModTypes> _modTypeList)
     {
         modTypeList = new List<ModTypes>(_modTypeList);
+        InitValue = new List<ModTypes>(_modTypeList);
     }
     public override void DrawEditor()
     {
