@@ -37,6 +37,7 @@ public class WorldCoordListType : DataboxType
     public WorldCoordListType(List<WorldCoords> coords)
     {
         this.coords = coords;
+        InitValue = new List<WorldCoords>(coords);
     }
     public override void DrawEditor()
     {
