@@ -31,6 +31,7 @@ public class WeaponPart : BaseResourcePart
     protected float baseAmmoPerVolley;
 
     protected float basePowerPerVolley;
+    private float loadedPowerPerVolley;
 
     protected int baseRange;
 
@@ -160,7 +161,7 @@ public class WeaponPart : BaseResourcePart
     public float BasePowerPerVolley
     {
         get => basePowerPerVolley;
-        set => basePowerPerVolley = value;
+        set { basePowerPerVolley = value; loadedPowerPerVolley = value; }
     }
 
     public float BaseAmmoPerVolley
@@ -586,7 +587,8 @@ public class WeaponPart : BaseResourcePart
         if (IsContainTag(PartAndProjectileTag.Mana))
         {
             // The cast applies to the percent before dividing by 100, so a fractional percent is
-            // dropped. basePowerPerVolley is changed in place, so each recalculation compounds it.
+            // dropped. basePowerPerVolley restarts from the value last set through its property.
+            basePowerPerVolley = loadedPowerPerVolley;
             basePowerPerVolley += (int)skillSystem.PartManaWeaponPowerPerVolleyPercent / 100f * basePowerPerVolley;
             
             finalCooldownBetweenVolley += finalCooldownBetweenVolley * (skillSystem.WeaponManaReloadPercent/100);
