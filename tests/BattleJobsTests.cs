@@ -240,4 +240,17 @@ public class BattleJobsTests
         Assert.Contains("[host] TextMeshProUGUI@defeatText.get_text returned battle_summary_retreat", output);
         Assert.Contains("[host] SceneController.GetCurrentGameMode returned TRAVEL", output);
     }
+
+    // The player's firing arc, which the battle's start shows, shown again keeps the one arc it had; one hide then hides it.
+    [Fact]
+    public void ThePlayersFiringArcShownTwiceIsHiddenByOneHide()
+    {
+        const string Arcs = "list FiringArcManager/Transform(Clone)";
+        var output = Run("frames 120", "call FiringArcManager ShowFiringArc true", "frames 1", Arcs, "call FiringArcManager ShowFiringArc false", "frames 1", Arcs);
+        Assert.DoesNotContain("Exception", output);
+        var shown = output.Split('\n').Where(l => l.StartsWith("[PersistenceScene] FiringArcManager/Transform(Clone)")).Select(l => !l.Contains("(inactive)")).ToArray();
+        Assert.Equal(8, shown.Length);
+        Assert.Equal(1, shown.Take(4).Count(s => s));
+        Assert.Equal(0, shown.Skip(4).Count(s => s));
+    }
 }

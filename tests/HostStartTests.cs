@@ -77,4 +77,29 @@ public class HostStartTests
             if (Directory.Exists(saves)) Directory.Delete(saves, true);
         }
     }
+
+    // A name typed with a letter outside the allowed set (an accented one) loses only that letter when the name fields are
+    // filtered; the other fields keep what was typed.
+    [Fact]
+    public void AnAccentedLetterTypedInANameIsTheOnlyOneTakenOut()
+    {
+        var saves = Path.Combine(Path.GetTempPath(), "host-start-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            var names = Array.FindIndex(HostRun.NewGame, c => c.StartsWith("call TMP_InputField@firstNameField"));
+            var output = HostRun.Run(saves, HostRun.NewGame.Take(names).Concat(new[]
+            {
+                "call TMP_InputField@firstNameField set_text Zo\u00eb", "call TMP_InputField@lastNameField set_text Smith", "call CareerProfileCreation OnEditNameEngFilter",
+                "call TMP_InputField@firstNameField get_text", "call TMP_InputField@lastNameField get_text", "quit",
+            }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            var lines = output.Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+            Assert.Contains("[host] TMP_InputField@firstNameField.get_text returned Zo", lines);
+            Assert.Contains("[host] TMP_InputField@lastNameField.get_text returned Smith", lines);
+        }
+        finally
+        {
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        }
+    }
 }

@@ -189,6 +189,26 @@ public class PortJobsTests
         Assert.Contains("[host] TextMeshProUGUI@PORT/restCostTxt.get_text returned 60", output);
     }
 
+    // The flagship short of crew (50 of 60, after losses) with the second-hand frigate as escort: its handle drawn up to 58 takes
+    // 8 crew from the escort; a full refill of the fleet's 10 missing crew is paid for and fills both ships.
+    [Fact]
+    public void AFullCrewRefillOverflowingTheFlagshipFillsTheEscortToo()
+    {
+        const string Flagship = "call TextMeshProUGUI@flagShipCrewAmountTxt get_text", Escort = "call TextMeshProUGUI@posOneCrewAmountTxt get_text";
+        var output = Resume("GameSession", save => save["GameSession"]["PlayerFlagshipState"]["ShipCrew"][0]["_value"] = 50,
+            HostRun.BuyTheSecondHandFrigate, Open("Dock", "SupplyDepot"),
+            "call OnCrewHandleClicked@HoldingFlag SetHolding true", "call Slider@flagShipCrewSlider set_value 58", "call CrewRefillGroup OnFlagshipAmountChange",
+            "call OnCrewHandleClicked@HoldingFlag SetHolding false", Flagship, Escort,
+            "call Button@refillAllButton OnSubmit null", "frames 1", "call TextMeshProUGUI@totalCostTxt get_text", "call Button@payButton OnSubmit null", "frames 5",
+            Flagship, Escort, Money);
+        Assert.DoesNotContain("Exception", output);
+        string[] Crew(string field) => output.Split('\n').Where(l => l.StartsWith($"[host] TextMeshProUGUI@{field}.get_text")).Select(l => l.Split(' ').Last()).ToArray();
+        Assert.Equal(new[] { "58", "60" }, Crew("flagShipCrewAmountTxt"));
+        Assert.Equal(new[] { "52", "60" }, Crew("posOneCrewAmountTxt"));
+        Assert.Contains("[host] TextMeshProUGUI@totalCostTxt.get_text returned 50", output);
+        Assert.Contains("[host] TextMeshProUGUI@currentMissionText.get_text returned 26", output);
+    }
+
     // The harbour master's line: the first quest is accepted and hands over a contract, which the journal lists; the second
     // wants two ration packs and the contract, so with one pack it cannot be delivered; with another bought it is
     // delivered, pays 300 and recruits a gunner, who takes the gunner's post on the flagship's bridge (the roster's second

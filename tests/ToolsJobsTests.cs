@@ -176,6 +176,21 @@ public class ToolsJobsTests
         finally { Directory.Delete(data, true); }
     }
 
+    // In the fleet editor, Apply in the ship picker or the behaviour picker with nothing picked leaves the fleet's ship as it was.
+    [Fact]
+    public void FleetEditorApplyWithNothingPickedKeepsTheShip()
+    {
+        var output = Run("UserShipEditorStandAlone",
+            "call Button@manageAirshipButton OnSubmit null", "frames 1", "call Button@ManageFleetButton OnSubmit null", "frames 1",
+            "call Toggle@fleetSlotParent/RectTransform set_isOn true", "call FleetEditor Apply", "frames 1",
+            "call Button@shipSlotParent/RectTransform(Clone)/ShipInfo OnSubmit null", "call FleetEditor Apply", "frames 1",
+            "call Button@shipSlotParent/RectTransform(Clone)/AI OnSubmit null", "call FleetEditor Apply", "frames 1", "call FleetEditor Back", "frames 1",
+            "call TextMeshProUGUI@shipSlotParent/RectTransform(Clone)/ShipInfo/ShipID get_text", "call TextMeshProUGUI@shipSlotParent/RectTransform(Clone)/AI/AIType get_text", "quit");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("ShipInfo/ShipID.get_text returned 0", output);
+        Assert.Contains("AI/AIType.get_text returned Pirate", output);
+    }
+
     // The AI editor lists the sub states, adds an action to one (the pick written back to the state asset the game's AI loads,
     // seen when the state is opened again), ignores removing a transition with none picked, and adds then removes a state.
     [Fact]
