@@ -609,7 +609,7 @@ public class WeaponPart : BaseResourcePart
         if(isNullifyable)
         {
             finalCooldownBetweenVolley += (int)skillSystem.PartInterceptorWeaponsReloadTimeAmount;
-            finalCooldownBetweenVolley += (int)((skillSystem.PartInterceptorWeaponsReloadTimePercent/100) * finalCooldownBetweenVolley);
+            finalCooldownBetweenVolley += (skillSystem.PartInterceptorWeaponsReloadTimePercent/100) * finalCooldownBetweenVolley;
             
             gunnerAccuracy += (int)skillSystem.WeaponInterceptorPartAccuracyAmount;
             gunnerAccuracy += (int)((skillSystem.WeaponInterceptorPartAccuracyPercent / 100) * gunnerAccuracy);
