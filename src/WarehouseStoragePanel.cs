@@ -1256,7 +1256,7 @@ public class WarehouseStoragePanel : BaseFullScreenPopup
                             {
                                 isPortHasItem = true;
                             }
-                            else if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(fd.Arrivalitemconditions[id]))
+                            else if (id < fd.Arrivalitemconditions.Count && PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(fd.Arrivalitemconditions[id]))
                             {
                                 isPortHasItem = true;
                             }
