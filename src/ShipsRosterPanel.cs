@@ -256,10 +256,11 @@ public class ShipsRosterPanel : BaseFullScreenPopup
         AllAirship.Sort(ShipData.CompareClass);
         sortedShipData.AddRange(AllAirship);
         
-        // With the undo slot occupying the first cell of each page, the last page index is Count /
-        // 16 rather than (Count - 1) / 16. Example: 16 ships with undo needs pages 0 and 1 because
-        // only 15 ships fit per page, while 16 ships without undo fit on page 0.
-        maxPage = undo ? sortedShipData.Count / MAX_PAGE_INVENTORY : (sortedShipData.Count - 1) / MAX_PAGE_INVENTORY;
+        // With the undo slot occupying the first cell of each page, only 15 ships fit per page, so
+        // the last page index is (Count - 1) / 15. Example: 16 ships with undo needs pages 0 and 1,
+        // while 16 ships without undo fit on page 0.
+        int shipsPerPage = undo ? MAX_PAGE_INVENTORY - 1 : MAX_PAGE_INVENTORY;
+        maxPage = (sortedShipData.Count - 1) / shipsPerPage;
         pagingRow.ReloadMaxpage(maxPage, false);
         
         for (int i = 0; i < MAX_PAGE_INVENTORY; i++)
@@ -270,10 +271,9 @@ public class ShipsRosterPanel : BaseFullScreenPopup
                 continue;
             }
             
-            // In undo mode every page shows one ship fewer than MAX_PAGE_INVENTORY, but this
-            // offset still steps by a full page, so the lookup is page * 16 + i - 1. Example: page
-            // 1, i = 1 gives lookup 16.
-            int lookup = undo ? i - 1 + (pagingRow.CurrentPage * MAX_PAGE_INVENTORY) : i + (pagingRow.CurrentPage * MAX_PAGE_INVENTORY);
+            // In undo mode every page shows one ship fewer than MAX_PAGE_INVENTORY, so the lookup
+            // is page * 15 + i - 1. Example: page 1, i = 1 gives lookup 15.
+            int lookup = undo ? i - 1 + (pagingRow.CurrentPage * shipsPerPage) : i + (pagingRow.CurrentPage * MAX_PAGE_INVENTORY);
             // The list is in order, so the first index past the end means no more ships for this
             // page and the loop stops early instead of skipping.
             if (lookup > sortedShipData.Count - 1)
