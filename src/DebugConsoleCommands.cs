@@ -900,7 +900,8 @@ public class DebugConsoleCommands
             }
         }
         // The index argument counts positions in this list sorted by officer type. Officers with
-        // no base data are left out of the lookup used by the sort.
+        // no base data are left out of the lookup used by the sort and of the list.
+        OfficerSaveDataList = OfficerSaveDataList.FindAll(x => officersDict.ContainsKey(x));
         OfficerSaveDataList.Sort((b1, b2) => officersDict[b1].OFFICERTYPES.CompareTo(officersDict[b2].OFFICERTYPES));
 
         // The index is checked after sorting and filtering. It is 0-based, so with 4 officers the
