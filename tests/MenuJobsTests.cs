@@ -64,6 +64,32 @@ public class MenuJobsTests
         }
     }
 
+    // The key-binding pages, turned on two and left, open again on the first: its neighbours label the arrows, and the next
+    // arrow turns to the second page.
+    [Fact]
+    public void KeyBindingPagesOpenAgainOnTheFirst()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            const string Prev = "call TextMeshProUGUI@MAINMENU/prevText get_text", Next = "call TextMeshProUGUI@MAINMENU/nextText get_text";
+            var output = Run(saves, FirstLaunch.Concat(new[]
+            {
+                "call MainMenuController OpenSettingMenu", "call SettingMenuPanel@MAINMENU SwitchToKeyBinding true", "frames 30",
+                "call KeyBindingPanel@MAINMENU SwitchTab true", "call KeyBindingPanel@MAINMENU SwitchTab true", "call SettingMenuPanel@MAINMENU Back", "frames 30",
+                "call MainMenuController OpenSettingMenu", "call SettingMenuPanel@MAINMENU SwitchToKeyBinding true", "frames 30", Prev, Next,
+                "call KeyBindingPanel@MAINMENU SwitchTab true", Next, "quit",
+            }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            var labels = output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@MAINMENU/")).Select(l => l.Split(' ').Last()).ToArray();
+            Assert.Equal(new[] { "ItemsActivation", "Ship", "Weapons" }, labels);
+        }
+        finally
+        {
+            if (Directory.Exists(saves)) Directory.Delete(saves, true);
+        }
+    }
+
     // The how-to-play pages turn one at a time and stop at the first and the last (the hidden page is not among them); the
     // next tab shows its first page, the pages turn on from there, and past the last tab its first page shows again.
     [Fact]

@@ -324,6 +324,18 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.Contains("[BATTLE] enemyPanels[1]: RectTransform, ShipBattlePanel", output);
     }
 
+    // A world map entry picked turns its texts black; another picked instead gives its firepower back its own colour.
+    [Fact]
+    public void AnEntryLeftForAnotherShowsItsFirepowerAgain()
+    {
+        const string FirePower = "call TextMeshProUGUI@Smuggler_Information/firePowerText get_color";
+        var output = Travel("key M", "frames 60", FirePower, "call Toggle@Smuggler_Information set_isOn true", "frames 10", FirePower,
+            "call Toggle@Wreck_Information set_isOn true", "frames 10", FirePower);
+        Assert.DoesNotContain("Exception", output);
+        var colours = output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@Smuggler_Information/firePowerText.get_color")).Select(l => l.Substring(l.IndexOf("RGBA"))).ToArray();
+        Assert.Equal(new[] { "RGBA(1.000, 1.000, 1.000, 1.000)", "RGBA(0.000, 0.000, 0.000, 1.000)", "RGBA(1.000, 1.000, 1.000, 1.000)" }, colours);
+    }
+
     // On the world map an encounter's detail shows its fleet and its loot: the smuggler's (scripted encounter 64) its one ship,
     // the starter frigate, and the loot list's supply crate and ration pack; the wreck's (a harvest) its harvest loot list's two.
     [Fact]
