@@ -822,6 +822,9 @@ public abstract class GenericProjectile : TargetAbleObject, IProjectile
 						{
 							Explode(AirshipVFX.ImpactType.Metal);
 						}
+						// One blast damages the projectile once, however many colliders it
+						// overlaps.
+						return;
 					}
 				}
 			}
@@ -865,6 +868,8 @@ public abstract class GenericProjectile : TargetAbleObject, IProjectile
 					{
 						Explode(AirshipVFX.ImpactType.Metal);
 					}
+					// One blast damages the projectile once, however many colliders it overlaps.
+					return;
 				}
 			}
         }
