@@ -17,6 +17,10 @@ namespace PluggableAI
 
         private bool ReachToAttackRange(Airship airship)
         {
+            // With no engaged target there is nothing to reach, so the decision is false.
+            if (airship.StateController.GetEngagedTarget() == null)
+                return false;
+
             // The range check uses the section with the highest current potency, so its threshold
             // changes as the sections do.
             OrientationTypes currentHighestOrientation = airship.PerformanceSystem.FindCurrentHighestPotencySection();
