@@ -646,7 +646,7 @@ public class DebugConsoleCommands
 
         // The lookup uses the active ship as the location id. The reported amount is the number of
         // matching entries.
-        List<Inventory.ItemSaveData> temp = PlayerManager.Inst.Inventory.GetItemInLocation(new Inventory.ItemLocation(Inventory.LOCATION_TYPES.Treasury, PlayerManager.Inst.Profile.ActiveShip)).FindAll(x => x.Id == args[0]);
+        List<Inventory.ItemSaveData> temp = PlayerManager.Inst.Inventory.GetItemInLocation(new Inventory.ItemLocation(Inventory.LOCATION_TYPES.Treasury, PlayerManager.Inst.Profile.ActiveShip)).FindAll(x => x != null && x.Id == args[0]);
 
         if (temp.Count > 0)
         {
