@@ -39,8 +39,8 @@ public class LocationPointEnumListType : DataboxType
     }
 
     /// <summary>
-    /// Each comma-separated piece becomes one entry, and unknown names become the enum's default.
-    /// The whole list is replaced on import.
+    /// Each comma-separated piece that names a location type becomes one entry; unknown names and
+    /// empty pieces are skipped. The whole list is replaced on import.
     /// </summary>
     public override void Convert(string _value)
     {
@@ -49,8 +49,8 @@ public class LocationPointEnumListType : DataboxType
         for (int i = 0; i < temp.Length; i++)
         {
             AbstractLocationPoint.LocationType _type;
-            Enum.TryParse(temp[i], out _type);
-            locationTypeList.Add(_type);
+            if (Enum.TryParse(temp[i], out _type))
+                locationTypeList.Add(_type);
         }
     }
 }
