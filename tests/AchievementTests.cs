@@ -20,7 +20,7 @@ public class AchievementFixture : IDisposable
         w.Item("currency1", ItemTypes.Currency);
     }
 
-    void Achievement(string key, string trigger, string item, int amount)
+    public void Achievement(string key, string trigger, string item, int amount)
     {
         w.gdc.SetStringList("achievement", key, "Achievements", "ItemID", new List<string> { item });
         w.gdc.SetIntList("achievement", key, "Achievements", "StatAmount", new List<int> { amount });
@@ -55,6 +55,19 @@ public class AchievementTests
         f.w.pm.Inventory.SetCurrency("currency1", 300);
         Assert.Equal(500, f.Progress("ACH_RICH"));
         Assert.False(f.ach.CheckPlayerAchievementItemAmount("gem", 5));
+    }
+
+    // An achievement the saved progress has no entry for yet (added after that save) starts counting on its first item.
+    [Fact]
+    public void AnAchievementMissingFromTheLoadedProgressCountsItsFirstItem()
+    {
+        using var f = new AchievementFixture();
+        f.Achievement("ACH_PEARLS", "add_item", "pearl", 5);
+        AchievementDatabase.Inst.Initialize();
+        f.ach.Load(f.w.pm.SaveInfo.saveDirectory);
+        f.w.Item("pearl", ItemTypes.Valuable);
+        f.w.pm.Inventory.Add("pearl", LOCATION_TYPES.Treasury, 0);
+        Assert.Equal(1, f.Progress("ACH_PEARLS"));
     }
 
     [Fact]

@@ -148,4 +148,29 @@ public class SaveJobsTests : IClassFixture<SavedGame>
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("[host] PlayerManager.get_AutoSaveSlot returned a2", output);
     }
+
+    // With all five autosave slots stamped later than now (the clock set back), the autosave still takes the oldest slot and
+    // leaves the save root's own files; a manual save over the slot already saved into replaces its files.
+    [Fact]
+    public void SavesGoIntoSlotsThatAlreadyHoldFiles()
+    {
+        var output = game.Run((aka, after) =>
+            {
+                if (!after) File.WriteAllText(Path.Combine(aka, "a1", "stale"), "");
+                for (int i = 1; i <= 5 && !after; i++)
+                    Directory.SetLastWriteTime(Directory.CreateDirectory(Path.Combine(aka, "a" + i)).FullName, DateTime.Now.AddHours(i));
+                foreach (var file in new[] { "Achievements", "Loadout", "Tutorials", "a1/Commander", "0/Commander" })
+                    Assert.True(File.Exists(Path.Combine(aka, file)), file);
+                Assert.NotEqual(after, File.Exists(Path.Combine(aka, "a1", "stale")));
+                Assert.False(Directory.Exists(Path.Combine(aka, ".tmpSave")));
+            },
+            HostRun.NewGame.Skip(4).Take(1).Append("call ConfirmationPanel OnClickConfirm").Concat(HostRun.NewGame.Skip(5)).Concat(new[]
+            {
+                "frames 300", "call MainMenuController BeginNewGame", "frames 300",
+                "call PlayerManager TriggerAutoSave", "frames 5", "call PlayerManager get_AutoSaveSlot",
+                "call PlayerManager SavePlayerManually 0 null", "frames 5",
+            }).ToArray());
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] PlayerManager.get_AutoSaveSlot returned a1", output);
+    }
 }
