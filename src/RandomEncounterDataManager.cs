@@ -61,12 +61,11 @@ public class RandomEncounterDataManager : MonoBehaviour
     }
 
     /// <summary>
-    /// This calls Load, not Reload, so its result depends on whether GameDataCenter re-reads a
-    /// database it has already loaded.
+    /// This calls Reload, so a database that is already loaded is read again from its file.
     /// </summary>
     public void ReLoadEncounterData()
     {
-        GameDataCenter.Inst.Load(encounterRefName);
+        GameDataCenter.Inst.Reload(encounterRefName);
         randomEncounterDataList = new List<RandomEncounterData>();
         var idList = GameDataCenter.Inst.GetEntryList(encounterRefName, tableName);
         foreach (var encounterid in idList)
@@ -78,7 +77,7 @@ public class RandomEncounterDataManager : MonoBehaviour
 
     public void ReLoadSpectacleData()
     {
-        GameDataCenter.Inst.Load(spectacleRefName);
+        GameDataCenter.Inst.Reload(spectacleRefName);
         randomSpectacleDataList = new List<RandomEncounterData>();
         var idList = GameDataCenter.Inst.GetEntryList(spectacleRefName, tableName);
         foreach (var encounterid in idList)
