@@ -323,6 +323,18 @@ public class ToolsJobsTests
         Assert.NotEqual(heights[0].Value, heights[1].Value);
     }
 
+    // The island's 128 samples make two by two terrain tiles, and each tile's inner samples are its mesh: no tile is left
+    // empty and hidden.
+    [Fact]
+    public void ProceduralIslandShowsEachOfItsTerrainTiles()
+    {
+        var output = Run("ProceduralIsland", "frames 300", "list TopTerrain Mesh", "quit");
+        Assert.DoesNotContain("Exception", output);
+        var tiles = output.Split('\n').Where(l => l.Contains("Generated TopTerrain (0, 0)/TopTerrain Mesh (")).ToArray();
+        Assert.Equal(4, tiles.Length);
+        Assert.All(tiles, t => Assert.DoesNotContain("(inactive)", t));
+    }
+
     // Shift with an arrow loads a port row's prefab in place of the one shown (the same row, then the next); an arrow alone
     // loads nothing.
     [Fact]
