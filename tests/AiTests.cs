@@ -6,8 +6,10 @@ using Xunit;
 // Job 14: the ships' AI as states and transitions. The state machine and its geometry run headless;
 // the actions and most decisions steer and read a live airship in a battle scene.
 [Collection("Game")]
-public class AiTests
+public class AiTests : IDisposable
 {
+    public void Dispose() => Scene.Clear();
+
     class Answer : Decision
     {
         public bool value;
@@ -72,5 +74,23 @@ public class AiTests
         var ai = new StateController(null);
         Assert.Equal(22.54f, ai.CalculateDistanceFromCircleWhileTurning(100f, 20f), 2);
         Assert.True(float.IsNaN(ai.CalculateDistanceFromCircleWhileTurning(30f, 20f)));
+    }
+
+    // A ship in a scene without the AI nav manager (no travel or battle navigation) still runs its states.
+    [Fact]
+    public void AShipsStatesRunInASceneWithoutTheNavManager()
+    {
+        var (_, patrol, engage, remain) = Setup();
+        var sighted = ScriptableObject.CreateInstance<Answer>();
+        sighted.value = true;
+        Go(patrol, sighted, engage, remain);
+        var ship = Scene.Airship();
+        var airshipState = ScriptableObject.CreateInstance<AirshipState>();
+        airshipState.defaultState = patrol;
+        airshipState.remainState = remain;
+        ship.StateController.SetAirshipState(airshipState);
+
+        ship.StateController.UpdateState(0.02f);
+        Assert.Same(engage, ship.StateController.GetCurrentState());
     }
 }
