@@ -93,4 +93,23 @@ public class AiTests : IDisposable
         ship.StateController.UpdateState(0.02f);
         Assert.Same(engage, ship.StateController.GetCurrentState());
     }
+
+    // A ship whose engage side is taken back while it circles its target on port keeps circling.
+    [Fact]
+    public void AShipWhoseEngageSideIsClearedKeepsCirclingItsTarget()
+    {
+        var ship = Scene.Airship();
+        var target = Scene.Airship();
+        target.transform.position = new Vector3(-100f, 0f, 0f);
+        ship.PerformanceSystem.MinimumDistance = 100f;
+        ship.StateController.SetEngagedTarget(target);
+        var action = ScriptableObject.CreateInstance<DefaultNoNavigatorThreeAction>();
+        ship.StateController.FixedEngageSide = OrientationTypes.Port;
+        action.ActFixedUpdate(ship);
+        float turning = ship.StateController.GetCurrentTurning();
+
+        ship.StateController.FixedEngageSide = null;
+        action.ActFixedUpdate(ship);
+        Assert.Equal(turning, ship.StateController.GetCurrentTurning());
+    }
 }
