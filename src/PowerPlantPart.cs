@@ -9,6 +9,9 @@ public class PowerPlantPart : BaseExplosionPart
     // Repair stats
     int repairTeam;
     int bonusRepairPerSec;
+    int baseBonusRepairPerSec;
+    // What the skill pass last added to the explosion damage; the next pass takes it off first.
+    int skillExplosionDamage;
     // This can be affected by skill
     protected int integrityRegeneration;
     float pendingRegeneration;
@@ -16,7 +19,7 @@ public class PowerPlantPart : BaseExplosionPart
     public int FinalPowerStorage { get => finalPowerStorage; set => finalPowerStorage = value; }
     public int BasePowerStorage { get => basePowerStorage; set => basePowerStorage = value; }
     public int RepairTeam { get => repairTeam; set => repairTeam = value; }
-    public int BonusRepairPerSec { get => bonusRepairPerSec; set => bonusRepairPerSec = value; }
+    public int BonusRepairPerSec { get => bonusRepairPerSec; set { bonusRepairPerSec = value; baseBonusRepairPerSec = value; } }
     public int IntegrityRegeneration { get => integrityRegeneration; set => integrityRegeneration = value; }
     /// <summary>
     /// Always reports powered; the setter stores the value but the getter ignores it.
@@ -45,19 +48,23 @@ public class PowerPlantPart : BaseExplosionPart
         finalPowerGeneration += (int)(finalPowerGeneration * skillSystem.PartPowerPlantEnergyGenerationPercent / 100);
 
         // Exploadable part for PP, never a bad thing
+        explosionDamage -= skillExplosionDamage;
+        skillExplosionDamage = 0;
         if (explosionDamage > 0)
         {
             finalPowerGeneration += (int)((skillSystem.PartExplodablePowerPlantEnergyGenPercent / 100) * finalPowerGeneration);
-            explosionDamage += (int)((skillSystem.PartExplodablePowerPlantExplosiveDamagePercent / 100) * explosionDamage);
+            skillExplosionDamage = (int)((skillSystem.PartExplodablePowerPlantExplosiveDamagePercent / 100) * explosionDamage);
+            explosionDamage += skillExplosionDamage;
         }
 
-        // Integrity Regeneration
+        // Integrity Regeneration, restarting from the value last set through its property
+        bonusRepairPerSec = baseBonusRepairPerSec;
         bonusRepairPerSec += (int)skillSystem.PartPowerPlantRepairPerSecAmount;
         bonusRepairPerSec += (int)((skillSystem.PartPowerPlantRepairPerSecPercent / 100) * bonusRepairPerSec);
 
-        // Damage resist and negation
-        baseDamageNegation += (int)skillSystem.PartPowerPlantResistantAmount;
-        baseDamageNegation += (int)((skillSystem.PartPowerPlantResistantPercent / 100) * baseDamageNegation);
+        // Damage resist and negation, on the final figure the generic pass set
+        finalDamageNegation += (int)skillSystem.PartPowerPlantResistantAmount;
+        finalDamageNegation += (int)((skillSystem.PartPowerPlantResistantPercent / 100) * finalDamageNegation);
     }
 
     // Override condition for PP
