@@ -39,11 +39,12 @@ public class ItemConditionEnumListType : DataboxType
     }
 
     /// <summary>
-    /// The list is copied so the caller's list stays separate. InitValue is left unset.
+    /// The list is copied so the caller's list stays separate. InitValue gets its own copy.
     /// </summary>
     public ItemConditionEnumListType(List<ItemCondition> _itemConditionList)
     {
         itemConditionList = new List<ItemCondition>(_itemConditionList);
+        InitValue = new List<ItemCondition>(_itemConditionList);
     }
 
 
