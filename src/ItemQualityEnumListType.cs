@@ -38,11 +38,12 @@ public class ItemQualityEnumListType : DataboxType
     }
 
     /// <summary>
-    /// The list is copied so the caller's list stays separate. InitValue is left unset.
+    /// The list is copied so the caller's list stays separate. InitValue gets its own copy.
     /// </summary>
     public ItemQualityEnumListType(List<ItemQuality> _itemQualityList)
     {
         itemQualityList = new List<ItemQuality>(_itemQualityList);
+        InitValue = new List<ItemQuality>(_itemQualityList);
     }
 
 
