@@ -144,14 +144,14 @@ public class PortEncounterDetailPanel : BaseEncouterDetailPanel
                             }
 
                             // A facility with no conditions is always shown. Otherwise it is shown
-                            // only if the player meets its arrival condition for the chosen
-                            // connection type.
+                            // only if its arrival condition for the chosen connection type exists
+                            // and the player meets it.
                             if (facilityData.Arrivalitemconditions.Count == 0
                                 && facilityData.Departureitemconditions.Count == 0)
                             {
                                 IsValid = true;
                             }
-                            else if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(facilityData.Arrivalitemconditions[typeIndex]))
+                            else if (typeIndex < facilityData.Arrivalitemconditions.Count && PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(facilityData.Arrivalitemconditions[typeIndex]))
                             {
                                 IsValid = true;
                             }
