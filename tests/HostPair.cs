@@ -23,6 +23,7 @@ sealed class HostPair : IDisposable
             var info = new ProcessStartInfo("dotnet", $"\"{typeof(Program).Assembly.Location}\"") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             info.Environment["UNITY_PERSISTENT_DATA_PATH"] = saves;
             info.Environment["UNITY_DATA_PATH"] = Application.dataPath;
+            info.Environment["UNITY_RANDOM_SEED"] = "1";
             process = Process.Start(info);
             process.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
             process.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };

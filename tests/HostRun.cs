@@ -48,6 +48,7 @@ static class HostRun
         var info = new ProcessStartInfo("dotnet", $"\"{typeof(Program).Assembly.Location}\" {string.Join(" ", args)}") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
         info.Environment["UNITY_PERSISTENT_DATA_PATH"] = saves;
         info.Environment["UNITY_DATA_PATH"] = data;
+        info.Environment["UNITY_RANDOM_SEED"] = "1";
         using var host = Process.Start(info);
         var error = host.StandardError.ReadToEndAsync();
         foreach (var c in commands) host.StandardInput.WriteLine(c);

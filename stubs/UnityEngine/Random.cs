@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine's Random: a seeded xorshift128 generator with Unity's range rules (int max exclusive, float max inclusive).
+// Seeded from the clock, or from UNITY_RANDOM_SEED where set (the tests' host runs, so each run plays the same).
 using System;
 
 namespace UnityEngine
@@ -6,7 +7,7 @@ namespace UnityEngine
     public static class Random
     {
         static uint s0, s1, s2, s3;
-        static Random() { InitState((int)DateTime.Now.Ticks); }
+        static Random() { InitState(int.TryParse(Environment.GetEnvironmentVariable("UNITY_RANDOM_SEED"), out int seed) ? seed : (int)DateTime.Now.Ticks); }
 
         public static void InitState(int seed)
         {
