@@ -419,7 +419,7 @@ public partial class ShipControllerCanvas : MonoBehaviour
 		}
 		
 		// A heading is needed before any speed is set, so the ship's forward direction is used.
-		if (targetDirection == Vector3.zero && speedRatio != 0)
+		if (targetDirection == Vector3.zero && (speedRatio != 0 || value != 0))
 		{
 			targetDirection = currentPointer.GetShip().transform.forward;
 		}
