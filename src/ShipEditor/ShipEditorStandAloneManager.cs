@@ -148,6 +148,7 @@ namespace ShipEditor
 
         private State currentState;
         private string shipNameKey;
+        private int shipSlotGeneration;
 
         /// <summary>
         /// The setter also enables or disables the grid save button, so assigning the property
@@ -490,6 +491,7 @@ namespace ShipEditor
         /// </summary>
         private async void GenerateShipSlot()
         {
+            int generation = ++shipSlotGeneration;
             if (slotObject != null)
             {
                 slotObject.Clear();
@@ -556,9 +558,13 @@ namespace ShipEditor
                 {
                     
                     var errorToggle = clone.Find("IsError").GetComponent<Toggle>();
-                    // Because of the || operator, the power check runs only if the part check
-                    // found no error. The checks are awaited one ship at a time.
-                    errorToggle.isOn = await CheckErrorShipPart(i) || await CheckErrorShipPower(i);
+                    // The power check runs only if the part check found no error. The checks are
+                    // awaited one ship at a time.
+                    bool isError = await CheckErrorShipPart(i);
+                    if (generation != shipSlotGeneration || currentState != State.ShipSelection) return;
+                    if (!isError) isError = await CheckErrorShipPower(i);
+                    if (generation != shipSlotGeneration || currentState != State.ShipSelection) return;
+                    errorToggle.isOn = isError;
                 }
 
                 slotObject.Add(clone);
