@@ -79,6 +79,7 @@ namespace ShipEditor
 		List<OfficerSaveData> officerItems;
 		List<PlayerData.Inventory.ItemSaveData> cargoItems;
 		List<PlayerData.Inventory.ItemSaveData> warehouseItems;
+		int nextItemUUID;
 
 		public UnityEngine.Events.UnityAction onOpenOfficerTab;
 		public UnityEngine.Events.UnityAction onPressFinished;
@@ -753,7 +754,7 @@ namespace ShipEditor
 				if (isRemoveOfficerWhitelist)
 				{
 					// Remove Officer From Slot
-					OnRemoveOfficer(slot, officerSlotButton.Part, selectingItemUUID.ToString());
+					OnRemoveOfficer(slot, officerSlotButton.Part, officerSlotButton.OfficerSave?.UUID);
 				}
 			}
 			else if (Mouse.current.leftButton.isPressed)
@@ -859,14 +860,14 @@ namespace ShipEditor
 				CurrentEXP = 0,
 				VictoryPoint = 0,
 				CurrentLevel = 1,
-				UUID = "-1",
+				UUID = officerUUID,
 				Location = new PlayerData.Inventory.ItemLocation()
 				{
 					LocationId = 0,
 					LocationType = PlayerData.Inventory.LOCATION_TYPES.Ship
 				}
 			};
-			// "-1" parses to -1, the same value used elsewhere to mean that no item is selected.
+			// The officer keeps the UUID of the inventory entry it was taken from.
 			selectingItemUUID = int.Parse(newOfficerData.UUID);
 			shipOfficers.Add(newOfficerData);
 			return newOfficerData;
@@ -1610,7 +1611,7 @@ namespace ShipEditor
 				officerItems.Add(new OfficerSaveData
 				{
 					BaseID = officerIds[i],
-					UUID = "-1",
+					UUID = officerItems.Count.ToString(),
 					CurrentLevel = levels[i],
 				});
             }
@@ -1622,7 +1623,7 @@ namespace ShipEditor
             {
 				cargoItems.Add(new PlayerData.Inventory.ItemSaveData { 
 					Id = id,
-					UUID = cargoItems.Count + warehouseItems.Count // Make sure it is unique, this is only used for checking existence in tutorial
+					UUID = nextItemUUID++ // Make sure it is unique, this is only used for checking existence in tutorial
 				});
             }
         }
@@ -1634,7 +1635,7 @@ namespace ShipEditor
 				warehouseItems.Add(new PlayerData.Inventory.ItemSaveData
 				{
 					Id = id,
-					UUID = cargoItems.Count + warehouseItems.Count // Make sure it is unique, this is only used for checking existence in tutorial
+					UUID = nextItemUUID++ // Make sure it is unique, this is only used for checking existence in tutorial
 				});
 			}
 		}
