@@ -212,7 +212,7 @@ public class ShipIndicatorController : MonoBehaviour
         // The lines fade one after another rather than together. With n valid entries, the full
         // show or hide takes about n times indicatorFadeDuration in unscaled time, so it is
         // unaffected by pause or time scale.
-        for (int i = 0; i < isEngageUiValid.Length; i++)
+        for (int i = 0; i < isEngageUiValid.Length && i < engagementLineArray.Length; i++)
         {
             LineRenderer engagementLine = engagementLineArray[i];
             // A line is enabled only while global UI is visible, but the alpha still fades, so a
@@ -268,7 +268,7 @@ public class ShipIndicatorController : MonoBehaviour
                 // fade coroutine on repeated events.
                 if (alsoSetVisibility && isUiValid != isEngageUiValid[i])
                 {
-                    engagementLineArray[i].gameObject.SetActive(isAllIndicatorsShowing && isUiValid);
+                    engagementLineArray[i].gameObject.SetActive(isAllIndicatorsShowing && isUiValid && GlobalUiVisibilityManager.inst.globalUiVisibility);
                 }
                 isEngageUiValid[i] = isUiValid;
             }
