@@ -83,7 +83,7 @@ public partial class ShipLocationIndicator : MonoBehaviour
 		foreach (KeyValuePair<int, IndicatorLocationIcon> locationIcon in locationIconDict)
 		{
 			IndicatorLocationIcon icon = locationIcon.Value;
-			if (icon.ReferenceLocationPoint.CurrentState == AbstractLocationPoint.LocationStates.INTERACT && icon.ReferenceLocationPoint.IsSupportQuickInteraction())
+			if (icon.ReferenceLocationPoint != null && icon.ReferenceLocationPoint.CurrentState == AbstractLocationPoint.LocationStates.INTERACT && icon.ReferenceLocationPoint.IsSupportQuickInteraction())
 			{
 				float playerDistance = icon.ReferenceLocationPoint.PlayerDistance;
 				if (playerDistance < closestDistance)
