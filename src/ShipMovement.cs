@@ -53,13 +53,15 @@ public partial class ShipMovement : MonoBehaviour
         // Any key at all, not just the movement keys, suspends autopilot and clears the target in
         // FixedUpdate.
         isInput = Input.anyKey;
+        // Forces added here accumulate until the next physics step, so each frame adds its share.
+        float frameScale = Time.deltaTime / Time.fixedDeltaTime;
         if (Input.GetKey (KeyCode.A) || Input.GetKey (KeyCode.D))
         {
             // A wins when both A and D are held; only one side thrust is applied per frame.
             if (Input.GetKey (KeyCode.A))
-                rb.AddForce (rb.transform.right * -1 * ManoeuvringSpeed, ForceMode.Force);
+                rb.AddForce (rb.transform.right * -1 * ManoeuvringSpeed * frameScale, ForceMode.Force);
             else if (Input.GetKey (KeyCode.D))
-                rb.AddForce (rb.transform.right * ManoeuvringSpeed, ForceMode.Force);
+                rb.AddForce (rb.transform.right * ManoeuvringSpeed * frameScale, ForceMode.Force);
         }
 
         if (Input.GetKey (KeyCode.W) || Input.GetKey (KeyCode.S))
@@ -69,12 +71,12 @@ public partial class ShipMovement : MonoBehaviour
                 currentAcceleration = 1;
                 // Forward uses ForwardSpeed while reverse uses the weaker ManoeuvringSpeed, so
                 // reversing is slower.
-                rb.AddForce (rb.transform.forward * ForwardSpeed, ForceMode.Force);
+                rb.AddForce (rb.transform.forward * ForwardSpeed * frameScale, ForceMode.Force);
             }
             else if (Input.GetKey (KeyCode.S))
             {
                 currentAcceleration = -1;
-                rb.AddForce (rb.transform.forward * -1 * ManoeuvringSpeed, ForceMode.Force);
+                rb.AddForce (rb.transform.forward * -1 * ManoeuvringSpeed * frameScale, ForceMode.Force);
             }
         }
         else
@@ -117,6 +119,8 @@ public partial class ShipMovement : MonoBehaviour
                 mag = localVec.z * ratio > Mathf.Abs(localVec.x) ? 1 / Mathf.Abs(localVec.z * ratio) : 1 / Mathf.Abs(localVec.x);
                 if (localVec.x != 0)
                     localVec.z = localVec.z * ratio;
+                else
+                    mag = 1 / Mathf.Abs(localVec.z);
             }
             localVec *= mag;
             // Forward-pointing targets get full forward thrust; backward or lateral components use
@@ -262,12 +266,12 @@ public partial class ShipMovement : MonoBehaviour
         Vector3 speed = transform.InverseTransformDirection(rb.velocity);
         Vector3 speedAfterDisplacement = speed * Time.fixedDeltaTime;
 
-        float frictionSpeed = (speed.x-(1 - (Time.fixedDeltaTime * rb.drag))) / invAcceleration.x;
+        float frictionSpeed = (speed.x * (1 - (Time.fixedDeltaTime * rb.drag))) / invAcceleration.x;
         frictionSpeed = Mathf.Pow(frictionSpeed, 2);
         // Per-axis braking distance v²/2a; it is 0 when there is no motion on that axis.
         float xStopDistance = speedAfterDisplacement.x == 0 ? 0 : Mathf.Abs(invAcceleration.x * frictionSpeed / 2);
 
-        frictionSpeed = (speed.z-(1 - (Time.fixedDeltaTime * rb.drag))) / invAcceleration.z;
+        frictionSpeed = (speed.z * (1 - (Time.fixedDeltaTime * rb.drag))) / invAcceleration.z;
         frictionSpeed = Mathf.Pow(frictionSpeed, 2);
         float zStopDistance = speedAfterDisplacement.z == 0 ? 0 : Mathf.Abs(invAcceleration.z * frictionSpeed / 2);
 
