@@ -92,8 +92,8 @@ public class ShipRosterShipyardPopup : BaseFullScreenPopup
 			ShipDetailData shipData = PlayerManager.Inst.Airship.AllShipDetailData()[shipID];
 
 			// Only ships not in transfer (TimeTransferred <= 0) and docked here move to the front;
-			// this assumes the airship is at a port, since currentPort is otherwise null.
-			if (shipData.TimeTransferred <= 0 && shipData.Location.LocationId == currentPort.PortID)
+			// when the airship is not at a port, currentPort is null and no ship moves.
+			if (shipData.TimeTransferred <= 0 && currentPort != null && shipData.Location.LocationId == currentPort.PortID)
 			{
 				sortedTempShipDatas.Add(tempShipDatas[i]);
 				tempShipDatas.RemoveAt(i);
