@@ -137,8 +137,8 @@ public class ShipSlotToggleWithDetail : ShipSlot, IPointerEnterHandler, IPointer
     /// </summary>
     public void Setup(ShipData shipDataIn, int shipIndexIn, bool isCurrentInUse)
     {
-        // With null data shipIndex keeps its earlier value. The name lookup further down
-        // dereferences shipData, so null input does not reach the status text.
+        // With null data shipIndex keeps its earlier value, and the name text further down is
+        // left empty.
         if (shipDataIn == null)
         {
             shipData = null;
@@ -172,7 +172,7 @@ public class ShipSlotToggleWithDetail : ShipSlot, IPointerEnterHandler, IPointer
         bool depart = SceneManager.GetActiveScene().name == "PORT";
         transferTimeText.text = "";
 
-        shipNameText.text = LocalizationManager.Inst.GetLocalizedValue(shipData.GetShipName());
+        shipNameText.text = shipData != null ? LocalizationManager.Inst.GetLocalizedValue(shipData.GetShipName()) : "";
 
         // shipIndex must be a valid index into AllShipDetailData, or this lookup fails.
         currentShipDetailData = PlayerManager.Inst.Airship.AllShipDetailData()[shipIndex];
