@@ -249,7 +249,7 @@ public class ShipStatSubPanel : MonoBehaviour
         maneuveringSpeedText.text = ShipDetailPanel.ConvertMPStokmh(ship.PerformanceSystem.FinalManeuveringSpeed).ToString("F2");
         // Derived locally rather than read from the performance system; see
         // GetFullPotentialCruisingMaxSpeed.
-        maxCruiseSpeedText.text = GetFullPotentialCruisingMaxSpeed(ship).ToString("F2");
+        maxCruiseSpeedText.text = ShipDetailPanel.ConvertMPStokmh(GetFullPotentialCruisingMaxSpeed(ship)).ToString("F2");
 
         driveReadyingTimeText.text = ship.PerformanceSystem.TotalDriveReadyingTime.ToString("F2");
         cruisePrimingTimeText.text = ship.PerformanceSystem.TotalDrivePrimingTime.ToString("F2");
