@@ -259,9 +259,10 @@ public class ShipStatusGUI : MonoBehaviour
     /// </summary>
     private string convertVelocityToHeading(Vector3 velocity)
     {
-        if (velocity.z > 0f)
+        const float sectorRatio = 0.41421356f; // tan(22.5°), half of a 45° compass sector
+        if (velocity.z > Mathf.Abs(velocity.x) * sectorRatio)
         {
-            if (velocity.x == 0)
+            if (Mathf.Abs(velocity.x) < velocity.z * sectorRatio)
                 return "N";
             else if (velocity.x > 0)
                 return "NE";
@@ -269,9 +270,9 @@ public class ShipStatusGUI : MonoBehaviour
                 return "NW";
 
         }
-        else if (velocity.z < 0f)
+        else if (velocity.z < -Mathf.Abs(velocity.x) * sectorRatio)
         {
-            if (velocity.x == 0)
+            if (Mathf.Abs(velocity.x) < -velocity.z * sectorRatio)
                 return "S";
             else if (velocity.x > 0)
                 return "SE";
