@@ -291,7 +291,7 @@ public class ShipStatusGrp : MonoBehaviour
         }
 
 
-        potencyBar.SetBarValue((int)maxPotency, (int)currentPotency, 0);
+        potencyBar.SetBarValue((int)currentPotency, (int)maxPotency, 0);
 
         // Only update weight if value changed
         if (ship.PerformanceSystem.ActualShipMass != cacheActualShipMass)
