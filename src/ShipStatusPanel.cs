@@ -371,8 +371,8 @@ public class ShipStatusPanel : MonoBehaviour
 
     /// <summary>
     /// Builds a temporary part under previewPartParent to read its final stats, then shows the
-    /// total with that part added on the matching bars. toEquip is not read, so an unequip preview
-    /// also adds the part's stats.
+    /// total with that part added on the matching bars. When toEquip is false the part's stats
+    /// are subtracted instead.
     /// </summary>
     public void PreviewStatsChange(BasePartData selectingPart, bool toEquip = true)
     {
@@ -388,11 +388,12 @@ public class ShipStatusPanel : MonoBehaviour
         previewPart.Init(currentPointer.GetShip());
         previewPart.CalculateAllModification();
         Airship ship = currentPointer.GetShip();
+        int sign = toEquip ? 1 : -1;
 
         
         // Integrity is previewed for every part type; the other bars change only in their matching
         // case.
-        integrityBar.PreviewValue(ship.ResourceSystem.MaxPartIntegrity + previewPart.FinalIntegrity);
+        integrityBar.PreviewValue(ship.ResourceSystem.MaxPartIntegrity + sign * previewPart.FinalIntegrity);
 
         switch(selectingPart.PartType)
         {
@@ -406,30 +407,30 @@ public class ShipStatusPanel : MonoBehaviour
                 }
 
                 // The new weapon's potency is rounded, but the existing total is truncated.
-                potencyBar.PreviewValue((int)maxPotency + Mathf.RoundToInt(weaponPart.GetPotency()));
+                potencyBar.PreviewValue((int)maxPotency + sign * Mathf.RoundToInt(weaponPart.GetPotency()));
                 break;
             
 
             case PartTypes.PowerPlant:
                 PowerPlantPart powerPlant = previewPart as PowerPlantPart;
-                powerBar.PreviewValue(ship.PerformanceSystem.GetTotalPowerStorage() + powerPlant.FinalPowerStorage);
+                powerBar.PreviewValue(ship.PerformanceSystem.GetTotalPowerStorage() + sign * powerPlant.FinalPowerStorage);
                 break;
             case PartTypes.Storage:
                 StoragePart storage = previewPart as StoragePart;
-                ammoBar.PreviewValue(ship.PerformanceSystem.GetTotalAmmoStorage() + storage.FinalAmmoStorage);
-                powerBar.PreviewValue(ship.PerformanceSystem.GetTotalPowerStorage() + storage.FinalPowerStorage);
-                supplyBar.PreviewValue(ship.PerformanceSystem.TotalFuelStorage + storage.FinalFuelStorage);
-                crewBar.PreviewValue(ship.PerformanceSystem.CurrentCrewCapacity + storage.BaseCrewCapacity);
+                ammoBar.PreviewValue(ship.PerformanceSystem.GetTotalAmmoStorage() + sign * storage.FinalAmmoStorage);
+                powerBar.PreviewValue(ship.PerformanceSystem.GetTotalPowerStorage() + sign * storage.FinalPowerStorage);
+                supplyBar.PreviewValue(ship.PerformanceSystem.TotalFuelStorage + sign * storage.FinalFuelStorage);
+                crewBar.PreviewValue(ship.PerformanceSystem.CurrentCrewCapacity + sign * storage.BaseCrewCapacity);
                 break;
             case PartTypes.Command:
                 CommandPart command = previewPart as CommandPart;
-                ammoBar.PreviewValue(ship.PerformanceSystem.GetTotalAmmoStorage() + command.AmmoStorage);
-                crewBar.PreviewValue(ship.PerformanceSystem.CurrentCrewCapacity + command.BaseCrewCapacity);
+                ammoBar.PreviewValue(ship.PerformanceSystem.GetTotalAmmoStorage() + sign * command.AmmoStorage);
+                crewBar.PreviewValue(ship.PerformanceSystem.CurrentCrewCapacity + sign * command.BaseCrewCapacity);
                 break;
             
             case PartTypes.Engine:
                 EnginePart enginePart = previewPart as EnginePart;
-                engineBar.PreviewValue((int)ship.PerformanceSystem.ActualForwardPropulsion + enginePart.FinalPropulsion);
+                engineBar.PreviewValue((int)ship.PerformanceSystem.ActualForwardPropulsion + sign * enginePart.FinalPropulsion);
                 break;
 
             case PartTypes.Protection:
@@ -438,7 +439,7 @@ public class ShipStatusPanel : MonoBehaviour
                 // A protection part without an active shield leaves the shield preview unchanged.
                 if (shieldGen.IsShieldActivate)
                 {
-                    shieldBar.PreviewValue(ship.PerformanceSystem.GetTotalShieldCapacity() + shieldGen.FinalShieldCapacity);
+                    shieldBar.PreviewValue(ship.PerformanceSystem.GetTotalShieldCapacity() + sign * shieldGen.FinalShieldCapacity);
                 }
                 break;
 
