@@ -50,7 +50,7 @@ public class ShipTransferLocationGroup : MonoBehaviour
 	
 	public void Hide()
 	{
-		if (gameObject.activeInHierarchy)
+		if (gameObject.activeSelf)
 		{
 			gameObject.SetActive(false);
 		}
