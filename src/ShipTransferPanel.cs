@@ -397,6 +397,7 @@ public class ShipTransferPanel : BaseFullScreenPopup
             long cruisingPropulsion = (long)(totalPropulsion * AirframesManager.Inst.GetMaxCruisingDriveFactor(currentShipData.FrameId));
             float cruisingSpeed = (((float)cruisingPropulsion / (float)(0.8 /*balance*/) - (Time.fixedDeltaTime * cruisingPropulsion)) / (float)totalMass) * 3.6f/* convert to km/hr*/;
             speedText.text = cruisingSpeed.ToString("F2") + " <style=\"lightgray2\">" + LocalizationManager.Inst.GetLocalizedValue("metric_kilometerhour") + "</style>";
+            CalculateVoyageTime();
             cruiseCostText.text = CalculateCruisingCost().ToString("N0");
         }
         else
@@ -489,7 +490,10 @@ public class ShipTransferPanel : BaseFullScreenPopup
         // Changing page resets the selection to global index 0, which is only on page 0, so other
         // pages open with no auto-selected row.
         selectedPortIndex = 0;
-        PopulateLocationContent();
+        if (filteredPortIDs.Count > 0)
+            SpawnFilteredPortID();
+        else
+            PopulateLocationContent();
     }
 
     private void OnSearchbarValueChanged(string value)
@@ -515,12 +519,13 @@ public class ShipTransferPanel : BaseFullScreenPopup
         }
 
         pagingRow.ResetCurrentPage();
+        selectedPortIndex = 0;
         SpawnFilteredPortID();
     }
 
     private void SpawnFilteredPortID()
     {
-        int currentLocationIndex = 0;
+        int currentLocationIndex = pagingRow.CurrentPage * maxSlotPerPage;
         for (int i = 0; i < locations.Count; i++)
         {
             if (currentLocationIndex > filteredPortIDs.Count - 1)
@@ -544,8 +549,8 @@ public class ShipTransferPanel : BaseFullScreenPopup
             locations[i].SetInteraction(isHangarAvailable);
             locations[i].OnToggleLocationButton((bool isOn) => { if (isOn) SelectedToLocation(portName, distanceM, portid, isHangarAvailable); });
 
-            // filteredPortIDs always starts at index 0 and ignores the current page, so only the
-            // first ten matches are shown.
+            // selectedPortIndex is a global index into filteredPortIDs, so a selection is only
+            // restored on the page that contains it.
             if (currentLocationIndex == selectedPortIndex)
             {
                 locations[i].Toggle.SetIsOnWithoutNotify(true);
@@ -558,7 +563,7 @@ public class ShipTransferPanel : BaseFullScreenPopup
         // The page count is reloaded after the slots are filled, and it follows the filtered count
         // rather than sortedPort.
         maxPageNum = (filteredPortIDs.Count - 1) / maxSlotPerPage;
-        pagingRow.ReloadMaxpage(maxPageNum);
+        pagingRow.ReloadMaxpage(maxPageNum, false);
     }
 
 }
