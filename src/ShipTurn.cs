@@ -52,9 +52,9 @@ public partial class ShipTurn : MonoBehaviour
         {
             // Q wins when both turn keys are held.
             if (Input.GetKey (KeyCode.Q))
-                rb.AddTorque (Vector3.up * -1 * MaxTorque);
+                rb.AddTorque (Vector3.up * -1 * MaxTorque * Time.deltaTime / Time.fixedDeltaTime);
             else if (Input.GetKey (KeyCode.E))
-                rb.AddTorque (Vector3.up * 1 * MaxTorque);
+                rb.AddTorque (Vector3.up * 1 * MaxTorque * Time.deltaTime / Time.fixedDeltaTime);
         }
 
         UpdateAnimation();
@@ -113,9 +113,9 @@ public partial class ShipTurn : MonoBehaviour
                     float overSpeed = Mathf.Abs(speedDif) - Mathf.Abs(deltaAngle);
                     multiple *= overSpeed / Mathf.Abs(totalSpeed);
 
-                    // Values beyond ±1 are reduced by their floor, keeping torque within the
+                    // Values beyond ±1 are clamped to ±1, keeping torque within the
                     // limit.
-                    if (multiple > 1 || multiple < -1) multiple -= Mathf.Floor(multiple);
+                    if (multiple > 1 || multiple < -1) multiple = Mathf.Clamp(multiple, -1f, 1f);
                 }
                 else
                 {
