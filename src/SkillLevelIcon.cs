@@ -89,6 +89,10 @@ public class SkillLevelIcon : AbstractSkillHoverAble
 	{
 		skillIconImage.sprite = OfficersManager.GetOfficerSkillSprite("Empty");
 		levelText.text = "";
+		if (preventHovering && !resetToNoneType)
+		{
+			BG.raycastTarget = true;
+		}
 		preventHovering = resetToNoneType;
 		if (preventHovering)
 		{
