@@ -33,6 +33,7 @@ namespace SpoilOfWar {
         private int uuid;
 
         private Coroutine buttonStateTransitionCr = null;
+        private bool listenersAdded = false;
 
         // this should be called everytime the item in sow is changed
         public void Register(SpoilOfWarPanel panel, SpoilOfWarUiGrp grp, int idx, SpoilOfWarItem sowItem) {
@@ -46,6 +47,12 @@ namespace SpoilOfWar {
             }
 
             SetItemSprite(sowItem);
+
+            // The listeners read the current fields when invoked, so they are added only once.
+            if (listenersAdded) {
+                return;
+            }
+            listenersAdded = true;
 
             btn.onClick.AddListener(delegate {
                 parentPanel.OnGridClick(inventoryIndex, uiGrp);
