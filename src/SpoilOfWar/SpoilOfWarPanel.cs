@@ -203,7 +203,7 @@ namespace SpoilOfWar
 
 
         /// <summary>
-        /// Enemy drops have no inventory UUIDs. Each one gets the key i * -1 (0, -1, -2, ...), so
+        /// Enemy drops have no inventory UUIDs. Each one gets the key -(i + 1) (-1, -2, -3, ...), so
         /// these keys end up in stackableList. ClickDropSelection treats a negative entry as loot
         /// added in this session and a non-negative entry as an item the player already owned.
         /// </summary>
@@ -215,7 +215,7 @@ namespace SpoilOfWar
             Dictionary<int, string> enemyDropItem = new();
 
             for (int i = 0; i < in_enemyDropItem.Count; i++)
-                enemyDropItem.Add(i * -1, in_enemyDropItem[i]);
+                enemyDropItem.Add(-(i + 1), in_enemyDropItem[i]);
             enemyDropItem = InventoryExtension.GetSortedItemsDataDict(enemyDropItem, out enemyDropItemStackList);
 
             foreach (KeyValuePair<int, string> item in enemyDropItem)
