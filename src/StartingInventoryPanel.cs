@@ -241,11 +241,15 @@ public class StartingInventoryPanel : MonoBehaviour
     }
 
     /// <summary>
-    /// Needs selectingSlot to be a valid index; after a rebuild it is -1 and indexing the list
-    /// throws.
+    /// Ignored when no slot is selected, for example right after a rebuild sets selectingSlot to
+    /// -1.
     /// </summary>
     public void OnEdit()
     {
+        if (selectingSlot < 0 || selectingSlot >= startingInventoryData.items.Count)
+        {
+            return;
+        }
         ChangeState(InventoryState.ItemEditor);
         // Seeding itemName and locationType from the slot means a Save without a new pick writes
         // the slot back unchanged.
