@@ -687,10 +687,10 @@ public class StoryLineManager : MonoBehaviour
                         
                         actStartSave.IsCurrentAct = false;
                     }
-                    else
+                    else if (currentAct == null || currentAct.IsUnlockedAct)
                     {
-                        // Any act in the list that is still locked once found is set is flagged
-                        // current, so several acts can end up flagged. Unlike the item path,
+                        // Only the first act still locked once found is set takes over as current,
+                        // and only when no locked act is current yet. Unlike the item path,
                         // FindCurrentActWhenNull is not called here.
                         actStartSave.IsCurrentAct = true;
                         currentAct = actStartSave;
