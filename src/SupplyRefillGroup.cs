@@ -176,9 +176,8 @@ public class SupplyRefillGroup : MonoBehaviour
 		if (refillCost < budget)
 		{
 			SetRefillAmount(amount);
-			// Adds the current value to the value it already holds, so the slider ends at about
-			// twice the current value plus the amount. The slider's max clamps it.
-			ManualSetSliderValue((int)slider.value + amount);
+			// Moves the slider to the owned amount plus the refill amount. The slider's max clamps it.
+			ManualSetSliderValue(minCapAmount + amount - (int)slider.value);
 			return true;
 		}
 		return false;
