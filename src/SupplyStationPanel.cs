@@ -268,8 +268,8 @@ public class SupplyStationPanel : BaseFullScreenPopup
 		//1. Check player budget
 		UpdateTotalCost();
 		
-		// Pays only for a non-zero total strictly under the budget.
-		if(tempPlayerBudget > TotalCost && TotalCost > 0)
+		// Pays only for a non-zero total within the budget.
+		if(tempPlayerBudget >= TotalCost && TotalCost > 0)
 		{
 			AkSoundEngine.PostEvent("Play_GUI_Eagle_Balance_Change", CameraManager.Inst.MainCamera.gameObject);
 
@@ -322,7 +322,7 @@ public class SupplyStationPanel : BaseFullScreenPopup
 	}
 
 	/// <summary>
-	/// Unlike Pay, this allows a total exactly equal to the budget.
+	/// Like Pay, this allows a total exactly equal to the budget.
 	/// </summary>
 	public bool CheckAffordablePrice(int price)
 	{
