@@ -180,7 +180,7 @@ public partial class TestAirshipRigging : MonoBehaviour
 
         // Pushes straight up with force newtons only while Up Arrow is held; otherwise the force
         // is zero.
-        this.airship.ShipRigidbody.AddForceAtPosition(new Vector3(0f, isAddForce ? force : 0f, 0f), this.transform.position + this.transform.TransformPoint(this.offset));
+        this.airship.ShipRigidbody.AddForceAtPosition(new Vector3(0f, isAddForce ? force : 0f, 0f), this.transform.TransformPoint(this.offset));
     }
 
     private void DoDescending() {
