@@ -104,6 +104,9 @@ public partial class TestModuleGroup : MonoBehaviour
             group.RemoveIndices(indices);
 
             if (group.Modules.Count == 0) {
+                if (group.CurrentParticle != null) {
+                    Destroy(group.CurrentParticle.gameObject);
+                }
                 moduleGroups.Remove(group);
             }
         }
