@@ -114,6 +114,7 @@ public class TestVfxComponent : MonoBehaviour
     public void OnProjectileSliderUpdated(float val)
     {
         projectileSliderVal.SetText("RandAngle : " + val.ToString());
+        CachingRandomAngleGaussian();
     }
 
     public void OnAccuracyProjectileSliderUpdated(float val)
