@@ -90,6 +90,11 @@ public class TextTypingComponent : MonoBehaviour
         TMP_TextInfo textInfo = m_TextComponent.textInfo;
         int characterCount = textInfo.characterCount;
         int currentCharacter = 0;
+        if (characterCount == 0)
+        {
+            ForceCompleteText();
+            yield break;
+        }
         do
         {
             // Leftover time is carried over between frames. At 0.01 s per character, a 0.016 s
