@@ -70,7 +70,7 @@ public class TravelCamera : AAFreeCamera
     {
         base.LateUpdate();
         // Runs after movement so the indicator uses this frame's ship position.
-        if (PlayerManager.Inst.Airship.LocationIndicator)
+        if (PlayerManager.Inst.Airship.LocationIndicator && PlayerManager.Inst.Airship.GetPlayerShip() != null && PlayerManager.Inst.Airship.GetPlayerShip().transform != null)
         {
             PlayerManager.Inst.Airship.LocationIndicator.UpdateLocationDistance(PlayerManager.Inst.Airship.GetPlayerShip().Position());
         }
