@@ -655,11 +655,13 @@ public class TravelController : AbstractGameModeController
     }
 
     /// <summary>
-    /// There is no presence check here. A collider already dropped by TriggerLocationPointExit
-    /// would be counted down a second time.
+    /// A collider not in range, for example one already dropped by TriggerLocationPointExit, is
+    /// ignored, so the counters are not lowered twice.
     /// </summary>
     private void OnTriggerExit(Collider other)
     {
+        if (!locationsInArea.ContainsKey(other))
+            return;
         AbstractLocationPoint locationPoint = other.GetComponent<AbstractLocationPoint>();
         if (locationPoint == null || locationPoint is StreamingIslandLocationPoint)
             return;
