@@ -18,6 +18,7 @@ public class TutorialHowtoPanel : BaseFullScreenPopup
 
     private List<HowToPlayPageDetail> pageList = new List<HowToPlayPageDetail>();
     private int currentPage;
+    private bool pausedTime;
 
     void Start()
     {
@@ -45,6 +46,7 @@ public class TutorialHowtoPanel : BaseFullScreenPopup
         if (Time.timeScale != 0 && SceneController.Inst.GetCurrentGameMode() != AbstractGameModeController.GameMode.PVP)
         {
             LocalTimeManager.SetTimeScaleMode(LocalTimeManager.TIME_MODE.X0);
+            pausedTime = true;
         }
     }
 
@@ -52,12 +54,12 @@ public class TutorialHowtoPanel : BaseFullScreenPopup
     {
         base.ClosePopup();
         mainUiTransition.PlayTransitionOut();
-        // Resumes at normal speed whenever time is stopped, even if the pause was not set by this
-        // popup.
-        if (Time.timeScale == 0)
+        // Resumes at normal speed only if time is stopped and the pause was set by this popup.
+        if (pausedTime && Time.timeScale == 0)
         {
             LocalTimeManager.SetTimeScaleMode(LocalTimeManager.TIME_MODE.X1);
         }
+        pausedTime = false;
     }
 
     public void SetHeaderText(string headerText)
