@@ -82,8 +82,8 @@ public partial class UiBar : MonoBehaviour
     private void Start()
     {
         cacheLastTextValue = default;
-        // SetBarMaterial also creates the material if it is missing. SetSecondaryBarColor does
-        // not, so it needs the material from here first.
+        // SetBarMaterial and SetSecondaryBarColor also create the material if it is missing, so
+        // this only makes sure it exists from here.
         if (mat == null)
         {
             InitBarMaterial();
@@ -146,6 +146,11 @@ public partial class UiBar : MonoBehaviour
 
     public void SetSecondaryBarColor(Color col)
     {
+        if (mat == null)
+        {
+            InitBarMaterial();
+        }
+
         mat.SetColor(secondaryColorProperty, col);
     }
 
