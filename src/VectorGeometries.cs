@@ -85,9 +85,8 @@ public class VectorGeometries
         {
             foreach (Polygon polyg in geometryCollections.GetPolygons())
             {
-                // The indexer throws KeyNotFoundException for a feature that lacks the tag as a
-                // property, and nothing here catches it.
-                if (polyg.GetProperties()[tag].Equals(property))
+                // A feature that lacks the tag as a property is skipped.
+                if (polyg.GetProperties().ContainsKey(tag) && polyg.GetProperties()[tag].Equals(property))
                 {
                     filteredGeometryList.Add(polyg);
                 }
@@ -294,9 +293,8 @@ public class VectorGeometries
                 List<List<Coord>> transformedCoords = new List<List<Coord>>();
                 foreach (List<Coord> coord in l.getTransformedCoordinates())
                 {
-                    // Clipper treats the line as a closed path here, so the result is a clipped
-                    // area ring, not an open polyline.
-                    List<Coord> clippedCoord = ClippingGrometry(coord, this.bboxMinXY, this.bboxMaxXY);
+                    // The line is clipped as an open path, so the result is an open polyline.
+                    List<Coord> clippedCoord = ClippingLineGeometry(coord, this.bboxMinXY, this.bboxMaxXY);
                     transformedCoords.Add(clippedCoord);
                 }
                 try
@@ -353,5 +351,37 @@ public class VectorGeometries
         }
 
         return transformedCoords;
+    }
+
+    private static List<Coord> ClippingLineGeometry(List<Coord> coords, Coord bboxMin, Coord bboxMax)
+    {
+        List<Coord> clippedCoords = new List<Coord>();
+        List<IntPoint> path = new List<IntPoint>();
+        foreach (Coord c in coords)
+        {
+            path.Add(new IntPoint(c.X, c.Y));
+        }
+        List<IntPoint> box = new List<IntPoint>(4);
+        box.Add(new IntPoint(bboxMin.X, bboxMin.Y));
+        box.Add(new IntPoint(bboxMin.X, bboxMax.Y));
+        box.Add(new IntPoint(bboxMax.X, bboxMax.Y));
+        box.Add(new IntPoint(bboxMax.X, bboxMin.Y));
+
+        Clipper clipper = new Clipper();
+        clipper.AddPath(path, PolyType.ptSubject, false);
+        clipper.AddPath(box, PolyType.ptClip, true);
+        PolyTree tree = new PolyTree();
+        clipper.Execute(ClipType.ctIntersection, tree, PolyFillType.pftEvenOdd, PolyFillType.pftEvenOdd);
+        List<List<IntPoint>> lines = Clipper.OpenPathsFromPolyTree(tree);
+
+        if (lines.Count > 0)
+        {
+            foreach (IntPoint pt in lines[0])
+            {
+                clippedCoords.Add(new Coord((int) pt.X, (int) pt.Y));
+            }
+        }
+
+        return clippedCoords;
     }
 }   

@@ -22,6 +22,12 @@ namespace ClipperLib
 
     public enum PolyFillType { pftEvenOdd }
 
+    // Holds the open paths of an Execute; closed results are not read through it.
+    public class PolyTree
+    {
+        internal readonly List<List<IntPoint>> OpenPaths = new List<List<IntPoint>>();
+    }
+
     public class Clipper
     {
         readonly Clipper64 _clipper = new Clipper64();
@@ -42,6 +48,31 @@ namespace ClipperLib
             else
                 _clipper.AddOpenSubject(converted);
             return converted.Count > 0;
+        }
+
+        public bool AddPath(List<IntPoint> path, PolyType polyType, bool closed)
+        {
+            return AddPaths(new List<List<IntPoint>> { path }, polyType, closed);
+        }
+
+        public static List<List<IntPoint>> OpenPathsFromPolyTree(PolyTree polytree)
+        {
+            return new List<List<IntPoint>>(polytree.OpenPaths);
+        }
+
+        public bool Execute(ClipType clipType, PolyTree polytree, PolyFillType subjFillType, PolyFillType clipFillType)
+        {
+            var closed = new Paths64();
+            var open = new Paths64();
+            var ok = _clipper.Execute(Clipper2Lib.ClipType.Intersection, FillRule.EvenOdd, closed, open);
+            polytree.OpenPaths.Clear();
+            foreach (var path in open)
+            {
+                var p = new List<IntPoint>(path.Count);
+                foreach (var pt in path) p.Add(new IntPoint(pt.X, pt.Y));
+                polytree.OpenPaths.Add(p);
+            }
+            return ok;
         }
 
         // Only intersection with even-odd fill is called; Clipper2 takes one fill rule for both sides.
