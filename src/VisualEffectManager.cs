@@ -90,11 +90,10 @@ public class VisualEffectManager : MonoBehaviour
 
         foreach (var explosion in explosionPool[id])
         {
-            // A destroyed entry ends the search with null instead of looking further or creating a
-            // new instance.
+            // A destroyed entry is skipped so the search continues or a new instance is created.
             if (explosion == null)
             {
-                return null;
+                continue;
             }
 
             if (!explosion.gameObject.activeInHierarchy)
