@@ -11,9 +11,9 @@ public class VoyageManager
     {
         float distance = WorldCoords.Distance(current, destination);
         double travelDistance = CalculateTravelDistanceWhileAway(lastPlaytime);
-        // The percentage is not clamped, so a long absence carries the ship past the destination.
-        // A zero distance gives infinity or NaN.
-        float percentage = (float)travelDistance / distance;
+        // Lerp clamps the percentage, so a long absence stops the ship at the destination.
+        // A zero distance places the ship at the destination.
+        float percentage = distance > 0f ? (float)travelDistance / distance : 1f;
 
         return new WorldCoords(Vector3.Lerp(current.ToWorldPos(), destination.ToWorldPos(), percentage));
     }
