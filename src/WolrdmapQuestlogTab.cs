@@ -14,17 +14,21 @@ public class WolrdmapQuestlogTab : MonoBehaviour
     private TextMeshProUGUI questDetailTxt;
 
     private RectTransform rect;
+    private bool hasQuestData;
 
     /// <summary>
     /// These placeholder texts are overwritten by SetupQuestData.
     /// </summary>
     private void Start() {
-        questNameTxt.SetText("QuestName...");
-        questDetailTxt.SetText("QUestDetail...");
+        if (!hasQuestData) {
+            questNameTxt.SetText("QuestName...");
+            questDetailTxt.SetText("QUestDetail...");
+        }
         rect = GetComponent<RectTransform>();
     }
 
     public void SetupQuestData(QuestLogItemData itemData) {
+        hasQuestData = true;
         if (itemData.OfficerVisualID == -1) {
             questIcon.sprite = IconSpriteManager.Inst.GetQuestGuideIcon(itemData.GuideMapIconType.ToString());
         }
