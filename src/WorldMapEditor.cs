@@ -115,7 +115,7 @@ public class WorldMapEditor : MonoBehaviour
         keyItem.Clear();
         Rewardlist.Clear();
         sightingitem.Clear();
-        moveConditions.Clear();
+        moveConditions = new List<MoveConditions>();
     }
     //這邊是目前選到的編輯列表
     enum EditingList
@@ -2032,7 +2032,8 @@ public class WorldMapEditor : MonoBehaviour
             {
                 if (value)
                 {
-                    // This row's condition toggle sets the editing mode instead of selectingSlot.
+                    // This row's condition toggle also sets the editing mode.
+                    selectingSlot = slot;
                     currentEditingList = EditingList.itemConditions;
                     GenerateItemConditionSlot(itemConditionList_list);
                 }
@@ -2624,6 +2625,7 @@ public class WorldMapEditor : MonoBehaviour
             dataArray = ItemId.Split("<");
             operatorString = "<";
         }
+        if (dataArray.Length < 2) return;
 
         foreach (string itemKey in itemList)
         {
