@@ -370,7 +370,9 @@ public class WorldMapModule : MonoBehaviour
             return returnData;
         }
 
-        MapMarkerTypeSetting? getSetting = Array.Find(mapMarkerTypeSetting, d => d.key == mapMarkerTypeKey);
+        MapMarkerTypeSetting? getSetting = Array.Exists(mapMarkerTypeSetting, d => d.key == mapMarkerTypeKey)
+            ? Array.Find(mapMarkerTypeSetting, d => d.key == mapMarkerTypeKey)
+            : (MapMarkerTypeSetting?) null;
         if (!getSetting.HasValue)
             return null;
 
@@ -580,10 +582,10 @@ public class WorldMapModule : MonoBehaviour
                 }
                 else
                 {
+                    data.refObject.position = WorldCoordsToPosition(data.coords, PositionType.WorldPosition);
                     Vector2 targetPosition = WorldCoordsToPosition(targetData.coords, PositionType.LocalPosition);
                     Vector2 startPosition = data.refObject.localPosition;
 
-                    data.refObject.position = WorldCoordsToPosition(data.coords, PositionType.WorldPosition);
                     // Rotates the rect so its up axis points at the origin marker, and stretches
                     // its height to the distance between them.
                     data.refObject.localRotation = Quaternion.LookRotation(new Vector3(0, 0, 1),
