@@ -54,6 +54,7 @@ public class WorldMapTravelInfoPanel : MonoBehaviour
     public void SetupPanelWithLocationPoint(AbstractLocationPoint locationPoint)
     {
         cacheLocationPoint = locationPoint;
+        cacheLocationData = null;
         destinationInfo.SetupLocation(locationPoint);
         destinationInfo.SetLocationIcon(IconSpriteManager.Inst.GetMapIcon(locationPoint));
         // A panel set up from a location point alone starts paused.
