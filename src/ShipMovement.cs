@@ -213,8 +213,8 @@ public partial class ShipMovement : MonoBehaviour
         float distance = Vector3.Distance(tVec, transform.position);
         float acceleration = force / rb.mass;
         float invAcceleration = invertForce / rb.mass;
-        // Stopping distance v²/2a, with speed reduced by the per-step drag retention term.
-        float stopDistance = invAcceleration * Mathf.Pow((currentSpeed-(1 - (Time.fixedDeltaTime * rb.drag))) / invAcceleration, 2) / 2;
+        // Stopping distance v²/2a, with speed scaled by the per-step drag retention.
+        float stopDistance = invAcceleration * Mathf.Pow((currentSpeed * (1 - (Time.fixedDeltaTime * rb.drag))) / invAcceleration, 2) / 2;
 
         float multiple = Mathf.Sign(distance);
 
