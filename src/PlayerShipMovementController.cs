@@ -173,6 +173,10 @@ public partial class PlayerShipMovementController : MonoBehaviour
                     {
                         rotatedPos.z = rotatedPos.z * sideRatio;
                     }
+                    else
+                    {
+                        directionRatio = 1 / Mathf.Abs(rotatedPos.z);
+                    }
                 }
 
                 rotatedPos = rotatedPos * directionRatio;
