@@ -16,7 +16,7 @@ public class TestParticleMovement : MonoBehaviour
         float h = Input.GetAxis("Horizontal");
         float v = Input.GetAxis("Vertical"); 
         Vector3 dir = new Vector3(h, 0, v);
-        // Force is added every rendered frame, so the push per second grows with frame rate.
-        rigid.AddForce(dir * speed);
+        // Each frame pushes for its own length, so frame rate leaves the push per second alone.
+        rigid.AddForce(dir * speed * Time.deltaTime, ForceMode.Impulse);
     }
 }
