@@ -383,6 +383,16 @@ public class ToolsJobsTests
         Assert.Matches(@"TestAirshipRigging.get_position returned \(-?[\d.]+, -[\d.]+, -?[\d.]+\)", output);
     }
 
+    // Up Arrow lifts the rigging test ship straight up where W has flown it, without tipping it over.
+    [Fact]
+    public void RiggingTestBedLiftsTheShipLevel()
+    {
+        var output = Run("TestAirshipRigging", "frames 5", "key W hold", "frames 60", "key W release", "key UpArrow hold", "frames 30",
+            "key UpArrow release", "call Transform@/TestAirshipRigging get_eulerAngles", "quit");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("TestAirshipRigging.get_eulerAngles returned (0.00, 0.00, 0.00)", output);
+    }
+
     // The movement test beds: the arrow keys' axis pushes a body to the right; an object follows the mouse in front of the camera.
     [Fact]
     public void MovementTestBedsFollowTheKeysAndTheMouse()
@@ -421,6 +431,15 @@ public class ToolsJobsTests
         Assert.DoesNotContain("Exception", bar + groups);
         Assert.InRange(int.Parse(Regex.Match(bar, @"text.get_text returned (\d+)").Groups[1].Value), 0, 999);
         Assert.Equal(2, Regex.Matches(groups, @"TestModuleGroup/smokeParticle\(Clone\): ").Count);
+    }
+
+    // Repairing the last tile of a damage group (Escape) takes the group's smoke away.
+    [Fact]
+    public void DamageGroupTestBedDropsTheSmokeOfARepairedGroup()
+    {
+        var output = Run("TestModuleGroup", "frames 3", "key Enter", "frames 3", "list smokeParticle(Clone)", "key Escape", "frames 3", "list smokeParticle(Clone)", "quit");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Single(Regex.Matches(output, @"TestModuleGroup/smokeParticle\(Clone\): "));
     }
 
     // The island test bed builds its top and bottom terrain from its height map.
