@@ -626,19 +626,17 @@ public class WeaponPart : BaseResourcePart
     {
         base.CalculateConditionModification();
 
-        // Condition scales reload after skills have been applied. The int cast drops the fraction:
-        // a 4.5 s reload gets 0 taken off when Pristine (4.5 * 0.1 becomes 0) and 0 added when
-        // Worn.
+        // Condition scales reload after skills have been applied.
         switch (ItemWorldManager.Inst.GetItemCondition(UUID))
         {
             case ItemCondition.Pristine:
-                finalCooldownBetweenVolley -= (int)(finalCooldownBetweenVolley * 0.1f);
+                finalCooldownBetweenVolley -= finalCooldownBetweenVolley * 0.1f;
                 break;
             case ItemCondition.Worn:
-                finalCooldownBetweenVolley += (int)(finalCooldownBetweenVolley * 0.1f); ;
+                finalCooldownBetweenVolley += finalCooldownBetweenVolley * 0.1f; ;
                 break;
             case ItemCondition.Broken:
-                finalCooldownBetweenVolley += (int)(finalCooldownBetweenVolley * 0.2f);
+                finalCooldownBetweenVolley += finalCooldownBetweenVolley * 0.2f;
                 break;
         }
     }
