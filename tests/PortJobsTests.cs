@@ -412,4 +412,19 @@ public class PortJobsTests
         Assert.Contains($"[host] TradingItemButton@{Offer}#{HoldCrate}.get_RefID returned Tship_1", output);
         Assert.Equal(new[] { "76", "702" }, output.Split('\n').Where(l => l.StartsWith("[host] TextMeshProUGUI@currentMissionText")).Select(l => l.Split(' ').Last()).ToArray());
     }
+
+    // Sending the second-hand frigate away, a search lists only the ports whose names match: none for the port it is in, which
+    // is no destination, and the outpost's row for the outpost.
+    [Fact]
+    public void TheShipTransferSearchListsOnlyMatchingPorts()
+    {
+        const string Search = "call SearchInput@searchInput#5 OnValueChanged ";
+        var output = Run(Steps(HostRun.BuyTheSecondHandFrigate,
+            "call PersistencePanel OpenShipRoster", "frames 60", "call ShipsRosterPanel OnSwitchCurrentSelectedShip 1", "frames 10",
+            "call \"Toggle@Title Undo/toggle\" set_isOn false", "call \"Toggle@Title Undo/toggle\" set_isOn true", "call Button@changeAirshipButton OnSubmit null", "frames 10",
+            "call ShipsRosterPanel OnSwitchCurrentSelectedShip 0", "frames 10", "call \"Toggle@Title 1/toggle\" set_isOn false", "call \"Toggle@Title 1/toggle\" set_isOn true",
+            "frames 10", "call Button@sendAirshipButton OnSubmit null", "frames 30", Search + "Harbour", "frames 2", "list locations[0]", Search + "Out", "frames 2", "list locations[0]"));
+        Assert.DoesNotContain("Exception", output);
+        Assert.Equal(new[] { false, true }, output.Split('\n').Where(l => l.StartsWith("[PersistenceScene] locations[0]")).Select(l => !l.Contains("(inactive)")).ToArray());
+    }
 }
