@@ -150,6 +150,28 @@ public class ToolsJobsTests
         finally { Directory.Delete(data, true); }
     }
 
+    // A new preset saved from the builder with the error check on goes back to the list, which the check builds ship by ship;
+    // going to the frames and back before it is done lists each preset once, with no slots from the first build.
+    [Fact]
+    public void ShipEditorErrorCheckListsEachPresetOnce()
+    {
+        var data = CopyOfAssets();
+        try
+        {
+            var output = RunTool(data, new[] { "pointer 1500,900" }.Concat(PlayerData).Concat(new[] {
+                "call Button@manageAirshipButton OnSubmit null", "frames 1", "call Button@ManageShipsButton OnSubmit null", "frames 2",
+                "call ManageAirShipTool Back", "frames 1", "call Button@ManageShipsButton OnSubmit null", "frames 2",
+                "call ShipEditorStandAloneManager OnBack", "frames 1",
+                "call Toggle@ShipEditorStandAloneManager/frameSlotParent/RectTransform set_isOn true", "call ShipEditorStandAloneManager OnOK", "frames 2",
+                "call Toggle@checkErrorToggle set_isOn true", "call ShipEditorStandAloneManager OnOK",
+                "call ShipEditorStandAloneManager OnBack", "call ShipEditorStandAloneManager OnBack", "frames 20",
+                "list ShipEditorStandAloneManager/slotParent/RectTransform(Clone)/ShipId", "quit" }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            Assert.Equal(4, Regex.Matches(output, "slotParent/RectTransform\\(Clone\\)/ShipId: ").Count);
+        }
+        finally { Directory.Delete(data, true); }
+    }
+
     // The fleet editor adds ships to the fleet up to its three, puts the second-hand frigate second under the pirate AI and saves
     // the fleet, which the list shows again from the fleet table.
     [Fact]
