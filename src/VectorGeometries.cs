@@ -95,7 +95,7 @@ public class VectorGeometries
         {
             foreach (LineString lines in geometryCollections.GetLineStrings())
             {
-                if (lines.GetProperties()[tag].Equals(property))
+                if (lines.GetProperties().ContainsKey(tag) && lines.GetProperties()[tag].Equals(property))
                 {
                     filteredGeometryList.Add(lines);
                 }
@@ -105,7 +105,7 @@ public class VectorGeometries
         {
             foreach (Point points in geometryCollections.GetPoints())
             {
-                if (points.GetProperties()[tag].Equals(property))
+                if (points.GetProperties().ContainsKey(tag) && points.GetProperties()[tag].Equals(property))
                 {
                     filteredGeometryList.Add(points);
                 }
