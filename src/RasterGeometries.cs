@@ -141,9 +141,9 @@ public class RasterGeometries : MonoBehaviour
         {
             foreach (var rgeom in collection.GetPolygons())
             {
-                // Looks up the property under the tag name itself, and throws if a geometry lacks
-                // that key.
-                if (rgeom.GetProperties()[tag].Equals(property))
+                // Looks up the property under the tag name itself; a geometry that lacks that key is
+                // skipped.
+                if (rgeom.GetProperties().ContainsKey(tag) && rgeom.GetProperties()[tag].Equals(property))
                 {
                     chosenRasterGeometries.Add(rgeom);
                 }
@@ -153,7 +153,7 @@ public class RasterGeometries : MonoBehaviour
         {
             foreach (var rgeom in collection.GetLineStrings())
             {
-                if (rgeom.GetProperties()[tag].Equals(property))
+                if (rgeom.GetProperties().ContainsKey(tag) && rgeom.GetProperties()[tag].Equals(property))
                 {
                     chosenRasterGeometries.Add(rgeom);
                 }
