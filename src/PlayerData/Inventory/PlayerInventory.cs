@@ -586,6 +586,12 @@ namespace PlayerData.Inventory
                 // the spaces removed, " wood >= 3 | gold==0" becomes "wood>=3|gold==0". Splitting
                 // "wood>=3" on the operators gives ["wood", "3"].
                 string[] condition_value = condition.Split(this.OperationStrings, StringSplitOptions.RemoveEmptyEntries);
+                // An empty condition asks for nothing; one without an operator and a value is not met.
+                if (condition_value.Length < 2)
+                {
+                    returnValue &= condition_value.Length == 0;
+                    continue;
+                }
                 int itemValue = Convert.ToInt32(condition_value[1]);
 
                 ItemData itemData = GameItemManager.Inst.GetItemData(condition_value[0]);
