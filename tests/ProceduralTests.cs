@@ -120,6 +120,19 @@ public class ProceduralTests : IDisposable
         Assert.Empty(VectorGeometries.ClippingGrometry(ring, new Coord(50, 50), new Coord(60, 60)));
     }
 
+    // A feature of the layer without the tag's property is left out when filtering by that property, and the others are kept.
+    [Fact]
+    public void FilteringByATagsPropertySkipsFeaturesWithoutIt()
+    {
+        static string Feature(string properties, string geometry) => "{'properties':" + properties + ",'geometry':" + geometry + "}";
+        const string Ring = "{'type':'Polygon','coordinates':[[[0,0],[0,9],[9,9],[0,0]]]}";
+        var json = "{'natural':{'features':[" + Feature("{'natural':'coastline'}", Ring) + "," + Feature("{}", Ring) + ","
+            + Feature("{}", "{'type':'LineString','coordinates':[[0,0],[9,9]]}") + "]}}";
+        var geometries = new VectorGeometries(json.Replace('\'', '"'), 100, new Coord(0, 0));
+        Assert.Single(geometries.GetGeometriesWithTagAndProperty("natural", "coastline", "Polygon"));
+        Assert.Empty(geometries.GetGeometriesWithTagAndProperty("natural", "coastline", "Linestring"));
+    }
+
     // The river test bed's colour map, an island (land where red is above 0), gets rivers drawn from its shore inland.
     [Fact]
     public void TheRiverTestBedDrawsRiversOnItsIsland()
