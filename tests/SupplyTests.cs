@@ -74,6 +74,16 @@ public class SupplyTests
         Assert.Equal(3, cost);
     }
 
+    // A refill set by hand (a Max button) puts the slider at the owned amount plus the refill; the rest is left to fill.
+    [Fact]
+    public void ARefillSetByHandPutsTheSliderAtTheOwnedAmountPlusTheRefill()
+    {
+        using var f = new SupplyFixture();
+        var fuel = f.Group(1f, 40, 200);
+        Assert.True(fuel.TryManuelSetRefillAmount(100, 60, out _));
+        Assert.Equal(100, fuel.FullRefillCost());
+    }
+
     [Fact]
     public void RestingIsOfferedOnlyAnHourAfterTheLastRestEnded()
     {
