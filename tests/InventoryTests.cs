@@ -74,4 +74,13 @@ public class InventoryTests
         Assert.False(f.inv.IsPlayerHasItemsInCondition("rope>2"));
         Assert.False(f.inv.IsPlayerHasItemsInCondition("rope<=2|rope<2"));
     }
+
+    // An empty condition (a port's condition row emptied in the places tool) asks for nothing; one without an operator is not met.
+    [Fact]
+    public void AnEmptyItemConditionIsMetAndOneWithoutAnOperatorIsNot()
+    {
+        using var f = new InventoryFixture();
+        Assert.True(f.inv.IsPlayerHasItemsInCondition(""));
+        Assert.False(f.inv.IsPlayerHasItemsInCondition("rope"));
+    }
 }
