@@ -263,6 +263,38 @@ public class ToolsJobsTests
         Assert.Contains("backgroundCareerPanel/ChangeItemPanel (inactive): ", output);
     }
 
+    // The starting inventory's Edit with no slot picked opens no item editor.
+    [Fact]
+    public void StartingInventoryEditWithNoSlotPickedOpensNoEditor()
+    {
+        var output = Run("UserShipEditorStandAlone", "call Button@managePlayerButton OnSubmit null", "frames 1", "call Button@StartingInventoryButton OnSubmit null",
+            "frames 1", "call StartingInventoryPanel OnEdit", "frames 1", "list startingInventoryPanel/ItemSelectionPanel", "quit");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("startingInventoryPanel/ItemSelectionPanel (inactive): ", output);
+    }
+
+    // A place added while a scripted encounter is picked (the morning convoy, given a move condition) leaves that encounter's
+    // move conditions in its table file.
+    [Fact]
+    public void PlacesToolKeepsThePickedEncountersMoveConditionsWhenAddingAPlace()
+    {
+        var data = CopyOfAssets();
+        try
+        {
+            var file = Path.Combine(data, "Databox", "GameDataCenter", "scripted_encounter.json");
+            var table = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
+            table["ScriptedEncounterData"]["61"]["MoveConditions"] = Newtonsoft.Json.Linq.JArray.Parse("[{'$type': 'MoveConditionsListType, Game', 'moveConditionsList': [1]}]");
+            File.WriteAllText(file, table.ToString());
+            var tool = RunTool(data, PlayerData.Concat(new[] { "call Button@managePlacesButton OnSubmit null", "frames 3",
+                "call WorldMapEditor OnClickEncounterMarker \"BattleLocationPoint@Morning Convoy\"", "frames 1",
+                "call WorldMapEditor OnClickCreateLocationPoint", "call WorldMapEditor CreateNewLocationPoint ScriptedEncounter", "frames 1", "quit" }).ToArray());
+            Assert.DoesNotContain("Exception", tool);
+            var moves = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))["ScriptedEncounterData"]["61"]["MoveConditions"][0]["moveConditionsList"];
+            Assert.Equal(new[] { 1 }, moves.ToObject<int[]>());
+        }
+        finally { Directory.Delete(data, true); }
+    }
+
     // The places tool adds a port where the picked place is and moves it east (an unknown port icon is refused), then adds a random encounter
     // and moves it; a new game then places the new port (named by its localization key) where it was moved.
     [Fact]
