@@ -399,8 +399,8 @@ public class ShipStatusGrp : MonoBehaviour
 
     /// <summary>
     /// Builds a temporary part under previewPartParent to read its final stats, then shows each
-    /// affected bar at its current total plus the part's contribution. Any earlier preview part is
-    /// destroyed first, so only one exists at a time. toEquip is not read.
+    /// affected bar at its current total plus the part's contribution, or minus it when toEquip is
+    /// false. Any earlier preview part is destroyed first, so only one exists at a time.
     /// </summary>
     public void PreviewStatsChange(BasePartData selectingPart, bool toEquip)
     {
@@ -417,9 +417,10 @@ public class ShipStatusGrp : MonoBehaviour
 
 
         Airship ship = this.currentPointer.GetShip();
+        int sign = toEquip ? 1 : -1;
 
 
-        integrityBar.PreviewValue(ship.ResourceSystem.MaxPartIntegrity + previewPart.FinalIntegrity);
+        integrityBar.PreviewValue(ship.ResourceSystem.MaxPartIntegrity + sign * previewPart.FinalIntegrity);
         switch (selectingPart.PartType)
         {
             case PartTypes.RiderBay:
@@ -434,31 +435,31 @@ public class ShipStatusGrp : MonoBehaviour
 
                 // The existing weapons' potency is truncated, while the new weapon's potency is
                 // rounded.
-                potencyBar.PreviewValue((int)previewPotency + Mathf.RoundToInt(weaponPart.GetPotency()));
+                potencyBar.PreviewValue((int)previewPotency + sign * Mathf.RoundToInt(weaponPart.GetPotency()));
                 break;
             case PartTypes.PowerPlant:
                 var powerPlantPart = (PowerPlantPart)previewPart;
-                powerBar.PreviewValue(ship.PerformanceSystem.GetTotalPowerStorage() + powerPlantPart.FinalPowerStorage);
+                powerBar.PreviewValue(ship.PerformanceSystem.GetTotalPowerStorage() + sign * powerPlantPart.FinalPowerStorage);
                 break;
             case PartTypes.Storage:
                 var storagePart = (StoragePart)previewPart;
-                powerBar.PreviewValue(ship.PerformanceSystem.GetTotalPowerStorage() + storagePart.FinalPowerStorage);
-                crewBar.PreviewValue(ship.PerformanceSystem.CurrentCrewCapacity + storagePart.BaseCrewCapacity);
+                powerBar.PreviewValue(ship.PerformanceSystem.GetTotalPowerStorage() + sign * storagePart.FinalPowerStorage);
+                crewBar.PreviewValue(ship.PerformanceSystem.CurrentCrewCapacity + sign * storagePart.BaseCrewCapacity);
                 break;
             case PartTypes.Command:
                 var commandPart = (CommandPart)previewPart;
-                crewBar.PreviewValue(ship.PerformanceSystem.CurrentCrewCapacity + commandPart.BaseCrewCapacity);
+                crewBar.PreviewValue(ship.PerformanceSystem.CurrentCrewCapacity + sign * commandPart.BaseCrewCapacity);
                 break;
             case PartTypes.Engine:
                 var enginePart = (EnginePart)previewPart;
-                engineBar.PreviewValue((int)ship.PerformanceSystem.ActualForwardPropulsion + enginePart.FinalPropulsion);
+                engineBar.PreviewValue((int)ship.PerformanceSystem.ActualForwardPropulsion + sign * enginePart.FinalPropulsion);
                 break;
             case PartTypes.Protection:
                 var protectionPart = (ProtectionPart)previewPart;
                 // A protection part changes the shield preview only when its shield is active.
                 if (protectionPart.IsShieldActivate)
                 {
-                    shieldBar.PreviewValue(ship.PerformanceSystem.GetTotalShieldCapacity() + protectionPart.FinalShieldCapacity);
+                    shieldBar.PreviewValue(ship.PerformanceSystem.GetTotalShieldCapacity() + sign * protectionPart.FinalShieldCapacity);
                 }
 
                 break;
