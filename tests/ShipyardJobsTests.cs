@@ -247,4 +247,18 @@ public class ShipyardJobsTests
         }
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
+
+    // The shipyard's stats give the starter ship's top cruising speed in km/h, as its other speeds (27.00 at most by hand).
+    [Fact]
+    public void TheCruiseSpeedReadsInKilometresPerHour()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = Run(saves, "call PortController OpenEditor", "frames 30", "call TextMeshProUGUI@Shipyard/maxCruiseSpeedText get_text");
+            Assert.DoesNotContain("Exception", output);
+            Assert.Contains("[host] TextMeshProUGUI@Shipyard/maxCruiseSpeedText.get_text returned 54.54", output); // 15.15 m/s
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
 }
