@@ -29,6 +29,7 @@ public class HowToPlayPanel : BaseFullScreenPopup
 
     int currentPage = 0;
     int currentTab = 0;
+    bool pausedTime;
 
     void Start()
     {
@@ -165,6 +166,7 @@ public class HowToPlayPanel : BaseFullScreenPopup
         if (Time.timeScale != 0 && SceneController.Inst.GetCurrentGameMode() != AbstractGameModeController.GameMode.PVP)
         {
             LocalTimeManager.SetTimeScaleMode(LocalTimeManager.TIME_MODE.X0, true);
+            pausedTime = true;
         }
     }
 
@@ -186,12 +188,12 @@ public class HowToPlayPanel : BaseFullScreenPopup
         base.ClosePopup();
         mainUiTransition.PlayTransitionOut(null, false);
 
-        // Closing resumes game time at normal speed whenever it is paused, including a pause set
-        // somewhere else.
-        if (Time.timeScale == 0)
+        // Closing resumes game time at normal speed only if this popup paused it.
+        if (pausedTime && Time.timeScale == 0)
         {
             LocalTimeManager.SetTimeScaleMode(LocalTimeManager.TIME_MODE.X1, true);
         }
+        pausedTime = false;
     }
 
     void SaveUnlockPageProgress(string unlockPage)
