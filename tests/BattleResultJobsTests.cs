@@ -119,6 +119,28 @@ public class BattleResultJobsTests
         Assert.Contains("[TRAVEL] locationContainer/Wreck/PF_Shipwreck(Clone)/shipProps (inactive)", output);
     }
 
+    // The wreck's loot taken, its supply crate joins the hold's in one stack; dumping that stack gives up both crates, the one
+    // owned (the career's first item) and the one just taken, and the autosave back in TRAVEL keeps both ration packs.
+    [Fact]
+    public void DumpingAStackWithLootInItGivesUpJustThatStack()
+    {
+        var saves = HostRun.Saves();
+        try
+        {
+            var output = HostRun.Run(saves, HostRun.NewGame.Concat(new[] { "frames 300", "call MainMenuController BeginNewGame", "frames 300",
+                "call TravelController WarpToSilberblum", "frames 900", "call PortController LeavePort", "frames 600",
+                "call HarvestableLocationPoint@Wreck Interaction HARVEST", "frames 600", "call SpoilOfWarPanel ClickTransferAll",
+                "call Toggle@playerShipDropItemToggle set_isOn true", "call SpoilOfWarPanel OnGridClick 0 PlayerShip",
+                "call SpoilOfWarPanel ClosePanel", "frames 600", "quit" }).ToArray());
+            Assert.DoesNotContain("Exception", output);
+            var items = File.ReadAllText(Path.Combine(new DirectoryInfo(Path.Combine(saves, "AKA")).GetDirectories("a?")
+                .OrderBy(d => d.LastWriteTime).Last().FullName, "ItemWorld"));
+            Assert.DoesNotContain("\"Id\":\"supply_crate\"", items);
+            Assert.Equal(2, items.Split("\"Id\":\"ration_pack\"").Length - 1);
+        }
+        finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
+    }
+
     // Docked after the intro's warp, with the gunner Hans (officer row 2, the harbour master's reward) aboard and the
     // experience of five won battles in the autosave, the next start continues in port: the navigator and the engineer the
     // trading house offers (1 and 2) are hired and take the flagship's free posts, so the roster's four officer slots are filled,
