@@ -19,7 +19,7 @@ public class StorylineFixture : IDisposable
         story.CreateDefault();
     }
 
-    void Act(string entry, string id, string unlockItems)
+    public void Act(string entry, string id, string unlockItems)
     {
         w.gdc.SetString("storyline", entry, StoryLineManager.TableName, "ActID", id);
         w.gdc.SetStringList("storyline", entry, StoryLineManager.TableName, "ActUnlockItemIds", new List<string> { unlockItems });
@@ -54,5 +54,20 @@ public class StorylineTests
         foreach (var id in new[] { "key3", "key2", "key1" }) f.story.CheckUpdateStoryLineItem(id);
         Assert.Null(f.story.currentAct);
         Assert.All(f.story.GetStoryline(), a => Assert.True(a.IsUnlockedAct));
+    }
+
+    // A ship that meets one condition each of two later acts, both still locked, leaves the current act current.
+    [Fact]
+    public void AShipMeetingPartOfLaterActsLeavesTheCurrentAct()
+    {
+        using var f = new StorylineFixture();
+        f.Act("2", "A3", "Tship_0:key1");
+        f.Act("3", "A4", "Tship_0:key2");
+        Stage.Add<ShipDefaultDataManager>().Ships = new List<ShipData> { new ShipData { FrameId = 3 } };
+        Stage.Add<AirshipManager>();
+        f.story.CreateDefault();
+        f.story.CheckUpdateStorylineShipAcquire(3);
+        Assert.Equal("A1", f.story.currentAct.ActID);
+        Assert.DoesNotContain(f.story.GetStoryline(), a => a.IsCurrentAct && a != f.story.currentAct);
     }
 }
