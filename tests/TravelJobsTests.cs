@@ -229,6 +229,20 @@ public class TravelJobsTests : IClassFixture<TravelJobsTests.DockedAfterTheIntro
         Assert.Equal(2, Random(lists[2]));
     }
 
+    // Paused by its key, the clock stays paused through the help pages opened and closed; unpaused, the help stops it while
+    // open and lets it run again once closed.
+    [Fact]
+    public void TheHelpPagesLeaveThePauseOfTheClockAsTheyFoundIt()
+    {
+        var output = Travel("key P", "frames 10", "call ServerTime GetEraDateTime", "call PersistencePanel OpenHowToPlayPanel", "frames 30",
+            "call HowToPlayPanel ClosePopup", "frames 600", "call ServerTime GetEraDateTime", "key P", "frames 10",
+            "call PersistencePanel OpenHowToPlayPanel", "frames 30", "call HowToPlayPanel ClosePopup", "frames 600", "call ServerTime GetEraDateTime");
+        Assert.DoesNotContain("Exception", output);
+        var times = output.Split('\n').Where(l => l.StartsWith("[host] ServerTime.GetEraDateTime")).Select(l => l.Substring(l.IndexOf("returned ") + 9)).ToArray();
+        Assert.Equal(times[0], times[1]);
+        Assert.NotEqual(times[1], times[2]);
+    }
+
     // With the second-hand frigate bought at the trading house as an escort (after the harbour master's delivery, the hold's
     // crate and ration sold), out of the port: held W sails the flagship ahead and the escort with it, and so does a voyage to the
     // outpost; each time the escort ends within twice its formation distance (15) of the flagship, past which the code counts
