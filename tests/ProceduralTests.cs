@@ -151,17 +151,22 @@ public class ProceduralTests : IDisposable
         Assert.True(inland > 100, inland.ToString());
     }
 
-    [Fact]
-    public void MeshDataBuildsTwoTrianglesPerCellWithScaledHeights()
+    // A 3 x 3 tile, flat but for a half-height peak in its centre, built into a mesh with the given settings.
+    static Mesh MeshOfACentrePeak(MeshSettings settings)
     {
         var heights = new float[3, 3];
         heights[1, 1] = 0.5f;
         var indices = new int[3, 3];
         for (int y = 0, i = 0; y < 3; y++) for (int x = 0; x < 3; x++) indices[x, y] = i++;
-        var settings = new MeshSettings { terrainHeight = 10f };
         var data = new MeshData(heights, null, null, "Test", settings, new Rect(0, 0, 1, 1), indices, 9, 0);
         data.GenerateData();
-        var mesh = data.GenerateMesh();
+        return data.GenerateMesh();
+    }
+
+    [Fact]
+    public void MeshDataBuildsTwoTrianglesPerCellWithScaledHeights()
+    {
+        var mesh = MeshOfACentrePeak(new MeshSettings { terrainHeight = 10f });
         Assert.Equal(9, mesh.vertices.Length);
         Assert.Equal(24, mesh.triangles.Length);
         Assert.Equal(new Vector3(1, 5, 1), mesh.vertices[4]);
@@ -171,14 +176,7 @@ public class ProceduralTests : IDisposable
     [Fact]
     public void HeightSmoothingAveragesTheNeighboursAndKeepsTheLastRowAndColumn()
     {
-        var heights = new float[3, 3];
-        heights[1, 1] = 0.5f;
-        var indices = new int[3, 3];
-        for (int y = 0, i = 0; y < 3; y++) for (int x = 0; x < 3; x++) indices[x, y] = i++;
-        var settings = new MeshSettings { terrainHeight = 10f, smoothenYMode = SmoothenYMode.All, smoothenYRange = 1 };
-        var data = new MeshData(heights, null, null, "Test", settings, new Rect(0, 0, 1, 1), indices, 9, 0);
-        data.GenerateData();
-        var mesh = data.GenerateMesh();
+        var mesh = MeshOfACentrePeak(new MeshSettings { terrainHeight = 10f, smoothenYMode = SmoothenYMode.All, smoothenYRange = 1 });
         Assert.Equal(24, mesh.triangles.Length);
         Assert.Equal(0f, mesh.vertices[4].y);
         Assert.Equal(new Vector3(2, 5f / 3, 1), mesh.vertices[5]);

@@ -35,6 +35,14 @@ public class ToolsJobsTests
         "call PlayerManager Init", "call PlayerManager CreateAllPlayerDefaultData",
     };
 
+    // The ship editor opened (and opened again) from the tool's menu, and a new preset begun on the first frame.
+    static readonly string[] NewPresetOnTheFirstFrame = new[] { "pointer 1500,900" }.Concat(PlayerData).Concat(new[] {
+        "call Button@manageAirshipButton OnSubmit null", "frames 1", "call Button@ManageShipsButton OnSubmit null", "frames 2",
+        "call ManageAirShipTool Back", "frames 1", "call Button@ManageShipsButton OnSubmit null", "frames 2",
+        "call ShipEditorStandAloneManager OnBack", "frames 1",
+        "call Toggle@ShipEditorStandAloneManager/frameSlotParent/RectTransform set_isOn true", "call ShipEditorStandAloneManager OnOK", "frames 2",
+    }).ToArray();
+
     static string RunTool(string data, params string[] commands)
     {
         var saves = HostRun.Saves();
@@ -129,11 +137,7 @@ public class ToolsJobsTests
         var data = CopyOfAssets();
         try
         {
-            var output = RunTool(data, new[] { "pointer 1500,900" }.Concat(PlayerData).Concat(new[] {
-                "call Button@manageAirshipButton OnSubmit null", "frames 1", "call Button@ManageShipsButton OnSubmit null", "frames 2",
-                "call ManageAirShipTool Back", "frames 1", "call Button@ManageShipsButton OnSubmit null", "frames 2",
-                "call ShipEditorStandAloneManager OnBack", "frames 1",
-                "call Toggle@ShipEditorStandAloneManager/frameSlotParent/RectTransform set_isOn true", "call ShipEditorStandAloneManager OnOK", "frames 2",
+            var output = RunTool(data, NewPresetOnTheFirstFrame.Concat(new[] {
                 "call Toggle@PartInventoryButton(Clone)/toggle#1 set_isOn true", "frames 2", "pointer 16,-64", "click", "frames 2",
                 "pointer -16,-64", "click", "frames 2",
                 "call Toggle@PartInventoryButton(Clone)/toggle#0 set_isOn true", "frames 2", "pointer -16,0", "click", "frames 2", "click right", "frames 2",
@@ -158,11 +162,7 @@ public class ToolsJobsTests
         var data = CopyOfAssets();
         try
         {
-            var output = RunTool(data, new[] { "pointer 1500,900" }.Concat(PlayerData).Concat(new[] {
-                "call Button@manageAirshipButton OnSubmit null", "frames 1", "call Button@ManageShipsButton OnSubmit null", "frames 2",
-                "call ManageAirShipTool Back", "frames 1", "call Button@ManageShipsButton OnSubmit null", "frames 2",
-                "call ShipEditorStandAloneManager OnBack", "frames 1",
-                "call Toggle@ShipEditorStandAloneManager/frameSlotParent/RectTransform set_isOn true", "call ShipEditorStandAloneManager OnOK", "frames 2",
+            var output = RunTool(data, NewPresetOnTheFirstFrame.Concat(new[] {
                 "call Toggle@checkErrorToggle set_isOn true", "call ShipEditorStandAloneManager OnOK",
                 "call ShipEditorStandAloneManager OnBack", "call ShipEditorStandAloneManager OnBack", "frames 20",
                 "list ShipEditorStandAloneManager/slotParent/RectTransform(Clone)/ShipId", "quit" }).ToArray());
