@@ -115,17 +115,17 @@ public class AirshipCruisingProcesserBase : MonoBehaviour
 			totalSkillDriveBonusRaw += ship.OfficerSkillSystem.ShipCruisingSpeedAmount;
 			totalSkillDriveBonusPercent += ship.OfficerSkillSystem.ShipCruisingSpeedPercent;
 		}
-		foreach (Airship ship2 in fleet)
+		foreach (Airship ship in fleet)
 		{
 			// Cap is base propulsion times drive factor, then the summed raw bonus, then the
 			// summed percent on that. Example: 100 * 1.5 = 150, plus 10 is 160, plus 20% is 192.
-			totalBonusAccelerateDict[ship2] = ship2.PerformanceSystem.FinalForwardPropulsion * ship2.PerformanceSystem.TotalMaxCruisingDriveFactor;
-			totalBonusAccelerateDict[ship2] += totalSkillDriveBonusRaw;
-			totalBonusAccelerateDict[ship2] += totalSkillDriveBonusPercent / 100f * totalBonusAccelerateDict[ship2];
-			tempAccelerateFactorDict[ship2] = 0f;
-			bonusPerSecDict[ship2] = 0f;
-			DefaultShipMaxForwardSpeed[ship2] = 0f;
-			ship2.SetupCruisingProcesser(this);
+			totalBonusAccelerateDict[ship] = ship.PerformanceSystem.FinalForwardPropulsion * ship.PerformanceSystem.TotalMaxCruisingDriveFactor;
+			totalBonusAccelerateDict[ship] += totalSkillDriveBonusRaw;
+			totalBonusAccelerateDict[ship] += totalSkillDriveBonusPercent / 100f * totalBonusAccelerateDict[ship];
+			tempAccelerateFactorDict[ship] = 0f;
+			bonusPerSecDict[ship] = 0f;
+			DefaultShipMaxForwardSpeed[ship] = 0f;
+			ship.SetupCruisingProcesser(this);
 		}
 		// Speeds must be computed before the fuel limit, because the fuel limit divides by
 		// DefaultShipMaxForwardSpeed.
@@ -148,17 +148,17 @@ public class AirshipCruisingProcesserBase : MonoBehaviour
 		{
 			return false;
 		}
-		bool flag = FuelConditionPassed();
-		if (flag)
+		bool readyToStart = FuelConditionPassed();
+		if (readyToStart)
 		{
-			flag = FleetReadyToStartReadyingDrive();
+			readyToStart = FleetReadyToStartReadyingDrive();
 		}
-		if (flag && !isCruisingProcessStarted)
+		if (readyToStart && !isCruisingProcessStarted)
 		{
 			StartReadyingDrive();
 			return true;
 		}
-		if (!flag && isCruisingProcessStarted)
+		if (!readyToStart && isCruisingProcessStarted)
 		{
 			if (readyTheDriveCoroutine != null)
 			{
@@ -203,13 +203,13 @@ public class AirshipCruisingProcesserBase : MonoBehaviour
 				totalFleetLimitMaxAccelerateFactor = ship.PerformanceSystem.CurrentMaxCruisingDriveFactor;
 			}
 		}
-		foreach (Airship ship2 in fleetAirship)
+		foreach (Airship ship in fleetAirship)
 		{
-			int totalFuelConsumption = ship2.PerformanceSystem.TotalFuelConsumption;
+			int totalFuelConsumption = ship.PerformanceSystem.TotalFuelConsumption;
 			// The *100/100 cancels out. Example: fleet speed 8, ship speed 10, consumption 50 give
 			// 0.8 * 50 = 40. A zero ship speed divides by zero.
-			float num = minimumFleetShipMaxSpeed / DefaultShipMaxForwardSpeed[ship2] * 100f / 100f * (float)totalFuelConsumption;
-			totalFleetFuelLimitConsumption += num;
+			float scaledFuelConsumption = minimumFleetShipMaxSpeed / DefaultShipMaxForwardSpeed[ship] * 100f / 100f * (float)totalFuelConsumption;
+			totalFleetFuelLimitConsumption += scaledFuelConsumption;
 		}
 	}
 
@@ -279,29 +279,29 @@ public class AirshipCruisingProcesserBase : MonoBehaviour
 				}
 				float totalMass = ship.PerformanceSystem.TotalMass;
 				float drag = ship.ShipRigidbody.drag;
-				float num = ship.PerformanceSystem.FinalForwardPropulsion + tempAccelerateFactorDict[ship];
-				if (num >= totalBonusAccelerateDict[ship])
+				float forwardForce = ship.PerformanceSystem.FinalForwardPropulsion + tempAccelerateFactorDict[ship];
+				if (forwardForce >= totalBonusAccelerateDict[ship])
 				{
-					num = totalBonusAccelerateDict[ship];
+					forwardForce = totalBonusAccelerateDict[ship];
 				}
 				// Terminal speed estimate from force, drag and mass. Example: force 100, drag 2,
 				// step 0.02 and mass 10 give (50 - 2) / 10 = 4.8.
-				float num2 = (num / drag - Time.fixedDeltaTime * num) / totalMass;
-				DefaultShipMaxForwardSpeed[ship] = num2;
-				if (num2 < minimumFleetShipMaxSpeed)
+				float maxForwardSpeed = (forwardForce / drag - Time.fixedDeltaTime * forwardForce) / totalMass;
+				DefaultShipMaxForwardSpeed[ship] = maxForwardSpeed;
+				if (maxForwardSpeed < minimumFleetShipMaxSpeed)
 				{
-					minimumFleetShipMaxSpeed = num2;
+					minimumFleetShipMaxSpeed = maxForwardSpeed;
 				}
 			}
 		}
-		foreach (Airship ship2 in fleetAirship)
+		foreach (Airship ship in fleetAirship)
 		{
-			float totalMass2 = ship2.PerformanceSystem.TotalMass;
-			float drag2 = ship2.ShipRigidbody.drag;
+			float totalMass = ship.PerformanceSystem.TotalMass;
+			float drag = ship.ShipRigidbody.drag;
 			// Inverse of the speed formula: the force each ship needs to hold the slowest ship's
 			// speed. This field ends up holding only the last ship's value.
-			totalFleetLimitAccelerateBonus = minimumFleetShipMaxSpeed * totalMass2 / (1f / drag2 - Time.fixedDeltaTime);
-			currentAccelerateFactorDict[ship2] = totalFleetLimitAccelerateBonus;
+			totalFleetLimitAccelerateBonus = minimumFleetShipMaxSpeed * totalMass / (1f / drag - Time.fixedDeltaTime);
+			currentAccelerateFactorDict[ship] = totalFleetLimitAccelerateBonus;
 		}
 	}
 
@@ -486,16 +486,16 @@ public class AirshipCruisingProcesserBase : MonoBehaviour
 	/// </summary>
 	public float GetFullFleetPotentialCruisingMaxSpeed()
 	{
-		float num = float.MaxValue;
+		float lowestSpeed = float.MaxValue;
 		foreach (Airship ship in fleetAirship)
 		{
 			float fullPotentialCruisingMaxSpeed = GetFullPotentialCruisingMaxSpeed(ship);
-			if (fullPotentialCruisingMaxSpeed < num)
+			if (fullPotentialCruisingMaxSpeed < lowestSpeed)
 			{
-				num = fullPotentialCruisingMaxSpeed;
+				lowestSpeed = fullPotentialCruisingMaxSpeed;
 			}
 		}
-		return num;
+		return lowestSpeed;
 	}
 
 	public float GetFullPotentialCruisingMaxSpeed(Airship airship)
