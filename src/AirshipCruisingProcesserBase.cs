@@ -500,11 +500,9 @@ public class AirshipCruisingProcesserBase : MonoBehaviour
 
 	public float GetFullPotentialCruisingMaxSpeed(Airship airship)
 	{
-		float num = 0f;
 		// Uses the stored bonus cap when the ship is tracked, otherwise base propulsion times
 		// drive factor without skill bonuses.
-		num = ((!totalBonusAccelerateDict.ContainsKey(airship)) ? (airship.PerformanceSystem.FinalForwardPropulsion * airship.PerformanceSystem.TotalMaxCruisingDriveFactor) : totalBonusAccelerateDict[airship]);
-		float finalForwardPropulsion = num;
+		float finalForwardPropulsion = ((!totalBonusAccelerateDict.ContainsKey(airship)) ? (airship.PerformanceSystem.FinalForwardPropulsion * airship.PerformanceSystem.TotalMaxCruisingDriveFactor) : totalBonusAccelerateDict[airship]);
 		float totalMass = airship.PerformanceSystem.TotalMass;
 		float drag = airship.ShipRigidbody.drag;
 		return (finalForwardPropulsion / drag - Time.fixedDeltaTime * finalForwardPropulsion) / totalMass;
