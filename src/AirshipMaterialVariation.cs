@@ -56,16 +56,15 @@ public class AirshipMaterialVariation : MonoBehaviour
 	public void InitMaterialVariantInstance(AirshipMaterialVariationData materialVariationData, int materialIndex, bool doDestroyComponentAfter = true, bool isIgnoreDayNight = false)
 	{
 		MaterialPropertyBlock properties = new MaterialPropertyBlock();
-		VariationObject[] array = materialVariants;
-		for (int i = 0; i < array.Length; i++)
+		VariationObject[] variationObjects = materialVariants;
+		for (int i = 0; i < variationObjects.Length; i++)
 		{
-			VariationObject variationObject = array[i];
+			VariationObject variationObject = variationObjects[i];
 			if (!(variationObject.mesh == null))
 			{
 				if (materialVariationData != null)
 				{
-					AirshipMaterialVariationData.MaterialVariant[] array2 = materialVariationData.materialVariants;
-					foreach (AirshipMaterialVariationData.MaterialVariant materialVariant in array2)
+					foreach (AirshipMaterialVariationData.MaterialVariant materialVariant in materialVariationData.materialVariants)
 					{
 						if (variationObject.key == materialVariant.key)
 						{
@@ -93,10 +92,10 @@ public class AirshipMaterialVariation : MonoBehaviour
 	public void SetTint1Color(Color color)
 	{
 		MaterialPropertyBlock properties = new MaterialPropertyBlock();
-		VariationObject[] array = materialVariants;
-		for (int i = 0; i < array.Length; i++)
+		VariationObject[] variationObjects = materialVariants;
+		for (int i = 0; i < variationObjects.Length; i++)
 		{
-			VariationObject variationObject = array[i];
+			VariationObject variationObject = variationObjects[i];
 			variationObject.mesh.GetPropertyBlock(properties);
 			if (variationObject.isTint)
 			{
@@ -109,10 +108,10 @@ public class AirshipMaterialVariation : MonoBehaviour
 	public void SetTint2Color(Color color)
 	{
 		MaterialPropertyBlock properties = new MaterialPropertyBlock();
-		VariationObject[] array = materialVariants;
-		for (int i = 0; i < array.Length; i++)
+		VariationObject[] variationObjects = materialVariants;
+		for (int i = 0; i < variationObjects.Length; i++)
 		{
-			VariationObject variationObject = array[i];
+			VariationObject variationObject = variationObjects[i];
 			variationObject.mesh.GetPropertyBlock(properties);
 			if (variationObject.isTint)
 			{
@@ -125,10 +124,10 @@ public class AirshipMaterialVariation : MonoBehaviour
 	public void SetEmblemTex(Texture tex, Color tint)
 	{
 		MaterialPropertyBlock properties = new MaterialPropertyBlock();
-		VariationObject[] array = materialVariants;
-		for (int i = 0; i < array.Length; i++)
+		VariationObject[] variationObjects = materialVariants;
+		for (int i = 0; i < variationObjects.Length; i++)
 		{
-			VariationObject variationObject = array[i];
+			VariationObject variationObject = variationObjects[i];
 			variationObject.mesh.GetPropertyBlock(properties);
 			// A null texture turns the emblem off on every renderer.
 			if (variationObject.isShowEmblem && tex != null)
