@@ -222,16 +222,16 @@ public abstract class EncounterLocationPoint : AbstractLocationPoint
         if (sightingKeys.Count == 0) return true;
     
         var treasuryItems = PlayerManager.Inst.Inventory.GetAllTreasuryItems();
-        bool flag = false;
+        bool hasAnyKeyItem = false;
         foreach (var sightingKeyItem in sightingKeys)
         {
             var sightingKeyItemInTreasury = treasuryItems.FindIndex(0,
                 i => i.Id == sightingKeyItem);
             // True if any one key is in the treasury, not all of them.
-            flag |= sightingKeyItemInTreasury != -1;
+            hasAnyKeyItem |= sightingKeyItemInTreasury != -1;
         }
 
-        return flag;
+        return hasAnyKeyItem;
     }
 
     protected override void PositionUpdate(float distance)
