@@ -17,9 +17,9 @@ public class CombineMeshesAutoGroup : MonoBehaviour
         vertexCount = 0;
 
         MeshFilter[] meshFilters = GetComponentsInChildren<MeshFilter>();
-        int num = 1;
+        int groupNumber = 1;
 
-        GameObject cb = new GameObject("Combine" + num.ToString());
+        GameObject cb = new GameObject("Combine" + groupNumber.ToString());
         cb.transform.SetParent(this.transform, false);
 
 
@@ -39,8 +39,8 @@ public class CombineMeshesAutoGroup : MonoBehaviour
             else
             {
                 vertexCount = 0;
-                num++;
-                cb = new GameObject("Combine" + num.ToString());
+                groupNumber++;
+                cb = new GameObject("Combine" + groupNumber.ToString());
                 cb.transform.SetParent(this.transform, false);
                 cb.AddComponent<CombineMeshes>();
 
