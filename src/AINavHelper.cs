@@ -314,16 +314,16 @@ public class AINavHelper
 
                 // On layer 19 the Airship component sits on the target itself rather than its
                 // parent. A layer-19 object without one never blocks.
-                if (target.transform.TryGetComponent(out Airship airship2))
+                if (target.transform.TryGetComponent(out Airship targetAirship))
                 {
                     CheckTooCloseToAirship(origin, target, type, true, 60);
                     if (origin.navData.IsInBattle)
                     {
-                        return HandleAirshipObjectsInBattle(origin, airship2, type, pos);
+                        return HandleAirshipObjectsInBattle(origin, targetAirship, type, pos);
                     }
                     else
                     {
-                        return HandleAirshipObjects(origin, airship2, type, pos);
+                        return HandleAirshipObjects(origin, targetAirship, type, pos);
                     }
                 }
 
@@ -687,10 +687,10 @@ public class AINavHelper
     static bool HandleAirshipObjects(Airship origin, Airship ship, AvoidingOrientationType type, Vector3[] pos)
     {
         var tmpCheckDis = AINavManager.Inst.TravelAirshipCheckDistance;
-        var distance = CheckTooCloseToAirshipOutDistance(out float distance2, origin, ship.gameObject, type, true, tmpCheckDis);
+        var isTooClose = CheckTooCloseToAirshipOutDistance(out float distance, origin, ship.gameObject, type, true, tmpCheckDis);
         // Both the two supplied points and the ship distance must be under the check distance. pos
         // needs at least two elements.
-        if (GetDirection(pos[0], pos[1]) < tmpCheckDis && distance2 < tmpCheckDis)
+        if (GetDirection(pos[0], pos[1]) < tmpCheckDis && distance < tmpCheckDis)
         {
             var triggerHostileSide = false;
             // This dot product compares directions from the world origin, not from the ship. The
@@ -706,7 +706,7 @@ public class AINavHelper
                 {
                     if (origin.navData.IsPlayer || origin.navData.IsPlayerEscort())
                     {
-                        Debug.Log($"{origin.name} Found hostile or othership name: {ship.name} | distance: {distance2} | checkDis: {tmpCheckDis} | mag: {GetDirection(pos[0], pos[1])}".InColor(new Color(1, 0.68f, 0.56f)), ship.gameObject);
+                        Debug.Log($"{origin.name} Found hostile or othership name: {ship.name} | distance: {distance} | checkDis: {tmpCheckDis} | mag: {GetDirection(pos[0], pos[1])}".InColor(new Color(1, 0.68f, 0.56f)), ship.gameObject);
                     }
                 }
                 return true;
@@ -715,7 +715,7 @@ public class AINavHelper
             {
                 if (origin.navData.IsPlayer || origin.navData.IsPlayerEscort())
                 {
-                    Debug.Log($"{origin.name} saw hostile or othership name: {ship.name} | distance: {distance2} | checkDis: {tmpCheckDis} | mag: {GetDirection(pos[0], pos[1])} | dot: {dot}".InColor(new Color(0.89f, 1f, 0.49f)), ship.gameObject);
+                    Debug.Log($"{origin.name} saw hostile or othership name: {ship.name} | distance: {distance} | checkDis: {tmpCheckDis} | mag: {GetDirection(pos[0], pos[1])} | dot: {dot}".InColor(new Color(0.89f, 1f, 0.49f)), ship.gameObject);
                 }
             }
             return false;
@@ -751,8 +751,8 @@ public class AINavHelper
             tmpCheckDis = AINavManager.Inst.BattleAlliesAirshipCheckDistance;
         }
 
-        var distance = CheckTooCloseToAirshipOutDistance(out float distance2, origin, ship.gameObject, type, true, tmpCheckDis);
-        if (GetDirection(pos[0], pos[1]) < tmpCheckDis && distance2 < tmpCheckDis)
+        var isTooClose = CheckTooCloseToAirshipOutDistance(out float distance, origin, ship.gameObject, type, true, tmpCheckDis);
+        if (GetDirection(pos[0], pos[1]) < tmpCheckDis && distance < tmpCheckDis)
         {
             var triggerHostileSide = false;
             var dot = Vector3.Dot(origin.transform.position.normalized, pos[1].normalized);
@@ -766,7 +766,7 @@ public class AINavHelper
                 {
                     if (origin.navData.IsPlayer || origin.navData.IsPlayerEscort())
                     {
-                        Debug.Log($"{origin.name} Found hostile or othership name: {ship.name} | distance: {distance2} | checkDis: {tmpCheckDis} | mag: {GetDirection(pos[0], pos[1])}".InColor(new Color(1, 0.68f, 0.56f)), ship.gameObject);
+                        Debug.Log($"{origin.name} Found hostile or othership name: {ship.name} | distance: {distance} | checkDis: {tmpCheckDis} | mag: {GetDirection(pos[0], pos[1])}".InColor(new Color(1, 0.68f, 0.56f)), ship.gameObject);
                     }
                 }
                 return true;
@@ -775,7 +775,7 @@ public class AINavHelper
             {
                 if (origin.navData.IsPlayer || origin.navData.IsPlayerEscort())
                 {
-                    Debug.Log($"{origin.name} saw hostile or othership name: {ship.name} | distance: {distance2} | checkDis: {tmpCheckDis} | mag: {GetDirection(pos[0], pos[1])} | dot: {dot}".InColor(new Color(0.89f, 1f, 0.49f)), ship.gameObject);
+                    Debug.Log($"{origin.name} saw hostile or othership name: {ship.name} | distance: {distance} | checkDis: {tmpCheckDis} | mag: {GetDirection(pos[0], pos[1])} | dot: {dot}".InColor(new Color(0.89f, 1f, 0.49f)), ship.gameObject);
                 }
             }
             return false;
