@@ -41,7 +41,7 @@ public class AINavHelper
         var localPos = airship.NavData.currentFreeDir;
 
         var localMag = GetDirection(airship.transform.position, localPos);
-        var tmp = (int)50;
+        var tmp = 50;
         if (localMag < tmp)
         {
             return true;
@@ -154,8 +154,7 @@ public class AINavHelper
 
     public static float GetDistance(Vector3 pos, Vector3 target)
     {
-        var position = Vector3.Distance(pos, target);
-        return position;
+        return Vector3.Distance(pos, target);
     }
     /// <summary>
     /// Despite the name, this returns a distance, the same value as GetDistance.
