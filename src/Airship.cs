@@ -437,7 +437,7 @@ public class Airship : BaseAirship
                 // In versus play, only a client whose own ship is not this one sends the shield
                 // hit by RPC. Hits on the local player's ship are left to the other side.
                 case AbstractGameModeController.GameMode.PVP:
-                    PVPController pvpController = (PVPController)SceneController.Inst.GetGameController<PVPController>();
+                    PVPController pvpController = SceneController.Inst.GetGameController<PVPController>();
                     if (pvpController.LocalPlayer.Airship != this)
                     {
                         pvpController.GetPVPAirship(this).RPC_ApplyDamageToShield(point, dmg, pvpController.LocalPlayer.Object.InputAuthority);
@@ -777,7 +777,7 @@ public class Airship : BaseAirship
         // not applied twice.
         if(SceneController.Inst.GetCurrentGameMode() == AbstractGameModeController.GameMode.PVP)
         {
-            PVPController controller = (PVPController)SceneController.Inst.GetGameController<PVPController>();
+            PVPController controller = SceneController.Inst.GetGameController<PVPController>();
             if(controller.LocalPlayer.Airship != this)
             {
                 return;
@@ -1003,7 +1003,7 @@ public class Airship : BaseAirship
                     }
                     break;
                 case AbstractGameModeController.GameMode.PVP:
-                    PVPController pvpController = (PVPController)SceneController.Inst.GetGameController<PVPController>();
+                    PVPController pvpController = SceneController.Inst.GetGameController<PVPController>();
                     // In versus play, the local client reports damage to other ships by RPC and
                     // does not apply it locally.
                     if (pvpController.LocalPlayer.Airship != this)
