@@ -190,7 +190,7 @@ public class BattleLocationPoint : EncounterLocationPoint
     {
         // The fleet only counts as able to fight when its power is at least 51% of the player's
         // fleet power. For example, 51 against 100 passes and 50 against 100 does not.
-        return ((float)fleetPower / PlayerManager.Inst.Airship.PlayerFleetPower) * 100 >= 51 ? true : false;
+        return (fleetPower / PlayerManager.Inst.Airship.PlayerFleetPower) * 100 >= 51 ? true : false;
     }
 
     public override void Interaction(EncounterTypes type)
