@@ -276,9 +276,9 @@ public class DefaultRebindingButton : MonoBehaviour
                     {
                         // Only the last part keeps its device name; the others leave it out to
                         // keep the label short.
-                        string value = InputControlPath.ToHumanReadableString(action.bindings[defaultBindingIndex - 1].effectivePath, InputControlPath.HumanReadableStringOptions.OmitDevice);
-                        string value2 = InputControlPath.ToHumanReadableString(action.bindings[defaultBindingIndex].effectivePath, InputControlPath.HumanReadableStringOptions.None);
-                        text.text = value + " + " + value2;
+                        string firstPart = InputControlPath.ToHumanReadableString(action.bindings[defaultBindingIndex - 1].effectivePath, InputControlPath.HumanReadableStringOptions.OmitDevice);
+                        string secondPart = InputControlPath.ToHumanReadableString(action.bindings[defaultBindingIndex].effectivePath, InputControlPath.HumanReadableStringOptions.None);
+                        text.text = firstPart + " + " + secondPart;
                     }
                     else
                     {
@@ -289,10 +289,10 @@ public class DefaultRebindingButton : MonoBehaviour
                 {
                     if (action.bindings[defaultBindingIndex - 3].isComposite)
                     {
-                        string value = InputControlPath.ToHumanReadableString(action.bindings[defaultBindingIndex - 2].effectivePath, InputControlPath.HumanReadableStringOptions.OmitDevice);
-                        string value2 = InputControlPath.ToHumanReadableString(action.bindings[defaultBindingIndex - 1].effectivePath, InputControlPath.HumanReadableStringOptions.OmitDevice);
-                        string value3 = InputControlPath.ToHumanReadableString(action.bindings[defaultBindingIndex].effectivePath, InputControlPath.HumanReadableStringOptions.None);
-                        text.text = value + " + " + value2 + " + " + value3;
+                        string firstPart = InputControlPath.ToHumanReadableString(action.bindings[defaultBindingIndex - 2].effectivePath, InputControlPath.HumanReadableStringOptions.OmitDevice);
+                        string secondPart = InputControlPath.ToHumanReadableString(action.bindings[defaultBindingIndex - 1].effectivePath, InputControlPath.HumanReadableStringOptions.OmitDevice);
+                        string thirdPart = InputControlPath.ToHumanReadableString(action.bindings[defaultBindingIndex].effectivePath, InputControlPath.HumanReadableStringOptions.None);
+                        text.text = firstPart + " + " + secondPart + " + " + thirdPart;
                     }
                     else
                     {
