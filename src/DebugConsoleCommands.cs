@@ -937,11 +937,11 @@ public class DebugConsoleCommands
                 // Escort pointers can have no ship instance, and those are skipped.
                 if (airship != null)
                 {
-                    foreach (var item1 in airship.OfficerSkillSystem.Officers)
+                    foreach (var officer in airship.OfficerSkillSystem.Officers)
                     {
-                        if (item1.UUID == officerSaveData.UUID)
+                        if (officer.UUID == officerSaveData.UUID)
                         {
-                            baseOfficer = item1;
+                            baseOfficer = officer;
                             baseOfficer.InitOfficerSkill(level);
                             break;
                         }
