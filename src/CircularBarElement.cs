@@ -74,27 +74,27 @@ public class CircularBarElement : MonoBehaviour
         }
 
         // A max of zero yields an empty bar instead of dividing by zero.
-        float val = maxValue > 0 ? (float)value / (float)maxValue : 0;
-        this.lv2FillBar.fillAmount = maxFilled * val;
+        float fillRatio = maxValue > 0 ? (float)value / (float)maxValue : 0;
+        this.lv2FillBar.fillAmount = maxFilled * fillRatio;
 
     }
 
     public void UpdateCurrentValue(int value, bool isForceUpdate = false)
     {
-        float val = maxValue > 0 ? (float)value / (float)maxValue : 0;
+        float fillRatio = maxValue > 0 ? (float)value / (float)maxValue : 0;
         // currentValue is stored before the null check so the red bar still follows even without
         // an lv1 bar.
-        this.currentValue = maxFilled * val;
+        this.currentValue = maxFilled * fillRatio;
 
         if (lv1FillBar == null)
         {
             return;
         }
-        this.lv1FillBar.fillAmount = maxFilled * val;
+        this.lv1FillBar.fillAmount = maxFilled * fillRatio;
 
         if (isForceUpdate)
         {
-            this.redFillBar.fillAmount = maxFilled * val;
+            this.redFillBar.fillAmount = maxFilled * fillRatio;
         }
     }
 
