@@ -13,13 +13,13 @@ public class CurveAnimatedComponent : MonoBehaviour
 
     IEnumerator StartAnimationCoroutine(float startValue, float endValue, float duration, System.Action<float> action)
     {
-        float val = startValue;
+        float currentValue = startValue;
         float time = 0.0f;
         // Time is normalised to 0..1, e.g. a duration of 2s moves it about 0.5 per second.
         while (time < 1)
         {
-            val = Mathf.Lerp(startValue, endValue, curve.Evaluate(time));
-            action?.Invoke(val);
+            currentValue = Mathf.Lerp(startValue, endValue, curve.Evaluate(time));
+            action?.Invoke(currentValue);
             // Unscaled time keeps the animation running while the game is paused. A duration of
             // zero makes the step infinite, so only the start and end values are sent.
             time += Time.unscaledDeltaTime / duration;
