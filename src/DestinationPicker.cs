@@ -41,12 +41,12 @@ public partial class DestinationPicker : MonoBehaviour
     {
         // Uses the first child of the player ship, which throws if the player object has no
         // children.
-        GameObject obj = playerAirship != null ? playerAirship.transform.GetChild(0).gameObject : null;
+        GameObject shipObject = playerAirship != null ? playerAirship.transform.GetChild(0).gameObject : null;
         // The first frame that finds the ship only configures it; input handling starts on the
         // next frame.
-        if (airship == null && obj != null)
+        if (airship == null && shipObject != null)
         {
-            airship = obj.GetComponent<Airship>();
+            airship = shipObject.GetComponent<Airship>();
             airship.StateController.SetCurrentState(defaultState);
             airship.StateController.SetEngagedTarget(engagedTarget);
             ResetAllAirShips(airship);
