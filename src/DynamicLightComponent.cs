@@ -29,10 +29,10 @@ public class DynamicLightComponent : MonoBehaviour
 
     private void Start()
     {
-        foreach (var obj in lightsParent)
+        foreach (var lightParent in lightsParent)
         {
             // Only lights present at Start are collected; lights added later are never dimmed.
-            var lightArr = obj.GetComponentsInChildren<Light>();
+            var lightArr = lightParent.GetComponentsInChildren<Light>();
             foreach(var light in lightArr)
             {            
                 lightObjList.Add(new DynamicLightObject(light));
