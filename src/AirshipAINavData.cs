@@ -1364,14 +1364,14 @@ public partial class AirshipAINavData : MonoBehaviour
         objToRemove.Clear();
         // Collects the objects first and removes them afterwards, for the same enumeration reason.
         // Null keys are kept here and are only purged by side clearing or Reset.
-        foreach (var obj in DetectedObjectDict)
+        foreach (var entry in DetectedObjectDict)
         {
-            if (obj.Key != null)
+            if (entry.Key != null)
             {
 
-                if (DetectedObjectDict.ContainsKey(obj.Key) && AINavHelper.ObjectIsOutOfRange(airship, obj.Key.transform, obj.Value.StarterDis, obj.Value.FoundSide))
+                if (DetectedObjectDict.ContainsKey(entry.Key) && AINavHelper.ObjectIsOutOfRange(airship, entry.Key.transform, entry.Value.StarterDis, entry.Value.FoundSide))
                 {
-                    objToRemove.Add(obj.Key);
+                    objToRemove.Add(entry.Key);
                 }
             }
         }
