@@ -392,9 +392,9 @@ public abstract partial class AbstractLocationPoint : MonoBehaviour
         case AbstractLocationPoint.LocationType.SCRIPTED_ENCOUNTER:
         case AbstractLocationPoint.LocationType.RANDOM_ENCOUNTER:
             // Assumes every encounter type is an EncounterLocationPoint.
-            var b = this as EncounterLocationPoint;
+            var encounterPoint = this as EncounterLocationPoint;
             //only supported for certain encounters
-            if (b.EncounterType.HasFlag(EncounterLocationPoint.EncounterTypes.HARVEST))
+            if (encounterPoint.EncounterType.HasFlag(EncounterLocationPoint.EncounterTypes.HARVEST))
                 return true;
             return false;
         default:
