@@ -8,11 +8,11 @@ public static class MerchantExtension
 {
     public static int GetBuyPrice(string itemID, ItemQuality quality, ItemCondition condition, float priceOffsetOffer, float traitOffset)
     {
-        float num = (float)GameItemManager.Inst.GetItemData(itemID).MedianPrice;
+        float medianPrice = (float)GameItemManager.Inst.GetItemData(itemID).MedianPrice;
         // The result is median + (median + quality and condition shares) * percent offset.
         // ItemQualityMod and ItemConditionMod return 0, so this reduces to median * (1 +
         // offset/100). Example: median 200 with offsets summing to -10 gives 180.
-        return Mathf.RoundToInt(num + (num + num * MerchantExtension.ItemQualityMod(quality) + num * MerchantExtension.ItemConditionMod(condition)) * ((priceOffsetOffer + traitOffset) * 0.01f));
+        return Mathf.RoundToInt(medianPrice + (medianPrice + medianPrice * MerchantExtension.ItemQualityMod(quality) + medianPrice * MerchantExtension.ItemConditionMod(condition)) * ((priceOffsetOffer + traitOffset) * 0.01f));
     }
 
     public static float GetBuyOffsetPrice(ItemQuality quality, ItemCondition condition, float priceOffsetOffer, float traitOffset)
@@ -35,22 +35,22 @@ public static class MerchantExtension
             return 10000;
         }
 
-        int num;
+        int basePrice;
         // Airframes with these reference prefixes are priced from their ship frame's median price,
         // not item data. Any other airframe ID falls through to item data.
         if (type == GameData.Item.ItemTypes.Airframe && (itemID.StartsWith("Tship_") || itemID.StartsWith("Captured_") || itemID.StartsWith("Quest_") || itemID.StartsWith("default")))
         {
-            num = MerchantExtension.CalculateShipSellPrice(MerchantExtension.GetShipFrameIDFromRefID(itemID, uuid));
+            basePrice = MerchantExtension.CalculateShipSellPrice(MerchantExtension.GetShipFrameIDFromRefID(itemID, uuid));
         }
         else
         {
             GameData.Item.ItemData itemData = GameItemManager.Inst.GetItemData(itemID);
             // A missing item entry yields price 0 instead of throwing.
-            num = ((itemData != null) ? itemData.MedianPrice : 0);
+            basePrice = ((itemData != null) ? itemData.MedianPrice : 0);
         }
         // Same form as GetBuyPrice. The store bias is already a fraction, while the trait and
         // offer offsets are percents scaled by 0.01.
-        return Mathf.RoundToInt(num + (num + num * MerchantExtension.ItemQualityMod(quality) + num * MerchantExtension.ItemConditionMod(condition)) * (MerchantExtension.GetSellToStoreBias(storeID, itemID, type, uuid) + traitSellOffset * 0.01f + priceOffset * 0.01f));
+        return Mathf.RoundToInt(basePrice + (basePrice + basePrice * MerchantExtension.ItemQualityMod(quality) + basePrice * MerchantExtension.ItemConditionMod(condition)) * (MerchantExtension.GetSellToStoreBias(storeID, itemID, type, uuid) + traitSellOffset * 0.01f + priceOffset * 0.01f));
     }
 
     public static float GetPlayerOfferOffsetPrice(GameData.Item.ItemData itemData)
@@ -62,15 +62,15 @@ public static class MerchantExtension
             // Bonuses are subtracted, so a positive trait bonus lowers this offset.
             globalTraitBonusSum -= bonus;
         }
-        float globalTraitBonusSum2 = 0f;
+        float powerPlantTraitBonusSum = 0f;
         foreach (float bonus in PlayerManager.Inst.Officers.GetGlobalTraitBonusList(PerformanceTypes.PartPowerPlantSellingPrice, ModTypes.Percent))
         {
-            globalTraitBonusSum2 -= bonus;
+            powerPlantTraitBonusSum -= bonus;
         }
-        float globalTraitBonusSum3 = 0f;
+        float driveTraitBonusSum = 0f;
         foreach (float bonus in PlayerManager.Inst.Officers.GetGlobalTraitBonusList(PerformanceTypes.PartDriveSellingPrice, ModTypes.Percent))
         {
-            globalTraitBonusSum3 -= bonus;
+            driveTraitBonusSum -= bonus;
         }
         if (itemData != null)
         {
@@ -84,11 +84,11 @@ public static class MerchantExtension
                 BasePartData partData = PartManager.Inst.GetPartData(itemData.Id);
                 if (partData.PartType == PartTypes.PowerPlant)
                 {
-                    result += globalTraitBonusSum2;
+                    result += powerPlantTraitBonusSum;
                 }
                 else if (partData.PartType == PartTypes.Engine)
                 {
-                    result += globalTraitBonusSum3;
+                    result += driveTraitBonusSum;
                 }
             }
         }
@@ -124,15 +124,15 @@ public static class MerchantExtension
         }
         else if (type == GameData.Item.ItemTypes.Airframe)
         {
-            int num = MerchantExtension.GetShipFrameIDFromRefID(itemID, uuid);
-            if (num != -1)
+            int shipFrameID = MerchantExtension.GetShipFrameIDFromRefID(itemID, uuid);
+            if (shipFrameID != -1)
             {
                 List<int> purchaseAirframeIDTableByID = StoreManager.Inst.GetPurchaseAirframeIDTableByID(storeID);
                 // For airframes a frame-specific entry is tried before the generic Airframe type
                 // entry.
-                if (purchaseAirframeIDTableByID.Contains(num))
+                if (purchaseAirframeIDTableByID.Contains(shipFrameID))
                 {
-                    return StoreManager.Inst.GetPurchaseAirframeIDOffsetByID(storeID)[purchaseAirframeIDTableByID.IndexOf(num)] * 0.01f;
+                    return StoreManager.Inst.GetPurchaseAirframeIDOffsetByID(storeID)[purchaseAirframeIDTableByID.IndexOf(shipFrameID)] * 0.01f;
                 }
             }
             if (purchaseTypeAndSubTypeTableByID.Contains(GameData.Item.ItemTypes.Airframe.ToString()))
@@ -182,13 +182,13 @@ public static class MerchantExtension
             {
                 return true;
             }
-            int num = MerchantExtension.GetShipFrameIDFromRefID(itemID, uuid);
+            int shipFrameID = MerchantExtension.GetShipFrameIDFromRefID(itemID, uuid);
     
-            if (num == -1)
+            if (shipFrameID == -1)
             {
                 return false;
             }
-            return StoreManager.Inst.GetPurchaseAirframeIDTableByID(storeID).Contains(num);
+            return StoreManager.Inst.GetPurchaseAirframeIDTableByID(storeID).Contains(shipFrameID);
         }
         else
         {
@@ -222,33 +222,33 @@ public static class MerchantExtension
             return PlayerManager.Inst.Airship.AllShipsData()[uuid].FrameId;
         }
 
-        string text = "";
+        string shipIDText = "";
         if (refID.StartsWith("Tship_"))
         {
-            text = refID.Substring("Tship_".Length);
+            shipIDText = refID.Substring("Tship_".Length);
         }
         else if (refID.StartsWith("Captured_"))
         {
-            text = refID.Substring("Captured_".Length);
+            shipIDText = refID.Substring("Captured_".Length);
         }
         else if (refID.StartsWith("Quest_"))
         {
-            text = refID.Substring("Quest_".Length);
+            shipIDText = refID.Substring("Quest_".Length);
         }
         // Any ID without a known prefix, or with only the prefix, gives -1. Callers treat this as
         // having no frame.
-        if (string.IsNullOrEmpty(text))
+        if (string.IsNullOrEmpty(shipIDText))
         {
             return -1;
         }
         // The text after the prefix must be an integer ship ID, or int.Parse throws.
-        int id = int.Parse(text);
+        int id = int.Parse(shipIDText);
         return AirshipManager.Inst.GetShipDataByShipId(id).FrameId;
     }
 
     public static List<MerchantOfferInShipyardData> CheckRestockAndGetSellItem(string merchantID, int portID, string portName, int facilityID, string shopIconName)
     {
-        List<MerchantOfferInShipyardData> list = new List<MerchantOfferInShipyardData>();
+        List<MerchantOfferInShipyardData> offers = new List<MerchantOfferInShipyardData>();
         float traitOffset = 0f;
 
         List<MerchantTag> tagsByID = MerchantManager.Inst.GetTagsByID(merchantID);
@@ -310,7 +310,7 @@ public static class MerchantExtension
 
         List<string> storeIDByID = MerchantManager.Inst.GetStoreIDByID(merchantID);
         List<string> storeConditionByID = MerchantManager.Inst.GetStoreConditionByID(merchantID);
-        int num = 0;
+        int storeIndex = 0;
         int count;
         // Store conditions are checked from last to first. The first empty condition, or the first
         // one the player meets, picks the matching store ID. With only one entry, or none met,
@@ -321,17 +321,17 @@ public static class MerchantExtension
             {
                 if (string.IsNullOrEmpty(storeConditionByID[count]))
                 {
-                    num = count;
+                    storeIndex = count;
                     break;
                 }
                 if (PlayerManager.Inst.Inventory.IsPlayerHasItemsInCondition(storeConditionByID[count]))
                 {
-                    num = count;
+                    storeIndex = count;
                     break;
                 }
             }
         }
-        string storeID = storeIDByID[num];
+        string storeID = storeIDByID[storeIndex];
         MerchantSaveData merchantSaveData = MerchantWorldManager.Inst.GetMerchantSaveData(merchantID);
         // A zero timestamp marks a merchant never restocked. Today's date is recorded so later
         // interval checks have a baseline.
@@ -349,10 +349,10 @@ public static class MerchantExtension
         // these dates are still tick 0 (a Monday). The elapsed time is then huge and a restock
         // runs at once. This relies on the update calls not changing the object held here.
         DateTime lastRestockBudgetDateTime = new DateTime(merchantSaveData.LastRestockBudgetTimeStamp);
-        DayOfWeek dayOfWeek = lastRestockBudgetDateTime.DayOfWeek;
-        DayOfWeek dayOfWeek2 = ServerTime.Inst.GetEraDateTime().DayOfWeek;
-        RestockInterval nextRestockInterval = MerchantExtension.GetNextRestockInterval(StoreManager.Inst.GetBudgetRestockIntervalByID(storeID), dayOfWeek);
-        int diffRestockDay = MerchantExtension.GetDiffRestockDay(nextRestockInterval, dayOfWeek);
+        DayOfWeek lastBudgetRestockDay = lastRestockBudgetDateTime.DayOfWeek;
+        DayOfWeek todayDayOfWeek = ServerTime.Inst.GetEraDateTime().DayOfWeek;
+        RestockInterval nextRestockInterval = MerchantExtension.GetNextRestockInterval(StoreManager.Inst.GetBudgetRestockIntervalByID(storeID), lastBudgetRestockDay);
+        int diffRestockDay = MerchantExtension.GetDiffRestockDay(nextRestockInterval, lastBudgetRestockDay);
         // Daily restocks need a full day since the stored timestamp. The stored value is always
         // the start of a day (Date.Ticks), so a restock at 23:00 counts from midnight and the next
         // one can happen an hour later.
@@ -362,7 +362,7 @@ public static class MerchantExtension
             MerchantWorldManager.Inst.UpdateMerchantLastRestockBudgetTimeStamp(merchantID, ServerTime.Inst.GetEraDateTime().Date.Ticks);
             MerchantWorldManager.Inst.SetDataChanged();
         }
-        else if ((ServerTime.Inst.GetEraDateTime() - lastRestockBudgetDateTime).TotalDays >= (double)diffRestockDay || ((ServerTime.Inst.GetEraDateTime() - lastRestockBudgetDateTime).TotalDays >= 1.0 && (nextRestockInterval == RestockInterval.Sunday && dayOfWeek2 == DayOfWeek.Sunday || nextRestockInterval == RestockInterval.Monday && dayOfWeek2 == DayOfWeek.Monday || nextRestockInterval == RestockInterval.Tuesday && dayOfWeek2 == DayOfWeek.Tuesday || nextRestockInterval == RestockInterval.Wednesday && dayOfWeek2 == DayOfWeek.Wednesday || nextRestockInterval == RestockInterval.Thursday && dayOfWeek2 == DayOfWeek.Thursday || nextRestockInterval == RestockInterval.Friday && dayOfWeek2 == DayOfWeek.Friday || (nextRestockInterval == RestockInterval.Saturday && dayOfWeek2 == DayOfWeek.Saturday))))
+        else if ((ServerTime.Inst.GetEraDateTime() - lastRestockBudgetDateTime).TotalDays >= (double)diffRestockDay || ((ServerTime.Inst.GetEraDateTime() - lastRestockBudgetDateTime).TotalDays >= 1.0 && (nextRestockInterval == RestockInterval.Sunday && todayDayOfWeek == DayOfWeek.Sunday || nextRestockInterval == RestockInterval.Monday && todayDayOfWeek == DayOfWeek.Monday || nextRestockInterval == RestockInterval.Tuesday && todayDayOfWeek == DayOfWeek.Tuesday || nextRestockInterval == RestockInterval.Wednesday && todayDayOfWeek == DayOfWeek.Wednesday || nextRestockInterval == RestockInterval.Thursday && todayDayOfWeek == DayOfWeek.Thursday || nextRestockInterval == RestockInterval.Friday && todayDayOfWeek == DayOfWeek.Friday || (nextRestockInterval == RestockInterval.Saturday && todayDayOfWeek == DayOfWeek.Saturday))))
         {
             MerchantWorldManager.Inst.RestockMerchantBudget(merchantID);
             MerchantWorldManager.Inst.UpdateMerchantLastRestockBudgetTimeStamp(merchantID, ServerTime.Inst.GetEraDateTime().Date.Ticks);
@@ -370,10 +370,10 @@ public static class MerchantExtension
         }
 
         DateTime lastRestockInventoryDateTime = new DateTime(merchantSaveData.LastRestockInventoryTimeStamp);
-        DayOfWeek dayOfWeek3 = lastRestockInventoryDateTime.DayOfWeek;
-        RestockInterval nextRestockInterval2 = MerchantExtension.GetNextRestockInterval(StoreManager.Inst.GetInventoryRestockIntervalByID(storeID), dayOfWeek3);
-        int diffRestockDay2 = MerchantExtension.GetDiffRestockDay(nextRestockInterval2, dayOfWeek3);
-        if (nextRestockInterval2 == RestockInterval.Daily && (ServerTime.Inst.GetEraDateTime() - lastRestockInventoryDateTime).TotalDays >= 1.0)
+        DayOfWeek lastInventoryRestockDay = lastRestockInventoryDateTime.DayOfWeek;
+        RestockInterval nextInventoryRestockInterval = MerchantExtension.GetNextRestockInterval(StoreManager.Inst.GetInventoryRestockIntervalByID(storeID), lastInventoryRestockDay);
+        int diffInventoryRestockDay = MerchantExtension.GetDiffRestockDay(nextInventoryRestockInterval, lastInventoryRestockDay);
+        if (nextInventoryRestockInterval == RestockInterval.Daily && (ServerTime.Inst.GetEraDateTime() - lastRestockInventoryDateTime).TotalDays >= 1.0)
         {
             MerchantWorldManager.Inst.RestockMerchantInventory(merchantID);
             MerchantWorldManager.Inst.UpdateMerchantLastRestockInventoryTimeStamp(merchantID, ServerTime.Inst.GetEraDateTime().Date.Ticks);
@@ -382,9 +382,9 @@ public static class MerchantExtension
         else
         {
             // Same schedule test as the budget block, but against the inventory timestamp;
-            // dayOfWeek2 (today) is shared, so both blocks must see the same clock reading to
+            // todayDayOfWeek is shared, so both blocks must see the same clock reading to
             // agree.
-            if ((ServerTime.Inst.GetEraDateTime() - lastRestockInventoryDateTime).TotalDays >= (double)diffRestockDay2 || ((ServerTime.Inst.GetEraDateTime() - lastRestockInventoryDateTime).TotalDays >= 1.0 && (nextRestockInterval2 == RestockInterval.Sunday && dayOfWeek2 == DayOfWeek.Sunday || nextRestockInterval2 == RestockInterval.Monday && dayOfWeek2 == DayOfWeek.Monday || nextRestockInterval2 == RestockInterval.Tuesday && dayOfWeek2 == DayOfWeek.Tuesday || nextRestockInterval2 == RestockInterval.Wednesday && dayOfWeek2 == DayOfWeek.Wednesday || nextRestockInterval2 == RestockInterval.Thursday && dayOfWeek2 == DayOfWeek.Thursday || nextRestockInterval2 == RestockInterval.Friday && dayOfWeek2 == DayOfWeek.Friday || (nextRestockInterval2 == RestockInterval.Saturday && dayOfWeek2 == DayOfWeek.Saturday))))
+            if ((ServerTime.Inst.GetEraDateTime() - lastRestockInventoryDateTime).TotalDays >= (double)diffInventoryRestockDay || ((ServerTime.Inst.GetEraDateTime() - lastRestockInventoryDateTime).TotalDays >= 1.0 && (nextInventoryRestockInterval == RestockInterval.Sunday && todayDayOfWeek == DayOfWeek.Sunday || nextInventoryRestockInterval == RestockInterval.Monday && todayDayOfWeek == DayOfWeek.Monday || nextInventoryRestockInterval == RestockInterval.Tuesday && todayDayOfWeek == DayOfWeek.Tuesday || nextInventoryRestockInterval == RestockInterval.Wednesday && todayDayOfWeek == DayOfWeek.Wednesday || nextInventoryRestockInterval == RestockInterval.Thursday && todayDayOfWeek == DayOfWeek.Thursday || nextInventoryRestockInterval == RestockInterval.Friday && todayDayOfWeek == DayOfWeek.Friday || (nextInventoryRestockInterval == RestockInterval.Saturday && todayDayOfWeek == DayOfWeek.Saturday))))
             {
                 MerchantWorldManager.Inst.RestockMerchantInventory(merchantID);
                 MerchantWorldManager.Inst.UpdateMerchantLastRestockInventoryTimeStamp(merchantID, ServerTime.Inst.GetEraDateTime().Date.Ticks);
@@ -402,29 +402,29 @@ public static class MerchantExtension
         List<float> offerPriceOffsetListByID = StoreManager.Inst.GetOfferPriceOffsetListByID(storeID);
         for (int i = 0; i < storeOffer.Count; i++)
         {
-            int num2 = amountOfferListByID[i];
-            if (num2 > -1)
+            int availableAmount = amountOfferListByID[i];
+            if (availableAmount > -1)
             {
                 if (offerRestockListByID[i])
                 {
                     // Each entry in the restockable or unrestockable list with this RefID is one
                     // unit already sold. Stock minus sold gives what is left; a stock of 5 with 2
                     // matching entries leaves 3.
-                    num2 -= merchantSaveData.RestockableIDList.Count((string s) => storeOffer[i] == s);
+                    availableAmount -= merchantSaveData.RestockableIDList.Count((string s) => storeOffer[i] == s);
                 }
                 else
                 {
-                    num2 -= merchantSaveData.UnrestockableIDList.Count((string s) => storeOffer[i] == s);
+                    availableAmount -= merchantSaveData.UnrestockableIDList.Count((string s) => storeOffer[i] == s);
                 }
             }
             else
             {
                 // A negative configured amount means unlimited; 999 is the count shown for it.
-                num2 = 999;
+                availableAmount = 999;
             }
             // Offers with zero left are still listed with AvailableAmount 0. Only a negative
             // count, where more were sold than stocked, is dropped.
-            if (num2 >= 0)
+            if (availableAmount >= 0)
             {
                 MerchantOfferInShipyardData item = default;
                 item.MerchantID = merchantID;
@@ -442,16 +442,16 @@ public static class MerchantExtension
                 {
                     item.ItemType = GameData.Item.ItemTypes.Unknown;
                 }
-                item.AvailableAmount = num2;
+                item.AvailableAmount = availableAmount;
                 item.isRestockable = offerRestockListByID[i];
                 item.offerCondition = offerConditionListByID[i];
                 item.offerQuality = offerQualityListByID[i];
                 item.offerPriceOffset = offerPriceOffsetListByID[i];
                 item.traitOffset = traitOffset;
-                list.Add(item);
+                offers.Add(item);
             }
         }
-        return list;
+        return offers;
     }
 
     public static RestockInterval GetNextRestockInterval(List<RestockInterval> restockIntervalList, DayOfWeek lastRestockDay)
@@ -461,35 +461,35 @@ public static class MerchantExtension
         {
             return RestockInterval.Daily;
         }
-        int num = 0;
-        int num2 = 8;
+        int nearestIndex = 0;
+        int nearestDayDiff = 8;
         for (int i = 0; i < restockIntervalList.Count; i++)
         {
             // Days from the last restock weekday forward to this entry's weekday, from 0 to 6. The
             // +7 keeps the modulo non-negative. Example: last Friday (5), target Monday (1):
             // (1-5+7)%7 = 3.
-            int num3 = ((int)MerchantExtension.GetTargetDay(restockIntervalList[i]) - (int)lastRestockDay + 7) % 7;
+            int dayDiff = ((int)MerchantExtension.GetTargetDay(restockIntervalList[i]) - (int)lastRestockDay + 7) % 7;
             // A distance of 0, the same weekday as the last restock, is never chosen, so the
             // nearest later weekday wins. If every entry is that weekday, index 0 is returned. An
             // empty list throws.
-            if (num3 > 0 && num3 < num2)
+            if (dayDiff > 0 && dayDiff < nearestDayDiff)
             {
-                num = i;
-                num2 = num3;
+                nearestIndex = i;
+                nearestDayDiff = dayDiff;
             }
         }
-        return restockIntervalList[num];
+        return restockIntervalList[nearestIndex];
     }
 
     public static int GetDiffRestockDay(RestockInterval restockInterval, DayOfWeek lastRestockDay)
     {
-        int num = ((int)MerchantExtension.GetTargetDay(restockInterval) - (int)lastRestockDay + 7) % 7;
+        int dayDiff = ((int)MerchantExtension.GetTargetDay(restockInterval) - (int)lastRestockDay + 7) % 7;
         // A target on the same weekday as the last restock means a full week away, not zero days.
-        if (num == 0)
+        if (dayDiff == 0)
         {
             return 7;
         }
-        return num;
+        return dayDiff;
     }
 
     public static DayOfWeek GetTargetDay(RestockInterval restockInterval)
