@@ -159,16 +159,16 @@ public class FloatingTextManager : MonoBehaviour
 	/// </summary>
 	public void RemoveAllEnemiesAirship()
 	{
-		List<Airship> list = new List<Airship>(cacheAirshipBound.Keys);
-		List<Airship> list2 = new List<Airship>();
+		List<Airship> registeredShips = new List<Airship>(cacheAirshipBound.Keys);
+		List<Airship> allyShips = new List<Airship>();
 		if (playerAirship != null)
 		{
-			list2 = playerAirship.StateController.GetAllyShips();
+			allyShips = playerAirship.StateController.GetAllyShips();
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < registeredShips.Count; i++)
 		{
-			Airship airship = list[i];
-			if (!list2.Contains(airship))
+			Airship airship = registeredShips[i];
+			if (!allyShips.Contains(airship))
 			{
 				cacheAirshipBound.Remove(airship);
 			}
@@ -844,13 +844,13 @@ public class FloatingTextManager : MonoBehaviour
 	/// </summary>
 	public void RemoveTeamIndicator(Airship airship)
 	{
-		for (int num = teamIndicatorList.Count - 1; num >= 0; num--)
+		for (int i = teamIndicatorList.Count - 1; i >= 0; i--)
 		{
-			TeamIndicatorPrefab teamIndicatorPrefab = teamIndicatorList[num];
+			TeamIndicatorPrefab teamIndicatorPrefab = teamIndicatorList[i];
 			if (teamIndicatorPrefab.ownerAirship == airship)
 			{
 				Object.Destroy(teamIndicatorPrefab.gameObject);
-				teamIndicatorList.RemoveAt(num);
+				teamIndicatorList.RemoveAt(i);
 			}
 		}
 	}
