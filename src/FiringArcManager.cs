@@ -39,9 +39,9 @@ public class FiringArcManager : MonoBehaviour
         // Pool is built in Start, so ShowFiringArc calls made before Start find no free arc.
         for (int i = 0; i < maxFiringArc; i++)
         {
-            Transform obj = Instantiate(firingArcTemplate, transform);
-            obj.gameObject.SetActive(false);
-            firingArcList.Add(obj);
+            Transform firingArc = Instantiate(firingArcTemplate, transform);
+            firingArc.gameObject.SetActive(false);
+            firingArcList.Add(firingArc);
         }
     }
 

@@ -86,14 +86,14 @@ public class FloatingOrigin : MonoBehaviour
                             parts = new ParticleSystem.Particle[length];
                         }
 
-                        int num = system.GetParticles(parts);
+                        int particleCount = system.GetParticles(parts);
 
-                        for (int i = 0; i < num; i++)
+                        for (int i = 0; i < particleCount; i++)
                         {
                             parts[i].position -= cameraPosition;
                         }
 
-                        system.SetParticles(parts, num);
+                        system.SetParticles(parts, particleCount);
 
                         if (isPlaying)
                             system.Play();
