@@ -103,7 +103,7 @@ public class HarvestableLocationPoint : EncounterLocationPoint
 	{
 		if (harvestableObject != null)
 		{
-			((Component)harvestableObject).gameObject.SetActive(isVisible ? (isVisible == visible) : isVisible);
+			harvestableObject.gameObject.SetActive(isVisible ? (isVisible == visible) : isVisible);
 		}
 	}
 
@@ -111,7 +111,7 @@ public class HarvestableLocationPoint : EncounterLocationPoint
 	{
 		if (harvestableObject != null)
 		{
-			UnityEngine.Object.Destroy(((Component)harvestableObject).gameObject);
+			UnityEngine.Object.Destroy(harvestableObject.gameObject);
 		}
 		isAssetsLoaded = false;
 		// An interacted point is destroyed when unloaded instead of waiting to be streamed in
@@ -146,7 +146,7 @@ public class HarvestableLocationPoint : EncounterLocationPoint
 			yield return 0;
 		}
 		harvestableObject = (Instantiate(request.asset, base.transform) as GameObject).GetComponent<AbstractHarvestableObject>();
-		((Component)harvestableObject).transform.localPosition = Vector3.zero;
+		harvestableObject.transform.localPosition = Vector3.zero;
 		// A positive override replaces the interact radius, with the outer radius kept 50 units
 		// wider, e.g. 120 gives 120 and 170; the indicator is resized to match.
 		if (harvestableObject.OverrideInteractArea > 0f)

@@ -58,17 +58,17 @@ public class IslandLocationPoint : AbstractLocationPoint
 		{
 			colorNoiseMapGenerator.Generate(seed);
 		}
-		locationObject = new GameObject("Location Point Come from x : " + ((Component)this).transform.position.x + " y : " + ((Component)this).transform.position.z);
-		locationObject.transform.parent = ((Component)this).transform;
+		locationObject = new GameObject("Location Point Come from x : " + transform.position.x + " y : " + transform.position.z);
+		locationObject.transform.parent = transform;
 		// Generation runs only when not seeded; either way the code below waits until both mesh
 		// objects exist.
 		if (!isSeeded)
 		{
 			yield return terrainGenerator.Generate();
-			yield return new WaitWhile(() => ((Behaviour)terrainGenerator).isActiveAndEnabled);
+			yield return new WaitWhile(() => terrainGenerator.isActiveAndEnabled);
 			renderingBound = ModelHelper.RecursiveMeshBB(terrainGenerator.meshObject);
 			yield return bottomTerrainGenerator.Generate();
-			yield return new WaitWhile(() => ((Behaviour)bottomTerrainGenerator).isActiveAndEnabled);
+			yield return new WaitWhile(() => bottomTerrainGenerator.isActiveAndEnabled);
 			renderingBound = ModelHelper.RecursiveMeshBB(bottomTerrainGenerator.meshObject);
 			isAssetsLoading = false;
 		}
@@ -86,7 +86,7 @@ public class IslandLocationPoint : AbstractLocationPoint
 		bottomTerrainGenerator.meshObject.transform.localScale = new Vector3(1f, -1f, 1f);
 		yield return null;
 		// Bounds are taken only after both generators have disabled themselves, i.e. finished.
-		yield return new WaitWhile(() => ((Behaviour)bottomTerrainGenerator).isActiveAndEnabled || ((Behaviour)terrainGenerator).isActiveAndEnabled);
+		yield return new WaitWhile(() => bottomTerrainGenerator.isActiveAndEnabled || terrainGenerator.isActiveAndEnabled);
 		renderingBound = ModelHelper.RecursiveMeshBB(bottomTerrainGenerator.meshObject);
 		isAssetsLoading = false;
 	}
