@@ -1168,7 +1168,7 @@ public abstract class GenericProjectile : TargetAbleObject, IProjectile
 				// launch.
 				if (!isSendIntercepted)
 				{
-					PVPController gameController = (PVPController)SceneController.Inst.GetGameController<PVPController>();
+					PVPController gameController = SceneController.Inst.GetGameController<PVPController>();
 					int index = Array.IndexOf(((Projectiles.NetworkBulletPoolManager)BulletPoolManager.Inst).PlayerVisibleProjectileDict[owner], this);
 					// A projectile not found in the owner's visible pool has no index to send, so
 					// no RPC goes out and the send is tried again on a later render.
@@ -1262,7 +1262,7 @@ public abstract class GenericProjectile : TargetAbleObject, IProjectile
 			childColliderContainer.transform.localScale = Vector3.one;
 			childColliderContainer.tag = "Bullet";
 
-			BoxCollider boxCollider = childColliderContainer.AddComponent<BoxCollider>() as BoxCollider;
+			BoxCollider boxCollider = childColliderContainer.AddComponent<BoxCollider>();
 			boxCollider.size = collideBox.size;
 			boxCollider.center = collideBox.center;
 			boxCollider.isTrigger = true;

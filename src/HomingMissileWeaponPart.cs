@@ -145,7 +145,7 @@ public class HomingMissileWeaponPart : WeaponPart
 
 			if (IsContainTag(PartAndProjectileTag.Mana))
 			{
-				t_missile.BonusDamage += (int)(currentAirship.PerformanceSystem.CurrentManaWeaponDamage / 100 * t_missile.Damage);
+				t_missile.BonusDamage += currentAirship.PerformanceSystem.CurrentManaWeaponDamage / 100 * t_missile.Damage;
 
 				t_missile.BonusDamage += (int)skillSystem.WeaponManaDamageAmount;
 

@@ -244,7 +244,7 @@ public class HomingProjectile : GenericProjectile
         if (data.Homing.TargetShip != default(NetworkId))
         {
             if(runner.FindObject(data.Homing.TargetShip) is NetworkObject
-                && ((NetworkObject)runner.FindObject(data.Homing.TargetShip)).TryGetComponent(out PVPAirship ship))
+                && runner.FindObject(data.Homing.TargetShip).TryGetComponent(out PVPAirship ship))
             {
                 var projectiles = ((Projectiles.NetworkBulletPoolManager)BulletPoolManager.Inst).PlayerVisibleProjectileDict[ship.Object.InputAuthority];
                 

@@ -76,7 +76,7 @@ public static class InventoryExtension
         }
 
         // Sorting
-        var sortedData = sortedOfficerData.OrderBy(i => (int)i.sortedValue).ThenBy(i => i.name).ToList();
+        var sortedData = sortedOfficerData.OrderBy(i => i.sortedValue).ThenBy(i => i.name).ToList();
         var outDict = new Dictionary<int, OfficersData>();
 
         // Finalize the dictionary from sorted data
@@ -377,7 +377,7 @@ public static class InventoryExtension
         }
 
         // Sorting
-        sortedData = dataToSort.OrderBy(i => (int)i.sortedValue).ThenBy(i => i.name).ThenBy(i => i.quality)
+        sortedData = dataToSort.OrderBy(i => i.sortedValue).ThenBy(i => i.name).ThenBy(i => i.quality)
             .ToList();
         outDict = new Dictionary<int, string>();
         outStackListDict = new Dictionary<int, List<int>>();

@@ -72,7 +72,7 @@ public class LanceBeamWeaponPart : WeaponPart
 
             if (IsContainTag(PartAndProjectileTag.Mana))
             {
-                bullet.BonusDamage += (int)((currentAirship.PerformanceSystem.CurrentManaWeaponDamage / 100) * bullet.Damage);
+                bullet.BonusDamage += (currentAirship.PerformanceSystem.CurrentManaWeaponDamage / 100) * bullet.Damage;
                 bullet.BonusDamage += (int)skillSystem.WeaponManaDamageAmount;
                 // This percent scales only the bonus built so far, not the base damage.
                 bullet.BonusDamage += (int)((skillSystem.WeaponManaDamagePercent / 100.0f) * bullet.BonusDamage);

@@ -815,7 +815,7 @@ public class MainMenuController : AbstractGameModeController
 
         InputSystemManager.Inst.SetInternalGeneralControl(true);
 
-        var tutorialController = SceneController.Inst.GetGameController(tutorialGamemode) as AbstractGameModeController;
+        var tutorialController = SceneController.Inst.GetGameController(tutorialGamemode);
         tutorialController.SetTransitionToGameMode(tutorialGamemode == GameMode.TUTORIAL_SHIPYARD.ToString() ? GameMode.TUTORIAL_SHIPYARD : GameMode.TUTORIAL_COMBAT);
         tutorialController.AfterSceneTransition();
 

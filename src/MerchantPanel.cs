@@ -2065,7 +2065,7 @@ public class MerchantPanel : BaseFullScreenPopup
                         PlayerManager.Inst.Inventory.Add(
                             playerTransactionList[i].RefID,
                             PlayerData.Inventory.LOCATION_TYPES.Ship,
-                            (int)playerTransactionList[i].shipID,
+                            playerTransactionList[i].shipID,
                             null,
                             playerTransactionList[i].ItemCondition,
                             playerTransactionList[i].ItemQuality);

@@ -110,7 +110,7 @@ public class MineWeaponPart : WeaponPart
             bullet.BonusDamage += (int)((bullet.Damage + bullet.BonusDamage) * (skillSystem.WeaponMineDamagePercent / 100.0f));
             if (IsContainTag(PartAndProjectileTag.Mana))
             {
-                bullet.BonusDamage += (int)((currentAirship.PerformanceSystem.CurrentManaWeaponDamage / 100) * bullet.Damage);
+                bullet.BonusDamage += (currentAirship.PerformanceSystem.CurrentManaWeaponDamage / 100) * bullet.Damage;
                 bullet.BonusDamage += (int)skillSystem.WeaponManaDamageAmount;
                 bullet.BonusDamage += (int)((skillSystem.WeaponManaDamagePercent / 100.0f) * bullet.BonusDamage);
                 bullet.BonusDamageOnShield = (int)((skillSystem.WeaponManaDamageOnShieldPercent / 100.0f) * bullet.Damage);
