@@ -551,32 +551,32 @@ public class InventoryItemToggle : MonoBehaviour, IPointerEnterHandler, IEventSy
 
 	public void SetButtonStateVisual(ButtonState state)
 	{
-		RectTransform component = dumpButton.GetComponent<RectTransform>();
+		RectTransform dumpClickRect = dumpButton.GetComponent<RectTransform>();
 		_ = normalGrp.sizeDelta;
-		_ = component.sizeDelta;
-		Vector2 zero = Vector2.zero;
-		Vector2 zero2 = Vector2.zero;
+		_ = dumpClickRect.sizeDelta;
+		Vector2 grpSizeDelta = Vector2.zero;
+		Vector2 clickSizeDelta = Vector2.zero;
 		// Dump shrinks the icon group by 15 on each axis and grows the dump click area by 70, with
 		// the normal button disabled so only the dump button takes clicks.
 		if (state == ButtonState.Dump)
 		{
-			zero = new Vector2(-15f, -15f);
-			zero2 = new Vector2(70f, 70f);
-			component.gameObject.SetActive(value: true);
+			grpSizeDelta = new Vector2(-15f, -15f);
+			clickSizeDelta = new Vector2(70f, 70f);
+			dumpClickRect.gameObject.SetActive(value: true);
 			normalButton.enabled = false;
 		}
 		else
 		{
-			zero = Vector2.zero;
-			zero2 = Vector2.zero;
+			grpSizeDelta = Vector2.zero;
+			clickSizeDelta = Vector2.zero;
 		}
-		normalGrp.sizeDelta = zero;
-		component.sizeDelta = zero2;
+		normalGrp.sizeDelta = grpSizeDelta;
+		dumpClickRect.sizeDelta = clickSizeDelta;
 		// The dump button is hidden only after its size is reset, which mirrors the order at the
 		// end of the animated path.
 		if (state == ButtonState.Normal)
 		{
-			component.gameObject.SetActive(value: false);
+			dumpClickRect.gameObject.SetActive(value: false);
 			normalButton.enabled = true;
 		}
 	}
