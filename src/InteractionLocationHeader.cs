@@ -133,8 +133,8 @@ public class InteractionLocationHeader : MonoBehaviour {
 			// Facility icons are listed only for ports whose warehouse the player has visited.
 			// Otherwise all slots stay cleared.
 			if (warehouseVisitedList.Contains(portLoc.BaseId)) {
-				Facilities.FacilityTypes[] array = (Facilities.FacilityTypes[])Enum.GetValues(typeof(Facilities.FacilityTypes));
-				foreach (var d in array) {
+				Facilities.FacilityTypes[] facilityTypes = (Facilities.FacilityTypes[])Enum.GetValues(typeof(Facilities.FacilityTypes));
+				foreach (var d in facilityTypes) {
 					var warehouseName = d.ToString();
 					if (facilities.IsHasBuildingTable(warehouseName)) {
 						var facilitiesTable = facilities.GetFacilitiesList(warehouseName);

@@ -131,12 +131,12 @@ public static class InventoryExtension
         var itemData = GameItemManager.Inst.GetItemData(itemID);
         var stackSize = itemData.StackSize;
         var compareItem = new List<int>();
-        foreach (var val in itemsData)
+        foreach (var entry in itemsData)
         {
             // tempQuality is computed but not used, so the quality argument does not affect the
             // result.
-            var tempQuality = PlayerManager.Inst.Inventory.GetItemQualityByUUID(val.Key.ToString());
-            if (val.Value == itemID) compareItem.Add(val.Key);
+            var tempQuality = PlayerManager.Inst.Inventory.GetItemQualityByUUID(entry.Key.ToString());
+            if (entry.Value == itemID) compareItem.Add(entry.Key);
         }
 
         var remainingStackAmount = 0;
@@ -525,14 +525,14 @@ public static class InventoryExtension
             // The escort items are merged into the active ship's dictionary by assigning through
             // the indexer. A key already present is overwritten, not duplicated. The dictionary
             // returned by GetShipCargoItems is modified in place.
-            foreach (var val in firstEscortShipItems) itemDataDict[val.Key] = val.Value;
+            foreach (var entry in firstEscortShipItems) itemDataDict[entry.Key] = entry.Value;
         }
 
         if (PlayerManager.Inst.Profile.SecondEscortShipIndex != -1)
         {
             var secondEscortShipItems =
                 PlayerManager.Inst.Inventory.GetShipCargoItems(PlayerManager.Inst.Profile.SecondEscortShipIndex);
-            foreach (var val in secondEscortShipItems) itemDataDict[val.Key] = val.Value;
+            foreach (var entry in secondEscortShipItems) itemDataDict[entry.Key] = entry.Value;
         }
 
         return itemDataDict;

@@ -274,11 +274,11 @@ public class LocationInformation : MonoBehaviour
                 // they were.
                 if (refLocationPoint.CacheLocationData.ContainsKey("overallPotency"))
                 {
-                    float val = Convert.ToSingle(refLocationPoint.CacheLocationData["overallPotency"]);
+                    float overallPotency = Convert.ToSingle(refLocationPoint.CacheLocationData["overallPotency"]);
                     Transform playerShip = PlayerManager.Inst.Airship.GetPlayerShip().transform;
 
                     // The value is floored, so 12.9 is shown as "12".
-                    firePowerText.text = Mathf.FloorToInt(val).ToString() ?? "";
+                    firePowerText.text = Mathf.FloorToInt(overallPotency).ToString() ?? "";
                     normalImg.sprite = fleetBGNormal;
                     selectedImg.sprite = fleetBGSelected;
                     // A TRADE flag overrides the fleet background with the empty one, even when
