@@ -198,11 +198,11 @@ public class LandscapeManager : MonoBehaviour
         WorldCoords landscapeWorldCoords = LandscapeDataManager.Inst.GetWorldCoords(landscapeID);
         int loadRadius = LandscapeDataManager.Inst.GetLoadRadius(landscapeID);
 
-        // Layer 14 is given as a bare number, so a change to the project layer setup must keep
-        // that index in step.
+        // The loader sits on the location layer, where the travel sweep trigger finds location
+        // points.
         GameObject landscapeLoaderObj = new GameObject()
         {
-            layer = 14,
+            layer = (int)Layer.Location,
             name = LOCATION_OBJECT_NAME + landscapePrefabName,
         };
 

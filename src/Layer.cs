@@ -1,6 +1,6 @@
 /// <summary>
 /// Physics layer indices. Location is the layer of the location points that the travel sweep
-/// trigger finds; LandscapeManager gives its island loaders the same index as a bare 14.
+/// trigger finds; LandscapeManager puts its island loaders on it too.
 /// </summary>
 public enum Layer
 {
