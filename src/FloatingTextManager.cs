@@ -217,11 +217,11 @@ public class FloatingTextManager : MonoBehaviour
 			return;
 		}
 		DamageFloatingText damageFloatingText = null;
-		foreach (DamageFloatingText damageFloatingText2 in damageFloatingTextList)
+		foreach (DamageFloatingText shownText in damageFloatingTextList)
 		{
-			if (damageFloatingText2.IsValidTextObject(targetAirship.transform))
+			if (shownText.IsValidTextObject(targetAirship.transform))
 			{
-				damageFloatingText = damageFloatingText2;
+				damageFloatingText = shownText;
 				break;
 			}
 		}
@@ -253,11 +253,11 @@ public class FloatingTextManager : MonoBehaviour
 			return;
 		}
 		DamageFloatingText damageFloatingText = null;
-		foreach (DamageFloatingText damageFloatingText2 in damageFloatingTextList)
+		foreach (DamageFloatingText shownText in damageFloatingTextList)
 		{
-			if (damageFloatingText2.IsValidTextObject(t))
+			if (shownText.IsValidTextObject(t))
 			{
-				damageFloatingText = damageFloatingText2;
+				damageFloatingText = shownText;
 				break;
 			}
 		}
@@ -299,17 +299,17 @@ public class FloatingTextManager : MonoBehaviour
 		}
 		else
 		{
-			CrewReduceFloatingText crewReduceFloatingText2 = Object.Instantiate(crewRemainigFloatingTextPrefab, parentTransform);
-			crewRemainingFloatingTextList.Add(crewReduceFloatingText2);
+			CrewReduceFloatingText newRemainingText = Object.Instantiate(crewRemainigFloatingTextPrefab, parentTransform);
+			crewRemainingFloatingTextList.Add(newRemainingText);
 			Vector3 multipliedVector = Vector3.up;
 			// Without registered bounds the offset stays one unit straight up.
 			if (cacheAirshipBound.ContainsKey(airship))
 			{
 				multipliedVector = Vector3.Scale(cacheAirshipBound[airship], multipliedVector);
 			}
-			crewReduceFloatingText2.Init(screenSpaceTransform, this, airship.transform, multipliedVector);
-			crewReduceFloatingText2.SetStartCrew(currentCrew + reduction, isTriggerProtectedCrew);
-			crewReduceFloatingText2.ReduceCrewAndResetDuration(reduction, isTriggerProtectedCrew);
+			newRemainingText.Init(screenSpaceTransform, this, airship.transform, multipliedVector);
+			newRemainingText.SetStartCrew(currentCrew + reduction, isTriggerProtectedCrew);
+			newRemainingText.ReduceCrewAndResetDuration(reduction, isTriggerProtectedCrew);
 		}
 		// A zero or negative reduction updates only the remaining counter and never creates a loss
 		// text.
@@ -318,11 +318,11 @@ public class FloatingTextManager : MonoBehaviour
 			return;
 		}
 		crewReduceFloatingText = null;
-		foreach (CrewReduceFloatingText item in crewReductionFloatingTextList)
+		foreach (CrewReduceFloatingText reductionText in crewReductionFloatingTextList)
 		{
-			if (item.IsValidTextObject(airship.transform))
+			if (reductionText.IsValidTextObject(airship.transform))
 			{
-				crewReduceFloatingText = item;
+				crewReduceFloatingText = reductionText;
 				break;
 			}
 		}
@@ -331,17 +331,17 @@ public class FloatingTextManager : MonoBehaviour
 			crewReduceFloatingText.ReduceCrewAndResetDuration(reduction, false);
 			return;
 		}
-		CrewReduceFloatingText crewReduceFloatingText3 = Object.Instantiate(crewReductionFloatingTextPrefab, parentTransform);
-		crewReductionFloatingTextList.Add(crewReduceFloatingText3);
-		Vector3 multipliedVector2 = Vector3.up;
+		CrewReduceFloatingText newLossText = Object.Instantiate(crewReductionFloatingTextPrefab, parentTransform);
+		crewReductionFloatingTextList.Add(newLossText);
+		Vector3 lossMultipliedVector = Vector3.up;
 		if (cacheAirshipBound.ContainsKey(airship))
 		{
-			multipliedVector2 = Vector3.Scale(cacheAirshipBound[airship], multipliedVector2);
+			lossMultipliedVector = Vector3.Scale(cacheAirshipBound[airship], lossMultipliedVector);
 		}
-		crewReduceFloatingText3.Init(screenSpaceTransform, this, airship.transform, multipliedVector2);
+		newLossText.Init(screenSpaceTransform, this, airship.transform, lossMultipliedVector);
 		// The loss text counts from zero, so it shows the loss total rather than the crew left.
-		crewReduceFloatingText3.SetStartCrew(0);
-		crewReduceFloatingText3.ReduceCrewAndResetDuration(reduction, false);
+		newLossText.SetStartCrew(0);
+		newLossText.ReduceCrewAndResetDuration(reduction, false);
 	}
 
 	/// <summary>
