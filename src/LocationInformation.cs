@@ -587,8 +587,8 @@ public class LocationInformation : MonoBehaviour
             {
                 if (refLocationPoint.CacheLocationData.ContainsKey("overallPotency"))
                 {
-                    float val = Convert.ToSingle(refLocationPoint.CacheLocationData["overallPotency"]);
-                    firePowerText.text = Mathf.FloorToInt(val).ToString() ?? "";
+                    float overallPotency = Convert.ToSingle(refLocationPoint.CacheLocationData["overallPotency"]);
+                    firePowerText.text = Mathf.FloorToInt(overallPotency).ToString() ?? "";
                     normalImg.sprite = fleetBGNormal;
                     selectedImg.sprite = fleetBGSelected;
 

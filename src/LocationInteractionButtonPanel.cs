@@ -146,10 +146,10 @@ public class LocationInteractionButtonPanel : MonoBehaviour
 		case AbstractLocationPoint.LocationType.SCRIPTED_ENCOUNTER:
 		case AbstractLocationPoint.LocationType.RANDOM_ENCOUNTER:
 		{
-			// text carries the illegal note into the battle button's second label, and the trade
+			// optionalText carries the illegal note into the battle button's second label, and the trade
 			// branch overwrites it later. Its value never reaches a branch that does not set its
 			// own.
-			string text = "";
+			string optionalText = "";
 			EncounterLocationPoint encounterLocation = (EncounterLocationPoint)refLocationPoint;
 			// EncounterType is a flag set, so one encounter can get several buttons.
 			// typeInteractionText ends up with the heading of the last matching flag, in the order
@@ -162,17 +162,17 @@ public class LocationInteractionButtonPanel : MonoBehaviour
 				battleButton.IsInteractRangeButton = true;
 				if (encounterData.IllegalEncounter)
 				{
-					text = LocalizationManager.Inst.GetLocalizedValue("travel_activity_illegal");
+					optionalText = LocalizationManager.Inst.GetLocalizedValue("travel_activity_illegal");
 				}
 				if (encounterLocation.Hostility)
 				{
-					battleButton.SetText(LocalizationManager.Inst.GetLocalizedValue("travel_activity_fight"), text);
+					battleButton.SetText(LocalizationManager.Inst.GetLocalizedValue("travel_activity_fight"), optionalText);
 					battleButton.SetIcon(IconSpriteManager.Inst.GetActionIconByName("Fight"));
 					battleButton.SetBGSprite(battleSprite);
 				}
 				else
 				{
-					battleButton.SetText(encounterData.Guarded ? LocalizationManager.Inst.GetLocalizedValue("travel_activity_robguarded") : LocalizationManager.Inst.GetLocalizedValue("travel_activity_rob"), text);
+					battleButton.SetText(encounterData.Guarded ? LocalizationManager.Inst.GetLocalizedValue("travel_activity_robguarded") : LocalizationManager.Inst.GetLocalizedValue("travel_activity_rob"), optionalText);
 					battleButton.SetIcon(IconSpriteManager.Inst.GetActionIconByName("Rob"));
 					battleButton.SetBGSprite(goToSprite);
 				}
@@ -193,9 +193,9 @@ public class LocationInteractionButtonPanel : MonoBehaviour
 			{
 				typeInteractionText.SetText(LocalizationManager.Inst.GetLocalizedValue("travel_activity_merchantinteraction"));
 				InteractionButton tradeButton = CreateActionButton();
-				text = LocalizationManager.Inst.GetLocalizedValue("travel_activity_starttradetothismerchant");
+				optionalText = LocalizationManager.Inst.GetLocalizedValue("travel_activity_starttradetothismerchant");
 				tradeButton.IsInteractRangeButton = true;
-				tradeButton.SetText(LocalizationManager.Inst.GetLocalizedValue("travel_activity_trade"), text);
+				tradeButton.SetText(LocalizationManager.Inst.GetLocalizedValue("travel_activity_trade"), optionalText);
 				tradeButton.SetIcon(IconSpriteManager.Inst.GetActionIconByName("Trade"));
 				tradeButton.SetBGSprite(goToSprite);
 				tradeButton.SetOnClickListener(delegate
