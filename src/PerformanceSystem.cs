@@ -910,8 +910,8 @@ public class PerformanceSystem {
         // This is the steady speed under the rigidbody's linear drag for a constant force, reduced
         // by one fixed step. For example, force 1000, drag 2, step 0.02 and mass 100 give (500 -
         // 20) / 100 = 4.8.
-        maxForwordSpeed = (totalPropulsion / currentAirship.ShipRigidbody.drag - Time.fixedDeltaTime * totalPropulsion) / (float)totalMass;
-        maxManoeuvringSpeed = (totalManeuverPropulsion / currentAirship.ShipRigidbody.drag - Time.fixedDeltaTime * totalManeuverPropulsion) / (float)totalMass;
+        maxForwordSpeed = (totalPropulsion / currentAirship.ShipRigidbody.drag - Time.fixedDeltaTime * totalPropulsion) / totalMass;
+        maxManoeuvringSpeed = (totalManeuverPropulsion / currentAirship.ShipRigidbody.drag - Time.fixedDeltaTime * totalManeuverPropulsion) / totalMass;
         // The same steady-state form is applied to turning, using angular drag and the y inertia.
         // It is converted to degrees per second.
         maxTurnSpeed = (totalTurnRate / currentAirship.ShipRigidbody.angularDrag - Time.fixedDeltaTime * totalTurnRate) / currentAirship.ShipRigidbody.inertiaTensor.y * Mathf.Rad2Deg;
@@ -931,7 +931,7 @@ public class PerformanceSystem {
         // This is the inverse of the speed formula above. It gives the force needed to hold
         // targetSpeeed. For example, speed 4.8, mass 100, drag 2 and step 0.02 give 480 / 0.48 =
         // 1000.
-        return (float)targetSpeeed * totalMass / (1 / currentAirship.ShipRigidbody.drag - Time.fixedDeltaTime);
+        return targetSpeeed * totalMass / (1 / currentAirship.ShipRigidbody.drag - Time.fixedDeltaTime);
     }
 
     /// <summary>
@@ -1621,8 +1621,8 @@ public class PerformanceSystem {
     private void CalculateShipMovementPerformance() {
         // The drag term uses the live force, but the fixed-step term uses the setup total. Losing
         // engines lowers speed faster than in proportion.
-        currentForwordSpeed = (currentPropulsion / currentAirship.ShipRigidbody.drag - Time.fixedDeltaTime * totalPropulsion) / (float)totalMass;
-        currentManoeuvringSpeed = (currentManeuverPropulsion / currentAirship.ShipRigidbody.drag - Time.fixedDeltaTime * totalManeuverPropulsion) / (float)totalMass;
+        currentForwordSpeed = (currentPropulsion / currentAirship.ShipRigidbody.drag - Time.fixedDeltaTime * totalPropulsion) / totalMass;
+        currentManoeuvringSpeed = (currentManeuverPropulsion / currentAirship.ShipRigidbody.drag - Time.fixedDeltaTime * totalManeuverPropulsion) / totalMass;
         currentTurnSpeed = (currentTurnRate / currentAirship.ShipRigidbody.angularDrag - Time.fixedDeltaTime * totalTurnRate) / currentAirship.ShipRigidbody.inertiaTensor.y * Mathf.Rad2Deg;
 
         // The radius is speed divided by turn rate in radians. For example, speed 10 at 45 degrees
