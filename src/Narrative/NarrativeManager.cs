@@ -1346,7 +1346,7 @@ namespace Narrative
             GameData.Officers.OfficerSaveData newOfficer;
             // OfficerType 0 is the VIP type here. VIPs join the active ship straight away and the
             // speaker lookup is rebuilt. Other officers go to the warehouse of the saved port.
-            if ((int)newGetOfficer.OFFICERTYPES == 0)
+            if (newGetOfficer.OFFICERTYPES == OfficerTypes.VIP)
             {
                 //vip
                 newOfficer = PlayerManager.Inst.Officers.Add(newGetOfficer, PlayerData.Inventory.LOCATION_TYPES.Ship, PlayerManager.Inst.Profile.ActiveShip);
