@@ -2957,7 +2957,7 @@ public class PartHoverDetailPanel : MonoBehaviour
       if (ProjectilesDataManager.Inst.GetBlastRadiusByID(data.ProjectileId) > 0)
       {
          // This is the blast area, pi * r^2. For radius 4 it is about 50.27.
-         float blasrAreaNOT = 3.1415927f * 
+         float blasrAreaNOT = Mathf.PI * 
             ProjectilesDataManager.Inst.GetBlastRadiusByID(data.ProjectileId) * 
             ProjectilesDataManager.Inst.GetBlastRadiusByID(data.ProjectileId);
 
