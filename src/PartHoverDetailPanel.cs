@@ -2957,14 +2957,14 @@ public class PartHoverDetailPanel : MonoBehaviour
       if (ProjectilesDataManager.Inst.GetBlastRadiusByID(data.ProjectileId) > 0)
       {
          // This is the blast area, pi * r^2. For radius 4 it is about 50.27.
-         float blasrAreaNOT = Mathf.PI * 
+         float blastArea = Mathf.PI * 
             ProjectilesDataManager.Inst.GetBlastRadiusByID(data.ProjectileId) * 
             ProjectilesDataManager.Inst.GetBlastRadiusByID(data.ProjectileId);
 
          // Splash is damage scaled by half the square root of half the blast area. For damage 100
          // and radius 4: sqrt(50.27 / 2) ≈ 5.01, halved ≈ 2.51, so splash ≈ 251.
          float splash = ProjectilesDataManager.Inst.GetDamageByID(data.ProjectileId) * 
-            ((Mathf.Sqrt(blasrAreaNOT / 2f)) / 2f);
+            ((Mathf.Sqrt(blastArea / 2f)) / 2f);
 
          // Falloff is taken halfway between no falloff (1) and the projectile's falloff factor. A
          // factor of 0.5 gives 0.75.
