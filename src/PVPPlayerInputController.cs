@@ -396,24 +396,21 @@ public class PVPPlayerInputController : NetworkBehaviour, INetworkRunnerCallback
         if( !inputEnable ) {
             return;
         }
-        float val = value.Get<float>();
-        forwardAxis = val;
+        forwardAxis = value.Get<float>();
     }
 
     private void OnStrafing( InputValue value ) {
         if( !inputEnable ) {
             return;
         }
-        float val = value.Get<float>();
-        strafingAxis = val;
+        strafingAxis = value.Get<float>();
     }
 
     private void OnTurnDirection( InputValue value ) {
         if( !inputEnable ) {
             return;
         }
-        float val = value.Get<float>();
-        turningAxis = val;
+        turningAxis = value.Get<float>();
     }
 
     /// <summary>
