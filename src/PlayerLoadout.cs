@@ -264,22 +264,22 @@ public class PlayerLoadout : BaseAccountManager
         int index = 0;
         string newName = "";
 
-        bool flag;
+        bool nameTaken;
         do
         {
-            flag = false;
+            nameTaken = false;
             // With no loadouts, the loop body never runs and the empty string is returned.
             foreach (ShipData data in this.loadoutShips)
             {
                 newName = originName + index.ToString();
                 if (data.OriginId == newName)
                 {
-                    flag = true;
+                    nameTaken = true;
                     index++;
                     break;
                 }
             }
-        } while (flag);
+        } while (nameTaken);
 
         return newName;
     }
