@@ -48,21 +48,21 @@ namespace PluggableAI
             Vector3 center = airship.transform.position;
 
             var ships = airship.StateController.GetEnemyShips();
-            // num starts at 1 because the ship's own position is already in the sum. With two
+            // pointCount starts at 1 because the ship's own position is already in the sum. With two
             // enemies, the centre is the mean of three points.
-            int num = 1;
+            int pointCount = 1;
             for (int i = 0; i < ships.Count; ++i)
             {
                 if (ships[i] != null && ships[i].gameObject.activeSelf)
                 {
                     center += ships[i].Position();
-                    ++num;
+                    ++pointCount;
                 }
             }
 
-            if (num > 0)
+            if (pointCount > 0)
             {
-                center /= num;
+                center /= pointCount;
             }
 
             // Compute opposite direction so we fly straight away
