@@ -21,13 +21,13 @@ public class PlayerShipConfig : MonoBehaviour
     void Update()
     {
         // The ship is expected to be the first child of the object tagged WhiteFaction.
-        GameObject obj = playerContainer != null && playerContainer.transform.childCount > 0 ? playerContainer.transform.GetChild(0).gameObject : null;
+        GameObject shipObject = playerContainer != null && playerContainer.transform.childCount > 0 ? playerContainer.transform.GetChild(0).gameObject : null;
         
-        if (currentAirship == null && obj != null)
+        if (currentAirship == null && shipObject != null)
         {
             // Runs once, when the ship first appears, and pairs it with the enemy so each targets
             // the other.
-            currentAirship = obj.GetComponent<Airship>();
+            currentAirship = shipObject.GetComponent<Airship>();
             currentAirship.StateController.SetCurrentState(defaultState);
             currentAirship.StateController.SetEngagedTarget(engagedTarget);
             ResetAllAirShips(currentAirship);
