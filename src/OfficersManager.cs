@@ -32,8 +32,7 @@ public class OfficersManager : MonoBehaviour
     public OfficersData GetOfficerData(int id)
     {
         // Uses id as a direct index into officersDataList, so the table order must match the ids.
-        OfficersData officerdata = OfficerDataManager.Inst.officersDataList[id];
-        return officerdata;
+        return OfficerDataManager.Inst.officersDataList[id];
     }
 
     public BaseTalentAction GetActiveSkillAction(string name)

@@ -907,8 +907,7 @@ public class ParasiteFighter : TargetAbleObject
         {
             x = v;
         }
-        float result = x * Mathf.Sqrt(-2 * Mathf.Log(s) / s);
-        return result;
+        return x * Mathf.Sqrt(-2 * Mathf.Log(s) / s);
     }
     
     private void CreateChildCollider()
