@@ -743,9 +743,9 @@ namespace PlayerData.Officers
                         return false;
                     }
 
-                    List<KeyValuePair<int, string>> items001 = itemIdPair.ToList().FindAll(x => x.Value == currentRequireData.ItemIDs[i]);
+                    List<KeyValuePair<int, string>> matchingItems = itemIdPair.ToList().FindAll(x => x.Value == currentRequireData.ItemIDs[i]);
 
-                    if (items001.Count == 0 || items001.Count < currentRequireData.ItemAmount[i])
+                    if (matchingItems.Count == 0 || matchingItems.Count < currentRequireData.ItemAmount[i])
                     {
                         return false;
                     }
@@ -790,15 +790,15 @@ namespace PlayerData.Officers
                 // leaves the earlier items already removed.
                 for (int i = 0; i < currentRequireData.ItemIDs.Count; i++)
                 {
-                    var item001 = itemIdPair.ToList().FindAll(x => x.Value == currentRequireData.ItemIDs[i]);
+                    var matchingItems = itemIdPair.ToList().FindAll(x => x.Value == currentRequireData.ItemIDs[i]);
 
-                    if (item001.Count >= currentRequireData.ItemAmount[i])
+                    if (matchingItems.Count >= currentRequireData.ItemAmount[i])
                     {
                         // The first ItemAmount matching entries are removed, in dictionary order.
                         for (int j = 0; j < currentRequireData.ItemAmount[i]; j++)
                         {
-                            PlayerManager.Inst.Inventory.RemoveItemByUUID(item001[j].Key);
-                            GUINotificationManager.Inst.RemoveItemNotify(item001[j].Value);
+                            PlayerManager.Inst.Inventory.RemoveItemByUUID(matchingItems[j].Key);
+                            GUINotificationManager.Inst.RemoveItemNotify(matchingItems[j].Value);
                         }
                     }
                     else
