@@ -6,10 +6,10 @@ namespace Narrative
 {
     public class DialogScriptObject
     {
-        public DialogScriptObject(DialogueScriptTypes scripted, string arrt1, string attr2)
+        public DialogScriptObject(DialogueScriptTypes scripted, string attr1, string attr2)
         {
             ScriptType = scripted;
-            Attr1 = arrt1;
+            Attr1 = attr1;
             Attr2 = attr2;
         }
 
