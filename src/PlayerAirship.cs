@@ -839,22 +839,22 @@ public class PlayerAirship : MonoBehaviour
         var index = 0;
 
         var newOriginName = "";
-        bool res;
+        bool nameTaken;
         do
         {
-            res = false;
+            nameTaken = false;
             foreach (var playerShip in playerShips.GetAllShips())
             {
                 newOriginName = originName + index.ToString();
                 if (playerShip.OriginId == newOriginName)
                 {
-                    res = true;
+                    nameTaken = true;
                     index++;
                     break;
                 }
 
             }
-        } while (res);
+        } while (nameTaken);
 
         return newOriginName;
     }
