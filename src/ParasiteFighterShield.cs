@@ -72,9 +72,9 @@ public class ParasiteFighterShield : MonoBehaviour
           refillShieldIntegrity += currentParasiteFighter.RechargeRate * deltaTime;
           if (refillShieldIntegrity > 1)
           {
-            int tmpInt = (int)refillShieldIntegrity;
-            currentShieldCapacity += tmpInt;
-            refillShieldIntegrity -= tmpInt;
+            int wholePoints = (int)refillShieldIntegrity;
+            currentShieldCapacity += wholePoints;
+            refillShieldIntegrity -= wholePoints;
           }
         }
 
