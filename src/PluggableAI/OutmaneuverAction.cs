@@ -262,8 +262,8 @@ namespace PluggableAI
 
                 float shortestToTarget = float.MaxValue;
 
-                Vector3 tempVector3;
-                float tempFloat;
+                Vector3 toNode;
+                float nodeSqrDistance;
                 float angle;
 
                 for (int i = 0; i < parallelArrayCount; i++)
@@ -314,8 +314,8 @@ namespace PluggableAI
                     if (i == airship.StateController.WaypointProgress)
                         continue;
 
-                    tempVector3 = nodePosition - selfPosition;
-                    tempFloat = tempVector3.sqrMagnitude;
+                    toNode = nodePosition - selfPosition;
+                    nodeSqrDistance = toNode.sqrMagnitude;
 
                     Vector3 tempDirection = direction;
 
@@ -333,10 +333,10 @@ namespace PluggableAI
                         }
                     }
 
-                    angle = Vector3.Angle(tempVector3, tempDirection);
+                    angle = Vector3.Angle(toNode, tempDirection);
                     if (angle <= frontNodeAngle * 0.5f)
                     {
-                        float angleToTarget = Vector3.Angle(tempVector3, targetDir);
+                        float angleToTarget = Vector3.Angle(toNode, targetDir);
 
                         // Nodes more than 45 degrees off the line to the target are ignored as
                         // middle candidates.
@@ -345,16 +345,16 @@ namespace PluggableAI
 
                         // Compares squared distances; shortestToTarget holds the plain distance,
                         // hence the squaring.
-                        if (tempFloat < shortestToTarget * shortestToTarget)
+                        if (nodeSqrDistance < shortestToTarget * shortestToTarget)
                         {
                             reachableMiddleIndex = i;
-                            shortestToTarget = tempVector3.magnitude;
+                            shortestToTarget = toNode.magnitude;
                         }
                     }
 
                     if (angle < 90f)
                     {
-                        if (tempFloat < selectNodeDistance * selectNodeDistance)
+                        if (nodeSqrDistance < selectNodeDistance * selectNodeDistance)
                         {
                             Vector3 temp = nodes[currentNodeProgress].position - selfPosition;
 
@@ -373,7 +373,7 @@ namespace PluggableAI
                                     else if (airship.StateController.NodeDistance * 0.75f * (waypointAmount - reachableMiddleIndex) < temp.sqrMagnitude)
                                     {
                                         reachableLastIndex = reachableMiddleIndex;
-                                        selectNodeDistance = tempVector3.magnitude;
+                                        selectNodeDistance = toNode.magnitude;
                                     }
                                     else
                                     {
