@@ -98,15 +98,15 @@ public class PortLocationPoint : AbstractLocationPoint
 		// Start entirely.
 		if (portid >= 0 && portid < PortsTravelDataManager.Inst.GetPortIDList().Count)
 		{
-			GameObject gameObject = new GameObject();
-			gameObject.transform.SetParent(base.transform, false);
-			gameObject.name = "TransitionPoint";
-			transitionPoint = gameObject.transform;
+			GameObject transitionPointObject = new GameObject();
+			transitionPointObject.transform.SetParent(base.transform, false);
+			transitionPointObject.name = "TransitionPoint";
+			transitionPoint = transitionPointObject.transform;
 			transitionPoint.localPosition = new Vector3(0f, -150f, 0f);
-			GameObject gameObject2 = new GameObject();
-			gameObject2.transform.SetParent(base.transform, false);
-			gameObject2.name = "DockPoint";
-			dockPoint = gameObject2.transform;
+			GameObject dockPointObject = new GameObject();
+			dockPointObject.transform.SetParent(base.transform, false);
+			dockPointObject.name = "DockPoint";
+			dockPoint = dockPointObject.transform;
 			// Dock data gives x and z as a pair; the height is fixed at 400 units below the point.
 			dockPoint.localPosition = new Vector3(PortsTravelDataManager.Inst.GetDockPositionByID(portid)[0], -400f, PortsTravelDataManager.Inst.GetDockPositionByID(portid)[1]);
 			dockPoint.localRotation = Quaternion.Euler(new Vector3(0f, PortsTravelDataManager.Inst.GetDockRotationByID(portid), 0f));
