@@ -193,10 +193,10 @@ public class PortLocationPoint : AbstractLocationPoint
 
 	protected override void UnLoaderTrigger()
 	{
-		if (!((UnityEngine.Object)SceneController.Inst == (UnityEngine.Object)null))
+		if (!(SceneController.Inst == null))
 		{
 			PortController gameController = SceneController.Inst.GetGameController<PortController>();
-			if ((UnityEngine.Object)gameController != (UnityEngine.Object)null && gameController.IsStreamload)
+			if (gameController != null && gameController.IsStreamload)
 			{
 				gameController.UnLoadStreamAssets(PortsTravelDataManager.Inst.GetStreamAssetsNameByID(portid));
 			}
