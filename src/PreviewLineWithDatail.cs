@@ -132,7 +132,7 @@ public class PreviewLineWithDatail : MonoBehaviour
 
         // fuel consume
         float cruisingCost = PlayerManager.Inst.Airship.CruisingProcesser.TotalFleetFuelConsumption;
-        int minutes = (int)ServerTime.Inst.GetEraDateTime().Minute;
+        int minutes = ServerTime.Inst.GetEraDateTime().Minute;
         // Fuel is reduced by the share of hourly consumption already spent this hour, e.g. 60 per
         // hour at minute 15 takes off 15; it is clamped at zero.
         float currentFleetFuel = PlayerManager.Inst.Airship.FleetResource.CurrentFleetFuel - ((cruisingCost / 60f) * minutes);
