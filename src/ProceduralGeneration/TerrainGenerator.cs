@@ -290,8 +290,8 @@ namespace ProceduralGeneration
             
             //obtain the containing gameobject, must be outside of current chunk
             islandLocationPoint = transform.parent.parent.gameObject;
-            islandX = (float)islandLocationPoint.transform.position.x;
-            islandY = (float)islandLocationPoint.transform.position.z;
+            islandX = islandLocationPoint.transform.position.x;
+            islandY = islandLocationPoint.transform.position.z;
 
             // The name includes the island position so several islands under one root do not share
             // a mesh object.
