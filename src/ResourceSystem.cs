@@ -1764,11 +1764,11 @@ public class ResourceSystem
 
         if (fuelRegen < -1 || fuelRegen > 1)
         {
-            int pwr = (int)fuelRegen;
-            currentFuel += pwr;
+            int fuel = (int)fuelRegen;
+            currentFuel += fuel;
             // Only the whole part is sent to the fleet, both positive and negative.
-            currentFleetResource.AddFuel(pwr);
-            fuelRegen -= pwr;
+            currentFleetResource.AddFuel(fuel);
+            fuelRegen -= fuel;
         }
 
         if (currentFuel > fuelMax)
@@ -1818,9 +1818,9 @@ public class ResourceSystem
 
         if (materialRegen < -1 || materialRegen > 1)
         {
-            int pwr = (int)materialRegen;
-            currentFleetResource.AddMaterial(pwr);
-            materialRegen -= pwr;
+            int material = (int)materialRegen;
+            currentFleetResource.AddMaterial(material);
+            materialRegen -= material;
         }
 
         float materialPercentage =
@@ -1897,9 +1897,9 @@ public class ResourceSystem
         // Whole points move into morale and the fraction carries over.
         if (moraleRegen < -1 || moraleRegen > 1)
         {
-            int pwr = (int)moraleRegen;
-            currentMorale += pwr;
-            moraleRegen -= pwr;
+            int morale = (int)moraleRegen;
+            currentMorale += morale;
+            moraleRegen -= morale;
         }
 
         // Clamped after regen, so values set far above capacity (ReFillMorale,
