@@ -277,8 +277,7 @@ public class RiderBayPart : BaseExplosionPart
     {
         // Counts this frame's pending ammo change along with current ammo, and the fighter's whole
         // ammo storage must be covered.
-        bool resourceEnough = currentAirship.ResourceSystem.GetCurrentAmmo() + currentAirship.ResourceSystem.GetUpdateFrameConsumeAmmo() >= fighterAmmoStorage;
-        return resourceEnough;
+        return currentAirship.ResourceSystem.GetCurrentAmmo() + currentAirship.ResourceSystem.GetUpdateFrameConsumeAmmo() >= fighterAmmoStorage;
     }
 
     private bool IsCanConsumeResource()
