@@ -113,7 +113,6 @@ public class ProductionFacilityDataManager : MonoBehaviour
     public Sprite GetNotifyFactoryTypeIconSprite()
     {
         // Always the same fixed icon, independent of any facility.
-        Sprite _icon = Resources.Load<Sprite>("FacilityIcon_SmallWhite/" + "T_IconSprite_HeavyFactory_sw");
-        return _icon;
+        return Resources.Load<Sprite>("FacilityIcon_SmallWhite/" + "T_IconSprite_HeavyFactory_sw");
     }
 }
