@@ -1120,11 +1120,7 @@ public class WorldMapEditor : MonoBehaviour
         Encounter,
         Trade
     }
-    /// <summary>
-    /// The identifier contains an invisible character after "Editing". Every use has to be spelled
-    /// the same way.
-    /// </summary>
-    EditingBGMMusic currentEditingฺBGMMusic;
+    EditingBGMMusic currentEditingBGMMusic;
 
 
     [Header("Input")]
@@ -1395,7 +1391,7 @@ public class WorldMapEditor : MonoBehaviour
     /// </summary>
     public void OnChangePortMusic()
     {
-        currentEditingฺBGMMusic = EditingBGMMusic.Port;
+        currentEditingBGMMusic = EditingBGMMusic.Port;
         BGMmusicSlotPanel.gameObject.SetActive(true);
         GenerateMusicSlot("SceneSetting_Port_BGM");
     }
@@ -1588,19 +1584,19 @@ public class WorldMapEditor : MonoBehaviour
     /// </summary>
     public void OnChangeEncounterMusic()
     {
-        currentEditingฺBGMMusic = EditingBGMMusic.Encounter;
+        currentEditingBGMMusic = EditingBGMMusic.Encounter;
         BGMmusicSlotPanel.gameObject.SetActive(true);
         GenerateMusicSlot("SceneSetting_Battle_BGM");
     }
     public void OnChangeTradeMusic()
     {
-        currentEditingฺBGMMusic = EditingBGMMusic.Trade;
+        currentEditingBGMMusic = EditingBGMMusic.Trade;
         BGMmusicSlotPanel.gameObject.SetActive(true);
         GenerateMusicSlot("SceneSetting_Battle_BGM");
     }
     public void OnChangeBattleMusic()
     {
-        currentEditingฺBGMMusic = EditingBGMMusic.Battle;
+        currentEditingBGMMusic = EditingBGMMusic.Battle;
         BGMmusicSlotPanel.gameObject.SetActive(true);
         GenerateMusicSlot("SceneSetting_Battle_BGM");
     }
@@ -3485,7 +3481,7 @@ public class WorldMapEditor : MonoBehaviour
     /// </summary>
     public void ApplyBGMMusic()
     {
-        switch (currentEditingฺBGMMusic)
+        switch (currentEditingBGMMusic)
         {
             case EditingBGMMusic.Port:
                 portMusic = selectingBGMMusic;
