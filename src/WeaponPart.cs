@@ -246,7 +246,7 @@ public class WeaponPart : BaseResourcePart
 
         // Degrees to radians. The box cast is as wide as the arc's chord at full range: a 60
         // degree arc at range 100 gives a half width of 100 * sin(30°) = 50.
-        float rad = 0.017453292f * baseFiringArc;
+        float rad = Mathf.Deg2Rad * baseFiringArc;
         // finalRange is read here, so it must already be set by CalculateSkillModification before
         // Start runs, or the box collapses to zero width.
         float halfWidth = finalRange * Mathf.Sin(rad / 2);
