@@ -56,9 +56,9 @@ public class ShipStatusGUI : MonoBehaviour
             "Current Speed :" + convertMPStoKnot(playerAirship.MovementSystem.GetMagnitude()) + "Knot. ";
         textPerformance += "/Maximum Speed : " + convertMPStoKnot(playerAirship.PerformanceSystem.GetMaxForwardSpeed()) + "Knot." + "\n";
 
-        // The angular magnitude is in radians per second. Multiplying by 57.2957795 converts it to
+        // The angular magnitude is in radians per second. Multiplying by Mathf.Rad2Deg converts it to
         // degrees.
-        textPerformance += "Current Turn Speed : " + (playerAirship.MovementSystem.GetAngularMagnitude() * 57.2957795f).ToString("F0") + "°/s²" + "\n";
+        textPerformance += "Current Turn Speed : " + (playerAirship.MovementSystem.GetAngularMagnitude() * Mathf.Rad2Deg).ToString("F0") + "°/s²" + "\n";
         textPerformance += "Maximum Turn Speed : " + (playerAirship.PerformanceSystem.GetMaxTurn()).ToString("F0") + "°/s²." + "\n";
         textPerformance += "Current Direction : " + (shipLocalVelocity.z > 0f ? "Forward" : "Backward") + "\n";
         // Positive local y angular velocity is shown as starboard. Zero is shown as port.
