@@ -59,16 +59,16 @@ public class StreamingIslandLocationPoint : AbstractLocationPoint
 		if (Application.isPlaying)
 		{
 			Gizmos.color = Color.red;
-			Gizmos.DrawWireSphere(((Component)this).transform.position, PLAYER_MAXIMUM_BOUNDARY);
+			Gizmos.DrawWireSphere(transform.position, PLAYER_MAXIMUM_BOUNDARY);
 			Gizmos.color = Color.yellow;
-			Gizmos.DrawWireSphere(((Component)this).transform.position, PLAYER_WARNING_BOUNDARY);
+			Gizmos.DrawWireSphere(transform.position, PLAYER_WARNING_BOUNDARY);
 		}
 	}
 
 	protected override void Awake()
 	{
 		base.Awake();
-		((Component)this).gameObject.layer = 14;
+		gameObject.layer = 14;
 		UNLOAD_RANGE = 60000f;
 		LOAD_RANGE = 59000f;
 		RENDER_RANGE = 55000f;
@@ -81,9 +81,9 @@ public class StreamingIslandLocationPoint : AbstractLocationPoint
 
 	protected override void Start()
 	{
-		originScenePos = ((Component)this).transform.position;
-		worldCoords = WorldOriginManager.GetWorldCoordsFromScenePos(((Component)this).transform.position);
-		((Component)this).gameObject.GetComponent<MoveAbleObject>().SetOnMoveWorldCoordinate(delegate
+		originScenePos = transform.position;
+		worldCoords = WorldOriginManager.GetWorldCoordsFromScenePos(transform.position);
+		gameObject.GetComponent<MoveAbleObject>().SetOnMoveWorldCoordinate(delegate
 		{
 			// Rebases the origin from the stored world coords when the world origin shifts.
 			originScenePos = WorldOriginManager.GetScenePosFromWorldCoords(worldCoords);
@@ -120,7 +120,7 @@ public class StreamingIslandLocationPoint : AbstractLocationPoint
 				{
 					yield return null;
 				}
-				locationObject = (Instantiate(request.asset, ((Component)this).transform) as GameObject);
+				locationObject = (Instantiate(request.asset, transform) as GameObject);
 				locationObject.transform.localPosition = Vector3.zero;
 				request = null;
 			}
@@ -207,7 +207,7 @@ public class StreamingIslandLocationPoint : AbstractLocationPoint
 		if (!isDestroying)
 		{
 			isDestroying = true;
-			Object.Destroy(((Component)this).gameObject);
+			Object.Destroy(gameObject);
 		}
 	}
 
