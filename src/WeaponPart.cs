@@ -491,7 +491,7 @@ public class WeaponPart : BaseResourcePart
             proj.transform.localPosition += new Vector3(projSpawnOffsetX * i - minusOffset, 0, 0);
             // BlastRadius and the performance bonus percent combine into an int, so fractions are
             // dropped.
-            proj.BonusBlastRadius = (int)(proj.BlastRadius * currentAirship.PerformanceSystem.CurrentWeaponExplosiveRadius / 100);
+            proj.BonusBlastRadius = proj.BlastRadius * currentAirship.PerformanceSystem.CurrentWeaponExplosiveRadius / 100;
 
             if (proj is RegularProjectile)
             {
@@ -511,7 +511,7 @@ public class WeaponPart : BaseResourcePart
 
             if (IsContainTag(PartAndProjectileTag.Mana))
             {
-                proj.BonusDamage += (int)((currentAirship.PerformanceSystem.CurrentManaWeaponDamage/100)*proj.Damage);
+                proj.BonusDamage += (currentAirship.PerformanceSystem.CurrentManaWeaponDamage/100)*proj.Damage;
                 
                 proj.BonusDamage += (int)skillSystem.WeaponManaDamageAmount;
                 // This percent scales only the bonus damage built up so far, not proj.Damage.
@@ -558,7 +558,7 @@ public class WeaponPart : BaseResourcePart
         //Modify Range
         finalRange = baseRange + (int)skillSystem.ShipWeaponRangeAmount;
         finalRange += (int)(finalRange * skillSystem.ShipWeaponRangePercent/100);
-        finalRange += (int)(finalRange * currentAirship.PerformanceSystem.CurrentCommandPartRangeBonus/100);
+        finalRange += finalRange * currentAirship.PerformanceSystem.CurrentCommandPartRangeBonus/100;
  
         //Modify Cooldown
         finalCooldownBetweenVolley = baseCooldownBetweenVolley + skillSystem.PartWeaponsReloadTimeAmount;
