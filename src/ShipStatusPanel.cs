@@ -263,7 +263,7 @@ public class ShipStatusPanel : MonoBehaviour
             // total consumption; the rate itself comes from GetCurrentRepairRate.
             bool isRepairable = ship.ResourceSystem.GetFleetMaterial() > ship.ResourceSystem.GetTotalFleetMaterialConsumption();
             int repairRate = ship.PerformanceSystem.GetCurrentRepairRate(currentGameMode, isRepairable);
-            integrityBar.SetRefilValue((int)repairRate);
+            integrityBar.SetRefilValue(repairRate);
         }
         else
         {

@@ -142,7 +142,7 @@ public class TravelFleetPanel : MonoBehaviour
 
         // init morale resource bar
         moraleValBar.SetBarValue(playerShip.ResourceSystem.GetCurrentMorale());
-        moraleValBar.SetFakeSliderMaxValue((int)maxMorale);
+        moraleValBar.SetFakeSliderMaxValue(maxMorale);
         moraleValBar.SetFakeSliderValue(playerShip.ResourceSystem.GetCurrentMoraleCapacity());
         moraleValBar.ForceFinish();
 
@@ -357,7 +357,7 @@ public class TravelFleetPanel : MonoBehaviour
         fuelBar.SetBarValue(playerShip.ResourceSystem.GetFleetFuel());
         ammoBar.SetBarValue(playerShip.ResourceSystem.GetCurrentAmmo());
         moraleValBar.SetBarValue(playerShip.ResourceSystem.GetCurrentMorale());
-        moraleValBar.SetFakeSliderValue((int)playerShip.ResourceSystem.GetCurrentMoraleCapacity());
+        moraleValBar.SetFakeSliderValue(playerShip.ResourceSystem.GetCurrentMoraleCapacity());
         repairBar.SetBarValue(playerShip.ResourceSystem.GetFleetMaterial());
 
         // player fleet speed
