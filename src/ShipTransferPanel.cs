@@ -149,7 +149,7 @@ public class ShipTransferPanel : BaseFullScreenPopup
         // of propulsion, over mass, times 3.6. Example: propulsion 8000, mass 2000, fixedDeltaTime
         // 0.02 gives ((10000 - 160) / 2000) * 3.6 = 17.71 km/h. Zero mass divides by zero, and
         // zero propulsion gives speed 0.
-        shipSpeedPerHr = (((float)totalPropulsion / (float)(0.8 /*balance*/) - (Time.fixedDeltaTime * totalPropulsion)) / (float)totalMass) * 3.6f/* convert to km/hr*/;
+        shipSpeedPerHr = (((float)totalPropulsion / (float)(0.8 /*balance*/) - (Time.fixedDeltaTime * totalPropulsion)) / totalMass) * 3.6f/* convert to km/hr*/;
 
         pagingRow.ResetCurrentPage();
         // This is a zero-based last page index. Example: 10 ports gives 0, 11 gives 1. An empty
@@ -190,7 +190,7 @@ public class ShipTransferPanel : BaseFullScreenPopup
             // The cruising factor multiplies the propulsion that has already been scaled by thrust
             // efficiency, then goes through the same speed formula as the normal speed.
             long cruisingPropulsion = (long)(totalPropulsion * AirframesManager.Inst.GetMaxCruisingDriveFactor(currentShipData.FrameId));
-            shipSpeed = (((float)cruisingPropulsion / (float)(0.8 /*balance*/) - (Time.fixedDeltaTime * cruisingPropulsion)) / (float)totalMass) * 3.6f/* convert to km/hr*/;
+            shipSpeed = (((float)cruisingPropulsion / (float)(0.8 /*balance*/) - (Time.fixedDeltaTime * cruisingPropulsion)) / totalMass) * 3.6f/* convert to km/hr*/;
         }
         // Speed is turned back into metres per second before dividing, so distance must be in
         // metres. The result is scaled by the world time scale into game-world seconds. A speed of
@@ -395,7 +395,7 @@ public class ShipTransferPanel : BaseFullScreenPopup
         if (isCruiseEnabled)
         {
             long cruisingPropulsion = (long)(totalPropulsion * AirframesManager.Inst.GetMaxCruisingDriveFactor(currentShipData.FrameId));
-            float cruisingSpeed = (((float)cruisingPropulsion / (float)(0.8 /*balance*/) - (Time.fixedDeltaTime * cruisingPropulsion)) / (float)totalMass) * 3.6f/* convert to km/hr*/;
+            float cruisingSpeed = (((float)cruisingPropulsion / (float)(0.8 /*balance*/) - (Time.fixedDeltaTime * cruisingPropulsion)) / totalMass) * 3.6f/* convert to km/hr*/;
             speedText.text = cruisingSpeed.ToString("F2") + " <style=\"lightgray2\">" + LocalizationManager.Inst.GetLocalizedValue("metric_kilometerhour") + "</style>";
             CalculateVoyageTime();
             cruiseCostText.text = CalculateCruisingCost().ToString("N0");
