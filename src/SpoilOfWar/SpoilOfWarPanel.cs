@@ -105,8 +105,8 @@ namespace SpoilOfWar
             // Pads the player list with empty slots (itemID null) until its length equals total
             // cargo capacity. Later code counts free space as the number of null entries and
             // relies on this padding.
-            int num = GetCargoTotalSlot() - playerShipInventory.Count;
-            for (int i = 0; i < num; i++)
+            int emptySlotCount = GetCargoTotalSlot() - playerShipInventory.Count;
+            for (int i = 0; i < emptySlotCount; i++)
                 playerShipInventory.Add(new SpoilOfWarItem(-1, null));
 
             playerShipDropItemToggle.isOn = false;
@@ -132,8 +132,8 @@ namespace SpoilOfWar
             CachingEnemyInventory(in_enemyDropItem);
 
             int slotNum = PlayerManager.Inst.Airship.GetPlayerShip().PerformanceSystem.GetTotalCargoSpace();
-            int num = slotNum - playerShipInventory.Count;
-            for (int i = 0; i < num; i++)
+            int emptySlotCount = slotNum - playerShipInventory.Count;
+            for (int i = 0; i < emptySlotCount; i++)
                 playerShipInventory.Add(new SpoilOfWarItem(-1, null));
 
             playerShipDropItemToggle.isOn = false;
@@ -783,19 +783,19 @@ namespace SpoilOfWar
         {
             enemyShipCurrentSelection.Sort((a, b) => a.CompareTo(b));
 
-            int numCargoFreeSlot = 0;
+            int numOccupySlot = 0;
             int numCargoTotalSlot = 0;
             for (int i = enemyShipCurrentSelection.Count - 1; i >= 0; i--)
             {
-                // The first out value is the occupied count, despite the variable name. Because
+                // The first out value is the occupied count. Because
                 // items are packed in front, that count is also the index of the first empty slot.
                 // Example: 55 occupied means slot 55 is the first free one.
-                FetchCargoSpaceInfo(ref numCargoFreeSlot, ref numCargoTotalSlot);
+                FetchCargoSpaceInfo(ref numOccupySlot, ref numCargoTotalSlot);
 
                 SpoilOfWarItem sowItem = enemyShipInventory[enemyShipCurrentSelection[i]];
 
-                int firstEmptySlot = numCargoFreeSlot;
-                if (numCargoFreeSlot < numCargoTotalSlot)   // perform transfer
+                int firstEmptySlot = numOccupySlot;
+                if (numOccupySlot < numCargoTotalSlot)   // perform transfer
                 {
                     int stackSize = GameItemManager.Inst.GetItemData(sowItem.itemID).StackSize;
                     // Non-stackable items take the first empty slot whole. One listToAdd entry is
