@@ -302,16 +302,16 @@ public class WaterGenerator
                                     heightmap[index.Y + y, index.X + x] = terrainBaseHeight / terrainMaxHeight;
                                 }
                                 
-                                // Despite the name, this is the plain Euclidean distance from the
+                                // The plain Euclidean distance from the
                                 // window centre.
-                                float distSquared = Mathf.Sqrt(x * x + y * y);
+                                float distance = Mathf.Sqrt(x * x + y * y);
                                 float rnd = UnityEngine.Random.Range(-waterPolygonEdgeRnd, waterPolygonEdgeRnd);
 
                                 // The drop is largest at the centre (halfWindowSize × slope) and
                                 // reaches 0 at the window radius. For example, with a half-width
                                 // of 3, a cell at distance 1 with no jitter drops by 2 × slope /
                                 // terrainMaxHeight.
-                                heightmap[index.Y + y, index.X + x] = currentHeightmapValue - waterPolygonSmoothingSlope * Mathf.Clamp(halfWindowSize - distSquared - rnd, 0, halfWindowSize) / terrainMaxHeight;
+                                heightmap[index.Y + y, index.X + x] = currentHeightmapValue - waterPolygonSmoothingSlope * Mathf.Clamp(halfWindowSize - distance - rnd, 0, halfWindowSize) / terrainMaxHeight;
 
                             }
 
