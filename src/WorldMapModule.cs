@@ -1423,23 +1423,23 @@ Tile Pixel : {debugData.tilePixel:F6}");
     /// <summary>
     /// Opacity here also decides whether the partial maps exist at all. Anything not approximately
     /// zero keeps them and the marker container active, so markers are only shown while partial
-    /// maps are visible. The name isZero actually holds "not zero".
+    /// maps are visible.
     /// </summary>
     private void SetPartialMapActiveValue(float val)
     {
         val = Mathf.Clamp01(val);
 
         Color grayscaleColor = new Color(1, 1, 1, val);
-        bool isZero = !Mathf.Approximately(val, 0f);
+        bool isVisible = !Mathf.Approximately(val, 0f);
 
 
         foreach (Image img in partialMapList)
         {
-            img.gameObject.SetActive(isZero);
+            img.gameObject.SetActive(isVisible);
             img.color = grayscaleColor;
         }
 
-        mapMarkerContainer.gameObject.SetActive(isZero);
+        mapMarkerContainer.gameObject.SetActive(isVisible);
     }
 
     /// <summary>
@@ -1454,10 +1454,10 @@ Tile Pixel : {debugData.tilePixel:F6}");
             return;
         val = Mathf.Clamp01(val);
 
-        bool isZero = !Mathf.Approximately(val, 0f);
+        bool isVisible = !Mathf.Approximately(val, 0f);
 
-        worldMapImage.gameObject.SetActive(isZero);
-        mapMarkerContainer.gameObject.SetActive(!isZero);
+        worldMapImage.gameObject.SetActive(isVisible);
+        mapMarkerContainer.gameObject.SetActive(!isVisible);
     }
 
     private void UpdateAllOverlayElements(ZoomSetting.LabelSetting labelSetting)
