@@ -421,14 +421,14 @@ public class ShipTransferPanel : BaseFullScreenPopup
     {
         int fuelConsumptionPerSec = AirframesManager.Inst.GetFuelConsumptionByID(currentShipData.FrameId);
 
-        // The name says per minute, but the value is total fuel for the voyage: ETA seconds times
+        // The value is total fuel for the voyage: ETA seconds times
         // the per-second consumption divided by 60. Example: 3600 s at 30 gives floor(3600 * 0.5)
         // = 1800. The cost depends on currentETA, so the ETA has to be recalculated for cruise
         // mode before this is called.
-        int fuelPerMin = Mathf.FloorToInt((float)currentETA.TotalSeconds * (fuelConsumptionPerSec / 60f));
+        int voyageFuel = Mathf.FloorToInt((float)currentETA.TotalSeconds * (fuelConsumptionPerSec / 60f));
         float fuelCostPerGramMilli = SupplyStationDataManager.Inst.GetFuelCostByID(currentSupplyStationID);
         // The float cost is truncated to int, and very large products overflow the cast.
-        int totalcost = (int)(((float)fuelPerMin) * fuelCostPerGramMilli);
+        int totalcost = (int)(((float)voyageFuel) * fuelCostPerGramMilli);
 
         return totalcost;
     }
