@@ -540,9 +540,9 @@ namespace ShipEditor
                 foreach (var str in FleetDataManager.Inst.GetFleetIDList())
                 {
                     var fleet = FleetDataManager.Inst.GetShipsByID(int.Parse(str));
-                    foreach (int i1 in fleet)
+                    foreach (int fleetShipIndex in fleet)
                     {
-                        if (i == i1)
+                        if (i == fleetShipIndex)
                         {
                             using_fleet_num_count++;
                         }
@@ -605,9 +605,9 @@ namespace ShipEditor
 
                 var usingFleet = clone.Find("UsingShip").GetComponent<UnityEngine.UI.Text>();
                 var using_fleet_num_count = 0;
-                foreach (var i1 in ShipDefaultDataManager.Inst.Ships)
+                foreach (var presetShip in ShipDefaultDataManager.Inst.Ships)
                 {
-                    if (i1.FrameId == i)
+                    if (presetShip.FrameId == i)
                     {
                         using_fleet_num_count++;
                     }
