@@ -1883,9 +1883,9 @@ namespace ShipEditor
                 tmpFirstEscortTotalSlot = currentAirship.PerformanceSystem.GetTotalCargoSpace();
                 if (PlayerManager.Inst.Profile.SecondEscortShipIndex != -1)
                 {
-                    List<PartSaveData> shippart2 = PlayerManager.Inst.Airship.GetShipPart(PlayerManager.Inst.Profile.SecondEscortShipIndex);
+                    List<PartSaveData> escortShipPart = PlayerManager.Inst.Airship.GetShipPart(PlayerManager.Inst.Profile.SecondEscortShipIndex);
                     cargospace = AirframesManager.Inst.GetCargoByID(PlayerManager.Inst.Airship.AllShipsData()[PlayerManager.Inst.Profile.SecondEscortShipIndex].FrameId);
-                    foreach (var part in shippart2)
+                    foreach (var part in escortShipPart)
                     {
                         var tmpPart = PartManager.Inst.GetPartData(part.Type, part.PartID);
                         if (part.Type == PartTypes.Storage)
@@ -1919,9 +1919,9 @@ namespace ShipEditor
                 tmpFlagshipOrSelectionShipTotalSlot = cargospace;
                 if (PlayerManager.Inst.Profile.FirstEscortShipIndex != -1)
                 {
-                    List<PartSaveData> shippart2 = PlayerManager.Inst.Airship.GetShipPart(PlayerManager.Inst.Profile.FirstEscortShipIndex);
+                    List<PartSaveData> escortShipPart = PlayerManager.Inst.Airship.GetShipPart(PlayerManager.Inst.Profile.FirstEscortShipIndex);
                     cargospace = AirframesManager.Inst.GetCargoByID(PlayerManager.Inst.Airship.AllShipsData()[PlayerManager.Inst.Profile.FirstEscortShipIndex].FrameId);
-                    foreach (var part in shippart2)
+                    foreach (var part in escortShipPart)
                     {
                         var tmpPart = PartManager.Inst.GetPartData(part.Type, part.PartID);
                         if (part.Type == PartTypes.Storage)
@@ -1956,9 +1956,9 @@ namespace ShipEditor
                 tmpFlagshipOrSelectionShipTotalSlot = cargospace;
                 if (PlayerManager.Inst.Profile.FirstEscortShipIndex != -1)
                 {
-                    List<PartSaveData> shippart2 = PlayerManager.Inst.Airship.GetShipPart(PlayerManager.Inst.Profile.FirstEscortShipIndex);
+                    List<PartSaveData> escortShipPart = PlayerManager.Inst.Airship.GetShipPart(PlayerManager.Inst.Profile.FirstEscortShipIndex);
                     cargospace = AirframesManager.Inst.GetCargoByID(PlayerManager.Inst.Airship.AllShipsData()[PlayerManager.Inst.Profile.FirstEscortShipIndex].FrameId);
-                    foreach (var part in shippart2)
+                    foreach (var part in escortShipPart)
                     {
                         var tmpPart = PartManager.Inst.GetPartData(part.Type, part.PartID);
                         if (part.Type == PartTypes.Storage)
@@ -1974,9 +1974,9 @@ namespace ShipEditor
                 }
                 if (PlayerManager.Inst.Profile.SecondEscortShipIndex != -1)
                 {
-                    List<PartSaveData> shippart2 = PlayerManager.Inst.Airship.GetShipPart(PlayerManager.Inst.Profile.SecondEscortShipIndex);
+                    List<PartSaveData> escortShipPart = PlayerManager.Inst.Airship.GetShipPart(PlayerManager.Inst.Profile.SecondEscortShipIndex);
                     cargospace = AirframesManager.Inst.GetCargoByID(PlayerManager.Inst.Airship.AllShipsData()[PlayerManager.Inst.Profile.SecondEscortShipIndex].FrameId);
-                    foreach (var part in shippart2)
+                    foreach (var part in escortShipPart)
                     {
                         var tmpPart = PartManager.Inst.GetPartData(part.Type, part.PartID);
                         if (part.Type == PartTypes.Storage)
