@@ -998,18 +998,18 @@ namespace ShipEditor
 
 			if (isWarehouseAvailable)
 			{
-				int itemCount2 = GetWarehouseCount();
-				if (itemCount2 < warehouseSpace)
+				int warehouseItemCount = GetWarehouseCount();
+				if (warehouseItemCount < warehouseSpace)
 				{
-					warehouseSpaceText.SetText(LocalizationManager.Inst.GetLocalizedValue("hangar_space") + " <style=\"white\">{0}/{1}</style>", itemCount2, warehouseSpace);
+					warehouseSpaceText.SetText(LocalizationManager.Inst.GetLocalizedValue("hangar_space") + " <style=\"white\">{0}/{1}</style>", warehouseItemCount, warehouseSpace);
 				}
-				else if (itemCount2 == warehouseSpace)
+				else if (warehouseItemCount == warehouseSpace)
 				{
-					warehouseSpaceText.SetText(LocalizationManager.Inst.GetLocalizedValue("hangar_space") + " <style=\"strgrid\">{0}/{1}</style>", itemCount2, warehouseSpace);
+					warehouseSpaceText.SetText(LocalizationManager.Inst.GetLocalizedValue("hangar_space") + " <style=\"strgrid\">{0}/{1}</style>", warehouseItemCount, warehouseSpace);
 				}
 				else
 				{
-					warehouseSpaceText.SetText(LocalizationManager.Inst.GetLocalizedValue("hangar_space") + " <style=\"tomato\">{0}/{1}</style>", itemCount2, warehouseSpace);
+					warehouseSpaceText.SetText(LocalizationManager.Inst.GetLocalizedValue("hangar_space") + " <style=\"tomato\">{0}/{1}</style>", warehouseItemCount, warehouseSpace);
 				}
 			}
             else
