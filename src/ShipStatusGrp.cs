@@ -428,9 +428,9 @@ public class ShipStatusGrp : MonoBehaviour
             case PartTypes.Weapon:
                 var weaponPart = (WeaponPart)previewPart;
                 float previewPotency = 0;
-                foreach (WeaponPart weaponPart2 in ship.PartSystem.GetWeaponParts())
+                foreach (WeaponPart shipWeaponPart in ship.PartSystem.GetWeaponParts())
                 {
-                    previewPotency += weaponPart2.GetPotency();
+                    previewPotency += shipWeaponPart.GetPotency();
                 }
 
                 // The existing weapons' potency is truncated, while the new weapon's potency is
