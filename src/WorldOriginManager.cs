@@ -185,35 +185,35 @@ public class WorldOriginManager : MonoBehaviour
             // shifted by hand; local-space systems are skipped because the transform move already
             // carries them.
             var ps = item.gameObject.GetComponentsInChildren<ParticleSystem>();
-            foreach (var item2 in ps)
+            foreach (var particleSystem in ps)
             {
-                if (item2.main.simulationSpace != ParticleSystemSimulationSpace.World)
+                if (particleSystem.main.simulationSpace != ParticleSystemSimulationSpace.World)
                     continue;
 
-                int maxParticles = item2.main.maxParticles;
+                int maxParticles = particleSystem.main.maxParticles;
                 if (maxParticles <= 0)
                     continue;
 
-                bool isPaused = item2.isPaused;
-                bool isPlaying = item2.isPlaying;
+                bool isPaused = particleSystem.isPaused;
+                bool isPlaying = particleSystem.isPlaying;
                 // Paused while particles are read and written back, so none are emitted or lost in
                 // between; playback resumes only if it was playing before.
                 if (!isPaused)
-                    item2.Pause();
+                    particleSystem.Pause();
                 // One shared buffer, grown only when a system needs more slots, so there is no
                 // allocation per system per shift.
                 if (parts == null || parts.Length < maxParticles)
                 {
                     parts = new ParticleSystem.Particle[maxParticles];
                 }
-                int particleCount = item2.GetParticles(parts);
+                int particleCount = particleSystem.GetParticles(parts);
                 for (int i = 0; i < particleCount; i++)
                 {
                     parts[i].position -= moveVector;
                 }
-                item2.SetParticles(parts, particleCount);
+                particleSystem.SetParticles(parts, particleCount);
                 if (isPlaying)
-                    item2.Play();
+                    particleSystem.Play();
             }
 
             var swps = item.gameObject.GetComponentsInChildren<ShipWaveParticleGroup>();
