@@ -351,7 +351,7 @@ namespace ShipEditor
                     Airship ship = currentPointer.GetShip();
                     ship.PartSystem.RepairAllParts();
                     shipGridPanel.SetupAirshipPointer(currentPointer);
-                    SetGridModeCycle(0);
+                    SetGridModeCycle((int)EditGridMode.Default);
                     shipGridPanel.GenerateGrid(ship.GetShipWidth(), ship.GetShipLength());
                     shipGridPanel.SetupPartList(shipPart);
                     shipGridPanel.SetupButtonsGridListener(OnUserGridClick, OnUserGridEnter, OnUserGridExit);
@@ -390,7 +390,7 @@ namespace ShipEditor
                     
                     Airship ship2 = currentPointer.GetShip();
                     shipGridPanel.SetupAirshipPointer(currentPointer);
-                    SetGridModeCycle(0);
+                    SetGridModeCycle((int)EditGridMode.Default);
                     shipGridPanel.GenerateGrid(ship2.GetShipWidth(), ship2.GetShipLength());
                     shipGridPanel.SetupButtonsGridListener(OnUserGridClick, OnUserGridEnter, OnUserGridExit);
                     // Officers have no place in the frame editor, so the officer slot list and its
@@ -849,7 +849,7 @@ namespace ShipEditor
                         return;
                     }
                     
-                    SetGridModeCycle(0);
+                    SetGridModeCycle((int)EditGridMode.Default);
                     selectingPart = PartManager.Inst.GetPartData(b.ItemId);
                     selectingOfficer = null;
 
