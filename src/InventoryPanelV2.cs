@@ -922,7 +922,7 @@ public class InventoryPanelV2 : MonoBehaviour
             {
                 return true;
             }
-            return IsAnyStackAvailable(itemID, quality) > 0;
+            return GetRemainingStackSpace(itemID, quality) > 0;
         }
         return false;
     }
@@ -939,15 +939,15 @@ public class InventoryPanelV2 : MonoBehaviour
             if (GetCargoOccupySlot() < GetCargoTotalSlot())
             {
                 int stackSize = GameItemManager.Inst.GetItemData(itemID).StackSize;
-                int stackRemaining = IsAnyStackAvailable(itemID, quality);
+                int stackRemaining = GetRemainingStackSpace(itemID, quality);
                 return (GetCargoTotalSlot() - GetCargoOccupySlot()) * stackSize + stackRemaining;
             }
-            return IsAnyStackAvailable(itemID, quality);
+            return GetRemainingStackSpace(itemID, quality);
         }
         return 0;
     }
 
-    public int IsAnyStackAvailable(string itemID, ItemQuality quality)
+    public int GetRemainingStackSpace(string itemID, ItemQuality quality)
     {
         return InventoryExtension.GetRemainingStackSpaceCompareFromStackList(currentItemsData, currentItemStackList, itemID, quality);
     }

@@ -789,7 +789,7 @@ public class WarehouseStoragePanel : BaseFullScreenPopup
             return true;
         }
 
-        return IsAnyStackAvailable(itemID, quality) > 0;
+        return GetRemainingStackSpace(itemID, quality) > 0;
     }
 
     /// <summary>
@@ -819,11 +819,11 @@ public class WarehouseStoragePanel : BaseFullScreenPopup
         if (numOccupiedSlot < numWarehouseStorageTotalSlot)
         {
             int stackSizeForItem = GameItemManager.Inst.GetItemData(itemID).StackSize;
-            int maxSpaceAvailable = IsAnyStackAvailable(itemID, quality);
+            int maxSpaceAvailable = GetRemainingStackSpace(itemID, quality);
             return ((numWarehouseStorageTotalSlot - numOccupiedSlot) * stackSizeForItem) + maxSpaceAvailable;
         }
 
-        return IsAnyStackAvailable(itemID, quality);
+        return GetRemainingStackSpace(itemID, quality);
     }
 
     /// <summary>
@@ -856,10 +856,9 @@ public class WarehouseStoragePanel : BaseFullScreenPopup
         return numWarehouseStorageTotalSlot - numOccupiedSlot;
     }
     /// <summary>
-    /// Despite the name this returns a count: units that still fit into existing stacks of the same
-    /// item and quality.
+    /// Units that still fit into existing stacks of the same item and quality.
     /// </summary>
-    public int IsAnyStackAvailable(string itemID, ItemQuality quality)
+    public int GetRemainingStackSpace(string itemID, ItemQuality quality)
     {
         return InventoryExtension.GetRemainingStackSpaceCompareFromStackList(currentItemsData, currentItemStackList, itemID, quality);
     }
