@@ -5,8 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Read and edit access to fleet records; despite the parameter name airframeid, most getters here
-/// take a fleet id.
+/// Read and edit access to fleet records, by fleet id.
 /// </summary>
 public class FleetDataManager : MonoBehaviour
 {
@@ -44,52 +43,52 @@ public class FleetDataManager : MonoBehaviour
     /// Ship ids for the fleet; the capturable percent and capsized lists below are read as parallel
     /// lists, one value per ship.
     /// </summary>
-    public List<int> GetShipsByID(int airframeid)
+    public List<int> GetShipsByID(int fleetID)
     {
-        return GameDataCenter.Inst.GetIntList(refName, airframeid.ToString(), tableName, shipsValueName);
+        return GameDataCenter.Inst.GetIntList(refName, fleetID.ToString(), tableName, shipsValueName);
     }
     
-    public List<int> GetShipsCapturablePercentByID(int airframeid)
+    public List<int> GetShipsCapturablePercentByID(int fleetID)
     {
-        return GameDataCenter.Inst.GetIntList(refName, airframeid.ToString(), tableName, shipsCapturableValueName);
+        return GameDataCenter.Inst.GetIntList(refName, fleetID.ToString(), tableName, shipsCapturableValueName);
     }
 
-    public List<bool> GetShipsIsCapsizedByID(int airframeid)
+    public List<bool> GetShipsIsCapsizedByID(int fleetID)
     {
-        return GameDataCenter.Inst.GetBoolList(refName, airframeid.ToString(), tableName, ShipsIsCapsizedName);
+        return GameDataCenter.Inst.GetBoolList(refName, fleetID.ToString(), tableName, ShipsIsCapsizedName);
     }
 
-    public int GetVictoryTextByID(int airframeid)
+    public int GetVictoryTextByID(int fleetID)
     {
-        return GameDataCenter.Inst.GetInt(refName, airframeid.ToString(), tableName, victoryTextValueName, 0);
+        return GameDataCenter.Inst.GetInt(refName, fleetID.ToString(), tableName, victoryTextValueName, 0);
     }
 
-    public int GetDefeatTextByID(int airframeid)
+    public int GetDefeatTextByID(int fleetID)
     {
-        return GameDataCenter.Inst.GetInt(refName, airframeid.ToString(), tableName, defeatTextValueName, 0);
+        return GameDataCenter.Inst.GetInt(refName, fleetID.ToString(), tableName, defeatTextValueName, 0);
     }
 
-    public List<string> GetAITypeByID(int airframeid)
+    public List<string> GetAITypeByID(int fleetID)
     {
-        return GameDataCenter.Inst.GetStringList(refName, airframeid.ToString(), tableName, aiTypeValueName);
+        return GameDataCenter.Inst.GetStringList(refName, fleetID.ToString(), tableName, aiTypeValueName);
     }
 
     /// <summary>
     /// The stored name is a localization key, so it is translated before being returned.
     /// </summary>
-    public string GetFleetName(int airframeid)
+    public string GetFleetName(int fleetID)
     {
-        return LocalizationManager.Inst.GetLocalizedValue(GameDataCenter.Inst.GetString(refName, airframeid.ToString(),
+        return LocalizationManager.Inst.GetLocalizedValue(GameDataCenter.Inst.GetString(refName, fleetID.ToString(),
             tableName, fleetName, ""));
     }
 
-    public int GetThreatLevel(int airframeid)
+    public int GetThreatLevel(int fleetID)
     {
-        return GameDataCenter.Inst.GetInt(refName, airframeid.ToString(), tableName, threatLevelName, 0);
+        return GameDataCenter.Inst.GetInt(refName, fleetID.ToString(), tableName, threatLevelName, 0);
     }
-    public bool GetIsObsolete(int airframeid)
+    public bool GetIsObsolete(int fleetID)
     {
-        return GameDataCenter.Inst.GetBool(refName, airframeid.ToString(), tableName, IsObsolete);
+        return GameDataCenter.Inst.GetBool(refName, fleetID.ToString(), tableName, IsObsolete);
     }
 
     public List<string> GetStatusIconinfo(int fleetID)
