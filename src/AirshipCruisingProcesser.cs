@@ -399,7 +399,7 @@ public class AirshipCruisingProcesser : AirshipCruisingProcesserBase
             // After the first burn, the next one waits a minute so the drive start is not charged
             // twice.
             AllowFuelConsumption = false;
-            oneMin = StartCoroutine(DelayCallOneMinute(() =>
+            oneMin = StartCoroutine(DelayCallFiveSeconds(() =>
             {
                 AllowFuelConsumption = true;
             }));

@@ -330,7 +330,7 @@ public class AirshipCruisingProcesserBase : MonoBehaviour
 			}
 			// Fuel consumption only turns on after a real-time delay, so cruising that is
 			// cancelled quickly costs nothing.
-			oneMin = StartCoroutine(DelayCallOneMinute(delegate
+			oneMin = StartCoroutine(DelayCallFiveSeconds(delegate
 			{
 				AllowFuelConsumption = true;
 			}));
@@ -339,9 +339,9 @@ public class AirshipCruisingProcesserBase : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Waits 5 real seconds despite the name, using unscaled time.
+	/// Waits 5 real seconds, using unscaled time.
 	/// </summary>
-	protected IEnumerator DelayCallOneMinute(UnityAction action)
+	protected IEnumerator DelayCallFiveSeconds(UnityAction action)
 	{
 		yield return new WaitForSecondsRealtime(5f);
 		action?.Invoke();
