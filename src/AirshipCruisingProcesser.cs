@@ -390,16 +390,16 @@ public class AirshipCruisingProcesser : AirshipCruisingProcesserBase
         // Only when the flagship has a bonus does fuel burn and speed rise.
         if (totalBonusAccelerateDict[airship] != 0 || bonusPerSecDict[airship] != 0)
         {
-            if (oneMin != null)
+            if (delayCallCoroutine != null)
             {
-                StopCoroutine(oneMin);
-                oneMin = null;
+                StopCoroutine(delayCallCoroutine);
+                delayCallCoroutine = null;
             }
 
             // After the first burn, the next one waits a minute so the drive start is not charged
             // twice.
             AllowFuelConsumption = false;
-            oneMin = StartCoroutine(DelayCallFiveSeconds(() =>
+            delayCallCoroutine = StartCoroutine(DelayCallFiveSeconds(() =>
             {
                 AllowFuelConsumption = true;
             }));

@@ -60,7 +60,7 @@ public class AirshipCruisingProcesserBase : MonoBehaviour
 
 	protected Coroutine increasingAccelCoroutine;
 
-	protected Coroutine oneMin;
+	protected Coroutine delayCallCoroutine;
 
 	public bool AllowCruisingProcess => allowCruisingProcess;
 
@@ -323,14 +323,14 @@ public class AirshipCruisingProcesserBase : MonoBehaviour
 		}
 		if (!(totalBonusAccelerateDict[airship] == 0f) || !(bonusPerSecDict[airship] == 0f))
 		{
-			if (oneMin != null)
+			if (delayCallCoroutine != null)
 			{
-				StopCoroutine(oneMin);
-				oneMin = null;
+				StopCoroutine(delayCallCoroutine);
+				delayCallCoroutine = null;
 			}
 			// Fuel consumption only turns on after a real-time delay, so cruising that is
 			// cancelled quickly costs nothing.
-			oneMin = StartCoroutine(DelayCallFiveSeconds(delegate
+			delayCallCoroutine = StartCoroutine(DelayCallFiveSeconds(delegate
 			{
 				AllowFuelConsumption = true;
 			}));
@@ -522,9 +522,9 @@ public class AirshipCruisingProcesserBase : MonoBehaviour
 		{
 			StopCoroutine(increasingAccelCoroutine);
 		}
-		if (oneMin != null)
+		if (delayCallCoroutine != null)
 		{
-			StopCoroutine(oneMin);
+			StopCoroutine(delayCallCoroutine);
 		}
 	}
 }
