@@ -129,7 +129,7 @@ public class IndustryProductionManager : MonoBehaviour
                     // runs before the slot test. When no slot is free the materials are already
                     // taken and the job goes OnHold, and OnHold jobs later resume without another
                     // check.
-                    if (IsInputMaterialEnough(tmpOrderList[i]))
+                    if (TryConsumeInputMaterial(tmpOrderList[i]))
                     {
                         if(currentUsingSlot < slotNumber)
                         {
@@ -152,7 +152,7 @@ public class IndustryProductionManager : MonoBehaviour
                 case ProduceProcessStatus.Waiting:
                     if (currentUsingSlot < slotNumber)
                     {
-                        if (IsInputMaterialEnough(tmpOrderList[i]))
+                        if (TryConsumeInputMaterial(tmpOrderList[i]))
                         {
                             tmpOrderList[i].status = ProduceProcessStatus.InProgress;
                             currentUsingSlot++;
@@ -298,7 +298,7 @@ public class IndustryProductionManager : MonoBehaviour
                         // Restarting does not check slots. The job keeps the slot it already held
                         // while it was Finished.
                         orderList[finishedProductIndexList[i]].produceTime = orderList[finishedProductIndexList[i]].maxProduceTime;
-                        if (IsInputMaterialEnough(orderList[finishedProductIndexList[i]]))
+                        if (TryConsumeInputMaterial(orderList[finishedProductIndexList[i]]))
                         {
                             orderList[finishedProductIndexList[i]].status = ProduceProcessStatus.InProgress;
                             BroadcastProductionStartMessage(orderList[finishedProductIndexList[i]].itemID, orderList[finishedProductIndexList[i]].amount, orderList[finishedProductIndexList[i]].factoryID);
@@ -310,7 +310,7 @@ public class IndustryProductionManager : MonoBehaviour
                     {
                         orderList[finishedProductIndexList[i]].currentBatch--;
                         orderList[finishedProductIndexList[i]].produceTime = orderList[finishedProductIndexList[i]].maxProduceTime;
-                        if (IsInputMaterialEnough(orderList[finishedProductIndexList[i]]))
+                        if (TryConsumeInputMaterial(orderList[finishedProductIndexList[i]]))
                         {
                             orderList[finishedProductIndexList[i]].status = ProduceProcessStatus.InProgress;
                             BroadcastProductionStartMessage(orderList[finishedProductIndexList[i]].itemID, orderList[finishedProductIndexList[i]].amount, orderList[finishedProductIndexList[i]].factoryID);
@@ -330,11 +330,11 @@ public class IndustryProductionManager : MonoBehaviour
         }
     }
     /// <summary>
-    /// Despite its name, this method has side effects when it succeeds. It removes the chosen items
+    /// When it succeeds it takes the inputs: it removes the chosen items
     /// from inventory, records them on the order so they can be refunded, sets the quality if it is
     /// still unknown, and charges inputCost. Callers must treat true as "inputs consumed".
     /// </summary>
-    private bool IsInputMaterialEnough(IndustryProductOrder order)
+    private bool TryConsumeInputMaterial(IndustryProductOrder order)
     {
         if (isPauseProduct && !isProductPanelOpen)
             return false;
