@@ -213,12 +213,12 @@ public class BaseAiNavigator
     }
 
     /// <summary>
-    /// Despite the name, percent is passed on as a full turning input, where +1 and -1 turn at full
+    /// turnInput is passed on as a full turning input, where +1 and -1 turn at full
     /// rate in opposite directions.
     /// </summary>
-    protected static void RotateShip(Airship targetShip, int percent)
+    protected static void RotateShip(Airship targetShip, int turnInput)
     {
-        targetShip.MovementSystem.ControlTurning(percent);
+        targetShip.MovementSystem.ControlTurning(turnInput);
     }
     protected static void CancelPlayerCruising()
     {

@@ -320,9 +320,9 @@ namespace PluggableAI
                     airship.StateController.WaypointProgress = 0;
                 }
 
-                float minDistanceSqr = float.MaxValue;
+                float minDistance = float.MaxValue;
                 if(waypoints[currentProgress]!=null)                    
-                    minDistanceSqr = Vector3.Distance( pos, waypoints[currentProgress].position );
+                    minDistance = Vector3.Distance( pos, waypoints[currentProgress].position );
 
                 // Index 0 is skipped here; it is only used through the current progress or as the
                 // fallback.
@@ -347,12 +347,12 @@ namespace PluggableAI
                         }
 
                         var dir = destination - pos;
-                        // minDistanceSqr holds a plain distance, so it is squared here to compare
-                        // it with sqrMagnitude. This picks the nearest waypoint despite the name.
-                        if ( dir.sqrMagnitude < minDistanceSqr * minDistanceSqr )
+                        // minDistance holds a plain distance, so it is squared here to compare
+                        // it with sqrMagnitude. This picks the nearest waypoint.
+                        if ( dir.sqrMagnitude < minDistance * minDistance )
                         {
                             waypointFarthest = i;
-                            minDistanceSqr = dir.magnitude;
+                            minDistance = dir.magnitude;
                         }
                     }
                 }
