@@ -40,7 +40,7 @@ public class AINavHelper
     {
         var localPos = airship.NavData.currentFreeDir;
 
-        var localMag = GetDirection(airship.transform.position, localPos);
+        var localMag = GetDistance(airship.transform.position, localPos);
         var tmp = 50;
         if (localMag < tmp)
         {
@@ -689,7 +689,7 @@ public class AINavHelper
         var isTooClose = CheckTooCloseToAirshipOutDistance(out float distance, origin, ship.gameObject, type, true, tmpCheckDis);
         // Both the two supplied points and the ship distance must be under the check distance. pos
         // needs at least two elements.
-        if (GetDirection(pos[0], pos[1]) < tmpCheckDis && distance < tmpCheckDis)
+        if (GetDistance(pos[0], pos[1]) < tmpCheckDis && distance < tmpCheckDis)
         {
             var triggerHostileSide = false;
             // This dot product compares directions from the world origin, not from the ship. The
@@ -705,7 +705,7 @@ public class AINavHelper
                 {
                     if (origin.navData.IsPlayer || origin.navData.IsPlayerEscort())
                     {
-                        Debug.Log($"{origin.name} Found hostile or othership name: {ship.name} | distance: {distance} | checkDis: {tmpCheckDis} | mag: {GetDirection(pos[0], pos[1])}".InColor(new Color(1, 0.68f, 0.56f)), ship.gameObject);
+                        Debug.Log($"{origin.name} Found hostile or othership name: {ship.name} | distance: {distance} | checkDis: {tmpCheckDis} | mag: {GetDistance(pos[0], pos[1])}".InColor(new Color(1, 0.68f, 0.56f)), ship.gameObject);
                     }
                 }
                 return true;
@@ -714,7 +714,7 @@ public class AINavHelper
             {
                 if (origin.navData.IsPlayer || origin.navData.IsPlayerEscort())
                 {
-                    Debug.Log($"{origin.name} saw hostile or othership name: {ship.name} | distance: {distance} | checkDis: {tmpCheckDis} | mag: {GetDirection(pos[0], pos[1])} | dot: {dot}".InColor(new Color(0.89f, 1f, 0.49f)), ship.gameObject);
+                    Debug.Log($"{origin.name} saw hostile or othership name: {ship.name} | distance: {distance} | checkDis: {tmpCheckDis} | mag: {GetDistance(pos[0], pos[1])} | dot: {dot}".InColor(new Color(0.89f, 1f, 0.49f)), ship.gameObject);
                 }
             }
             return false;
@@ -751,7 +751,7 @@ public class AINavHelper
         }
 
         var isTooClose = CheckTooCloseToAirshipOutDistance(out float distance, origin, ship.gameObject, type, true, tmpCheckDis);
-        if (GetDirection(pos[0], pos[1]) < tmpCheckDis && distance < tmpCheckDis)
+        if (GetDistance(pos[0], pos[1]) < tmpCheckDis && distance < tmpCheckDis)
         {
             var triggerHostileSide = false;
             var dot = Vector3.Dot(origin.transform.position.normalized, pos[1].normalized);
@@ -765,7 +765,7 @@ public class AINavHelper
                 {
                     if (origin.navData.IsPlayer || origin.navData.IsPlayerEscort())
                     {
-                        Debug.Log($"{origin.name} Found hostile or othership name: {ship.name} | distance: {distance} | checkDis: {tmpCheckDis} | mag: {GetDirection(pos[0], pos[1])}".InColor(new Color(1, 0.68f, 0.56f)), ship.gameObject);
+                        Debug.Log($"{origin.name} Found hostile or othership name: {ship.name} | distance: {distance} | checkDis: {tmpCheckDis} | mag: {GetDistance(pos[0], pos[1])}".InColor(new Color(1, 0.68f, 0.56f)), ship.gameObject);
                     }
                 }
                 return true;
@@ -774,7 +774,7 @@ public class AINavHelper
             {
                 if (origin.navData.IsPlayer || origin.navData.IsPlayerEscort())
                 {
-                    Debug.Log($"{origin.name} saw hostile or othership name: {ship.name} | distance: {distance} | checkDis: {tmpCheckDis} | mag: {GetDirection(pos[0], pos[1])} | dot: {dot}".InColor(new Color(0.89f, 1f, 0.49f)), ship.gameObject);
+                    Debug.Log($"{origin.name} saw hostile or othership name: {ship.name} | distance: {distance} | checkDis: {tmpCheckDis} | mag: {GetDistance(pos[0], pos[1])} | dot: {dot}".InColor(new Color(0.89f, 1f, 0.49f)), ship.gameObject);
                 }
             }
             return false;
