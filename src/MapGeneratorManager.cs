@@ -408,17 +408,17 @@ public class MapGeneratorManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The distance is plain, not squared, despite the name. The last entry is never tested, so lod
+    /// The distance is plain, not squared. The last entry is never tested, so lod
     /// is at most Length - 1; an empty detailLevels throws.
     /// </summary>
     private int CalculateTerrainLOD(Vector3 camPos, Vector3 terrainPos)
     {
  
-        var sqrDist = Vector3.Distance(camPos, terrainPos);
+        var distance = Vector3.Distance(camPos, terrainPos);
         int lod = 0;
         for (int i = 0; i < detailLevels.Length - 1; i++)
         {
-            if (sqrDist > detailLevels[i].visibleDstThreshold)
+            if (distance > detailLevels[i].visibleDstThreshold)
             { 
                 lod = i + 1;
             }
