@@ -204,29 +204,29 @@ public class MapGeneratorManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Despite the variable names, this measures the x span between the left and right screen edges
+    /// Measures the x span between the left and right screen edges
     /// at the screen height of worldPos.
     /// </summary>
     private int GetFrustumWidth(Vector3 worldPos)
     {
         //현재 camy 부터 하단 카메라 기준 ift..
-        float backTerrainZ = 0;
-        float frontTerrainZ = 0;
+        float leftEdgeX = 0;
+        float rightEdgeX = 0;
         //middle
         Vector3 screenPos = new Vector3(0, CameraManager.Inst.GetWorldToScreenPoint(worldPos).y);
         Ray ray = CameraManager.Inst.GetRay(screenPos);
         if (terrainHeightPlane.Raycast(ray, out var intersectionDistance))
         {
-            backTerrainZ = ray.GetPoint(intersectionDistance).x;
+            leftEdgeX = ray.GetPoint(intersectionDistance).x;
         }
 
         screenPos.x = Screen.width;
         ray = CameraManager.Inst.GetRay(screenPos);
         if (terrainHeightPlane.Raycast(ray, out intersectionDistance))
         {
-            frontTerrainZ = ray.GetPoint(intersectionDistance).x;
+            rightEdgeX = ray.GetPoint(intersectionDistance).x;
         }
-        return (int)Mathf.Abs(frontTerrainZ - backTerrainZ);
+        return (int)Mathf.Abs(rightEdgeX - leftEdgeX);
     }
     
 
