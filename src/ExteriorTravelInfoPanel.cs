@@ -206,7 +206,7 @@ public class ExteriorTravelInfoPanel : MonoBehaviour
             string portAssetsName = PortsTravelDataManager.Inst.GetStreamAssetsNameByID(localRefLocationPoint.BaseId);
             Facilities.PortFacilities facilities = (localRefLocationPoint as PortLocationPoint).Facilities;
             // Raises the stored warehouse level to the port's start level, and never lowers it.
-            if (PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(portAssetsName) < facilities.warehouseData.StartLevel)
+            if (PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(portAssetsName) < facilities.warehouseData.StartLevel)
             {
                 PlayerManager.Inst.PortFacilities.SetWarehouseStorageUpgradeTime(portAssetsName, facilities.warehouseData.StartLevel);
             }

@@ -93,7 +93,7 @@ public class InteractionLocationHeader : MonoBehaviour {
 			PortLocationPoint portLoc = locationPoint as PortLocationPoint;
 			Facilities.PortFacilities facilities = portLoc.Facilities;
 
-			int warehouseLv = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(portAsset);
+			int warehouseLv = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(portAsset);
 			// A stored level below the port's start level is raised and saved back to the player's
 			// data. Viewing the header therefore writes to it.
 			if (warehouseLv < facilities.warehouseData.StartLevel) {

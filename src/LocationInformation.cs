@@ -312,7 +312,7 @@ public class LocationInformation : MonoBehaviour
             Facilities.PortFacilities facilities = portLocation.Facilities;
             if (PlayerManager.Inst != null)
             {
-                int warehouseUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(portName);
+                int warehouseUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(portName);
                 // A stored level below the port's start level is raised to the start level and
                 // written back to the player's facilities, so later reads agree with what is
                 // shown.
@@ -463,7 +463,7 @@ public class LocationInformation : MonoBehaviour
             Facilities.PortFacilities facilities = portLocation.Facilities;
             if (PlayerManager.Inst != null)
             {
-                int warehouseUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(portName);
+                int warehouseUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(portName);
                 if (warehouseUpgradeTime < facilities.warehouseData.StartLevel)
                 {
                     PlayerManager.Inst.PortFacilities.SetWarehouseStorageUpgradeTime(portName, facilities.warehouseData.StartLevel);
@@ -610,7 +610,7 @@ public class LocationInformation : MonoBehaviour
             Facilities.PortFacilities facilities = portLocation.Facilities;
             if (PlayerManager.Inst != null)
             {
-                int warehouseUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(portName);
+                int warehouseUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(portName);
                 if (warehouseUpgradeTime < facilities.warehouseData.StartLevel)
                 {
                     PlayerManager.Inst.PortFacilities.SetWarehouseStorageUpgradeTime(portName, facilities.warehouseData.StartLevel);

@@ -98,7 +98,7 @@ public class LocationToggle : MonoBehaviour, IPointerEnterHandler, IPointerExitH
         string streamAssetsName = PortsTravelDataManager.Inst.GetStreamAssetsNameByID(portIDIn);
         Facilities.PortFacilities facilities = Facilities.PortFacilities.GetPortFacilitie(streamAssetsName);
 
-        int currentLevelToUpgrade = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(streamAssetsName);
+        int currentLevelToUpgrade = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(streamAssetsName);
 
         // Stored warehouse levels below the facility's start level are raised and saved back to
         // the player data, so reading this card can change state.

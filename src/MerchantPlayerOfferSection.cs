@@ -200,7 +200,7 @@ public class MerchantPlayerOfferSection : MonoBehaviour
 		var tmpPortFacilities = Facilities.PortFacilities.GetPortFacilitie(portName);
 		
 		//Calculate store data
-		int currentLevel = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(portName);
+		int currentLevel = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(portName);
 		int startLevel = tmpPortFacilities.warehouseData.StartLevel;
         // Raises a stored warehouse level below the port's start level and saves the raised value.
         // The capacity lookup below then never sees a level under the minimum.

@@ -865,7 +865,7 @@ public class PortController : AbstractGameModeController
                             PersistencePanel.Inst.WarehouseStoragePanel.SetupRootNotification(warehouseButton.NotifyableUI);
 
                             string steamAssetsName = PortsTravelDataManager.Inst.GetStreamAssetsNameByID(currentPortLocation.PortID);
-                            int upgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(steamAssetsName);
+                            int upgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(steamAssetsName);
                             // A saved level below the port's StartLevel is raised to StartLevel
                             // and stored. The same clamp appears wherever an upgrade level is
                             // read.
@@ -1082,7 +1082,7 @@ public class PortController : AbstractGameModeController
                                     var requiredChecker = new FacilityRequiredChecker(() =>
                                     {
                                         string assetName = portName;
-                                        int warehouseUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(assetName);
+                                        int warehouseUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(assetName);
                                         if (warehouseUpgradeTime < portFacilities.warehouseData.StartLevel)
                                         {
                                             PlayerManager.Inst.PortFacilities.SetWarehouseStorageUpgradeTime(assetName, portFacilities.warehouseData.StartLevel);
@@ -1598,7 +1598,7 @@ public class PortController : AbstractGameModeController
                 ));
 
         var steamAssetsName = PortsTravelDataManager.Inst.GetStreamAssetsNameByID(currentPortLocation.PortID);
-        int warehouseUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(steamAssetsName);
+        int warehouseUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(steamAssetsName);
         if (warehouseUpgradeTime < portFacilities.warehouseData.StartLevel)
         {
             PlayerManager.Inst.PortFacilities.SetWarehouseStorageUpgradeTime(steamAssetsName, portFacilities.warehouseData.StartLevel);
@@ -1791,7 +1791,7 @@ public class PortController : AbstractGameModeController
     public void UpgradeWarehouseStorage()
     {
         var steamAssetsName = PortsTravelDataManager.Inst.GetStreamAssetsNameByID(currentPortLocation.PortID);
-        int upgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(steamAssetsName);
+        int upgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(steamAssetsName);
         if (upgradeTime < portFacilities.warehouseData.StartLevel)
         {
             PlayerManager.Inst.PortFacilities.SetWarehouseStorageUpgradeTime(steamAssetsName, portFacilities.warehouseData.StartLevel);
@@ -1821,7 +1821,7 @@ public class PortController : AbstractGameModeController
             PlayerManager.Inst.PortFacilities.SetDataChanged();
 
             PersistencePanel.Inst.SetCurrencyAmount(PlayerManager.Inst.Inventory.GetCurrency("currency1"));
-            int currentUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(steamAssetsName);
+            int currentUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(steamAssetsName);
             warehouseButton.UpdateUpgradeResourceRowList(currentUpgradeTime, portFacilities.warehouseData);
             warehouseButton.ReloadUpgradeTime(currentUpgradeTime);
             // upgradeTime still holds the level before the upgrade. Reaching the last index of

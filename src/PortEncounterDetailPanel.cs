@@ -64,7 +64,7 @@ public class PortEncounterDetailPanel : BaseEncouterDetailPanel
         int upgradeTime = 0;
         if (PlayerManager.Inst != null)
         {
-            upgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(name);
+            upgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(name);
         }
 
         int warehouseMaxspace = 0;

@@ -142,7 +142,7 @@ public class PortLocationPoint : AbstractLocationPoint
 			PortFacilities portFacilitie = PortFacilities.GetPortFacilitie(streamAssetsNameByID);
 			// Raises the stored warehouse upgrade level to the facility's start level, never
 			// lowering it.
-			if (PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(streamAssetsNameByID) < portFacilitie.warehouseData.StartLevel)
+			if (PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(streamAssetsNameByID) < portFacilitie.warehouseData.StartLevel)
 			{
 				PlayerManager.Inst.PortFacilities.SetWarehouseStorageUpgradeTime(streamAssetsNameByID, portFacilitie.warehouseData.StartLevel);
 				PlayerManager.Inst.PortFacilities.SetDataChanged();

@@ -259,7 +259,7 @@ public class ProductionFacilityPanel : BaseFullScreenPopup
         targetLocationId = portID;
 
         upgradeTime = PlayerManager.Inst.PortFacilities.GetUpgradableFacilityUpgradeTimeByFacilityId(portName, facilityId);
-        var storageUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(portName);
+        var storageUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(portName);
 
         var portFacilitie = Facilities.PortFacilities.GetPortFacilitie(portName);
         upgradeData = portFacilitie.GetUpgradableFacilityDataByIndex(facilityId);

@@ -569,7 +569,7 @@ public class QuestPanel : MonoBehaviour
         {
             PortController port = SceneController.Inst.GetGameController<PortController>();
             string portName = PortsTravelDataManager.Inst.GetStreamAssetsNameByID(port.CurrentPortLocation.PortID);
-            int level = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(portName);
+            int level = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(portName);
             // A stored warehouse level below the port's start level is raised and saved, so this
             // check can write player data.
             if (level < port.PortFacilities.warehouseData.StartLevel)

@@ -1166,7 +1166,7 @@ public class WarehouseStoragePanel : BaseFullScreenPopup
 
         string name = PortsTravelDataManager.Inst.GetStreamAssetsNameByID(portIDIn);
         PortFacilities pf = PortFacilities.GetPortFacilitie(name);
-        int upgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(name);
+        int upgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(name);
 
         // An upgrade level below the warehouse's StartLevel is raised to it and saved, so a port
         // that starts with a warehouse gets one at first view.

@@ -28,10 +28,10 @@ public class FacilityTests
         using var f = new FacilityFixture();
         var pf = f.w.pm.PortFacilities;
         f.w.pm.Inventory.Add("rope", LOCATION_TYPES.Warehouse, 100000);
-        Assert.Equal(0, pf.GetWarehouseStorageUpgradeTime("Sil"));
+        Assert.Equal(0, pf.GetWarehouseStorageUpgradeLevel("Sil"));
 
         pf.RecalculateWarehouseData(100000);
-        Assert.Equal(1, pf.GetWarehouseStorageUpgradeTime("Sil"));
+        Assert.Equal(1, pf.GetWarehouseStorageUpgradeLevel("Sil"));
         Assert.Equal(1, pf.GetPreCalculateWarehouseData(100000).availabelSlot);
 
         pf.UpdateWarehouseStorageUpgradeTime("Sil");

@@ -257,7 +257,7 @@ namespace ShipEditor
             string portStreamName = PortsTravelDataManager.Inst.GetStreamAssetsNameByID(portController.CurrentPortLocation.PortID);
             // The stored upgrade count is raised to the port's StartLevel when it is lower, so a
             // port that starts with a warehouse shows it at least at that level.
-            int warehouseUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeTime(portStreamName);
+            int warehouseUpgradeTime = PlayerManager.Inst.PortFacilities.GetWarehouseStorageUpgradeLevel(portStreamName);
             if (warehouseUpgradeTime<portController.PortFacilities.warehouseData.StartLevel)
             {
                 PlayerManager.Inst.PortFacilities.SetWarehouseStorageUpgradeTime(portStreamName, portController.PortFacilities.warehouseData.StartLevel);

@@ -61,10 +61,7 @@ namespace PlayerData.PortFacilities
             return GetWarehouseSaveData(portName, WAREHOUSE_DB_ENTRY_NAME, WAREHOUSE_DB_VALUE_NAME);
         }
         
-        /// <summary>
-        /// Despite the name, this returns the upgrade level, not a time.
-        /// </summary>
-        public int GetWarehouseStorageUpgradeTime(string portName)
+        public int GetWarehouseStorageUpgradeLevel(string portName)
         {
             CheckInitData(portName);
             return GetWarehouseSaveData(portName, WAREHOUSE_DB_ENTRY_NAME, WAREHOUSE_DB_VALUE_NAME).CurrentUpgrade;
@@ -185,7 +182,7 @@ namespace PlayerData.PortFacilities
                 .GetSortedItemsDataDict(out var slotItemIDToItemQtysDict, false);
             var portName = PortsTravelDataManager.Inst.GetStreamAssetsNameByID(locationId);
             var portFacilities = Facilities.PortFacilities.GetPortFacilitie(portName);
-            var storeageLevel = GetWarehouseStorageUpgradeTime(portName);
+            var storeageLevel = GetWarehouseStorageUpgradeLevel(portName);
             // Saved levels below the port's start level are raised and persisted, so the slot
             // lookup never falls short of the starting capacity.
             if (storeageLevel < portFacilities.warehouseData.StartLevel) 
