@@ -335,6 +335,7 @@ public class AirshipAnimation : MonoBehaviour
         isEnableAnimSound = active;
         if (!active)
         {
+            previousFrameShipMoving = false;
             AkSoundEngine.PostEvent("Stop_Ship_MAB_Cruise_M", currentAirship.gameObject);
             AkSoundEngine.PostEvent("Stop_Ship_Creak_Metal_M", currentAirship.gameObject);
             AkSoundEngine.PostEvent("Stop_Ship_Creak_Wooden_M", currentAirship.gameObject);
@@ -450,8 +451,8 @@ public class AirshipAnimation : MonoBehaviour
             }
         }
 
-        // Stays current even while sounds are disabled, so re-enabling during motion does not post
-        // Play until motion stops and starts again.
+        // Turning sounds off resets this, so re-enabling during motion posts Play on the next
+        // update.
         previousFrameShipMoving = isShipMoving;
     }
 }

@@ -21,7 +21,7 @@ public class CruisingTests : IDisposable
         Stage.Set(pm.Airship.FleetResource, "currentFleetFuelCapacity", 200);
     }
 
-    public void Dispose() => Stage.Reset();
+    public void Dispose() => Scene.Clear();
 
     [Fact]
     public void EachBurnTakesItsCostFromTheFleetsFuelUntilItCantBePaid()
@@ -47,5 +47,23 @@ public class CruisingTests : IDisposable
         Assert.Equal(100, fleet.CurrentFleetFuel);
         fleet.ConsumeFuel(150);
         Assert.Equal(0, fleet.CurrentFleetFuel);
+    }
+
+    // The drive turns the flagship's engine loops off as it comes on and back on when it is cancelled: a ship still under way
+    // then plays its cruise loop again.
+    [Fact]
+    public void TheCruiseLoopPlaysAgainWhenEngineSoundComesBackUnderWay()
+    {
+        var ship = Scene.Airship();
+        Stage.Set(ship, "airshipEffect", ship.gameObject.AddComponent<AirshipVFX>());
+        Stage.Set(ship.ShipAnimation, "data", new AirshipAnimation.DataPayload { avgForwardAccel = 1 });
+        ship.ShipAnimation.SetEngineSoundState(true);
+        ship.ShipAnimation.UpdateShipMovingSound();
+        ship.ShipAnimation.SetEngineSoundState(false);
+        ship.ShipAnimation.UpdateShipMovingSound();
+        AkSoundEngine.PostedEvents.Clear();
+        ship.ShipAnimation.SetEngineSoundState(true);
+        ship.ShipAnimation.UpdateShipMovingSound();
+        Assert.Contains(AkSoundEngine.PostedEvents, e => e.eventName == "Play_Ship_MAB_Cruise_M" && e.gameObject == ship.gameObject);
     }
 }
