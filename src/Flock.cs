@@ -136,7 +136,7 @@ public partial class Flock : MonoBehaviour
 
         int frameCount = Time.frameCount;
         // The two jobs alternate: even frames compute velocity and odd frames move. At 60 fps each
-        // runs at 30 Hz. The radii are squared before being passed in.
+        // runs at 30 Hz. The neighbour radii are squared before being passed in.
         if (frameCount % 2 == 0)
         {
             velocityCalculationJob = new VelocityCalculationJob()
@@ -147,7 +147,7 @@ public partial class Flock : MonoBehaviour
                 alignmentRadius = settingsInstance.alignmentRadius * settingsInstance.alignmentRadius,
                 separationRadius = settingsInstance.separationRadius * settingsInstance.separationRadius,
                 cohesionRadius = settingsInstance.cohesionRadius * settingsInstance.cohesionRadius,
-                boundRadius = settingsInstance.boundRadius * settingsInstance.boundRadius,
+                boundRadius = settingsInstance.boundRadius,
 
                 alignmentWeight = settingsInstance.alignmentWeight,
                 separationWeight = settingsInstance.separationWeight,

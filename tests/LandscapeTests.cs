@@ -24,4 +24,35 @@ public class LandscapeTests : IDisposable
         Assert.Empty(landscapes.GetShardLandscapeIDs(new Vector2(0, 0)));
         Assert.Equal(new Vector2(10, 500), landscapes.GetWorldCoords("isle_a").currentTile);
     }
+
+    // A flock's boids are pulled back towards its centre, at the attraction's full weight one bound radius out: harder than a
+    // neighbour two units nearer the centre pushes, so the outer of the two turns towards the centre, not away.
+    [Fact]
+    public void AFlocksOuterBoidTurnsBackTowardsItsCentre()
+    {
+        var settings = ScriptableObject.CreateInstance<BoidSettings>();
+        settings.maxSpeed = 1;
+        settings.boundRadius = 10;
+        settings.attractionWeight = 1;
+        settings.separationRadius = 5;
+        settings.separationWeight = 1;
+        var spawner = Stage.Add<BoidSpawner>();
+        spawner.gameObject.SetActive(false);
+        var flock = Stage.Add<Flock>(spawner.gameObject);
+        flock.settings = settings;
+        flock.period = 100;
+        spawner.gameObject.SetActive(true);
+        Boid Boid(float x)
+        {
+            var boid = Stage.Add<Boid>();
+            boid.transform.position = new Vector3(x, 0, 0);
+            spawner.boids.Add(boid);
+            return boid;
+        }
+        var outer = Boid(10);
+        Boid(8);
+        flock.OnSpawned();
+        Engine.RunFrames(3);
+        Assert.True(Mathf.DeltaAngle(0, outer.transform.eulerAngles.y) < 0, outer.transform.eulerAngles.ToString());
+    }
 }
