@@ -29,16 +29,16 @@ public partial class TweenPositionAnimation : MonoBehaviour
         if (!isTweening)
             return;
 
+        // The timer is used directly as curve time, not divided by a duration.
+        var timeElapsed = curve.Evaluate(timer);
+        target.localPosition = Vector3.Lerp(from, to, timeElapsed);
+
         if (Mathf.Approximately((target.localPosition - to).sqrMagnitude, 0))
         {
             target.localPosition = to;
             isTweening = false;
             return;
         }
-
-        // The timer is used directly as curve time, not divided by a duration.
-        var timeElapsed = curve.Evaluate(timer);
-        target.localPosition = Vector3.Lerp(from, to, timeElapsed);
     }
 
     public IEnumerator Tween(Vector3 from, Vector3 to)

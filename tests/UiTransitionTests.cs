@@ -27,4 +27,22 @@ public class UiTransitionTests
         Object.Destroy(go);
         Engine.RunFrame();
     }
+
+    // A position tween (started by the object's transitions, as PlayerAnimation starts it) moves its object from the start to
+    // the end along its curve, also where the object rests at the end already, as a panel at its layout position animating in.
+    [Fact]
+    public void APositionTweenStartsFromItsStartWhereItsObjectRestsAtTheEnd()
+    {
+        var go = new GameObject("Panel");
+        var tween = go.AddComponent<TweenPositionAnimation>();
+        tween.curve = AnimationCurve.Linear(0, 0, 1, 1);
+        go.AddComponent<PlayerAnimation>().StartCoroutine(tween.Tween(new Vector3(0, 100, 0), Vector3.zero));
+        Engine.RunFrame();
+        Assert.Equal(new Vector3(0, 100, 0), go.transform.localPosition);
+        tween.timer = 0.5f;
+        Engine.RunFrame();
+        Assert.Equal(new Vector3(0, 50, 0), go.transform.localPosition);
+        Object.Destroy(go);
+        Engine.RunFrame();
+    }
 }
