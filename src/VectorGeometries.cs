@@ -36,8 +36,8 @@ public class VectorGeometries
         this.bboxMaxXY = new Coord(coord.X + offset + offsetUnit, coord.Y + offset + offsetUnit);
         this.transformedBboxMinXY = new Coord(-offset, -offset);
         this.transformedBboxMaxXY = new Coord(offset, offset);
-        // The input geometries are already transformed, and ClippingGrometryCollection builds new
-        // ones from those transformed coordinates, so the block origin is subtracted once more.
+        // The input geometries are clipped by their untransformed coordinates, and
+        // ClippingGrometryCollection builds new ones from those, subtracting the block origin.
         this.geometryCollections= ClippingGrometryCollection(vectorCollection, coord);
         this.transformedBboxMinXY = new Coord(bboxMinXY.X - coord.X, bboxMinXY.Y - coord.Y);
         this.transformedBboxMaxXY= new Coord(bboxMaxXY.X - coord.X, bboxMaxXY.Y - coord.Y);
@@ -271,7 +271,7 @@ public class VectorGeometries
             foreach(Polygon p in keyValPair.Value.GetPolygons())
             {
                 List<List<Coord>> transformedCoords = new List<List<Coord>>();
-                foreach(List<Coord> coord in p.getTransformedCoordinates())
+                foreach(List<Coord> coord in p.getCoordinates())
                 {
                     // Each ring is clipped on its own, so a ring that falls completely outside the
                     // box becomes empty and the Polygon or LineString check then rejects the whole
@@ -291,7 +291,7 @@ public class VectorGeometries
             foreach (LineString l in keyValPair.Value.GetLineStrings())
             {
                 List<List<Coord>> transformedCoords = new List<List<Coord>>();
-                foreach (List<Coord> coord in l.getTransformedCoordinates())
+                foreach (List<Coord> coord in l.getCoordinates())
                 {
                     // The line is clipped as an open path, so the result is an open polyline.
                     List<Coord> clippedCoord = ClippingLineGeometry(coord, this.bboxMinXY, this.bboxMaxXY);

@@ -120,6 +120,19 @@ public class ProceduralTests : IDisposable
         Assert.Empty(VectorGeometries.ClippingGrometry(ring, new Coord(50, 50), new Coord(60, 60)));
     }
 
+    // A block is clipped from its features' world coordinates, also where they were read for a block rather than for the
+    // world's origin: a square around the block at (1000, 1000) comes out around the block's own origin.
+    [Fact]
+    public void ABlockKeepsTheFeaturesAroundItInItsOwnCoordinates()
+    {
+        const string Json = "{'natural':{'features':[{'properties':{},'geometry':{'type':'Polygon','coordinates':[[[990,990],[990,1010],[1010,1010],[1010,990],[990,990]]]}}]}}";
+        var read = new VectorGeometries(Json.Replace('\'', '"'), 100, new Coord(1000, 1000));
+        var block = new VectorGeometries(read.GetGeometryCollections(), 50, new Coord(1000, 1000), 1);
+        var ring = Assert.Single(block.GetGeometriesWithTag("natural").GetPolygons()).getTransformedCoordinates()[0];
+        Assert.All(ring, c => Assert.InRange(c.X, -10, 10));
+        Assert.All(ring, c => Assert.InRange(c.Y, -10, 10));
+    }
+
     // A feature of the layer without the tag's property is left out when filtering by that property, and the others are kept.
     [Fact]
     public void FilteringByATagsPropertySkipsFeaturesWithoutIt()
