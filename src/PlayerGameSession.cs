@@ -438,7 +438,7 @@ public class PlayerGameSession : BasePlayerSaveObject
         }
 
         //The get the current resource limit in the player airship
-        this.playerAirshipGameSessions[index].ShipMorale = PlayerManager.Inst.Airship.FleetResource.CurrentFleetFuel;
+        this.playerAirshipGameSessions[index].ShipMorale = airship.ResourceSystem.GetCurrentMorale();
         this.playerAirshipGameSessions[index].ShipCrew = airship.ResourceSystem.GetCurrentCrew();
 
         this.playerAirshipGameSessions[index].ShipShield = airship.ResourceSystem.CurrentShieldIntegrity;

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 // A new game, moved off its start while the intro plays (left unskipped, so no encounter comes), saved by hand from the in-game
@@ -83,6 +84,26 @@ public class SaveJobsTests : IClassFixture<SavedGame>
         Assert.Contains("[host] SaveLoadSlot@SaveLoadSlot(Clone)#1.get_SlotDir returned 0", output);
         Assert.Contains("[host] TravelController.get_CurrentGameMode returned TRAVEL", output);
         Assert.InRange(Z(output, "Transform@Streaming_Location_StarterIsland.get_position") + sailed, -1f, 1f);
+    }
+
+    // A voyage from the start port burns fuel but leaves the crew's morale; a manual save then (slot "1") keeps the flagship's
+    // morale in its session state, as in its ship details.
+    [Fact]
+    public void ASaveKeepsTheFlagshipsMoraleApartFromTheFleetsFuel()
+    {
+        var output = game.Run((aka, after) =>
+            {
+                if (!after) return;
+                var session = JObject.Parse(File.ReadAllText(Path.Combine(aka, "1", "GameSession")))["GameSession"];
+                int morale = (int)JObject.Parse(File.ReadAllText(Path.Combine(aka, "1", "ShipDetails")))["ShipDetails"]["0"]["ShipDetail"][0]["Morale"];
+                Assert.True((int)session["PlayerFleetResourceState"]["FleetFuel"][0]["_value"] < morale);
+                Assert.Equal(morale, (int)session["PlayerFlagshipState"]["ShipMorale"][0]["_value"]);
+            },
+            "call MainMenuController ContinueGame", "frames 400", "call TravelController WarpToSilberblum", "frames 900", "call PortController LeavePort",
+            "frames 900", "key M", "frames 60", "call Toggle@Outpost_Information set_isOn true", "frames 10", "call WorldMap StartVoyage",
+            "call SpeedControlPanel SetX10Speed true", "frames 700", "call InGameSideSettingsPanel OnClickSaveGame",
+            "call SaveLoadSlot@newSaveSlot OnSlotToggled true", "call SaveLoadPanel@saveGamePanel OnSaveLoadButtonClicked", "frames 2");
+        Assert.DoesNotContain("Exception", output);
     }
 
     // Back in the main menu Continue shows, and a second start shows Continue and Load; the load panel lists both slots, newest
