@@ -1998,7 +1998,7 @@ public class DebugConsoleCommands
             return;
         }
 
-        PlayerManager.Inst.Inventory.partBreakProb = prob;
+        PlayerManager.Inst.Inventory.cargoItemBreakProb = prob;
     }
 
     private void AddFleetFuel(string[] args)
