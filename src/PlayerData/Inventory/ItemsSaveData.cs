@@ -35,6 +35,8 @@ namespace PlayerData.Inventory
             if (loc > 0)
             {
                 Array types = Enum.GetValues(typeof(LOCATION_TYPES));
+                // Largest base first: a WorldMap key such as 30005 divided by Ship's base is 1 too.
+                Array.Reverse(types);
                 foreach (LOCATION_TYPES locType in types)
                 {
                     if (locType != 0)
