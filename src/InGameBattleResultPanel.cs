@@ -256,9 +256,7 @@ public class InGameBattleResultPanel : MonoBehaviour
         shipGridPanel.ChangeDisplayMode(ShipGridPanel.GridDisplayMode.Parts);
         shipGridPanel.SetupPartList(airship.PartSystem.GetPartSaveData());
         healthText.text = "<style=\"gray2\">" + airship.ResourceSystem.AllPartIntegrity.ToString("N0") + " / " + airship.PerformanceSystem.GetTotalHitPoint().ToString("N0") + "</style>";
-        // Both sides of this text come from the total power storage, so it always shows full
-        // energy.
-        energyText.text = "<style=\"gray2\">" + airship.PerformanceSystem.GetTotalPowerStorage().ToString("N0") + " / " + airship.PerformanceSystem.GetTotalPowerStorage().ToString("N0") + " (+" + airship.PerformanceSystem.GetTotalPowerRefill().ToString("N0") + ")</style>";
+        energyText.text = "<style=\"gray2\">" + airship.ResourceSystem.GetCurrentPower().ToString("N0") + " / " + airship.PerformanceSystem.GetTotalPowerStorage().ToString("N0") + " (+" + airship.PerformanceSystem.GetTotalPowerRefill().ToString("N0") + ")</style>";
         ammunitionText.text = "<style=\"gray2\">" + airship.ResourceSystem.GetCurrentAmmo().ToString("N0") + " / " + airship.PerformanceSystem.CurrentAmmoStorage.ToString("N0") + " (+" + airship.PerformanceSystem.GetCurrentAmmoGeneration().ToString("N0") + ")</style>";
         int crewCapacity = airship.PerformanceSystem.TotalCrewCapacity;
         int currentCrew = airship.PerformanceSystem.CurrentCrewCapacity;
