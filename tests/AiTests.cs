@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using PluggableAI;
 using UnityEngine;
 using Xunit;
@@ -111,5 +112,52 @@ public class AiTests : IDisposable
         ship.StateController.FixedEngageSide = null;
         action.ActFixedUpdate(ship);
         Assert.Equal(turning, ship.StateController.GetCurrentTurning());
+    }
+
+    // An enemy ship for a gun's arc cast to find (on its layer, with a master collider), with an engine, a gun and an
+    // armour part where it lies.
+    static (Airship ship, GenericPart[] parts) EnemyShip(float x, float z)
+    {
+        var ship = Scene.Airship();
+        ship.gameObject.layer = LayerMask.NameToLayer("Shuttle");
+        ship.transform.position = new Vector3(x, 0, z);
+        var master = ship.gameObject.AddComponent<BoxCollider>();
+        master.size = new Vector3(10, 10, 10);
+        Stage.Set(ship, "masterCollider", master);
+        var parts = new GenericPart[] { Scene.Part<EnginePart>(), Scene.Part<WeaponPart>(), Scene.Part<ProtectionPart>() };
+        foreach (var part in parts) part.transform.position = ship.transform.position;
+        Stage.Set(ship.PartSystem, "<PartList>k__BackingField", new List<GenericPart>(parts));
+        return (ship, parts);
+    }
+
+    // With the gunner's Target Drive (Target Guns, and the armour targeting), a gun with two enemy ships in its arc aims
+    // at the closer ship's engine (gun, armour), though that ship comes first in the list of enemies.
+    [Fact]
+    public void TheGunnersTargetingAimsAtTheClosestPartOfAllTheShipsInTheArc()
+    {
+        Stage.Center<GameDataCenter>("projectile");
+        Stage.Add<ProjectilesDataManager>();
+        var ship = Scene.Airship();
+        var gun = Scene.Part<WeaponPart>();
+        Stage.Set(gun, "cacheTransform", gun.transform);
+        Stage.Set(gun, "halfExtents", new Vector3(200, 100, 0.5f));
+        Stage.Set(gun, "finalRange", 500);
+        Stage.Set(gun, "baseFiringArc", 90);
+        Stage.Set(gun, "currentAirship", ship);
+        Stage.Set(gun, "skillSystem", ship.OfficerSkillSystem);
+        Stage.Set(ship.PartSystem, "<PartList>k__BackingField", new List<GenericPart> { gun });
+        var near = EnemyShip(-30, 100);
+        var far = EnemyShip(30, 300);
+        ship.StateController.SetupEnemyShip(new List<Airship> { near.ship, far.ship });
+        ship.StateController.SetFlag(BattleOfficerActiveStates.Gunner);
+
+        PluggableAI.Action[] actions = { ScriptableObject.CreateInstance<TargetDriveAction>(), ScriptableObject.CreateInstance<TargetGunsAction>(),
+            ScriptableObject.CreateInstance<TargetProtectionAction>() };
+        for (int i = 0; i < actions.Length; i++)
+        {
+            gun.StopTriggerFiring();
+            actions[i].Act(ship);
+            Assert.Same(near.parts[i], gun.GetCurrentWeaponTarget());
+        }
     }
 }

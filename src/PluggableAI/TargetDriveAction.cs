@@ -37,6 +37,9 @@ namespace PluggableAI
                 {
                     // Initialize all targets for weapon
                     turret.TargetAvailableList.Clear();
+                    // Priority is reset once, so the engines of every ship in the arc are ranked
+                    // together by Closest from the turret's position and facing.
+                    turret.ResetPriority();
 
                     var weaponPos = turret.CacheTransform.position;
                     var fwdDir = turret.CacheTransform.forward;
@@ -49,9 +52,6 @@ namespace PluggableAI
                             continue;
 
                         List<EnginePart> weaponPartList = enemyAirship.PartSystem.GetEngineParts();
-                        // Priority is reset per enemy ship before its engines are ranked, using
-                        // Closest from the turret's position and facing.
-                        turret.ResetPriority();
 
                         foreach (EnginePart shootablePart in weaponPartList)
                         {

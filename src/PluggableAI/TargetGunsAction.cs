@@ -34,6 +34,9 @@ namespace PluggableAI
                 // The candidate list is rebuilt from scratch every tick, so targets from earlier
                 // ticks never carry over.
                 part.TargetAvailableList.Clear();
+                // Priority is reset once, so the parts of every ship in the arc are weighed
+                // together.
+                part.ResetPriority();
 
                 Vector3 originPos = part.CacheTransform.position;
                 Vector3 originDirection = part.CacheTransform.forward;
@@ -44,10 +47,6 @@ namespace PluggableAI
                         continue;
 
                     List<WeaponPart> targetWeaponParts = targetAirship.PartSystem.GetWeaponParts();
-
-                    // Priority is reset once per enemy ship, so only the parts of ships handled
-                    // after the reset are weighed together.
-                    part.ResetPriority();
 
                     foreach (WeaponPart other in targetWeaponParts)
                     {

@@ -33,6 +33,8 @@ namespace PluggableAI
 
                 Vector3 originPos = part.CacheTransform.position;
                 Vector3 originDirection = part.CacheTransform.forward;
+                // Priority is reset once, the same as in the weapon-part targeting action.
+                part.ResetPriority();
 
                 foreach (Airship targetAirship in targetAirships)
                 {
@@ -42,10 +44,6 @@ namespace PluggableAI
                         continue;
 
                     List<ProtectionPart> targetWeaponParts = targetAirship.PartSystem.GetProtectionParts();
-
-                    // Priority is reset for each enemy ship in turn, the same order as in the
-                    // weapon-part targeting action.
-                    part.ResetPriority();
                     foreach (ProtectionPart other in targetWeaponParts)
                     {
                         part.ProcessTargetAvailable(other, originPos, originDirection, TargetPriority.Closest);
