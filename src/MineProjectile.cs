@@ -184,10 +184,8 @@ public class MineProjectile : GenericProjectile
 
       case MineStates.Tracking:
 
-        // While tracking, the armed-radius check runs before the push, so a mine already in range
-        // arms without moving this frame.
+        // The push toward the target is applied per physics step in FixedUpdate.
         CheckArmedRadius();
-        MoveDirectToTarget();
         break;
 
       case MineStates.Armed:
@@ -208,8 +206,6 @@ public class MineProjectile : GenericProjectile
 
     if (currentState == MineStates.Tracking)
     {
-      // Force is also applied here, so in Tracking the mine is pushed both per render frame from
-      // Update and per physics step.
       MoveDirectToTarget();
     }
   }

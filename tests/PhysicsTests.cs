@@ -22,14 +22,16 @@ public class PhysicsTests : IDisposable
     }
 
     // A pooled shell as the bullet pool hands it out: on the layer of its side, its stats set, then Init.
-    GenericProjectile Shell(int layer, Vector3 at, float propulsion, int range = 1000)
+    GenericProjectile Shell(int layer, Vector3 at, float propulsion, int range = 1000) => Shell<RegularProjectile>(layer, at, propulsion, range);
+
+    T Shell<T>(int layer, Vector3 at, float propulsion, int range = 1000) where T : GenericProjectile
     {
         var go = new GameObject("shell");
         go.SetActive(false);
         go.transform.SetParent(pool.transform);
         go.AddComponent<BoxCollider>();
         go.AddComponent<Rigidbody>().useGravity = false;
-        var shell = go.AddComponent<RegularProjectile>();
+        var shell = go.AddComponent<T>();
         foreach (var f in typeof(GenericProjectile).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
             if (f.FieldType.IsArray && f.GetValue(shell) == null) f.SetValue(shell, Array.CreateInstance(f.FieldType.GetElementType(), 0));
         go.SetActive(true);
@@ -78,6 +80,22 @@ public class PhysicsTests : IDisposable
         Engine.RunFrames(60);
         Assert.True(next.IsExploded);
         Assert.InRange(next.transform.position.z, 50f, 60f);
+    }
+
+    // A mine tracking its target is pushed toward it by its tracking propulsion once a physics step, whatever the frame
+    // rate: with its drag off, a second's push takes it from rest to its propulsion over its mass.
+    [Fact]
+    public void ATrackingMineIsPushedOnceAPhysicsStep()
+    {
+        var mine = Shell<MineProjectile>(12, Vector3.zero, 0f);
+        var target = Scene.Part<EnginePart>();
+        target.transform.position = new Vector3(0, 0, 1000);
+        mine.TrackingPropulsion = 10;
+        mine.GetComponent<Rigidbody>().drag = 0f;
+        Stage.Set(mine, "target", target);
+        Stage.Set(mine, "currentState", MineProjectile.MineStates.Tracking);
+        Engine.RunFrames(60);
+        Assert.InRange(mine.GetComponent<Rigidbody>().velocity.z, 9.5f, 10.5f);
     }
 
     [Fact]
