@@ -681,7 +681,7 @@ public class FleetEditor : MonoBehaviour
         // Every field here reads through fleetID[selectingFleetSlot], so that fleet list must be
         // current.
         fleetName = FleetDataManager.Inst.GetFleetName(int.Parse(fleetID[selectingFleetSlot]));
-        threatLevel = FleetDataManager.Inst.GetSumFleetPower(int.Parse(fleetID[selectingFleetSlot]));
+        threatLevel = FleetDataManager.Inst.GetThreatLevel(int.Parse(fleetID[selectingFleetSlot]));
         victoryText = FleetDataManager.Inst.GetVictoryTextByID(int.Parse(fleetID[selectingFleetSlot]));
         defeatText = FleetDataManager.Inst.GetDefeatTextByID(int.Parse(fleetID[selectingFleetSlot]));
         List<int> ships = FleetDataManager.Inst.GetShipsByID(int.Parse(fleetID[selectingFleetSlot]));

@@ -173,7 +173,7 @@ public class ToolsJobsTests
     }
 
     // The fleet editor adds ships to the fleet up to its three, puts the second-hand frigate second under the pirate AI and saves
-    // the fleet, which the list shows again from the fleet table.
+    // the fleet, which the list shows again from the fleet table; the fleet's threat level is saved as it was.
     [Fact]
     public void FleetEditorSavesTheFleetItLists()
     {
@@ -194,6 +194,7 @@ public class ToolsJobsTests
             var fleet = File.ReadAllText(Path.Combine(data, "Databox", "GameDataCenter", "fleet.json"));
             Assert.Contains("\"Ships\":[{\"$type\":\"Databox.IntListType, Stubs\",\"_value\":[0,1,0]", fleet);
             Assert.Contains("\"_value\":[\"Pirate\",\"Pirate\",\"Survival\"]", fleet);
+            Assert.Equal(1, (int)Newtonsoft.Json.Linq.JObject.Parse(fleet)["FleetData"]["0"]["ThreatLevel"][0]["_value"]);
         }
         finally { Directory.Delete(data, true); }
     }
