@@ -534,7 +534,7 @@ public class InventoryPanelV2 : MonoBehaviour
                 }
             }
         }
-        else
+        else if (!isTreasuryPanel)
         {
             List<PartSaveData> shipPart = PlayerManager.Inst.Airship.GetShipPart(selectionShip);
             shipCargoSpace = AirframesManager.Inst.GetCargoByID(PlayerManager.Inst.Airship.AllShipsData()[selectionShip].FrameId);

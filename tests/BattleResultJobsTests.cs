@@ -141,6 +141,17 @@ public class BattleResultJobsTests
         finally { if (Directory.Exists(saves)) Directory.Delete(saves, true); }
     }
 
+    // The battle's cargo panel for a retreat that cost an escort shows the whole fleet, no one ship picked: its treasury tab, as
+    // the tab's toggle calls it, lists the treasury and heads the panel with it.
+    [Fact]
+    public void TheRetreatCargoPanelsTreasuryTabShowsTheTreasury()
+    {
+        var output = Run(Intro.Concat(new[] { "frames 120", "call InventoryPanelV2@cargoManageOnRetreatPanel OnTreasuryTab", "frames 5",
+            "call TextMeshProUGUI@BATTLE/headerText get_text" }).ToArray());
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("[host] TextMeshProUGUI@BATTLE/headerText.get_text returned inventory_treasury", output);
+    }
+
     // Docked after the intro's warp, with the gunner Hans (officer row 2, the harbour master's reward) aboard and the
     // experience of five won battles in the autosave, the next start continues in port: the navigator and the engineer the
     // trading house offers (1 and 2) are hired and take the flagship's free posts, so the roster's four officer slots are filled,
