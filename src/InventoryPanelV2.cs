@@ -453,17 +453,16 @@ public class InventoryPanelV2 : MonoBehaviour
             {
                 if (state == InventoryPanelState.WarehouseStorage && warehouseStoragePanel.isAvailableForOfficer())
                 {
-                    if (mode == InventoryPanelMode.Cargo)
+                    if (mode == InventoryPanelMode.Officers)
                     {
-                        int key = currentItemStackList.ElementAt(index).Key;
-                        // Move latest item in the stack
+                        string key = currentOfficerData.ElementAt(index).Key.ToString();
                         if (transferDestination == InventoryPanelDestination.Warehouse)
                         {
-                            PlayerManager.Inst.Inventory.MoveLocation(currentItemStackList[key].Last(), new PlayerData.Inventory.ItemLocation(PlayerData.Inventory.LOCATION_TYPES.Warehouse, warehouseStoragePanel.viewPortID));
+                            PlayerManager.Inst.Officers.MoveLocation(key, new PlayerData.Inventory.ItemLocation(PlayerData.Inventory.LOCATION_TYPES.Warehouse, warehouseStoragePanel.viewPortID));
                         }
                         else
                         {
-                            PlayerManager.Inst.Inventory.MoveLocation(currentItemStackList[key].Last(), new PlayerData.Inventory.ItemLocation(PlayerData.Inventory.LOCATION_TYPES.Ship, selectionCargoShip));
+                            PlayerManager.Inst.Officers.MoveLocation(key, new PlayerData.Inventory.ItemLocation(PlayerData.Inventory.LOCATION_TYPES.Ship, selectionCargoShip));
                         }
                         clone.ClosePartHoverPanel();
                         OnUpdatePage();
