@@ -437,7 +437,7 @@ public class InventoryPanelV2 : MonoBehaviour
                             clone.ClosePartHoverPanel();
                             break;
                         case InventoryPanelMode.Officers:
-                            PlayerManager.Inst.Inventory.RemoveItemByUUID(currentOfficerData.ElementAt(index).Key);
+                            PlayerManager.Inst.Officers.Remove(currentOfficerData.ElementAt(index).Key.ToString());
                             clone.ClosePartHoverPanel();
                             break;
                     }
@@ -643,7 +643,7 @@ public class InventoryPanelV2 : MonoBehaviour
                                     clone.ClosePartHoverPanel();
                                     break;
                                 case InventoryPanelMode.Officers:
-                                    PlayerManager.Inst.Inventory.RemoveItemByUUID(currentOfficerData.ElementAt(index).Key);
+                                    PlayerManager.Inst.Officers.Remove(currentOfficerData.ElementAt(index).Key.ToString());
                                     clone.ClosePartHoverPanel();
                                     break;
                             }
