@@ -380,8 +380,8 @@ public class PartInventoryButton : MonoBehaviour, IPointerEnterHandler, IPointer
             case ButtonMode.Officer:
                 if (officerData!=null)
                 {
-                    // With no player manager or a UUID of -1, a default-constructed save is shown.
-                    GameData.Officers.OfficerSaveData officerSaveData = new GameData.Officers.OfficerSaveData();
+                    // With no player manager or a UUID of -1, no save is looked up.
+                    GameData.Officers.OfficerSaveData officerSaveData = null;
 
                     if (PlayerManager.Inst != null && uuid != -1)
                     {
