@@ -26,9 +26,11 @@ public class DefaultPlayerInfoSettingPanel : AbstractSettingPanel
     }
     public override void ApplySetting()
     {
-        // int.Parse throws on empty or non-numeric text, and the fields after this line then stay
-        // unchanged.
-        StartingEagle = int.Parse(StartingEagleText.text);
+        // Empty or non-numeric text leaves the applied amount as it was.
+        if (int.TryParse(StartingEagleText.text, out int startingEagle))
+        {
+            StartingEagle = startingEagle;
+        }
         FirstName = FirstNameText.text;
         MiddleName = MiddleNameText.text;
         LastName = LastNameText.text;

@@ -51,8 +51,8 @@ public class ToolsJobsTests
     }
 
     // The player setup tool writes the starting inventory (the slot edited to rations kept in the warehouse; removing with no
-    // slot picked does nothing), the starting name, a career's added item and the home nation's starting ship; a new game
-    // then offers that name and starts in that ship.
+    // slot picked does nothing), the starting name (the money field cleared beside it keeps the money), a career's added item
+    // and the home nation's starting ship; a new game then offers that name and starts in that ship.
     [Fact]
     public void PlayerSetupToolWritesWhatANewGameReads()
     {
@@ -67,6 +67,7 @@ public class ToolsJobsTests
                 "call StartingInventoryPanel SearchItemSlot", "call Toggle@itemSlotParent set_isOn true", "call StartingInventoryPanel ChangeLocationType 1",
                 "call StartingInventoryPanel Save", "call StartingInventoryPanel RemoveItem", "call StartingInventoryPanel Save", "call StartingInventoryPanel Back",
                 "call Button@StartingConfigurationButton OnSubmit null", "frames 1", "call Toggle@playerInfoToggle set_isOn true",
+                "call TMP_InputField@playerInfoPanel/StartingEagleText set_text \"\"",
                 "call TMP_InputField@playerInfoPanel/FirstNameText set_text Grace", "call StartingConfigurationPanel Apply", "call StartingConfigurationPanel Back",
                 "call Button@BackgroundCareerButton OnSubmit null", "frames 1", "call BackgroundCareerPanel OnClickCreer Combatant", "call BackgroundCareerPanel AddItem",
                 "call BackgroundCareerPanel Save", "call BackgroundCareerPanel Back",
@@ -77,6 +78,7 @@ public class ToolsJobsTests
             var inventory = File.ReadAllText(Path.Combine(setup, "StartingInventoryData.json"));
             Assert.Matches("\\[\\s*\\{\\s*\"itemId\": \"ration_pack\",\\s*\"locationType\": \"Warehouse\"\\s*\\}\\s*\\]", inventory);
             Assert.Contains("\"FirstName\": \"Grace\",", File.ReadAllText(Path.Combine(setup, "StartConfigurationData.json")));
+            Assert.Contains("\"StartingEagle\": 1000,", File.ReadAllText(Path.Combine(setup, "StartConfigurationData.json")));
             Assert.Matches("\"itemId\": \"storage0\",\\s*\"locationType\": \"Ship\"\\s*\\}\\s*\\],\\s*\"item_Logistician\"", File.ReadAllText(Path.Combine(setup, "BackgroundCareerData.json")));
             Assert.Contains("\"defaultShipId_AK\": 1,", File.ReadAllText(Path.Combine(setup, "HomeNationData.json")));
 
