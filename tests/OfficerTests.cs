@@ -71,6 +71,18 @@ public class OfficerTests
         Assert.False(f.w.pm.Inventory.IsPlayerHasItem("medal", 1));
     }
 
+    // Experience won (a battle's) that reaches a level whose items the player holds promotes and takes the items.
+    [Fact]
+    public void ExperienceThatReachesALevelWhoseItemsAreHeldTakesThem()
+    {
+        using var f = new OfficerFixture();
+        f.w.pm.Inventory.Add("medal", LOCATION_TYPES.Treasury, 0);
+        f.w.pm.Inventory.Add("medal", LOCATION_TYPES.Ship, 0);
+        f.w.pm.Officers.SetOfficerLevelAndEXP(f.officer.UUID, 2, 9);
+        Assert.Equal(3, f.w.pm.Officers.IncreaseOfficerPoint(f.officer.UUID, 1));
+        Assert.False(f.w.pm.Inventory.IsPlayerHasItem("medal", 1));
+    }
+
     [Fact]
     public void OfficersAreFoundWhereTheyWereMoved()
     {

@@ -300,9 +300,8 @@ namespace PlayerData.Officers
         }
 
         /// <summary>
-        /// Returns the level after adding points, or -1 when the UUID is unknown. Promotion happens
-        /// only where no items are needed, because items are neither checked beforehand nor removed
-        /// here.
+        /// Returns the level after adding points, or -1 when the UUID is unknown. A level that needs
+        /// items is reached only when the player holds them, and they are removed on promotion.
         /// </summary>
         public int IncreaseOfficerPoint(string uuid, int exp, int victory = 0)
         {
@@ -312,7 +311,7 @@ namespace PlayerData.Officers
                 officerSaveData.CurrentEXP += exp;
                 officerSaveData.VictoryPoint += victory;
 
-                officerSaveData = CalculateOfficerPoint(officerSaveData, true);
+                officerSaveData = CalculateOfficerPoint(officerSaveData, true, false, true);
 
                 OfficerWorldManager.Inst.Set(officerSaveData);
 
