@@ -422,8 +422,8 @@ namespace PlayerData.Officers
 
         /// <summary>
         /// Walks levels from the current one up to MaxLevel and raises the level while the EXP
-        /// threshold is met. The item requirement is looked up only once, for CurrentLevel + 1, and
-        /// used for every step.
+        /// threshold is met. The item requirement is looked up for each step, for the level it
+        /// reaches.
         /// </summary>
         public OfficerSaveData CalculateOfficerPoint(OfficerSaveData officerSaveData, bool autoUpLV, bool alreadyCheckRequirements = false, bool autoRemoveItem = false)
         {
@@ -462,8 +462,8 @@ namespace PlayerData.Officers
                     switch (conditionID)
                     {
                         case (int)NextLevelConditions.EXPPoint:
-                            // EXP is compared to the threshold of the loop level, and currentEXP
-                            // itself is never reduced. Example: with 150 EXP and a threshold of
+                            // EXP is compared to the threshold of the loop level; a level gained
+                            // pays it from currentEXP. Example: with 150 EXP and a threshold of
                             // 100, the remainder is 50.
                             if (currentEXP >= OfficersManager.EXPRequire[level])
                             {
