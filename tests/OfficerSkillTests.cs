@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 using Xunit;
 
-// Job 15: officer skills in battle, on an airship without parts: passive and active skills' bonuses
-// from the skill tables, an active skill's cost and cooldown. The skill tray and the talent actions
+// Job 15: officer skills in battle, on an airship without parts (or only a bridge holding the officer):
+// passive and active skills' bonuses from the skill tables, an active skill's cost and cooldown, the
+// enemy's skill action queuing a skill for that cooldown. The skill tray and the talent actions
 // steering the ship need the battle scene.
 [Collection("Game")]
 public class OfficerSkillTests : IDisposable
@@ -48,8 +50,8 @@ public class OfficerSkillTests : IDisposable
         Assert.Equal(0f, officers.BoardingDefendAmount);
     }
 
-    [Fact]
-    public void AnActiveSkillPaysItsCostStartsItsOfficersCooldownAndAddsItsBonus()
+    // A captain's skill that costs 20 morale, has a 30 second cooldown and adds 25% to boarding damage.
+    static ActiveSkillsData CaptainsSkill()
     {
         var gdc = Stage.Center<GameDataCenter>("active_skill");
         var db = Stage.Db(gdc, "active_skill");
@@ -61,6 +63,13 @@ public class OfficerSkillTests : IDisposable
         gdc.SetFloatList("active_skill", "5", "ActiveSkillsData", "Bonus", new List<float> { 25f });
         var skill = Stage.Add<OfficerActiveSkillsDataManager>().activeSkillsDataList[0];
         Scene.Built<OfficersManager>(("activeSkillActions", new List<PluggableAI.BaseTalentAction>()));
+        return skill;
+    }
+
+    [Fact]
+    public void AnActiveSkillPaysItsCostStartsItsOfficersCooldownAndAddsItsBonus()
+    {
+        var skill = CaptainsSkill();
         var ship = Scene.Airship();
         Stage.Set(ship.ResourceSystem, "currentMorale", 50);
         var officers = ship.OfficerSkillSystem;
@@ -77,5 +86,45 @@ public class OfficerSkillTests : IDisposable
         Assert.Equal(25f, officers.BoardingDamagePercent);
         officers.UpdateSkillCooldown(1000f);
         Assert.False(officers.ActivateSkill(skill, true));
+    }
+
+    class Officer : BaseOfficer
+    {
+        public Officer(ActiveSkillsData skill) : base(-1) { activeSkillsList = new List<ActiveSkillsData> { skill }; }
+        public override OfficerTypes OfficerType => OfficerTypes.Captain;
+        public override void InitDebugSkills() { }
+        public override ActiveSkillsData DefaultActiveSkill() => null;
+    }
+
+    // An enemy's skill action, on a ship whose bridge holds the officer: the skill is cast, and when the action starts again
+    // during the officer's cooldown it is queued; it waits in the queue until the cooldown is over, then it is cast.
+    [Fact]
+    public void ASkillQueuedForItsOfficersCooldownIsCastOnceItIsOver()
+    {
+        var skill = CaptainsSkill();
+        var ship = Scene.Airship();
+        Stage.Set(ship.ResourceSystem, "currentMorale", 50);
+        var officer = new Officer(skill);
+        ship.OfficerSkillSystem.Officers.Add(officer);
+        Stage.Center<WorldDataCenter>("ItemWorld");
+        Stage.Add<ItemWorldManager>();
+        var bridge = Scene.Part<CommandPart>();
+        bridge.Init(ship);
+        bridge.Officers.Add(officer);
+        typeof(PartSystem).GetProperty("PartList").SetValue(ship.PartSystem, new List<GenericPart> { bridge });
+        var action = ScriptableObject.CreateInstance<PluggableAI.ActiveSkillTagsAction>();
+        action.captainTags = skill.SKILLTAGS;
+
+        action.OnActivate(ship);
+        Assert.Equal(30, ship.ResourceSystem.GetCurrentMorale());
+        action.OnActivate(ship);
+        action.Act(ship);
+        Assert.Single(ship.OfficerSkillSystem.WaitingCooldown);
+        Assert.Equal(30, ship.ResourceSystem.GetCurrentMorale());
+
+        ship.OfficerSkillSystem.UpdateSkillCooldown(1000f);
+        action.Act(ship);
+        Assert.Empty(ship.OfficerSkillSystem.WaitingCooldown);
+        Assert.Equal(10, ship.ResourceSystem.GetCurrentMorale());
     }
 }

@@ -163,7 +163,7 @@ namespace PluggableAI
 
         /// <summary>
         /// Walks the queue backwards so RemoveAt keeps earlier indices valid. An entry leaves the
-        /// queue once its costs can be paid, even if cooldown then stops the cast.
+        /// queue once its costs can be paid and its officer's cooldown is over.
         /// </summary>
         public override void Act(Airship airship)
         {
@@ -197,9 +197,9 @@ namespace PluggableAI
                             {
                                 airship.ShipEventSystem.onOfficerSkill?.Invoke(officer.OfficerData, skill);
                             }
-                        }
 
-                        waitingCooldown.RemoveAt(i);
+                            waitingCooldown.RemoveAt(i);
+                        }
                     }
                 }
             }
