@@ -249,11 +249,11 @@ public class EncounterManager : MonoBehaviour
         foreach (ScriptedEncounterData encounterData in scriptedData)
         {
             // Gating applies only when at least one condition list is set. Then the encounter
-            // needs Keyitem, or a non-empty Keyitem1, or a non-empty Keyitem2 to match, and
-            // Cargoitem must match as well.
+            // needs a non-empty Keyitem, Keyitem1 or Keyitem2 to match (all three empty pass),
+            // and Cargoitem must match as well.
             if (encounterData.Keyitem.Count > 0 || encounterData.Keyitem1.Count > 0 || encounterData.Keyitem2.Count > 0 || encounterData.Cargoitem.Count > 0)
             {
-                if (!((IsEncounterMatchKeyItem(playerKeyitems, encounterData.Keyitem) ||
+                if (!((IsEncounterMatchKeyItem(playerKeyitems, encounterData.Keyitem, encounterData.Keyitem1.Count > 0 || encounterData.Keyitem2.Count > 0) ||
                     IsEncounterMatchKeyItem(playerKeyitems, encounterData.Keyitem1, true) ||
                     IsEncounterMatchKeyItem(playerKeyitems, encounterData.Keyitem2, true)) &&
                     IsEncounterMatchCargoItem(playerCargoitems, encounterData.Cargoitem)))
@@ -321,7 +321,7 @@ public class EncounterManager : MonoBehaviour
         {
             if (encounterData.Keyitem.Count > 0 || encounterData.Keyitem1.Count > 0 || encounterData.Keyitem2.Count > 0 || encounterData.Cargoitem.Count > 0)
             {
-                if (!((IsEncounterMatchKeyItem(playerKeyitems, encounterData.Keyitem) ||
+                if (!((IsEncounterMatchKeyItem(playerKeyitems, encounterData.Keyitem, encounterData.Keyitem1.Count > 0 || encounterData.Keyitem2.Count > 0) ||
                     IsEncounterMatchKeyItem(playerKeyitems, encounterData.Keyitem1, true) ||
                     IsEncounterMatchKeyItem(playerKeyitems, encounterData.Keyitem2, true)) &&
                     IsEncounterMatchCargoItem(playerCargoitems, encounterData.Cargoitem)))
@@ -357,8 +357,8 @@ public class EncounterManager : MonoBehaviour
 
     private bool IsEncounterMatchKeyItem(List<PlayerData.Inventory.ItemSaveData> playerKeys, List<string> encounterKeys, bool isOrCondition = false)
     {
-        // An empty optional list must fail, or the OR in the callers would always pass; an empty
-        // required list passes.
+        // An empty list must fail where other key lists are set, or the OR in the callers would
+        // always pass; an empty list with none beside it passes.
         if (isOrCondition && encounterKeys.Count == 0)
         {
             return false;

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using Xunit;
 
-// Job 11: random and scripted encounters. The encounter tables and the hour windows run headless;
-// placing the encounters on the map needs the scene's prefabs. Job 55: the world map editor's save of
-// an encounter (its panel and markers need the scene).
+// Job 11: random and scripted encounters. The encounter tables, the keys they wait for and the hour
+// windows run headless; placing the encounters on the map needs the scene's prefabs. Job 55: the
+// world map editor's save of an encounter (its panel and markers need the scene).
 [Collection("Game")]
 public class EncounterTests : IDisposable
 {
@@ -62,5 +62,31 @@ public class EncounterTests : IDisposable
         var reread = new RandomEncounterData("random_encounter", "12");
         Assert.Equal(1200f, reread.Arearange);
         Assert.Equal(new List<float> { 62, -18, 10, 20, 30, 40 }, reread.Location);
+    }
+
+    // Random encounters that ask for one key among their key lists (here only the second list is set): the one whose key
+    // the treasury holds is placed, the other is not.
+    [Fact]
+    public void AnEncounterWhoseKeyIsInASecondListWaitsForThatKey()
+    {
+        var w = new World();
+        w.pm.GameSession.SetAndSaveSpawnedEncounter(new Dictionary<int, DateTime>(), new Dictionary<int, DateTime>());
+        w.Item("medal", GameData.Item.ItemTypes.KeyItem);
+        w.pm.Inventory.Add("medal", PlayerData.Inventory.LOCATION_TYPES.Treasury, 0);
+        var gdc = Stage.Center<GameDataCenter>("random_encounter", "random_spectacle", "scripted_encounter", "scripted_spectacle");
+        foreach (var (id, key) in new[] { ("12", "medal"), ("13", "seal") })
+        {
+            gdc.SetFloatList("random_encounter", id, "RandomEncounterData", "Location", new List<float> { 1, 2, 3, 4, 5, 6 });
+            gdc.SetStringList("random_encounter", id, "RandomEncounterData", "KeyItem1", new List<string> { key });
+        }
+        gdc.SetFloatList("random_spectacle", "30", "RandomEncounterData", "Location", new List<float> { 1, 2, 3, 4, 5, 6 });
+        foreach (var table in new[] { "scripted_encounter", "scripted_spectacle" }) gdc.SetBool(table, "60", "ScriptedEncounterData", "isObsolete", true);
+        Stage.Add<RandomEncounterDataManager>();
+        Stage.Add<ScriptedEncounterDataManager>();
+        Stage.Add<ServerTime>();
+        var encounters = Stage.Add<EncounterManager>();
+
+        encounters.InitEncounterLocations();
+        Assert.Equal(new[] { 12 }, encounters.BattleRandomEncounters.Keys);
     }
 }
