@@ -583,8 +583,8 @@ public class FleetResource {
 	}
 
 	/// <summary>
-	/// Opening a crew crate adds CREW_CRATE_ADDED to material, going through the material cap and
-	/// percentage alert.
+	/// Opening a crew crate adds CREW_CRATE_ADDED to the player ship's crew, up to its crew
+	/// capacity.
 	/// </summary>
 	public void ConsumeCrewCrate(int amount = 1) {
 		for (int i = 0; i < amount; ++i) {
@@ -593,7 +593,7 @@ public class FleetResource {
 
 			if (ConsumeResourceCrate(CREW_CRATE_ID)) {
 				crewCrateAmount -= 1;
-				AddMaterial(CREW_CRATE_ADDED);
+				playerAirship.ResourceSystem.AddCrew(CREW_CRATE_ADDED);
 				FloatingTextManager.inst.QueueStatusEffect(playerAirship, StatusEffectFloatingText.TextType.ScrollDown, LocalizationManager.Inst.GetLocalizedValue("travel_floating_crewused"), IconSpriteManager.Inst.GetFloatingTextGenericIcon("SupplyVLow"));
 
 				playerAirship.ShipEventSystem.onCrewCrateAmountUpdated?.Invoke();

@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using GameData.Item;
 using GameData.ShipParts;
 using PlayerData.Inventory;
+using UnityEngine;
 using Xunit;
 
-// The player's ships: a new ship joins the roster at a port with its parts installed, and sells at its frame's price.
+// The player's ships: a new ship joins the roster at a port with its parts installed, and sells at its frame's price; a
+// crew crate opened from the hold brings its crew aboard.
 public class FleetFixture : IDisposable
 {
     internal readonly World w = new World();
@@ -24,7 +26,7 @@ public class FleetFixture : IDisposable
         Stage.Set(w.pm.Loadout, "whiteListAirframeIDs", new List<int>());
     }
 
-    public void Dispose() => Stage.Reset();
+    public void Dispose() => Scene.Clear();
 }
 
 [Collection("Game")]
@@ -55,5 +57,32 @@ public class FleetTests
         f.w.pm.Airship.AddNewShipToPlayer(1);
         Assert.Equal(7, MerchantExtension.GetShipFrameIDFromRefID("default_x", 0));
         Assert.Equal(1000, MerchantExtension.CalculateShipSellPrice(MerchantExtension.GetShipFrameIDFromRefID("default_x", 0)));
+    }
+
+    // A crew crate in the flagship's hold, opened as the fleet's supplies are: the crate leaves the hold and its crew comes
+    // aboard the flagship.
+    [Fact]
+    public void ACrewCrateOpenedFromTheHoldBringsItsCrewAboard()
+    {
+        using var f = new FleetFixture();
+        f.w.Item("consume_crew0", ItemTypes.Consumable, 100, 10);
+        f.w.pm.Inventory.Add("consume_crew0", LOCATION_TYPES.Ship, f.w.pm.Profile.ActiveShip);
+        var ship = Scene.Airship();
+        ship.PerformanceSystem.TotalCrewCapacity = 1000;
+        Stage.Set(ship.PerformanceSystem, "<CurrentCrewCapacity>k__BackingField", 1000);
+        var fleet = f.w.pm.Airship.FleetResource;
+        fleet.InitializeFleet(new List<Airship> { ship });
+        ship.ResourceSystem.SetFleetResource(fleet);
+        Stage.Set(fleet, "crewCrateAmount", 1);
+        Stage.Add<FloatingTextManager>();
+        Scene.Built<LocalizationManager>(("_dynamicLocalizedStringTable", new UnityEngine.Localization.LocalizedStringTable()));
+        var icons = ScriptableObject.CreateInstance<IconSpriteGroup>();
+        icons.sprites = new List<Sprite>();
+        Stage.Set(Stage.Add<IconSpriteManager>(), "floatingTextGenericSprites", icons);
+        Stage.Add<CameraManager>().MainCamera = Scene.Part<Camera>();
+
+        fleet.ConsumeCrewCrate();
+        Assert.Equal(500, ship.ResourceSystem.GetCurrentCrew());
+        Assert.Empty(f.w.pm.Inventory.GetItemInLocation(new ItemLocation(LOCATION_TYPES.Ship, f.w.pm.Profile.ActiveShip)));
     }
 }
