@@ -437,7 +437,10 @@ public class InventoryPanelV2 : MonoBehaviour
                             clone.ClosePartHoverPanel();
                             break;
                         case InventoryPanelMode.Officers:
-                            PlayerManager.Inst.Officers.Remove(currentOfficerData.ElementAt(index).Key.ToString());
+                            int officerKey = currentOfficerData.ElementAt(index).Key;
+                            PlayerManager.Inst.Officers.Remove(officerKey.ToString());
+                            currentOfficerData.Remove(officerKey);
+                            SetupWithOfficerData(currentOfficerData);
                             clone.ClosePartHoverPanel();
                             break;
                     }
