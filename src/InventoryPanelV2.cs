@@ -414,6 +414,8 @@ public class InventoryPanelV2 : MonoBehaviour
             // restyle them.
             if (item.OFFICERTYPES == OfficerTypes.VIP)
             {
+                baseInventoryButtonList[i].ReloadForHidden();
+                baseInventoryButtonList[i].SetButtonState(InventoryItemToggle.ButtonState.Normal);
                 continue;
             }
 
