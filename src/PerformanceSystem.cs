@@ -171,9 +171,9 @@ public class PerformanceSystem {
 
     private Airship currentAirship;
 
-    // Storage parts whose storage figures were taken off because they went down destroyed or
-    // rebooting. Only these get them back when they work again.
-    private HashSet<GenericPart> storageTakenOffParts = new HashSet<GenericPart>();
+    // Storage, command and protection parts whose figures were taken off because they went down
+    // destroyed or rebooting. Only these get them back when they work again.
+    private HashSet<GenericPart> takenOffParts = new HashSet<GenericPart>();
 
     private float currentFirePowerCoverageDis;
 
@@ -1003,7 +1003,7 @@ public class PerformanceSystem {
 
         // Parts that are already down or unpowered are taken off straight away, so live figures
         // start from what actually works.
-        storageTakenOffParts.Clear();
+        takenOffParts.Clear();
         foreach (GenericPart part in currentAirship.PartSystem.PartList) {
             UpdateShipPerformanceInactivePart(part);
         }
@@ -1078,7 +1078,7 @@ public class PerformanceSystem {
                     break;
                 case PartTypes.Storage:
                     if (part.IsDestroyedOrReboot()) {
-                        storageTakenOffParts.Add(part);
+                        takenOffParts.Add(part);
                         CurrentAmmoStorage -= ((StoragePart)part).FinalAmmoStorage;
                         currentCargoSpace -= ((StoragePart)part).BaseCargoSpace;
                         currentPowerStorage -= ((StoragePart)part).FinalPowerStorage;
@@ -1097,6 +1097,7 @@ public class PerformanceSystem {
                     break;
                 case PartTypes.Command:
                     if (part.IsDestroyedOrReboot()) {
+                        takenOffParts.Add(part);
                         CurrentAmmoStorage -= ((CommandPart)part).AmmoStorage;
                         currentRepairTeam -= ((CommandPart)part).RepairTeam;
                         int battleSubtractValue = ((CommandPart)part).RepairTeam * BATTLE_REPAIR_RATE;
@@ -1168,6 +1169,7 @@ public class PerformanceSystem {
                     break;
                 case PartTypes.Protection:
                     if (part.IsDestroyedOrReboot()) {
+                        takenOffParts.Add(part);
                         currentShieldCapacity -= ((ProtectionPart)part).FinalShieldCapacity;
                         currentCargoSpace -= ((ProtectionPart)part).BaseCargoSpace;
                     }
@@ -1195,8 +1197,8 @@ public class PerformanceSystem {
 
     /// <summary>
     /// This is the reverse of UpdateShipPerformanceInactivePart for a part that is working again.
-    /// A storage part's storage figures come back only if they were taken off (it was destroyed or
-    /// rebooting); an unpowered store kept them.
+    /// The storage, command and protection figures come back only if they were taken off (the part
+    /// was destroyed or rebooting); an unpowered part kept them.
     /// </summary>
     public void UpdateShipPerformanceActivePart(GenericPart part) {
         if (!part.IsDestroyedOrReboot() && part.IsPowered) {
@@ -1257,7 +1259,7 @@ public class PerformanceSystem {
                     IsNeedUpdatePotencySection = true;
                     break;
                 case PartTypes.Storage:
-                    if (storageTakenOffParts.Remove(part)) {
+                    if (takenOffParts.Remove(part)) {
                         CurrentAmmoStorage += ((StoragePart)part).FinalAmmoStorage;
                         currentCargoSpace += ((StoragePart)part).BaseCargoSpace;
                         currentPowerStorage += ((StoragePart)part).FinalPowerStorage;
@@ -1275,6 +1277,7 @@ public class PerformanceSystem {
                     currentCrewRegeneration += ((StoragePart)part).BaseCrewRecoveryRate;
                     break;
                 case PartTypes.Command:
+                    if (!takenOffParts.Remove(part)) break;
                     CurrentAmmoStorage += ((CommandPart)part).AmmoStorage;
                     currentRepairTeam += ((CommandPart)part).RepairTeam;
                     battleAddValue = ((CommandPart)part).RepairTeam * BATTLE_REPAIR_RATE;
@@ -1338,11 +1341,13 @@ public class PerformanceSystem {
                 case PartTypes.Protection:
                     currentShieldPowerModifiler += ((ProtectionPart)part).ShieldPowerModifier;
 
-                    currentShieldCapacity += ((ProtectionPart)part).FinalShieldCapacity;
+                    if (takenOffParts.Remove(part)) {
+                        currentShieldCapacity += ((ProtectionPart)part).FinalShieldCapacity;
+                        currentCargoSpace += ((ProtectionPart)part).BaseCargoSpace;
+                    }
                     int protectionPartFinalRechargeRate = ((ProtectionPart)part).FinalRechargeRate;
                     protectionPartFinalRechargeRate = (int)(protectionPartFinalRechargeRate * airframeShieldGenerationEfficiency/HUNDRED);
                     currentShieldRecharge += protectionPartFinalRechargeRate;
-                    currentCargoSpace += ((ProtectionPart)part).BaseCargoSpace;
 
 
 

@@ -121,4 +121,37 @@ public class PhysicsTests : IDisposable
         ship.transform.position = new Vector3(60, 0, 300);
         Assert.False(weapon.IsShipCollideInFiringArc(ship));
     }
+
+    // A shield part that the power policy switches off, then on again (as ResourceSystem.SetPowerPartList does), leaves the
+    // ship's shield capacity and cargo space as they were: an unpowered shield keeps them, so its power back adds nothing.
+    [Fact]
+    public void AShieldPartSwitchedOffAndOnKeepsTheShipsShieldCapacity()
+    {
+        new World();
+        Stage.Add<AirframesManager>();
+        var ship = Scene.Airship();
+        ship.gameObject.AddComponent<Rigidbody>();
+        Stage.Set(ship, "shipRigidbody", ship.GetComponent<Rigidbody>());
+        Stage.Set(ship, "fixedInertiaTensor", 1f);
+        var shield = Scene.Part<ProtectionPart>();
+        shield.PartType = PartTypes.Protection;
+        shield.IsShieldActivate = true;
+        shield.BaseShieldCapacity = 100;
+        shield.BaseCargoSpace = 5;
+        shield.SetupPartSection();
+        shield.Init(ship);
+        Stage.Set(ship.PartSystem, "<PartList>k__BackingField", new System.Collections.Generic.List<GenericPart> { shield });
+        var performance = ship.PerformanceSystem;
+        performance.InitPerformanceSystem();
+        performance.SetupPerformance();
+        performance.SetupCurrentPerformance();
+        Assert.Equal(100, performance.CurrentShieldCapacity);
+
+        shield.IsPowered = false;
+        performance.UpdateShipPerformanceInactivePart(shield);
+        shield.IsPowered = true;
+        performance.UpdateShipPerformanceActivePart(shield);
+        Assert.Equal(100, performance.CurrentShieldCapacity);
+        Assert.Equal(5, performance.GetCurrentCargoSpace());
+    }
 }
