@@ -83,6 +83,21 @@ public class OfficerTests
         Assert.False(f.w.pm.Inventory.IsPlayerHasItem("medal", 1));
     }
 
+    // A new game whose design data gives no default officers: the roster loads empty, and saving a ship in the shipyard moves
+    // the VIPs (none) to the flagship.
+    [Fact]
+    public void ARosterWithNoDefaultOfficersLoadsEmpty()
+    {
+        using var f = new OfficerFixture();
+        var gdc = Stage.Center<GameDataCenter>("officer_save_default");
+        Stage.Db(gdc, "officer_save_default").AddDatabaseTable("Officers");
+        Stage.Add<OfficerSaveDefaultDataManager>();
+        var officers = f.w.pm.Officers;
+        officers.Load(f.w.pm.SaveInfo.saveDirectory + "Empty/");
+        officers.ForceMoveVIPToFlagship();
+        Assert.Empty(officers.GetAllOfficers());
+    }
+
     [Fact]
     public void OfficersAreFoundWhereTheyWereMoved()
     {

@@ -221,6 +221,11 @@ namespace PlayerData.Officers
 
             ICollection<string> keys = GetEntryList(OFFICER_DB_TABLE_NAME);
 
+            if (keys == null)
+            {
+                return officerList;
+            }
+
             foreach (string uuid in keys)
             {
                 ObjectOwnershipData officerOwnerShip = GetObjectOwnershipData(OFFICER_DB_TABLE_NAME, uuid, OFFICER_DB_VALUE_NAME);
@@ -240,11 +245,10 @@ namespace PlayerData.Officers
 
             ICollection<string> keys = GetEntryList(OFFICER_DB_TABLE_NAME);
 
-            // Returns null rather than an empty list when the table has no entry list; callers
-            // that loop over the result must check for it.
+            // A table with no entry list gives an empty list, as a roster with no officers does.
             if (keys == null)
             {
-                return null;
+                return officerList;
             }
 
             foreach (string uuid in keys)
