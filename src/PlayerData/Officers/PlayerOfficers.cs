@@ -86,9 +86,9 @@ namespace PlayerData.Officers
 
             List<CommandPart> commandParts = playerShip.PartSystem.GetCommandParts();
 
-            // The inner break leaves only the post loop, so one officer can be seated on several
-            // command parts that each have a free matching post.
-            for (int i = 0; i < commandParts.Count; i++)
+            // The officer is seated on the first command part with a free matching post only.
+            bool isSeated = false;
+            for (int i = 0; i < commandParts.Count && !isSeated; i++)
             {
                 int length = commandParts[i].OfficerTypeAllow.Length;
                 for (int e = 0; e < length; e++)
@@ -128,6 +128,7 @@ namespace PlayerData.Officers
                         // on the ship.
                         PlayerManager.Inst.Airship.ReLoad();
 
+                        isSeated = true;
                         break;
                     }
                 }
