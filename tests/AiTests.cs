@@ -160,4 +160,30 @@ public class AiTests : IDisposable
             Assert.Same(near.parts[i], gun.GetCurrentWeaponTarget());
         }
     }
+
+    // Full evasion around three enemies in a row, the outer two out of each other's reach: no waypoint lies inside an
+    // enemy's circle, not even one that only one of the other circles holds.
+    [Fact]
+    public void FullEvasionWaypointsStayOutsideEveryEnemyCircle()
+    {
+        var ship = Scene.Airship();
+        Stage.Set(ship.PerformanceSystem, "currentSectionPotency", new float[4]);
+        var middle = Scene.Airship();
+        var west = Scene.Airship();
+        var east = Scene.Airship();
+        middle.transform.position = new Vector3(0, 0, 500);
+        west.transform.position = new Vector3(-120, 0, 500);
+        east.transform.position = new Vector3(120, 0, 500);
+        ship.StateController.SetupEnemyShip(new List<Airship> { middle, west, east });
+        ship.StateController.SetEngagedTarget(middle);
+        var action = ScriptableObject.CreateInstance<FullEvasionAction>();
+        Stage.Set(action, "disFromEngagedHostile", 100f);
+
+        action.Act(ship);
+        var waypoints = ship.StateController.ActionWaypoints;
+        Assert.NotEmpty(waypoints);
+        foreach (var point in waypoints)
+            foreach (var enemy in new[] { middle, west, east })
+                Assert.True(Vector3.Distance(point.position, enemy.transform.position) > 99f);
+    }
 }

@@ -270,9 +270,9 @@ namespace PluggableAI
                 {
                     float angle = clockWiseRotate == 1 ? angleDiff * i : angleDiff * (actionPointCount - i);
                     Vector3 circularPos = enemy + checkDistance * new Vector3(Mathf.Sin(angle), 0, Mathf.Cos(angle));
-                    // With several enemies, points that lie within every circle (1 unit tolerance)
+                    // With several enemies, points that lie within any other circle (1 unit tolerance)
                     // are dropped, which leaves the outer hull around the group.
-                    if (enemyPosList.Count == 1 || IsInsideAllCirculars(enemyPosList, circularPos, checkDistance) == false)
+                    if (enemyPosList.Count == 1 || IsInsideAnyCircular(enemyPosList, circularPos, checkDistance) == false)
                     {
                         if (customTransforms.Count > k)
                         {
@@ -318,20 +318,20 @@ namespace PluggableAI
             }
         }
 
-        public bool IsInsideAllCirculars(List<Vector3> enemyPosList, Vector3 checkPos, float checkDistance)
+        public bool IsInsideAnyCircular(List<Vector3> enemyPosList, Vector3 checkPos, float checkDistance)
         {
-            bool isInsideAll = true;
+            bool isInsideAny = false;
 
             foreach (Vector3 item in enemyPosList)
             {
-                if (Vector3.Distance(checkPos, item) > checkDistance + 1f)
+                if (Vector3.Distance(checkPos, item) < checkDistance - 1f)
                 {
-                    isInsideAll = false;
+                    isInsideAny = true;
                     break;
                 }
             }
 
-            return isInsideAll;
+            return isInsideAny;
         }
 
         private void FindClosestTarget(Airship airship)
